@@ -1,0 +1,103 @@
+using UnityEngine;
+
+/// <summary>
+/// V25 truck layout. It has the V18 fields in the same order, with isHoodOpened added at the end.
+/// </summary>
+public class ES2UserType_MarsTruckDataES2_V25 : ES2Type
+{
+	public override void Write(System.Object obj, ES2Writer writer)
+	{
+		MarsTruckDataES2_V25 instance = (MarsTruckDataES2_V25)obj;
+		writer.Write(instance.oxygenUpgrade);
+		writer.Write(instance.powerUpgrade);
+		writer.Write(instance.oxygenStoreValue);
+		writer.Write(instance.state);
+		writer.Write(instance.marsTruckBucket);
+		writer.Write(instance.VehicleLocationToSetAfterReset);
+		writer.Write(instance.VehicleRotationToSetAfterReset);
+		writer.Write(instance.TrailerLocationToSetAfterReset);
+		writer.Write(instance.TrailerRotationToSetAfterReset);
+		writer.Write(instance.CanResetVehicle);
+		writer.Write(instance.CanResetTrailer);
+		writer.Write(instance.LastVehicleLocation);
+		writer.Write(instance.LastVehicleRotation);
+		writer.Write(instance.LastTrailerLocation);
+		writer.Write(instance.LastTrailerRotation);
+		writer.Write(instance.IsLastVehicleLocationAndRotationSet);
+		writer.Write(instance.IsLastTrailerLocationAndRotationSet);
+		writer.Write(instance.position);
+		writer.Write(instance.rotation);
+		writer.Write(instance.driving);
+		writer.Write(instance.lightsTurnedOn);
+		writer.Write(instance.batteryLevel);
+		writer.Write(instance.dirtValue);
+		writer.Write(instance.smogValue);
+		writer.Write(instance.iceValue);
+		writer.Write(instance.hp);
+		writer.Write(instance.repairHp);
+		writer.Write(instance.isDestroyed);
+		writer.Write(instance.trashPositions);
+		writer.Write(instance.trashRotations);
+		writer.Write(instance.isBoardInstalled);
+		writer.Write(instance.isBoardBroken);
+		writer.Write(instance.attachedToAnotherVehicleId);
+		writer.Write(instance.id);
+		writer.Write(instance.isUnlocked);
+		// Because it is written last, every earlier field keeps its V18 position. The V18 reader
+		// still would not consume this bool, so V25 data needs this reader.
+		writer.Write(instance.isHoodOpened);
+	}
+	
+	public override System.Object Read(ES2Reader reader)
+	{
+		MarsTruckDataES2_V25 instance = new MarsTruckDataES2_V25();
+		Read(reader, instance);
+		return instance;
+	}
+
+	public override void Read(ES2Reader reader, System.Object c)
+	{
+		MarsTruckDataES2_V25 instance = (MarsTruckDataES2_V25)c;
+		// Both upgrades are read as DragBuilderStaticES2, the same type the V15 and V18 layouts
+		// use for them.
+		instance.oxygenUpgrade = reader.Read<Evlemex.OccupyMars.DragBuilder.DragBuilderStaticES2>();
+		instance.powerUpgrade = reader.Read<Evlemex.OccupyMars.DragBuilder.DragBuilderStaticES2>();
+		instance.oxygenStoreValue = reader.Read<float>();
+		instance.state = reader.Read<int>();
+		instance.marsTruckBucket = reader.Read<RoverBucketES2_V15>();
+		instance.VehicleLocationToSetAfterReset = reader.Read<Vector3>();
+		instance.VehicleRotationToSetAfterReset = reader.Read<Quaternion>();
+		instance.TrailerLocationToSetAfterReset = reader.Read<Vector3>();
+		instance.TrailerRotationToSetAfterReset = reader.Read<Quaternion>();
+		instance.CanResetVehicle = reader.Read<bool>();
+		instance.CanResetTrailer = reader.Read<bool>();
+		instance.LastVehicleLocation = reader.Read<Vector3>();
+		instance.LastVehicleRotation = reader.Read<Quaternion>();
+		instance.LastTrailerLocation = reader.Read<Vector3>();
+		instance.LastTrailerRotation = reader.Read<Quaternion>();
+		instance.IsLastVehicleLocationAndRotationSet = reader.Read<bool>();
+		instance.IsLastTrailerLocationAndRotationSet = reader.Read<bool>();
+		instance.position = reader.Read<Vector3>();
+		instance.rotation = reader.Read<Quaternion>();
+		instance.driving = reader.Read<bool>();
+		instance.lightsTurnedOn = reader.Read<bool>();
+		instance.batteryLevel = reader.Read<float>();
+		instance.dirtValue = reader.Read<float>();
+		instance.smogValue = reader.Read<float>();
+		instance.iceValue = reader.Read<float>();
+		instance.hp = reader.Read<float>();
+		instance.repairHp = reader.Read<float>();
+		instance.isDestroyed = reader.Read<bool>();
+		instance.trashPositions = reader.ReadArray<Vector3>();
+		instance.trashRotations = reader.ReadArray<Vector3>();
+		instance.isBoardInstalled = reader.Read<bool>();
+		instance.isBoardBroken = reader.Read<bool>();
+		instance.attachedToAnotherVehicleId = reader.Read<string>();
+		instance.id = reader.Read<int>();
+		instance.isUnlocked = reader.Read<bool>();
+		// This must stay the final read, matching the final write in Write.
+		instance.isHoodOpened = reader.Read<bool>();
+	}
+
+	public ES2UserType_MarsTruckDataES2_V25() : base(typeof(MarsTruckDataES2_V25)){}
+}

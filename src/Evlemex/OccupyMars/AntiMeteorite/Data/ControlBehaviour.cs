@@ -1,0 +1,11 @@
+namespace Evlemex.OccupyMars.AntiMeteorite.Data
+{
+    /// <summary>
+    /// Base is zero and so the default control type.
+    /// </summary>
+    public enum ControlBehaviour
+    {
+        Base,
+        Custom
+    }
+}

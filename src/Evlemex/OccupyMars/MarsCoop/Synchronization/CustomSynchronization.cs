@@ -1,0 +1,7 @@
+using Mirror;
+namespace Evlemex.OccupyMars.MarsCoop.Synchronization
+{
+    public class CustomSynchronization : NetworkBehaviour
+    {
+    }
+}

@@ -1,0 +1,848 @@
+using UnityEngine;
+using UltimateSurvival;
+using System.Collections.Generic;
+using UltimateSurvival.Building;
+using Evlemex.OccupyMars.IntroBaseNewSystem;
+using UltimateSurvivalMod;
+using TechTree.Features;
+
+namespace Evlemex.OccupyMars.PlantSystem
+{
+	/// <summary>
+	/// One bed's plant places. It tracks the water, nitrogen and power the bed gets and needs, and
+	/// runs the grow or wither pass for its plants.
+	/// </summary>
+	public class BasePlantsContainer : MonoBehaviour, IObjectInitializer
+	{
+		public delegate void PlantEvent(string value);
+
+		public delegate void PlantInFieldEvent(string value);
+
+		public delegate void OnCompleteBuild(BuildingPiece piece);
+
+		public PlantEvent OnPlantWasSeeded;
+
+		[SerializeField]
+		protected bool initializeFromScene;
+
+		public BuildStepByStep buildStepByStep;
+
+		public float water;
+
+		public float nitrogen;
+
+		public float power;
+
+		public int soil;
+
+		public float allWaterNeed;
+
+		public float allNitrogenNeed;
+
+		public float allPowerNeed;
+
+		public float allSoilNeed;
+
+		public float allOxygenNeed;
+
+		public float allWaterGet;
+
+		public float allNitrogenGet;
+
+		public float allPowerGet;
+
+		public float maxGrowStatus;
+
+		public int index;
+
+		public int plantsCount;
+
+		public string mySpecieName = "";
+
+		public BasePlantController plantController;
+
+		public float minEarthPosition;
+
+		public float maxEarthPosition;
+
+		public Color IndicatorFreeColor;
+
+		public Color IndicatorOccupiedColor;
+
+		public BuildingPiece buildingPiece;
+
+		public OnCompleteBuild onCompleteBuild;
+
+		protected int witheringCounter;
+
+		[SerializeField]
+		protected int segmentId;
+
+		protected List<PlaceForPlant> placesForPlants = new List<PlaceForPlant>();
+
+		public List<MeshRenderer> lightRenderers = new List<MeshRenderer>();
+
+		public List<ParticleSystem> lightParticle = new List<ParticleSystem>();
+
+		public List<ParticleSystem> waterParticle = new List<ParticleSystem>();
+
+		private global::TechTree.Features.SlowerWitheringFeature slowerWitheringFeature;
+
+		private bool waterParticlePlayed;
+
+		[SerializeField]
+		protected float grainBonus = 0.05f;
+
+		/// <summary>
+		/// -1 means no stage is set for the bed. plantRemoved goes back to it when the last plant
+		/// leaves.
+		/// </summary>
+		protected int actualMaxStagePlant = -1;
+
+		public List<PlaceForPlant> PlacesForPlants
+		{
+			get
+			{
+				return placesForPlants;
+			}
+			set
+			{
+				placesForPlants = value;
+			}
+		}
+
+		public virtual int GetActualSoilLevel()
+		{
+			return soil;
+		}
+
+		public virtual int GetMaxSoilLevel()
+		{
+			return 0;
+		}
+
+		public virtual int GetActualTerrainSoilLevel()
+		{
+			return soil;
+		}
+
+		public virtual int GetMaxTerrainSoilLevel()
+		{
+			return 0;
+		}
+
+		public int GetActualMaxStagePlant()
+		{
+			return actualMaxStagePlant;
+		}
+
+		public void SetActualMaxStagePlant(int value)
+		{
+			actualMaxStagePlant = value;
+		}
+
+		public void ResetActualMaxStagePlant()
+		{
+			actualMaxStagePlant = -1;
+		}
+
+		public virtual void Awake()
+		{
+			buildStepByStep.OnBuildComplete += BuildFinish;
+			LoadPlacesForPlants();
+		}
+
+		private void Start()
+		{
+			slowerWitheringFeature = MonoSingleton<GameControllerSecond>.Instance.PossibleFeatures.FindNecessaryFeature<global::TechTree.Features.SlowerWitheringFeature>();
+		}
+
+		protected virtual void LoadPlacesForPlants()
+		{
+			// Inactive children are included, so hidden places are also collected and linked back
+			// to this container.
+			GetComponentsInChildren(true, placesForPlants);
+			foreach (PlaceForPlant placesForPlant in placesForPlants)
+			{
+				placesForPlant.parentPlantsContainer = this;
+			}
+		}
+
+		/// <summary>
+		/// The seed tool is only listened to once building has finished, so unfinished beds never
+		/// highlight places. The build handler removes itself so it runs once.
+		/// </summary>
+		public void BuildFinish()
+		{
+			if (onCompleteBuild != null)
+			{
+				onCompleteBuild(buildingPiece);
+			}
+			buildStepByStep.OnBuildComplete -= BuildFinish;
+			SeedTool.OnUseSeedTool += PrepareForSeedTool;
+		}
+
+		/// <summary>
+		/// Both removals run even if BuildFinish never did. Removing a handler that was never added
+		/// leaves the list unchanged.
+		/// </summary>
+		public virtual void OnDestroy()
+		{
+			SeedTool.OnUseSeedTool -= PrepareForSeedTool;
+			buildStepByStep.OnBuildComplete -= BuildFinish;
+		}
+
+		public virtual string getTypeName()
+		{
+			return "";
+		}
+
+		/// <summary>
+		/// Places are highlighted only while the tool is active and the bed is empty or already
+		/// holds the same species. Otherwise every place is hidden. Beds that cannot sustain a
+		/// plant are left as they are, not even hidden.
+		/// </summary>
+		protected virtual void PrepareForSeedTool(bool toolIsActive, int plantMaxStage, string specieName)
+		{
+			if (!CanSustainPlant())
+			{
+				return;
+			}
+			if (toolIsActive && (mySpecieName == "" || mySpecieName == specieName))
+			{
+				for (int j = 0; j < placesForPlants.Count; j++)
+				{
+					placesForPlants[j].RefreshHighlightPlace(plantMaxStage);
+				}
+				return;
+			}
+			for (int i = 0; i < placesForPlants.Count; i++)
+			{
+				placesForPlants[i].SwitchVisibility(toolIsActive: false, GetActualMaxStagePlant());
+			}
+		}
+
+		public virtual float getGrainBonusPerOneProcentGrow(float currGrowStatus)
+		{
+			return 0f;
+		}
+
+		public virtual float getSpeedBonusGrow(float currGrowStatus)
+		{
+			return 1f;
+		}
+
+		/// <summary>
+		/// Need totals are kept as one plant's share times the plant count, so removing a plant
+		/// subtracts one share. With 3 plants and water need 12, one share is 4 and 8 remains. At
+		/// zero plants the species lock and the stage are cleared, so another species can be
+		/// seeded.
+		/// </summary>
+		public virtual void plantRemoved(Plant plant)
+		{
+			allWaterNeed -= allWaterNeed / (float)plantsCount;
+			allNitrogenNeed -= allNitrogenNeed / (float)plantsCount;
+			plantsCount--;
+			if (plantsCount <= 0)
+			{
+				mySpecieName = "";
+				ResetActualMaxStagePlant();
+				allPowerNeed = 0f;
+				allPowerNeed = 0f;
+				plantController.disableFruitIcon(this);
+			}
+			plantController.PieceParameters.RemoveInteriorObject(plant);
+			somethingWasDoneWithPalnt();
+		}
+
+		/// <summary>
+		/// The first plant sets the per-plant share from the stage that matches maxGrowStatus. That
+		/// is the plant itself, or its next stage or the one after, or its previous stage when its
+		/// max is above maxGrowStatus. Power need is assigned, not added, so it does not scale with
+		/// the plant count.
+		/// </summary>
+		public virtual void plantSeated(Plant plant, IPlanter planter)
+		{
+			if (plantsCount == 0)
+			{
+				ItemDatabase database = MonoSingleton<InventoryController>.Instance.Database;
+				ItemData itemData;
+				if (Mathf.Approximately(plant.growStatusFloatRange.Max, maxGrowStatus))
+				{
+					allPowerNeed = plant.power;
+					allWaterNeed += plant.water;
+					allNitrogenNeed += plant.nitrogen;
+				}
+				else if (plant.growStatusFloatRange.Max < maxGrowStatus)
+				{
+					if (plant is PlantLastStage)
+					{
+						allPowerNeed = plant.power;
+						allWaterNeed += plant.water;
+						allNitrogenNeed += plant.nitrogen;
+					}
+					else
+					{
+						database.FindItemByName(plant.nextStageName, out itemData);
+						SavableItem savableItem = new SavableItem(itemData, 1);
+						if (Mathf.Approximately(savableItem.GetPropertyValue("GHGrowStatus").FloatRange.Max, maxGrowStatus) || savableItem.GetPropertyValue("GHNextStage").String == "Null")
+						{
+							allPowerNeed = savableItem.GetPropertyValue("GHLight").Float.Current;
+							allWaterNeed += savableItem.GetPropertyValue("GHWater").Float.Current;
+							allNitrogenNeed += savableItem.GetPropertyValue("GHNitrogen").Float.Current;
+						}
+						else
+						{
+							database.FindItemByName(savableItem.GetPropertyValue("GHNextStage").String, out itemData);
+							savableItem = new SavableItem(itemData, 1);
+							allPowerNeed = savableItem.GetPropertyValue("GHLight").Float.Current;
+							allWaterNeed += savableItem.GetPropertyValue("GHWater").Float.Current;
+							allNitrogenNeed += savableItem.GetPropertyValue("GHNitrogen").Float.Current;
+						}
+					}
+				}
+				else
+				{
+					database.FindItemByName(plant.ItemToAdd.GetPropertyValue("GHPrevStage").String, out itemData);
+					SavableItem savableItem2 = new SavableItem(itemData, 1);
+					allPowerNeed = savableItem2.GetPropertyValue("GHLight").Float.Current;
+					allWaterNeed += savableItem2.GetPropertyValue("GHWater").Float.Current;
+					allNitrogenNeed += savableItem2.GetPropertyValue("GHNitrogen").Float.Current;
+				}
+				database.FindItemByName(plant.speciesName, out itemData);
+				plantController.setFruitIcon(this, itemData.Icon);
+			}
+			else
+			{
+				// Adds one share before the count goes up. With 2 plants and need 8, the share is
+				// 4 and the total becomes 12.
+				allWaterNeed += allWaterNeed / (float)plantsCount;
+				allNitrogenNeed += allNitrogenNeed / (float)plantsCount;
+			}
+			plantController.PieceParameters.AddInteriorObject(plant);
+			plantsCount++;
+			somethingWasDoneWithPalnt();
+		}
+
+		public virtual void somethingWasDoneWithPalnt()
+		{
+		}
+
+		public virtual bool CanSustainPlant()
+		{
+			return true;
+		}
+
+		public virtual void UpdateSoilLvl()
+		{
+		}
+
+		/// <summary>
+		/// Ratio is power got over a sixth of need, capped at 1. Example: got 1 and need 12 gives
+		/// 0.5. Below 0.25 the bed withers and power is left out of the average. With no power
+		/// need, power is ignored.
+		/// </summary>
+		protected virtual void CheckPlantConditionElectricity(ref float devider, ref float returning, ref bool isWithering)
+		{
+			if (allPowerNeed != 0f)
+			{
+				float num = allPowerGet / (allPowerNeed / 6f);
+				if (num > 1f)
+				{
+					num = 1f;
+				}
+				if (num < 0.25f)
+				{
+					isWithering = true;
+					return;
+				}
+				devider += 1f;
+				returning += num;
+			}
+		}
+
+		/// <summary>
+		/// Growth factor: the water and power ratios are averaged, then raised by up to 40% from
+		/// nitrogen. Each degree beyond 6 from 21 cuts it by 10%. Example: water 1 and power 0.5
+		/// average 0.75. Full nitrogen makes that 1.05, and at 29 degrees it becomes 0.84.
+		/// </summary>
+		protected float CheckPlantConditions(out bool isWithering)
+		{
+			float devider = 0f;
+			float returning = 0f;
+			isWithering = false;
+			if (allWaterNeed != 0f)
+			{
+				float num = allWaterGet / (allWaterNeed / 6f);
+				if (num > 1f)
+				{
+					num = 1f;
+				}
+				if (num < 0.25f)
+				{
+					isWithering = true;
+				}
+				else
+				{
+					devider += 1f;
+					returning += num;
+				}
+			}
+			CheckPlantConditionElectricity(ref devider, ref returning, ref isWithering);
+			// Reached when neither water nor power counted, because neither is needed or both are
+			// below 0.25. Status shows 0.
+			if (devider == 0f)
+			{
+				plantController.setGrowStatus(this, 0f);
+				return 1f;
+			}
+			returning /= devider;
+			if (allNitrogenNeed != 0f)
+			{
+				float num2 = allNitrogenGet / (allNitrogenNeed / 6f);
+				if (num2 > 1f)
+				{
+					num2 = 1f;
+				}
+				if (num2 < 0f)
+				{
+					isWithering = true;
+				}
+				else
+				{
+					returning += returning * (0.4f * num2);
+				}
+			}
+			// 16 or more degrees away from 21, for example 5 or 37, withers the bed outright.
+			float num3 = Mathf.Abs(plantController.GetRoom().getTemperature() - 21f);
+			if (num3 >= 6f)
+			{
+				if (num3 < 16f)
+				{
+					returning -= returning * (0.1f * (num3 - 6f));
+				}
+				else
+				{
+					isWithering = true;
+				}
+			}
+			if (isWithering)
+			{
+				plantController.setGrowStatus(this, 0f);
+			}
+			else
+			{
+				// The largest factor is 1.4, full ratios plus full nitrogen, so the shown status
+				// stays at or below 1.
+				plantController.setGrowStatus(this, returning / 1.4f);
+			}
+			return returning;
+		}
+
+		public void CallOnPlantWasSeeded(string plantName)
+		{
+			if (OnPlantWasSeeded != null)
+			{
+				OnPlantWasSeeded(plantName);
+			}
+		}
+
+		[ContextMenu("testhour")]
+		public void UpdateAllPlants()
+		{
+			bool isWithering;
+			float num = CheckPlantConditions(out isWithering);
+			if (isWithering)
+			{
+				bool flag = false;
+				foreach (PlaceForPlant placesForPlant in placesForPlants)
+				{
+					try
+					{
+						// Plants already at 0 are skipped, so the withered event fires once per
+						// plant.
+						if ((bool)placesForPlant.plant && !(placesForPlant.plant.getDurability() == 0f))
+						{
+							float num2 = -10f;
+							if ((bool)slowerWitheringFeature)
+							{
+								num2 *= slowerWitheringFeature.CalculateMultiplayer();
+							}
+							num2 += placesForPlant.plant.getDurability();
+							placesForPlant.plant.setDurability(Mathf.Clamp(num2, 0f, placesForPlant.plant.defaultDurability));
+							if (placesForPlant.plant.getDurability() == 0f)
+							{
+								MonoSingleton<GameEvents>.Instance.CallOnPlantWithered(placesForPlant.plant.speciesName, getTypeName());
+							}
+							else if (placesForPlant.plant.getDurability() <= placesForPlant.plant.defaultDurability / 10f)
+							{
+								// Close to withering means at or below a tenth of default
+								// durability, for example 10 of 100.
+								flag = true;
+							}
+						}
+						continue;
+					}
+					catch (global::System.Exception ex)
+					{
+						Debug.LogError("Exception caught: " + ex.Message);
+						Debug.LogError("Stack Trace: " + ex.StackTrace);
+						continue;
+					}
+				}
+				MainTimeControler.gHManager.alertWithering();
+				// The close-to-wither alert is throttled. Setting the counter to 19 allows at most
+				// one such alert every 19 passes, since the counter runs down on every pass.
+				if (flag && witheringCounter == 0)
+				{
+					MainTimeControler.gHManager.alertCloseToWither();
+					witheringCounter = 19;
+				}
+			}
+			else
+			{
+				bool flag2 = false;
+				bool flag3 = false;
+				float num3 = 0f;
+				foreach (PlaceForPlant placesForPlant2 in placesForPlants)
+				{
+					try
+					{
+						if (!placesForPlant2.plant || placesForPlant2.plant.getDurability() == 0f)
+						{
+							continue;
+						}
+						if (!Mathf.Approximately(placesForPlant2.plant.getDurability(), placesForPlant2.plant.defaultDurability))
+						{
+							placesForPlant2.plant.setDurability(Mathf.Clamp(placesForPlant2.plant.getDurability() + 10f, 0f, placesForPlant2.plant.defaultDurability));
+						}
+						bool flag4 = placesForPlant2.plant.UpdatePlant(maxGrowStatus, num);
+						if (flag4)
+						{
+							if (placesForPlant2.plant is PlantLastStage)
+							{
+								flag3 = true;
+							}
+							flag2 = flag4;
+						}
+						// Oxygen from all living plants is summed and added to the section in one
+						// call.
+						num3 += placesForPlant2.plant.oxygenProduction;
+						continue;
+					}
+					catch (global::System.Exception ex2)
+					{
+						Debug.LogError("Exception caught: " + ex2.Message);
+						Debug.LogError("Stack Trace: " + ex2.StackTrace);
+						continue;
+					}
+				}
+				try
+				{
+					plantController.oxygenDevice.getSection().AddGeneratedToStore(num3);
+				}
+				catch (global::System.Exception ex3)
+				{
+					Debug.LogError("Exception caught: " + ex3.Message);
+					Debug.LogError("Stack Trace: " + ex3.StackTrace);
+				}
+				try
+				{
+					// Alerts only when no planted place lags behind. With a last-stage plant, each
+					// plant must be at its own max. Otherwise each must be at or above
+					// maxGrowStatus.
+					if (flag2)
+					{
+						foreach (PlaceForPlant placesForPlant3 in placesForPlants)
+						{
+							if (!placesForPlant3.plant)
+							{
+								continue;
+							}
+							if (flag3)
+							{
+								if (!Mathf.Approximately(placesForPlant3.plant.growStatusFloatRange.Current, placesForPlant3.plant.growStatusFloatRange.Max))
+								{
+									flag2 = false;
+									break;
+								}
+							}
+							else if (placesForPlant3.plant.growStatusFloatRange.Current < maxGrowStatus)
+							{
+								flag2 = false;
+								break;
+							}
+						}
+						if (flag2)
+						{
+							if (flag3)
+							{
+								MainTimeControler.gHManager.alertReadyToHarvest();
+							}
+							else
+							{
+								MainTimeControler.gHManager.alertReadyToTransplating();
+							}
+						}
+					}
+				}
+				catch (global::System.Exception ex4)
+				{
+					Debug.LogError("Exception caught: " + ex4.Message);
+					Debug.LogError("Stack Trace: " + ex4.StackTrace);
+				}
+			}
+			if (witheringCounter > 0)
+			{
+				witheringCounter--;
+			}
+		}
+
+		public void onLoad()
+		{
+			try
+			{
+				// onSave builds the key the same way, so both must change together or saved beds
+				// stop loading.
+				string text = segmentId + "B" + buildingPiece.ID;
+				if (ES2.Exists("BuildingSpecificData?tag=" + text + "GHBPC"))
+				{
+					if (buildingPiece.State == PieceState.Builded && onCompleteBuild != null)
+					{
+						onCompleteBuild(buildingPiece);
+					}
+					LoadV2(text);
+					UpdateSoilLvl();
+				}
+			}
+			catch (global::System.Exception ex)
+			{
+				Debug.LogError("Exception caught: " + ex.Message);
+				Debug.LogError("Stack Trace: " + ex.StackTrace);
+			}
+		}
+
+		private void LoadV2(string id)
+		{
+			BasePlantsContainerES2_V2 basePlantsContainerES2_V = ES2.Load<BasePlantsContainerES2_V2>("BuildingSpecificData?tag=" + id + "GHBPC");
+			water = basePlantsContainerES2_V.water;
+			// Get values are a sixth of saved totals, so saved water 12 gives 2.
+			allWaterGet = water / 6f;
+			nitrogen = basePlantsContainerES2_V.nitrogen;
+			allNitrogenGet = nitrogen / 6f;
+			power = basePlantsContainerES2_V.lightParam;
+			allPowerGet = power / 6f;
+			soil = basePlantsContainerES2_V.soil;
+			foreach (PlantES2_V2 plant in basePlantsContainerES2_V.plants)
+			{
+				// Plants return to places by saved index, so the child place order must not change
+				// between save and load.
+				placesForPlants[plant.position].LoadPlant(plant);
+			}
+		}
+
+		public void onSave()
+		{
+			try
+			{
+				string str = segmentId + "B" + buildingPiece.ID;
+				ES2.Save(new BasePlantsContainerES2_V2(this), "BuildingSpecificData?tag=" + str + "GHBPC");
+			}
+			catch (global::System.Exception ex)
+			{
+				Debug.LogError("Exception caught: " + ex.Message);
+				Debug.LogError("Stack Trace: " + ex.StackTrace);
+			}
+		}
+
+		public void changeWaterParticle()
+		{
+			if (allWaterGet > 0.009f)
+			{
+				enableWaterParticle(allWaterGet);
+			}
+			else
+			{
+				disableWaterParticle();
+			}
+		}
+
+		public void enableWaterParticle(float value)
+		{
+			if (waterParticle.Count == 0)
+			{
+				return;
+			}
+			waterParticle[0].transform.parent.gameObject.SetActive(value: true);
+			// Play runs only on the first enable. Later calls only change the rate, e.g.
+			// allWaterGet 2 gives 90 per second.
+			if (!waterParticlePlayed)
+			{
+				waterParticlePlayed = true;
+				for (int i = 0; i < waterParticle.Count; i++)
+				{
+					ParticleSystem.EmissionModule emission = waterParticle[i].emission;
+					emission.rateOverTime = value * 45f;
+					waterParticle[i].Play();
+				}
+			}
+			else
+			{
+				for (int j = 0; j < waterParticle.Count; j++)
+				{
+					ParticleSystem.EmissionModule emission2 = waterParticle[j].emission;
+					emission2.rateOverTime = value * 45f;
+				}
+			}
+		}
+
+		public void disableWaterParticle()
+		{
+			if (waterParticle.Count == 0)
+			{
+				return;
+			}
+			if (waterParticlePlayed)
+			{
+				waterParticlePlayed = false;
+				for (int i = 0; i < waterParticle.Count; i++)
+				{
+					waterParticle[i].Stop();
+				}
+			}
+			waterParticle[0].transform.parent.gameObject.SetActive(value: false);
+		}
+
+		public void changeLight()
+		{
+			if (allPowerGet > 0.001f)
+			{
+				enableLight(allPowerGet);
+			}
+			else
+			{
+				disableLight();
+			}
+		}
+
+		public virtual void enableLight(float value)
+		{
+			if (lightParticle.Count != 0)
+			{
+				lightParticle[0].transform.parent.gameObject.SetActive(value: true);
+				for (int i = 0; i < lightRenderers.Count; i++)
+				{
+					// Clamped to 10–70. 0.25 gives 40, and anything above 0.5 gives 70. Renderers
+					// are only touched when a light particle exists.
+					lightRenderers[i].material.SetFloat("_Emissionmultiply", Mathf.Clamp(10f + value * 120f, 10f, 70f));
+				}
+			}
+		}
+
+		public virtual void disableLight()
+		{
+			if (lightParticle.Count != 0)
+			{
+				lightParticle[0].transform.parent.gameObject.SetActive(value: false);
+				for (int i = 0; i < lightRenderers.Count; i++)
+				{
+					lightRenderers[i].material.SetFloat("_Emissionmultiply", 0f);
+				}
+			}
+		}
+
+		public void destroyAllPlants()
+		{
+			for (int i = 0; i < placesForPlants.Count; i++)
+			{
+				placesForPlants[i].destroyPlant();
+			}
+		}
+
+		[ContextMenu("durab")]
+		public void durtest()
+		{
+			foreach (PlaceForPlant placesForPlant in placesForPlants)
+			{
+				if ((bool)placesForPlant.plant)
+				{
+					placesForPlant.plant.setDurability(placesForPlant.plant.getDurability() / 2f);
+				}
+			}
+		}
+
+		public void ForceUpdateAnimators()
+		{
+			foreach (PlaceForPlant placesForPlant in placesForPlants)
+			{
+				if ((bool)placesForPlant.plant)
+				{
+					placesForPlant.plant.changeAnimState();
+					placesForPlant.plant.ChangeWitheringState();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Scene-placed beds only. Plants under a place are moved in with their needs zeroed and
+		/// grown to their stored status. Plants without a place are destroyed. Water adds up per
+		/// plant, power keeps the last plant's value, and soil counts plants.
+		/// </summary>
+		public virtual void ObjectInitialize()
+		{
+			if (!initializeFromScene)
+			{
+				return;
+			}
+			Plant[] componentsInChildren = GetComponentsInChildren<Plant>(true);
+			for (int i = 0; i < componentsInChildren.Length; i++)
+			{
+				PlaceForPlant componentInParent = componentsInChildren[i].GetComponentInParent<PlaceForPlant>();
+				if ((bool)componentInParent)
+				{
+					float num = componentsInChildren[i].growStatusFloatRange.Current;
+					componentsInChildren[i].SetPlantProperties(0f, 0f, 0f);
+					componentInParent.MovePlantFromCrate(componentsInChildren[i], null);
+					if (num < componentsInChildren[i].growStatusFloatRange.Min)
+					{
+						// Random status from Min to Max-1. Min 2 and Max 10 give 2 to 9.
+						num = Random.Range(componentsInChildren[i].growStatusFloatRange.Min, componentsInChildren[i].growStatusFloatRange.Max - 1f);
+					}
+					componentsInChildren[i].activateFruits(value: false);
+					componentsInChildren[i].grow(num);
+					water += componentsInChildren[i].water;
+					allWaterGet = water / 6f;
+					power = componentsInChildren[i].power;
+					allPowerGet = power / 6f;
+					soil++;
+				}
+				else
+				{
+					Object.Destroy(componentsInChildren[i].gameObject);
+				}
+			}
+			plantController.waterDevice.AddValuePerHourDay(water);
+			plantController.waterDevice.AddValuePerHourNight(water);
+			plantController.waterDevice.getSection().Recalculate();
+			plantController.powerDevice.AddValuePerHourDay(power);
+			plantController.powerDevice.AddValuePerHourNight(power);
+			plantController.powerDevice.getSection().Recalculate();
+			UpdateSoilLvl();
+		}
+
+		/// <summary>
+		/// On load, scene-placed plants are removed so only the plants restored by LoadV2 remain.
+		/// </summary>
+		public void ObjectInitializeOnLoad()
+		{
+			if (initializeFromScene)
+			{
+				Plant[] componentsInChildren = GetComponentsInChildren<Plant>(true);
+				for (int num = componentsInChildren.Length - 1; num >= 0; num--)
+				{
+					Object.Destroy(componentsInChildren[num].gameObject);
+				}
+			}
+		}
+	}
+}

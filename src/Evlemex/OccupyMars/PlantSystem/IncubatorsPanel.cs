@@ -1,0 +1,91 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+namespace Evlemex.OccupyMars.PlantSystem
+{
+    public class IncubatorsPanel : StatusPanel
+    {
+        public void OnEnable()
+        {
+            // Opening this panel finishes tutorial step 34 when that step is the active one.
+            if(TutorialController.Instance.currID == 34) 
+            {
+                TutorialController.Instance.QuestEnd();
+            }
+        }
+        public void UpdateIncubatorTextByParameter(SelectedParam selectedParam)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                if (GH.incubators[i] != null)
+                {
+                    UpdateTextByContainer(i, GH.incubators[i], selectedParam);
+                }
+            }
+        }
+
+        public override bool chceckIsExist(int index)
+        {
+            // Slots run 0 to 2. An index above 2 reports "absent" rather than indexing the array.
+            if(index>2|| GH.incubators[index]==null)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public override void modifyToTargetValue(string value)
+        {
+            // Empty, "." or "-" cannot be parsed yet, so the row shows its stored value again.
+            if(value=="" || value == "." || value == "-")
+            {
+                UpdateTextByContainer(activeSegmentIndex, GH.incubators[activeSegmentIndex], selectedParam);
+                return;
+            }
+            
+            // Rounds to two decimals (2.345 becomes 2.35), floors at 0 and caps each parameter at
+            // 1000.
+            float tmpFloat = Mathf.Round(float.Parse(value) * 100f) / 100f;
+            if(tmpFloat < 0f)
+            {
+                tmpFloat = 0f;
+            }
+
+            if (selectedParam == SelectedParam.Water && tmpFloat > 1000f)
+            {
+                tmpFloat = 1000f;
+            }
+            else if (selectedParam == SelectedParam.Power && tmpFloat > 1000f)
+            {
+                tmpFloat = 1000f;
+            }
+            else if (selectedParam == SelectedParam.Nitrogen && tmpFloat > 1000f)
+            {
+                tmpFloat = 1000f;
+            }
+            modifyTargetValue(tmpFloat, (BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+        }
+
+        public override void modifyToNeedValue()
+        {
+            modifyToNeedValue((BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+        }
+
+        public override void modifyTargetValue(float value)
+        {
+            modifyTargetValue(value, (BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+        }
+
+        public override void modifyPlusMinus(float value)
+        {
+            modifyPlusMinus(value, (BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+        }
+
+        public override void onScreenLook()
+        {
+            GH.panelController.updateIncubatorPanel();
+        }
+    }
+}

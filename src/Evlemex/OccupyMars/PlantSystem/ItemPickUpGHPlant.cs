@@ -1,0 +1,11 @@
+using UltimateSurvival;
+
+namespace Evlemex.OccupyMars.PlantSystem
+{
+	/// <summary>
+	/// Adds nothing to ItemPickup; it behaves exactly as its base.
+	/// </summary>
+	public class ItemPickUpGHPlant : ItemPickup
+	{
+	}
+}

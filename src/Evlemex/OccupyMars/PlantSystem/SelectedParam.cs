@@ -1,0 +1,13 @@
+namespace Evlemex.OccupyMars.PlantSystem
+{
+	public enum SelectedParam
+	{
+		Water,
+		/// <summary>
+		/// Water stays 0; setting Nitrogen to 2 makes Soil 3 and Power 4, and leaves 1 unused.
+		/// </summary>
+		Nitrogen = 2,
+		Soil,
+		Power
+	}
+}

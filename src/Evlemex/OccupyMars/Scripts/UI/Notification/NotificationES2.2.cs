@@ -1,0 +1,19 @@
+namespace Evlemex.OccupyMars.Scripts.UI.Notification
+{
+    public class NotificationES2
+    {
+        public string Notifications;
+
+        /// <summary>
+        /// Notifications stays null when this constructor is used.
+        /// </summary>
+        public NotificationES2()
+        {
+        }
+
+        public NotificationES2(string notifications)
+        {
+            Notifications = notifications;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Evlemex.OccupyMars.Scripts.UI.Notification {
+
+    /// <summary>
+    /// All notifications are held in this one string and saved as a single value.
+    /// </summary>
+    [Serializable]
+    public class NotificationES2 {
+        public string Notifications;
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+
+namespace Evlemex.OccupyMars.Terrain.Caves
+{
+    public class EntranceTrigger : MonoBehaviour
+    {
+        public event Action PlayerEntered;
+        
+        /// <summary>
+        /// Fires on every entry, even repeated ones without leaving.
+        /// </summary>
+        private void OnTriggerEnter(Collider other)
+        {
+            if (other.gameObject.layer == 24)
+            {
+                PlayerEntered?.Invoke();
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UltimateSurvival;
+using UnityEngine;
+
+namespace Evlemex.OccupyMars.Utils
+{
+public class UIFloater : MonoBehaviour {
+    public RectTransform mainPanel;
+    public float factor;
+    public float speed;
+
+    void Update () {
+        // The axes are swapped and inverted. The panel then eases toward factor times that offset,
+        // and a higher speed settles it faster.
+        Vector2 vector2 = UltimateSurvival.MouseLook.Instance.GetSmoothMove() * -1f;
+        float x = vector2.x;
+        vector2.x = vector2.y;
+        vector2.y = x;
+        mainPanel.anchoredPosition = Vector2.Lerp(mainPanel.anchoredPosition, vector2 * factor, Time.deltaTime * speed);
+    }
+}
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Extinction : MonoBehaviour
+{
+    public List<ParticleCollisionEvent> collisionEvents = new List<ParticleCollisionEvent>();
+    ParticleSystem.Particle[] particles;
+    void OnEnable()
+    {
+        collisionEvents.Clear();
+    }
+    /// <summary>
+    /// Fire is searched on the hit object and its children; Subfire only on the object itself, and
+    /// only when no Fire is found.
+    /// </summary>
+    void OnParticleCollision(GameObject other)
+    {
+        if (other.GetComponentInChildren<Evlemex.SignalSystem.Fire>())
+        {
+            other.GetComponentInChildren<Evlemex.SignalSystem.Fire>().HideFire();
+        }
+        else if(other.GetComponent<Evlemex.SignalSystem.Subfire>()) {
+            other.GetComponent<Evlemex.SignalSystem.Subfire>().HideFire();
+        }
+    }
+}

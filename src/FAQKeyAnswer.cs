@@ -1,0 +1,120 @@
+/// <summary>
+/// No explicit values, so each member's value is its position, and inserting or reordering shifts
+/// every later answer away from its question. The order mirrors FAQKeyQuestion; for example
+/// FaqIrisDescription is 44, like FaqIrisQuestion.
+/// </summary>
+public enum FAQKeyAnswer
+{
+    FaqERAMeaningDescription,
+    FaqSurvivalCapsuleInfoDescription,
+    FaqLPMandPPMDescription,
+    FaqTargetPointInBaseDescription,
+    FaqScienceBenchInfoDescription,
+    FaqHealthCareDescription,
+    FaqStrangeViewDescription,
+    FaqTakeOffHelmetDescription,
+    FaqHelmetRepairDescription,
+    FaqWithoutHelmetDescription,
+    FaqOutsideSafetyDescription,
+    FaqBlackScreenDescription,
+    FaqBaseLayoutDescription,
+    FaqTutorialRepeatingDescription,
+    FaqWastebasketDescription,
+    FaqNPCReactionDescription,
+    FaqBugDescription,
+    FaqWaterSpotRadarDescription,
+    FaqRefillOxygenDescription,
+    FaqRefillWaterDescription,
+    FaqResourceBottleChangeDescription,
+    FaqFoodDescription,
+    FaqCo2BottleDescription,
+    FaqWellProductionResourcesDescription,
+    FaqPlantingPlantsDescription,
+    FaqPlantsRescueDescription,
+    FaqWitheredPlantsDescription,
+    FaqWitheredPlantsWhatNextDescription,
+    FaqGMODescription,
+    FaqPlantsInfoGrownDescription,
+    FaqWellWaterProductionDescription,
+    /// <summary>
+    /// Value 31, the same as FaqChargedSuitQuestion, though the names differ.
+    /// </summary>
+    FaqChargedSuidDescription,
+    FaqSolarLessEnergyDescription,
+    FaqBatteryCapacityDescription,
+    FaqTransformatorSocketDescription,
+    FaqSolarDeathDescription,
+    FaqKilopowerRadiationDescription,
+    FaqRadiationWarningDescription,
+    FaqNoAnswerDescription,
+    FaqLongTripTipsDescription,
+    FaqLongTripEquipmentDescription,
+    FaqBlueprintDescription,
+    FaqTabletFoundDescription,
+    FaqDestroyedBasesDescription,
+    FaqIrisDescription,
+    FaqPrinterHowToUseDescription,
+    FaqBuildingMaterialsDescription, 
+    FaqPrintingMaterialsDescription,
+    FaqOxygenBuildingCheckDescription,
+    /// <summary>
+    /// Value 49, the same as FaqOxygenHowManyBuildingQuestion; the names differ but the positions
+    /// match.
+    /// </summary>
+    FaqOxygenHowBuildingDescription,
+    FaqOxygenSupplyDescription,
+    FaqOxygenInBuildingDescription,
+    FaqFridgeWhereFindDescription,
+    FaqBuildingPositionTipDescription,
+    FaqBuildingRepairDescription,
+    FaqWellResourcesWaterDescription,
+    FaqDamagedWellDescription,
+    FaqCo2ScrubberExplosionDescription,
+    FaqCo2ScrubberNotWorkingDescription,
+    FaqSurvivalCapsuleDescription,
+    FaqVehicleRepairDescription,
+    FaqChargedVehicleDescription,
+    FaqCircuitChangeDescription,
+    FaqHeavyRoverOwnershipDescription,
+    FaqATVNewDescription,
+    FaqVehicleATVTipDescription,
+    FaqATVJumpInfoDescription,
+    FaqVehicleStuckDescription,
+    FaqJetpackFlyingCorrectDescription,
+    FaqChemistryTechInfoDescription,
+    FaqLevelUpDescription,
+    FaqMoreInfoDescription,
+    FaqTechtreeBotanicExpDescription,
+    FaqTechtreeElectricityExpDescription,
+    FaqTechtreeMaterialsExpDescription, 
+    FaqTechtreeMechanicsExpDescription,
+    FaqTechtreeHowUnlockDescription,
+    FaqGatewayInTechtreeDescription,    
+    FaqSandstormDescription,
+    FaqSunStormDescription,
+    FaqTornadoDescription,
+    FaqMeteoriteDescription,
+    FaqWeatherEventDescription,
+    FaqSolderingWhatToDoDescription,
+    FaqRockIdentificationDescription,
+    FaqSpectralDetectorDescription,
+    FaqGrinderEfficiencyDescription,
+    
+    /// <summary>
+    /// The blank line above changes nothing, so this member is 87, like FaqToolLostQuestion.
+    /// </summary>
+    FaqToolLostDescription,
+    FaqToolUpgradeDescription,
+    FaqRoadmapThroughGameDescription,
+    FaqCrusherDescription,
+    FaqDestroyVehiclesDescription,
+    FaqWhatIfNitrogenIsEmptyDescription,
+    FaqHowToGetNitrogenDescription,
+    FaqPotatoesOnFieldDescription,
+    FaqAntennaHowItWorkDescription,
+    FaqInstinctToSearchDescription,
+    /// <summary>
+    /// Last member, 97; an answer added after it becomes 98.
+    /// </summary>
+    FaqJetpackFuelRefilDescription
+}

@@ -1,0 +1,15 @@
+using UltimateSurvival;
+using UltimateSurvivalMod;
+using UnityEngine;
+
+public class FreePlayStartInfoDisplayer : MonoBehaviour
+{
+    public void ActivateInfoQuestAndTablet()
+    {
+    }
+
+    public void AfterInfoQuest()
+    {
+    }
+    
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// None is 0, so an unassigned field reads as None.
+/// </summary>
+public enum GameMode
+{
+    None,
+    Campaign,
+    FreePlay,
+    MainMenu,
+    Tutorial
+}

@@ -1,0 +1,11 @@
+using Mirror;
+using TechTree.Features;
+using UnityEngine;
+
+/// <summary>
+/// Marker feature. All of its behaviour comes from the Feature base class.
+/// </summary>
+public class GeneticEngineeringFeature : Feature
+{
+    
+}

@@ -1,0 +1,44 @@
+using System;
+using Evlemex.OccupyMars;
+using UnityEngine;
+
+[Serializable]
+public class HangarES2
+{
+	public Quaternion doorsRotation;
+
+	public bool isOpen;
+}
+
+/// <summary>
+/// Writes the door rotation as a Quaternion before isOpen. Both are restored as saved, and nothing
+/// here reconciles the rotation with the flag.
+/// </summary>
+public class ES2UserType_HangarES2 : ES2Type
+{
+	public override void Write(object obj, ES2Writer writer)
+	{
+		HangarES2 hangarES = (HangarES2)obj;
+		writer.Write<Quaternion>(hangarES.doorsRotation);
+		writer.Write<bool>(hangarES.isOpen);
+	}
+
+	public override object Read(ES2Reader reader)
+	{
+		HangarES2 hangarES2_V = new HangarES2();
+		this.Read(reader, hangarES2_V);
+		return hangarES2_V;
+	}
+
+	public override void Read(ES2Reader reader, object c)
+	{
+		HangarES2 hangarES = (HangarES2)c;
+		hangarES.doorsRotation = reader.Read<Quaternion>();
+		hangarES.isOpen = reader.Read<bool>();
+	}
+
+	public ES2UserType_HangarES2()
+		: base(typeof(HangarES2))
+	{
+	}
+}

@@ -1,0 +1,5 @@
+public interface IIrisOpener
+{
+    void PlayLeverAnimation();
+    void DiscardLHandAim();
+}

@@ -1,0 +1,7 @@
+public interface IRoverBucketES2
+{
+    /// <summary>
+    /// Returns a plain int; this interface fixes no range for it.
+    /// </summary>
+    int GetID();
+}

@@ -1,0 +1,65 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Adds lootItem before questItem on top of ItemPickupES2_V20's fields. The two bools must stay in
+/// this order in both Write and Read.
+/// </summary>
+[Serializable]
+public class ItemPickupES2_V28
+{
+	public bool lootItem;
+
+	public bool questItem;
+
+	public int itemID;
+
+	public int stackValue;
+
+	public CordsES2 position;
+
+	public Vector3 euler;
+
+	public int connectedBuildingId;
+}
+
+public class ES2UserType_ItemPickupES2_V28 : ES2Type
+{
+	public override void Write(object obj, ES2Writer writer)
+	{
+		ItemPickupES2_V28 itemPickupES2_ = (ItemPickupES2_V28)obj;
+		writer.Write<bool>(itemPickupES2_.lootItem);
+		writer.Write<bool>(itemPickupES2_.questItem);
+		writer.Write<int>(itemPickupES2_.itemID);
+		writer.Write<int>(itemPickupES2_.stackValue);
+		writer.Write<CordsES2>(itemPickupES2_.position);
+		writer.Write<Vector3>(itemPickupES2_.euler);
+		writer.Write<int>(itemPickupES2_.connectedBuildingId);
+	}
+
+	public override object Read(ES2Reader reader)
+	{
+		ItemPickupES2_V28 itemPickupES2_V = new ItemPickupES2_V28();
+		this.Read(reader, itemPickupES2_V);
+		return itemPickupES2_V;
+	}
+
+	public override void Read(ES2Reader reader, object c)
+	{
+		ItemPickupES2_V28 itemPickupES2_ = (ItemPickupES2_V28)c;
+		// Swapping these two reads would exchange the loot and quest flags without error, since
+		// both are bools and nothing in the stream tells them apart.
+		itemPickupES2_.lootItem = reader.Read<bool>();
+		itemPickupES2_.questItem = reader.Read<bool>();
+		itemPickupES2_.itemID = reader.Read<int>();
+		itemPickupES2_.stackValue = reader.Read<int>();
+		itemPickupES2_.position = reader.Read<CordsES2>();
+		itemPickupES2_.euler = reader.Read<Vector3>();
+		itemPickupES2_.connectedBuildingId = reader.Read<int>();
+	}
+
+	public ES2UserType_ItemPickupES2_V28()
+		: base(typeof(ItemPickupES2_V28))
+	{
+	}
+}

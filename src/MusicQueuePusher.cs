@@ -1,0 +1,28 @@
+using UltimateSurvival;
+using UnityEngine;
+
+public class MusicQueuePusher : MonoBehaviour
+{
+    [SerializeField] MusicPlayer musicPlayer;
+
+    private void OnTriggerEnter(Collider other)
+    {
+        // Reacts only to colliders on layer 24.
+        if (other.gameObject.layer == 24)
+        {
+            MonoSingleton<SoundManager>.Instance.PlayPriorityMusic(
+                MonoSingleton<SoundManager>.Instance.musicAudio,
+                MonoSingleton<SoundManager>.Instance.musicClips,
+                musicPlayer);
+        }
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if (other.gameObject.layer == 24)
+        {
+            // Leaving the trigger notifies every subscriber of the shared asset.
+            musicPlayer.MusicFinished();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using TMPro;
+
+[CreateAssetMenu(fileName = "New Save Input Field Validator", menuName = "Input Field Validators/NewSave")]
+public class NewSaveCustomValidator : TMP_InputValidator
+{
+    /// <summary>
+    /// Characters not allowed in Windows file names.
+    /// </summary>
+    private readonly char[] FORBIDDEN_CHARS = new char[] {'\\', '/', ':', '*', '?', '"', '<', '>', '|'};
+    public override char Validate(ref string text, ref int pos, char ch)
+    {
+        // An allowed character is appended at the end of the text and the caret moves one on; a
+        // forbidden one returns '\0' and leaves both unchanged.
+        if(!System.Array.Exists<char>(FORBIDDEN_CHARS, element => element == ch)){
+            pos += 1;
+            text += ch;
+            return ch;
+        }
+
+        return '\0';
+
+    }
+}

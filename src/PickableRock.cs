@@ -1,0 +1,97 @@
+using UltimateSurvival;
+using UnityEngine;
+
+public class PickableRock : ItemPickup
+{
+	private Vector3 cachedScale = Vector3.zero;
+
+	public Transform PickupPoint;
+
+	private void UpdateDragPosition(float addOffset)
+	{
+		dragPosition = new Vector3(0f, 0f, base.transform.localScale.z + addOffset);
+	}
+
+	public override bool baseMethodsOnIteract()
+	{
+		// Fetch rigid from this object while it is still unset.
+		if (rigid == null)
+		{
+			rigid = GetComponent<Rigidbody>();
+		}
+		return base.baseMethodsOnIteract();
+	}
+
+	public override bool doOnTimeEnd(PlayerEventHandler player)
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// Colliders stay off and the camera stays blocked while the rock is dragged; endDragFunc
+	/// undoes both.
+	/// </summary>
+	protected override void Rescale()
+	{
+		ToggleColliders(false);
+		var gameController = UltimateSurvivalMod.GameControllerSecond;
+		var cameraTypeToggler = gameController.cameraTypeToggler;
+		PlayerAnimatorController.Instance.CacheAndBlockCamera(cameraTypeToggler.cameraType);
+		if (cameraTypeToggler.cameraType == CameraType.TPS)
+		{
+            cameraTypeToggler.ChangeCameraForce();
+		}
+		
+		// A rock larger than 1 on any axis is shrunk to unit scale; a smaller one keeps its size
+		// and is moved instead.
+		cachedScale = base.transform.localScale;
+		if (base.transform.localScale.x > 1f || base.transform.localScale.y > 1f ||
+		    base.transform.localScale.z > 1f)
+		{
+			base.transform.localScale = Vector3.one;
+		}
+		else
+		{
+			Reposition();
+		}
+	}
+
+	protected override bool endDragFunc()
+	{
+		ToggleColliders(true);
+		PlayerAnimatorController.Instance.LoadAndUnlockCamera();
+		// Puts back the scale saved in Rescale; zero marks that no scale is held.
+		if (cachedScale != Vector3.zero || base.transform.localScale.x >= 1f ||
+		    base.transform.localScale.y >= 1f || base.transform.localScale.z >= 1f)
+		{
+			base.transform.localScale = cachedScale;
+			cachedScale = Vector3.zero;
+		}
+
+		return base.endDragFunc();
+	}
+
+	private void Reposition()
+	{
+		if (PickupPoint == null)
+		{
+			return;
+		}
+
+		var itemToPickupPointPosition = PickupPoint.position - base.transform.position;
+		// via is the geometric mean of the scale. For scale (0.5, 0.5, 0.5), via = 0.5 and b = 2.
+		var via = Mathf.Pow(
+			base.transform.localScale.x * base.transform.localScale.y * base.transform.localScale.z,
+			1.0f / 3.0f);
+		var b = 1f / via;
+		// This equals offset * (b - 1): with b = 2 the rock moves the full offset, onto the pickup
+		// point.
+		var num2 = (PickupPoint.transform.position + itemToPickupPointPosition * b -
+		            itemToPickupPointPosition) - PickupPoint.position;
+		base.transform.position += num2;
+	}
+
+	public override void initSave()
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace Prism.Utils
+{
+    /// <summary>
+    /// Standard is zero and is the default for an unset field.
+    /// </summary>
+    public enum SharpenType
+    {
+        Standard,
+        Photographic,
+        PhotographicFast
+    }
+}

@@ -1,0 +1,11 @@
+using Mirror;
+using TechTree.Features;
+using UnityEngine;
+
+/// <summary>
+/// Marker type. The accumulator component looks up the small upgrade by it.
+/// </summary>
+public class SmallConvertibleAccumulatorFeature : Feature
+{
+    
+}

@@ -1,0 +1,9 @@
+namespace TechTree.Features
+{
+    /// <summary>
+    /// Marker type; the modifier and unlock logic come from Feature.
+    /// </summary>
+    public class SmallMinerDetectorFeature : Feature
+    {
+    }
+}

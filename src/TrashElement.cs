@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TrashElement : MonoBehaviour
+{
+    public void RemoveTrashElement()
+    {
+    }
+}

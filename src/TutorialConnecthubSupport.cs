@@ -1,0 +1,10 @@
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using UnityEngine;
+
+/// <summary>
+/// Holds one public, inspector-assigned reference and has no behaviour.
+/// </summary>
+public class TutorialConnecthubSupport : MonoBehaviour
+{
+    public PowerHubManager TargetHub;
+}

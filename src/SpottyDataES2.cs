@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UltimateSurvival;
+using UMA;
 
-public class SpottyDataES2
+[System.Serializable]
+public class SpottyDataES2 : SaveObject
 {
 
     public CordsES2 position;
@@ -54,5 +56,61 @@ public class SpottyDataES2
                 targetItemsID.Add(targetItemsData.Id);
             }
         }
+    }
+}
+
+/// <summary>
+/// Order matters. position is a CordsES2, not a Vector3, so it goes through that type's serializer
+/// while rotation uses the built-in Quaternion one.
+/// </summary>
+public class ES2UserType_SpottyDataES2 : ES2Type
+{
+    public override void Write(object obj, ES2Writer writer)
+    {
+        SpottyDataES2 data = (SpottyDataES2)obj;
+        
+        writer.Write(data.position);
+        writer.Write(data.rotation);
+        
+        writer.Write(data.currentHP);
+        writer.Write(data.currentBattery);
+        
+        writer.Write(data.robotID);
+        writer.Write(data.robotName);
+        
+        writer.Write(data.currentState);
+        writer.Write(data.targetItemsID);
+        writer.Write(data.targetItemAmount);
+        writer.Write(data.targetItemChance);
+    }
+    public override object Read(ES2Reader reader)
+    {
+        SpottyDataES2 data = new SpottyDataES2();
+        Read(reader, data);
+        return data;
+    }
+    public override void Read(ES2Reader reader, object c)
+    {
+        SpottyDataES2 data = (SpottyDataES2)c;
+        
+        data.position = reader.Read<CordsES2>();
+        data.rotation = reader.Read<Quaternion>();
+        
+        data.currentHP = reader.Read<float>();
+        data.currentBattery = reader.Read<float>();
+        
+        data.robotID = reader.Read<int>();
+        data.robotName = reader.Read<string>();
+        
+        data.currentState = reader.Read<int>();
+        // A fresh list replaces targetItemsID. targetItemAmount and targetItemChance follow it in
+        // the stream, so the list must be read here and not moved.
+        data.targetItemsID = reader.ReadList<int>();
+        data.targetItemAmount = reader.Read<int>();
+        data.targetItemChance = reader.Read<float>();
+    }
+
+    public ES2UserType_SpottyDataES2() : base(typeof(SpottyDataES2))
+    {
     }
 }

@@ -8,5 +8,23 @@ namespace Evlemex.OccupyMars.RemoteControlling {
     [Serializable]
     public class RemoteRangeBuildingES2 {
         public int[] neighborsID;
+
+        /// <summary>
+        /// An empty constructor lets ES2 create the instance on load.
+        /// </summary>
+        public RemoteRangeBuildingES2()
+        {
+
+        }
+
+        public RemoteRangeBuildingES2(RemoteRangeBuilding remoteRangeBuilding)
+        {
+        	// The IDs keep the order of Neighbors.
+        	neighborsID = new int[remoteRangeBuilding.Neighbors.Count];
+        	for (int i = 0; i < remoteRangeBuilding.Neighbors.Count; i++)
+        	{
+        		neighborsID[i] = remoteRangeBuilding.Neighbors[i].ID;
+        	}
+        }
     }
 }

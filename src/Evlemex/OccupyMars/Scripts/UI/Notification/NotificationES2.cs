@@ -8,5 +8,17 @@ namespace Evlemex.OccupyMars.Scripts.UI.Notification {
     [Serializable]
     public class NotificationES2 {
         public string Notifications;
+
+        /// <summary>
+        /// Notifications stays null when this constructor is used.
+        /// </summary>
+        public NotificationES2()
+        {
+        }
+
+        public NotificationES2(string notifications)
+        {
+            Notifications = notifications;
+        }
     }
 }

@@ -4,6 +4,7 @@ using UnityStandardAssets.Vehicles.Car;
 /// <summary>
 /// Flattened Transform of motocross
 /// </summary>
+[System.Serializable]
 public class MotocrossDataES2 : LightVehicleDataES2
 {
     /// <summary>

@@ -5,6 +5,7 @@ using UnityStandardAssets.Vehicles.Car;
 /// <summary>
 /// Flattened inner of quad
 /// </summary>
+[System.Serializable]
 public class QuadDataES2 : LightVehicleDataES2
 {
     /// <summary>

@@ -1,17 +1,7 @@
 using System;
 using Evlemex.OccupyMars.DragBuilder;
 using UnityEngine;
-
-namespace Evlemex.OccupyMars.DragBuilder
-{
-	[Serializable]
-	public class DragBuilderStaticES2
-	{
-		public int[] elementsId;
-
-		public int[] socketsId;
-	}
-}
+using UltimateSurvival;
 
 /// <summary>
 /// Writes socketsId before elementsId, the reverse of their declaration order. Read follows the
@@ -49,19 +39,57 @@ public class ES2UserType_DragBuilderStaticES2 : ES2Type
 namespace Evlemex.OccupyMars.DragBuilder
 {
 	[Serializable]
-	public class DragBuilderES2
+	public class DragBuilderES2 : ItemPickupES2
 	{
+		//Logic
 		public bool[] addedParts;
 
 		public bool[] socketNotSnap;
+	}
 
-		public int itemID;
+	/// <summary>
+	/// Per-socket save record. OnLoad reads both arrays by socket index, so their length must equal
+	/// the builder's socket count.
+	/// </summary>
+	public class DragBuilderES2_V20 : ItemPickupES2_V28
+	{
+		//Logic
+		public bool[] addedParts;
+		public bool[] socketNotSnap;
 
-		public int stackValue;
+		public DragBuilderES2_V20() : base()
+		{
 
-		public CordsES2 position;
+		}
 
-		public Vector3 euler;
+		public DragBuilderES2_V20(DragBuilder DB) : base(DB)
+		{
+			addedParts = new bool[DB.GetSockets().Length];
+			socketNotSnap = new bool[DB.GetSockets().Length];
+
+
+			for (int i = 0; i < DB.GetSockets().Length; i++)
+			{
+				addedParts[i] = DB.GetSockets()[i].AddedPart;
+				socketNotSnap[i] = DB.GetSockets()[i].Socket.notSnap;
+			}
+		}
+
+		/// <summary>
+		/// Upgrades an old record. Arrays are reference types, so the arrays are shared rather than
+		/// copied. questItem is set to false.
+		/// </summary>
+		public DragBuilderES2_V20(DragBuilderES2 oldData)
+		{
+			addedParts = oldData.addedParts;
+			socketNotSnap = oldData.socketNotSnap;
+			questItem = false;
+			itemID = oldData.itemID;
+			stackValue = oldData.stackValue;
+			position = oldData.position;
+			euler = oldData.euler;
+			connectedBuildingId = oldData.connectedBuildingId;
+		}
 	}
 }
 

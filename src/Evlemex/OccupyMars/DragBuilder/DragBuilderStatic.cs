@@ -162,6 +162,7 @@ namespace Evlemex.OccupyMars.DragBuilder
     /// <summary>
     /// Save form of a DragBuilderStatic. The arrays are parallel and keep placement order.
     /// </summary>
+    [System.Serializable]
     public class DragBuilderStaticES2
     {
 

@@ -12,10 +12,14 @@ namespace Evlemex.OccupyMars.DroneHelicopter.Batteries
         public float Percentage { get; }
         public float Amount { get; }
 
-        public bool IsRechargeable { get; }
-        public bool IsConsumable { get; }
+        public bool IsRechargeable { get; set; }
+        public bool IsConsumable { get; set; }
 
         public void Charge(float amount);
+        /// <summary>
+        /// Consume returns a bool but Charge returns nothing, so check the result before relying on
+        /// the consume.
+        /// </summary>
         public bool Consume(float amount);
     }
 }

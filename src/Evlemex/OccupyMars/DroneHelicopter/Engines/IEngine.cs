@@ -10,6 +10,18 @@ namespace Evlemex.OccupyMars.DroneHelicopter.Engines
     /// </summary>
     public interface IEngine
     {
+        VisualizationType Visualisation { get; set; }
+
+        float CustomParameter { get; set; }
+
+        float PowerPotential { get; set; }
+
+        float AbsolutePower { get; }
+
+        float PowerOutput { get; }
+
+        bool Enabled { get; }
+
         public void Update();
 
         public void On();
@@ -20,5 +32,12 @@ namespace Evlemex.OccupyMars.DroneHelicopter.Engines
 
         public void Init(GameObject owner, IBattery battery);
     }
+
+    /// <summary>
+    /// None is 0, so an unset Visualisation reads as None; reordering the members shifts their
+    /// numbers.
+    /// </summary>
+    public enum VisualizationType
+    { None, Yes, Custom }
 
 }

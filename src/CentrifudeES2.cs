@@ -2,19 +2,6 @@ using System;
 using Evlemex.OccupyMars;
 using UnityEngine;
 
-/// <summary>
-/// Fields are stored without names, so Write and Read must keep one order.
-/// </summary>
-[Serializable]
-public class CentrifugeES2
-{
-	public bool isProducing;
-
-	public float[] progresses;
-
-	public int[] slotsProducing;
-}
-
 public class ES2UserType_CentrifugeES2 : ES2Type
 {
 	public override void Write(object obj, ES2Writer writer)

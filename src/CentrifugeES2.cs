@@ -2,7 +2,9 @@ using UltimateSurvival;
 
 /// <summary>
 /// Plain data holder. The constructor stores the arrays by reference, not copies.
+/// Fields are stored without names, so Write and Read must keep one order.
 /// </summary>
+[System.Serializable]
 public class CentrifugeES2
 {
     public bool isProducing;

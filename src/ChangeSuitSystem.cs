@@ -195,6 +195,7 @@ public class ChangeSuitSystem : MonoSingleton<ChangeSuitSystem>, ICameraBlend
 /// <summary>
 /// Save record holding the suit profile as an int.
 /// </summary>
+[System.Serializable]
 public class ChangeSuitSystemES2
 {
     public int suitProfile;

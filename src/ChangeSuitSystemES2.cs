@@ -1,11 +1,5 @@
 using System;
 
-[Serializable]
-public class ChangeSuitSystemES2
-{
-	public int suitProfile;
-}
-
 /// <summary>
 /// Stores one int. Read(reader) builds a new instance and fills it through Read(reader, c), so both
 /// paths share one layout.

@@ -1,11 +1,16 @@
 using UnityEngine;
 
+[System.Serializable]
 public class DragedCableES2
 {
     public int numberOfMissingNodes;
     public int holderToRemove;
     public bool shouldRemove;
-    public CordsES2[] lastCorrectPosition;
+    /// <summary>
+    /// The two-element default is replaced on load by whatever array was saved, so its length may
+    /// differ from two.
+    /// </summary>
+    public CordsES2[] lastCorrectPosition = new CordsES2[2];
     public int lastCorrectNumberNodes;
     public float lastCorrectCableLength;
 

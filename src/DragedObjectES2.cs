@@ -1,26 +1,6 @@
 using System;
 using UnityEngine;
 
-[Serializable]
-public class DragedCableES2
-{
-	public int numberOfMissingNodes;
-
-	public int holderToRemove;
-
-	public bool shouldRemove;
-
-	/// <summary>
-	/// The two-element default is replaced on load by whatever array was saved, so its length may
-	/// differ from two.
-	/// </summary>
-	public CordsES2[] lastCorrectPosition = new CordsES2[2];
-
-	public int lastCorrectNumberNodes;
-
-	public float lastCorrectCableLength;
-}
-
 /// <summary>
 /// Mixes scalars with a CordsES2 array. Each element goes through the CordsES2 serializer, so that
 /// layout is nested inside this one.

@@ -1,16 +1,10 @@
 #region class for saving items with info about is an item a quest item
 
-public class ItemNormalES2
-{
-	public int itemID;
-	public int amountInStack;
-	public int position;
-}
-
 /// <summary>
 /// Adds the questItem flag. Converting from an ItemNormalES2 copies its fields and leaves questItem
 /// false.
 /// </summary>
+[System.Serializable]
 public class ItemNormalES2_V20 : ItemNormalES2
 {
 	public bool questItem;

@@ -2,16 +2,6 @@ using System;
 using Evlemex.OccupyMars;
 using UnityEngine;
 
-[Serializable]
-public class ElevatorEnablerES2
-{
-	public int currentFloor;
-
-	public float curcuitBoardHealth;
-
-	public bool isPlayerInside;
-}
-
 /// <summary>
 /// Writes currentFloor, curcuitBoardHealth and isPlayerInside in that order. Values are stored as
 /// given, so no floor or health range is enforced on load.

@@ -1,6 +1,7 @@
 /// <summary>
 /// Save record for one lift: floor, board health percent, and whether the player was inside.
 /// </summary>
+[System.Serializable]
 public class ElevatorEnablerES2
 {
     public int currentFloor;

@@ -1,14 +1,6 @@
 using System;
 using UnityEngine;
 
-[Serializable]
-public class FreeplayTerrainSnapperChildSaveES2
-{
-	public string name;
-
-	public CordsES2 cord;
-}
-
 /// <summary>
 /// Stores a name and a CordsES2. cord is written through the CordsES2 serializer, so its X, Y and
 /// position follow the string in the stream.

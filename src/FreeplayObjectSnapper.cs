@@ -149,6 +149,7 @@ public class FreeplayTerrainSnapper : MonoBehaviour
 /// <summary>
 /// One child's saved record: the name used to match it on load, plus its coordinates.
 /// </summary>
+[System.Serializable]
 public class FreeplayTerrainSnapperChildSaveES2
 {
     public string name;

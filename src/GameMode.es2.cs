@@ -1,13 +1,5 @@
 using System;
 
-[Serializable]
-public enum GameMode
-{
-	Creative,
-	Survival,
-	Story
-}
-
 public class ES2UserType_GameMode : ES2Type
 {
 	public override void Write(object obj, ES2Writer writer)

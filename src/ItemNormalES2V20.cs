@@ -1,17 +1,5 @@
 using System;
 
-[Serializable]
-public class ItemNormalES2_V20
-{
-	public bool questItem;
-
-	public int itemID;
-
-	public int amountInStack;
-
-	public int position;
-}
-
 /// <summary>
 /// Same fields as ItemNormalES2, with questItem written first, so the two layouts are distinct and
 /// neither can read the other's data.

@@ -23,7 +23,10 @@ public class ItemPickupES2 : DragableObjectES2
 
 /// <summary>
 /// Pickup layout that adds a quest flag. The constructor taking ItemPickupES2 upgrades older saves.
+/// Matches ItemPickupES2 except for a leading questItem. The extra bool at the front shifts
+/// everything, so the two types cannot read each other's saves.
 /// </summary>
+[System.Serializable]
 public class ItemPickupES2_V20 : ItemPickupES2
 {
     public bool questItem;
@@ -52,7 +55,10 @@ public class ItemPickupES2_V20 : ItemPickupES2
 
 /// <summary>
 /// Pickup layout with both quest and loot flags.
+/// Adds lootItem before questItem on top of ItemPickupES2_V20's fields. The two bools must stay in
+/// this order in both Write and Read.
 /// </summary>
+[System.Serializable]
 public class ItemPickupES2_V28 : ItemPickupES2
 {
     public bool questItem;

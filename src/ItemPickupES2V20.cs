@@ -1,26 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Matches ItemPickupES2 except for a leading questItem. The extra bool at the front shifts
-/// everything, so the two types cannot read each other's saves.
-/// </summary>
-[Serializable]
-public class ItemPickupES2_V20
-{
-	public bool questItem;
-
-	public int itemID;
-
-	public int stackValue;
-
-	public CordsES2 position;
-
-	public Vector3 euler;
-
-	public int connectedBuildingId;
-}
-
 public class ES2UserType_ItemPickupES2_V20 : ES2Type
 {
 	public override void Write(object obj, ES2Writer writer)

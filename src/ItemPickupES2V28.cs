@@ -1,28 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Adds lootItem before questItem on top of ItemPickupES2_V20's fields. The two bools must stay in
-/// this order in both Write and Read.
-/// </summary>
-[Serializable]
-public class ItemPickupES2_V28
-{
-	public bool lootItem;
-
-	public bool questItem;
-
-	public int itemID;
-
-	public int stackValue;
-
-	public CordsES2 position;
-
-	public Vector3 euler;
-
-	public int connectedBuildingId;
-}
-
 public class ES2UserType_ItemPickupES2_V28 : ES2Type
 {
 	public override void Write(object obj, ES2Writer writer)

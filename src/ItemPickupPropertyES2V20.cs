@@ -1,33 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Same as ItemPickupPropertyES2, but with questItem after the two property arrays, not at the
-/// front as in ItemPickupES2_V20. Each type's own order must be kept.
-/// </summary>
-[Serializable]
-public class ItemPickupPropertyES2_V20
-{
-	/// <summary>
-	/// Names and values are stored as two arrays with no length check between them.
-	/// </summary>
-	public string[] propertyName;
-
-	public string[] propertyValue;
-
-	public bool questItem;
-
-	public int itemID;
-
-	public int stackValue;
-
-	public CordsES2 position;
-
-	public Vector3 euler;
-
-	public int connectedBuildingId;
-}
-
 public class ES2UserType_ItemPickupPropertyES2_V20 : ES2Type
 {
 	public override void Write(object obj, ES2Writer writer)

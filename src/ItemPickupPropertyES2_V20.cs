@@ -1,7 +1,15 @@
 using UltimateSurvival;
 
+/// <summary>
+/// Same as ItemPickupPropertyES2, but with questItem after the two property arrays, not at the
+/// front as in ItemPickupES2_V20. Each type's own order must be kept.
+/// </summary>
+[System.Serializable]
 public class ItemPickupPropertyES2_V20 : ItemPickupES2_V28
 {
+    /// <summary>
+    /// Names and values are stored as two arrays with no length check between them.
+    /// </summary>
     public string[] propertyName;
     public string[] propertyValue;
 

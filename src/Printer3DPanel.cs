@@ -177,7 +177,12 @@ public class OneQueueElementES2
     }
 }
 
-public class ReqSmallItemES2
+/// <summary>
+/// Required SmallItems classs.
+/// SmallItem ID and quantity.
+/// </summary>
+[System.Serializable]
+public class ReqSmallItemES2 : System.IEquatable<ReqSmallItemES2>
 {
     public int id;
     public int amount;
@@ -189,6 +194,13 @@ public class ReqSmallItemES2
     {
         this.id = id;
         this.amount = amount;
+    }
+
+    /// <summary>
+    /// Two entries are equal only when both id and amount match, and a null other is never equal.
+    /// </summary>
+    public bool Equals(ReqSmallItemES2 other) {
+        return other != null && id == other.id && amount == other.amount;
     }
 }
 

@@ -6,6 +6,7 @@ using UnityStandardAssets.Vehicles.Car;
 /// <summary>
 /// Flattened inner of quad
 /// </summary>
+[System.Serializable]
 public class QuadDataES2_V18 : LightVehicleDataES2_V18
 {
     /// <summary>

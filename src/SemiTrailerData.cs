@@ -683,8 +683,10 @@ public class SemiTrailerData : MonoBehaviour
 /// <summary>
 /// This is the saved record of one trailer. Attached trailers save a position raised by 0.25 (y 3.0
 /// is saved as 3.25). Device ids stay 0 when a device is missing.
+/// Save record for one semi-trailer. The four device fields hold ids that point to other devices
+/// rather than the devices themselves.
 /// </summary>
-public class SemiTrailerDataES2
+public class SemiTrailerDataES2 : SaveObject
 {
     public int id;
 

@@ -1,24 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// Save record for one semi-trailer. The four device fields hold ids that point to other devices
-/// rather than the devices themselves.
-/// </summary>
-public class SemiTrailerDataES2 : SaveObject
-{
-    public int id;
-    public bool attached;
-    public int trailerType;
-    public Vector3 position;
-    public Quaternion rotation;
-
-    public int powerDeviceId;
-    public int oxygenDeviceId;
-    public int methaneDeviceId;
-    public int waterDeviceId;
-}
-
-/// <summary>
 /// Fields are stored by position with no names or tags. Write and Read must list them in the same
 /// order, or existing saves are read into the wrong fields.
 /// </summary>

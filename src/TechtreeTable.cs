@@ -5,6 +5,7 @@ using EnhancedUI.EnhancedScroller.Editor;
 using Evlemex.OccupyMars;
 using Evlemex.OccupyMars.TechTree;
 using UnityEngine;
+using TechTree;
 
 /// <summary>
 /// Inspector-set name key and sprite for one pendrive kind.
@@ -25,15 +26,21 @@ public class DetailedInfoPendrives
 
 /// <summary>
 /// Saved progress for one category. The category is kept as a string and parsed back on read.
+/// Progress for one pendrive holder. TechTreeTechnologies starts as an empty list, not null.
 /// </summary>
 [Serializable]
-public class PendriveInfoHolders
+public class PendriveInfoHolders : SaveObject
     {
         #region FIELDS
         private string pendriveCategory;
         private int pendrivesDecoded;
         private float pendrivesXP;
         #endregion
+        public int ID;
+        public int TabsNumber;
+        public int PendriveTablesNumber;
+
+        [SerializeField] public List<TechTreeTechnologyES2> TechTreeTechnologies = new List<TechTreeTechnologyES2>();
         #region PROPERTIES 
         public string PendriveCategory
         {
@@ -100,7 +107,7 @@ public class PendriveInfoHolders
     /// <summary>
     /// Saved snapshot of the decoding flag and the per-category pendrive progress.
     /// </summary>
-    public class TechtreeTableES2
+    public class TechtreeTableES2 : SaveObject
     {
         #region FIELDS
         private bool decoding;
@@ -108,6 +115,9 @@ public class PendriveInfoHolders
         private List<PendriveInfoHolders> pendriveInfoHolders = new List<PendriveInfoHolders>();
         #endregion
         #region PROPERTIES
+        /// <summary>
+        /// Written before the holder list, so it must also be read first.
+        /// </summary>
         public bool Decoding
         {
             get=> decoding;

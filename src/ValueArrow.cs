@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 
 
-public interface ISubmitHoldHandler{
+public interface ISubmitHoldHandler : IEventSystemHandler{
     void OnSubmitHold();
     void OnSubmitHoldDown();
 }

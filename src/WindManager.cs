@@ -303,21 +303,3 @@ public class WindManager : UltimateSurvival.MonoSingleton<WindManager>
         windRotation = Mathf.Lerp(previousWindRatio, windRatio, changeProgress / rotationChangePeriod);
     }
 }
-
-/// <summary>
-/// Any field added here must also be copied in ConvertToES2 and InitFromLoad.
-/// </summary>
-public class WindManagerES2
-{
-    public float windRatio;
-
-    public float initialWindRatio;
-
-    public float heavyWindRatio;
-
-    public bool windyWeatherIncoming;
-
-    public bool slowDownWindAfterWindyWeather;
-
-    public int tenMinutesIntervals;
-}

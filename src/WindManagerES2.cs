@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Any field added here must also be copied in ConvertToES2 and InitFromLoad.
+/// </summary>
 [System.Serializable]
 public class WindManagerES2 : SaveObject
 {

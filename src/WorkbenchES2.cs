@@ -1,40 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The _V27 field set with AssemblyTimeLeft and AssemblyToolType added in front. The stream starts
-/// with these two values.
-/// </summary>
-[System.Serializable]
-public class WorkbenchES2_V34 : SaveObject
-{
-    public float AssemblyTimeLeft;
-    public string AssemblyToolType;
-    public float repairTimeLeft;
-    public string repairToolType;
-    public int repairLevel;
-    public string boardDuringFix;
-    public int[] brokenPartIndex;
-    public float upgradeTimeLeft;
-    public string toolType;
-    public int level;
-    public float durability;
-}
-
 //NEW
-[System.Serializable]
-public class WorkbenchES2_V27 : SaveObject
-{
-    public float repairTimeLeft;
-    public string repairToolType;
-    public int repairLevel;
-    public string boardDuringFix;
-    public int[] brokenPartIndex;
-    public float upgradeTimeLeft;
-    public string toolType;
-    public int level;
-    public float durability;
-}
-
 /// <summary>
 /// Assembly fields are written first, followed by the same sequence as the _V27 serializer.
 /// </summary>
@@ -133,21 +99,6 @@ public class ES2UserType_WorkbenchES2_V27 : ES2Type
     public ES2UserType_WorkbenchES2_V27() : base(typeof(WorkbenchES2_V27))
     {
     }
-}
-
-/// <summary>
-/// Older layout with no repair fields and a different order: durability comes first here but last
-/// in _V27 and _V34.
-/// </summary>
-[System.Serializable]
-public class WorkbenchES2_V11 : SaveObject
-{
-    public float durability;
-    public string boardDuringFix;
-    public int[] brokenPartIndex;
-    public float upgradeTimeLeft;
-    public string toolType;
-    public int level;
 }
 
 /// <summary>

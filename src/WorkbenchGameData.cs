@@ -4,8 +4,11 @@ using WBench;
 /// <summary>
 /// Save record for a workbench. Each subclass adds fields, and its constructor chains to the base
 /// so every field is filled.
+/// Older layout with no repair fields and a different order: durability comes first here but last
+/// in _V27 and _V34.
 /// </summary>
-public class WorkbenchES2_V11
+[System.Serializable]
+public class WorkbenchES2_V11 : SaveObject
 {
     public string boardDuringFix;
     public int[] brokenPartIndex;
@@ -73,6 +76,7 @@ public class WorkbenchES2_V11
     }
 }
 
+[System.Serializable]
 public class WorkbenchES2_V27 : WorkbenchES2_V11
 {
     public float repairTimeLeft;
@@ -110,6 +114,11 @@ public class WorkbenchES2_V27 : WorkbenchES2_V11
     }
 }
 
+/// <summary>
+/// The _V27 field set with AssemblyTimeLeft and AssemblyToolType added in front. The stream starts
+/// with these two values.
+/// </summary>
+[System.Serializable]
 public class WorkbenchES2_V34 : WorkbenchES2_V27
 {
     public float AssemblyTimeLeft;

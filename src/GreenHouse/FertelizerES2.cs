@@ -8,6 +8,7 @@ namespace GreenHouse
     /// Save record with a single slot: true and "WasteTank" when the waste item object is active,
     /// otherwise false and an empty name.
     /// </summary>
+    [System.Serializable]
     public class FertelizerES2
     {
         public bool[] createdItem;

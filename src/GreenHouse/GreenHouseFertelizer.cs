@@ -3,21 +3,6 @@ using GreenHouse;
 using Evlemex.OccupyMars;
 using UnityEngine;
 
-namespace GreenHouse
-{
-	[Serializable]
-	public class FertelizerES2
-	{
-		/// <summary>
-		/// The eight-slot defaults apply only to fresh instances. Read replaces both arrays with
-		/// the saved ones, whose lengths may differ from eight or from each other.
-		/// </summary>
-		public bool[] createdItem = new bool[8];
-
-		public string[] createdItemName = new string[8];
-	}
-}
-
 public class ES2UserType_GreenHouseFertelizerES2 : ES2Type
 {
 	public override void Write(object obj, ES2Writer writer)

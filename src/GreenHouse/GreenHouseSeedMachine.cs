@@ -3,25 +3,6 @@ using GreenHouse;
 using Evlemex.OccupyMars;
 using UnityEngine;
 
-namespace GreenHouse
-{
-	[Serializable]
-	public class SeedMachineES2
-	{
-		public bool[] activedMagazines;
-
-		public string[] itemNames;
-
-		public float[] speedBonus;
-
-		public float[] seedsBonus;
-
-		public float[] volume;
-
-		public int[] stack;
-	}
-}
-
 /// <summary>
 /// Writes six arrays in order: bool, string, three floats, then int. Read must use the same order,
 /// since the stream has no field names to realign by.

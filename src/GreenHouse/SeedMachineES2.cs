@@ -6,6 +6,7 @@ namespace GreenHouse
     /// <summary>
     /// Save record. The arrays are parallel: index 0 is the left slot, 1 the center, 2 the right.
     /// </summary>
+    [System.Serializable]
     public class SeedMachineES2
     {
         public bool[] activedMagazines;

@@ -6,8 +6,10 @@ namespace Statistics
     /// <summary>
     /// One hourly snapshot. LocalStatistics keeps a list of these and saves it as a whole through
     /// ES2. Each list's index meaning is set by the order in LocalStatistics.AddCurrentData.
+    /// One statistics snapshot stamped with hour, day, month and year. The List&lt;float&gt; fields
+    /// have no initialiser and are null until assigned.
     /// </summary>
-    public class LocalStatisticsES2
+    public class LocalStatisticsES2 : SaveObject
     {
         public int hour;
         public int day;

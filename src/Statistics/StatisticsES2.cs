@@ -270,43 +270,6 @@ namespace Statistics
         public int[] resVacuumPumpUsesCounterPerYear;
     }
 
-    /// <summary>
-    /// One statistics snapshot stamped with hour, day, month and year. The List&lt;float&gt; fields
-    /// have no initialiser and are null until assigned.
-    /// </summary>
-    public class LocalStatisticsES2 : SaveObject
-    {
-        public int hour;
-        public int day;
-        public int month;
-        public int year;
-
-        //Substances reports
-        public List<float> car;
-        public List<float> workbench;
-        public List<float> buildings;
-
-        public List<float> currentResources;
-        public List<float> totalResources;
-
-        public List<float> electricity;
-        public List<float> water;
-        public List<float> oxygen;
-        public List<float> metan;
-
-        //fabric
-        public List<float> totalPoducedSubstances;
-
-        public List<float> plants;
-
-        public List<float> printing;
-
-        public List<float> destruction;
-        
-        //Player stay time
-        public List<float> playerStayTime;
-
-    }
 }
 
 /// <summary>

@@ -4,7 +4,7 @@ namespace TechTree
     /// Saved form of a technology. Only ID and completion are kept, so Locked, Unlocked and ToClaim
     /// all load as not completed.
     /// </summary>
-    public class TechTreeTechnologyES2
+    public class TechTreeTechnologyES2 : SaveObject
     {
         public int ID;
         public bool isClompleted;

@@ -3,41 +3,6 @@ using Evlemex.OccupyMars.TechTree;
 using TechTree;
 using UnityEngine;
 
-public class TechtreeTableES2 : SaveObject
-{
-    /// <summary>
-    /// Written before the holder list, so it must also be read first.
-    /// </summary>
-    public bool Decoding = false;
-    
-    public List<PendriveInfoHolders> PendriveInfoHolders;
-    
-    public TechtreeTableES2()
-    {
-        
-    }
-}
-
-/// <summary>
-/// Progress for one pendrive holder. TechTreeTechnologies starts as an empty list, not null.
-/// </summary>
-public class PendriveInfoHolders : SaveObject
-{
-    public int ID;
-    public int TabsNumber;
-    public int PendriveTablesNumber;
-
-    [SerializeField] public List<TechTreeTechnologyES2> TechTreeTechnologies = new List<TechTreeTechnologyES2>();
-}
-
-namespace TechTree
-{
-    public class TechTreeTechnologyES2: SaveObject
-    {
-        public int ID;
-        public bool isClompleted;
-    }
-}
         
 /// <summary>
 /// Stores only Decoding and the holder list. Each holder is handled by whatever serializer is

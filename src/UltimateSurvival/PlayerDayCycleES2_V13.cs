@@ -7,12 +7,17 @@ namespace UltimateSurvival
     /// Plain save record for the player's day cycle. The empty constructor allows creation before
     /// the fields are assigned.
     /// </summary>
-    public class PlayerDayCycleES2_V13
+    [System.Serializable]
+    public class PlayerDayCycleES2_V13 : SaveObject
     {
         public int hoursAwake;
-        public float forceFulness;
+        public float forceFulness = 0;
         public bool isDustMaskEnabled;
-        public float sleepModeFactor;
+        /// <summary>
+        /// The field defaults of 1 and 0 apply only to objects built in code. Read always
+        /// overwrites them from the stream.
+        /// </summary>
+        public float sleepModeFactor = 1;     //More like 'tiredness' hehe.. 
 
         public PlayerDayCycleES2_V13()
         {

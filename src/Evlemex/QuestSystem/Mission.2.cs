@@ -18,15 +18,17 @@ namespace Evlemex.QuestSystem
     /// <summary>
     /// Mission asset. Handlers for completionType are attached in AfterStartMission or Load and
     /// detached in UnloadEvents; state changed at runtime lives on the shared asset.
+    /// A ScriptableObject, so its serializer builds it with CreateInstance and also stores the
+    /// inherited Object name and hideFlags.
     /// </summary>
     [System.Serializable]
     public class Mission : ScriptableObject
     {
         [Header("Jak zaliczyć misje")]
-        public WayOfCompletion completionType;
+        public WayOfCompletion completionType = WayOfCompletion.distance;
         [Space(10)]
         [Header("Wiadomość na start na środku HUD")]
-        public QuestTranslation startMsg;
+        public QuestTranslation startMsg = new QuestTranslation();
         public string startmsg;
         [Header("Tekst w prawej konsolce na HUD i krótki text do quest loga")]
         public QuestTranslation consolText;

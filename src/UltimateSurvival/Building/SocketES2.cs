@@ -7,9 +7,12 @@ using UnityObject = UnityEngine.Object;
 
 namespace UltimateSurvival.Building
 {
-    public class SocketES2
+    public class SocketES2 : SaveObject
     {
-        public List<int> piecesId; // Всё, что нужно для опознавания каждой фигуры в сокете
+        /// <summary>
+        /// Starts as an empty list. Read replaces it with the list taken from the stream.
+        /// </summary>
+        public List<int> piecesId = new List<int>(); // Всё, что нужно для опознавания каждой фигуры в сокете
 
         public SocketES2(){}
         public SocketES2(List<BuildingPiece> piecesInSocket) // converting sockets

@@ -4,14 +4,6 @@ using UnityEngine;
 
 namespace UltimateSurvival.Building
 {
-    public class SocketES2 : SaveObject
-    {
-        /// <summary>
-        /// Starts as an empty list. Read replaces it with the list taken from the stream.
-        /// </summary>
-        public List<int> piecesId = new List<int>();
-    }
-    
     public class ES2UserType_UltimateSurvivalBuildingSocketES2 : ES2Type
     {
         public override void Write(object obj, ES2Writer writer)
@@ -44,21 +36,6 @@ namespace UltimateSurvival
 
    
     //NEW
-    [System.Serializable]
-    public class PlayerDayCycleES2_V13 : SaveObject
-    {
-        /// <summary>
-        /// The field defaults of 1 and 0 apply only to objects built in code. Read always
-        /// overwrites them from the stream.
-        /// </summary>
-        public float sleepModeFactor = 1;     //More like 'tiredness' hehe.. 
-
-        public bool isDustMaskEnabled;
-  
-        public int hoursAwake;
-        public float forceFulness = 0;
-    }
-    
     /// <summary>
     /// Stream order is sleepModeFactor, isDustMaskEnabled, hoursAwake, forceFulness. Read mirrors
     /// it exactly.

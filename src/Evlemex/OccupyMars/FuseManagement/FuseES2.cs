@@ -14,13 +14,23 @@ namespace Evlemex.OccupyMars.FuseManagement
 
 		public bool isDamaged;
 
+		/// <summary>
+		/// This is an int, not a PowerDirection; a default struct holds 0 here and false in every
+		/// flag.
+		/// </summary>
 		public int powerDirection;
 	}
 
+	/// <summary>
+	/// Class specifying what data will be stored in the ES2 file.
+	/// </summary>
 	[Serializable]
 	public class FuseSaveES2
 	{
-		public FuseData[] fuses;
+		/// <summary>
+		/// Field containing fuse data for saving.
+		/// </summary>
+		public FuseData[] fuses = new FuseData[6];
 	}
 }
 

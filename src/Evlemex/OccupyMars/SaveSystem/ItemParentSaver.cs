@@ -262,7 +262,10 @@ namespace Evlemex.OccupyMars.SaveSystem {
 
     /// <summary>
     /// Save format before version 19: id and delete flag only.
+    /// Elements are saved as one array through the element serializer, so their order in the array
+    /// survives a load.
     /// </summary>
+    [System.Serializable]
     public class ItemParentSaverES2 {
         public ItemParentSaverES2Element[] elements;
 
@@ -282,6 +285,7 @@ namespace Evlemex.OccupyMars.SaveSystem {
     /// <summary>
     /// Current save format, which adds the stack size to each element.
     /// </summary>
+    [System.Serializable]
     public class ItemParentSaverES2_V19 {
         public ItemParentSaverES2Element_V19[] elements;
 
@@ -298,8 +302,11 @@ namespace Evlemex.OccupyMars.SaveSystem {
         }
     }
 
+    [System.Serializable]
     public class ItemParentSaverES2Element {
+        [Tooltip("dragged_item ID.")]
         public int id;
+        [Tooltip("If object do not exist anymore in the scene, it should be destroyed.")]
         public bool toDelete;
 
         public ItemParentSaverES2Element() {
@@ -313,9 +320,12 @@ namespace Evlemex.OccupyMars.SaveSystem {
 
     /// <summary>
     /// Extends the old element, so ids and flags keep the same fields in both formats.
+    /// Same as ItemParentSaverES2Element plus stack, which the serializer writes first, before id.
     /// </summary>
+    [System.Serializable]
     public class ItemParentSaverES2Element_V19 : ItemParentSaverES2Element {
 
+        [Tooltip("item stack.")]
         public int stack;
 
         public ItemParentSaverES2Element_V19() {

@@ -61,12 +61,18 @@ namespace Evlemex.OccupyMars.TechTree
     /// <summary>
     /// Flat record stored by Easy Save, one per category. It has public fields and a parameterless
     /// constructor for loading.
+    /// Have to be serialized  an manualy synch with DevPoint
     /// </summary>
+    [System.Serializable]
     public class DevPointES2
     {
         public TechTreeEnums.Category tech;
-        public int level;
-        public int availablePoints;
+        /// <summary>
+        /// These defaults only hold for a newly built object, because loading overwrites level and
+        /// availablePoints.
+        /// </summary>
+        public int level = 0;
+        public int availablePoints = 5;//Each time player get a level get this
         public float exp;
         public bool isMaxProgress;
         public DevPointES2() { }

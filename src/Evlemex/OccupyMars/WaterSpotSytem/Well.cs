@@ -863,6 +863,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
         }
     }
 
+    [System.Serializable]
     public class WellES2 : OnSpotBuildingES2
     {
         public bool[] createdItem;

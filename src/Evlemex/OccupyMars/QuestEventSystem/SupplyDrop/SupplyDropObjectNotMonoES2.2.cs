@@ -6,7 +6,10 @@ namespace Evlemex.OccupyMars.QuestEventSystem.SupplyDrop
 {
     /// <summary>
     /// Save record for a supply drop without a finished flag; older saves use this shape.
+    /// Stored with ID first, while the _V42 layout stores ID last, so neither serializer can read
+    /// the other's records.
     /// </summary>
+    [System.Serializable]
     public class SupplyDropObjectNotMonoES2 : TerrainSpawnedObjectNotMonoES2
     {
         public int ContainerID;
@@ -28,7 +31,10 @@ namespace Evlemex.OccupyMars.QuestEventSystem.SupplyDrop
 
     /// <summary>
     /// 4.2 record, which adds the finished flag.
+    /// Adds finished at the front of the stored record and moves ID to the end, after
+    /// resetDataAfterLoad.
     /// </summary>
+    [System.Serializable]
     public class SupplyDropObjectNotMonoES2_V42 : SupplyDropObjectNotMonoES2
     {
         public bool finished;

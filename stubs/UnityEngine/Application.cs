@@ -162,7 +162,7 @@ namespace UnityEngine
         public static void Quit(int exitCode)
         {
             if (wantsToQuit != null && wantsToQuit.GetInvocationList().Cast<Func<bool>>().Any(f => !f())) return;
-            Debug.Log("Application.Quit(" + exitCode + ")");
+            EngineHost.LogSink?.Invoke("[engine] Application.Quit(" + exitCode + ")");
             quitting?.Invoke();
             EngineHost.RequestQuit(exitCode);
         }

@@ -80,7 +80,7 @@ namespace UnityEngine.SceneManagement
             if (d == null || !d.loaded || d == s_DontDestroy) return false;
             var old = GetActiveScene();
             s_Active = d;
-            Debug.Log("[scene] active: " + d.name);
+            EngineHost.LogSink?.Invoke("[scene] active: " + d.name);
             activeSceneChanged?.Invoke(old, scene);
             return true;
         }
@@ -145,7 +145,7 @@ namespace UnityEngine.SceneManagement
             var d = new SceneData { handle = s_NextHandle++, name = name, loaded = true };
             s_Scenes.Add(d);
             var scene = new Scene(d.handle);
-            Debug.Log("[scene] loaded: " + name + (mode == LoadSceneMode.Additive ? " (additive)" : ""));
+            EngineHost.LogSink?.Invoke("[scene] loaded: " + name + (mode == LoadSceneMode.Additive ? " (additive)" : ""));
             if (mode == LoadSceneMode.Single) { s_Active = d; Time.LevelLoaded(); activeSceneChanged?.Invoke(new Scene(0), scene); }
             if (build && EngineHost.SceneBuilders.TryGetValue(name, out var builder))
             {
@@ -163,7 +163,7 @@ namespace UnityEngine.SceneManagement
             foreach (var g in scene.GetRootGameObjects()) g.DestroyNow();
             d.loaded = false;
             s_Scenes.Remove(d);
-            if (d.name != "") Debug.Log("[scene] unloaded: " + d.name);
+            if (d.name != "") EngineHost.LogSink?.Invoke("[scene] unloaded: " + d.name);
             if (s_Active == d)
             {
                 s_Active = s_Scenes.FirstOrDefault(s => s.loaded);

@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's client interfaces (SteamUser, SteamUserStats, SteamFriends, SteamApps, SteamUtils): no Steam client, so each call throws as an uninitialised Steamworks.NET client does; DLC and apps are never owned.
+// Stand-in for Steamworks.NET's client interfaces (SteamUser, SteamUserStats, SteamFriends, SteamApps, SteamUtils): no Steam client, so each call throws as an uninitialised Steamworks.NET client does, except the DLC check, which answers not owned.
 namespace Steamworks
 {
     public static class SteamUser
@@ -86,7 +86,6 @@ namespace Steamworks
         // Ownership check: no DLC is ever owned.
         public static bool BIsDlcInstalled(AppId_t appID)
         {
-            SteamClientState.Require();
             return false;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the GOG Galaxy SDK's global listeners (Galaxy.Api) and the Unity wrapper's Helpers.Listener: listeners are made and disposed, but with no Galaxy client none is ever called.
+// Stand-in for the GOG Galaxy SDK's global listeners (Galaxy.Api): the game's Helpers.Listener makes and disposes them, but with no Galaxy client none is ever called.
 using System;
 
 namespace Galaxy.Api
@@ -73,28 +73,5 @@ namespace Galaxy.Api
     public abstract class GlobalAchievementChangeListener : GalaxyListener
     {
         public abstract void OnAchievementUnlocked(string name);
-    }
-}
-
-namespace Helpers
-{
-    public static class Listener
-    {
-        public static void Create<T>(ref T listener) where T : Galaxy.Api.GalaxyListener, new()
-        {
-            if (listener == null)
-            {
-                listener = new T();
-            }
-        }
-
-        public static void Dispose<T>(ref T listener) where T : Galaxy.Api.GalaxyListener
-        {
-            if (listener != null)
-            {
-                listener.Dispose();
-                listener = null;
-            }
-        }
     }
 }

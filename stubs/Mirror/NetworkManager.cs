@@ -168,7 +168,6 @@ namespace Mirror
         public virtual void OnServerDisconnect(NetworkConnectionToClient conn) => NetworkServer.RemoveConnection(conn);
         public virtual void OnServerReady(NetworkConnectionToClient conn)
         {
-            if (conn.identity == null) Debug.Log("Ready with no player object");
             NetworkServer.SetClientReady(conn);
         }
         /// <summary>By default makes the player from playerPrefab and adds it for the connection.</summary>

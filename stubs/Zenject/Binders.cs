@@ -38,6 +38,12 @@ namespace Zenject
         public ArgConditionCopyNonLazyBinder AsTransient() { B.Scope = ScopeKind.Transient; return this; }
     }
 
+    public class TransformIdScopeConditionCopyNonLazyBinder : IdScopeConditionCopyNonLazyBinder
+    {
+        internal TransformIdScopeConditionCopyNonLazyBinder(DiContainer c, Binding b) : base(c, b) { }
+        public IdScopeConditionCopyNonLazyBinder UnderTransform(Transform parent) { B.Parent = parent; return this; }
+    }
+
     public class FromBinder : IdScopeConditionCopyNonLazyBinder
     {
         internal FromBinder(DiContainer c, Binding b) : base(c, b) { }
@@ -45,9 +51,9 @@ namespace Zenject
         public IdScopeConditionCopyNonLazyBinder FromNew() => From(FromKind.New);
         public IdScopeConditionCopyNonLazyBinder FromInstance(object instance) { B.Instance = instance; return From(FromKind.Instance); }
         public IdScopeConditionCopyNonLazyBinder FromComponentInHierarchy(bool includeInactive = true) => From(FromKind.ComponentInHierarchy);
-        public IdScopeConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab) { B.Prefab = prefab; return From(FromKind.ComponentInNewPrefab); }
-        public IdScopeConditionCopyNonLazyBinder FromComponentInNewPrefabResource(string resourcePath) => FromComponentInNewPrefab(Resources.Load(resourcePath));
-        public IdScopeConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() => From(FromKind.NewComponentOnNewGameObject);
+        public TransformIdScopeConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab) { B.Prefab = prefab; B.From = FromKind.ComponentInNewPrefab; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
+        public TransformIdScopeConditionCopyNonLazyBinder FromComponentInNewPrefabResource(string resourcePath) => FromComponentInNewPrefab(Resources.Load(resourcePath));
+        public TransformIdScopeConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { B.From = FromKind.NewComponentOnNewGameObject; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
         public IdScopeConditionCopyNonLazyBinder FromResolve() { var contract = B.ConcretesFor(B.Contracts[0]).First(); B.Method = ctx => Container.Resolve(contract); return From(FromKind.Method); }
     }
 
@@ -98,8 +104,8 @@ namespace Zenject
         public FactoryFromBinder<TValue> WithId(object identifier) { m_Factory.Id = identifier; return this; }
         public FactoryFromBinder<TValue> To<TConcrete>() where TConcrete : TValue { B.Concretes.Clear(); B.Concretes.Add(typeof(TConcrete)); return this; }
         public ArgConditionCopyNonLazyBinder FromNew() { B.From = FromKind.New; return this; }
-        public ArgConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab) { B.Prefab = prefab; B.From = FromKind.ComponentInNewPrefab; return this; }
-        public ArgConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { B.From = FromKind.NewComponentOnNewGameObject; return this; }
+        public TransformIdScopeConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab) { B.Prefab = prefab; B.From = FromKind.ComponentInNewPrefab; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
+        public TransformIdScopeConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { B.From = FromKind.NewComponentOnNewGameObject; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
         public ArgConditionCopyNonLazyBinder FromMethod(Func<DiContainer, TValue> method) { B.Method = ctx => method(Container); B.From = FromKind.Method; return this; }
     }
 

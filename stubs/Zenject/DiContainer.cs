@@ -53,6 +53,7 @@ namespace Zenject
         public ScopeKind Scope = ScopeKind.Transient;
         public object Instance;
         public Object Prefab;
+        public Transform Parent;
         public Func<InjectContext, object> Method;
         public bool NonLazy;
         public Func<InjectContext, bool> Condition;
@@ -133,6 +134,23 @@ namespace Zenject
                 return f;
             };
             return new FactoryFromBinder<TValue>(this, made, fb);
+        }
+
+        public MemoryPoolBinder<TItemContract> BindMemoryPool<TItemContract, TPoolContract>() where TPoolContract : IMemoryPool
+        {
+            var made = new Binding();
+            made.Contracts.Add(typeof(TItemContract));
+            var settings = new MemoryPoolSettings();
+            var pb = NewBinding(typeof(TPoolContract));
+            pb.From = FromKind.Method;
+            pb.Scope = ScopeKind.Cached;
+            pb.Method = ctx =>
+            {
+                var pool = (IMemoryPoolSetup)Instantiate(typeof(TPoolContract));
+                pool.Setup(this, made, settings);
+                return pool;
+            };
+            return new MemoryPoolBinder<TItemContract>(this, made, pb, settings);
         }
 
         public void QueueForInject(object instance) => Inject(instance);
@@ -226,13 +244,17 @@ namespace Zenject
                     }
                 case FromKind.ComponentInNewPrefab:
                     {
-                        var go = InstantiatePrefabInternal(b.Prefab, null, null, null, all);
+                        var go = InstantiatePrefabInternal(b.Prefab, b.Parent, null, null, all);
                         var comp = go.GetComponentInChildren(concrete, true);
                         if (comp == null) throw new ZenjectException($"Could not find component '{concrete.Name}' on prefab '{b.Prefab.name}'");
                         return comp;
                     }
                 case FromKind.NewComponentOnNewGameObject:
-                    return InstantiateComponentOnNewGameObject(concrete, concrete.Name, all);
+                    {
+                        var c = InstantiateComponentOnNewGameObject(concrete, concrete.Name, all);
+                        if (b.Parent != null) c.transform.SetParent(b.Parent, false);
+                        return c;
+                    }
                 default:
                     if (typeof(Component).IsAssignableFrom(concrete)) return InstantiateComponentOnNewGameObject(concrete, concrete.Name, all);
                     return InstantiateInternal(concrete, all);

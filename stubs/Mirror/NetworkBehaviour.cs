@@ -107,6 +107,13 @@ namespace Mirror
             if (isServer) { foreach (var b in list) b.OnStopServer(); isServer = false; }
         }
 
+        // A copy made by Instantiate starts off the network, as the engine doesn't copy these values.
+        void Awake()
+        {
+            if (netId != 0 && NetworkServer.spawned.TryGetValue(netId, out var id) && id == this) return;
+            netId = 0; isServer = isClient = isOwned = false; connectionToClient = null;
+        }
+
         void OnDestroy()
         {
             if (netId != 0 && NetworkServer.spawned.TryGetValue(netId, out var id) && id == this)
@@ -119,8 +126,7 @@ namespace Mirror
         }
     }
 
-    /// <summary>Base of networked scripts: the flags and ids come from the object's NetworkIdentity.</summary>
-    [RequireComponent(typeof(NetworkIdentity))]
+    /// <summary>Base of networked scripts: the flags and ids come from the NetworkIdentity on the object or a parent.</summary>
     public abstract class NetworkBehaviour : MonoBehaviour
     {
         NetworkIdentity m_Identity;

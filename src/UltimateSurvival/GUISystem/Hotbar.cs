@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using UltimateSurvivalMod;
+using UnityEngine;
+
+namespace UltimateSurvival.GUISystem
+{
+    /// <summary>
+    /// The row of quick slots. Selecting a slot equips its item, selecting it again (or cancelling) puts the item away,
+    /// and a change in the selected slot re-equips what is now in it.
+    /// </summary>
+    public class Hotbar : MonoBehaviour
+    {
+        /// <summary>Sent with the index of every slot the player tries to select.</summary>
+        public static Message<int> OnTryHotbarSelect = new Message<int>();
+
+        private static bool s_CancelEventDisabled;
+
+        public ItemContainer m_HotbarContainer;
+        public List<Slot> m_HotbarSlots = new List<Slot>();
+
+        [SerializeField] private int m_SlotCount = 6;
+
+        private int m_SelectedIndex = -1;
+
+        /// <summary>While disabled, cancelling does not put the equipped item away (a tool uses the cancel input itself).</summary>
+        public static void DisableCancelEvent(bool disable)
+        {
+            s_CancelEventDisabled = disable;
+        }
+
+        /// <summary>Gives the container its holders and listens to its slots.</summary>
+        public void Init()
+        {
+            if (m_HotbarContainer == null)
+                return;
+            m_HotbarContainer.Setup(InventoryController.Instance.GetListHolders(m_SlotCount));
+            m_HotbarSlots = m_HotbarContainer.DragElements;
+            foreach (var slot in m_HotbarSlots)
+                if (slot.ItemHolder)
+                    slot.ItemHolder.Updated.AddListener(On_HolderUpdated);
+            PlayerInputHandler.OnCancel += On_Cancel;
+        }
+
+        private void OnDestroy()
+        {
+            PlayerInputHandler.OnCancel -= On_Cancel;
+        }
+
+        public Slot GetSelectedSlot()
+        {
+            return m_SelectedIndex >= 0 && m_SelectedIndex < m_HotbarSlots.Count ? m_HotbarSlots[m_SelectedIndex] : null;
+        }
+
+        /// <summary>Index of the selected slot, -1 when none is.</summary>
+        public int getIndexOfSelected()
+        {
+            return GetSelectedSlot() != null ? m_SelectedIndex : -1;
+        }
+
+        /// <summary>
+        /// Selects the slot and equips its item; the selected slot again deselects it and puts the item away.
+        /// False when there is no such slot or the player may not change the item now.
+        /// </summary>
+        public bool TrySelectSlot(int index)
+        {
+            OnTryHotbarSelect.Send(index);
+            if (index < 0 || index >= m_HotbarSlots.Count)
+                return false;
+
+            var player = GameController.LocalPlayer;
+            if (index == m_SelectedIndex)
+            {
+                if (player != null && !player.ChangeEquippedItem.Try(null, false))
+                    return false;
+                m_SelectedIndex = -1;
+                return true;
+            }
+
+            var slot = m_HotbarSlots[index];
+            if (player != null && !player.ChangeEquippedItem.Try(slot.HasItem ? slot.CurrentItem : null, false))
+                return false;
+            m_SelectedIndex = index;
+            return true;
+        }
+
+        /// <summary>Deselects and puts the item away at once.</summary>
+        public void resetSelectedSlot()
+        {
+            m_SelectedIndex = -1;
+            var player = GameController.LocalPlayer;
+            if (player != null && player.EquippedItem.Get() != null)
+                player.ChangeEquippedItem.Try(null, true);
+        }
+
+        /// <summary>Reads the hotbar keys of this frame: a number key selects that slot, next/previous step through them.</summary>
+        public void TryPickItemFromHotbar()
+        {
+            var input = GameControllerSecond.RewiredInput.inputVarPlayerMovement;
+            bool[] keys = { input.hotbar1Down, input.hotbar2Down, input.hotbar3Down, input.hotbar4Down, input.hotbar5Down, input.hotbar6Down };
+            for (int i = 0; i < keys.Length; i++)
+                if (keys[i])
+                {
+                    TrySelectSlot(i);
+                    return;
+                }
+
+            int count = m_HotbarSlots.Count;
+            if (count == 0)
+                return;
+            if (input.hotbarNext)
+                TrySelectSlot(m_SelectedIndex < 0 ? 0 : (m_SelectedIndex + 1) % count);
+            else if (input.hotbarPrevious)
+                TrySelectSlot(m_SelectedIndex < 0 ? count - 1 : (m_SelectedIndex - 1 + count) % count);
+        }
+
+        private void On_HolderUpdated(ItemHolder holder)
+        {
+            var selected = GetSelectedSlot();
+            if (selected == null || selected.ItemHolder != holder)
+                return;
+            var player = GameController.LocalPlayer;
+            if (player == null)
+                return;
+            var item = holder.CurrentItem;
+            if (player.EquippedItem.Get() != item)
+                player.ChangeEquippedItem.Try(item, true);
+        }
+
+        private void On_Cancel()
+        {
+            if (s_CancelEventDisabled)
+                return;
+            if (GetSelectedSlot() != null)
+                resetSelectedSlot();
+        }
+    }
+}

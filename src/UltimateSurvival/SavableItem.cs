@@ -25,6 +25,8 @@ namespace UltimateSurvival
         public string Name => m_ItemData.Name;
         public KeyTranslation TranslationName => m_ItemData.TranslationName;
         public bool QuestItem { get => m_QuestItem; set => m_QuestItem = value; }
+        /// <summary>Set on items that came from loot (a container's random contents).</summary>
+        public bool LootItem { get; set; }
         public List<ItemProperty.Value> CurrentPropertyValues => m_CurrentPropertyValues;
 
         public int CurrentInStack

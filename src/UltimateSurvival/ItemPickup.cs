@@ -1,0 +1,143 @@
+using System;
+using Evlemex.OccupyMars.SaveSystem;
+using UltimateSurvival.GUISystem;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace UltimateSurvival
+{
+    /// <summary>
+    /// An item lying in the world. It carries the stack it gives (ItemToAdd, made from the default item and amount
+    /// when it wakes) and puts it into the player's hotbar and inventory when picked up; what does not fit stays here.
+    /// </summary>
+    public class ItemPickup : DragableObject
+    {
+        public enum PickupMethodType
+        {
+            /// <summary>Cannot be taken into the inventory.</summary>
+            None,
+            /// <summary>Taken into the inventory when the player interacts with it.</summary>
+            OnInteract
+        }
+
+        [Header("Item")]
+        [SerializeField] protected PickupMethodType m_PickupMethod = PickupMethodType.OnInteract;
+        /// <summary>Name of the item (in the database) this pickup gives.</summary>
+        [SerializeField] public string m_DefaultItem;
+        [SerializeField] public int m_DefaultAmount = 1;
+
+        [Header("Sounds")]
+        [SerializeField] protected AudioClip m_PickUpSound;
+        [SerializeField] protected float m_PickUpVolume = 0.5f;
+        [SerializeField] protected AudioClip m_OnDestroySound;
+        [SerializeField] protected float m_OnDestroyVolume = 0.5f;
+
+        [Header("Pickup")]
+        /// <summary>The pickup is saved and removed through PickableItemsManager.</summary>
+        public bool useItemPickupSave = true;
+        public bool disableCollisionWithPlayerWhenDropped = true;
+        [SerializeField] private bool m_NotRecycled;
+
+        /// <summary>Invoked after the item went into the inventory.</summary>
+        public UnityEvent DoAfterPickUp = new UnityEvent();
+        /// <summary>Called after the pickup was dropped from an inventory and given its stack.</summary>
+        public Action DoAfterDrop;
+        /// <summary>Raised when the player throws this pickup.</summary>
+        public event Action<ItemPickup> onItemThrow;
+
+        /// <summary>True once the stack was made (Awake ran).</summary>
+        [NonSerialized] public bool initialized;
+
+        public SavableItem ItemToAdd { get; set; }
+        public string ItemName => ItemToAdd != null ? ItemToAdd.Name : m_DefaultItem;
+        /// <summary>Recyclers leave such pickups alone.</summary>
+        public bool IsNotRecycled => m_NotRecycled;
+
+        public override void Awake()
+        {
+            base.Awake();
+            if (ItemToAdd == null && !string.IsNullOrEmpty(m_DefaultItem))
+            {
+                var database = GameController.ItemDatabase != null ? GameController.ItemDatabase : InventoryController.Instance?.Database;
+                if (database != null && database.FindItemByName(m_DefaultItem, out ItemData data))
+                    ItemToAdd = new SavableItem(data, m_DefaultAmount);
+                else
+                    Debug.LogError(string.Format("ItemPickup '{0}': no item named '{1}' in the database.", name, m_DefaultItem), this);
+            }
+            initialized = true;
+        }
+
+        /// <summary>
+        /// Puts the stack into the hotbar first, then the main inventory. True when anything went in; the stack here keeps the rest.
+        /// </summary>
+        protected virtual bool AddToInventory(out int addedAmount)
+        {
+            addedAmount = 0;
+            if (ItemToAdd == null || ItemToAdd.CurrentInStack <= 0)
+                return false;
+            var inventory = InventoryController.Instance;
+            if (inventory == null)
+                return false;
+
+            int wanted = ItemToAdd.CurrentInStack;
+            foreach (var container in inventory.ItemContainers(InventoryController.PlayerInventoryType.Hotbar | InventoryController.PlayerInventoryType.Inventory))
+            {
+                if (addedAmount >= wanted)
+                    break;
+                container.TryAddItem(ItemToAdd, wanted - addedAmount, out int added);
+                addedAmount += added;
+            }
+            if (addedAmount > 0 && addedAmount < wanted)
+                ItemToAdd.CurrentInStack = wanted - addedAmount;
+            return addedAmount > 0;
+        }
+
+        /// <summary>Same as AddToInventory(out int), answering the amount that went in.</summary>
+        protected virtual int AddToInventory()
+        {
+            AddToInventory(out int addedAmount);
+            return addedAmount;
+        }
+
+        /// <summary>Marks this pickup as taken in the ItemParentSaver it was saved under (if any).</summary>
+        public void ItemParentSaverOnInteract()
+        {
+            var saver = GetComponentInParent<ItemParentSaver>();
+            if (saver == null)
+                return;
+            foreach (var element in saver.Elements)
+                if (element.Gameobject == gameObject)
+                    element.ToDelete = true;
+        }
+
+        public void PlaySound()
+        {
+            if (m_PickUpSound != null && GameController.Audio != null)
+                GameController.Audio.Play2D(m_PickUpSound, m_PickUpVolume);
+        }
+
+        /// <summary>Tells the listeners the player threw this pickup.</summary>
+        public void OnThrown()
+        {
+            onItemThrow?.Invoke(this);
+        }
+
+        /// <summary>
+        /// Turns this pickup into a drag builder: the builder (added if missing) takes the stack, and this component is switched off.
+        /// </summary>
+        public Evlemex.OccupyMars.DragBuilder.DragBuilder swapToDragBuilder()
+        {
+            var builder = GetComponent<Evlemex.OccupyMars.DragBuilder.DragBuilder>();
+            if (builder == null)
+                builder = gameObject.AddComponent<Evlemex.OccupyMars.DragBuilder.DragBuilder>();
+            if (builder != this)
+            {
+                builder.ItemToAdd = ItemToAdd;
+                builder.m_DefaultItem = m_DefaultItem;
+                builder.m_DefaultAmount = m_DefaultAmount;
+                enabled = false;
+            }
+            return builder;
+        }
+    }
+}

@@ -32,6 +32,9 @@ namespace UltimateSurvival
         /// <summary>Asks for a health change: the data, the kind of damage and whether it may kill.</summary>
         public Attempt<HealthEventData, DamageType, bool> ChangeHealth = new Attempt<HealthEventData, DamageType, bool>();
 
+        /// <summary>The kind of the last health change that went through (e.g. how the entity died).</summary>
+        public DamageType damageType = DamageType.None;
+
         public Message Death = new Message();
 
         public Message Respawn = new Message();

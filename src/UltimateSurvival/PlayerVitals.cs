@@ -1,0 +1,78 @@
+using System;
+using UnityEngine;
+
+namespace UltimateSurvival
+{
+    /// <summary>
+    /// The player's health plus stamina: running uses stamina, resting brings it back, and health regenerates slowly unless
+    /// the regeneration is paused (after damage or on request). Adrenaline stops stamina from running out.
+    /// </summary>
+    public class PlayerVitals : GenericVitals
+    {
+        public float maximumStaminaLevel = 100f;
+        [SerializeField] private float m_StaminaDepletionPerSecond = 10f;
+        [SerializeField] private float m_StaminaRegenerationPerSecond = 5f;
+        [SerializeField] private float m_HealthRegenerationPerSecond = 0.5f;
+        [SerializeField] private float m_HealthRegenerationPauseAfterDamage = 5f;
+
+        /// <summary>Raised when the player touches the ground after being in the air.</summary>
+        public event Action PlayerLanded;
+
+        private float m_RegenPausedUntil;
+        private bool m_Adrenaline;
+        private bool m_WasGrounded = true;
+
+        public PlayerEventHandler Player => Entity as PlayerEventHandler;
+
+        public override void Awake()
+        {
+            base.Awake();
+            if (Player != null)
+                Player.Stamina.SetAndDontUpdate(maximumStaminaLevel);
+        }
+
+        public override bool Try_ChangeHealth(HealthEventData healthEventData, EntityEventHandler.DamageType damageType, bool canKill)
+        {
+            bool changed = base.Try_ChangeHealth(healthEventData, damageType, canKill);
+            if (changed && healthEventData.Delta < 0f)
+                PauseHealthRegen(m_HealthRegenerationPauseAfterDamage);
+            return changed;
+        }
+
+        /// <summary>No health comes back for the next <paramref name="seconds"/>.</summary>
+        public void PauseHealthRegen(float seconds)
+        {
+            m_RegenPausedUntil = Mathf.Max(m_RegenPausedUntil, Time.time + seconds);
+        }
+
+        public void SetAdrenaline(bool active)
+        {
+            m_Adrenaline = active;
+        }
+
+        private void Update()
+        {
+            var player = Player;
+            if (player == null)
+                return;
+
+            float stamina = player.Stamina.Get();
+            if (player.Run.Active && !m_Adrenaline)
+                stamina -= m_StaminaDepletionPerSecond * Time.deltaTime;
+            else
+                stamina += m_StaminaRegenerationPerSecond * Time.deltaTime;
+            player.Stamina.Set(Mathf.Clamp(stamina, 0f, maximumStaminaLevel));
+            if (player.Stamina.Get() <= 0f && player.Run.Active)
+                player.Run.ForceStop();
+
+            float health = player.Health.Get();
+            if (health > 0f && health < m_MaxHealth && Time.time >= m_RegenPausedUntil)
+                player.Health.Set(Mathf.Min(m_MaxHealth, health + m_HealthRegenerationPerSecond * Time.deltaTime));
+
+            bool grounded = player.IsGrounded.Get();
+            if (grounded && !m_WasGrounded)
+                PlayerLanded?.Invoke();
+            m_WasGrounded = grounded;
+        }
+    }
+}

@@ -1,0 +1,2 @@
+// Stand-in for the Doozy UI Manager asset (Soundy): namespaces the game imports.
+namespace Doozy.Engine.Soundy { }

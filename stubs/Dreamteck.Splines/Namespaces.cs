@@ -1,0 +1,2 @@
+// Stand-in for the Dreamteck Splines asset: namespaces the game imports.
+namespace Dreamteck.Splines { }

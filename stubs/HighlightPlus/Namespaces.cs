@@ -1,0 +1,2 @@
+// Stand-in for the Highlight Plus asset: namespaces the game imports.
+namespace HighlightPlus { }

@@ -1,0 +1,2 @@
+// Stand-in for the Dark Tonic Master Audio asset: namespaces the game imports.
+namespace DarkTonic.MasterAudio { }

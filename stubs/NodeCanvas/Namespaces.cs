@@ -1,0 +1,2 @@
+// Stand-in for the NodeCanvas asset: namespaces the game imports.
+namespace NodeCanvas.DialogueTrees { }

@@ -1,0 +1,2 @@
+// Stand-in for the Opsive Third Person Controller asset: namespaces the game imports.
+namespace Opsive.ThirdPersonController { }

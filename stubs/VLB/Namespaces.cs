@@ -1,0 +1,2 @@
+// Stand-in for the Volumetric Light Beam asset: namespaces the game imports.
+namespace VLB { }

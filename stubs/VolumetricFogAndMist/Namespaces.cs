@@ -1,0 +1,2 @@
+// Stand-in for the Volumetric Fog & Mist asset: namespaces the game imports.
+namespace VolumetricFogAndMist { }

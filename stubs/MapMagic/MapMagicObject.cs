@@ -20,6 +20,7 @@ namespace MapMagic.Core
     public class TerrainSettings
     {
         public float pixelError = 1f;
+        public Material material;
     }
 
     /// <summary>

@@ -1,2 +1,0 @@
-// Stand-in for the Aura 2 volumetric lighting asset: namespaces the game imports.
-namespace Aura2API { }

@@ -1,2 +1,0 @@
-// Stand-in for the cakeslice Outline Effect asset (its Outline component is in src/cakeslice): namespaces the game imports.
-namespace cakeslice { }

@@ -1,5 +1,4 @@
-// Stand-in for the LeTai Translucent Image asset: namespaces the game imports.
-namespace LeTai.Asset.TranslucentImage { }
+// Stand-in for the LeTai Translucent Image asset: namespaces the game imports but takes no types from.
 namespace LeTai.Asset.TranslucentImage.Demo { }
 namespace LeTai.TranslucentImage { }
 namespace LeTai.Utility { }

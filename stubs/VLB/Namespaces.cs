@@ -1,2 +1,0 @@
-// Stand-in for the Volumetric Light Beam asset: namespaces the game imports.
-namespace VLB { }

@@ -1,0 +1,143 @@
+// Stand-in for TextMesh Pro (TMPro): TMP_Text, TextMeshProUGUI, TextMeshPro with text kept and its rich-text links parsed into textInfo; font and sprite assets as plain assets; nothing drawn.
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions
+    {
+        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264, TopFlush = 272, TopGeoAligned = 288,
+        Left = 513, Center = 514, Right = 516, Justified = 520, Flush = 528, CenterGeoAligned = 544,
+        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032, BottomFlush = 1040, BottomGeoAligned = 1056,
+        BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052, BaselineJustified = 2056, BaselineFlush = 2064, BaselineGeoAligned = 2080,
+        MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, MidlineJustified = 4104, MidlineFlush = 4112, MidlineGeoAligned = 4128,
+        CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, CaplineJustified = 8200, CaplineFlush = 8208, CaplineGeoAligned = 8224, Converted = 65535
+    }
+
+    [Flags]
+    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
+
+    public class TMP_Asset : ScriptableObject { }
+    public class TMP_FontAsset : TMP_Asset { }
+    public class TMP_SpriteAsset : TMP_Asset { }
+
+    public struct TMP_LinkInfo
+    {
+        public TMP_Text textComponent;
+        public int hashCode;
+        public int linkIdFirstCharacterIndex;
+        public int linkIdLength;
+        public int linkTextfirstCharacterIndex;
+        public int linkTextLength;
+        internal string m_Id, m_Text;
+        public string GetLinkID() => m_Id ?? "";
+        public string GetLinkText() => m_Text ?? "";
+    }
+
+    public class TMP_TextInfo
+    {
+        public TMP_Text textComponent;
+        public int characterCount;
+        public int linkCount;
+        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
+        public TMP_TextInfo() { }
+        public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
+    }
+
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        static readonly Regex s_Tag = new Regex(@"<(/?)([a-zA-Z#]+)(?:=(?:""([^""]*)""|([^>]*)))?[^>]*>");
+
+        [SerializeField] protected string m_text = "";
+        TMP_TextInfo m_TextInfo;
+        bool m_Dirty = true;
+
+        public virtual string text
+        {
+            get => m_text;
+            set { value ??= ""; if (m_text == value) return; m_text = value; m_Dirty = true; }
+        }
+        public void SetText(string sourceText) => text = sourceText;
+        public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
+
+        public TMP_FontAsset font { get; set; }
+        public float fontSize { get; set; } = 36f;
+        public FontStyles fontStyle { get; set; }
+        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
+        public bool richText { get; set; } = true;
+        public TMP_SpriteAsset spriteAsset { get; set; }
+
+        public TMP_TextInfo textInfo { get { if (m_Dirty) ForceMeshUpdate(); return m_TextInfo; } }
+
+        // Works out the shown characters and the <link="id">..</link> spans, as the text generator fills textInfo.
+        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
+        {
+            var info = new TMP_TextInfo(this);
+            var links = new List<TMP_LinkInfo>();
+            int visible = 0, pos = 0;
+            string openId = null; int openStart = 0;
+            var linkText = new System.Text.StringBuilder();
+            string src = m_text ?? "";
+            foreach (Match m in richText ? s_Tag.Matches(src) : (IEnumerable<Match>)Array.Empty<Match>())
+            {
+                int plain = m.Index - pos;
+                if (openId != null) linkText.Append(src, pos, plain);
+                visible += plain;
+                pos = m.Index + m.Length;
+                if (!string.Equals(m.Groups[2].Value, "link", StringComparison.OrdinalIgnoreCase)) continue;
+                if (m.Groups[1].Value == "")
+                {
+                    openId = m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value;
+                    openStart = visible; linkText.Clear();
+                }
+                else if (openId != null)
+                {
+                    links.Add(new TMP_LinkInfo
+                    {
+                        textComponent = this, m_Id = openId, m_Text = linkText.ToString(), hashCode = openId.GetHashCode(),
+                        linkIdLength = openId.Length, linkTextfirstCharacterIndex = openStart, linkTextLength = visible - openStart
+                    });
+                    openId = null;
+                }
+            }
+            visible += src.Length - pos;
+            info.characterCount = visible;
+            info.linkInfo = links.ToArray();
+            info.linkCount = links.Count;
+            m_TextInfo = info;
+            m_Dirty = false;
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+
+    public class TextMeshPro : TMP_Text { }
+
+    public class TMP_SelectionCaret : MaskableGraphic { }
+
+    public static class TMP_TextUtilities
+    {
+        // Text is not laid out by a font here: characters are taken as set one after another along a single line, half the font size wide,
+        // from the left of the text's rect, and the link holding the character under the point is answered.
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            if (text == null) return -1;
+            RectTransform rt = text.rectTransform;
+            if (rt == null || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, position, camera, out Vector2 local)) return -1;
+            Rect r = rt.rect;
+            if (!r.Contains(local)) return -1;
+            float charWidth = Mathf.Max(1f, text.fontSize * 0.5f);
+            int index = Mathf.FloorToInt((local.x - r.xMin) / charWidth);
+            var info = text.textInfo;
+            for (int i = 0; i < info.linkCount; i++)
+            {
+                var l = info.linkInfo[i];
+                if (index >= l.linkTextfirstCharacterIndex && index < l.linkTextfirstCharacterIndex + l.linkTextLength) return i;
+            }
+            return -1;
+        }
+    }
+}

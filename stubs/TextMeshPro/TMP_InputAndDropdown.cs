@@ -15,11 +15,10 @@ namespace TMPro
         public abstract char Validate(ref string text, ref int pos, char ch);
     }
 
-    public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler, IUpdateSelectedHandler
+    public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
@@ -30,7 +29,6 @@ namespace TMPro
         [SerializeField] protected string m_Text = "";
         [SerializeField] int m_CharacterLimit;
         [SerializeField] ContentType m_ContentType;
-        [SerializeField] LineType m_LineType;
         [SerializeField] CharacterValidation m_CharacterValidation;
         [SerializeField] TMP_InputValidator m_InputValidator;
         bool m_Focused;
@@ -38,6 +36,8 @@ namespace TMPro
         public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
         public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }
         public bool readOnly { get; set; }
+        public Color selectionColor { get; set; } = new Color(0.65882355f, 0.80784315f, 1f, 0.7529412f);
+        public float caretBlinkRate { get; set; } = 0.85f;
         public int caretPosition { get; set; }
         public bool isFocused => m_Focused;
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
@@ -47,7 +47,6 @@ namespace TMPro
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public OnValidateInput onValidateInput { get; set; }
         public TMP_InputValidator inputValidator { get => m_InputValidator; set => m_InputValidator = value; }
-        public LineType lineType { get => m_LineType; set => m_LineType = value; }
         public CharacterValidation characterValidation { get => m_CharacterValidation; set => m_CharacterValidation = value; }
         public int characterLimit { get => m_CharacterLimit; set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
         public ContentType contentType
@@ -70,13 +69,11 @@ namespace TMPro
             }
         }
         public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         // Each character goes through onValidateInput, or the field's validation (a custom validator appends it itself).
         void SetText(string value, bool sendCallback)
         {
             value ??= "";
-            if (m_LineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
             string built = "";
             foreach (char ch in value)
             {
@@ -158,7 +155,6 @@ namespace TMPro
             DeactivateInputField();
         }
         public virtual void OnCancel(BaseEventData eventData) => DeactivateInputField();
-        public virtual void OnUpdateSelected(BaseEventData eventData) { }
     }
 
     public class TMP_Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
@@ -178,24 +174,17 @@ namespace TMPro
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] TMP_Text m_CaptionText;
-        [SerializeField] Image m_CaptionImage;
-        [SerializeField] TMP_Text m_ItemText;
         [SerializeField] Image m_ItemImage;
-        [SerializeField] RectTransform m_Template;
         [SerializeField] int m_Value;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
         bool m_Expanded;
 
-        public RectTransform template { get => m_Template; set => m_Template = value; }
         public TMP_Text captionText { get => m_CaptionText; set => m_CaptionText = value; }
-        public Image captionImage { get => m_CaptionImage; set => m_CaptionImage = value; }
-        public TMP_Text itemText { get => m_ItemText; set => m_ItemText = value; }
         public Image itemImage { get => m_ItemImage; set => m_ItemImage = value; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
         public bool IsExpanded => m_Expanded;
 
         void Set(int v, bool sendCallback)
@@ -210,7 +199,6 @@ namespace TMPro
         {
             OptionData data = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
             if (m_CaptionText != null) m_CaptionText.text = data?.text ?? "";
-            if (m_CaptionImage != null) { m_CaptionImage.sprite = data?.image; m_CaptionImage.enabled = data?.image != null; }
         }
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { foreach (var s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }

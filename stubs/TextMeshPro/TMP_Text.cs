@@ -1,6 +1,7 @@
 // Stand-in for TextMesh Pro (TMPro): TMP_Text, TextMeshProUGUI, TextMeshPro with text kept and its rich-text links parsed into textInfo; font and sprite assets as plain assets; nothing drawn.
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,25 +27,16 @@ namespace TMPro
 
     public struct TMP_LinkInfo
     {
-        public TMP_Text textComponent;
-        public int hashCode;
-        public int linkIdFirstCharacterIndex;
-        public int linkIdLength;
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
-        internal string m_Id, m_Text;
+        internal string m_Id;
         public string GetLinkID() => m_Id ?? "";
-        public string GetLinkText() => m_Text ?? "";
     }
 
     public class TMP_TextInfo
     {
-        public TMP_Text textComponent;
-        public int characterCount;
         public int linkCount;
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-        public TMP_TextInfo() { }
-        public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -53,6 +45,7 @@ namespace TMPro
 
         [SerializeField] protected string m_text = "";
         TMP_TextInfo m_TextInfo;
+        string m_Parsed = "";
         bool m_Dirty = true;
 
         public virtual string text
@@ -63,51 +56,37 @@ namespace TMPro
         public void SetText(string sourceText) => text = sourceText;
         public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
 
-        public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36f;
+        public float fontSizeMax { get; set; } = 72f;
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public bool richText { get; set; } = true;
-        public TMP_SpriteAsset spriteAsset { get; set; }
+        public Vector4 margin { get; set; }
 
         public TMP_TextInfo textInfo { get { if (m_Dirty) ForceMeshUpdate(); return m_TextInfo; } }
+        public string GetParsedText() { if (m_Dirty) ForceMeshUpdate(); return m_Parsed; }
 
-        // Works out the shown characters and the <link="id">..</link> spans, as the text generator fills textInfo.
+        // Strips the rich-text tags and records the <link="id">..</link> spans, as the text generator fills textInfo.
         public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
         {
-            var info = new TMP_TextInfo(this);
             var links = new List<TMP_LinkInfo>();
-            int visible = 0, pos = 0;
-            string openId = null; int openStart = 0;
-            var linkText = new System.Text.StringBuilder();
-            string src = m_text ?? "";
-            foreach (Match m in richText ? s_Tag.Matches(src) : (IEnumerable<Match>)Array.Empty<Match>())
+            var shown = new StringBuilder();
+            string src = m_text ?? "", openId = null;
+            int pos = 0, openStart = 0;
+            foreach (Match m in s_Tag.Matches(src))
             {
-                int plain = m.Index - pos;
-                if (openId != null) linkText.Append(src, pos, plain);
-                visible += plain;
+                shown.Append(src, pos, m.Index - pos);
                 pos = m.Index + m.Length;
                 if (!string.Equals(m.Groups[2].Value, "link", StringComparison.OrdinalIgnoreCase)) continue;
-                if (m.Groups[1].Value == "")
-                {
-                    openId = m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value;
-                    openStart = visible; linkText.Clear();
-                }
+                if (m.Groups[1].Value == "") { openId = m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value; openStart = shown.Length; }
                 else if (openId != null)
                 {
-                    links.Add(new TMP_LinkInfo
-                    {
-                        textComponent = this, m_Id = openId, m_Text = linkText.ToString(), hashCode = openId.GetHashCode(),
-                        linkIdLength = openId.Length, linkTextfirstCharacterIndex = openStart, linkTextLength = visible - openStart
-                    });
+                    links.Add(new TMP_LinkInfo { m_Id = openId, linkTextfirstCharacterIndex = openStart, linkTextLength = shown.Length - openStart });
                     openId = null;
                 }
             }
-            visible += src.Length - pos;
-            info.characterCount = visible;
-            info.linkInfo = links.ToArray();
-            info.linkCount = links.Count;
-            m_TextInfo = info;
+            shown.Append(src, pos, src.Length - pos);
+            m_Parsed = shown.ToString();
+            m_TextInfo = new TMP_TextInfo { linkInfo = links.ToArray(), linkCount = links.Count };
             m_Dirty = false;
         }
     }

@@ -7,36 +7,28 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class InputField : Selectable, IPointerClickHandler, ISubmitHandler, IUpdateSelectedHandler
+    public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class EndEditEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] protected Text m_TextComponent;
-        [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] protected string m_Text = "";
         [SerializeField] int m_CharacterLimit;
         [SerializeField] ContentType m_ContentType;
-        [SerializeField] LineType m_LineType;
         [SerializeField] CharacterValidation m_CharacterValidation;
         bool m_Focused;
 
         public Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
-        public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }
-        public bool readOnly { get; set; }
-        public int caretPosition { get; set; }
         public bool isFocused => m_Focused;
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
         public EndEditEvent onEndEdit { get; set; } = new EndEditEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public OnValidateInput onValidateInput { get; set; }
-        public LineType lineType { get => m_LineType; set => m_LineType = value; }
-        public CharacterValidation characterValidation { get => m_CharacterValidation; set => m_CharacterValidation = value; }
         public int characterLimit { get => m_CharacterLimit; set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
         public ContentType contentType
         {
@@ -57,12 +49,10 @@ namespace UnityEngine.UI
             }
         }
         public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         void SetText(string value, bool sendCallback)
         {
             value ??= "";
-            if (m_LineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
             var sb = new StringBuilder(value.Length);
             foreach (char ch in value)
             {
@@ -75,7 +65,6 @@ namespace UnityEngine.UI
             if (v == m_Text) return;
             m_Text = v;
             if (m_TextComponent != null) m_TextComponent.text = v;
-            caretPosition = Mathf.Min(caretPosition, v.Length);
             if (sendCallback) onValueChanged.Invoke(v);
         }
 
@@ -83,7 +72,6 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !IsInteractable()) return;
             m_Focused = true;
-            caretPosition = m_Text.Length;
         }
         public void DeactivateInputField()
         {
@@ -104,7 +92,6 @@ namespace UnityEngine.UI
             onSubmit.Invoke(m_Text);
             DeactivateInputField();
         }
-        public virtual void OnUpdateSelected(BaseEventData eventData) { }
     }
 
     // The engine's character filters for the content types.
@@ -158,20 +145,15 @@ namespace UnityEngine.UI
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] Text m_CaptionText;
-        [SerializeField] Image m_CaptionImage;
-        [SerializeField] RectTransform m_Template;
         [SerializeField] int m_Value;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
         bool m_Expanded;
 
-        public RectTransform template { get => m_Template; set => m_Template = value; }
         public Text captionText { get => m_CaptionText; set => m_CaptionText = value; }
-        public Image captionImage { get => m_CaptionImage; set => m_CaptionImage = value; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
         public bool IsExpanded => m_Expanded;
 
         void Set(int v, bool sendCallback)
@@ -186,7 +168,6 @@ namespace UnityEngine.UI
         {
             OptionData data = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
             if (m_CaptionText != null) m_CaptionText.text = data?.text ?? "";
-            if (m_CaptionImage != null) { m_CaptionImage.sprite = data?.image; m_CaptionImage.enabled = data?.image != null; }
         }
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { foreach (var s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }

@@ -9,8 +9,6 @@ namespace UnityEngine
     public class RectOffset
     {
         [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
         public int left { get => m_Left; set => m_Left = value; }
         public int right { get => m_Right; set => m_Right = value; }
         public int top { get => m_Top; set => m_Top = value; }
@@ -96,10 +94,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected float m_Spacing;
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
-        public bool childControlWidth { get; set; }
-        public bool childControlHeight { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
 
         // Lays the children one after another along the axis at their preferred sizes.
         protected void Arrange(int axis, bool isVertical)
@@ -133,8 +127,6 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 
         [SerializeField] Vector2 m_CellSize = new Vector2(100f, 100f);
@@ -206,7 +198,6 @@ namespace UnityEngine.UI
     // Layout is rebuilt at once (the engine waits for the canvas update): inner groups first, then their parents.
     public static class LayoutRebuilder
     {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) => Rebuild(layoutRoot);
         public static void MarkLayoutForRebuild(RectTransform rect)
         {
             if (rect == null) return;
@@ -238,17 +229,10 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
         public ScaleMode uiScaleMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-        public ScreenMatchMode screenMatchMode { get; set; }
-        public float matchWidthOrHeight { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     [RequireComponent(typeof(Canvas))]
-    public class GraphicRaycaster : BaseRaycaster
-    {
-        public bool ignoreReversedGraphics { get; set; } = true;
-    }
+    public class GraphicRaycaster : BaseRaycaster { }
 }

@@ -61,6 +61,7 @@ namespace TMPro
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public Vector4 margin { get; set; }
+        public float alpha { get => color.a; set { Color c = color; c.a = value; color = c; } }
 
         public TMP_TextInfo textInfo { get { if (m_Dirty) ForceMeshUpdate(); return m_TextInfo; } }
         public string GetParsedText() { if (m_Dirty) ForceMeshUpdate(); return m_Parsed; }

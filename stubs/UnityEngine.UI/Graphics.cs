@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI graphics (uGUI): Graphic, MaskableGraphic, Image, RawImage, Text, Mask, RectMask2D, Shadow, Outline; values kept, nothing drawn.
+// Stand-in for Unity's UnityEngine.UI graphics (uGUI): Graphic, MaskableGraphic, Image, RawImage, Text, Mask, Shadow; values kept, nothing drawn.
 using System;
 using UnityEngine.EventSystems;
 
@@ -47,8 +47,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour { }
 
-    public class RectMask2D : UIBehaviour { }
-
     public abstract class BaseMeshEffect : UIBehaviour { }
 
     public class Shadow : BaseMeshEffect
@@ -56,5 +54,4 @@ namespace UnityEngine.UI
         public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
     }
 
-    public class Outline : Shadow { }
 }

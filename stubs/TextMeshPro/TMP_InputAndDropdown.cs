@@ -1,7 +1,6 @@
 // Stand-in for TextMesh Pro's TMP_InputField, TMP_InputValidator and TMP_Dropdown: text kept through validation and the character limit, focus and events as the player's input gives them; options and the chosen value kept.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -142,6 +142,7 @@ namespace UnityEngine.EventSystems
 
         protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
         protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
+        // The engine's input module selects the first selected object when it starts; there is no input module here, so the system does.
         protected override void Start()
         {
             base.Start();

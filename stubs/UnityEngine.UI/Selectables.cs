@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI controls (uGUI): Selectable with navigation and selection states, Button, Toggle/ToggleGroup, Slider, Scrollbar, ScrollRect, driven by pointer/submit/move events as the player gives them.
+// Stand-in for Unity's UnityEngine.UI controls (uGUI): Selectable with navigation and selection, Button, Toggle/ToggleGroup, Slider, Scrollbar, ScrollRect, driven by pointer/submit/move events as the player gives them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [Serializable]
-    public struct Navigation : IEquatable<Navigation>
+    public struct Navigation
     {
         [Flags]
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
@@ -22,8 +22,6 @@ namespace UnityEngine.UI
         public Selectable selectOnLeft { get => m_SelectOnLeft; set => m_SelectOnLeft = value; }
         public Selectable selectOnRight { get => m_SelectOnRight; set => m_SelectOnRight = value; }
         public static Navigation defaultNavigation => new Navigation { m_Mode = Mode.Automatic };
-        public bool Equals(Navigation o) => m_Mode == o.m_Mode && m_SelectOnUp == o.m_SelectOnUp
-            && m_SelectOnDown == o.m_SelectOnDown && m_SelectOnLeft == o.m_SelectOnLeft && m_SelectOnRight == o.m_SelectOnRight;
     }
 
     [Serializable]

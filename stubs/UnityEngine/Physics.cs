@@ -1,0 +1,387 @@
+// Stand-in for Unity's physics module (UnityEngine.PhysicsModule, Physics2DModule, VehiclesModule, ClothModule): bodies and colliders keep what is set; nothing is simulated, queries answer "no hit"; a host or test sends the trigger/collision messages through PhysicsMessages.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode2D { Force = 0, Impulse = 1 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+    }
+    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    [Flags]
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum ConfigurableJointMotion { Locked, Limited, Free }
+
+    public partial class Rigidbody
+    {
+        Vector3 m_CenterOfMass;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public bool detectCollisions { get; set; } = true;
+        public RigidbodyConstraints constraints { get; set; }
+        public RigidbodyInterpolation interpolation { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public float maxDepenetrationVelocity { get; set; } = 1e32f;
+        public float maxAngularVelocity { get; set; } = 7f;
+        public float sleepThreshold { get; set; } = 0.005f;
+        public Vector3 centerOfMass { get => m_CenterOfMass; set => m_CenterOfMass = value; }
+        public Vector3 worldCenterOfMass => transform.TransformPoint(m_CenterOfMass);
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        bool m_Sleeping;
+        public bool IsSleeping() => m_Sleeping;
+        public void Sleep() { m_Sleeping = true; velocity = angularVelocity = Vector3.zero; }
+        public void WakeUp() => m_Sleeping = false;
+        public void MovePosition(Vector3 p) => transform.position = p;
+        public void MoveRotation(Quaternion r) => transform.rotation = r;
+
+        // Forces change the body's velocity at once, as over one physics step; the stand-in never integrates it into the position.
+        static Vector3 Delta(Vector3 force, ForceMode mode, float mass)
+        {
+            float m = mass > 0f ? mass : 1f;
+            switch (mode)
+            {
+                case ForceMode.Force: return force * (Time.fixedDeltaTime / m);
+                case ForceMode.Acceleration: return force * Time.fixedDeltaTime;
+                case ForceMode.Impulse: return force / m;
+                default: return force;
+            }
+        }
+        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
+        public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) velocity += Delta(force, mode, mass); }
+        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
+        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!isKinematic) angularVelocity += Delta(torque, mode, mass); }
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(torque), mode);
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        {
+            Vector3 d = worldCenterOfMass - explosionPosition;
+            float dist = d.magnitude;
+            if (explosionRadius > 0f && dist > explosionRadius) return;
+            float scale = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
+            Vector3 dir = dist > 0f ? d / dist : Vector3.up;
+            AddForce((dir + Vector3.up * upwardsModifier).normalized * explosionForce * scale, mode);
+        }
+        public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
+        public Vector3 GetRelativePointVelocity(Vector3 relativePoint) => GetPointVelocity(transform.TransformPoint(relativePoint));
+    }
+
+    public partial class Collider
+    {
+        bool m_Enabled = true;
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isTrigger { get; set; }
+        public float contactOffset { get; set; } = 0.01f;
+        public PhysicMaterial sharedMaterial { get; set; }
+        public PhysicMaterial material { get => sharedMaterial ?? (sharedMaterial = new PhysicMaterial()); set => sharedMaterial = value; }
+        public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>(true);
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public Vector3 ClosestPoint(Vector3 position)
+        {
+            Bounds b = bounds;
+            return b.size == Vector3.zero ? transform.position : b.ClosestPoint(position);
+        }
+        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+
+        internal static Bounds WorldBox(Transform t, Vector3 center, Vector3 size)
+        {
+            Matrix4x4 m = t.localToWorldMatrix;
+            Vector3 c = m.MultiplyPoint3x4(center), e = size * 0.5f, ext = Vector3.zero;
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3 axis = m.MultiplyVector(new Vector3(i == 0 ? e.x : 0f, i == 1 ? e.y : 0f, i == 2 ? e.z : 0f));
+                ext += new Vector3(Mathf.Abs(axis.x), Mathf.Abs(axis.y), Mathf.Abs(axis.z));
+            }
+            return new Bounds(c, ext * 2f);
+        }
+    }
+
+    public class PhysicMaterial : Object
+    {
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+        public float bounciness { get; set; }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        public override Bounds bounds => WorldBox(transform, center, size);
+    }
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public override Bounds bounds => WorldBox(transform, center, Vector3.one * radius * 2f);
+    }
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+        public override Bounds bounds
+        {
+            get
+            {
+                float d = radius * 2f;
+                Vector3 s = direction == 0 ? new Vector3(height, d, d) : direction == 2 ? new Vector3(d, d, height) : new Vector3(d, height, d);
+                return WorldBox(transform, center, s);
+            }
+        }
+    }
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        public bool convex { get; set; }
+        public override Bounds bounds => sharedMesh != null ? WorldBox(transform, sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds;
+    }
+    public class TerrainCollider : Collider
+    {
+        public TerrainData terrainData { get; set; }
+    }
+
+    public class CharacterController : Collider
+    {
+        Vector3 m_Velocity;
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public float slopeLimit { get; set; } = 45f;
+        public float stepOffset { get; set; } = 0.3f;
+        public float skinWidth { get; set; } = 0.08f;
+        public float minMoveDistance { get; set; } = 0.001f;
+        public bool detectCollisions { get; set; } = true;
+        public bool enableOverlapRecovery { get; set; } = true;
+        /// <summary>Nothing stands under the controller: the stand-in has no ground to touch.</summary>
+        public bool isGrounded { get; private set; }
+        public Vector3 velocity => m_Velocity;
+        public CollisionFlags collisionFlags { get; private set; }
+        public override Bounds bounds => WorldBox(transform, center, new Vector3(radius * 2f, height, radius * 2f));
+
+        // Moves by the motion with nothing in the way.
+        public CollisionFlags Move(Vector3 motion)
+        {
+            if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
+            transform.position += motion;
+            m_Velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
+            return collisionFlags = CollisionFlags.None;
+        }
+        public bool SimpleMove(Vector3 speed)
+        {
+            Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
+            return isGrounded;
+        }
+    }
+
+    public struct WheelHit
+    {
+        public Collider collider;
+        public Vector3 point, normal, forwardDir, sidewaysDir;
+        public float force, forwardSlip, sidewaysSlip;
+    }
+    public class WheelCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float suspensionDistance { get; set; } = 0.3f;
+        public float mass { get; set; } = 20f;
+        public float motorTorque { get; set; }
+        public float brakeTorque { get; set; }
+        public float steerAngle { get; set; }
+        public float rpm => 0f;
+        public bool isGrounded => false;
+        public bool GetGroundHit(out WheelHit hit) { hit = default; return false; }
+        public void GetWorldPose(out Vector3 pos, out Quaternion quat) { pos = transform.TransformPoint(center); quat = transform.rotation; }
+    }
+
+    public class Cloth : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public struct SoftJointLimit
+    {
+        public float limit, bounciness, contactDistance;
+    }
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody { get; set; }
+        public Vector3 anchor { get; set; }
+        public Vector3 connectedAnchor { get; set; }
+        public Vector3 axis { get; set; } = Vector3.right;
+        public bool autoConfigureConnectedAnchor { get; set; } = true;
+        public float breakForce { get; set; } = float.PositiveInfinity;
+        public float breakTorque { get; set; } = float.PositiveInfinity;
+        public bool enableCollision { get; set; }
+    }
+    public class ConfigurableJoint : Joint
+    {
+        public ConfigurableJointMotion xMotion { get; set; }
+        public ConfigurableJointMotion yMotion { get; set; }
+        public ConfigurableJointMotion zMotion { get; set; }
+        public ConfigurableJointMotion angularXMotion { get; set; }
+        public ConfigurableJointMotion angularYMotion { get; set; }
+        public ConfigurableJointMotion angularZMotion { get; set; }
+        public SoftJointLimit lowAngularXLimit { get; set; }
+        public SoftJointLimit highAngularXLimit { get; set; }
+        public SoftJointLimit angularYLimit { get; set; }
+        public SoftJointLimit angularZLimit { get; set; }
+        public SoftJointLimit linearLimit { get; set; }
+    }
+
+    public struct ContactPoint
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public Collider thisCollider { get; set; }
+        public Collider otherCollider { get; set; }
+        public float separation { get; set; }
+    }
+
+    /// <summary>What OnCollisionEnter/Stay/Exit receive; a host or test makes one to send with PhysicsMessages.</summary>
+    public class Collision
+    {
+        readonly ContactPoint[] m_Contacts;
+        public Collision(Collider collider, Vector3 relativeVelocity = default, Vector3 impulse = default, params ContactPoint[] contacts)
+        {
+            this.collider = collider; this.relativeVelocity = relativeVelocity; this.impulse = impulse;
+            m_Contacts = contacts ?? new ContactPoint[0];
+        }
+        public Collider collider { get; }
+        public Vector3 relativeVelocity { get; }
+        public Vector3 impulse { get; }
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public Transform transform => collider != null ? collider.transform : null;
+        public ContactPoint[] contacts => (ContactPoint[])m_Contacts.Clone();
+        public int contactCount => m_Contacts.Length;
+        public ContactPoint GetContact(int index) => m_Contacts[index];
+        public int GetContacts(ContactPoint[] contacts)
+        {
+            int n = Math.Min(contacts.Length, m_Contacts.Length);
+            Array.Copy(m_Contacts, contacts, n);
+            return n;
+        }
+    }
+
+    public struct RaycastHit
+    {
+        Collider m_Collider;
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Vector3 barycentricCoordinate { get; set; }
+        public int triangleIndex { get; set; }
+        public Vector2 textureCoord => Vector2.zero;
+        public Collider collider { get => m_Collider; set => m_Collider = value; }
+        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+    }
+
+    /// <summary>Scene queries: the stand-in keeps no physics scene, so every cast and overlap finds nothing.</summary>
+    public static class Physics
+    {
+        public const int IgnoreRaycastLayer = 4;
+        public const int DefaultRaycastLayers = -5;
+        public const int AllLayers = -1;
+        static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
+        static readonly HashSet<(int, int)> s_IgnoredLayers = new HashSet<(int, int)>();
+
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static bool queriesHitTriggers { get; set; } = true;
+        public static bool autoSyncTransforms { get; set; }
+        public static bool autoSimulation { get; set; } = true;
+        public static void SyncTransforms() { }
+        public static void Simulate(float step) { }
+
+        static (int, int) Pair(int a, int b) => a < b ? (a, b) : (b, a);
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
+        {
+            if (collider1 == null || collider2 == null) return;
+            var p = Pair(collider1.GetInstanceID(), collider2.GetInstanceID());
+            if (ignore) s_Ignored.Add(p); else s_Ignored.Remove(p);
+        }
+        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
+            => collider1 != null && collider2 != null && s_Ignored.Contains(Pair(collider1.GetInstanceID(), collider2.GetInstanceID()));
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) s_IgnoredLayers.Add(Pair(layer1, layer2)); else s_IgnoredLayers.Remove(Pair(layer1, layer2));
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_IgnoredLayers.Contains(Pair(layer1, layer2));
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        { hitInfo = default; return false; }
+        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        { hitInfo = default; return false; }
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
+        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        { hitInfo = default; return false; }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        { hitInfo = default; return false; }
+        public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        { hitInfo = default; return false; }
+        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
+        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        { hitInfo = default; return false; }
+        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
+        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
+        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation = default, int mask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
+        public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+    }
+
+    /// <summary>Sends the engine's trigger and collision messages to both objects, as the physics step would on contact.</summary>
+    public static class PhysicsMessages
+    {
+        static void Send(Component a, string message, object arg)
+        {
+            if (a != null) a.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+        }
+        public static void TriggerEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnTriggerEnter", b); Send(b, "OnTriggerEnter", a); }
+        public static void TriggerStay(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnTriggerStay", b); Send(b, "OnTriggerStay", a); }
+        public static void TriggerExit(Collider a, Collider b) { Send(a, "OnTriggerExit", b); Send(b, "OnTriggerExit", a); }
+        public static void CollisionEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnCollisionEnter", new Collision(b)); Send(b, "OnCollisionEnter", new Collision(a)); }
+        public static void CollisionStay(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnCollisionStay", new Collision(b)); Send(b, "OnCollisionStay", new Collision(a)); }
+        public static void CollisionExit(Collider a, Collider b) { Send(a, "OnCollisionExit", new Collision(b)); Send(b, "OnCollisionExit", new Collision(a)); }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+    }
+    public class Collision2D
+    {
+        public Collider2D collider { get; set; }
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+    }
+}

@@ -1,0 +1,82 @@
+// Stand-in for Unity's terrain module (UnityEngine.TerrainModule): a terrain and its height map, kept as set; SampleHeight reads the kept heights.
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class TerrainData : Object
+    {
+        int m_Res = 33;
+        float[,] m_Heights = new float[33, 33];
+        public Vector3 size { get; set; } = new Vector3(1000f, 600f, 1000f);
+        public int heightmapResolution
+        {
+            get => m_Res;
+            set { m_Res = Mathf.Clamp(value, 33, 4097); m_Heights = new float[m_Res, m_Res]; }
+        }
+        public int heightmapWidth => m_Res;
+        public int heightmapHeight => m_Res;
+        public float[,] GetHeights(int xBase, int yBase, int width, int height)
+        {
+            var r = new float[height, width];
+            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y, x] = m_Heights[yBase + y, xBase + x];
+            return r;
+        }
+        public void SetHeights(int xBase, int yBase, float[,] heights)
+        {
+            for (int y = 0; y < heights.GetLength(0); y++)
+                for (int x = 0; x < heights.GetLength(1); x++)
+                    if (yBase + y < m_Res && xBase + x < m_Res) m_Heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
+        }
+        public float GetHeight(int x, int y) => m_Heights[Mathf.Clamp(y, 0, m_Res - 1), Mathf.Clamp(x, 0, m_Res - 1)] * size.y;
+        /// <summary>Bilinear height at normalized coordinates (0..1), in world units.</summary>
+        public float GetInterpolatedHeight(float x, float y)
+        {
+            float fx = Mathf.Clamp01(x) * (m_Res - 1), fy = Mathf.Clamp01(y) * (m_Res - 1);
+            int x0 = (int)fx, y0 = (int)fy, x1 = Math.Min(x0 + 1, m_Res - 1), y1 = Math.Min(y0 + 1, m_Res - 1);
+            float tx = fx - x0, ty = fy - y0;
+            float h = Mathf.Lerp(Mathf.Lerp(m_Heights[y0, x0], m_Heights[y0, x1], tx), Mathf.Lerp(m_Heights[y1, x0], m_Heights[y1, x1], tx), ty);
+            return h * size.y;
+        }
+    }
+
+    public class Terrain : Behaviour
+    {
+        public static Terrain activeTerrain => Object.FindObjectOfType<Terrain>();
+        public static Terrain[] activeTerrains => Object.FindObjectsOfType<Terrain>();
+        public TerrainData terrainData { get; set; }
+        public float heightmapPixelError { get; set; } = 5f;
+        public float basemapDistance { get; set; } = 1000f;
+        public float treeDistance { get; set; } = 5000f;
+        public float detailObjectDistance { get; set; } = 80f;
+        public float detailObjectDensity { get; set; } = 1f;
+        public bool drawTreesAndFoliage { get; set; } = true;
+        public bool drawHeightmap { get; set; } = true;
+        public Vector3 GetPosition() => transform.position;
+        public void Flush() { }
+        public float SampleHeight(Vector3 worldPosition)
+        {
+            if (terrainData == null) return 0f;
+            Vector3 local = worldPosition - transform.position, s = terrainData.size;
+            return terrainData.GetInterpolatedHeight(s.x != 0 ? local.x / s.x : 0f, s.z != 0 ? local.z / s.z : 0f);
+        }
+    }
+
+    public static class ColorUtility
+    {
+        static string Hex(float v) => ((byte)Mathf.Clamp(Mathf.RoundToInt(v * 255f), 0, 255)).ToString("X2");
+        public static string ToHtmlStringRGB(Color color) => Hex(color.r) + Hex(color.g) + Hex(color.b);
+        public static string ToHtmlStringRGBA(Color color) => ToHtmlStringRGB(color) + Hex(color.a);
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = default;
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            string s = htmlString.StartsWith("#") ? htmlString.Substring(1) : htmlString;
+            if (s.Length == 3 || s.Length == 4) s = string.Concat(s.Select(ch => new string(ch, 2)));
+            if ((s.Length != 6 && s.Length != 8) || !s.All(Uri.IsHexDigit)) return false;
+            float P(int i) => Convert.ToInt32(s.Substring(i, 2), 16) / 255f;
+            color = new Color(P(0), P(2), P(4), s.Length == 8 ? P(6) : 1f);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,170 @@
+// Stand-in for Unity's audio module (UnityEngine.AudioModule, UnityEngine.Audio): sources keep their clip and settings and know whether they are still playing by the clip's length and the clock; mixers keep their exposed values; nothing is heard.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioClipLoadType { DecompressOnLoad, CompressedInMemory, Streaming }
+    public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
+
+    /// <summary>Sample data kept as set (interleaved floats).</summary>
+    public partial class AudioClip
+    {
+        float[] m_Data = new float[0];
+        public delegate void PCMReaderCallback(float[] data);
+        public delegate void PCMSetPositionCallback(int position);
+
+        public int samples { get; private set; }
+        public int channels { get; private set; } = 1;
+        public int frequency { get; private set; } = 44100;
+        public float length => frequency > 0 ? (float)samples / frequency : 0f;
+        public bool ambisonic => false;
+        public AudioClipLoadType loadType => AudioClipLoadType.DecompressOnLoad;
+        public bool preloadAudioData => true;
+        public bool loadInBackground => false;
+        public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
+        public bool LoadAudioData() { loadState = AudioDataLoadState.Loaded; return true; }
+        public bool UnloadAudioData() { loadState = AudioDataLoadState.Unloaded; return true; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+            => Create(name, lengthSamples, channels, frequency, stream, null, null);
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback)
+            => Create(name, lengthSamples, channels, frequency, stream, pcmreadercallback, null);
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback)
+        {
+            if (lengthSamples <= 0 || channels <= 0 || frequency <= 0) throw new ArgumentException("Length of created clip, channels and frequency must be larger than 0.");
+            var clip = new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, m_Data = new float[(long)lengthSamples * channels] };
+            pcmreadercallback?.Invoke(clip.m_Data);
+            return clip;
+        }
+        public bool GetData(float[] data, int offsetSamples)
+        {
+            if (m_Data.Length == 0) return false;
+            int start = offsetSamples * channels;
+            for (int i = 0; i < data.Length; i++) data[i] = m_Data[(start + i) % m_Data.Length];
+            return true;
+        }
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            if (m_Data.Length == 0 || data == null) return false;
+            int start = offsetSamples * channels;
+            for (int i = 0; i < data.Length; i++) m_Data[(start + i) % m_Data.Length] = data[i];
+            return true;
+        }
+    }
+
+    public partial class AudioSource
+    {
+        float m_Start = -1f, m_PausedAt = -1f;
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public int priority { get; set; } = 128;
+        public float spatialBlend { get; set; }
+        public float panStereo { get; set; }
+        public float spread { get; set; }
+        public float dopplerLevel { get; set; } = 1f;
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public float reverbZoneMix { get; set; } = 1f;
+        public AudioRolloffMode rolloffMode { get; set; }
+        public bool bypassEffects { get; set; }
+        public bool bypassListenerEffects { get; set; }
+        public bool bypassReverbZones { get; set; }
+        public bool ignoreListenerPause { get; set; }
+        public bool ignoreListenerVolume { get; set; }
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+        float Now => Time.unscaledTime;
+        float Elapsed => m_PausedAt >= 0f ? m_PausedAt - m_Start : Now - m_Start;
+        float ClipSeconds => clip != null ? clip.length / Mathf.Max(1e-6f, Mathf.Abs(pitch)) : 0f;
+        /// <summary>Playing from Play until the clip has run its length (for ever when looping), unless stopped or paused.</summary>
+        public bool isPlaying => m_Start >= 0f && m_PausedAt < 0f && clip != null && (loop || Elapsed < ClipSeconds) && !(AudioListener.pause && !ignoreListenerPause);
+        public float time
+        {
+            get
+            {
+                if (m_Start < 0f || clip == null || clip.length <= 0f) return 0f;
+                float t = Elapsed * Mathf.Abs(pitch);
+                return loop ? t % clip.length : Mathf.Min(t, clip.length);
+            }
+            set { if (m_Start >= 0f) m_Start = (m_PausedAt >= 0f ? m_PausedAt : Now) - value / Mathf.Max(1e-6f, Mathf.Abs(pitch)); }
+        }
+        public int timeSamples { get => clip != null ? (int)(time * clip.frequency) : 0; set { if (clip != null) time = (float)value / clip.frequency; } }
+
+        public void Play() { if (clip == null) return; m_Start = Now; m_PausedAt = -1f; }
+        public void Play(ulong delay) => Play();
+        public void PlayDelayed(float delay) { if (clip == null) return; m_Start = Now + delay; m_PausedAt = -1f; }
+        public void PlayScheduled(double time) => Play();
+        public void Stop() { m_Start = -1f; m_PausedAt = -1f; }
+        public void Pause() { if (m_Start >= 0f && m_PausedAt < 0f) m_PausedAt = Now; }
+        public void UnPause() { if (m_PausedAt >= 0f) { m_Start += Now - m_PausedAt; m_PausedAt = -1f; } }
+        /// <summary>One-shots play over the source's clip without changing it; the stand-in only notes the last one.</summary>
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+        public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }
+        public AudioClip lastOneShot { get; private set; }
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+        public void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
+        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) => Array.Clear(samples, 0, samples.Length);
+    }
+
+    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+
+    public class AudioListener : AudioBehaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
+        public static void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
+        public static void GetSpectrumData(float[] samples, int channel, FFTWindow window) => Array.Clear(samples, 0, samples.Length);
+    }
+
+    public class AudioReverbZone : Behaviour { }
+    public class AudioLowPassFilter : Behaviour { public float cutoffFrequency { get; set; } = 5000f; }
+}
+
+namespace UnityEngine.Audio
+{
+    public enum AudioMixerUpdateMode { Normal, UnscaledTime }
+
+    /// <summary>A mixer with its Master group; exposed parameters keep the values set on them.</summary>
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
+        readonly List<AudioMixerGroup> m_Groups = new List<AudioMixerGroup>();
+        readonly List<AudioMixerSnapshot> m_Snapshots = new List<AudioMixerSnapshot>();
+        public AudioMixer()
+        {
+            m_Groups.Add(new AudioMixerGroup { name = "Master", audioMixer = this });
+            m_Snapshots.Add(new AudioMixerSnapshot { name = "Snapshot", audioMixer = this });
+        }
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
+        public AudioMixerUpdateMode updateMode { get; set; }
+        public bool SetFloat(string name, float value) { m_Values[name] = value; return true; }
+        public bool GetFloat(string name, out float value) => m_Values.TryGetValue(name, out value);
+        public bool ClearFloat(string name) => m_Values.Remove(name);
+        public AudioMixerGroup[] FindMatchingGroups(string subPath)
+            => m_Groups.Where(g => string.IsNullOrEmpty(subPath) || g.name.IndexOf(subPath, StringComparison.OrdinalIgnoreCase) >= 0).ToArray();
+        public AudioMixerSnapshot FindSnapshot(string name) => m_Snapshots.FirstOrDefault(s => s.name == name);
+        public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach) { }
+    }
+
+    public class AudioMixerGroup : Object
+    {
+        public AudioMixer audioMixer { get; internal set; }
+    }
+
+    public class AudioMixerSnapshot : Object
+    {
+        public AudioMixer audioMixer { get; internal set; }
+        public void TransitionTo(float timeToReach) { }
+    }
+}

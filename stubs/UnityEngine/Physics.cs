@@ -213,6 +213,7 @@ namespace UnityEngine
     public class Cloth : Component
     {
         public bool enabled { get; set; } = true;
+        public CapsuleCollider[] capsuleColliders { get; set; } = new CapsuleCollider[0];
     }
 
     public struct SoftJointLimit

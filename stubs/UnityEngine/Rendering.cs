@@ -332,6 +332,15 @@ namespace UnityEngine
             m_SubMeshes.Clear(); m_SubMeshes.Add(new int[0]);
             bounds = default;
         }
+        readonly List<string> m_BlendShapes = new List<string>();
+        public int blendShapeCount => m_BlendShapes.Count;
+        public string GetBlendShapeName(int shapeIndex) => m_BlendShapes[shapeIndex];
+        public int GetBlendShapeIndex(string blendShapeName) => m_BlendShapes.IndexOf(blendShapeName);
+        public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
+        {
+            if (!m_BlendShapes.Contains(shapeName)) m_BlendShapes.Add(shapeName);
+        }
+        public void ClearBlendShapes() => m_BlendShapes.Clear();
         public void MarkDynamic() { }
         public void UploadMeshData(bool markNoLongerReadable) { }
         public void RecalculateBounds()
@@ -361,6 +370,7 @@ namespace UnityEngine
             m_Vertices = o.m_Vertices; m_Normals = o.m_Normals; m_Tangents = o.m_Tangents; m_Uv = o.m_Uv; m_Uv2 = o.m_Uv2; m_Colors = o.m_Colors;
             m_SubMeshes.Clear(); m_SubMeshes.AddRange(o.m_SubMeshes.Select(s => (int[])s.Clone()));
             bounds = o.bounds; indexFormat = o.indexFormat;
+            m_BlendShapes.Clear(); m_BlendShapes.AddRange(o.m_BlendShapes);
         }
     }
 

@@ -112,3 +112,16 @@ namespace UnityEngine
         public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
     }
 }
+
+// Namespaces src/ imports without using anything from them.
+namespace UnityEngine.XR { }
+namespace UnityEngine.UIElements { }
+namespace UnityEngine.SocialPlatforms { }
+namespace UnityEngine.InputSystem { }
+namespace UnityEngine.Todo { }
+
+namespace UnityEngine.Device
+{
+    /// <summary>Only named by a using alias in src/; nothing of it is called.</summary>
+    public static class Environment { }
+}

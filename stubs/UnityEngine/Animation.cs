@@ -112,10 +112,24 @@ namespace UnityEngine
     public partial class Animator
     {
         static readonly Dictionary<int, string> s_HashNames = new Dictionary<int, string>();
-        readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
-        readonly List<int> m_ParamOrder = new List<int>();
-        readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float> { { 0, 1f } };
-        readonly Dictionary<int, (string name, float start, float length)> m_States = new Dictionary<int, (string, float, float)>();
+        sealed class State
+        {
+            public Dictionary<int, object> param = new Dictionary<int, object>();
+            public List<int> order = new List<int>();
+            public Dictionary<int, float> layerWeights = new Dictionary<int, float> { { 0, 1f } };
+            public Dictionary<int, (string name, float start, float length)> states = new Dictionary<int, (string, float, float)>();
+            public State Copy() => new State
+            {
+                param = param.ToDictionary(kv => kv.Key, kv => kv.Value is Trigger t ? new Trigger { set = t.set } : kv.Value),
+                order = new List<int>(order), layerWeights = new Dictionary<int, float>(layerWeights), states = new Dictionary<int, (string, float, float)>(states),
+            };
+        }
+        Owned<State> m_StateBox;
+        State S => m_StateBox.Of(this, () => new State(), s => s.Copy());
+        Dictionary<int, object> m_Params => S.param;
+        List<int> m_ParamOrder => S.order;
+        Dictionary<int, float> m_LayerWeights => S.layerWeights;
+        Dictionary<int, (string name, float start, float length)> m_States => S.states;
         RuntimeAnimatorController m_Controller;
 
         /// <summary>The engine's hash of a state or parameter name (CRC-32 of its UTF-8 bytes).</summary>
@@ -284,7 +298,13 @@ namespace UnityEngine
     /// <summary>The legacy Animation component: clips by name, the one playing and since when.</summary>
     public class Animation : Behaviour, IEnumerable<AnimationState>
     {
-        readonly List<AnimationState> m_States = new List<AnimationState>();
+        Owned<List<AnimationState>> m_StatesBox;
+        List<AnimationState> m_States => m_StatesBox.Of(this, () => new List<AnimationState>(), l =>
+        {
+            var copy = l.Select(s => new AnimationState { name = s.name, clip = s.clip, time = s.time, speed = s.speed, weight = s.weight, enabled = s.enabled, wrapMode = s.wrapMode }).ToList();
+            m_Playing = m_Playing != null ? copy[l.IndexOf(m_Playing)] : null;
+            return copy;
+        });
         AnimationState m_Playing;
         float m_Started;
         public AnimationClip clip { get; set; }
@@ -341,9 +361,11 @@ namespace UnityEngine.Animations
     /// <summary>Keeps its sources and offsets; the pose is not driven.</summary>
     public class ParentConstraint : Behaviour, IConstraint
     {
-        readonly List<ConstraintSource> m_Sources = new List<ConstraintSource>();
-        readonly List<Vector3> m_Translation = new List<Vector3>();
-        readonly List<Vector3> m_Rotation = new List<Vector3>();
+        Owned<List<ConstraintSource>> m_SourcesBox;
+        Owned<List<Vector3>> m_TranslationBox, m_RotationBox;
+        List<ConstraintSource> m_Sources => m_SourcesBox.Of(this, () => new List<ConstraintSource>(), l => new List<ConstraintSource>(l));
+        List<Vector3> m_Translation => m_TranslationBox.Of(this, () => new List<Vector3>(), l => new List<Vector3>(l));
+        List<Vector3> m_Rotation => m_RotationBox.Of(this, () => new List<Vector3>(), l => new List<Vector3>(l));
         public bool constraintActive { get; set; }
         public bool locked { get; set; }
         public float weight { get; set; } = 1f;

@@ -138,7 +138,8 @@ namespace UnityEngine.Audio
     /// <summary>A mixer with its Master group; exposed parameters keep the values set on them.</summary>
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
+        Owned<Dictionary<string, float>> m_ValuesBox;
+        Dictionary<string, float> m_Values => m_ValuesBox.Of(this, () => new Dictionary<string, float>(), d => new Dictionary<string, float>(d));
         readonly List<AudioMixerGroup> m_Groups = new List<AudioMixerGroup>();
         readonly List<AudioMixerSnapshot> m_Snapshots = new List<AudioMixerSnapshot>();
         public AudioMixer()

@@ -35,8 +35,10 @@ namespace UnityEngine
             public Mesh mesh;
             public MeshRenderer meshRenderer;
             public SkinnedMeshRenderer skinnedMeshRenderer;
+            public Data Copy() { var d = (Data)MemberwiseClone(); d.bursts = new List<Burst>(bursts); return d; }
         }
-        internal readonly Data m_Data = new Data();
+        Owned<Data> m_DataBox;
+        internal Data m_Data => m_DataBox.Of(this, () => new Data(), d => d.Copy());
         float m_Start = -1f;
         bool m_Paused, m_Emitting;
 

@@ -20,7 +20,8 @@ namespace UnityEngine.Playables
 
     public class PlayableDirector : Behaviour
     {
-        readonly Dictionary<Object, Object> m_Bindings = new Dictionary<Object, Object>();
+        Owned<Dictionary<Object, Object>> m_BindingsBox;
+        Dictionary<Object, Object> m_Bindings => m_BindingsBox.Of(this, () => new Dictionary<Object, Object>(), d => new Dictionary<Object, Object>(d));
         double m_Time;
         float m_StartedAt = -1f;
 

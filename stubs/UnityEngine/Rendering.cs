@@ -18,6 +18,18 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine
 {
+    /// <summary>Keeps a part of an object's state with the object it belongs to: a copy made by Instantiate (a memberwise clone) gets its own copy on first use, as the engine's deep copy would.</summary>
+    internal struct Owned<T> where T : class
+    {
+        object m_Owner;
+        T m_Value;
+        public T Of(object owner, Func<T> make, Func<T, T> copy)
+        {
+            if (!ReferenceEquals(m_Owner, owner)) { m_Value = m_Value == null ? make() : copy(m_Value); m_Owner = owner; }
+            return m_Value;
+        }
+    }
+
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20 }
@@ -80,8 +92,10 @@ namespace UnityEngine
     /// <summary>Keeps every property value set on it, by property name; keywords and render queue too.</summary>
     public partial class Material
     {
-        internal readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
-        internal HashSet<string> m_Keywords = new HashSet<string>();
+        Owned<Dictionary<string, object>> m_PropsBox;
+        Owned<HashSet<string>> m_KeywordsBox;
+        internal Dictionary<string, object> m_Props => m_PropsBox.Of(this, () => new Dictionary<string, object>(), d => new Dictionary<string, object>(d));
+        internal HashSet<string> m_Keywords => m_KeywordsBox.Of(this, () => new HashSet<string>(), h => new HashSet<string>(h));
         int m_RenderQueue = -1;
 
         public Material(Shader shader) { this.shader = shader; }
@@ -98,7 +112,7 @@ namespace UnityEngine
         public int passCount => 1;
         public bool enableInstancing { get; set; }
         public int renderQueue { get => m_RenderQueue >= 0 ? m_RenderQueue : shader != null ? shader.renderQueue : 2000; set => m_RenderQueue = value; }
-        public string[] shaderKeywords { get => m_Keywords.ToArray(); set => m_Keywords = new HashSet<string>(value ?? new string[0]); }
+        public string[] shaderKeywords { get => m_Keywords.ToArray(); set { m_Keywords.Clear(); m_Keywords.UnionWith(value ?? new string[0]); } }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
@@ -138,7 +152,7 @@ namespace UnityEngine
         public void CopyPropertiesFromMaterial(Material mat)
         {
             foreach (var kv in mat.m_Props) m_Props[kv.Key] = kv.Value;
-            m_Keywords = new HashSet<string>(mat.m_Keywords);
+            m_Keywords.Clear(); m_Keywords.UnionWith(mat.m_Keywords);
             m_RenderQueue = mat.m_RenderQueue;
         }
         public void Lerp(Material start, Material end, float t)
@@ -250,7 +264,8 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        readonly Dictionary<int, float> m_Weights = new Dictionary<int, float>();
+        Owned<Dictionary<int, float>> m_WeightsBox;
+        Dictionary<int, float> m_Weights => m_WeightsBox.Of(this, () => new Dictionary<int, float>(), d => new Dictionary<int, float>(d));
         public Mesh sharedMesh { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
@@ -288,7 +303,8 @@ namespace UnityEngine
         Vector4[] m_Tangents = new Vector4[0];
         Vector2[] m_Uv = new Vector2[0], m_Uv2 = new Vector2[0];
         Color[] m_Colors = new Color[0];
-        readonly List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
+        Owned<List<int[]>> m_SubMeshesBox;
+        List<int[]> m_SubMeshes => m_SubMeshesBox.Of(this, () => new List<int[]> { new int[0] }, l => l.Select(s => (int[])s.Clone()).ToList());
 
         public Mesh() { }
         public IndexFormat indexFormat { get; set; }
@@ -332,7 +348,8 @@ namespace UnityEngine
             m_SubMeshes.Clear(); m_SubMeshes.Add(new int[0]);
             bounds = default;
         }
-        readonly List<string> m_BlendShapes = new List<string>();
+        Owned<List<string>> m_BlendShapesBox;
+        List<string> m_BlendShapes => m_BlendShapesBox.Of(this, () => new List<string>(), l => new List<string>(l));
         public int blendShapeCount => m_BlendShapes.Count;
         public string GetBlendShapeName(int shapeIndex) => m_BlendShapes[shapeIndex];
         public int GetBlendShapeIndex(string blendShapeName) => m_BlendShapes.IndexOf(blendShapeName);

@@ -7,7 +7,8 @@ namespace UnityEngine
     public class TerrainData : Object
     {
         int m_Res = 33;
-        float[,] m_Heights = new float[33, 33];
+        Owned<float[,]> m_HeightsBox;
+        float[,] m_Heights { get => m_HeightsBox.Of(this, () => new float[m_Res, m_Res], h => (float[,])h.Clone()); set { m_HeightsBox = default; m_HeightsBox.Of(this, () => value, h => h); } }
         public Vector3 size { get; set; } = new Vector3(1000f, 600f, 1000f);
         public int heightmapResolution
         {

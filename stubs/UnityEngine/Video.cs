@@ -86,7 +86,7 @@ namespace UnityEngine.Video
             else { m_Time = length; m_StartedAt = -1f; EngineHost.Tick -= CheckEnd; }
             loopPointReached?.Invoke(this);
         }
-        readonly bool[] m_Mute = new bool[8];
+        bool[] m_Mute = new bool[8];
         public void SetDirectAudioMute(ushort trackIndex, bool mute) => m_Mute[trackIndex] = mute;
         public bool GetDirectAudioMute(ushort trackIndex) => m_Mute[trackIndex];
         public void SetDirectAudioVolume(ushort trackIndex, float volume) { }

@@ -401,7 +401,7 @@ namespace UnityEngine
         public float mipMapBias { get; set; }
     }
 
-    /// <summary>Keeps its size, format and raw bytes; pixels are not decoded or drawn.</summary>
+    /// <summary>Keeps its size, format, raw bytes and the pixels set on it; image files are not decoded and nothing is drawn.</summary>
     public partial class Texture2D
     {
         byte[] m_Raw = new byte[0];
@@ -413,6 +413,20 @@ namespace UnityEngine
         }
         public TextureFormat format { get; private set; }
         public bool isReadable => true;
+        Color[] m_Pixels;
+        Color[] Pixels => m_Pixels != null && m_Pixels.Length == width * height ? m_Pixels : m_Pixels = new Color[Math.Max(0, width * height)];
+        public void SetPixels(Color[] colors) => Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
+        public Color[] GetPixels() => (Color[])Pixels.Clone();
+        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color; }
+        public Color GetPixel(int x, int y) => width > 0 && height > 0 ? Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)] : default;
+        /// <summary>Bilinear read at normalized coordinates, clamped at the edges.</summary>
+        public Color GetPixelBilinear(float u, float v)
+        {
+            float fx = u * width - 0.5f, fy = v * height - 0.5f;
+            int x0 = Mathf.FloorToInt(fx), y0 = Mathf.FloorToInt(fy);
+            float tx = fx - x0, ty = fy - y0;
+            return Color.Lerp(Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx), Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx), ty);
+        }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }

@@ -21,6 +21,7 @@ namespace MapMagic.Core
     {
         public float pixelError = 1f;
         public Material material;
+        public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
     }
 
     /// <summary>

@@ -1,0 +1,109 @@
+// Stand-in for the Dialogue Editor asset's ConversationManager (namespace DialogueEditor): walks a conversation's nodes, running each node's event, waits at nodes with options, and fires the end event; no dialogue UI is drawn.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DialogueEditor
+{
+    public partial class ConversationManager : MonoBehaviour
+    {
+        public delegate void ConversationStartEvent();
+        public delegate void ConversationEndEvent();
+
+        public static ConversationStartEvent OnConversationStarted;
+        public static ConversationEndEvent OnConversationEnded;
+
+        public static ConversationManager Instance;
+
+        SpeechNode m_current;
+        int m_selectedOption;
+
+        public bool IsConversationActive { get; private set; }
+        /// <summary>The speech node the conversation stands at (null when none is active).</summary>
+        public SpeechNode CurrentSpeech => m_current;
+        public int SelectedOption => m_selectedOption;
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        private void OnDestroy()
+        {
+            if (Instance == this)
+                Instance = null;
+        }
+
+        public void StartConversation(NPCConversation conversation)
+        {
+            IsConversationActive = true;
+            m_current = null;
+            OnConversationStarted?.Invoke();
+            Walk(conversation != null ? conversation.Root : null);
+        }
+
+        public void EndConversation()
+        {
+            if (!IsConversationActive)
+                return;
+            IsConversationActive = false;
+            m_current = null;
+            OnConversationEnded?.Invoke();
+        }
+
+        public void TurnOffUI()
+        {
+            TurnOffGameUI();
+        }
+
+        partial void TurnOffGameUI();
+
+        public void SelectNextOption()
+        {
+            if (m_current != null && m_current.Options.Count > 0)
+                m_selectedOption = (m_selectedOption + 1) % m_current.Options.Count;
+        }
+
+        public void SelectPreviousOption()
+        {
+            if (m_current != null && m_current.Options.Count > 0)
+                m_selectedOption = (m_selectedOption + m_current.Options.Count - 1) % m_current.Options.Count;
+        }
+
+        /// <summary>Picks the selected option of the current node: its event runs and the conversation goes on where it leads.</summary>
+        public void PressSelectedOption()
+        {
+            if (!IsConversationActive || m_current == null || m_current.Options.Count == 0)
+                return;
+            SpeechNode at = m_current;
+            OptionNode option = at.Options[m_selectedOption];
+            option.Event?.Invoke();
+            // The option's event may have ended this conversation or started another.
+            if (IsConversationActive && m_current == at)
+                Walk(option.Speech);
+        }
+
+        /// <summary>Enters speech nodes one after another until one offers options or the conversation runs out.</summary>
+        void Walk(SpeechNode node)
+        {
+            var seen = new HashSet<SpeechNode>();
+            while (true)
+            {
+                if (node == null)
+                {
+                    EndConversation();
+                    return;
+                }
+                if (!seen.Add(node))
+                    return;
+                m_current = node;
+                m_selectedOption = 0;
+                node.Event?.Invoke();
+                if (!IsConversationActive || m_current != node)
+                    return;
+                if (node.Options.Count > 0)
+                    return;
+                node = node.Speech;
+            }
+        }
+    }
+}

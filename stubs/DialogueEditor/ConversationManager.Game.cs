@@ -1,14 +1,11 @@
-// Stand-in for the game's additions to the Dialogue Editor asset's ConversationManager (namespace DialogueEditor): the talking NPC, the dialogue panel and raycaster the monitor opens, and the way back to the monitor. Needs UnityEngine.UI and the game's Monitor2, ChangePanel, NPC_AnimatorController.
-using UnityEngine.UI;
+// Stand-in for the game's additions to the Dialogue Editor asset's ConversationManager (namespace DialogueEditor): the dialogue panel a monitor opens and the way back to that monitor. Needs the game's Monitor2 and ChangePanel classes to compile.
+using Evlemex.OccupyMars.UI.ChangePanel;
 
 namespace DialogueEditor
 {
     public partial class ConversationManager
     {
-        public NPC_AnimatorController currentNPC;
-        public DummyAI.DummyAnimationController currentNPC_old;
-        public Evlemex.OccupyMars.UI.ChangePanel.ChangePanel ChangePanel;
-        public GraphicRaycaster GraphicRaycaster;
+        public ChangePanel ChangePanel;
 
         Monitor2 m_monitor;
 

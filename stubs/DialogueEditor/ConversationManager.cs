@@ -14,6 +14,10 @@ namespace DialogueEditor
 
         public static ConversationManager Instance;
 
+        /// <summary>The NPC the game has talking (its animator controller, new or old kind).</summary>
+        public MonoBehaviour currentNPC;
+        public MonoBehaviour currentNPC_old;
+
         SpeechNode m_current;
         int m_selectedOption;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Devdog assets (General, Quest System Pro): src/ imports Devdog.General and Devdog.QuestSystemPro without calling them, and uses UniLinq, Devdog's own copy of LINQ, for a few queries (passed on to System.Linq here).
+// Stand-in for the Devdog assets (General, Quest System Pro): src/ imports Devdog.QuestSystemPro without calling it, uses General's CursorIcon (CursorIcon.cs) and UniLinq, Devdog's own copy of LINQ, for a few queries (passed on to System.Linq here).
 using System;
 using System.Collections;
 using System.Collections.Generic;

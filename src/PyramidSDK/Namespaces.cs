@@ -1,0 +1,3 @@
+// Namespaces of the platform SDK glue that src/ imports.
+namespace PyramidSDKWrapper { }
+namespace PyramidSDKInterfaces { }

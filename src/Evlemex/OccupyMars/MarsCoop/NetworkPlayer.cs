@@ -14,7 +14,7 @@ namespace Evlemex.OccupyMars.MarsCoop
     /// Network avatar that, on the owning client, links itself to the local player and is destroyed
     /// on a cleanup request.
     /// </summary>
-    public class NetworkPlayer : NetworkBehaviour
+    public partial class NetworkPlayer : NetworkBehaviour
     {
         [SerializeField][Header("Animators")]
         private Animator animator;

@@ -1,0 +1,9 @@
+namespace Evlemex.OpenCoop
+{
+    public interface IInvitationController
+    {
+        void Show();
+
+        void Hide();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using Zenject;
+
+namespace Evlemex.OpenCoop
+{
+    public interface IJoinController : IInitializable, IDisposable
+    {
+    }
+}

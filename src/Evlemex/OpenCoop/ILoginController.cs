@@ -1,0 +1,9 @@
+namespace Evlemex.OpenCoop
+{
+    public interface ILoginController
+    {
+        void Show();
+
+        void Hide();
+    }
+}

@@ -1,0 +1,15 @@
+namespace Evlemex.OpenCoop
+{
+    public interface ILoginListener
+    {
+        void OnAutoLoginClick();
+
+        void OnCreateNewCustomIDAccountClick();
+
+        void ShowCustomIDPanelOnClick();
+
+        void OnLoginWithExistCustomIDClick();
+
+        void OnLoginWithSteamAccountClick();
+    }
+}

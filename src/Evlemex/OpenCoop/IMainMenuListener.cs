@@ -1,0 +1,11 @@
+namespace Evlemex.OpenCoop
+{
+    public interface IMainMenuListener
+    {
+        void OnCreateButton();
+
+        void OnJoinButton();
+
+        void OnSearchRoomButton();
+    }
+}

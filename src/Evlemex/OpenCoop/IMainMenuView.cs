@@ -1,0 +1,9 @@
+namespace Evlemex.OpenCoop
+{
+    public interface IMainMenuView
+    {
+        void Show();
+
+        void Hide();
+    }
+}

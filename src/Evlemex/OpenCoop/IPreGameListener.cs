@@ -1,0 +1,9 @@
+namespace Evlemex.OpenCoop
+{
+    public interface IPreGameListener
+    {
+        void OnStartGameButton();
+
+        void OnBackButton();
+    }
+}

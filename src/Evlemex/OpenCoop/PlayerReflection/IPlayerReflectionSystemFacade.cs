@@ -1,0 +1,6 @@
+namespace Evlemex.OpenCoop.PlayerReflection
+{
+    public interface IPlayerReflectionSystemFacade
+    {
+    }
+}

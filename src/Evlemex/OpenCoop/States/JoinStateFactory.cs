@@ -1,0 +1,8 @@
+using Pyramid.States;
+
+namespace Evlemex.OpenCoop.States
+{
+    public class JoinStateFactory : ControllerStateFactory<IJoinController>
+    {
+    }
+}

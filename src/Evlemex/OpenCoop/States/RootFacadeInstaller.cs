@@ -1,0 +1,8 @@
+using Evlemex.OpenCoop.Installer;
+
+namespace Evlemex.OpenCoop.States
+{
+    public class RootFacadeInstaller : BaseInstallerFromResolve<IRoot, RootFacade>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Zenject;
+
+namespace Pyramid.States
+{
+    public interface IStateFactory
+    {
+        IState Create(DiContainer container);
+    }
+}

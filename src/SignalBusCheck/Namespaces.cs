@@ -1,0 +1,2 @@
+// Namespace that src/ imports.
+namespace SignalBusCheck { }

@@ -19,14 +19,35 @@ namespace Evlemex.OpenCoop.MirrorAsset
         public List<string> GameplayAdditionalScenes = new List<string>();
         public List<string> OfflineAdditionalScenes = new List<string>();
 
+        private int notifiedGameSceneHandle;
+
         public override void OnClientSceneChanged()
         {
             base.OnClientSceneChanged();
+            NotifyGameSceneLoaded();
+        }
 
-            if (SceneManager.GetActiveScene().name == GameplayScene)
+        /// <summary>
+        /// A host that starts straight into the gameplay scene connects its client after the scene
+        /// has loaded.
+        /// </summary>
+        public override void OnClientConnect()
+        {
+            base.OnClientConnect();
+            NotifyGameSceneLoaded();
+        }
+
+        // Once for each load of the gameplay scene.
+        private void NotifyGameSceneLoaded()
+        {
+            Scene activeScene = SceneManager.GetActiveScene();
+            if (activeScene.name != GameplayScene || activeScene.handle == notifiedGameSceneHandle)
             {
-                onGameSceneFinishedLoadingClient?.Invoke();
+                return;
             }
+
+            notifiedGameSceneHandle = activeScene.handle;
+            onGameSceneFinishedLoadingClient?.Invoke();
         }
 
         /// <summary>

@@ -4,12 +4,12 @@ using Mirror;
 namespace Evlemex.OpenCoop.MirrorAsset
 {
     /// <summary>
-    /// The co-op room player: tells the pre-game when it enters or leaves the room and when its
-    /// ready flag changes.
+    /// The co-op room player: tells the pre-game when it comes into the room on this client, when
+    /// it goes (its object stops on this client) and when its ready flag changes.
     /// </summary>
     public class EvlemexNetworkRoomPlayer : PyramidNetworkRoomPlayer
     {
-        private bool inRoom;
+        private bool reported;
 
         private static ISignalSystemFacade SignalSystemFacade => (NetworkManager.singleton as EvlemexNetworkRoomManager)?.SignalSystemFacade;
 
@@ -18,32 +18,26 @@ namespace Evlemex.OpenCoop.MirrorAsset
             base.OnClientEnterRoom();
 
             // The room manager calls every room player when any one enters; each reports itself once.
-            if (inRoom)
+            if (reported)
             {
                 return;
             }
 
-            inRoom = true;
+            reported = true;
             SignalSystemFacade?.FireSignal(new PlayerConnectedToPreGameSignal(this));
-        }
-
-        public override void OnClientExitRoom()
-        {
-            base.OnClientExitRoom();
-
-            if (!inRoom)
-            {
-                return;
-            }
-
-            inRoom = false;
-            SignalSystemFacade?.FireSignal(new PlayerDisconnectedFromPreGameSignal(this));
         }
 
         public override void OnStopClient()
         {
             base.OnStopClient();
-            OnClientExitRoom();
+
+            if (!reported)
+            {
+                return;
+            }
+
+            reported = false;
+            SignalSystemFacade?.FireSignal(new PlayerDisconnectedFromPreGameSignal(this));
         }
 
         public override void ReadyStateChanged(bool oldReadyState, bool newReadyState)

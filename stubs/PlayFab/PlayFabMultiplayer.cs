@@ -408,6 +408,7 @@ namespace PlayFab.Multiplayer
             lobby.SetProperties(createConfiguration.SearchProperties, createConfiguration.LobbyProperties);
             lobby.AddMember(creator, joinConfiguration?.MemberProperties);
             lobbies.Add(lobby.Id, lobby);
+            PlayFabCallbacks.Post(() => OnLobbyMemberAdded?.Invoke(lobby, creator));
             PlayFabCallbacks.Post(() => OnLobbyCreateAndJoinCompleted?.Invoke(lobby, LobbyError.Success));
         }
 

@@ -54,11 +54,12 @@ namespace UnityEngine
                 if (p.at <= Time.time) { s_PendingDestroy.Remove(p); if (Object.IsAlive(p.obj)) p.obj.DestroyNow(); }
         }
 
-        /// <summary>Runs frames until the game asks to quit, <paramref name="until"/> holds, or <paramref name="maxFrames"/> have run.</summary>
+        /// <summary>Runs frames until the game asks to quit, <paramref name="until"/> holds, or <paramref name="maxFrames"/> have run.
+        /// As in the player, a quit takes effect at the end of the frame it was asked in, so at least one frame runs.</summary>
         public static int Run(int maxFrames, Func<bool> until = null)
         {
             int n = 0;
-            while (n < maxFrames && !QuitRequested && (until == null || !until())) { Frame(); n++; }
+            do { Frame(); n++; } while (n < maxFrames && !QuitRequested && (until == null || !until()));
             return n;
         }
 

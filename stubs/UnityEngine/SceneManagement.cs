@@ -101,7 +101,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex) => LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(NameOf(sceneBuildIndex), mode);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(new AsyncOperation(), () => LoadNow(sceneName, mode, true));
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(new AsyncOperation(), () => LoadNow(sceneName, mode, true), "load " + sceneName);
         public static Scene LoadScene(string sceneName, LoadSceneParameters p) { LoadScene(sceneName, p.loadSceneMode); return new Scene(0); }
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
@@ -110,7 +110,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
-            Queue(op, () => LoadNow(sceneName, mode, true));
+            Queue(op, () => LoadNow(sceneName, mode, true), "load " + sceneName + (mode == LoadSceneMode.Additive ? " (additive)" : ""));
             return op;
         }
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
@@ -120,11 +120,16 @@ namespace UnityEngine.SceneManagement
         {
             if (!scene.IsValid() || !scene.isLoaded) { Debug.LogError("Scene to unload is invalid"); return null; }
             var op = new AsyncOperation();
-            Queue(op, () => UnloadNow(Find(scene.handle)));
+            Queue(op, () => UnloadNow(Find(scene.handle)), "unload " + scene.name);
             return op;
         }
 
-        static void Queue(AsyncOperation op, Action run) { op.m_Progress = 0f; s_Pending.Add((op, run)); }
+        static void Queue(AsyncOperation op, Action run, string what)
+        {
+            EngineHost.LogSink?.Invoke("[scene] requested: " + what);
+            op.m_Progress = 0f;
+            s_Pending.Add((op, run));
+        }
 
         internal static void ProcessPending()
         {

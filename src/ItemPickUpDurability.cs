@@ -1,6 +1,6 @@
 using UltimateSurvival;
 using UnityEngine;
-using static UltimateSurvival.ItemProperty;
+using UltimateSurvival.ItemProperty;
 
 
 public class ItemPickUpDurability : ItemPickup

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Rewired;
 
-using UltimateSurvivalMod.GameControllerSecond;
 using UnityEngine.UI;
 
 /// <summary>

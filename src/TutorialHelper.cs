@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Evlemex.OccupyMars.UI.Notification;
 using TMPro;
 using UltimateSurvival;
-using UltimateSurvival.Input;
 using UltimateSurvival.PostProcess;
 using UnityEngine;
 using UnityEngine.UI;

@@ -28,6 +28,7 @@ namespace UltimateSurvival
         [SerializeField] private GameObject m_WorldObject;
         [SerializeField] private int m_StackSize = 1;
         [SerializeField] private bool m_IsBuildable;
+        [SerializeField] private bool m_ShowInBluePrintCategory;
         [SerializeField] private InventoryRecipe m_Recipe;
         [SerializeField] private List<ItemProperty.Value> m_PropertyValues = new List<ItemProperty.Value>();
         [SerializeField] private List<PropertyDescriptionLine> m_PropertyDescription = new List<PropertyDescriptionLine>();
@@ -41,6 +42,8 @@ namespace UltimateSurvival
         public GameObject WorldObject { get => m_WorldObject; set => m_WorldObject = value; }
         public int StackSize { get => m_StackSize; set => m_StackSize = Mathf.Max(1, value); }
         public bool IsBuildable { get => m_IsBuildable; set => m_IsBuildable = value; }
+        /// <summary>Listed in the crafting menu's blueprint tab instead of its category's tab.</summary>
+        public bool ShowInBluePrintCategory { get => m_ShowInBluePrintCategory; set => m_ShowInBluePrintCategory = value; }
         public InventoryRecipe Recipe { get => m_Recipe; set => m_Recipe = value; }
         /// <summary>A recipe with at least one required item makes the item craftable.</summary>
         public bool IsCraftable => m_Recipe != null && m_Recipe.RequiredItems != null && m_Recipe.RequiredItems.Length > 0;

@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UltimateSurvival
+{
+    /// <summary>Small helpers of the kit: explicit UI navigation, UI points, snapping to the ground and saving/restoring layers.</summary>
+    public static class Extensions
+    {
+        // UI navigation: each call switches the selectable to explicit navigation and sets one or more links.
+
+        public static void SetNavigationMode(this Selectable selectable, Navigation.Mode mode)
+        {
+            if (selectable == null)
+                return;
+            var navigation = selectable.navigation;
+            navigation.mode = mode;
+            selectable.navigation = navigation;
+        }
+
+        public static void SetNavigationUp(this Selectable selectable, Selectable up)
+        {
+            if (selectable == null)
+                return;
+            var navigation = selectable.navigation;
+            navigation.mode = Navigation.Mode.Explicit;
+            navigation.selectOnUp = up;
+            selectable.navigation = navigation;
+        }
+
+        public static void SetNavigationDown(this Selectable selectable, Selectable down)
+        {
+            if (selectable == null)
+                return;
+            var navigation = selectable.navigation;
+            navigation.mode = Navigation.Mode.Explicit;
+            navigation.selectOnDown = down;
+            selectable.navigation = navigation;
+        }
+
+        public static void SetNavigationLeft(this Selectable selectable, Selectable left)
+        {
+            if (selectable == null)
+                return;
+            var navigation = selectable.navigation;
+            navigation.mode = Navigation.Mode.Explicit;
+            navigation.selectOnLeft = left;
+            selectable.navigation = navigation;
+        }
+
+        public static void SetNavigationRight(this Selectable selectable, Selectable right)
+        {
+            if (selectable == null)
+                return;
+            var navigation = selectable.navigation;
+            navigation.mode = Navigation.Mode.Explicit;
+            navigation.selectOnRight = right;
+            selectable.navigation = navigation;
+        }
+
+        public static void SetNavigationVertical(this Selectable selectable, Selectable up, Selectable down)
+        {
+            selectable.SetNavigationUp(up);
+            selectable.SetNavigationDown(down);
+        }
+
+        public static void SetNavigationFull(this Selectable selectable, Selectable up, Selectable right, Selectable down, Selectable left)
+        {
+            selectable.SetNavigationUp(up);
+            selectable.SetNavigationRight(right);
+            selectable.SetNavigationDown(down);
+            selectable.SetNavigationLeft(left);
+        }
+
+        // UI points
+
+        /// <summary>The world position of the widget's centre.</summary>
+        public static Vector3 GetWidgetWorldPoint(RectTransform target)
+        {
+            return target.TransformPoint(target.rect.center);
+        }
+
+        /// <summary>A world point in the widget's local space.</summary>
+        public static Vector3 GetWorldPointInWidget(RectTransform target, Vector3 worldPoint)
+        {
+            return target.InverseTransformPoint(worldPoint);
+        }
+
+        /// <summary>
+        /// Clamps a local position (of a centre-pivoted rect inside <paramref name="bounds"/>) so the whole rect stays inside the bounds.
+        /// </summary>
+        public static Vector3 KeepFullyOnScreen(RectTransform rect, RectTransform bounds, Vector3 localPosition)
+        {
+            if (rect == null || bounds == null)
+                return localPosition;
+            Rect area = bounds.rect;
+            Vector2 half = rect.sizeDelta / 2f;
+            float minX = area.xMin + half.x, maxX = area.xMax - half.x;
+            float minY = area.yMin + half.y, maxY = area.yMax - half.y;
+            localPosition.x = minX > maxX ? area.center.x : Mathf.Clamp(localPosition.x, minX, maxX);
+            localPosition.y = minY > maxY ? area.center.y : Mathf.Clamp(localPosition.y, minY, maxY);
+            return localPosition;
+        }
+
+        // Ground
+
+        /// <summary>
+        /// Looks for ground from <paramref name="up"/> above the point to <paramref name="down"/> below it; snapped is the ground
+        /// point when found, the point itself otherwise.
+        /// </summary>
+        public static bool SnapToTerrain(Vector3 point, float up, float down, out RaycastHit hit, out Vector3 snapped)
+        {
+            if (Physics.Raycast(point + Vector3.up * up, Vector3.down, out hit, up + down, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+            {
+                snapped = hit.point;
+                return true;
+            }
+            snapped = point;
+            return false;
+        }
+
+        /// <summary>Moves the transform down onto the ground below it (within the distance), raised by the offset.</summary>
+        public static bool SnapToTerrainOnlyDown(Transform transform, float distance, out RaycastHit hit, Vector3 offset)
+        {
+            if (Physics.Raycast(transform.position, Vector3.down, out hit, distance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+            {
+                transform.position = hit.point + offset;
+                return true;
+            }
+            return false;
+        }
+
+        // Hierarchy and layers
+
+        /// <summary>Takes the transform out of its parent to the scene root (keeping its world place).</summary>
+        public static void SetNullParent(Transform transform)
+        {
+            if (transform != null)
+                transform.SetParent(null, true);
+        }
+
+        /// <summary>The layer of every transform, by instance id.</summary>
+        public static Dictionary<int, int> CacheLayers(this Transform[] children)
+        {
+            var layers = new Dictionary<int, int>();
+            if (children != null)
+                foreach (var child in children)
+                    if (child != null)
+                        layers[child.GetInstanceID()] = child.gameObject.layer;
+            return layers;
+        }
+
+        /// <summary>Adds the layer of the transform and all its descendants (by instance id) to the cache.</summary>
+        public static void CacheLayers(this Transform root, ref Dictionary<int, int> layers)
+        {
+            if (layers == null)
+                layers = new Dictionary<int, int>();
+            foreach (var child in root.GetComponentsInChildren<Transform>(true))
+                layers[child.GetInstanceID()] = child.gameObject.layer;
+        }
+
+        /// <summary>Gives the children back the layers cached for them.</summary>
+        public static void LoadCacheLayers(this GameObject gameObject, Dictionary<int, int> layers, Transform[] children)
+        {
+            if (layers == null || children == null)
+                return;
+            foreach (var child in children)
+                if (child != null && layers.TryGetValue(child.GetInstanceID(), out int layer))
+                    child.gameObject.layer = layer;
+        }
+
+        public static void LoadCacheLayers(this Transform root, Dictionary<int, int> layers)
+        {
+            if (root == null)
+                return;
+            root.gameObject.LoadCacheLayers(layers, root.GetComponentsInChildren<Transform>(true));
+        }
+    }
+}

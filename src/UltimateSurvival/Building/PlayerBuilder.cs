@@ -1,0 +1,58 @@
+using UnityEngine;
+
+namespace UltimateSurvival.Building
+{
+    /// <summary>
+    /// The player's building component: while a buildable is selected it keeps the preview in front of the player (on the
+    /// ground the view ray hits) and places it on the PlaceObject attempt. The preview and placement rules are in m_BuildingHelpers.
+    /// </summary>
+    public class PlayerBuilder : PlayerBehaviour
+    {
+        public BuildingHelpers m_BuildingHelpers = new BuildingHelpers();
+
+        [SerializeField] private float m_MaxDistance = 6f;
+        [SerializeField] private LayerMask m_GroundMask = Physics.DefaultRaycastLayers;
+
+        private float m_RotationY;
+
+        private void Start()
+        {
+            Player.PlaceObject.SetTryer(Try_PlaceObject);
+            Player.RotateObject.SetTryer(Try_RotateObject);
+            Player.SelectedBuildable.AddChangeListener(On_SelectedBuildableChanged);
+        }
+
+        private void On_SelectedBuildableChanged()
+        {
+            if (Player.SelectedBuildable.Get() == null)
+                m_BuildingHelpers.ClearPreview();
+        }
+
+        private bool Try_PlaceObject()
+        {
+            return m_BuildingHelpers.PlacePreview();
+        }
+
+        private bool Try_RotateObject(float angle)
+        {
+            if (!m_BuildingHelpers.PreviewExists())
+                return false;
+            m_RotationY += angle;
+            return true;
+        }
+
+        private void Update()
+        {
+            var selected = Player.SelectedBuildable.Get();
+            var camera = GameController.WorldCamera;
+            if (selected == null || camera == null)
+                return;
+            var ray = new Ray(camera.transform.position, camera.transform.forward);
+            Vector3 position = Physics.Raycast(ray, out RaycastHit hit, m_MaxDistance, m_GroundMask, QueryTriggerInteraction.Ignore)
+                ? hit.point
+                : ray.GetPoint(m_MaxDistance);
+            Quaternion rotation = Quaternion.Euler(0f, camera.transform.eulerAngles.y + m_RotationY, 0f);
+            m_BuildingHelpers.ShowPreview(selected, position, rotation);
+        }
+    }
+}

@@ -855,7 +855,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
     {
         float speed = vehicleController.Speed;
         float speedLimit = SpeedLimiterModule.speedLimit;
-        float displaySpeedMultiplier = Vehicle.displaySpeedMultiplier;
+        float displaySpeedMultiplier = PELLANOR.VehiclePhysics2.Vehicle.displaySpeedMultiplier;
         // Casting to int truncates. For example, 5.9 times 3.6 gives 21.24, which shows as 21.
         screenController.OnSpeedChange((int)(speed * displaySpeedMultiplier), (int)(speedLimit * displaySpeedMultiplier));
     }
@@ -1115,7 +1115,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
     /// </summary>
     protected bool CanExitVehicleSpeedCondition()
     {
-        return vehicleController.Speed * Vehicle.displaySpeedMultiplier < minSpeedToExitVehicle;
+        return vehicleController.Speed * PELLANOR.VehiclePhysics2.Vehicle.displaySpeedMultiplier < minSpeedToExitVehicle;
     }
 
     private void SetWheelControllersActive(bool value) 

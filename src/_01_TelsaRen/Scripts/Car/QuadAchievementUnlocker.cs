@@ -56,7 +56,7 @@ namespace _01_TelsaRen.Scripts.Car
             // Counts airtime only while the quad is not fully grounded, the jet is installed, and
             // speed times displaySpeedMultiplier exceeds minSpeed. Any failed check resets the
             // timer, so the flight must be one continuous stretch.
-            if (vehicleController.IsFullyGrounded() == false && isJetInstalled &&  vehicleController.Speed * PELLANOR.Vehicle.displaySpeedMultiplier > minSpeed)
+            if (vehicleController.IsFullyGrounded() == false && isJetInstalled &&  vehicleController.Speed * PELLANOR.VehiclePhysics2.Vehicle.displaySpeedMultiplier > minSpeed)
             {
                 // Inside FixedUpdate, Time.deltaTime returns the fixed timestep.
                 flyTime += Time.deltaTime;

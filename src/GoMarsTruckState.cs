@@ -1,4 +1,3 @@
-using Language.Lang;
 using UnityEngine;
 
 public class GoMarsTruckState : GoVehicleStateAbstract

@@ -1,4 +1,3 @@
-using Language.Lang;
 using UltimateSurvival;
 using UnityEngine;
 

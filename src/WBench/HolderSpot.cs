@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Den.Tools;
 using UnityEngine;
-using WorkbenchEnums;
+using static WBench.WorkbenchEnums;
 
 namespace WBench
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using WorkbenchEnums;
+using static WBench.WorkbenchEnums;
 
 namespace WBench
 {

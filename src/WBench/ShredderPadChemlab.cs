@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using WorkbenchEnums;
+using static WBench.WorkbenchEnums;
 
 namespace WBench
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using WorkbenchEnums;
+using static WBench.WorkbenchEnums;
 
 namespace WBench
 {

@@ -13,9 +13,7 @@ namespace Evlemex.OccupyMars.GamePreferences { }
 namespace Evlemex.OccupyMars.GameSettings.Data { }
 namespace Evlemex.OccupyMars.GameSettings.Localization { }
 namespace Evlemex.OccupyMars.GameSettings.Localization.Values { }
-namespace Evlemex.OccupyMars.GameSettings.QualityController { }
 namespace Evlemex.OccupyMars.GameSettings.SettingsWidget { }
-namespace Evlemex.OccupyMars.GameSettings.Values { }
 namespace Evlemex.OccupyMars.InputSystem { }
 namespace Evlemex.OccupyMars.IntroMission { }
 namespace Evlemex.OccupyMars.Localization { }
@@ -33,7 +31,6 @@ namespace Evlemex.OccupyMars.Settings { }
 namespace Evlemex.OccupyMars.Signal.Conditions { }
 namespace Evlemex.OccupyMars.TabletUI { }
 namespace Evlemex.OccupyMars.Tabletmanaging { }
-namespace Evlemex.OccupyMars.TechTree.TechTreeEnums { }
 namespace Evlemex.OccupyMars.TechnologiesSystem.Misc { }
 namespace Evlemex.OccupyMars.TriggerSystem { }
 namespace Evlemex.OccupyMars.UI.Components { }
@@ -62,6 +59,5 @@ namespace Evlemex.UI.View.Common { }
 namespace Evlemex.UI.View.Sidebar { }
 namespace Evlemex.UI.View.Tools { }
 namespace TechTree.Building { }
-namespace WorkbenchEnums { }
 namespace db.CrossCutting { }
 namespace display { }

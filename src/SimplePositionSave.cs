@@ -29,7 +29,7 @@ public class SimplePositionSave : MonoBehaviour
 
     private void SaveGame()
     {
-        ES2.Save(new CordsES2(StandardCords.GetCordsPosition(transform.position)), PositionTag);
+        ES2.Save(new UltimateSurvival.CordsES2(StandardCords.GetCordsPosition(transform.position)), PositionTag);
         ES2.Save(transform.rotation, RotationTag);
     }
 
@@ -39,7 +39,7 @@ public class SimplePositionSave : MonoBehaviour
     private void LoadGame()
     {
         if (ES2.Exists(PositionTag))
-            transform.position = StandardCords.GetRelativePosition(ES2.Load<CordsES2>(PositionTag));
+            transform.position = StandardCords.GetRelativePosition(ES2.Load<UltimateSurvival.CordsES2>(PositionTag));
         if (ES2.Exists(RotationTag))
             transform.rotation = ES2.Load<Quaternion>(RotationTag);
     }

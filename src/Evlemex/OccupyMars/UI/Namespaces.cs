@@ -1,5 +1,6 @@
 // Namespaces of the game that src/ imports; those that hold no type of their own are declared empty here.
 
+namespace Checkpoint_ { }
 namespace DataModules { }
 namespace DataSlider { }
 namespace DevConsole { }
@@ -27,7 +28,6 @@ namespace Evlemex.OccupyMars.RecipeSystem { }
 namespace Evlemex.OccupyMars.RecipeSystem.RecipeDataBase { }
 namespace Evlemex.OccupyMars.Research { }
 namespace Evlemex.OccupyMars.Services { }
-namespace Evlemex.OccupyMars.Settings { }
 namespace Evlemex.OccupyMars.Signal.Conditions { }
 namespace Evlemex.OccupyMars.TabletUI { }
 namespace Evlemex.OccupyMars.Tabletmanaging { }

@@ -1,5 +1,4 @@
 using System.Collections;
-using Evlemex.OccupyMars.UI.Controller;
 using Evlemex.OccupyMars.Utils;
 using UltimateSurvival;
 using UnityEngine;

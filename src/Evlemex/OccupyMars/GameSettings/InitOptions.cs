@@ -29,7 +29,7 @@ namespace Evlemex.OccupyMars.GameSettings
         public static Action<int> OnLODProfileChanged;
 
         [SerializeField] private QualityProfileDatabase database;
-        [SerializeField] private MainMenu mainMenu;
+        [SerializeField] private Evlemex.MainMenu mainMenu;
 
         #region Default Values
 

@@ -19,7 +19,7 @@ namespace Evlemex.OccupyMars.Languages
         /// </summary>
         private const int PLAYER_ID = 0;
 
-        private static Player player;
+        private static Rewired.Player player;
 
         /// <summary>
         /// For example, "Alpha1" becomes "1". Any name containing "Arrow" that is not Up, Down or

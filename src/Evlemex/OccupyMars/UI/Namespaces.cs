@@ -34,7 +34,6 @@ namespace Evlemex.OccupyMars.Tabletmanaging { }
 namespace Evlemex.OccupyMars.TechnologiesSystem.Misc { }
 namespace Evlemex.OccupyMars.TriggerSystem { }
 namespace Evlemex.OccupyMars.UI.Components { }
-namespace Evlemex.OccupyMars.UI.Controller { }
 namespace Evlemex.OccupyMars.UI.DialogueSystem { }
 namespace Evlemex.OccupyMars.UI.GarageScene { }
 namespace Evlemex.OccupyMars.UI.HUD { }

@@ -13,7 +13,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using RunnerSurvival;
-using static Utils;
+using Utils;
 using Evlemex.OccupyMars.IntroBaseNewSystem;
 
 /// <summary>

@@ -24,8 +24,6 @@ namespace Evlemex.OccupyMars.Messages { }
 namespace Evlemex.OccupyMars.Missions.Model { }
 namespace Evlemex.OccupyMars.Module.AudioModule { }
 namespace Evlemex.OccupyMars.Phases.Behaviors { }
-namespace Evlemex.OccupyMars.RecipeSystem { }
-namespace Evlemex.OccupyMars.RecipeSystem.RecipeDataBase { }
 namespace Evlemex.OccupyMars.Research { }
 namespace Evlemex.OccupyMars.Services { }
 namespace Evlemex.OccupyMars.Signal.Conditions { }

@@ -3,7 +3,6 @@ using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
-using Evlemex.OccupyMars.UI.UI;
 using Evlemex.OccupyMars.UI;
 using Evlemex.OccupyMars.UI.Notification;
 

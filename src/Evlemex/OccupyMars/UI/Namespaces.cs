@@ -43,7 +43,6 @@ namespace Evlemex.OccupyMars.UI.QuestLog { }
 namespace Evlemex.OccupyMars.UI.RobotTaskPanelScripts { }
 namespace Evlemex.OccupyMars.UI.Target { }
 namespace Evlemex.OccupyMars.UI.TechTree.Scripts { }
-namespace Evlemex.OccupyMars.UI.UI { }
 namespace Evlemex.OccupyMars.UI.Util { }
 namespace Evlemex.OccupyMars.UI.Util.TechBoardsController { }
 namespace Evlemex.OccupyMars.UI.View { }

@@ -1,3 +1,4 @@
+using Evlemex.OccupyMars.HelmetGUITPP;
 using DG.Tweening;
 using MapMagic;
 using System;

@@ -1,3 +1,4 @@
+using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.UI;
 using AssemblyCSharp;

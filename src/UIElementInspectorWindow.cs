@@ -1,3 +1,4 @@
+using Evlemex.OccupyMars.UI.ChangePanel;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.EventSystems;

@@ -1,3 +1,4 @@
+using Evlemex.OccupyMars.UI.ChangePanel;
 using TMPro;
 using UltimateSurvivalMod;
 using UnityEngine;

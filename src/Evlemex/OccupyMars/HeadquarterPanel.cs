@@ -1,3 +1,4 @@
+using Evlemex.OccupyMars.PlantSystem;
 using Evlemex.OccupyMars.UI.ChangePanel;
 
 namespace Evlemex.OccupyMars

@@ -1,8 +1,8 @@
 /// <summary>
 /// Tutorial progress ids compared with TutorialController.currID. DetailListOpened is the board
-/// repair step, the same id as TutorialController.QuestName.FixBoard.
+/// repair step, the id of TutorialController.QuestName.FixBoard (26).
 /// </summary>
 public enum TutorialEventId
 {
-    DetailListOpened = TutorialController.QuestName.FixBoard
+    DetailListOpened = 26
 }

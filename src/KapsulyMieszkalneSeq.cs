@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Rewired;
 
+using static UltimateSurvivalMod.GameControllerSecond;
 using UnityEngine.UI;
 
 /// <summary>

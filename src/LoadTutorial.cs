@@ -93,7 +93,7 @@ public class LoadTutorials : MonoSingleton<LoadTutorials>, ICameraBlend
 
         // A semi-trailer hitched before the tutorial is detached and kept so it can be re-attached
         // at unload.
-        if (trailer.WhatIsConnected != TrailerType.none)
+        if (trailer.WhatIsConnected != Trailer.SemiTruckType.None)
         {
             semiTrailerCopy = trailer.ConnectedObject.GetComponent<SemiTrailerData>();
             semiTrailerCopy.ForceDeatach(trailer);
@@ -304,7 +304,7 @@ public class LoadTutorials : MonoSingleton<LoadTutorials>, ICameraBlend
 
             // A semi-trailer hitched during the tutorial is detached and destroyed before the
             // saved one is re-attached, so both never hang on the trailer.
-            if (trailer.WhatIsConnected != TrailerType.none)
+            if (trailer.WhatIsConnected != Trailer.SemiTruckType.None)
             {
                 SemiTrailerData s = trailer.ConnectedObject.GetComponent<SemiTrailerData>();
                 s.ForceDeatach(trailer);

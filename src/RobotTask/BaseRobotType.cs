@@ -91,8 +91,8 @@ namespace RobotTask
         public virtual void OnTaskButtonClick()
         {
             // Only SpottyType is mapped. Any other subclass reports RobotType.None with the event.
-            RobotType robotType = RobotType.None;
-            if (this is SpottyType) robotType = RobotType.Spotty;
+            global::RobotType robotType = global::RobotType.None;
+            if (this is SpottyType) robotType = global::RobotType.Spotty;
 
             //add to order
             MonoSingleton<GameEvents>.Instance.CallOnRobotTaskReceived(robotType);

@@ -364,7 +364,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
         public override void callSupplyEvent() {
             // Fires only on the change from zero gain to nonzero gain, not on every tick.
             if (valueGainedPerHour.GetLastValue() == 0 && valueGainedPerHour.Get() != 0) {
-                MonoSingleton<GameEvents>.Instance.CallOnBuildingSubstanceSupply(GetComponent<BuildingPiece>(), UltimateSurvival.SubstanceType.Power);
+                MonoSingleton<GameEvents>.Instance.CallOnBuildingSubstanceSupply(GetComponent<BuildingPiece>(), global::SubstanceType.Power);
             }
         }
 

@@ -2326,7 +2326,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		bool flag = this.CanUse;
 		if (this.Enable)
 		{
-			InputRewired inputVarRover = GameControllerSecond.RewiredInput.inputVarRover;
+			InputVariableRover inputVarRover = GameControllerSecond.RewiredInput.inputVarRover;
 			if (inputVarRover.changeToCrainDown || GameControllerSecond.RewiredInput.inputVarRoverCrain.changeToDriveDown)
 			{
 				// waitForUse + timeToWait debounces the toggle: 1.6 s after entering crane mode,
@@ -2340,7 +2340,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		}
 		if (this.CanUse && flag)
 		{
-			InputRewiredRoverCrain inputVarRoverCrain = GameControllerSecond.RewiredInput.inputVarRoverCrain;
+			InputVariableRoverCrain inputVarRoverCrain = GameControllerSecond.RewiredInput.inputVarRoverCrain;
 			// Switching to the click-orbit camera starts its pivot at the manual pivot's position.
 			if (inputVarRoverCrain.manualCameraDown)
 			{

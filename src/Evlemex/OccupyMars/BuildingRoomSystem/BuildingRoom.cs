@@ -167,10 +167,10 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                 deviceForTemperatureEvent.valueGainedPer10Min.RemoveChangeListener(startTemperatureCor);
             if (GameControllerSecond.unistorm)
                 GameControllerSecond.unistorm.OnTemperatureChangeEvent.RemoveListener(startTemperatureCor);
-            Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.OneMinuteUpdateEvent -= modifyTemperature;
-            Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.forceBefore10MinuteEvent -= modifyTemperature10x;
-            Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.OneMinuteUpdateEvent -= ChangePressure;
-            Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.forceBefore10MinuteEvent -= ChangePressure10x;
+            global::MainTimeControler.OneMinuteUpdateEvent -= modifyTemperature;
+            global::MainTimeControler.forceBefore10MinuteEvent -= modifyTemperature10x;
+            global::MainTimeControler.OneMinuteUpdateEvent -= ChangePressure;
+            global::MainTimeControler.forceBefore10MinuteEvent -= ChangePressure10x;
         }
 
         /// <summary>
@@ -562,8 +562,8 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
             if (!pressureEventStarted)
             {
 				pressureEventStarted = true;
-				Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.OneMinuteUpdateEvent += ChangePressure;
-                Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.forceBefore10MinuteEvent += ChangePressure10x;
+				global::MainTimeControler.OneMinuteUpdateEvent += ChangePressure;
+                global::MainTimeControler.forceBefore10MinuteEvent += ChangePressure10x;
 			}
 		}
 		
@@ -572,8 +572,8 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
             if (pressureEventStarted)
             {
                 pressureEventStarted = false;
-				Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.OneMinuteUpdateEvent -= ChangePressure;
-                Evlemex.OccupyMars.BuildingRoomSystem.MainTimeControler.forceBefore10MinuteEvent -= ChangePressure10x;
+				global::MainTimeControler.OneMinuteUpdateEvent -= ChangePressure;
+                global::MainTimeControler.forceBefore10MinuteEvent -= ChangePressure10x;
             }
         }
         
@@ -866,7 +866,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
 
         private void CheckPressureDeath()
         {
-            if (!MonoSingleton<GameControllerSecond>.Instance.PlayerHasHelmet && MonoSingleton<Evlemex.OccupyMars.ElecSubsSystem.Electricity.PlayerOxygenUsage>.Instance.CheckRemoveHelmetDyingConditions()) {
+            if (!MonoSingleton<GameControllerSecond>.Instance.PlayerHasHelmet && MonoSingleton<global::PlayerOxygenUsage>.Instance.CheckRemoveHelmetDyingConditions()) {
                 GameController.LocalPlayer.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-10000), EntityEventHandler.DamageType.Suffocation,
                       true);
             }

@@ -11,7 +11,7 @@ using UnityStandardAssets.Vehicles.Car;
 using Evlemex.OccupyMars.BuildingRoomSystem;
 using Evlemex.OccupyMars.FuseManagement;
 using Evlemex.OccupyMars.Minimap;
-using static UltimateSurvival.MonoSingleton<UltimateSurvival.PlayerAndSuitParams>;
+using static UltimateSurvival.MonoSingleton<global::PlayerAndSuitParams>;
 using Evlemex.OccupyMars.UI.Notification;
 using ES2Types;
 using static Evlemex.OccupyMars.ElecSubsSystem.Electricity.BaseSingleDevice<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice, Evlemex.OccupyMars.ElecSubsSystem.Electricity.SingleSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerDragCable, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerHubManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerContainer>;

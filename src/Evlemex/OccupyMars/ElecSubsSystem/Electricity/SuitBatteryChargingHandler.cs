@@ -175,8 +175,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
             if(GameController.LocalPlayer.DragObject.Active || GameController.LocalPlayer.DragObjectAnimation.Active) return;
             
             base.OnRaycastStart(player, allowInteraction);
-            GameController.Crossair.listOfMessages[(int)Crossair.Message.InteractHand].Toggle(true, allowInteraction);
-            GameController.Crossair.listOfMessages[(int)Crossair.Message.InteractHand].SetText(Language.Get(interactionText));
+            GameController.Crossair.listOfMessages[(int)CrosshairManager.Message.InteractHand].Toggle(true, allowInteraction);
+            GameController.Crossair.listOfMessages[(int)CrosshairManager.Message.InteractHand].SetText(Language.Get(interactionText));
         }
         
         public override void OnRaycastUpdate(PlayerEventHandler player, bool allowInteraction)
@@ -185,7 +185,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
             if(GameController.LocalPlayer.DragObject.Active || GameController.LocalPlayer.DragObjectAnimation.Active) return;
             
             base.OnRaycastUpdate(player, allowInteraction);
-            GameController.Crossair.listOfMessages[(int)Crossair.Message.InteractHand].UpdateTextColor(allowInteraction);
+            GameController.Crossair.listOfMessages[(int)CrosshairManager.Message.InteractHand].UpdateTextColor(allowInteraction);
         }
         
         public override void OnRaycastEnd(PlayerEventHandler player)
@@ -193,8 +193,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
             base.OnRaycastEnd(player);
             // This runs even while dragging, unlike start and update, so the hand prompt is always
             // hidden and cleared when the ray leaves.
-            GameController.Crossair.listOfMessages[(int)Crossair.Message.InteractHand].Toggle(false, false);
-            GameController.Crossair.listOfMessages[(int)Crossair.Message.InteractHand].SetText("");
+            GameController.Crossair.listOfMessages[(int)CrosshairManager.Message.InteractHand].Toggle(false, false);
+            GameController.Crossair.listOfMessages[(int)CrosshairManager.Message.InteractHand].SetText("");
         }
         
         private void OnDestroy()

@@ -1,0 +1,7 @@
+/// <summary>
+/// Told by a camera blend (fade) when it has finished.
+/// </summary>
+public interface ICameraBlend
+{
+    void OnBlendFinished();
+}

@@ -7,7 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UltimateSurvival;
 using UltimateSurvival.Building;
-using UltimateSurvival.FPTool;
+using static UltimateSurvival.FPTool;
 using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Printer3DPanel;
+using static Printer3DPanel;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UnityEngine;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Rewired;
 
-using UltimateSurvivalMod.GameControllerSecond;
+using static UltimateSurvivalMod.GameControllerSecond;
 using UnityEngine.UI;
 
 /// <summary>

@@ -7,7 +7,7 @@ using Evlemex.OccupyMars.Utils;
 using Evlemex.OccupyMars.Utils.Keys;
 using UltimateSurvival;
 using UltimateSurvival.Building;
-using UltimateSurvival.GUISystem.MessageForPlayer;
+using static UltimateSurvival.GUISystem.MessageForPlayer;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,4 @@
-using Evlemex.OccupyMars.Utils.Keys.Keys;
+using static Evlemex.OccupyMars.Utils.Keys.Keys;
 using UltimateSurvival;
 using UnityEngine;
 using UltimateSurvivalMod;

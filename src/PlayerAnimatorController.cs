@@ -1,7 +1,7 @@
 using Cinemachine;
 using UnityEngine.Serialization;
 using PlayerProfile;
-using Evlemex.OccupyMars.GameSettings.Values;
+using static Evlemex.OccupyMars.GameSettings.Values;
 using Evlemex.OccupyMars.Managers.Audio;
 using Evlemex.OccupyMars.Managers.Audio.Player;
 using Evlemex.OccupyMars.Player;

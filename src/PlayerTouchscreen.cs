@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Evlemex.OccupyMars.Cameras;
-using Evlemex.OccupyMars.GameSettings.Values;
+using static Evlemex.OccupyMars.GameSettings.Values;
 using Evlemex.OccupyMars.Player;
 using Evlemex.OccupyMars.Scripts.Touchscreens;
 using Evlemex.OccupyMars.UI.ChangePanel;

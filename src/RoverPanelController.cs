@@ -12,7 +12,7 @@ using UltimateSurvival;
 using Evlemex.OccupyMars.QuestSystem;
 using VLB;
 using Evlemex.OccupyMars.Utils;
-using UltimateSurvival.GameController;
+using static UltimateSurvival.GameController;
 using Evlemex.OccupyMars.Rover;
 using TechTree.Features;
 using Evlemex.OccupyMars.SemiTrailer;

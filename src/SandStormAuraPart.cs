@@ -1,6 +1,6 @@
 using Evlemex.OccupyMars.Core;
 using Evlemex.OccupyMars.GameSettings;
-using Evlemex.OccupyMars.GameSettings.QualityController;
+using static Evlemex.OccupyMars.GameSettings.QualityController;
 using System.Collections;
 using UltimateSurvival;
 using UnityEngine;

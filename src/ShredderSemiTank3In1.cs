@@ -1,6 +1,6 @@
 using Evlemex.OccupyMars.Checkpoints;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
-using Trailer;
+using static Trailer;
 using UnityEngine;
 
 public class ShredderSemiTank3In1 : ShredderSemiTrailer

@@ -5,7 +5,7 @@ using Evlemex.OccupyMars.Checkpoints;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Pyramid.States;
 using ObveNor.GUISystemAddition;
-using Trailer;
+using static Trailer;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Evlemex.OccupyMars.GameSettings.QualityController;
+using static Evlemex.OccupyMars.GameSettings.QualityController;
 using UnityEngine;
 
 /// <summary>

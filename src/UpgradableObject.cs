@@ -5,7 +5,7 @@ using UltimateSurvival;
 using UltimateSurvival.ActionSystem;
 using UltimateSurvival.Building;
 using UltimateSurvival.CraftingHistory;
-using UltimateSurvival.FPTool;
+using static UltimateSurvival.FPTool;
 using UltimateSurvival.StorageContainer;
 using UnityEngine;
 using UltimateSurvivalMod;

@@ -13,8 +13,6 @@ using Zenject;
 using GreenHouse;
 using UltimateSurvivalMod;
 using DG.Tweening;
-using Evlemex.OccupyMars.GreenHouse;
-using Evlemex.OccupyMars.GreenHouse.GreenHouseProcessingUnit;
 
 namespace IntroBase
 {

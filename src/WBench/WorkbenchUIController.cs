@@ -1,4 +1,4 @@
-using Evlemex.OccupyMars.Utils.Keys.Values;
+using static Evlemex.OccupyMars.Utils.Keys.Values;
 using TMPro;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;

@@ -6,6 +6,7 @@ using UltimateSurvival.Building;
 using Evlemex.OccupyMars.Network.MirrorEx;
 using Evlemex.OccupyMars.EnergyShieldSystem;
 using UltimateSurvival;
+using Evlemex.OccupyMars.PlantSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.UI.HUD;
 using Evlemex.OccupyMars.UI.ChangePanel;

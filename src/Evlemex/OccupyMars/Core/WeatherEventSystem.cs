@@ -4,7 +4,7 @@ using System.Linq;
 using Evlemex.DevConsole;
 using Evlemex.OccupyMars.Core.Notification;
 using Evlemex.OccupyMars.GameSettings;
-using Evlemex.OccupyMars.GameSettings.QualityController;
+using static Evlemex.OccupyMars.GameSettings.QualityController;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
 using UltimateSurvivalMod;

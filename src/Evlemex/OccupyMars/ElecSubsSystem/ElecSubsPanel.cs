@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerSwitchPanel;
+using static Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerSwitchPanel;
 using Evlemex.OccupyMars.ElecSubsSystem.UI;
 using TMPro;
 using UltimateSurvival;

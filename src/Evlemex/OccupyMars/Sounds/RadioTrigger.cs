@@ -6,7 +6,7 @@ namespace Evlemex.OccupyMars.Sounds
 	using System.Collections;
 	using UltimateSurvival;
 	using UltimateSurvival.Building;
-	using UltimateSurvival.GUISystem.MessageForPlayer;
+	using static UltimateSurvival.GUISystem.MessageForPlayer;
 	using UltimateSurvivalMod;
 	using UnityEngine;
 

@@ -1,5 +1,5 @@
 using TMPro;
-using Trailer;
+using static Trailer;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using Evlemex.OccupyMars.CircuitBoardController;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.UI.ChangePanel;
-using Evlemex.OccupyMars.Utils.Keys.Values;
+using static Evlemex.OccupyMars.Utils.Keys.Values;
 using Rewired;
 using TMPro;
 using UltimateSurvival;

@@ -1,6 +1,6 @@
 using Evlemex.OccupyMars.DragBuilder;
 using System.Collections.Generic;
-using Evlemex.OccupyMars.Utils.Keys.Values;
+using static Evlemex.OccupyMars.Utils.Keys.Values;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evlemex.OccupyMars.DragBuilder;
-using Evlemex.OccupyMars.Utils.Keys.Values;
+using static Evlemex.OccupyMars.Utils.Keys.Values;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvivalMod;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.UI;
-using Evlemex.OccupyMars.Utils.Keys.Values;
+using static Evlemex.OccupyMars.Utils.Keys.Values;
 using TMPro;
 
 namespace Evlemex.OccupyMars.Buildings.BatteryRack

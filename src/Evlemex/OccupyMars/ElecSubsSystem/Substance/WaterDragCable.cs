@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateSurvival;
 using UltimateSurvival.Building;
-using UltimateSurvival.GameController;
+using static UltimateSurvival.GameController;
 using UltimateSurvivalMod;
 using UnityEngine;
 using Zenject;

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using UltimateSurvival;
 using Evlemex.OccupyMars.Explosions;
-using Evlemex.OccupyMars.TechTree.TechTreeEnums;
+using static Evlemex.OccupyMars.TechTree.TechTreeEnums;
 using Evlemex.OccupyMars.DragBuilder;
 using Evlemex.OccupyMars.AntiMeteorite.Data;
 

@@ -1,6 +1,6 @@
 // Namespaces of Evlemex.[game] that the scripts import but take no types from.
-// (Evlemex.OccupyMars.GreenHouse is left out on purpose: as a namespace it would hide the
-// PlantSystem GreenHouse class from code under Evlemex.OccupyMars.)
+// (The GreenHouse namespace is left out on purpose: as a namespace it would hide the PlantSystem
+// GreenHouse class from code under Evlemex.[game]; its one importer drops the import instead.)
 namespace Evlemex.OccupyMars.CableSystem { }
 namespace Evlemex.OccupyMars.CCTVSystem { }
 namespace Evlemex.OccupyMars.CircuitBoardController.Tutorial { }

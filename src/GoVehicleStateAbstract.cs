@@ -26,6 +26,7 @@ public abstract class GoVehicleStateAbstract : SpottyState
 
     protected abstract void VehicleOnStateExit();
     protected abstract IVehicleEnablerSpottySupport GetRover();
+    protected abstract System.Type InVehicle(IVehicleEnablerSpottySupport vehicle);
 
     public IVehicleEnablerSpottySupport Rover
     {

@@ -578,6 +578,12 @@ public class RoverDrillHandler : RoverTipHandler
             return checkMoveForeach(leftRayBoxes);
         }
 
+        // The drill has no upward probes, so an upward tip move is never blocked.
+        public override bool CheckUpMoveOnlyTip()
+        {
+            return true;
+        }
+
         public override bool CheckDownMoveOnlyTip()
         {
             return checkMoveForeach(downRayBoxes);

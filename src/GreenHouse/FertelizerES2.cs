@@ -2,7 +2,7 @@ using GalveNix;
 using Evlemex.OccupyMars.PlantSystem;
 using UnityEngine;
 
-namespace GreenHouse
+namespace Evlemex.OccupyMars.Greenhouses
 {
     /// <summary>
     /// Save record with a single slot: true and "WasteTank" when the waste item object is active,

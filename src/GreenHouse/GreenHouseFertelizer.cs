@@ -1,5 +1,5 @@
 using System;
-using GreenHouse;
+using Evlemex.OccupyMars.Greenhouses;
 using Evlemex.OccupyMars;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using Evlemex.OccupyMars.PlantSystem;
 using UnityEngine;
 
-namespace GreenHouse
+namespace Evlemex.OccupyMars.Greenhouses
 {
     /// <summary>
     /// Save record. The arrays are parallel: index 0 is the left slot, 1 the center, 2 the right.

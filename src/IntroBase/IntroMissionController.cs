@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.Video;
 using UltimateSurvival;
 using Zenject;
-using GreenHouse;
+using Evlemex.OccupyMars.Greenhouses;
 using UltimateSurvivalMod;
 using DG.Tweening;
 

@@ -16,7 +16,6 @@ namespace Evlemex.OccupyMars.EnergyShieldSystem { }
 namespace Evlemex.OccupyMars.EnvironmentBlending { }
 namespace Evlemex.OccupyMars.ES2PersistentData { }
 namespace Evlemex.OccupyMars.Generator { }
-namespace Evlemex.OccupyMars.Greenhouses { }
 namespace Evlemex.OccupyMars.Helpfull { }
 namespace Evlemex.OccupyMars.HQ.Facility { }
 namespace Evlemex.OccupyMars.LevelGenerationSystem.ProceduralGenerators.NoneGPU { }

@@ -468,7 +468,7 @@ namespace Evlemex.OccupyMars.PlantSystem
             {
                 if (ES2.Exists("BuildingSpecificData?tag=Fertelizer" + vitals.BuildingPiece.ID.ToString()))
                 {
-                    global::GreenHouse.FertelizerES2 fertilizerES2 = ES2.Load<global::GreenHouse.FertelizerES2>("BuildingSpecificData?tag=Fertelizer" + vitals.BuildingPiece.ID.ToString());
+                    global::Evlemex.OccupyMars.Greenhouses.FertelizerES2 fertilizerES2 = ES2.Load<global::Evlemex.OccupyMars.Greenhouses.FertelizerES2>("BuildingSpecificData?tag=Fertelizer" + vitals.BuildingPiece.ID.ToString());
 
                     if (fertilizerES2.createdItem[0])
                     {
@@ -494,7 +494,7 @@ namespace Evlemex.OccupyMars.PlantSystem
         {
             try
             {
-                ES2.Save<global::GreenHouse.FertelizerES2>(new global::GreenHouse.FertelizerES2(this), "BuildingSpecificData?tag=Fertelizer" + vitals.BuildingPiece.ID.ToString());
+                ES2.Save<global::Evlemex.OccupyMars.Greenhouses.FertelizerES2>(new global::Evlemex.OccupyMars.Greenhouses.FertelizerES2(this), "BuildingSpecificData?tag=Fertelizer" + vitals.BuildingPiece.ID.ToString());
             }
             catch (Exception e)
             {

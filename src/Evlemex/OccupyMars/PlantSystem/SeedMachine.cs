@@ -10,7 +10,7 @@ using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Sirenix.OdinInspector;
 using UltimateSurvivalMod;
 using UltimateSurvival.GUISystem;
-using GreenHouse;
+using Evlemex.OccupyMars.Greenhouses;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {

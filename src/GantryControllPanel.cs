@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public class GantryControllPanel : MonoBehaviour
 {
-    public HangarGantry hangarGantry;
+    public Evlemex.OccupyMars.HangarGantry hangarGantry;
     private bool canPlaceOne;
     private bool canPlaceTwo;
     private bool canRover;

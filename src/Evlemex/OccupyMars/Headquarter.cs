@@ -6,7 +6,6 @@ using UltimateSurvival.Building;
 using Evlemex.OccupyMars.Network.MirrorEx;
 using Evlemex.OccupyMars.EnergyShieldSystem;
 using UltimateSurvival;
-using Evlemex.OccupyMars.PlantSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.UI.HUD;
 using Evlemex.OccupyMars.UI.ChangePanel;
@@ -15,7 +14,7 @@ using Evlemex.OccupyMars.CCTVSystem;
 
 namespace Evlemex.OccupyMars
 {
-    public class Headquarter : HubBuilding
+    public class Headquarter : PlantSystem.HubBuilding
     {
         /// <summary>
         /// Picks a slot from the local Y rotation, with 1 degree of tolerance. Unity reports this

@@ -5,7 +5,7 @@ namespace Evlemex.OccupyMars
     /// <summary>
     /// Headquarters panel that uses the hub building panel behaviour unchanged.
     /// </summary>
-    public class HeadquarterPanel: HubBuildingPanel
+    public class HeadquarterPanel: PlantSystem.HubBuildingPanel
     {
     }
 }

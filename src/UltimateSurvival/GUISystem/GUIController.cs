@@ -14,8 +14,8 @@ namespace UltimateSurvival.GUISystem
         public Indicator templateIndicator;
         public Transform spownParent;
 
-        [SerializeField] WelderIndicator welderIndicator = null;
-        public WelderIndicator WelderIndicator { get { return welderIndicator; } }
+        [SerializeField] Evlemex.OccupyMars.WelderIndicator welderIndicator = null;
+        public Evlemex.OccupyMars.WelderIndicator WelderIndicator { get { return welderIndicator; } }
 
         [SerializeField] GameObject guiTPP = null;
 

@@ -1,0 +1,7 @@
+namespace UnityStandardAssets.Vehicles.Car
+{
+    /// <summary>The quad's own readouts on its screen.</summary>
+    public interface IQuadParams
+    {
+    }
+}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using static PlayerProfile;
+using PlayerProfile;
 
 public class SuitProfileHelper : MonoBehaviour
 {

@@ -10,11 +10,9 @@ using UnityEngine;
 using UnityEngine.Video;
 using UltimateSurvival;
 using Zenject;
-using GreenHouse;
+using Evlemex.OccupyMars.Greenhouses;
 using UltimateSurvivalMod;
 using DG.Tweening;
-using Evlemex.OccupyMars.GreenHouse;
-using Evlemex.OccupyMars.GreenHouse.GreenHouseProcessingUnit;
 
 namespace IntroBase
 {

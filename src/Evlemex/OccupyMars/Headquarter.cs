@@ -14,7 +14,7 @@ using Evlemex.OccupyMars.CCTVSystem;
 
 namespace Evlemex.OccupyMars
 {
-    public class Headquarter : HubBuilding
+    public class Headquarter : PlantSystem.HubBuilding
     {
         /// <summary>
         /// Picks a slot from the local Y rotation, with 1 degree of tolerance. Unity reports this

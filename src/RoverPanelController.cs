@@ -1451,7 +1451,7 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
             lockDifferential.SetActive(false);
             foreach (var item in vController.powertrain.differentials)
             {
-                item.differentialType = VehiclePhysics2.Powertrain.DifferentialComponent.Type.ViscousLSD;
+                item.differentialType = PELLANOR.VehiclePhysics2.Powertrain.DifferentialComponent.Type.ViscousLSD;
             }
         }
         else
@@ -1459,7 +1459,7 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
             lockDifferential.SetActive(true);
             foreach (var item in vController.powertrain.differentials)
             {
-                item.differentialType = VehiclePhysics2.Powertrain.DifferentialComponent.Type.Locked;
+                item.differentialType = PELLANOR.VehiclePhysics2.Powertrain.DifferentialComponent.Type.Locked;
             }
         }
     }
@@ -1615,12 +1615,12 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
     {
         if (vController.IsAwake)
         {
-            float speed = vController.Speed * Vehicle.displaySpeedMultiplier;
+            float speed = vController.Speed * PELLANOR.VehiclePhysics2.Vehicle.displaySpeedMultiplier;
             // The cast truncates, so 29.9 shows as 29.
             speedText.text = ((int)speed).ToString();
             // The display multiplier is applied to both speed and limit, so it cancels out in the
             // ratio. Example: 15 of a 30 limit gives a fill of 0.5.
-            speedImage.fillAmount = speed / (SpeedLimiterModule.speedLimit * Vehicle.displaySpeedMultiplier);
+            speedImage.fillAmount = speed / (SpeedLimiterModule.speedLimit * PELLANOR.VehiclePhysics2.Vehicle.displaySpeedMultiplier);
         }
         else
         {

@@ -11,6 +11,7 @@ using static UltimateSurvival.FPTool;
 using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using UnityEngine;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 /// <summary>
 /// This drives a step-by-step build site. Required components are filled in list order, one chunk

@@ -1,6 +1,6 @@
 using Evlemex.OccupyMars.PlantSystem;
 using UltimateSurvival;
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 using UltimateSurvivalMod;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using UltimateSurvival;
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 
 public class FoodProcessingUnitCreatedItem : DeviceCreatedItem
 {

@@ -1,4 +1,4 @@
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 using System;
 using UnityEngine;
 

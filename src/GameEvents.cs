@@ -8,6 +8,7 @@ using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using Evlemex.OccupyMars.ElecSubsSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Containers;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 /// <summary>
 /// Our basic game event system. Use this to add / remove events.

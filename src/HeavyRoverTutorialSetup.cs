@@ -5,6 +5,7 @@ using UltimateSurvival.Building;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 using PELLANOR.VehiclePhysics2.Modules.Trailer;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 /// <summary>
 /// Sets up the heavy-rover lesson: spawns the power unit, places the rover, trailer and tipper,

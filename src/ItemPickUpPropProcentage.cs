@@ -1,6 +1,6 @@
 using UltimateSurvival;
 using UnityEngine;
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 
 
 /// <summary>

@@ -7,7 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UltimateSurvival;
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;

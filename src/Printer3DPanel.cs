@@ -12,7 +12,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static CraftsToPrint;
-using static ItemProperty;
+using static UltimateSurvival.ItemProperty;
 
 /// <summary>
 /// Save layout read for versions below 23. Index 0 is the active element and 1..n follow m_Queue

@@ -8,6 +8,7 @@ using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UnityEngine.AI;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using UnityStandardAssets.Vehicles.Car;
+using UltimateSurvival;
 
 /// <summary>
 /// Hands out increasing ids per kind of object and saves the last id of each kind, so ids stay

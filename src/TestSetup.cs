@@ -5,6 +5,7 @@ using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 /// <summary>
 /// Scene helper for shredder tests. It places the player, spawns and cables a Kilopower for each

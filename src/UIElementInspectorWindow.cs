@@ -11,7 +11,7 @@ using Evlemex.OccupyMars.UI;
 /// Pop-up inspector for one drag element. While open it is reparented under the element's
 /// container, and BackToParent returns it to its scene parent.
 /// </summary>
-public class UIElementInspectorWindow<TContainer, TDragElement> : MonoBehaviour, ChangePanel.IUICancelElement where TContainer : UIDragContainer<TContainer, TDragElement> where TDragElement : UIDragElement<TContainer, TDragElement> {
+public class UIElementInspectorWindow<TContainer, TDragElement> : MonoBehaviour, IUICancelElement where TContainer : UIDragContainer<TContainer, TDragElement> where TDragElement : UIDragElement<TContainer, TDragElement> {
     [SerializeField] protected Window window;
     [SerializeField] protected RectTransform rectTransform;
 

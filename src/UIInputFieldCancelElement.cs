@@ -10,7 +10,7 @@ using Evlemex.OccupyMars.UI;
 /// Cancel handler for a text field. The first cancel while typing only moves selection to
 /// onCancelSeletable.
 /// </summary>
-public class UIInputFieldCancelElement : MonoBehaviour, ChangePanel.IUICancelElement {
+public class UIInputFieldCancelElement : MonoBehaviour, IUICancelElement {
     [SerializeField] protected TMP_InputField inputField;
     [SerializeField] private Selectable onCancelSeletable;
     [SerializeField] protected int level;

@@ -18,6 +18,7 @@ using Constants = UltimateSurvivalMod.Constants;
 using MapMagic;
 using Evlemex.OccupyMars.Minimap;
 using Evlemex.OccupyMars.QuestSystem;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 public class WaterDetector : MonoBehaviour
 {

@@ -37,6 +37,7 @@ using Evlemex.OccupyMars.Save;
 using UnityStandardAssets.Vehicles.Car;
 using Evlemex.OccupyMars.Core;
 using Outposts;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 namespace UltimateSurvivalMod
 {

@@ -12,6 +12,7 @@ using UltimateSurvival.Audio;
 using Utils;
 using Rewired;
 using Game.HexagonMap;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 namespace WBench
 {

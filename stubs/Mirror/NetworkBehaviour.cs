@@ -5,6 +5,10 @@ using UnityEngine;
 
 namespace Mirror
 {
+    /// <summary>Marks a string field as a scene picked in the Inspector.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SceneAttribute : PropertyAttribute { }
+
     [AttributeUsage(AttributeTargets.Field)]
     public class SyncVarAttribute : PropertyAttribute
     {

@@ -386,3 +386,20 @@ namespace UnityEngine
         public GameObject gameObject => collider != null ? collider.gameObject : null;
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>What a CharacterController hit while moving (sent as OnControllerColliderHit by a host or test).</summary>
+    public class ControllerColliderHit
+    {
+        public CharacterController controller { get; set; }
+        public Collider collider { get; set; }
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public Transform transform => collider != null ? collider.transform : null;
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public Vector3 moveDirection { get; set; }
+        public float moveLength { get; set; }
+    }
+}

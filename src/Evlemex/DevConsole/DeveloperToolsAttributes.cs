@@ -17,10 +17,18 @@ namespace Evlemex.DevConsole
         /// <summary>
         /// </summary>
         /// <param name="enableCheats">Whether to enable special cheat handling of defined object.method format methods</param>
-        public CheatableAttribute(bool enableCheats = true)
+        /// <summary>Whether the class's cheats are static members.</summary>
+        public bool IsStatic { get; private set; }
+
+        /// <summary>Whether the class's cheats are offered only in debug or development builds.</summary>
+        public bool ActiveIfInDebugOrDev { get; private set; }
+
+        public CheatableAttribute(bool enableCheats = true, bool isStatic = false, bool activeIfInDebugOrDev = false)
         {
             // Defaults to true, so a bare [Cheatable] enables the special handling.
             EnableCheats = enableCheats;
+            IsStatic = isStatic;
+            ActiveIfInDebugOrDev = activeIfInDebugOrDev;
         }
     }
 

@@ -49,3 +49,10 @@ namespace Evlemex.OccupyMars.Vehicles { }
 namespace Evlemex.OccupyMars.Worker { }
 namespace Evlemex.Additional { }
 namespace Evlemex.Scripts.Environment.GraphicCablesSystem { }
+namespace Evlemex.OccupyMars.Utils.ObsoleteScripts { }
+namespace Evlemex.OccupyMars.UI.Testing { }
+namespace Evlemex.OccupyMars.UI.Notification.PopupNotification { }
+namespace Evlemex.OccupyMars.UI.Notification.SignalSystem { }
+namespace Evlemex.OccupyMars.Vehicle { }
+namespace Evlemex.OccupyMars.TechTree.Features { }
+namespace PlayerProfile.TranslateElements { }

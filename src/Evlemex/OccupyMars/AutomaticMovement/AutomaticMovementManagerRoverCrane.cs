@@ -1,6 +1,6 @@
 using Pyramid.LanvarexTools.Automaator;
 using UnityEngine;
-using static Evlemex.OccupyMars.CrainManipulation;
+using static CrainManipulation;
 
 namespace Evlemex.OccupyMars.AutomaticMovement
 {

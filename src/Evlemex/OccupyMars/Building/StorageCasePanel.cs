@@ -5,7 +5,7 @@ using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Language = Evlemex.OccupyMars.UI.Notification.Language;
+using Language = global::Language;
 
 namespace Evlemex.OccupyMars.Building
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UltimateSurvival;
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 using UnityEngine;
 
 namespace Evlemex.OccupyMars.ItemsCombiner

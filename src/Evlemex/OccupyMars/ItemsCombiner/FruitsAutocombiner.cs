@@ -1,5 +1,5 @@
 using UltimateSurvival;
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 using System.Collections.Generic;
 
 using Float = UltimateSurvival.ItemProperty.Float;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UltimateSurvival.ItemProperty;
+using static UltimateSurvival.ItemProperty;
 using UltimateSurvival;
 using Evlemex.OccupyMars.UI.Notification;
 using Evlemex.OccupyMars.QuestSystem;

@@ -1,5 +1,6 @@
 using UltimateSurvival.Building;
 using UltimateSurvival.GUISystem;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {

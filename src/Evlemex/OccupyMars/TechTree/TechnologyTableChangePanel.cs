@@ -12,6 +12,7 @@ using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 namespace Evlemex.OccupyMars.TechTree
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Evlemex.OccupyMars.DragBuilder;
 using UnityEngine;
+using UltimateSurvival;
 
 namespace UnityStandardAssets.Vehicles.Car
 {

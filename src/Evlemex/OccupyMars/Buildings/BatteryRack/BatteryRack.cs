@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 namespace Evlemex.OccupyMars.Buildings.BatteryRack
 {

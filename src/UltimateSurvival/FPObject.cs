@@ -27,6 +27,10 @@ namespace UltimateSurvival
         {
         }
 
+        protected virtual void Start()
+        {
+        }
+
         /// <summary>True when the object is also drawn for the item of that name.</summary>
         public bool HasAnotherObject(string itemName)
         {

@@ -1,3 +1,4 @@
+using Evlemex.OccupyMars.Explosions;
 using System;
 using Evlemex.OccupyMars.SaveSystem;
 using UltimateSurvival.GUISystem;
@@ -18,6 +19,29 @@ namespace UltimateSurvival
             None,
             /// <summary>Taken into the inventory when the player interacts with it.</summary>
             OnInteract
+        }
+
+        /// <summary>Whether taking this pickup plays the hold animation.</summary>
+        public virtual bool PlayAnimation => SupportsAnimation;
+
+        /// <summary>Puts the pickup's colliders back on its own layer, so it can be hit and picked up.</summary>
+        public virtual void colliderToPickup()
+        {
+            foreach (var c in GetComponentsInChildren<Collider>(true))
+                c.gameObject.layer = gameObject.layer;
+        }
+
+        /// <summary>Moves the pickup's colliders to Ignore Raycast while it is carried.</summary>
+        public virtual void colliderToRaycastIgnore()
+        {
+            int ignore = LayerMask.NameToLayer("Ignore Raycast");
+            foreach (var c in GetComponentsInChildren<Collider>(true))
+                if (c.gameObject != gameObject) c.gameObject.layer = ignore;
+        }
+
+        /// <summary>The explosion pushes the pickup's rigidbody itself; subclasses add what they need.</summary>
+        public virtual void OnExplosion(ExplosionEffect exp, Collider hit)
+        {
         }
 
         [Header("Item")]

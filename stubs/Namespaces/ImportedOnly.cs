@@ -1,4 +1,4 @@
-// Stand-in for third-party namespaces that src/ imports but whose types it never uses: empty declarations.
+// Stand-in for third-party namespaces (and one script type) that src/ imports but whose members it never uses: empty declarations.
 namespace EasyPooling.Scripts { }
 namespace DataSlider { }
 namespace Unity.Collections.LowLevel.Unsafe { }
@@ -34,3 +34,6 @@ namespace Vehicles.Rocket { }
 namespace WarMedicine { }
 namespace and.states { }
 namespace m17.Pathfinding.Structures { }
+namespace InteractableController { }
+/// <summary>A legs-IK script that TutorialBaseStep imports with using static and never calls.</summary>
+public static class IK_Legs { }

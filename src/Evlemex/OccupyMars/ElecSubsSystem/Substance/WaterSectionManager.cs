@@ -5,6 +5,7 @@ using Evlemex.OccupyMars.Pieces;
 using Evlemex.OccupyMars.WaterSpotSytem;
 using UltimateSurvival;
 using UnityEngine;
+using StoreDevices = Evlemex.OccupyMars.ElecSubsSystem.BaseElecSubsManager<Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterDragCable, Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterHubManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterContainer>.StoreDevices;
 
 namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 {

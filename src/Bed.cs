@@ -129,7 +129,7 @@ public class Bed : InteractableObject
     {
         if (GameController.LocalPlayer.DragObject.Active || GameController.LocalPlayer.DragObjectAnimation.Active) return;
         if (GameController.LocalPlayer.Lie.Active) return;
-        if (!TimerPanel.timePanel.enabled && (BSBS == null || BSBS.Progres >= BSBS.CompletMax))
+        if (!GameControllerSecond.TimerPanel.timePanel.enabled && (BSBS == null || BSBS.Progres >= BSBS.CompletMax))
         {
             if (!MonoSingleton<PlayerDayCycle>.Instance.underSleep)  
             {
@@ -151,7 +151,7 @@ public class Bed : InteractableObject
 
         // This is the negation of the OnRaycastStart conditions, so the prompt hides as soon as
         // any of them stops holding.
-        if (TimerPanel.timePanel.enabled || (BSBS != null && BSBS.Progres < BSBS.CompletMax) || MonoSingleton<PlayerDayCycle>.Instance.underSleep ||
+        if (GameControllerSecond.TimerPanel.timePanel.enabled || (BSBS != null && BSBS.Progres < BSBS.CompletMax) || MonoSingleton<PlayerDayCycle>.Instance.underSleep ||
             (BSBS == null && !MonoSingleton<CrainManipulation>.Instance.RPC.inLightEnabler.IsPlayerInTrigger() &&
                 MonoSingleton<GameControllerSecond>.Instance.PlayerState1 != GameControllerSecond.PlayerState.Inside))
         {
@@ -181,7 +181,7 @@ public class Bed : InteractableObject
     public void onSleepPanelDisabled()     
     {
         InvokeOnInteractEndEvent();
-        TimerPanel.OnPanelDisabled -= onSleepPanelDisabled;
+        GameControllerSecond.TimerPanel.OnPanelDisabled -= onSleepPanelDisabled;
     }
 
     /// <summary>

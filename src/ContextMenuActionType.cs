@@ -10,6 +10,11 @@ public enum ContextMenuActionType
     USE,
     OPEN,
     REPAIR,
+    DRAG,
+    EAT,
+    DRINK,
+    READ,
+    SURVEY,
     /// <summary>
     /// NONE is last rather than zero, so an unset field reads as DROP.
     /// </summary>

@@ -9,6 +9,17 @@ public class CordsES2
 	public int Y;
 
 	public Vector3 position;
+
+	public CordsES2()
+	{
+	}
+
+	public CordsES2(StandardCords.Cords cords)
+	{
+		X = cords.x;
+		Y = cords.y;
+		position = cords.position;
+	}
 }
 
 /// <summary>

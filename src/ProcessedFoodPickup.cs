@@ -12,7 +12,7 @@ public class ProcessedFoodPickup : ItemPickup
     {
         base.Awake();
 
-        DoAfterDrop.AddListener(OnDroped);
+        DoAfterDrop += OnDroped;
     }
 
     protected override bool AddToInventory(out int addedAmount)
@@ -37,6 +37,6 @@ public class ProcessedFoodPickup : ItemPickup
         base.OnDestroy();
 
         // Removes the listener added in Awake.
-        DoAfterDrop.RemoveListener(OnDroped);
+        DoAfterDrop -= OnDroped;
     }
 }

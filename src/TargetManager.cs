@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UltimateSurvival;
+using UltimateSurvival.GUISystem;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -64,7 +64,7 @@ namespace UltimateSurvival
         /// <summary>
         /// Sets alpha at once and leaves any running blend unchanged.
         /// </summary>
-        public void ResetBlend(bool toDark)
+        public void ResetBlend(bool toDark = false)
         {
             Color color = blendImage.color;
             if (toDark)

@@ -120,7 +120,7 @@ namespace UltimateSurvival
         }
 
         /// <summary>Moves the transform down onto the ground below it (within the distance), raised by the offset.</summary>
-        public static bool SnapToTerrainOnlyDown(Transform transform, float distance, out RaycastHit hit, Vector3 offset)
+        public static bool SnapToTerrainOnlyDown(this Transform transform, float distance, out RaycastHit hit, Vector3 offset)
         {
             if (Physics.Raycast(transform.position, Vector3.down, out hit, distance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
             {

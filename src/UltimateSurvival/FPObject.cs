@@ -15,10 +15,13 @@ namespace UltimateSurvival
         [SerializeField] private List<string> m_OtherObjectNames = new List<string>();
         /// <summary>Seconds the holster takes.</summary>
         public float disableTime = 0.5f;
+        /// <summary>Plays the tool sounds (drill, welder, grinder); the one on this object or a parent when not set.</summary>
+        [SerializeField] private SoundTools m_SoundTools;
 
         private readonly Dictionary<string, int> m_CheatActivity = new Dictionary<string, int>();
 
         public string ObjectName => m_ObjectName;
+        public SoundTools SoundTools => m_SoundTools != null ? m_SoundTools : (m_SoundTools = GetComponentInParent<SoundTools>());
         public bool IsEnabled { get; protected set; }
         public SavableItem CorrespondingItem { get; protected set; }
         public float LastDrawTime { get; protected set; }

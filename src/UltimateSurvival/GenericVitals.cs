@@ -14,6 +14,17 @@ namespace UltimateSurvival
         /// <summary>0 takes damage in full, 1 takes none.</summary>
         [Range(0f, 1f)]
         public float m_Resistance;
+        /// <summary>Name shown for it on the crosshair ring, the map and the info panels.</summary>
+        [SerializeField] private KeyTranslation m_TranslationName;
+        /// <summary>Whether looking at it with a tool shows its name and health on the crosshair ring.</summary>
+        [SerializeField] private bool m_ShowCrosshairInfo = true;
+
+        public bool ShowCrosshairInfo => m_ShowCrosshairInfo;
+
+        public string GetTranslationName()
+        {
+            return Language.Get(m_TranslationName);
+        }
 
         public virtual void Awake()
         {

@@ -1,5 +1,6 @@
 using System;
 using Evlemex.OccupyMars.SaveSystem;
+using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 using UnityEngine.Events;
@@ -42,6 +43,8 @@ namespace UltimateSurvival
         public UnityEvent DoAfterPickUp = new UnityEvent();
         /// <summary>Called after the pickup was dropped from an inventory and given its stack.</summary>
         public Action DoAfterDrop;
+        /// <summary>Destroyed instead of this object once the whole stack went into the inventory (this object when unset).</summary>
+        public GameObject destroingObjAfterPickUp;
         /// <summary>Raised when the player throws this pickup.</summary>
         public event Action<ItemPickup> onItemThrow;
 
@@ -49,6 +52,8 @@ namespace UltimateSurvival
         [NonSerialized] public bool initialized;
 
         public SavableItem ItemToAdd { get; set; }
+        /// <summary>Quest state given to the stack this pickup makes when it wakes (set by the loader before that).</summary>
+        public bool QuestItemForInitialize { get; set; }
         public string ItemName => ItemToAdd != null ? ItemToAdd.Name : m_DefaultItem;
         /// <summary>Recyclers leave such pickups alone.</summary>
         public bool IsNotRecycled => m_NotRecycled;
@@ -60,7 +65,7 @@ namespace UltimateSurvival
             {
                 var database = GameController.ItemDatabase != null ? GameController.ItemDatabase : InventoryController.Instance?.Database;
                 if (database != null && database.FindItemByName(m_DefaultItem, out ItemData data))
-                    ItemToAdd = new SavableItem(data, m_DefaultAmount);
+                    ItemToAdd = new SavableItem(data, QuestItemForInitialize, m_DefaultAmount);
                 else
                     Debug.LogError(string.Format("ItemPickup '{0}': no item named '{1}' in the database.", name, m_DefaultItem), this);
             }
@@ -68,7 +73,8 @@ namespace UltimateSurvival
         }
 
         /// <summary>
-        /// Puts the stack into the hotbar first, then the main inventory. True when anything went in; the stack here keeps the rest.
+        /// Puts the stack into the hotbar first, then the main inventory. True when anything went in. The stack here is left
+        /// as it was: the caller takes the added amount off it (or destroys the pickup).
         /// </summary>
         protected virtual bool AddToInventory(out int addedAmount)
         {
@@ -87,8 +93,6 @@ namespace UltimateSurvival
                 container.TryAddItem(ItemToAdd, wanted - addedAmount, out int added);
                 addedAmount += added;
             }
-            if (addedAmount > 0 && addedAmount < wanted)
-                ItemToAdd.CurrentInStack = wanted - addedAmount;
             return addedAmount > 0;
         }
 
@@ -108,6 +112,17 @@ namespace UltimateSurvival
             foreach (var element in saver.Elements)
                 if (element.Gameobject == gameObject)
                     element.ToDelete = true;
+        }
+
+        /// <summary>Tells the player the inventory is full (alert voice and a red console line) and notes the time.</summary>
+        protected void ShowFullInventoryMessage()
+        {
+            var notifications = MonoSingleton<NotificationController>.Instance;
+            notifications.LastFullInventoryMessageTime = Time.time;
+            var sounds = MonoSingleton<SoundManager>.Instance;
+            if (sounds != null)
+                sounds.PlayAIClipOrTakeToQueue(sounds.alertsSounds, sounds.alertsClips[38]);
+            notifications.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red);
         }
 
         public void PlaySound()

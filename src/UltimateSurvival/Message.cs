@@ -32,5 +32,11 @@ namespace UltimateSurvival
             foreach (var listener in m_Listeners.ToArray())
                 listener(message);
         }
+
+        /// <summary>Same as Send(T), for callers that name the argument's type.</summary>
+        public void Send<TMessage>(TMessage message) where TMessage : T
+        {
+            Send((T)message);
+        }
     }
 }

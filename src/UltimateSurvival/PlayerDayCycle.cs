@@ -248,7 +248,7 @@ namespace UltimateSurvival
 		{
 			dustMask.gameObject.transform.localPosition = new Vector3(dustMask.gameObject.transform.localPosition.x, dustMask.gameObject.transform.localPosition.y, 0.312f);
 			dustMask.gameObject.transform.localScale = new Vector3(0.4f, 0.4f, dustMask.gameObject.transform.localScale.z);
-			if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle && GameController.LocalPlayer.GetComponent<ChangeWhenUsingVehicles>().VelhicleType == ChangeWhenUsingVehicles.TypeOfVehicle.buggy)
+			if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle && GameController.LocalPlayer.GetComponent<ChangeWhenUsingVehicles>().VelhicleType == OccupyVelhicleType.Quad)
 			{
 				disableDustMask();
 			}
@@ -258,7 +258,7 @@ namespace UltimateSurvival
 		{
 			dustMask.gameObject.transform.localPosition = new Vector3(dustMask.gameObject.transform.localPosition.x, dustMask.gameObject.transform.localPosition.y, 0.113f);
 			dustMask.gameObject.transform.localScale = new Vector3(0.2f, 0.2f, dustMask.gameObject.transform.localScale.z);
-			if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle && GameController.LocalPlayer.GetComponent<ChangeWhenUsingVehicles>().VelhicleType == ChangeWhenUsingVehicles.TypeOfVehicle.buggy)
+			if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle && GameController.LocalPlayer.GetComponent<ChangeWhenUsingVehicles>().VelhicleType == OccupyVelhicleType.Quad)
 			{
 				enableDustMask();
 			}

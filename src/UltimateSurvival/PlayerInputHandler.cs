@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
 
 namespace UltimateSurvival
@@ -784,7 +785,7 @@ namespace UltimateSurvival
                         {
                             // The radar toggles only in a rover, and only after its tech tree
                             // feature is learned.
-                            if (GameController.LocalPlayer.GetComponent<ChangeWhenUsingVehicles>().VelhicleType == ChangeWhenUsingVehicles.ConstructorType.Rover)
+                            if (GameController.LocalPlayer.GetComponent<ChangeWhenUsingVehicles>().VelhicleType == OccupyVelhicleType.Rover)
                                 if (detectorInRoverFeature.WasLearned)
                                     CrainManipulation.Instance.RPC.ToogleSonarRadar();
                         }

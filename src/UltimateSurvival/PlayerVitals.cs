@@ -22,7 +22,27 @@ namespace UltimateSurvival
         private bool m_Adrenaline;
         private bool m_WasGrounded = true;
 
+        /// <summary>Hunger and thirst below this (of 100) count as too low to sleep on.</summary>
+        private const float NEEDS_BORDER = 10f;
+
+        /// <summary>The suit refills thirst from its water on its own (a learned upgrade, saved with the suit).</summary>
+        public bool AutoChangeWaterUnlocked { get; set; }
+        /// <summary>How fast thirst goes down, 1 being normal (saved with the suit).</summary>
+        public float ThirstDeplationMultiplayer { get; set; } = 1f;
+
         public PlayerEventHandler Player => Entity as PlayerEventHandler;
+
+        /// <summary>Hunger left above the border, the sleep panel's limit in 10-minute steps as for oxygen.</summary>
+        public float maxChangeHunger()
+        {
+            return Player != null ? Player.Hunger.Get() - NEEDS_BORDER : 0f;
+        }
+
+        /// <summary>Thirst left above the border, the sleep panel's limit in 10-minute steps as for oxygen.</summary>
+        public float maxChangeThirst()
+        {
+            return Player != null ? Player.Thirst.Get() - NEEDS_BORDER : 0f;
+        }
 
         public override void Awake()
         {

@@ -23,7 +23,8 @@ namespace UltimateSurvival
         public ItemData ItemData => m_ItemData;
         public int Id => m_ItemData.Id;
         public string Name => m_ItemData.Name;
-        public KeyTranslation TranslationName => m_ItemData.TranslationName;
+        /// <summary>The kind's name in the chosen language.</summary>
+        public string TranslationName => Language.Get(m_ItemData.TranslationName);
         public bool QuestItem { get => m_QuestItem; set => m_QuestItem = value; }
         /// <summary>Set on items that came from loot (a container's random contents).</summary>
         public bool LootItem { get; set; }

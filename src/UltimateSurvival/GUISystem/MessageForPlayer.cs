@@ -19,7 +19,7 @@ namespace UltimateSurvival.GUISystem
 		readonly Color interactableColor = new Color (0.2313725f, 0.7973765f, 0.9843137f, 0.5333334f);
 		readonly Color nonInteractableColor = new Color (1, 1, 1, 0.15f);
 
-		public void Toggle (bool toggle, bool allowInteraction)
+		public void Toggle (bool toggle, bool allowInteraction = false)
 		{
 			// With an item equipped, the prompt is hidden regardless of toggle unless the jetpack
 			// exists and is in use; colours stay unchanged then.

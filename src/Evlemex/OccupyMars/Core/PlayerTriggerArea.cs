@@ -42,7 +42,7 @@ namespace Evlemex.OccupyMars.Core
         /// </summary>        
         /// <param name="howManySecondsAgo">Czas wstecz przeszukowania</param>
         /// <returns>True - był, False - nie był</returns>
-        public bool WasPlayerInTrigger(float howManySecondsAgo)
+        public bool WasPlayerInTrigger(float howManySecondsAgo = 0f)
         {
             if (IsPlayerInTrigger())
             {

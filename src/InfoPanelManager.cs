@@ -222,7 +222,7 @@ public class InfoPanelManager : MonoBehaviour, Utils.IPrinter {
     public Image m_Image;
 
     public enum MType {
-        Warning, Info, Alert, InfoSaveLoad, ChunkDiscovered
+        Warning, Info, Alert, InfoSaveLoad, ChunkDiscovered, HealthLetter
     }
 
     private MType actualMessageType;

@@ -52,6 +52,13 @@ namespace UltimateSurvival
         [NonSerialized] public bool initialized;
 
         public SavableItem ItemToAdd { get; set; }
+        /// <summary>The saver of the placed items this pickup belongs to (set by its spawner; else the one above it).</summary>
+        public ItemParentSaver ItemParentSaver
+        {
+            get => m_ItemParentSaver != null ? m_ItemParentSaver : GetComponentInParent<ItemParentSaver>();
+            set => m_ItemParentSaver = value;
+        }
+        private ItemParentSaver m_ItemParentSaver;
         /// <summary>Quest state given to the stack this pickup makes when it wakes (set by the loader before that).</summary>
         public bool QuestItemForInitialize { get; set; }
         public string ItemName => ItemToAdd != null ? ItemToAdd.Name : m_DefaultItem;
@@ -106,7 +113,7 @@ namespace UltimateSurvival
         /// <summary>Marks this pickup as taken in the ItemParentSaver it was saved under (if any).</summary>
         public void ItemParentSaverOnInteract()
         {
-            var saver = GetComponentInParent<ItemParentSaver>();
+            var saver = ItemParentSaver;
             if (saver == null)
                 return;
             foreach (var element in saver.Elements)

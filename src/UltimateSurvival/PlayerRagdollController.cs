@@ -87,7 +87,7 @@ namespace UltimateSurvival
             followDoll = false;
 
             //Get bones from actor objects
-            actorJoints = new List<Transform>();
+            this.actorJoints = new List<Transform>();
             ragdollJoints = new List<Transform>();
             jointRigidbody = new List<Rigidbody>();
 

@@ -234,7 +234,7 @@ namespace UltimateSurvivalMod
         {
             for (int i = 0; i < TechTreeController.AllTechnologies.Count; i++)
             {
-                if (TechTreeController.AllTechnologies[i].techState != TechTreeEnums.TechState.Locked)
+                if (TechTreeController.AllTechnologies[i].techState != TechTreeEnums.TechnologyState.Locked)
                     TechTreeController.AllTechnologies[i].OnTechnologyResearchedForce();
             }
         }

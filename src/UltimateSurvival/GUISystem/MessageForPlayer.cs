@@ -19,9 +19,9 @@ namespace UltimateSurvival.GUISystem
 		readonly Color interactableColor = new Color (0.2313725f, 0.7973765f, 0.9843137f, 0.5333334f);
 		readonly Color nonInteractableColor = new Color (1, 1, 1, 0.15f);
 
-		public void Toggle (bool toggle, bool allowInteraction = false)
+		public void Toggle (bool state, bool allowInteraction = false)
 		{
-			// With an item equipped, the prompt is hidden regardless of toggle unless the jetpack
+			// With an item equipped, the prompt is hidden regardless of state unless the jetpack
 			// exists and is in use; colours stay unchanged then.
 			if (GameController.Crossair.hasEquippedItem) {
 				if (Jetpack.Instance == null || !Jetpack.Instance.use) {
@@ -31,7 +31,7 @@ namespace UltimateSurvival.GUISystem
 			}
 
 			UpdateTextColor (allowInteraction);
-			m_Root.gameObject.SetActive (toggle);
+			m_Root.gameObject.SetActive (state);
 		}
 
 		public void UpdateTextColor (bool allowInteraction)

@@ -291,7 +291,7 @@ namespace Evlemex.OccupyMars.BuildingsUI
             MonoSingleton<InventoryController>.Instance.OnRecipeRemoved -= manageButtons;
         }
 
-         public void manageButtons(string techName)
+         public void manageButtons(string techName = null)
         {
             for (int i = 0; i < buildings.Count; i++)
             {

@@ -125,10 +125,10 @@ namespace Evlemex.OccupyMars.UI.Notification
         /// <summary>
         /// Console messages ignore DisableWarningMessage and are never added to the history.
         /// </summary>
-        public void PushConsoleMessage(string message, int priority, bool showOnBackpack = false, Color color = default, int lineHeight = 16, InfoPanelManager.MType type = InfoPanelManager.MType.Info)
+        public void PushConsoleMessage(string message, int priority = 10, bool addToLog = false, Color color = default, int lineHeight = 16, InfoPanelManager.MType type = InfoPanelManager.MType.Info)
         {
             MessageDisplayer.Instance.PushMessage(this, message, color, lineHeight);
-            GameEvents.Instance.CallOnConsoleNotification(type, priority, showOnBackpack);
+            GameEvents.Instance.CallOnConsoleNotification(type, priority, addToLog);
         }
 
         public void PushConsoleMessage(GroupMessage message, int priority = 10, bool showOnBackpack = false, Color color = default, int lineHeight = 16, InfoPanelManager.MType type = InfoPanelManager.MType.Info)

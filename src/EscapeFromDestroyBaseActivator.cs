@@ -46,9 +46,9 @@ public class EscapeFromDestroyBaseActivator : MonoBehaviour{
 		MonoSingleton<SoundManager>.Instance.background = false;
 		MonoSingleton<SoundManager>.Instance.musicAudio.Stop();MouseLook.Instance.locked = true;
 		GameControllerSecond.helmetGUI.SetHUDForIntro(visible: false);
-		GameControllerSecond.controllerGUI.SetPanelControlsVisible(on: false);
-		GameControllerSecond.controllerGUI.SetIndicatorsPanelVisible(on: false);
-		GameControllerSecond.controllerGUI.SetCroshairVisible(on: false);SetActorObject(false);
+		GameControllerSecond.controllerGUI.SetPanelControlsVisible(false);
+		GameControllerSecond.controllerGUI.SetIndicatorsPanelVisible(false);
+		GameControllerSecond.controllerGUI.SetCroshairVisible(false);SetActorObject(false);
 		cameraCutscenes.SetActive(true);
 		escapeFromDestroyBaseTimeline.Play();
 		MonoSingleton<TipsController>.Instance.HidePanel();if (!skipFinish) {StartCoroutine(WaitForFinishTimeline());}
@@ -70,9 +70,9 @@ public class EscapeFromDestroyBaseActivator : MonoBehaviour{
 		MonoSingleton<SoundManager>.Instance.PlayLoop(MonoSingleton<SoundManager>.Instance.musicAudio, MonoSingleton<SoundManager>.Instance.IntroBackGroundLoop);
 		MouseLook.Instance.locked = false;
 		GameControllerSecond.helmetGUI.SetHUDForIntro(visible: true);
-		GameControllerSecond.controllerGUI.SetPanelControlsVisible(on: true);
-		GameControllerSecond.controllerGUI.SetIndicatorsPanelVisible(on: true);
-		GameControllerSecond.controllerGUI.SetCroshairVisible(on: true);
+		GameControllerSecond.controllerGUI.SetPanelControlsVisible(true);
+		GameControllerSecond.controllerGUI.SetIndicatorsPanelVisible(true);
+		GameControllerSecond.controllerGUI.SetCroshairVisible(true);
 		escapeFromDestroyBaseTimeline.gameObject.SetActive(false);SetActorObject(true);
 		// Undoes any fog changes made during the cutscene.
 		RenderSettings.fogDensity = fogDensityStartValue;

@@ -392,13 +392,13 @@ public partial class HelmetGUI : MonoBehaviour
     /// <summary>
     /// Unlike the view modes, this leaves the third-person helmet view untouched.
     /// </summary>
-    public void SetHUDForIntro(bool value)
+    public void SetHUDForIntro(bool visible)
     {
         foreach (var item in fppCanvases)
         {
-            item.enabled = value;
+            item.enabled = visible;
         }
-        HelmetAllViews.EnableCanvases(value);        
+        HelmetAllViews.EnableCanvases(visible);        
     }
     #endregion
 

@@ -45,6 +45,8 @@ namespace UltimateSurvival
         public Action DoAfterDrop;
         /// <summary>Destroyed instead of this object once the whole stack went into the inventory (this object when unset).</summary>
         public GameObject destroingObjAfterPickUp;
+        /// <summary>Raised by every pickup when it wakes (spawned or loaded into the scene).</summary>
+        public static event Action<ItemPickup> onItemSpawn;
         /// <summary>Raised when the player throws this pickup.</summary>
         public event Action<ItemPickup> onItemThrow;
 
@@ -77,6 +79,7 @@ namespace UltimateSurvival
                     Debug.LogError(string.Format("ItemPickup '{0}': no item named '{1}' in the database.", name, m_DefaultItem), this);
             }
             initialized = true;
+            onItemSpawn?.Invoke(this);
         }
 
         /// <summary>

@@ -150,7 +150,7 @@ namespace Evlemex.OccupyMars.UI.Notification
             AddToCollection(Msg, shouldBeInCollection);
         }
 
-        public void ShowMessage(string Msg, int priority, bool showOnBackpack, InfoPanelManager.MType type = InfoPanelManager.MType.Info, bool shouldBeInCollection = false)
+        public void ShowMessage(string Msg, int priority = 10, bool showOnBackpack = false, InfoPanelManager.MType type = InfoPanelManager.MType.Info, bool shouldBeInCollection = false)
         {
             if (!canShowMessage)
             {

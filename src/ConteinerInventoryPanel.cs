@@ -48,7 +48,7 @@ public class ConteinerInventoryPanel : ChangePanel
 	public void connectRover(RoverPanelController rover)
 	{
 		UltimateSurvivalMod.GameControllerSecond.helmetGUI.HelmetTPP.ContainerInventoryComponentsGUITPP.SetInfo(ContainerConteiner);
-		RoverChangeBitController.Instance.toogleWelderPoster(show: true);
+		RoverChangeBitController.Instance.toogleWelderPoster(true);
 		conDataHolder.connectedRover = rover;
 		conDataHolder.connectedRover.fillStorage(Trailer.SemiTruckType.Container, storage);
 	}
@@ -204,7 +204,7 @@ public class ConteinerInventoryPanel : ChangePanel
 				ContainerConteiner.TryAddItem(itemData, 1);
 				database.FindItemByName("Welder", out itemData);
 				ContainerConteiner.TryAddItem(itemData, 1);
-				ES2.Save(value: true, "EnviroData?tag=CampTomato");
+				ES2.Save(true, "EnviroData?tag=CampTomato");
 			}
 		}
 	}

@@ -302,7 +302,7 @@ public class DataManager : MonoBehaviour
         }
     }
 
-    public void BlockCanSaveLoad(bool blockCanSave, bool bloackCanLoad)
+    public void BlockCanSaveLoad(bool blockCanSave = true, bool bloackCanLoad = true)
     {
         // A false argument leaves that flag as it is rather than setting it to true.
         if (blockCanSave)

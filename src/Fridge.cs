@@ -70,7 +70,7 @@ public class Fridge : ChangePanel, IPoweredDevice
         // The fridge gets 25 item slots.
         this.m_ItemHolders = InventoryController.Instance.GetListHolders(25);
         this.ContainerPlayer.Setup(m_inventoryPlayer);
-        this.ContainerFridge.Setup((IList<ItemHolder>)this.m_ItemHolders);
+        this.ContainerFridge.Setup(this.m_ItemHolders);
         // Stored items are loaded over several frames by the ContainerData coroutine on the same
         // object.
         this.StartCoroutine(base.GetComponent<ContainerData>().SlowLoadItems());

@@ -612,7 +612,7 @@ public class Printer3DPanel : MonoBehaviour
         printerPanelInventoryDropDown.ContainerToPrinter.TryAddItem(newStack);
     }
 
-    public void startQueueCor(QueueElementCustomDevice elem, GUISystem.CraftData craftData, GUISystem.ItemContainer inventory)
+    public void startQueueCor(QueueElementCustomDevice elem, UltimateSurvival.GUISystem.CraftData craftData, UltimateSurvival.GUISystem.ItemContainer inventory)
     {
         // The coroutine runs on DataManager, so deactivating this panel's object does not stop it.
         printingCoroutine = DataManager.Instance.StartCoroutine(elem.C_Update(craftData, inventory));
@@ -712,7 +712,7 @@ public class Printer3DPanel : MonoBehaviour
             var queue = craftingList.caftingQueue;
             var itemDataBase = InventoryController.Instance.Database;
             ItemData itemData;
-            GUISystem.CraftData craft = new GUISystem.CraftData();
+            UltimateSurvival.GUISystem.CraftData craft = new UltimateSurvival.GUISystem.CraftData();
             itemDataBase.FindItemById(fromES2.queueIds[0], out itemData);
             craft.Result = itemData;
             craft.Amount = fromES2.queueAmounts[0];
@@ -725,7 +725,7 @@ public class Printer3DPanel : MonoBehaviour
             // The remaining elements are added from the last saved index down to 1.
             for (int i = fromES2.queueIds.Length - 1; i >= 1; i--)
             {
-                craft = new GUISystem.CraftData();
+                craft = new UltimateSurvival.GUISystem.CraftData();
                 itemDataBase.FindItemById(fromES2.queueIds[i], out itemData);
                 craft.Result = itemData;
                 craft.Amount = fromES2.queueAmounts[i];
@@ -741,7 +741,7 @@ public class Printer3DPanel : MonoBehaviour
 
             var queue = craftingList.caftingQueue;
             var itemDataBase = InventoryController.Instance.Database;
-            GUISystem.CraftData craft = new GUISystem.CraftData();
+            UltimateSurvival.GUISystem.CraftData craft = new UltimateSurvival.GUISystem.CraftData();
             ItemData itemData;
             itemDataBase.FindItemById(fromES2.queueIds[0], out itemData);
             craft.Result = itemData;
@@ -765,7 +765,7 @@ public class Printer3DPanel : MonoBehaviour
 
             for (int i = fromES2.queueIds.Length - 1; i >= 1; i--)
             {
-                craft = new GUISystem.CraftData();
+                craft = new UltimateSurvival.GUISystem.CraftData();
                 itemDataBase.FindItemById(fromES2.queueIds[i], out itemData);
                 craft.Result = itemData;
                 craft.Amount = fromES2.queueAmounts[i];

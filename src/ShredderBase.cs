@@ -324,7 +324,7 @@ public class ShredderBase : MonoBehaviour, ISemiTrailerHandler
 				{
 					roverPanel.removeNotification(new RoverPanelController.ErrorRoverNotification(RoverPanelController.ErrorRoverNotification.RoverErrorMsg.shraderInventoryIsFull));
 					roverPanel.removeNotification(new RoverPanelController.ErrorRoverNotification(RoverPanelController.ErrorRoverNotification.RoverErrorMsg.CrusherNoEnergy));
-					roverPanel.ShowUnloadPanel(show: true, RoverPanelController.UnloadRoverNotification.UnloadType.UNLOAD, trailer);
+					roverPanel.ShowUnloadPanel(true, RoverPanelController.UnloadRoverNotification.UnloadType.UNLOAD, trailer);
 					GameControllerSecond.helmetGUI.HelmetTPP.UnloadZoneMessageGUITPP.ConditionNoElectricity = false;
 					GameControllerSecond.helmetGUI.HelmetTPP.UnloadZoneMessageGUITPP.ConditionInventoryFull = false;
 				}
@@ -374,13 +374,13 @@ public class ShredderBase : MonoBehaviour, ISemiTrailerHandler
 	public void OnSomethingEnterMainTrigger()
 	{
 		OpenShredderDoors();
-		StartCoroutine(shredderLever.MoveLever(reverse: false));
+		StartCoroutine(shredderLever.MoveLever(false));
 	}
 
 	public void OnSomethingExitMainTrigger()
 	{
 		CloseShredderDoors();
-		StartCoroutine(shredderLever.MoveLever(reverse: true));
+		StartCoroutine(shredderLever.MoveLever(true));
 	}
 
 	protected void ChangeDoorVisible()

@@ -78,7 +78,7 @@ namespace TechTree
             // message slot 0 is shown.
             base.OnRaycastStart(player, true);
 
-            GameController.Crossair.listOfMessages[0].Toggle(active: true, allowInteraction);
+            GameController.Crossair.listOfMessages[0].Toggle(true, allowInteraction);
             string message = Language.Get(KeyTranslation.Use) + " " + Language.Get(tableKeyTranslation);
             GameController.Crossair.listOfMessages[0].SetText(message);
         }
@@ -97,7 +97,7 @@ namespace TechTree
         {
             base.OnRaycastEnd(player);
 
-            GameController.Crossair.listOfMessages[0].Toggle(active: false, allowInteraction: false);
+            GameController.Crossair.listOfMessages[0].Toggle(false, allowInteraction: false);
             // This runs even when OnRaycastStart returned early, so the shared crosshair slot is
             // always reset.
             GameController.Crossair.listOfMessages[0].SetText("");

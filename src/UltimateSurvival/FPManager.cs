@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Evlemex.OccupyMars.Explosions;
+using Evlemex.OccupyMars.PlantSystem;
 using UnityEngine;
 
 namespace UltimateSurvival
@@ -11,7 +12,7 @@ namespace UltimateSurvival
     /// one is already waiting, or while the rover door blocks tools). Attack attempts go to the held melee object.
     /// As the player's rock damager it reports the rocks the player mined to the game events.
     /// </summary>
-    public class FPManager : PlayerBehaviour, IRockDamager
+    public class FPManager : PlayerBehaviour, IRockDamager, IPlanter
     {
         public static FPManager Instance { get; private set; }
 
@@ -203,6 +204,11 @@ namespace UltimateSurvival
                 return;
             GameEvents.Instance.CallOnMineRocks(TreeDestroyRocksRecipe.Tool.Hand.ToString());
             GameEvents.Instance.CallOnMineRocksType(rock.resources.ToString());
+        }
+
+        /// <summary>The player who seated a plant by hand; the dome asks nothing more of the player.</summary>
+        public void OnPlanted()
+        {
         }
     }
 }

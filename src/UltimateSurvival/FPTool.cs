@@ -1450,14 +1450,14 @@ namespace UltimateSurvival
             OnVisibilityStateChanged?.Invoke(ObjectName, state);
         }
 
-        public void InvokeParticlePlayStateChangedEvent(bool state)
+        public void InvokeParticlePlayStateChangedEvent(bool value)
         {
-            OnParticlePlayStateChanged?.Invoke(ObjectName, state);
+            OnParticlePlayStateChanged?.Invoke(ObjectName, value);
         }
 
-        public void InvokeSoundPlayStateChangedEvent(bool state, string clipName, bool loop)
+        public void InvokeSoundPlayStateChangedEvent(bool isPlay, string clipName = "", bool isLooping = false)
         {
-            OnSoundPlayStateChanged?.Invoke(ObjectName, state, clipName, loop);
+            OnSoundPlayStateChanged?.Invoke(ObjectName, isPlay, clipName, isLooping);
         }
 
         /// <summary>

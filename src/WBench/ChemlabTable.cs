@@ -266,7 +266,7 @@ namespace WBench
 			activatedHolders.Clear();
 			foreach (HolderSpot holder in holders)
 			{
-				holder.MakeSpotInteractable(isOn: false);
+				holder.MakeSpotInteractable(false);
 			}
 			if (phial == null)
 			{
@@ -276,7 +276,7 @@ namespace WBench
 			activatedHolders.AddRange(list);
 			foreach (HolderSpot item in activatedHolders)
 			{
-				item.MakeSpotInteractable(isOn: true);
+				item.MakeSpotInteractable(true);
 			}
 		}
 
@@ -284,7 +284,7 @@ namespace WBench
 		{
 			foreach (HolderSpot holder in holders)
 			{
-				holder.MakeSpotInteractable(isOn: true);
+				holder.MakeSpotInteractable(true);
 			}
 		}
 

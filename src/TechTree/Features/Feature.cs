@@ -25,7 +25,7 @@ namespace TechTree.Features
 
         public event Action OnFeatureUnlocked;
 
-        public virtual void Unlock(int level)
+        public virtual void Unlock(int level = 1)
         {
             // For a level that is not in the dictionary, TryGetValue writes 0 into
             // percentageModifier. A null dictionary leaves it unchanged.

@@ -435,7 +435,7 @@ namespace UltimateSurvival.GUISystem {
             return added > 0;
         }
 
-        public bool TryAddItem(string name, int amount) {
+        public bool TryAddItem(string name, int amount = 1) {
             int added = 0;
 
             if (InventoryController.Instance.Database.FindItemByName(name, out var itemData)) {

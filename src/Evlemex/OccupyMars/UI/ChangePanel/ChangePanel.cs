@@ -97,9 +97,9 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
 
         /// <summary>
         /// Adds only if the same element is nowhere in the stack. An existing entry keeps its level
-        /// and position.
+        /// and position. Without a level the element goes in as a window over a panel (level 2).
         /// </summary>
-        public void AddSelectableQueueElementIfNoExist(IUICancelElement selectable, int level)
+        public void AddSelectableQueueElementIfNoExist(IUICancelElement selectable, int level = 2)
         {
             for (var i = selectableQueue.Count - 1; i >= 0; i--)
                 if (selectableQueue[i].Selectable == selectable)

@@ -221,7 +221,7 @@ public class AirCompressorTool : FPTool
 				if (Time.time > _timeOfLastMessage + _durationOfMassage)
 				{
 					_timeOfLastMessage = Time.time;
-					MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, cod: true, Color.red, 16, InfoPanelManager.MType.Info);
+					MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
 				}
 				else
 				{
@@ -449,7 +449,7 @@ public class AirCompressorTool : FPTool
 	private void HideTool()
 	{
 		UltimateSurvival.MonoSingleton<ProgressPanel>.Instance.hide();
-		UltimateSurvivalMod.GameControllerSecond.helmetGUI.BuildingRequiredPanel.Hide(active: false);
+		UltimateSurvivalMod.GameControllerSecond.helmetGUI.BuildingRequiredPanel.Hide(false);
 	}
 
 	private void StartTool(SavableItem airMagazine)
@@ -545,7 +545,7 @@ public class AirCompressorTool : FPTool
 				if (_currentBottleValue.Current > 0f)
 				{
 					ChangeDetectedObject();
-					MeleeAttack.Send(anim: true);
+					MeleeAttack.Send(true);
 				}
 				else
 				{

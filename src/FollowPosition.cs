@@ -64,7 +64,7 @@ public class FollowPosition : MonoBehaviour
         // This overwrites the serialized value with the followed object's starting local position,
         // which UpdateCameraNeutral restores later.
         neutralCameraPos = this.followed.transform.localPosition;
-        SetHeadBoobing(Values.Game.HEAD_BOBBING);
+        SetHeadBoobing(Evlemex.OccupyMars.GameSettings.Values.Game.HEAD_BOBBING);
     }
 
     private void LateUpdate()

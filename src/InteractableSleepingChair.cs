@@ -55,7 +55,7 @@ public class InteractableSleepingChair : InteractableChair
     public override void Sit()
     {
         CameraTypeToggler toggler = GameControllerSecond.cameraTypeToggler;
-        if (toggler.cameraType == CameraTypeToggler.CameraType.FirstPerson)
+        if (toggler.cameraType == CameraTypeToggler.CameraType.FPP)
             toggler.changeCamera();
 
         sitActivity.TryStart();

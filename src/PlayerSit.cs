@@ -52,7 +52,7 @@ public class InteractableChair : InteractableObject
     public virtual void Sit()
     {
         var cameraToggler = GameControllerSecond.cameraTypeToggler;
-        if (cameraToggler.cameraType == CameraType.FirstPerson)
+        if (cameraToggler.cameraType == CameraTypeToggler.CameraType.FPP)
             cameraToggler.changeCamera();
         sitActivity.TryStart();
         ExecuteAfter.Delay(2, () => { sitIdleActivity.TryStart(); });

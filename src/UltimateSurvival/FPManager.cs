@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Evlemex.OccupyMars.Explosions;
 using Evlemex.OccupyMars.PlantSystem;
 using UnityEngine;
+using Evlemex.OccupyMars.TechTree;
 
 namespace UltimateSurvival
 {

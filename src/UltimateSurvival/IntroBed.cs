@@ -77,7 +77,7 @@ namespace UltimateSurvival
             var rot = Quaternion.LookRotation(this.LookAtPoint == null ? FlatVector.Get(this.transform.position) : (FlatVector.Get(this.LookAtPoint.position) - FlatVector.Get(player.transform.position)));
             GameController.LocalPlayer.transform.rotation = rot;
 
-            if (cameratype.cameraType == UltimateSurvivalMod.GameControllerSecond.CameraState.FPS) {
+            if (cameratype.cameraType == CameraTypeToggler.CameraType.FPP) {
                 cameratype.ChangeCameraForce();
             }
 

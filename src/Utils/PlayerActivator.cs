@@ -43,7 +43,7 @@ namespace Utils
             ccController.enabled = true;
 
             // Applies only in third person, and moves the mesh only when it is on layer 0.
-            if (cameraToogler.cameraType == CameraTypeToggler.Camera.third && playerMesh.layer == 0)
+            if (cameraToogler.cameraType == CameraTypeToggler.CameraType.TPP && playerMesh.layer == 0)
             {
                 playerMesh.layer = 10;
             }

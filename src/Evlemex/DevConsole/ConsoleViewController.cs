@@ -330,7 +330,7 @@ namespace Evlemex.DevConsole {
         [Cheat("destroys rover", "Debug")]
         private void DestroyRover()
         {
-            CrainManipulation.Instance.vehicleCont.GetComponent<UnitVitals>().Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-4000), EntityEventHandler.DamageType.Natural);
+            CrainManipulation.Instance.vehicleCont.GetComponent<UnitVitals>().Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-4000), EntityEventHandler.DamageType.Natural, true);
         }
 
         [Cheat("toggles raycast cheats; Hold BackQuote key (or Tilde Key) and press one of keys listed below\n" +

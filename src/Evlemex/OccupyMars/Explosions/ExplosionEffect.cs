@@ -7,6 +7,7 @@ using Evlemex.UI.View;
 using System.Collections.Generic;
 using UltimateSurvival;
 using UnityEngine;
+using UltimateSurvivalMod;
 using UnityEngine.AI;
 using UnityEngine.Localization;
 namespace Evlemex.OccupyMars.Explosions

@@ -35,7 +35,7 @@ namespace Evlemex.UI.Tips
         /// </summary>
         public static string GetTipName(TipInfoType targetType)
         {
-            if (targetType == TipInfoType.PLANET_MOVEMENT)
+            if (targetType == TipInfoType.INTRO)
             {
                 return Keys.TipKeys.INTRO_MOVEMENT;
             }

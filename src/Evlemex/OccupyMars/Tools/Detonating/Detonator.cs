@@ -51,7 +51,7 @@ namespace Evlemex.OccupyMars.Tools.Detonating
 			if (toolDurability && toolDurability.ToolUnusable)
 				return;
 
-			PlayerInput input = UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarDefault;
+			InputVariableDefault input = UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarDefault;
 			if (input.interactDown)
             {
 				while (DetonatingItems.Count > 0 && DetonatingItems[0] == null)

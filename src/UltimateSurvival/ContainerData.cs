@@ -848,7 +848,7 @@ namespace UltimateSurvival
         public int SetId()
         {
 
-            StandardSaveIDManager manager = MonoSingleton<GameControllerSecond>.Instance.SaveIDManager;
+            SaveIDManager manager = MonoSingleton<GameControllerSecond>.Instance.SaveIDManager;
             manager.GetID(this);
             id = iD.ToString();
             return ID;
@@ -858,7 +858,7 @@ namespace UltimateSurvival
             this.ID = id;
 
 
-            StandardSaveIDManager manager = MonoSingleton<GameControllerSecond>.Instance.SaveIDManager;
+            SaveIDManager manager = MonoSingleton<GameControllerSecond>.Instance.SaveIDManager;
             manager.GetID(this);
             this.id = this.iD.ToString();
 

@@ -23,7 +23,22 @@ namespace TMPro
 
     public class TMP_Asset : ScriptableObject { }
     public class TMP_FontAsset : TMP_Asset { }
-    public class TMP_SpriteAsset : TMP_Asset { }
+    public class TMP_SpriteAsset : TMP_Asset
+    {
+        // The names of the asset's sprites, in index order.
+        public List<string> spriteNames = new List<string>();
+        public int GetSpriteIndexFromName(string name) => spriteNames.IndexOf(name);
+    }
+
+    public static class TMPro_ExtensionMethods
+    {
+        // The characters up to the first '\0'.
+        public static string ArrayToString(this char[] chars)
+        {
+            int length = Array.IndexOf(chars, '\0');
+            return new string(chars, 0, length < 0 ? chars.Length : length);
+        }
+    }
 
     public struct TMP_LinkInfo
     {

@@ -74,7 +74,7 @@ namespace Evlemex.OccupyMars.Building
         {
             // Runs only on a return to the Normal state, and StopAll still respects
             // blockTurningOff.
-            if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 != GameControllerSecond.PlayerState.Normal) return;
+            if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 != PlayerState.Normal) return;
 
             StopAll();
         }

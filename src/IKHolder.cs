@@ -28,7 +28,7 @@ public class IKHolder : MonoBehaviour
     void FixedUpdate()
     {
         // In first person the holder snaps back to its parent's origin on every physics step.
-        if(currentCam == CameraTypeToggler.CameraType.FirstPerson)
+        if(currentCam == CameraTypeToggler.CameraType.FPP)
         {
             transform.localPosition = Vector3.zero;
             return;

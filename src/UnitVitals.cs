@@ -1431,6 +1431,8 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 
 	public Sprite tabletIcon;
 
+	public KeyTranslation translateKey;
+
 	public bool doNotDisplayOnInfoPanel;
 
 	protected bool safeFromNotIntentionalDamage;

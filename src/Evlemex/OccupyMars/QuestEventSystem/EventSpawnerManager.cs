@@ -544,7 +544,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
                         // still run on every tick.
                         yield return new WaitForSeconds(5.0f);
 
-                        if (!this.eventSpawnerManager.UseButton && GameControllerSecond.unistorm.TimeFlow == UnityStandardAssets.Characters.FirstPerson.FreePlayColonyManager.TimeFlow.NORMAL_TIME)
+                        if (!this.eventSpawnerManager.UseButton && GameControllerSecond.unistorm.TimeFlow == UniStorm.UniStormSystem.EnableFeature.Enabled)
                         {
                             this.edata.currentTimer -= 5;
                         }
@@ -564,7 +564,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
                         yield break;
                     }
 
-                    if (this.edata.spawnDistance == SpawnDistance.LOCAL)
+                    if (this.edata.spawnDistance == SpawnDistance.Close)
                     {
                         bool isAlreadyInvoked = false;
                         while (!isAlreadyInvoked && this.eventSpawnerManager.MapEvents.Count != 0)

@@ -233,7 +233,7 @@ public class LoadTutorials : MonoSingleton<LoadTutorials>, ICameraBlend
         }
         else
         {
-            MonoSingleton<GameControllerSecond>.Instance.playerInputHandler.KeyBlocker.AddBlockedKey(new KeyBlocker.BlockedKey("Movement"));
+            MonoSingleton<GameControllerSecond>.Instance.playerInputHandler.KeyBlocker.AddBlockedKey(new Utils.KeyBlocker.BlockedKey("Movement"));
             QuestDisplayer.Instance.UpdateObjectives();
             GameControllerSecond.helmetGUI.LoadDateCopy();
 

@@ -299,7 +299,7 @@ public class QuestDisplayer : MonoBehaviour
     private string GetTranslteText(Mission mission)
     {//Works with many of single missions
         // A mission without an objective key shows "!BK- " plus its name.
-        if (mission.objectiveText == QuestTranslation.None)
+        if (mission.objectiveText == QuestTranslation.Empty)
         {
             return "!BK- " + mission.name;
         }

@@ -2,7 +2,7 @@ using Evlemex.OccupyMars;
 
 public class QuestTargetsManager : PointersManager
 {
-    protected override bool ArePointersActive => GameSettings.Values.Interface.ENABLE_HUD_TARGETS;
+    protected override bool ArePointersActive => Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD_TARGETS;
 
     protected override void SetPointersActive(bool active)
     {

@@ -199,7 +199,7 @@ public class TutorialController : MonoBehaviour, ICutscene
 		// No notification during the first second of play time.
 		if ((bool)InfoPanelManager.Instance && Time.time > 1f)
 		{
-			UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(TutorialQuests[currID].StartMissionMesage), 50, isAlert: true, InfoPanelManager.MType.Info, showAnim: false);
+			UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(TutorialQuests[currID].StartMissionMesage), 50, true, InfoPanelManager.MType.Info);
 		}
 		// Removes the previous quest's target before adding the current one.
 		if (currID > 0 && TutorialQuests[currID - 1].InterestPoint != null)
@@ -247,7 +247,7 @@ public class TutorialController : MonoBehaviour, ICutscene
 		// On the last quest this saves Length. StartGame treats any value of at least Length as
 		// finished, so the tutorial does not resume. For example, 40 quests saves 40.
 		ES2.Save(currID + 1, "GameData?tag=TutorialProgress");
-		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), 50, isAlert: true, InfoPanelManager.MType.Info, showAnim: false);
+		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), 50, true, InfoPanelManager.MType.Info);
 		Object.Destroy(currentTarget);
 		currentTarget = null;
 		isTutorialEnded = true;
@@ -301,7 +301,7 @@ public class TutorialController : MonoBehaviour, ICutscene
 	{
 		// 100 is at least any quest count, so the next load treats the tutorial as ended.
 		ES2.Save(100, "GameData?tag=TutorialProgress");
-		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), 50, isAlert: true, InfoPanelManager.MType.Info, showAnim: false);
+		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), 50, true, InfoPanelManager.MType.Info);
 		Instance.currID = 40;
 		Object.Destroy(currentTarget);
 		currentTarget = null;

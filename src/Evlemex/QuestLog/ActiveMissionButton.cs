@@ -41,7 +41,7 @@ namespace Evlemex.QuestLog
         {
             name = value.name;
 
-            if (value.consolText != QuestTranslation.None)
+            if (value.consolText != QuestTranslation.Empty)
                 shortText.text = Language.Get(value.consolText);
             else
                 shortText.text = "!BK- " + value.name;

@@ -34,7 +34,7 @@ namespace Evlemex.QuestLog
             // questLog must be set before InitTracking, and before SetTracking reads it.
             questLog = _questlog;
 
-            if (value.consolText != QuestTranslation.None)
+            if (value.consolText != QuestTranslation.Empty)
             {
                 shortText.text = Language.Get(value.consolText);
                 // The text needs a Translate component, which is refreshed so the shown text
@@ -87,7 +87,7 @@ namespace Evlemex.QuestLog
                 translation = mission.questLogText;
 
             // Missions without a translation key show their name with the !BK- prefix.
-            if (translation != QuestTranslation.None)
+            if (translation != QuestTranslation.Empty)
                 GameControllerSecond.QuestLog.OnClickMission(mission, Language.Get(translation), this);
             else
                 GameControllerSecond.QuestLog.OnClickMission(mission, "!BK- " + mission.name, this);

@@ -187,10 +187,10 @@ namespace Evlemex.QuestLog
                 canvasGroup = GetComponent<CanvasGroup>();
             }
 
-            mainQuestGroup.Init(campaignMission.FindAll(s => QuestController.Instance.CheckCanSetEnd(s) && s.consolText != KeyTranslation.None && s.questLogText != KeyTranslation.None && s.endText != KeyTranslation.None), this);
+            mainQuestGroup.Init(campaignMission.FindAll(s => QuestController.Instance.CheckCanSetEnd(s) && s.consolText != QuestTranslation.Empty && s.questLogText != QuestTranslation.Empty && s.endText != QuestTranslation.Empty), this);
             mainQuestGroup.PrepareButtonsNavigation();
 
-            otherQuestGroup.Init(othersMission.FindAll(s => QuestController.Instance.CheckCanSetEnd(s) && s.consolText != KeyTranslation.None && s.questLogText != KeyTranslation.None && s.endText != KeyTranslation.None), this);
+            otherQuestGroup.Init(othersMission.FindAll(s => QuestController.Instance.CheckCanSetEnd(s) && s.consolText != QuestTranslation.Empty && s.questLogText != QuestTranslation.Empty && s.endText != QuestTranslation.Empty), this);
 
             InitializeSpecialEventButtons();
             // Must run before the tracked-event Init below, which reads the split lists.
@@ -202,8 +202,8 @@ namespace Evlemex.QuestLog
             otherQuestGroup.SetButtonsOrder();
             otherQuestGroup.PrepareButtonsNavigation();
 
-            List<Mission> tempMissionList = new List<Mission>(campaignMission.FindAll(s => s.MissionIsEnded && s.consolText != KeyTranslation.None && s.questLogText != KeyTranslation.None && s.endText != KeyTranslation.None));
-            tempMissionList.AddRange(othersMission.FindAll(s => s.MissionIsEnded && s.consolText != KeyTranslation.None && s.questLogText != KeyTranslation.None && s.endText != KeyTranslation.None));
+            List<Mission> tempMissionList = new List<Mission>(campaignMission.FindAll(s => s.MissionIsEnded && s.consolText != QuestTranslation.Empty && s.questLogText != QuestTranslation.Empty && s.endText != QuestTranslation.Empty));
+            tempMissionList.AddRange(othersMission.FindAll(s => s.MissionIsEnded && s.consolText != QuestTranslation.Empty && s.questLogText != QuestTranslation.Empty && s.endText != QuestTranslation.Empty));
 
             // Must come before Init so the mission Init skips building. The following Init with
             // the finished events builds both missions and events in one pass.
@@ -298,7 +298,7 @@ namespace Evlemex.QuestLog
                 else
                 {
                     if (!DataManager.Instance.GetModeAdditional().Contains(GameModeAdditional.DestroyedBaseQuest))
-                        QuestController.Instance.SetSelectedMission(null);
+                        QuestController.Instance.SetSelectedMission((Mission)null);
                 }
             }
         }

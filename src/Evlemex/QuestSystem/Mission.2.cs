@@ -25,7 +25,7 @@ namespace Evlemex.QuestSystem
     public class Mission : ScriptableObject
     {
         [Header("Jak zaliczyć misje")]
-        public WayOfCompletion completionType = WayOfCompletion.distance;
+        public WayOfCompletion completionType = WayOfCompletion.PlayerNear;
         [Space(10)]
         [Header("Wiadomość na start na środku HUD")]
         public QuestTranslation startMsg = new QuestTranslation();

@@ -201,7 +201,7 @@ namespace Evlemex.OccupyMars.Core
         {
             // Captured once, 200 units up at the player's position when the storm begins. Random
             // strikes scatter around this point even after the player moves away.
-            var startPoint = new Vector3(GameController.LocalPlayer.transform.position.x, 200, GameController.LocalPlayer.transform.position.z);
+            var startPoint = new Vector3(UltimateSurvival.GameController.LocalPlayer.transform.position.x, 200, UltimateSurvival.GameController.LocalPlayer.transform.position.z);
             
             while (currentType == WeatherType.THUNDER_STORM)
             {
@@ -213,7 +213,7 @@ namespace Evlemex.OccupyMars.Core
                     {
                         // Strikes aimed at the player use the player's current position, not
                         // startPoint.
-                        SpawnThunder2(GameController.LocalPlayer.transform.position);
+                        SpawnThunder2(UltimateSurvival.GameController.LocalPlayer.transform.position);
                         yield return null;
                     }
                     else

@@ -52,7 +52,7 @@ namespace Evlemex.OccupyMars.Dialogue {
                 UI.Notification.GroupMessageItemData groupMessageItemData = new UI.Notification.GroupMessageItemData(itemData, itemAmount);
                 // Queued instead of shown at once.
                 MonoSingleton<UI.Notification.NotificationController>.Instance
-                    .PushConsoleMessage(groupMessageItemData, showImmediately: false);
+                    .PushConsoleMessage(groupMessageItemData, 10, false);
             }
         }
 

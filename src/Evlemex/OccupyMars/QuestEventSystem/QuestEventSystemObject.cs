@@ -5,6 +5,7 @@ using Evlemex.OccupyMars.SaveLoadSystem;
 using System;
 using Unity.Collections.LowLevel.Unsafe;
 using UltimateSurvival;
+using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
@@ -179,7 +180,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
 				}
 				else
 				{
-					piece.SetState( PieceState.Builded, false, false );
+					piece.SetState( UltimateSurvival.Building.PieceState.Builded, false, false );
 				}
 
 

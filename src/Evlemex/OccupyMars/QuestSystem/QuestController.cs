@@ -76,7 +76,7 @@ namespace Evlemex.OccupyMars.QuestSystem
                     {
                         // Each element's getter receives its own element, so it can fill in that
                         // element's references.
-                        mission.questRefferenceGetterMethod(mission);
+                        mission.questRefferenceGetterMethod.Invoke(mission);
                     }
                 }
             }
@@ -547,7 +547,7 @@ namespace Evlemex.OccupyMars.QuestSystem
                 }
             }
 
-            if (currentSelected.consolText != KeyTranslation.None)
+            if (currentSelected.consolText != QuestTranslation.Empty)
             {
                 NotificationController.Instance.AddQuestToConsole(Language.Get(missionToSelect.consolText));
             }

@@ -19,7 +19,7 @@ namespace Evlemex.OccupyMars.Core.Notification
 			if(message != null)
 			{
 				MonoSingleton<NotificationController>.Instance.ShowMessage(message, notificationPriority,
-					showSignInChat: true, messageType: type);
+					true, type);
 			}
 		}
 

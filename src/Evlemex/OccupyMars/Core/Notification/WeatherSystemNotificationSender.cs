@@ -16,7 +16,7 @@ namespace Evlemex.OccupyMars.Core.Notification
 			// A null message, as sent when a saved event is restored, turns on the icon only.
 			if(message != null){
 				MonoSingleton<NotificationController>.Instance.ShowMessage(message, notificationPriority, 
-				showSignInChat: true, messageColor: Color.red, messageType: type);
+				true, Color.red, type);
 			}
 		}
 

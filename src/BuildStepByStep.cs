@@ -836,7 +836,7 @@ public class BuildStepByStep : BuildStepByStepBase
                 Destroy(Olds[i]);
             }
             Olds.Clear();
-            if (buildingType == BuildingType.Prefab)
+            if (buildingType == BuildingType.Building)
             {
                 // Prefab builds reveal the model that ObjectWasPlaced hid.
                 TargetObject.SetActive(true);

@@ -1,4 +1,5 @@
 using System;
+using Evlemex.OccupyMars.Explosions;
 using Evlemex.OccupyMars.SaveSystem;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
@@ -10,7 +11,7 @@ namespace UltimateSurvival
     /// An item lying in the world. It carries the stack it gives (ItemToAdd, made from the default item and amount
     /// when it wakes) and puts it into the player's hotbar and inventory when picked up; what does not fit stays here.
     /// </summary>
-    public class ItemPickup : DragableObject
+    public class ItemPickup : DragableObject, IExplosionEffect, IPickable
     {
         public enum PickupMethodType
         {
@@ -47,6 +48,8 @@ namespace UltimateSurvival
 
         /// <summary>True once the stack was made (Awake ran).</summary>
         [NonSerialized] public bool initialized;
+        /// <summary>When set, this object (e.g. the carrier the pickup sits on) is destroyed on pick-up instead of this one.</summary>
+        public GameObject destroingObjAfterPickUp;
 
         public SavableItem ItemToAdd { get; set; }
         public string ItemName => ItemToAdd != null ? ItemToAdd.Name : m_DefaultItem;
@@ -65,6 +68,41 @@ namespace UltimateSurvival
                     Debug.LogError(string.Format("ItemPickup '{0}': no item named '{1}' in the database.", name, m_DefaultItem), this);
             }
             initialized = true;
+        }
+
+        /// <summary>Whether grabbing this pickup plays the player's grab animation.</summary>
+        public virtual bool PlayAnimation => true;
+        /// <summary>Decorations are placed, not carried in the inventory.</summary>
+        public virtual bool IsDecoration => false;
+        /// <summary>The stack fits into the main inventory or the hotbar.</summary>
+        public virtual bool CanBeAdded => ItemToAdd != null && InventoryController.Instance != null &&
+            (InventoryController.Instance.mainInventory.CheckCanBeAdded(ItemToAdd) || InventoryController.Instance.hotbar.m_HotbarContainer.CheckCanBeAdded(ItemToAdd));
+
+        /// <summary>Back on the pickup layers it had before it was carried.</summary>
+        public virtual void colliderToPickup()
+        {
+            if (cachedLayers != null && cachedLayers.Count > 0)
+                gameObject.LoadCacheLayers(cachedLayers, GetComponentsInChildren<Transform>(true));
+        }
+
+        /// <summary>On Unity's Ignore Raycast layer (2) while carried, so it does not block the player's aim.</summary>
+        public virtual void colliderToRaycastIgnore()
+        {
+            foreach (Collider c in GetComponentsInChildren<Collider>(true))
+                c.gameObject.layer = 2;
+        }
+
+        /// <summary>A blast pushes a loose pickup like any other rigidbody.</summary>
+        public virtual void OnExplosion(ExplosionEffect exp, Collider hit)
+        {
+            enableRigid();
+            exp.ApplyForceToRigidbody(rigid, 600);
+        }
+
+        /// <summary>Shown when the stack does not fit into the player's inventory.</summary>
+        public void ShowFullInventoryMessage()
+        {
+            MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.InventoryFull), 10, false);
         }
 
         /// <summary>

@@ -59,6 +59,12 @@ namespace UltimateSurvival.Building
         public List<Socket> attachedSocked = new List<Socket>();
         /// <summary>Invoked with each piece built on this socket.</summary>
         public BuildingEvent DoAfterBuilding = new BuildingEvent();
+        /// <summary>Invoked with each piece removed from this socket.</summary>
+        public BuildingEvent DoAfterDestroy = new BuildingEvent();
+        /// <summary>Invoked when a loose part enters this socket to be placed.</summary>
+        public UnityEvent DoOnPlacingPart = new UnityEvent();
+        /// <summary>The pieces built on this socket.</summary>
+        public List<BuildingPiece> PiecesBuiltInThisSocket = new List<BuildingPiece>();
 
         private BuildingPiece m_Piece;
 
@@ -98,7 +104,53 @@ namespace UltimateSurvival.Building
         /// <summary>Tells the listeners a piece was built on this socket.</summary>
         public void InvokeBuildingEvent(BuildingPiece piece)
         {
+            if (piece != null && !PiecesBuiltInThisSocket.Contains(piece))
+                PiecesBuiltInThisSocket.Add(piece);
             DoAfterBuilding.Invoke(piece);
+        }
+
+        /// <summary>Tells the listeners a piece on this socket was removed.</summary>
+        public void InvokeDestroyingEvent(BuildingPiece piece)
+        {
+            PiecesBuiltInThisSocket.Remove(piece);
+            DoAfterDestroy.Invoke(piece);
+        }
+
+        public void InvokPlacingPartEvent()
+        {
+            DoOnPlacingPart.Invoke();
+        }
+
+        /// <summary>
+        /// The piece owning this socket died: it is no longer counted as built here and the listeners hear of it
+        /// (the links to joined sockets are undone by the piece's RoomHandler).
+        /// </summary>
+        public void OnPieceDeath(BuildingPiece piece)
+        {
+            PiecesBuiltInThisSocket.RemoveAll(p => p == null || p == piece);
+            DoAfterDestroy.Invoke(piece);
+        }
+
+        /// <summary>The pieces that may be built on this socket.</summary>
+        public List<PieceOffset> GetSupportPieceList()
+        {
+            return m_PieceOffsets;
+        }
+
+        /// <summary>Nothing may be built on this socket any more.</summary>
+        public void ClearSupportPiece()
+        {
+            m_PieceOffsets.Clear();
+        }
+
+        /// <summary>Index of the offset in the pieces list (then the panels list, counted on), -1 when absent.</summary>
+        public int GetPieceOffsetIndex(PieceOffset pieceOffset)
+        {
+            int index = m_PieceOffsets.IndexOf(pieceOffset);
+            if (index >= 0)
+                return index;
+            index = m_PiecePanelsOffsets.IndexOf(pieceOffset);
+            return index >= 0 ? m_PieceOffsets.Count + index : -1;
         }
 
         /// <summary>The socket closes the end of a run (nothing continues past it).</summary>
@@ -110,6 +162,11 @@ namespace UltimateSurvival.Building
         public void DisableLockEnd()
         {
             m_LockEnd = false;
+        }
+
+        public void EnableLockEnd()
+        {
+            m_LockEnd = true;
         }
     }
 }

@@ -398,7 +398,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
             // then the panel's container.
             if (hotbarBoxes.Count > 0 || (boxes.Count > 0 && slotWithBoardBox)) GUIController.Instance.CircuitBoardsContainerPanel.LoadItems(slotWithBoardBox);
             if (lastItemContainer != null)
-                lastItemContainer.TryRemoveItemWithSameProperties(receivedItem);
+                lastItemContainer.TryRemoveItemWithSameProperties(receivedItem, 1);
 
             if (hotbarBoxes.Count > 0 || (boxes.Count > 0 && slotWithBoardBox)) GUIController.Instance.CircuitBoardsContainerPanel.SaveItems();
 
@@ -460,7 +460,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
         {
             base.OnRaycastEnd(player);
             // Hides the prompt shown in OnRaycastStart.
-            GameController.Crossair.listOfMessages[0].Toggle(false);
+            GameController.Crossair.listOfMessages[0].Toggle(false, false);
             GameController.Crossair.listOfMessages[0].SetText("");
         }
 
@@ -544,7 +544,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
         {
             return new List<DeclaredParameter>()
             {
-                new DeclaredParameter("boardInfo", NetworkValue.NetworkType.BOOL)
+                new DeclaredParameter("boardInfo", 1)
             };
         }
 

@@ -661,7 +661,7 @@ namespace Evlemex.OccupyMars.DragBuilder
             targetDir.y = 0f;
             Vector3 forward = expTrans.forward;
             float angle = Vector3.SignedAngle(targetDir, forward, Vector3.up);
-            ExplosionEffect.MinMax[] explosionMinMax = exp.explosionMinMax;
+            ExplosionEffect.MinMax[] explosionMinMax = exp.explosionMinMax.ToArray();
             // The first matching explosion range pushes the item. Implosion ranges are still
             // checked afterwards, so an angle inside both kinds of range gets both forces.
             for (int i = 0; i < explosionMinMax.Length; i++)
@@ -674,7 +674,7 @@ namespace Evlemex.OccupyMars.DragBuilder
                 }
             }
 
-            ExplosionEffect.MinMax[] implosionMinMax = exp.implosionMinMax;
+            ExplosionEffect.MinMax[] implosionMinMax = exp.implosionMinMax.ToArray();
             for (int i = 0; i < implosionMinMax.Length; i++)
             {
                 ExplosionEffect.MinMax implosionItem = implosionMinMax[i];

@@ -141,7 +141,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             {
                 for (int i = 0; i < clist.Count; i++)
                 {
-                    if (clist[i].hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+                    if (clist[i].hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
                     {
                         // Only input-side links from units that produce or store contribute.
                         if (clist[i].unit.canProducing() || clist[i].unit.canStoring())
@@ -165,7 +165,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             {
                 for (int i = 0; i < clist.Count; i++)
                 {
-                    if (clist[i].hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+                    if (clist[i].hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
                     {
                         if (clist[i].unit.canProducing() || clist[i].unit.canStoring())
                         {
@@ -200,7 +200,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         {
             for (int i = 0; i < connectedUnits.Count; i++)
             {
-                if (connectedUnits[i].hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+                if (connectedUnits[i].hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
                 {
                     if (connectedUnits[i].unit.haveSupply())
                     {
@@ -213,7 +213,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             {
                 for (int i = 0; i < connectedSections.Count; i++)
                 {
-                    if (connectedSections[i].hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+                    if (connectedSections[i].hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
                     {
                         if (connectedSections[i].unit.haveSupply())
                         {
@@ -237,7 +237,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         {
             base.AddConnectingWith(newConnectingWith);
 
-            if(newConnectingWith.hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+            if(newConnectingWith.hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
             {
                 // The listener re-evaluates supply whenever an input unit's supply changes. The
                 // removal paths drop it again.
@@ -254,7 +254,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         {
             base.AddConnectingWithSection(newConnectingWith);
 
-            if (newConnectingWith.hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+            if (newConnectingWith.hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
             {
                 newConnectingWith.unit.isSupplied.AddChangeListener(checkAllToCalcInput);
             }
@@ -266,7 +266,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         {
             base.removeConnectingWith(newConnectingWith);
 
-            if (newConnectingWith.hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+            if (newConnectingWith.hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
             {
                 newConnectingWith.unit.isSupplied.RemoveChangeListener(checkAllToCalcInput);
             }
@@ -278,7 +278,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         {
             base.RemoveConnectingWithSection(newConnectingWith);
 
-            if (newConnectingWith.hubDir == ElecSubsUnitInOut.InOrOut.ToCalcInput)
+            if (newConnectingWith.hubDir == BaseHubManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.ElecSubsUnitInOut.InOrOut.ToCalcInput)
             {
                 newConnectingWith.unit.isSupplied.RemoveChangeListener(checkAllToCalcInput);
             }

@@ -1104,7 +1104,12 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
                 In,
                 Out,
                 None,
-                ToCalcInput
+                ToCalcInput,
+                ToCalcOutput,
+                ToConsumer,
+                ToInSwitch,
+                PlugIn = In,
+                connectSelf = In
             }
         }
     }

@@ -43,7 +43,7 @@ namespace Evlemex.OccupyMars.FuseManagement
         }
         public void InitFuse(FuseBox.EventAfterChange eventToPin, bool _isOnStartAllFusesAreRequied)
         {
-            fusePanel.InitFuse(GetDirections(), eventToPin, _isOnStartAllFusesAreRequied);
+            fusePanel.InitFuse(GetDirections(), eventToPin, _isOnStartAllFusesAreRequied, fusePanel.FuseBox.fuses.Length);
         }
         public void SwitchFuseAction(int fuseId)
         {

@@ -168,9 +168,9 @@ namespace Evlemex.OccupyMars.Buildings.BatteryRack
             // This divides the shared entry, which is the same object held in batteryPowerInfos. A
             // multiplier of 2 turns 10% into 5%, and repeated calls compound. Before build
             // completion the dictionary is empty, so the call does nothing.
-            if (batteryPowerDict.ContainsKey($"{BatteryType.RoverPowerExtension}"))
+            if (batteryPowerDict.ContainsKey($"{BatteryType.ROVER_BATTERY}"))
             {
-                batteryPowerDict[$"{BatteryType.RoverPowerExtension}"].ChargePercentPer10MinUpdate /= multipler;
+                batteryPowerDict[$"{BatteryType.ROVER_BATTERY}"].ChargePercentPer10MinUpdate /= multipler;
             }
         }
 
@@ -498,7 +498,7 @@ namespace Evlemex.OccupyMars.Buildings.BatteryRack
                 float maxDurability = battery.GetPropertyValue("Durability").Float.Default;
                 // A zero maximum shows 0% instead of dividing by zero.
                 float durabilityNormalized = maxDurability != 0 ? curDurability / maxDurability : 0;
-                BatteryNameTxt.text = battery.TranslationName;
+                BatteryNameTxt.text = Language.Get(battery.TranslationName);
                 BatteryCapacityTxt.text =
                     $"{Language.Get(batteryCapacityKey)} {Mathf.RoundToInt(durabilityNormalized * 100)}%";
                 PowerToChargeTxt.text = $"{Language.Get(powerToChargeKey)}: {requiredPower}"+Language.Get(KeyTranslation.kWSlashH);

@@ -28,7 +28,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
             unitVitals = vitals;
             base.Init(vitals);
             List<PowerDirection> directions = new List<PowerDirection> { PowerDirection.Global };
-            fusePanel.InitFuse(directions, OnFuseChange, false);
+            fusePanel.InitFuse(directions, OnFuseChange, false, fusePanel.FuseBox.fuses.Length);
             if (!DataManager.isLoadData)
             {
                 vitals.refreshSave();

@@ -5,6 +5,8 @@ using UnityEngine.SceneManagement;
 using Evlemex.OccupyMars.BuildingRoomSystem;
 using UltimateSurvivalMod;
 
+using HubDir = Evlemex.OccupyMars.ElecSubsSystem.BaseHubManager<Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerDragCable, Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice, Evlemex.OccupyMars.ElecSubsSystem.Electricity.SingleSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerHubManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerContainer>.ElecSubsUnitInOut.InOrOut;
+
 namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
 {
     /// <summary>
@@ -181,7 +183,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
                 AddToSection(piece.powerDevice);
                 if (piece.powerDevice.outHub)
                 {
-                    for (int i = 0; i < piece.powerDevice.outHub.pluggedDragCable.Length; i++)
+                    for (int i = 0; i < piece.powerDevice.outHub.pluggedDragCable.Count; i++)
                     {
                         if (piece.powerDevice.outHub.pluggedDragCable[i] && piece.powerDevice.outHub.pluggedDragCable[i].secondDragCable.connectedHub)
                         {
@@ -205,7 +207,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
                 RemoveFromSection(piece.powerDevice);
                 if (piece.powerDevice.outHub)
                 {
-                    for (int i = 0; i < piece.powerDevice.outHub.pluggedDragCable.Length; i++)
+                    for (int i = 0; i < piece.powerDevice.outHub.pluggedDragCable.Count; i++)
                     {
                         if (piece.powerDevice.outHub.pluggedDragCable[i] && piece.powerDevice.outHub.pluggedDragCable[i].secondDragCable.connectedHub)
                         {

@@ -7,6 +7,8 @@ using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
 
+using HubDir = Evlemex.OccupyMars.ElecSubsSystem.BaseHubManager<Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterDragCable, Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterHubManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterContainer>.ElecSubsUnitInOut.InOrOut;
+
 namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 {
     /// <summary>

@@ -9,6 +9,8 @@ using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 
+using ElecSubsUnitInOut = Evlemex.OccupyMars.ElecSubsSystem.BaseHubManager<Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterDragCable, Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterHubManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterContainer>.ElecSubsUnitInOut;
+
 namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 {
 	public class WaterContainer : BaseElecSubsSwitch<SingleWaterDevice, WaterSectionManager, WaterDragCable, WaterHubManager, WaterContainer>, IErrorOffsetSnapper {

@@ -738,7 +738,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 this.cable.freezeRotationStartValue = this.plug.transform.rotation;
             }
 
-            (this.cable as CableSystemFreezeTube)?.setPositionsFromScriptOnEnd();
+            (this.cable as CableSystemFreezeTube)?.setPositionsFromScriptOnEnd(this.cable.DoInit);
         }
 
         public override void hideOnMiniMap()

@@ -1,5 +1,6 @@
 using OpenCoop.ElecSubsSystem;
 using OpenCoop.Game;
+using UltimateSurvival;
 using UnityEngine;
 using Mirror;
 using DG.Tweening;

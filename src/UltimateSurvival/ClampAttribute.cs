@@ -2,18 +2,15 @@ using UnityEngine;
 
 namespace UltimateSurvival
 {
-    /// <summary>
-    /// Inspector limits for a number field: the editor keeps the value between Min and Max.
-    /// </summary>
+    /// <summary>Keeps a number field between min and max in the Inspector.</summary>
     public class ClampAttribute : PropertyAttribute
     {
-        public readonly float Min;
-        public readonly float Max;
+        public readonly float min, max;
 
         public ClampAttribute(float min, float max)
         {
-            Min = min;
-            Max = max;
+            this.min = min;
+            this.max = max;
         }
     }
 }

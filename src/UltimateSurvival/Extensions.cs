@@ -72,16 +72,22 @@ namespace UltimateSurvival
             selectable.SetNavigationLeft(left);
         }
 
+        /// <summary>True when both colours have the same channels (up to float rounding).</summary>
+        public static bool Compare(this Color color, Color other)
+        {
+            return color == other;
+        }
+
         // UI points
 
         /// <summary>The world position of the widget's centre.</summary>
-        public static Vector3 GetWidgetWorldPoint(RectTransform target)
+        public static Vector3 GetWidgetWorldPoint(this RectTransform target)
         {
             return target.TransformPoint(target.rect.center);
         }
 
         /// <summary>A world point in the widget's local space.</summary>
-        public static Vector3 GetWorldPointInWidget(RectTransform target, Vector3 worldPoint)
+        public static Vector3 GetWorldPointInWidget(this RectTransform target, Vector3 worldPoint)
         {
             return target.InverseTransformPoint(worldPoint);
         }

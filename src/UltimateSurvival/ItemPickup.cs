@@ -102,7 +102,7 @@ namespace UltimateSurvival
         /// <summary>Shown when the stack does not fit into the player's inventory.</summary>
         public void ShowFullInventoryMessage()
         {
-            MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.InventoryFull), 10, false);
+            MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.FullInventory), 10, false);
         }
 
         /// <summary>

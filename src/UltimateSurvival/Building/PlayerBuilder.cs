@@ -28,6 +28,20 @@ namespace UltimateSurvival.Building
                 m_BuildingHelpers.ClearPreview();
         }
 
+        /// <summary>Selects the piece the buildable item's world object holds (nothing when it holds none).</summary>
+        public void StartBuilding(SavableItem buildable)
+        {
+            var piece = buildable != null && buildable.ItemData.WorldObject != null ? buildable.ItemData.WorldObject.GetComponent<BuildingPiece>() : null;
+            Player.SelectedBuildable.Set(piece);
+        }
+
+        /// <summary>Drops the selected piece and its preview.</summary>
+        public void CancelBuilding()
+        {
+            Player.SelectedBuildable.Set(null);
+            m_BuildingHelpers.ClearPreview();
+        }
+
         private bool Try_PlaceObject()
         {
             return m_BuildingHelpers.PlacePreview();

@@ -72,9 +72,9 @@ namespace Evlemex.OccupyMars.Building
 
         private void ControlCheck()
         {
-            // Runs only on a return to the Normal state, and StopAll still respects
+            // Runs only on a return to the Outside (default) state, and StopAll still respects
             // blockTurningOff.
-            if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 != PlayerState.Normal) return;
+            if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 != GameControllerSecond.PlayerState.Outside) return;
 
             StopAll();
         }

@@ -100,7 +100,7 @@ namespace Evlemex.OccupyMars.Building
                     if (lastAlertTime + alertStepTime < Time.time)
                     {
                         lastAlertTime = Time.time;
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Evlemex.OccupyMars.UI.Notification.Language.Get(KeyTranslation.NoMoreSlots), 10, true);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(global::Language.Get(KeyTranslation.NoMoreSlots), 10, true);
                     }
                     return false;
                 }

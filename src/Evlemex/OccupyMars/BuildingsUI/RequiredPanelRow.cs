@@ -4,6 +4,7 @@ using DG.Tweening.Plugins.Options;
 using System;
 using System.Collections.Generic;
 using TMPro;
+using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -37,8 +37,17 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         /// <summary>True for the end at the cable's last node, false for the one at its first.</summary>
         public bool isEnd;
 
-        /// <summary>The plug model; a plugged end freezes the tube's rotation at its orientation.</summary>
-        public Transform plug;
+        /// <summary>The cable node this end is bound to; a plugged end freezes the tube's rotation at its orientation.</summary>
+        public CableSystemNode plug;
+
+        /// <summary>Set when the cable was laid from a script or a save rather than dragged by the player.</summary>
+        public bool IsLoaded;
+
+        /// <summary>How far this end reaches: the length of the cable's free (unfrozen) part plus strech.</summary>
+        public float maxLength;
+
+        /// <summary>Extra reach the cable gives beyond its laid length.</summary>
+        public float strech;
 
         /// <summary>Scales the mirrored neighbour node when the start end is snapped.</summary>
         public float plugDistanceModifier = 1f;
@@ -271,7 +280,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
                 node.transform.position = position;
                 node.transform.rotation = rotation;
 
-                Quaternion plugRotation = plug != null ? plug.rotation : rotation;
+                Quaternion plugRotation = plug != null ? plug.transform.rotation : rotation;
                 if (isEnd)
                 {
                     cable.freezeRotationEnd = true;

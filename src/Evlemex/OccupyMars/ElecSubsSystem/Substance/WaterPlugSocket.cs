@@ -106,7 +106,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             // A connected socket hides and clears the prompt.
             if (Connected)
             {
-                GameController.Crossair.listOfMessages[0].Toggle(false);
+                GameController.Crossair.listOfMessages[0].Toggle(false, false);
                 toogle = false;
                 GameController.Crossair.listOfMessages[0].SetText("");
             }

@@ -25,13 +25,6 @@ namespace UltimateSurvival
         {
         }
 
-        /// <summary>The entity's name in the player's language; the key is the name of its building piece, else of its object.</summary>
-        public virtual string GetTranslationName()
-        {
-            var piece = GetComponent<Building.BuildingPiece>();
-            return Language.Get(piece != null && !string.IsNullOrEmpty(piece.Name) ? piece.Name : gameObject.name);
-        }
-
         public virtual bool Try_ChangeHealth(HealthEventData healthEventData, EntityEventHandler.DamageType damageType, bool canKill)
         {
             float current = Entity.Health.Get();

@@ -21,6 +21,29 @@ namespace UltimateSurvival
             OnInteract
         }
 
+        /// <summary>Whether taking this pickup plays the hold animation.</summary>
+        public virtual bool PlayAnimation => SupportsAnimation;
+
+        /// <summary>Puts the pickup's colliders back on its own layer, so it can be hit and picked up.</summary>
+        public virtual void colliderToPickup()
+        {
+            foreach (var c in GetComponentsInChildren<Collider>(true))
+                c.gameObject.layer = gameObject.layer;
+        }
+
+        /// <summary>Moves the pickup's colliders to Ignore Raycast while it is carried.</summary>
+        public virtual void colliderToRaycastIgnore()
+        {
+            int ignore = LayerMask.NameToLayer("Ignore Raycast");
+            foreach (var c in GetComponentsInChildren<Collider>(true))
+                if (c.gameObject != gameObject) c.gameObject.layer = ignore;
+        }
+
+        /// <summary>The explosion pushes the pickup's rigidbody itself; subclasses add what they need.</summary>
+        public virtual void OnExplosion(ExplosionEffect exp, Collider hit)
+        {
+        }
+
         [Header("Item")]
         [SerializeField] protected PickupMethodType m_PickupMethod = PickupMethodType.OnInteract;
         /// <summary>Name of the item (in the database) this pickup gives.</summary>
@@ -48,8 +71,6 @@ namespace UltimateSurvival
 
         /// <summary>True once the stack was made (Awake ran).</summary>
         [NonSerialized] public bool initialized;
-        /// <summary>When set, this object (e.g. the carrier the pickup sits on) is destroyed on pick-up instead of this one.</summary>
-        public GameObject destroingObjAfterPickUp;
 
         public SavableItem ItemToAdd { get; set; }
         public string ItemName => ItemToAdd != null ? ItemToAdd.Name : m_DefaultItem;
@@ -70,34 +91,11 @@ namespace UltimateSurvival
             initialized = true;
         }
 
-        /// <summary>Whether grabbing this pickup plays the player's grab animation.</summary>
-        public virtual bool PlayAnimation => true;
         /// <summary>Decorations are placed, not carried in the inventory.</summary>
         public virtual bool IsDecoration => false;
         /// <summary>The stack fits into the main inventory or the hotbar.</summary>
         public virtual bool CanBeAdded => ItemToAdd != null && InventoryController.Instance != null &&
             (InventoryController.Instance.mainInventory.CheckCanBeAdded(ItemToAdd) || InventoryController.Instance.hotbar.m_HotbarContainer.CheckCanBeAdded(ItemToAdd));
-
-        /// <summary>Back on the pickup layers it had before it was carried.</summary>
-        public virtual void colliderToPickup()
-        {
-            if (cachedLayers != null && cachedLayers.Count > 0)
-                gameObject.LoadCacheLayers(cachedLayers, GetComponentsInChildren<Transform>(true));
-        }
-
-        /// <summary>On Unity's Ignore Raycast layer (2) while carried, so it does not block the player's aim.</summary>
-        public virtual void colliderToRaycastIgnore()
-        {
-            foreach (Collider c in GetComponentsInChildren<Collider>(true))
-                c.gameObject.layer = 2;
-        }
-
-        /// <summary>A blast pushes a loose pickup like any other rigidbody.</summary>
-        public virtual void OnExplosion(ExplosionEffect exp, Collider hit)
-        {
-            enableRigid();
-            exp.ApplyForceToRigidbody(rigid, 600);
-        }
 
         /// <summary>Shown when the stack does not fit into the player's inventory.</summary>
         public void ShowFullInventoryMessage()

@@ -512,10 +512,10 @@ public class DragableObject : InteractableObject, IObjectInterior
                 dragRangeFPP:dragRangeFPP,
                 dragRangeOnXFPP:dragRangeOnXFPP,
                 liftHeightFPP:liftHeightFPP,
-                myParent: this.transform,                
-                isAnim: useAnimation,
-                rigidbody: rigid,
-                meshFilter:meshToDrag
+                dragTransform: this.transform,                
+                isAnimationDrag: useAnimation,
+                dragRigid: rigid,
+                dragMesh:meshToDrag
             );
             // Removes every stop tryer first, so stopping the drag runs only this object's
             // endDragFunc.

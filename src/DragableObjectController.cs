@@ -102,7 +102,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
             {
                 if (!draggableObject.fixedY)
                 {
-                    if (camToogler.cameraType == CameraTypeToggler.CameraType.pov)
+                    if (camToogler.cameraType == CameraTypeToggler.CameraType.FPP)
                     {
                         Vector3 pos;
                         if (movingMesh)
@@ -208,7 +208,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                 }
                 else
                 {
-                    if (camToogler.cameraType == CameraTypeToggler.CameraType.pov)
+                    if (camToogler.cameraType == CameraTypeToggler.CameraType.FPP)
                     {
                         float lerpFactorPOV;
                         // eulerAngles.x lies in 0–360. Values below 100 are downward pitch, and
@@ -354,7 +354,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
             {
                 if (!draggableObject.fixedY)
                 {
-                    if (camToogler.cameraType == CameraTypeToggler.CameraType.pov)
+                    if (camToogler.cameraType == CameraTypeToggler.CameraType.FPP)
                     {
                         Vector3 pos;
                         if (movingMesh)
@@ -403,7 +403,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                 }
                 else
                 {
-                    if (camToogler.cameraType == CameraTypeToggler.CameraType.pov)
+                    if (camToogler.cameraType == CameraTypeToggler.CameraType.FPP)
                     {
                         float lerpFactorPOV;
                         if (cameraTransform.eulerAngles.x < 100)

@@ -505,7 +505,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 			BuildingData.CreateDataInside(component.ID, component.transform, component2, component.buildingColor);
 			return;
 		}
-		BuildingData.CreateData(component.ID, component.transform, component.buildingColor, default(Vector3), default(Quaternion));
+		BuildingData.CreateData(component.ID, component.transform, component.buildingColor);
 	}
 
 	public void onWeatherEventChange(WeatherType weatherType)
@@ -1245,7 +1245,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 				{
 					GameControllerSecond.hotbar.m_HotbarContainer.TryAddItem(currentItem, currentItem.CurrentInStack - num2, out num);
 				}
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(currentItem.ItemData, num2 + num), 10, false, default(Color), 16, InfoPanelManager.MType.Info, null, null);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(currentItem.ItemData, num2 + num), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
 			}
 		}
 	}

@@ -16,6 +16,14 @@ namespace UltimateSurvival.Building
         [Serializable]
         public class DoorEvent : UnityEvent<Door> { }
 
+        /// <summary>What kind of door it is; doors and shelf doors play the player's door animation.</summary>
+        public enum DoorType
+        {
+            Door,
+            ShelfDoor,
+            Drawer
+        }
+
         [Header("Door")]
         [SerializeField] protected Transform[] m_Model = new Transform[0];
         [SerializeField] protected Vector3 m_ClosedRotation;
@@ -25,6 +33,9 @@ namespace UltimateSurvival.Building
         [SerializeField] protected Collider m_Collider;
         [SerializeField] protected bool m_Open;
         [SerializeField] protected bool blockInteraction;
+        [SerializeField] protected DoorType type;
+        /// <summary>Seconds a door used without animation (e.g. from a lever) waits before it moves.</summary>
+        [SerializeField] protected float openDelay;
 
         [Header("Sounds")]
         [SerializeField] protected AudioSource _as;
@@ -42,6 +53,13 @@ namespace UltimateSurvival.Building
         public DoorEvent DoOnOpenClose = new DoorEvent();
 
         protected float m_NextTimeCanInteract;
+        /// <summary>The lever that used the door this time (one use only).</summary>
+        protected DoorOpener temporaryOpener;
+        /// <summary>Set once the campaign start prepared the door.</summary>
+        protected bool isPrepareForCampaigne;
+
+        /// <summary>The DoorData that saves this door's state (set in prefab mode).</summary>
+        [HideInInspector] public DoorData doorData;
 
         public bool IsOpen => m_Open;
         public bool Open => m_Open;
@@ -58,6 +76,21 @@ namespace UltimateSurvival.Building
         public virtual void OnInteractLoad(PlayerEventHandler player)
         {
             onInteractBase(player, false);
+        }
+
+        /// <summary>Used through a lever (or a linked door): the lever is kept for this one use.</summary>
+        public void OnInteractWrap(PlayerEventHandler player, DoorOpener opener, bool useAnimation)
+        {
+            temporaryOpener = opener;
+            onInteractBase(player, useAnimation);
+        }
+
+        /// <summary>The player stands no more than 0.3 above the door's pivot and closer than 1 on the flat.</summary>
+        protected bool IsPlayerInRadius(PlayerEventHandler player)
+        {
+            if (player.transform.position.y - transform.position.y > 0.3f)
+                return false;
+            return Vector3.Distance(FlatVector.Get(player.transform.position), FlatVector.Get(transform.position)) < 1.0f;
         }
 
         /// <summary>Uses the door even while it is locked (canUse stays as it was).</summary>
@@ -78,6 +111,7 @@ namespace UltimateSurvival.Building
         /// <summary>Campaign start: the door is unlocked and shut.</summary>
         public void PrepareForCampaigne()
         {
+            isPrepareForCampaigne = true;
             UnlockDoor();
             SetRotationAfterLoad(false);
         }

@@ -6,6 +6,7 @@ using Evlemex.OpenCoop.Mirror.Player;
 using Evlemex.UI.View;
 using System.Collections.Generic;
 using UltimateSurvival;
+using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Localization;

@@ -1,4 +1,5 @@
 using Evlemex.OccupyMars;
+using UltimateSurvival;
 using UnityEngine;
 
 public class TutorialIrisOpener : MonoBehaviour

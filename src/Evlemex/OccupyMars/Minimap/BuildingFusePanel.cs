@@ -165,13 +165,13 @@ namespace Evlemex.OccupyMars.Minimap
             // Arrows follow the building's turn on the map. Example: ancestor y angles 90, 0 and 0
             // give 180, so a Forward arrow is drawn at 180.
             float rotateOffset = fusePanel.FusePanel.transform.parent.parent.parent.eulerAngles.y + fusePanel.FusePanel.transform.parent.parent.eulerAngles.y + fusePanel.FusePanel.transform.parent.eulerAngles.y + 90;
-            // No arrow when the slot is empty or the slotted fuse has direction Off.
-            if (fusePanel.FusePanel.FuseBox.fuses[index].IsInSlot() && fusePanel.FusePanel.FuseBox.fuses[index].powerDirection == PowerDirection.Off || !fusePanel.FusePanel.FuseBox.fuses[index].IsInSlot())
+            // No arrow when the slot is empty or the slotted fuse has direction None.
+            if (fusePanel.FusePanel.FuseBox.fuses[index].IsInSlot() && fusePanel.FusePanel.FuseBox.fuses[index].powerDirection == PowerDirection.None || !fusePanel.FusePanel.FuseBox.fuses[index].IsInSlot())
             {
                 fuseDirectionIcons[index].gameObject.SetActive(false);
                 return;
             }
-            if (fusePanel.FusePanel.FuseBox.fuses[index].IsInSlot() && fusePanel.FusePanel.FuseBox.fuses[index].powerDirection != PowerDirection.Off)
+            if (fusePanel.FusePanel.FuseBox.fuses[index].IsInSlot() && fusePanel.FusePanel.FuseBox.fuses[index].powerDirection != PowerDirection.None)
             {
                 // Rotation and sprite are reset first, so Global keeps zero rotation and gets its
                 // own sprite.
@@ -262,9 +262,9 @@ namespace Evlemex.OccupyMars.Minimap
                 {
                     sectionsToUpdate.Clear();
                     sectionsToUpdate.Add((targetVitals as PieceParameters).PowerSection);
-                    foreach (Building.Socket socket in (targetVitals as PieceParameters).RoomHandler.Sockets)
+                    foreach (UltimateSurvival.Building.Socket socket in (targetVitals as PieceParameters).RoomHandler.Sockets)
                     {
-                        foreach (Building.Socket socket1 in socket.attachedSocked)
+                        foreach (UltimateSurvival.Building.Socket socket1 in socket.attachedSocked)
                         {
                             if (!sectionsToUpdate.Contains(socket1.Piece.pieceParameters.PowerSection))
                             {

@@ -27,7 +27,7 @@ public class BlockBuildings : MonoBehaviour
         if (buildingsSection != null)
         {
             foreach (var category in buildingsSection.simplyCategories)
-                category.manageButtons(null);
+                category.manageButtons();
         }
     }
 

@@ -369,7 +369,7 @@ public class PieceParameters : PieceVitals
         {
             // lowLightList is indexed in step with ultraLightList, so both lists must keep the
             // same length and order.
-            if ((int)MonoSingleton<GameControllerSecond>.Instance.QualityProfileDatabase.LightProfileSettingsFile.GetBuildingLightsByProfileId(Evlemex.OccupyMars.GameSettings.Values.Graphics.LIGHT_PROFILE) == (int)QualityController.LightProfile.Low)
+            if ((int)MonoSingleton<GameControllerSecond>.Instance.QualityProfileDatabase.LightProfileSettingsFile.GetBuildingLightsByProfileId(Evlemex.OccupyMars.GameSettings.Values.Graphics.LIGHT_PROFILE) == (int)Evlemex.OccupyMars.GameSettings.Quality.Light.LightProfile.BuildingLights.LOW)
             {
                 for (int i = 0; i < ultraLightList.Count; i++)
                 {
@@ -393,7 +393,7 @@ public class PieceParameters : PieceVitals
     {
         if (ultraLightList.Count > 0)
         {
-            if ((int)MonoSingleton<GameControllerSecond>.Instance.QualityProfileDatabase.LightProfileSettingsFile.GetBuildingLightsByProfileId(qId) == (int)QualityController.LightProfile.Low)
+            if ((int)MonoSingleton<GameControllerSecond>.Instance.QualityProfileDatabase.LightProfileSettingsFile.GetBuildingLightsByProfileId(qId) == (int)Evlemex.OccupyMars.GameSettings.Quality.Light.LightProfile.BuildingLights.LOW)
             {
                 for (int i = 0; i < ultraLightList.Count; i++)
                 {
@@ -1321,8 +1321,8 @@ public class PieceParameters : PieceVitals
         {
             return;
         }
-        // No effects run without the game controller or before the player state is set.
-        if (MonoSingleton<GameControllerSecond>.Instance == null || MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == GameControllerSecond.PlayerState.None)
+        // No effects run without the game controller or while the player is outside (the default state).
+        if (MonoSingleton<GameControllerSecond>.Instance == null || MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == GameControllerSecond.PlayerState.Outside)
         {
             return;
         }

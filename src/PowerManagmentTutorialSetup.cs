@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Evlemex.OccupyMars.ElecSubsSystem;
+using UltimateSurvival;
 using UnityEngine;
 
 public class PowerManagmentTutorialSetup : TutorialSetup

@@ -233,6 +233,9 @@ namespace UltimateSurvival
             }
         }
 
+        /// <summary>Runs while the piece's health regenerates; while it runs the saved state is refreshed first.</summary>
+        protected Coroutine regenerationCor;
+
         public override void onSave()
         {
             // refreshSave clears IsForcedToSave, so a forced save happens once per request.

@@ -84,6 +84,16 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 
         public Socket Socket => socket;
 
+        /// <summary>The cable building this end belongs to.</summary>
+        public BuildingCable CableBuildingPiece
+        {
+            get
+            {
+                FindCable();
+                return cableBuildingPiece;
+            }
+        }
+
         public bool ReadyToPickUp { get; set; }
 
         public bool IsWaitingForBuildingID { get; set; }

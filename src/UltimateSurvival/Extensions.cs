@@ -95,7 +95,7 @@ namespace UltimateSurvival
         /// <summary>
         /// Clamps a local position (of a centre-pivoted rect inside <paramref name="bounds"/>) so the whole rect stays inside the bounds.
         /// </summary>
-        public static Vector3 KeepFullyOnScreen(RectTransform rect, RectTransform bounds, Vector3 localPosition)
+        public static Vector3 KeepFullyOnScreen(this RectTransform rect, RectTransform bounds, Vector3 localPosition)
         {
             if (rect == null || bounds == null)
                 return localPosition;
@@ -126,7 +126,7 @@ namespace UltimateSurvival
         }
 
         /// <summary>Moves the transform down onto the ground below it (within the distance), raised by the offset.</summary>
-        public static bool SnapToTerrainOnlyDown(Transform transform, float distance, out RaycastHit hit, Vector3 offset)
+        public static bool SnapToTerrainOnlyDown(this Transform transform, float distance, out RaycastHit hit, Vector3 offset)
         {
             if (Physics.Raycast(transform.position, Vector3.down, out hit, distance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
             {
@@ -139,7 +139,7 @@ namespace UltimateSurvival
         // Hierarchy and layers
 
         /// <summary>Takes the transform out of its parent to the scene root (keeping its world place).</summary>
-        public static void SetNullParent(Transform transform)
+        public static void SetNullParent(this Transform transform)
         {
             if (transform != null)
                 transform.SetParent(null, true);

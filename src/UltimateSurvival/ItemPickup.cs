@@ -112,12 +112,6 @@ namespace UltimateSurvival
         public virtual bool CanBeAdded => ItemToAdd != null && InventoryController.Instance != null &&
             (InventoryController.Instance.mainInventory.CheckCanBeAdded(ItemToAdd) || InventoryController.Instance.hotbar.m_HotbarContainer.CheckCanBeAdded(ItemToAdd));
 
-        /// <summary>Shown when the stack does not fit into the player's inventory.</summary>
-        public void ShowFullInventoryMessage()
-        {
-            MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.FullInventory), 10, false);
-        }
-
         /// <summary>
         /// Puts the stack into the hotbar first, then the main inventory. True when anything went in. The stack here is left
         /// as it was: the caller takes the added amount off it (or destroys the pickup).
@@ -161,7 +155,7 @@ namespace UltimateSurvival
         }
 
         /// <summary>Tells the player the inventory is full (alert voice and a red console line) and notes the time.</summary>
-        protected void ShowFullInventoryMessage()
+        public void ShowFullInventoryMessage()
         {
             var notifications = MonoSingleton<NotificationController>.Instance;
             notifications.LastFullInventoryMessageTime = Time.time;

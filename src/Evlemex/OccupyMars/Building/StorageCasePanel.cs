@@ -5,7 +5,6 @@ using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Language = global::Language;
 
 namespace Evlemex.OccupyMars.Building
 {

@@ -320,9 +320,9 @@ public class UpgradableObject : InteractableObject
             return true;
         }
         // In this mode items are taken only from the main inventory.
-        if (InventoryController.Instance.GetItemCount(InventoryController.Instance.mainInventory, name) > 0)
+        if (InventoryController.Instance.mainInventory.GetItemCount(name) > 0)
         {
-            InventoryController.Instance.RemoveItems(InventoryController.Instance.mainInventory, name, 1);
+            InventoryController.Instance.mainInventory.RemoveItems(name, 1);
             cur_ComponentAdded[ID].m_ComonentsAmmount++;
             CheckIfFinished();
             Progres++;

@@ -3,6 +3,7 @@ using Mirror;
 using Evlemex.OccupyMars.Cameras;
 using Evlemex.OccupyMars.Controllers.Devices.Usable;
 using Evlemex.OccupyMars.GameSettings;
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 using UnityEngine;
 using UltimateSurvival;
 using UltimateSurvival.Building;

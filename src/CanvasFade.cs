@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI; 
 using UltimateSurvival;
 using Evlemex.OccupyMars;
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 public class CanvasFade : MonoBehaviour
 {

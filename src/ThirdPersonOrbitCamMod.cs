@@ -4,6 +4,7 @@ using Evlemex.OccupyMars.Controllers.Devices.Usable;
 using Evlemex.OccupyMars.GameSettings;
 using Evlemex.OccupyMars.Utils;
 using Evlemex.OccupyMars.Utils.Keys;
+using Values = Evlemex.OccupyMars.GameSettings.Values;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Evlemex.OccupyMars.GameSettings;
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 using UltimateSurvival;
 using UnityEngine;
 

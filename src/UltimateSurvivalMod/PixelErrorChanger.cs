@@ -1,4 +1,5 @@
 using Evlemex.OccupyMars;
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 using UnityEngine;
 using UltimateSurvival;
 

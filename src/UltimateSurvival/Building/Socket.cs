@@ -59,11 +59,9 @@ namespace UltimateSurvival.Building
         public List<Socket> attachedSocked = new List<Socket>();
         /// <summary>Invoked with each piece built on this socket.</summary>
         public BuildingEvent DoAfterBuilding = new BuildingEvent();
-        /// <summary>Invoked with each piece removed from this socket.</summary>
+        /// <summary>Invoked with a piece built on this socket when it is gone.</summary>
         public BuildingEvent DoAfterDestroy = new BuildingEvent();
-        /// <summary>Invoked when a loose part enters this socket to be placed.</summary>
-        public UnityEvent DoOnPlacingPart = new UnityEvent();
-        /// <summary>The pieces built on this socket.</summary>
+        /// <summary>The pieces built on this socket (destroyed ones read as null).</summary>
         public List<BuildingPiece> PiecesBuiltInThisSocket = new List<BuildingPiece>();
 
         private BuildingPiece m_Piece;
@@ -104,53 +102,50 @@ namespace UltimateSurvival.Building
         /// <summary>Tells the listeners a piece was built on this socket.</summary>
         public void InvokeBuildingEvent(BuildingPiece piece)
         {
-            if (piece != null && !PiecesBuiltInThisSocket.Contains(piece))
-                PiecesBuiltInThisSocket.Add(piece);
+            PiecesBuiltInThisSocket.Add(piece);
             DoAfterBuilding.Invoke(piece);
         }
 
-        /// <summary>Tells the listeners a piece on this socket was removed.</summary>
+        /// <summary>Tells the listeners a piece built on this socket is gone.</summary>
         public void InvokeDestroyingEvent(BuildingPiece piece)
         {
             PiecesBuiltInThisSocket.Remove(piece);
             DoAfterDestroy.Invoke(piece);
         }
 
+        /// <summary>The piece that owns this socket died: the pieces built on it are told gone and the count is cleared.</summary>
+        public void OnPieceDeath(BuildingPiece piece)
+        {
+            foreach (var built in PiecesBuiltInThisSocket.ToArray())
+                InvokeDestroyingEvent(built);
+            howManyPieceIsPlaced = 0;
+        }
+
+        /// <summary>Invoked when a drag-builder part enters this socket to be placed.</summary>
+        public UnityEvent DoOnPlacingPart = new UnityEvent();
+
         public void InvokPlacingPartEvent()
         {
             DoOnPlacingPart.Invoke();
         }
 
-        /// <summary>
-        /// The piece owning this socket died: it is no longer counted as built here and the listeners hear of it
-        /// (the links to joined sockets are undone by the piece's RoomHandler).
-        /// </summary>
-        public void OnPieceDeath(BuildingPiece piece)
-        {
-            PiecesBuiltInThisSocket.RemoveAll(p => p == null || p == piece);
-            DoAfterDestroy.Invoke(piece);
-        }
-
-        /// <summary>The pieces that may be built on this socket.</summary>
+        /// <summary>The pieces this socket takes (not the panels).</summary>
         public List<PieceOffset> GetSupportPieceList()
         {
             return m_PieceOffsets;
         }
 
-        /// <summary>Nothing may be built on this socket any more.</summary>
+        /// <summary>Where that offset stands in the socket's piece list (-1 when not there).</summary>
+        public int GetPieceOffsetIndex(PieceOffset pieceOffset)
+        {
+            return m_PieceOffsets.IndexOf(pieceOffset);
+        }
+
+        /// <summary>The socket takes no piece any more.</summary>
         public void ClearSupportPiece()
         {
             m_PieceOffsets.Clear();
-        }
-
-        /// <summary>Index of the offset in the pieces list (then the panels list, counted on), -1 when absent.</summary>
-        public int GetPieceOffsetIndex(PieceOffset pieceOffset)
-        {
-            int index = m_PieceOffsets.IndexOf(pieceOffset);
-            if (index >= 0)
-                return index;
-            index = m_PiecePanelsOffsets.IndexOf(pieceOffset);
-            return index >= 0 ? m_PieceOffsets.Count + index : -1;
+            m_PiecePanelsOffsets.Clear();
         }
 
         /// <summary>The socket closes the end of a run (nothing continues past it).</summary>

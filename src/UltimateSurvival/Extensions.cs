@@ -72,6 +72,12 @@ namespace UltimateSurvival
             selectable.SetNavigationLeft(left);
         }
 
+        /// <summary>True when both colours have the same channels (up to float rounding).</summary>
+        public static bool Compare(this Color color, Color other)
+        {
+            return color == other;
+        }
+
         // UI points
 
         /// <summary>The world position of the widget's centre.</summary>

@@ -1,3 +1,39 @@
-// Stand-in for third-party namespaces that src/ imports but whose types it never uses: empty declarations.
+// Stand-in for third-party namespaces (and one script type) that src/ imports but whose members it never uses: empty declarations.
 namespace EasyPooling.Scripts { }
 namespace DataSlider { }
+namespace Unity.Collections.LowLevel.Unsafe { }
+namespace System.Runtime.InteropServices.WindowsRuntime { }
+namespace AshqAI { }
+namespace AssemblyCSharp { }
+namespace Assets { }
+namespace BaseClasses { }
+namespace Basic.OfficeScene.Research { }
+namespace BasicUtils { }
+namespace Carter { }
+namespace Cloud.Utils { }
+namespace Doors { }
+namespace DynamicCharacterAnimations { }
+namespace ES2CustomObjects.SubstanceContainer { }
+namespace FundamentalsOfNumbers.Core { }
+namespace GalveNix { }
+namespace Game.HexagonMap { }
+namespace LYUnityCommand { }
+namespace LoRPG { }
+namespace MultiplayerModding.Mod { }
+namespace ObveNor.GUISystemAddition { }
+namespace OpenCoop.ElecSubsSystem { }
+namespace OpenCoop.Game { }
+namespace PackageDecryptor { }
+namespace PlayFabManager { }
+namespace ProceduralSubProject { }
+namespace RedefineBuilder.Tools { }
+namespace RunnerSurvival { }
+namespace Species { }
+namespace UI.Windows { }
+namespace Vehicles.Rocket { }
+namespace WarMedicine { }
+namespace and.states { }
+namespace m17.Pathfinding.Structures { }
+namespace InteractableController { }
+/// <summary>A legs-IK script that TutorialBaseStep imports with using static and never calls.</summary>
+public static class IK_Legs { }

@@ -119,8 +119,29 @@ namespace UltimateSurvival
             return false;
         }
 
+        /// <summary>Moves the transform onto the ground found from <paramref name="up"/> above it to <paramref name="down"/> below it.</summary>
+        public static bool SnapToTerrain(this Transform transform, float up, float down, out RaycastHit hit)
+        {
+            return SnapToTerrain(transform, up, down, out hit, Vector3.zero);
+        }
+
+        /// <summary>As above, raised by the offset.</summary>
+        public static bool SnapToTerrain(this Transform transform, float up, float down, out RaycastHit hit, Vector3 offset)
+        {
+            if (!SnapToTerrain(transform.position, up, down, out hit, out Vector3 snapped))
+                return false;
+            transform.position = snapped + offset;
+            return true;
+        }
+
+        /// <summary>The point on the ground plane (x, z).</summary>
+        public static Vector2 Vector2_XZ(this Vector3 point)
+        {
+            return new Vector2(point.x, point.z);
+        }
+
         /// <summary>Moves the transform down onto the ground below it (within the distance), raised by the offset.</summary>
-        public static bool SnapToTerrainOnlyDown(Transform transform, float distance, out RaycastHit hit, Vector3 offset)
+        public static bool SnapToTerrainOnlyDown(this Transform transform, float distance, out RaycastHit hit, Vector3 offset)
         {
             if (Physics.Raycast(transform.position, Vector3.down, out hit, distance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
             {
@@ -133,10 +154,36 @@ namespace UltimateSurvival
         // Hierarchy and layers
 
         /// <summary>Takes the transform out of its parent to the scene root (keeping its world place).</summary>
-        public static void SetNullParent(Transform transform)
+        public static void SetNullParent(this Transform transform)
         {
             if (transform != null)
                 transform.SetParent(null, true);
+        }
+
+        /// <summary>Destroys the object (at the end of the frame, as Object.Destroy does).</summary>
+        public static void Destroy(this GameObject gameObject)
+        {
+            Object.Destroy(gameObject);
+        }
+
+        /// <summary>The enabled state of every collider under the root, by instance id; the colliders are handed out.</summary>
+        public static Dictionary<int, bool> CacheCollidersEnabledState(this Transform root, out Collider[] colliders)
+        {
+            colliders = root.GetComponentsInChildren<Collider>(true);
+            var states = new Dictionary<int, bool>();
+            foreach (var c in colliders)
+                states[c.GetInstanceID()] = c.enabled;
+            return states;
+        }
+
+        /// <summary>Gives the colliders under the root back the enabled states cached before.</summary>
+        public static void LoadCacheCollidersEnabledState(this Transform root, Dictionary<int, bool> states)
+        {
+            if (states == null)
+                return;
+            foreach (var c in root.GetComponentsInChildren<Collider>(true))
+                if (states.TryGetValue(c.GetInstanceID(), out bool enabled))
+                    c.enabled = enabled;
         }
 
         /// <summary>The layer of every transform, by instance id.</summary>

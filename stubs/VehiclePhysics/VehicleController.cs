@@ -36,7 +36,7 @@ namespace PELLANOR.VehiclePhysics2
         public Powertrain.Powertrain powertrain = new Powertrain.Powertrain();
         public Steering steering = new Steering();
         public ModuleManager moduleManager = new ModuleManager();
-        public SoundManager soundManager = new SoundManager();
+        public Sound.SoundManager soundManager = new Sound.SoundManager();
         public EffectManager effectsManager = new EffectManager();
         public bool doUpdateInput = true;
 

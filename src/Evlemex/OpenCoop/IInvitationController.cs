@@ -1,6 +1,8 @@
+using System;
+
 namespace Evlemex.OpenCoop
 {
-    public interface IInvitationController
+    public interface IInvitationController : IDisposable
     {
         void Show();
 

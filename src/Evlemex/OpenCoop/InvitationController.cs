@@ -44,9 +44,17 @@ namespace Evlemex.OpenCoop
             CanReceiveInvites = true;
         }
 
-        private void OnDestroy()
+        /// <summary>Stops listening for invitations (the co-op scene cleanup calls it).</summary>
+        public void Dispose()
         {
             signalSystemFacade?.UnsubscribeSignal<LobbyInvitesSignal>(OnLobbyInvites);
+            signalSystemFacade = null;
+            CanReceiveInvites = false;
+        }
+
+        private void OnDestroy()
+        {
+            Dispose();
         }
     }
 }

@@ -59,6 +59,10 @@ namespace UltimateSurvival.Building
         public List<Socket> attachedSocked = new List<Socket>();
         /// <summary>Invoked with each piece built on this socket.</summary>
         public BuildingEvent DoAfterBuilding = new BuildingEvent();
+        /// <summary>Invoked with a piece built on this socket when it is gone.</summary>
+        public BuildingEvent DoAfterDestroy = new BuildingEvent();
+        /// <summary>The pieces built on this socket (destroyed ones read as null).</summary>
+        public List<BuildingPiece> PiecesBuiltInThisSocket = new List<BuildingPiece>();
 
         private BuildingPiece m_Piece;
 
@@ -98,7 +102,50 @@ namespace UltimateSurvival.Building
         /// <summary>Tells the listeners a piece was built on this socket.</summary>
         public void InvokeBuildingEvent(BuildingPiece piece)
         {
+            PiecesBuiltInThisSocket.Add(piece);
             DoAfterBuilding.Invoke(piece);
+        }
+
+        /// <summary>Tells the listeners a piece built on this socket is gone.</summary>
+        public void InvokeDestroyingEvent(BuildingPiece piece)
+        {
+            PiecesBuiltInThisSocket.Remove(piece);
+            DoAfterDestroy.Invoke(piece);
+        }
+
+        /// <summary>The piece that owns this socket died: the pieces built on it are told gone and the count is cleared.</summary>
+        public void OnPieceDeath(BuildingPiece piece)
+        {
+            foreach (var built in PiecesBuiltInThisSocket.ToArray())
+                InvokeDestroyingEvent(built);
+            howManyPieceIsPlaced = 0;
+        }
+
+        /// <summary>Invoked when a drag-builder part enters this socket to be placed.</summary>
+        public UnityEvent DoOnPlacingPart = new UnityEvent();
+
+        public void InvokPlacingPartEvent()
+        {
+            DoOnPlacingPart.Invoke();
+        }
+
+        /// <summary>The pieces this socket takes (not the panels).</summary>
+        public List<PieceOffset> GetSupportPieceList()
+        {
+            return m_PieceOffsets;
+        }
+
+        /// <summary>Where that offset stands in the socket's piece list (-1 when not there).</summary>
+        public int GetPieceOffsetIndex(PieceOffset pieceOffset)
+        {
+            return m_PieceOffsets.IndexOf(pieceOffset);
+        }
+
+        /// <summary>The socket takes no piece any more.</summary>
+        public void ClearSupportPiece()
+        {
+            m_PieceOffsets.Clear();
+            m_PiecePanelsOffsets.Clear();
         }
 
         /// <summary>The socket closes the end of a run (nothing continues past it).</summary>
@@ -110,6 +157,11 @@ namespace UltimateSurvival.Building
         public void DisableLockEnd()
         {
             m_LockEnd = false;
+        }
+
+        public void EnableLockEnd()
+        {
+            m_LockEnd = true;
         }
     }
 }

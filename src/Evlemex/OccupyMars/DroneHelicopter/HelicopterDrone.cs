@@ -210,7 +210,7 @@ namespace Evlemex.OccupyMars.DroneHelicopter
             }
             else
             {
-                engineVisualization = VisualizationType.No;
+                engineVisualization = VisualizationType.None;
             }
 
             SwapEnginesVisualisation(engineVisualization);
@@ -309,7 +309,7 @@ namespace Evlemex.OccupyMars.DroneHelicopter
             // Per-second velocity change. Horizontal axes use inputSpeed. Vertical uses Up or Down
             // scaled by throttle, or Stay at zero throttle. Everything is then scaled by mean
             // engine power. For example, throttle 0.5, Up 20 and power 0.8 give y = 8.
-            desiredMovement = new()
+            desiredMovement = new Vector3()
             {
                 x = inputVector.x * inputSpeed.x,
                 y = inputVector.y > 0f ? inputVector.y * forces.Up : inputVector.y < 0f ? Math.Abs(inputVector.y) * forces.Down : forces.Stay,

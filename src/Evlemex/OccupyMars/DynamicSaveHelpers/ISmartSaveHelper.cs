@@ -5,7 +5,7 @@ namespace Evlemex.OccupyMars.DynamicSaveHelpers
     /// </summary>
     public interface ISmartSaveHelper : ISaveHelper
     {
-        bool Exists(object obj, string identifier);
+        bool Exists(object obj, string saveIdentifier);
 
         bool ExistsSaveFor(object obj);
 
@@ -13,7 +13,7 @@ namespace Evlemex.OccupyMars.DynamicSaveHelpers
 
         T Load<T>(object obj, string identifier);
 
-        void SaveFact(object obj, string identifier);
+        void SaveFact(object obj, string saveIdentifier);
 
         void SaveData<T>(object obj, T saveObject);
 

@@ -98,7 +98,7 @@ namespace Evlemex.OccupyMars.MarsCoop
 
             if (draggingPlayerId == ((long)NetworkClient.localPlayer.netId))
             {
-                MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null);
+                MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null, null);
             }
             DestroyCmd();
         }
@@ -118,7 +118,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         public void onDragStop()
         {
             MarsCoopLog.Log(this, "Drag stop");
-            MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null);
+            MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null, null);
             if (pickup == null) return;
             OnDragStopCmd(pickup.transform.position);
         }
@@ -169,7 +169,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         {
             if (draggingPlayerId == ((long)NetworkClient.localPlayer.netId))
             {
-                MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null);
+                MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null, null);
             }
 
             pickup.DragStart.RemoveListener(onDragStart);

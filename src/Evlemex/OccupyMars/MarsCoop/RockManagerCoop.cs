@@ -69,7 +69,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         public void OnDestroyedRockSelf(BaseRockDestroyer baseRockDestroyer ,Vector3 rockPos)
         {
 
-            if (coopRockManagment == CoopRockManagment.TasksCoop)
+            if (coopRockManagment == CoopRockManagment.NEXTSTAGE)
             {
 
                 NextStageRockCommand(rockPos, pyramidNetworkRoomManager.LocalPlayer.netId);
@@ -135,7 +135,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         {
             Vector3 spawnedPos = rockDestroyer.StartingPosition.HasValue ? rockDestroyer.StartingPosition.Value.position : rockDestroyer.transform.position;
 
-            if (coopRockManagment == CoopRockManagment.TasksCoop)
+            if (coopRockManagment == CoopRockManagment.NEXTSTAGE)
             {
                 for (int i = 0; i < destroyedRocksPositions.Count; i++)
                 {
@@ -228,7 +228,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         {
             var rockController = rockGO.GetComponent<BaseRockDestroyer>();
 
-            rockController.applyDamage(damageAmount, UltimateSurvival.EntityEventHandler.DamageType.Intentional);
+            rockController.applyDamage(damageAmount, UltimateSurvival.EntityEventHandler.DamageType.Intentional, null);
 
             SyncRockHpRPC(rockGO, rockController.HP);
         }
@@ -250,7 +250,7 @@ namespace Evlemex.OccupyMars.MarsCoop
             {
                 AwardForDrillingRockChildRPC(parentRockGO, childIndex, damageType, playerNetId);
             }
-            rockController.SmallRocks[childIndex].applyDamage(damageAmount, (UltimateSurvival.EntityEventHandler.DamageType)damageType);
+            rockController.SmallRocks[childIndex].applyDamage(damageAmount, (UltimateSurvival.EntityEventHandler.DamageType)damageType, null);
 
             SyncRockChildHpRPC(parentRockGO, childIndex, rockController.SmallRocks[childIndex].HP);
         }

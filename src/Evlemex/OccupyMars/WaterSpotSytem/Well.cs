@@ -483,7 +483,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
                             buildPiece.AttachedOn = GetComponent<BuildingPiece>();
                             if (socket.DoAfterBuilding != null)
                             {
-                                socket.DoAfterBuilding(buildPiece);
+                                socket.DoAfterBuilding.Invoke(buildPiece);
                             }
 
                             break;

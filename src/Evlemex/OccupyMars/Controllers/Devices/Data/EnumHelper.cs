@@ -20,12 +20,12 @@ namespace Evlemex.OccupyMars.Controllers.Devices.Data
         /// <summary>
         /// Plain numeric casts, so both enums must keep matching underlying values.
         /// </summary>
-        public static CameraModes CameraModeFromEditor(CameraModesEditor mode) 
+        public static CameraModes CameraModeFromEditor(this CameraModesEditor mode) 
         {
             return (CameraModes)mode;
         }
 
-        public static CameraModesEditor EditorFromCameraMode(CameraModes mode)
+        public static CameraModesEditor EditorFromCameraMode(this CameraModes mode)
         {
             return (CameraModesEditor)mode;
         }

@@ -853,7 +853,7 @@ public class CO2Scrubber : MonoBehaviour, IObjectInitializer, IPoweredDevice, IS
     public List<DeclaredParameter> GetDeclaredParameters()
     {
         List<DeclaredParameter> declaredParameters = new List<DeclaredParameter>()
-        { new DeclaredParameter("isEnabledDisabled", NetworkValueType.Bool), new DeclaredParameter("scrubbterParameters", NetworkValueType.Array) };
+        { new DeclaredParameter("isEnabledDisabled", 1), new DeclaredParameter("scrubbterParameters", 10) };
 
         return declaredParameters;
     }

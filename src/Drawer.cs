@@ -162,7 +162,7 @@ public class Drawer : InteractableObject, ISynchronizedComponent
         var declaredParams = new List<DeclaredParameter>();
         
         // The sole parameter of this component
-        declaredParams.Add(new DeclaredParameter("doorState", NetworkValue.ValueTypes.Bool));
+        declaredParams.Add(new DeclaredParameter("doorState", 1));
 
         return declaredParams;
     }

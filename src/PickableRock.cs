@@ -34,10 +34,9 @@ public class PickableRock : ItemPickup
 	protected override void Rescale()
 	{
 		ToggleColliders(false);
-		var gameController = UltimateSurvivalMod.GameControllerSecond;
-		var cameraTypeToggler = gameController.cameraTypeToggler;
+		var cameraTypeToggler = UltimateSurvivalMod.GameControllerSecond.cameraTypeToggler;
 		PlayerAnimatorController.Instance.CacheAndBlockCamera(cameraTypeToggler.cameraType);
-		if (cameraTypeToggler.cameraType == CameraType.TPS)
+		if (cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.TPP)
 		{
             cameraTypeToggler.ChangeCameraForce();
 		}

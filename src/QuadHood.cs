@@ -165,7 +165,7 @@ public class QuadHood : InteractableObject, ISimpleDoor, ISynchronizedComponent
     {
         return new List<DeclaredParameter>
         {
-            new DeclaredParameter("doorState",NetworkValue.NetValueType.Bool)
+            new DeclaredParameter("doorState", 1)
         };
     }
 

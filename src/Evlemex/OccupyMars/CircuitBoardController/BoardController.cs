@@ -544,7 +544,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
         {
             return new List<DeclaredParameter>()
             {
-                new DeclaredParameter("boardInfo", NetworkValue.NetworkType.BOOL)
+                new DeclaredParameter("boardInfo", 2)
             };
         }
 

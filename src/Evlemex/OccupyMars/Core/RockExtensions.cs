@@ -130,7 +130,7 @@ namespace Evlemex.OccupyMars.Core
         /// <summary>
         /// The four shares add up to 1, and index 0 gets the largest share. Any other index gets 0.
         /// </summary>
-        public static float GetProcentageSubcomponentByIndex(int index)
+        public static float GetProcentageSubcomponentByIndex(this int index)
         {
             switch (index)
             {

@@ -544,11 +544,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
         {
             return new List<DeclaredParameter>()
             {
-<<<<<<< HEAD
-                new DeclaredParameter("boardInfo", 1)
-=======
                 new DeclaredParameter("boardInfo", 2)
->>>>>>> g6
             };
         }
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UltimateSurvival;
+using UltimateSurvivalMod;
 using Evlemex.OccupyMars;
 using Evlemex.OccupyMars.Player;
 using Evlemex.OccupyMars.Boot.Localisation;

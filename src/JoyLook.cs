@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using Rewired;
 using static UltimateSurvivalMod.GameControllerSecond;
 using Evlemex.OccupyMars;
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 
 

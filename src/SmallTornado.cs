@@ -1,5 +1,6 @@
 using static Evlemex.OccupyMars.GameSettings.QualityController;
 using UnityEngine;
+using UltimateSurvival;
 
 /// <summary>
 /// One dust devil. Many methods are self-arming: the first call sets a flag, and Update then calls

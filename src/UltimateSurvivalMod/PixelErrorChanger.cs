@@ -1,6 +1,7 @@
 using Evlemex.OccupyMars;
 using UnityEngine;
 using UltimateSurvival;
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 namespace UltimateSurvivalMod
 {

@@ -53,6 +53,7 @@ namespace UnityEngine
         public float detailObjectDensity { get; set; } = 1f;
         public bool drawTreesAndFoliage { get; set; } = true;
         public bool drawHeightmap { get; set; } = true;
+        public Material materialTemplate { get; set; }
         public Vector3 GetPosition() => transform.position;
         public void Flush() { }
         public float SampleHeight(Vector3 worldPosition)

@@ -55,7 +55,7 @@ namespace Evlemex.OccupyMars.Core
         {
             // Kills through a single large negative health change instead of a separate death
             // call.
-            GameController.LocalPlayer.ChangeHealth.Try(MemoryBuffer.HealthEventData.Set(-500000, null, Vector3.zero, Vector3.zero, 0f), DamageType.Natural, true);
+            GameController.LocalPlayer.ChangeHealth.Try(UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-500000, null, Vector3.zero, Vector3.zero, 0f), DamageType.Natural, true);
         }
 
         protected void DamagePlayer()
@@ -76,7 +76,7 @@ namespace Evlemex.OccupyMars.Core
         {
             while (true)
             {
-                GameController.LocalPlayer.ChangeHealth.Try(MemoryBuffer.HealthEventData.Set(-damage, null, Vector3.zero, Vector3.zero, 0f), DamageType.Natural, true);
+                GameController.LocalPlayer.ChangeHealth.Try(UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-damage, null, Vector3.zero, Vector3.zero, 0f), DamageType.Natural, true);
                 yield return new WaitForSeconds(1);
             }
         }

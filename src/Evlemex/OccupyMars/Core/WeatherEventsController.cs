@@ -1,6 +1,7 @@
 using System.Collections;
 using Evlemex.DevConsole;
 using UnityEngine;
+using UltimateSurvival;
 
 namespace Evlemex.OccupyMars.Core
 {

@@ -9,6 +9,7 @@ using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Localization;
+using UltimateSurvivalMod;
 namespace Evlemex.OccupyMars.Explosions
 {
     /// <summary>

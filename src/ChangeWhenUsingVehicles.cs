@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UltimateSurvival;
-using UltimateSurvivalMod;
 using Evlemex.OccupyMars;
 using Evlemex.OccupyMars.Player;
 using Evlemex.OccupyMars.Boot.Localisation;

@@ -118,7 +118,7 @@ public class Container : BaseContainer
         }
 
         // This call is used here only to learn the resource type.
-        semiTrailerHandler.RemoveResources(out RockResources resource);
+        semiTrailerHandler.RemoveResources(out RockResources resource, 0);
         ItemData itemData = resource.GetItemDataByRockResource();
 
         bool canAdd = true;
@@ -195,7 +195,7 @@ public class Container : BaseContainer
     /// </summary>
     public override float CalculateSimulatedAddStuffTime()
     {
-        semiTrailerHandler.RemoveResources(out RockResources resource);
+        semiTrailerHandler.RemoveResources(out RockResources resource, 0);
         ItemData itemData = resource.GetItemDataByRockResource();        
 
         // Limited both by what the trailer stores and by what the container can accept.

@@ -17,7 +17,7 @@ public class CutsceneActivator : InteractableObject{
 		// value.
 		base.OnRaycastStart(player, allowInteraction: true);
 		// Message slot 0 holds the use prompt. OnRaycastEnd hides and clears it.
-		GameController.Crossair.listOfMessages[0].Toggle(on: true, allowInteraction);
+		GameController.Crossair.listOfMessages[0].Toggle(state: true, allowInteraction);
 		GameController.Crossair.listOfMessages[0].SetText(Language.Get(KeyTranslation.Use));
 	}
 	public override void OnRaycastUpdate(PlayerEventHandler player, bool allowInteraction){if (GameController.LocalPlayer.DragObject.Active || GameController.LocalPlayer.DragObjectAnimation.Active) { return;}
@@ -25,7 +25,7 @@ public class CutsceneActivator : InteractableObject{
 		GameController.Crossair.listOfMessages[0].UpdateTextColor(allowInteraction);}
 	public override void OnRaycastEnd(PlayerEventHandler player){
 		base.OnRaycastEnd(player);
-		GameController.Crossair.listOfMessages[0].Toggle(on: false, allowInteraction: false);
+		GameController.Crossair.listOfMessages[0].Toggle(state: false, allowInteraction: false);
 		GameController.Crossair.listOfMessages[0].SetText("");
 	}
 	public override void OnInteract(PlayerEventHandler player){

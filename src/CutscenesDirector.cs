@@ -353,7 +353,7 @@ public class CutscenesDirector : MonoBehaviour
             Time.timeScale = 1;
         }
 
-        DataManager.Instance.UnblockCanSaveLoad(blockPauseOnGameController: true);
+        DataManager.Instance.UnblockCanSaveLoad();
         GameController.LocalPlayer.GetComponent<PlayerData>().SleepPlayer();
 
         // The player root is moved to the destroyed-base spawn before the camera switch.

@@ -172,8 +172,8 @@ public class DeviceCreatedItem : InteractableObject, ISynchronizedComponent
 		Synchronizer = synchronizer;
 		ComponentId = componentId;
 		deviceCreatedItemNetworkParameters = new NetworkParameter[2];
-		deviceCreatedItemNetworkParameters[0] = new NetworkParameter("isEnabledDisabled");
-		deviceCreatedItemNetworkParameters[1] = NetworkParameterHelper.GetParameterFromSaveableItem();
+		deviceCreatedItemNetworkParameters[0] = new NetworkParameter("isEnabledDisabled", 1);
+		deviceCreatedItemNetworkParameters[1] = NetworkParameterHelper.GetParameterFromSaveableItem(ItemToAdd);
 	}
 
 	public virtual void SendEnableDisableSynchronizeRequest(bool enabled)

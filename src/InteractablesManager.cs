@@ -5,7 +5,6 @@ using UnityEngine;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using InteractableObject = UltimateSurvival.InteractableObject;
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 public class InteractablesManager : PointersManager
 {

@@ -7,7 +7,6 @@ using Evlemex.OccupyMars.Utils.Keys;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
-using Values = Evlemex.OccupyMars.GameSettings.Values;
 
 /// <summary>
 /// Orbits the camera around the player using yaw angleH and pitch angleV. It pulls the camera in

@@ -5,7 +5,6 @@ using System.Linq;
 using Evlemex.OccupyMars.GameSettings;
 using UltimateSurvival;
 using UnityEngine;
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 namespace IntroBase
 {

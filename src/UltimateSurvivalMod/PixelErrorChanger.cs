@@ -1,7 +1,6 @@
 using Evlemex.OccupyMars;
 using UnityEngine;
 using UltimateSurvival;
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 namespace UltimateSurvivalMod
 {

@@ -105,7 +105,7 @@ namespace Cinematics.Cutscene
 
 		public void StartSequence()
 		{
-			CameraBlend.instance.Init(blackScreen: false, null, 3.5f);
+			CameraBlend.instance.Init(blendToDark: false, null, 3.5f);
 			SetPositionToLand();
 			// Vector3.zero is read as "no free spot found". The cutscene then does not start.
 			if (posToLand == Vector3.zero || cameraPos.transform.position == Vector3.zero)
@@ -119,8 +119,8 @@ namespace Cinematics.Cutscene
 
 		public void SetPositionToLand()
 		{
-			posToLand = PositionFinder.instance.FindFreeSpot(landingPlace.transform, rocketRadius, rocketDistance, 5f, inverse: false, 0f, LayerMask.GetMask("BuildingPiece"));
-			cameraPos.transform.position = PositionFinder.instance.FindFreeSpot(landingPlace.transform, cameraRadius, cameraDistance, 1f, inverse: false, 180f, LayerMask.GetMask("BuildingPiece"));
+			posToLand = PositionFinder.instance.FindFreeSpot(landingPlace.transform, rocketRadius, rocketDistance, 5f, fixedDistance: false, 0f, LayerMask.GetMask("BuildingPiece"));
+			cameraPos.transform.position = PositionFinder.instance.FindFreeSpot(landingPlace.transform, cameraRadius, cameraDistance, 1f, fixedDistance: false, 180f, LayerMask.GetMask("BuildingPiece"));
 		}
 
 		public void StartCutscene()

@@ -34,7 +34,7 @@ namespace Evlemex.OccupyMars.Core
             return mass;
         }        
 
-        public static ItemData GetItemDataByRockResource(RockResources rockResources)
+        public static ItemData GetItemDataByRockResource(this RockResources rockResources)
         {
             InventoryController.Instance.Database.FindItemByName(GetItemNameByRockResource(rockResources), out ItemData item);
             return item;

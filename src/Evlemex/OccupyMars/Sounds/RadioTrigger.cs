@@ -351,7 +351,7 @@ namespace Evlemex.OccupyMars.Sounds
 			// be a valid index into PlaylistClips.
 			if (play && MonoSingleton<SoundManager>.Instance.PlaylistClips.Count != 0)
 			{
-				if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == PlayerState1.Outside)
+				if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == GameControllerSecond.PlayerState.Outside)
 				{
 					radioSource.volume = outsideVolume;
 				}
@@ -389,8 +389,8 @@ namespace Evlemex.OccupyMars.Sounds
 		public void OpenRadioPanel()
 		{
 			MonoSingleton<GameControllerSecond>.Instance.CanInteract = false;
-			GameController.Crossair.listOfMessages[(int)CrossairType.INTERACT].Toggle(false, false);
-			GameController.Crossair.listOfMessages[(int)CrossairType.INTERACT].SetText(string.Empty);
+			GameController.Crossair.listOfMessages[(int)crossairType].Toggle(false, false);
+			GameController.Crossair.listOfMessages[(int)crossairType].SetText(string.Empty);
 			
 			if (GameControllerSecond.cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.TPP)
 			{
@@ -599,7 +599,7 @@ namespace Evlemex.OccupyMars.Sounds
 
 		private void ChangeRadioVolume()
 		{
-			if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == PlayerState1.Outside)
+			if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == GameControllerSecond.PlayerState.Outside)
 			{
 				StartCoroutine(FadeMusic(outsideVolume, 2f));
 			}

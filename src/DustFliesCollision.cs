@@ -64,7 +64,7 @@ public class DustFliesCollision : MonoBehaviour
                 if (unitVitals != null)
                 {
 
-                    unitVitals.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-damage), type: EntityEventHandler.DamageType.Natural, isLocal: true );
+                    unitVitals.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-damage), EntityEventHandler.DamageType.Natural, true );
 
 
                     
@@ -90,7 +90,7 @@ public class DustFliesCollision : MonoBehaviour
                     var ph = collision.transform.GetComponent<PlayerEventHandler>();
                     if (ph != null)
                     {
-                        ph.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-damage), type: EntityEventHandler.DamageType.Natural, isLocal: true );
+                        ph.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-damage), EntityEventHandler.DamageType.Natural, true );
                        
                     }
                 }
@@ -115,7 +115,7 @@ public class DustFliesCollision : MonoBehaviour
 
 						if (unitVitals != null)
 						{
-							unitVitals.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-damage), type: EntityEventHandler.DamageType.Natural, isLocal: true );
+							unitVitals.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-damage), EntityEventHandler.DamageType.Natural, true );
 						}
 					}
 

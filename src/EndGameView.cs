@@ -11,7 +11,6 @@ using Sirenix.OdinInspector;
 using UltimateSurvivalMod;
 using TMPro;
 using UnityEngine.EventSystems;
-using Language = global::Language;
 
 /// <summary>
 /// Singleton death/end screen. It saves elapsed play time and the mission-complete counter through

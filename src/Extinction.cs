@@ -15,12 +15,12 @@ public class Extinction : MonoBehaviour
     /// </summary>
     void OnParticleCollision(GameObject other)
     {
-        if (other.GetComponentInChildren<Evlemex.SignalSystem.Fire>())
+        if (other.GetComponentInChildren<Fire>())
         {
-            other.GetComponentInChildren<Evlemex.SignalSystem.Fire>().HideFire();
+            other.GetComponentInChildren<Fire>().HideFire();
         }
-        else if(other.GetComponent<Evlemex.SignalSystem.Subfire>()) {
-            other.GetComponent<Evlemex.SignalSystem.Subfire>().HideFire();
+        else if(other.GetComponent<Subfire>()) {
+            other.GetComponent<Subfire>().HideFire();
         }
     }
 }

@@ -12,6 +12,7 @@ using Evlemex.OccupyMars.BuildingRoomSystem.Tools;
 using Evlemex.DevConsole;
 using Evlemex.OccupyMars.UI.Tips;
 using UnityEngine.Playables;
+using KeyBlocker = Utils.KeyBlocker;
 
 namespace Evlemex.OccupyMars.IntroBaseNewSystem
 {

@@ -404,7 +404,7 @@ public class PlayerAnimatorController : MonoBehaviour
         if (LightVehicleEnabler.IsPlayerInAnyOfTheVehicles())
             return;
 
-        if (GameControllerSecond.RewiredInput.LastInputMap == InputMapType.Player)
+        if (GameControllerSecond.RewiredInput.LastInputMap == RewiredInputManager.InputMap.PlayerMovement)
         {
             if ((GameControllerSecond.MasterChangePanel != null && GameControllerSecond.MasterChangePanel.isActiveAndEnabled) || MonoSingleton<Touchscreen>.Instance.IsBlocked)
                 return;

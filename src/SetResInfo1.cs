@@ -44,7 +44,7 @@ public class SetResInfo : MonoBehaviour
         // Every row is either filled with the localized name and three stage values or cleared to
         // empty strings, so no text stays from a previous plant. Stats must hold at least six
         // entries (indexes 0 to 5), or this throws. Line6 is not touched here.
-        if(value.Stats[0].StatsNames == default(StatsNamesE))
+        if(value.Stats[0].StatsNames == default(KeyTranslation))
         {
             Line0.ParamName.text = Language.Get(value.Stats[0].StatsNames);
             Line0.Value1.text = value.Stats[0].valSatgae1.ToString();
@@ -59,7 +59,7 @@ public class SetResInfo : MonoBehaviour
             Line0.Value3.text = "";
         }
       
-        if (value.Stats[1].StatsNames == default(StatsNamesE))
+        if (value.Stats[1].StatsNames == default(KeyTranslation))
         {
             Line1.ParamName.text = Language.Get(value.Stats[1].StatsNames);
             Line1.Value1.text = value.Stats[1].valSatgae1.ToString();
@@ -74,7 +74,7 @@ public class SetResInfo : MonoBehaviour
             Line1.Value3.text = "";
         }
 
-        if (value.Stats[2].StatsNames == default(StatsNamesE))
+        if (value.Stats[2].StatsNames == default(KeyTranslation))
         {
             Line2.ParamName.text = Language.Get(value.Stats[2].StatsNames);
             Line2.Value1.text = value.Stats[2].valSatgae1.ToString();
@@ -89,7 +89,7 @@ public class SetResInfo : MonoBehaviour
             Line2.Value3.text = "";
         }
 
-        if (value.Stats[3].StatsNames == default(StatsNamesE))
+        if (value.Stats[3].StatsNames == default(KeyTranslation))
         {
             Line3.ParamName.text = Language.Get(value.Stats[3].StatsNames);
             Line3.Value1.text = value.Stats[3].valSatgae1.ToString();
@@ -104,7 +104,7 @@ public class SetResInfo : MonoBehaviour
             Line3.Value3.text = "";
         }
 
-        if (value.Stats[4].StatsNames == default(StatsNamesE))
+        if (value.Stats[4].StatsNames == default(KeyTranslation))
         {
             Line4.ParamName.text = Language.Get(value.Stats[4].StatsNames);
             Line4.Value1.text = value.Stats[4].valSatgae1.ToString();
@@ -119,7 +119,7 @@ public class SetResInfo : MonoBehaviour
             Line4.Value3.text = "";
         }
 
-        if (value.Stats[5].StatsNames == default(StatsNamesE))
+        if (value.Stats[5].StatsNames == default(KeyTranslation))
         {
             Line5.ParamName.text = Language.Get(value.Stats[5].StatsNames);
             Line5.Value1.text = value.Stats[5].valSatgae1.ToString();

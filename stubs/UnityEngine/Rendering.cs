@@ -261,6 +261,7 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class SkinnedMeshRenderer : Renderer
     {

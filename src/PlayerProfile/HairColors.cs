@@ -1,0 +1,9 @@
+namespace PlayerProfile
+{
+    /// <summary>
+    /// Index of a hair colour in the profile editor's colour list; the colour buttons pass their index through it.
+    /// </summary>
+    public enum HairColors
+    {
+    }
+}

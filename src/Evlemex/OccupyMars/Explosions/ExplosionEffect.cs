@@ -10,6 +10,7 @@ using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Localization;
+using UltimateSurvivalMod;
 namespace Evlemex.OccupyMars.Explosions
 {
     /// <summary>

@@ -3,6 +3,7 @@ using Evlemex.OccupyMars.ElecSubsSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.UI.Notification;
 using FSM.Spotty;
+using FSM;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -15,7 +15,7 @@ namespace UltimateSurvival
         [Range(0f, 1f)]
         public float m_Resistance;
         /// <summary>Name shown for it on the crosshair ring, the map and the info panels.</summary>
-        [SerializeField] private KeyTranslation m_TranslationName;
+        public KeyTranslation translateKey;
         /// <summary>Whether looking at it with a tool shows its name and health on the crosshair ring.</summary>
         [SerializeField] private bool m_ShowCrosshairInfo = true;
 
@@ -23,7 +23,7 @@ namespace UltimateSurvival
 
         public string GetTranslationName()
         {
-            return Language.Get(m_TranslationName);
+            return Language.Get(translateKey);
         }
 
         public virtual void Awake()

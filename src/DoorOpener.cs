@@ -3,7 +3,8 @@ using UltimateSurvival.Building;
 using UnityEngine;
 
 /// <summary>
-/// A lever or handle that opens and closes a door or drawer (drawerToOpen) when the player interacts with it.
+/// A lever or handle that works a door (or drawer) standing elsewhere: using it uses the door, which knows which
+/// opener moved it.
 /// </summary>
 public class DoorOpener : InteractableObject
 {
@@ -11,8 +12,7 @@ public class DoorOpener : InteractableObject
 
     public override void OnInteract(PlayerEventHandler player)
     {
-        base.OnInteract(player);
         if (drawerToOpen != null)
-            drawerToOpen.OnInteract(player);
+            drawerToOpen.OnInteractWrap(player, this, true);
     }
 }

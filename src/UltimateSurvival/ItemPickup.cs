@@ -1,5 +1,5 @@
-using Evlemex.OccupyMars.Explosions;
 using System;
+using Evlemex.OccupyMars.Explosions;
 using Evlemex.OccupyMars.SaveSystem;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival.GUISystem;
@@ -12,7 +12,7 @@ namespace UltimateSurvival
     /// An item lying in the world. It carries the stack it gives (ItemToAdd, made from the default item and amount
     /// when it wakes) and puts it into the player's hotbar and inventory when picked up; what does not fit stays here.
     /// </summary>
-    public class ItemPickup : DragableObject
+    public class ItemPickup : DragableObject, IExplosionEffect, IPickable
     {
         public enum PickupMethodType
         {
@@ -106,6 +106,12 @@ namespace UltimateSurvival
             onItemSpawn?.Invoke(this);
         }
 
+        /// <summary>Decorations are placed, not carried in the inventory.</summary>
+        public virtual bool IsDecoration => false;
+        /// <summary>The stack fits into the main inventory or the hotbar.</summary>
+        public virtual bool CanBeAdded => ItemToAdd != null && InventoryController.Instance != null &&
+            (InventoryController.Instance.mainInventory.CheckCanBeAdded(ItemToAdd) || InventoryController.Instance.hotbar.m_HotbarContainer.CheckCanBeAdded(ItemToAdd));
+
         /// <summary>
         /// Puts the stack into the hotbar first, then the main inventory. True when anything went in. The stack here is left
         /// as it was: the caller takes the added amount off it (or destroys the pickup).
@@ -149,7 +155,7 @@ namespace UltimateSurvival
         }
 
         /// <summary>Tells the player the inventory is full (alert voice and a red console line) and notes the time.</summary>
-        protected void ShowFullInventoryMessage()
+        public void ShowFullInventoryMessage()
         {
             var notifications = MonoSingleton<NotificationController>.Instance;
             notifications.LastFullInventoryMessageTime = Time.time;

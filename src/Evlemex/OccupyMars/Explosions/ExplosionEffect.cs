@@ -6,10 +6,12 @@ using Evlemex.OpenCoop.Mirror.Player;
 using Evlemex.UI.View;
 using System.Collections.Generic;
 using UltimateSurvival;
+using UltimateSurvivalMod;
 using UnityEngine;
 using UltimateSurvivalMod;
 using UnityEngine.AI;
 using UnityEngine.Localization;
+using UltimateSurvivalMod;
 namespace Evlemex.OccupyMars.Explosions
 {
     /// <summary>

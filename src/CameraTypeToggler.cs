@@ -10,7 +10,6 @@ using UltimateSurvival.Building;
 using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using UnityEngine.Serialization;
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 public class CameraTypeToggler : MonoBehaviour
 {

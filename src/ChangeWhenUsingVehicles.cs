@@ -5,7 +5,6 @@ using UltimateSurvivalMod;
 using Evlemex.OccupyMars;
 using Evlemex.OccupyMars.Player;
 using Evlemex.OccupyMars.Boot.Localisation;
-using UltimateSurvivalMod;
 
 /// <summary>
 /// Moves the player between on foot and a vehicle. disableThings hides the actor and disables both

@@ -9,7 +9,6 @@ using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
-using Languages = Evlemex.OccupyMars.Languages;
 
 public class ControlsInformation : MonoBehaviour
 {

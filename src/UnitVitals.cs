@@ -1431,8 +1431,6 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 
 	public Sprite tabletIcon;
 
-	public KeyTranslation translateKey;
-
 	public bool doNotDisplayOnInfoPanel;
 
 	protected bool safeFromNotIntentionalDamage;

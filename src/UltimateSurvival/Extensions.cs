@@ -157,15 +157,6 @@ namespace UltimateSurvival
             return false;
         }
 
-        /// <summary>Moves the transform onto the ground found from <paramref name="up"/> above it to <paramref name="down"/> below it, raised by the offset.</summary>
-        public static bool SnapToTerrain(this Transform transform, float down, float up, out RaycastHit hit, Vector3 offset = default)
-        {
-            if (!SnapToTerrain(transform.position, up, down, out hit, out Vector3 snapped))
-                return false;
-            transform.position = snapped + offset;
-            return true;
-        }
-
         // Hierarchy and layers
 
         /// <summary>The names of the object and its parents, root first, joined by the separator.</summary>

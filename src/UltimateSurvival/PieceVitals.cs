@@ -28,7 +28,6 @@ namespace UltimateSurvival
         private int saveVersionBefore;
         [SerializeField]
 		private float positionOffsetError = 0.01f;
-        private Coroutine regenerationCor;
         [SerializeField]
 		private float rotationOffsetError = 0.01f;
 		public float PositionOffsetError { get => positionOffsetError; set => positionOffsetError = value; }

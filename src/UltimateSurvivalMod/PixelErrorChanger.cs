@@ -2,7 +2,6 @@ using Evlemex.OccupyMars;
 using GameSettings = Evlemex.OccupyMars.GameSettings;
 using UnityEngine;
 using UltimateSurvival;
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 
 namespace UltimateSurvivalMod
 {

@@ -30,16 +30,6 @@ namespace TMPro
         public int GetSpriteIndexFromName(string name) => spriteNames.IndexOf(name);
     }
 
-    public static class TMPro_ExtensionMethods
-    {
-        // The characters up to the first '\0'.
-        public static string ArrayToString(this char[] chars)
-        {
-            int length = Array.IndexOf(chars, '\0');
-            return new string(chars, 0, length < 0 ? chars.Length : length);
-        }
-    }
-
     public struct TMP_LinkInfo
     {
         public int linkTextfirstCharacterIndex;

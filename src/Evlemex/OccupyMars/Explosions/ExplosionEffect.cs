@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
-using UltimateSurvivalMod;
 using UnityEngine.AI;
 using UnityEngine.Localization;
 using UltimateSurvivalMod;

@@ -122,29 +122,6 @@ namespace UltimateSurvival
             onItemThrow?.Invoke(this);
         }
 
-        /// <summary>False where the pickup is taken without the hands' animation.</summary>
-        public virtual bool PlayAnimation => true;
-
-        /// <summary>Gives the colliders back the layers they had before the drag.</summary>
-        public virtual void colliderToPickup()
-        {
-            if (cachedLayers != null && cachedLayers.Count > 0)
-                transform.LoadCacheLayers(cachedLayers);
-        }
-
-        /// <summary>Puts the pickup and its children on Ignore Raycast (layer 2) while it is carried.</summary>
-        public virtual void colliderToRaycastIgnore()
-        {
-            foreach (var child in GetComponentsInChildren<Transform>(true))
-                child.gameObject.layer = 2;
-        }
-
-        /// <summary>An explosion wakes the pickup's rigidbody.</summary>
-        public virtual void OnExplosion(Evlemex.OccupyMars.Explosions.ExplosionEffect exp, Collider hit)
-        {
-            enableRigid();
-        }
-
         /// <summary>
         /// Turns this pickup into a drag builder: the builder (added if missing) takes the stack, and this component is switched off.
         /// </summary>

@@ -14,7 +14,7 @@ using Evlemex.OccupyMars.Minimap;
 using static UltimateSurvival.MonoSingleton<global::PlayerAndSuitParams>;
 using Evlemex.OccupyMars.UI.Notification;
 using ES2Types;
-using static Evlemex.OccupyMars.ElecSubsSystem.BaseSingleDevice<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice, Evlemex.OccupyMars.ElecSubsSystem.Electricity.SingleSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerDragCable, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerHubManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerContainer>;
+using static Evlemex.OccupyMars.ElecSubsSystem.Electricity.BaseSingleDevice<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice, Evlemex.OccupyMars.ElecSubsSystem.Electricity.SingleSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerDragCable, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerHubManager, Evlemex.OccupyMars.ElecSubsSystem.Electricity.PowerContainer>;
 using UltimateSurvivalMod;
 
 namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity

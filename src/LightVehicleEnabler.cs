@@ -430,7 +430,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
         StopVehicleUpdateCoroutine();
     }
 
-    public void SetVehicleRigidbodyKinematic(bool isKinematic)
+    public void SetVehicleRigidbodyKinematic(bool isKinematic = true)
     {
         VehicleRigidbody.isKinematic = isKinematic;
     }
@@ -995,7 +995,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
 
             if (OnVehicleEnabled != null)
             {
-                OnVehicleEnabled();
+                OnVehicleEnabled.Invoke();
             }
 
         }

@@ -332,7 +332,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 		// Whatever is hitched goes down with the rover. Resistance is zeroed and -100000 is
 		// applied as an explosion, which assumes onNaturalDeathCreateExp returned at least one
 		// effect.
-		if (currenTrailer.WhatIsConnected != Trailer.TrailerTypes.None)
+		if (currenTrailer.WhatIsConnected != Trailer.SemiTruckType.None)
 		{
 			var connectedUnitVitals = currenTrailer.ConnectedObject.GetComponent<UnitVitals>();
 			connectedUnitVitals.m_Resistance = 0f;

@@ -39,6 +39,12 @@ namespace UltimateSurvival
             return changed;
         }
 
+        /// <summary>A vehicle crash changes the player's health by <paramref name="delta"/> (negative hurts) and can kill.</summary>
+        public void ChangeHealthOnVehicleCrash(float delta)
+        {
+            Try_ChangeHealth(new HealthEventData(delta), EntityEventHandler.DamageType.Default, true);
+        }
+
         /// <summary>No health comes back for the next <paramref name="seconds"/>.</summary>
         public void PauseHealthRegen(float seconds)
         {

@@ -74,6 +74,12 @@ namespace PELLANOR.VehiclePhysics2
             if (initialized) moduleManager.FixedUpdate();
         }
 
+        /// <summary>The kit checks the vehicle's setup and logs what is missing; the stand-in checks the rigidbody.</summary>
+        public void Validate()
+        {
+            if (vehicleRigidbody == null) Debug.LogWarning(name + ": vehicle has no Rigidbody.");
+        }
+
         public override void Sleep()
         {
             base.Sleep();

@@ -20,6 +20,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using UltimateSurvival.Debugging;
 using Outposts;
@@ -98,7 +99,7 @@ public class DataManager : MonoBehaviour
     private int lastQuestion;
 
     [SerializeField] private GameObject startGameButton;
-    [SerializeField] private DragableObject.SnapMode pickupsSnapMode = DragableObject.SnapMode.identity;
+    [SerializeField] private DragableObject.SnapMode pickupsSnapMode = DragableObject.SnapMode.Off;
 
     public SceneSet lastscene;
     private static bool isLoadNewGame;
@@ -302,7 +303,7 @@ public class DataManager : MonoBehaviour
         }
     }
 
-    public void BlockCanSaveLoad(bool blockCanSave, bool bloackCanLoad)
+    public void BlockCanSaveLoad(bool blockCanSave = true, bool bloackCanLoad = true)
     {
         // A false argument leaves that flag as it is rather than setting it to true.
         if (blockCanSave)

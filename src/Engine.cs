@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The truck's engine part. The truck enabler requires it on the same object; nothing else reads it.
-/// </summary>
+/// <summary>The truck's engine part, required beside MarsTruckEnabler; no script reads a member of it.</summary>
 public class Engine : MonoBehaviour
 {
 }

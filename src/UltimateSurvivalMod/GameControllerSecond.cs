@@ -234,7 +234,7 @@ namespace UltimateSurvivalMod
         {
             for (int i = 0; i < TechTreeController.AllTechnologies.Count; i++)
             {
-                if (TechTreeController.AllTechnologies[i].techState != TechTreeEnums.TechState.Locked)
+                if (TechTreeController.AllTechnologies[i].techState != TechTreeEnums.TechnologyState.Locked)
                     TechTreeController.AllTechnologies[i].OnTechnologyResearchedForce();
             }
         }
@@ -668,6 +668,16 @@ namespace UltimateSurvivalMod
             Outside = 0,
             Inside,
             Vehicle
+        }
+
+        /// <summary>
+        /// The input map saved for a player in a vehicle or holding the rover controller; the values are
+        /// RewiredInputManager.InputMap's, which the load casts the saved number to.
+        /// </summary>
+        public enum InputMaps
+        {
+            InVehicle = RewiredInputManager.InputMap.Rover,
+            InRover = RewiredInputManager.InputMap.RoverCrain
         }
 
         /// <summary>

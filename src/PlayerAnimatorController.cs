@@ -384,7 +384,7 @@ public class PlayerAnimatorController : MonoBehaviour
         }
     }
 
-    public void SetLHandTransformWithDelay(Transform lever)
+    public void SetLHandTransformWithDelay(Transform lever = null)
     {
         if (!FPManager.Instance.IsToolEquipped)
         {

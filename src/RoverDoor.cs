@@ -178,7 +178,7 @@ public class RoverDoor : UltimateSurvival.Building.Door
                 MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance
                     .alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[13]);
             }
-            DoOnOpenClose(this);
+            DoOnOpenClose.Invoke(this);
         }
 
         Quaternion targetRotation = Quaternion.Euler(open ? m_OpenRotation : m_ClosedRotation);

@@ -1300,7 +1300,7 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
     {
         // Cancel closes the crane camera only in third-person view and only while the crane can be
         // used. Otherwise the cancel input is left to other handlers.
-        if (GameControllerSecond.cameraTypeToggler.cameraType != ETypeGameCamera.ThirdPerson) return;
+        if (GameControllerSecond.cameraTypeToggler.cameraType != CameraTypeToggler.CameraType.TPP) return;
         if (!CrainManipulation.Instance.CanUse)
         {
             return;

@@ -16,6 +16,9 @@ namespace UltimateSurvival.Building
         [Serializable]
         public class DoorEvent : UnityEvent<Door> { }
 
+        /// <summary>Kind of door; a plain door and a shelf door play the player's door animation.</summary>
+        public enum DoorType { Door, ShelfDoor }
+
         [Header("Door")]
         [SerializeField] protected Transform[] m_Model = new Transform[0];
         [SerializeField] protected Vector3 m_ClosedRotation;
@@ -25,6 +28,13 @@ namespace UltimateSurvival.Building
         [SerializeField] protected Collider m_Collider;
         [SerializeField] protected bool m_Open;
         [SerializeField] protected bool blockInteraction;
+        [SerializeField] protected DoorType type = DoorType.Door;
+        /// <summary>Seconds waited before a door opened without animation starts to move.</summary>
+        [SerializeField] protected float openDelay;
+        /// <summary>Set in the campaign: opening the door ends the quest step that asks for it.</summary>
+        [SerializeField] protected bool isPrepareForCampaigne;
+        /// <summary>The lever that started the current interaction; used for one linked interaction only.</summary>
+        protected DoorOpener temporaryOpener;
 
         [Header("Sounds")]
         [SerializeField] protected AudioSource _as;
@@ -58,6 +68,23 @@ namespace UltimateSurvival.Building
         public virtual void OnInteractLoad(PlayerEventHandler player)
         {
             onInteractBase(player, false);
+        }
+
+        /// <summary>Interacts through a lever: the lever is kept for this one interaction.</summary>
+        public void OnInteractWrap(PlayerEventHandler player, DoorOpener opener, bool useAnimation)
+        {
+            temporaryOpener = opener;
+            onInteractBase(player, useAnimation);
+        }
+
+        /// <summary>The player stands no more than 0.3 above the door's pivot and closer than 1.0 on the ground plane.</summary>
+        protected bool IsPlayerInRadius(PlayerEventHandler player)
+        {
+            if (player.transform.position.y - transform.position.y > 0.3f)
+                return false;
+            Vector3 a = player.transform.position, b = transform.position;
+            a.y = b.y = 0f;
+            return Vector3.Distance(a, b) < 1.0f;
         }
 
         /// <summary>Uses the door even while it is locked (canUse stays as it was).</summary>

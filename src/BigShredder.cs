@@ -5,6 +5,7 @@ using UltimateSurvival.Building;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 using UnityEngine.Serialization;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 public class BigShredder : ShredderBase
 {

@@ -261,7 +261,7 @@ public class DustDevilsOperator : MonoBehaviour, IWeather
                 // The push applies only in the default player state, outside weather-safe
                 // conditions. It also requires the player to be outside any area, in a
                 // weather-susceptible area, or in an outpost area.
-                if (UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == PlayerNickname.UserState.Default && !UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.WeatherSafe)
+                if (UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == GameControllerSecond.PlayerState.Outside && !UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.WeatherSafe)
                 {
                    
                     if (!UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.InsideAreaController.PlayerInArea() || UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.InsideAreaController.CurrentArea.SusceptibleToWeatherEffects() || UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.InsideAreaController.CurrentArea.GetComponent<OutpostInsideArea>())

@@ -13,7 +13,7 @@ public class GoMarsTruckState : GoVehicleStateAbstract
         {
             if (_enabler == null)
             {
-                _enabler = FindObjectOfType<MarsTruckEnabler>();
+                _enabler = UnityEngine.Object.FindObjectOfType<MarsTruckEnabler>();
             }
             return _enabler;
         }

@@ -83,7 +83,7 @@ public abstract class GoVehicleStateAbstract : SpottyState
 
     public GoVehicleStateAbstract(SpottyAI spottyAI) : base(spottyAI)
 	{
-		this.taskDisplayName = Language.Language.Get(KeyTranslation.GetInVehicle);
+		this.taskDisplayName = Language.Get(KeyTranslation.GetInVehicle);
 	}
 
     public override void OnStateEnter()

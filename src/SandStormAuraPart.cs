@@ -413,7 +413,7 @@ public class SandStormAuraPart : MonoBehaviour, IWeather
     {
         // Pushes only a living player who is not weather-safe and is outdoors, in an area
         // susceptible to weather, or in an outpost area.
-        if (affectPlayerop && UltimateSurvivalMod.GameControllerSecond.Instance.PlayerState1 == UltimateSurvivalMod.VariousScripts.PlayerState.Alive && !UltimateSurvivalMod.GameControllerSecond.Instance.WeatherSafe 
+        if (affectPlayerop && UltimateSurvivalMod.GameControllerSecond.Instance.PlayerState1 == UltimateSurvivalMod.GameControllerSecond.PlayerState.Outside && !UltimateSurvivalMod.GameControllerSecond.Instance.WeatherSafe 
             && (!UltimateSurvivalMod.GameControllerSecond.Instance.InsideAreaController.PlayerInArea() ||
             UltimateSurvivalMod.GameControllerSecond.Instance.InsideAreaController.CurrentArea.SusceptibleToWeatherEffects() ||
             UltimateSurvivalMod.GameControllerSecond.Instance.InsideAreaController.CurrentArea.GetComponent<OutpostInsideArea>())) 

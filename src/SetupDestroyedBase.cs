@@ -34,7 +34,11 @@ public class SetupDestroyedBase : MonoBehaviour
     {
         Start,
         CheckPointOne,
-        CheckPointTwo
+        CheckPointTwo,
+        CheckPointThree,
+        CheckPointFour,
+        CheckPointFive,
+        CheckPointSix
     }
 
     void Start()

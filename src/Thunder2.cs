@@ -53,7 +53,7 @@ public class Thunder2 : MonoBehaviour
 		{
             GameControllerSecond GC = GameControllerSecond.Instance;
 			// Damage applies only while awake, not weather-safe and outside the tracked area.
-			if (GC.PlayerState1 == DayNightCycle.PlayerState.Awake && !GC.WeatherSafe && !GC.InsideAreaController.PlayerInArea())
+			if (GC.PlayerState1 == UltimateSurvivalMod.GameControllerSecond.PlayerState.Outside && !GC.WeatherSafe && !GC.InsideAreaController.PlayerInArea())
 			{
 				component.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-25f), EntityEventHandler.DamageType.Electrocution, true);
 				UnityEngine.Object.Instantiate<GameObject>(this.HitPlayerEffect, other.transform.position, Quaternion.identity);

@@ -494,7 +494,7 @@ namespace IntroBase
         public void KillPlayer()
         {
             // Leaves FPP before ragdolling. Other camera types are left as they are.
-            if(MonoSingleton<PlayerRagdollController>.Instance.CameraTooger.cameraType == PlayerRagdollController.CameraType.FPP)
+            if(MonoSingleton<PlayerRagdollController>.Instance.CameraTooger.cameraType == CameraTypeToggler.CameraType.FPP)
             {
                 MonoSingleton<PlayerRagdollController>.Instance.CameraTooger.changeCamera();
             }

@@ -193,7 +193,7 @@ namespace Evlemex.OccupyMars.Controllers.Devices.Usable
 		private void OnPlayerStateChange()
 		{
 			// Any player state other than NORMAL drops the connection.
-			if(GameControllerSecond.Instance.PlayerState1 == Player_State.NORMAL)
+			if(GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Outside)
 			{
 				return;
 			}

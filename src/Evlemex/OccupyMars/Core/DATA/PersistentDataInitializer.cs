@@ -24,7 +24,7 @@ namespace Evlemex.OccupyMars.Core.DATA
         public void InitializePersistentData()
         {
             List<string> exludedDirectories = new List<string>();
-            string backupExcludePath = Application.persistentDataPath + "\\BackupData";
+            string backupExcludePath = Path.Combine(Application.persistentDataPath, "BackupData");
             // Any path containing this string is left out of the backup.
             exludedDirectories.Add(backupExcludePath);
             string targetFilePath = persistentDataPath + "/" + gameVersionFileName;

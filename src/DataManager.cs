@@ -20,6 +20,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using UltimateSurvival.Debugging;
 using Outposts;
@@ -98,7 +99,7 @@ public class DataManager : MonoBehaviour
     private int lastQuestion;
 
     [SerializeField] private GameObject startGameButton;
-    [SerializeField] private DragableObject.SnapMode pickupsSnapMode = DragableObject.SnapMode.identity;
+    [SerializeField] private DragableObject.SnapMode pickupsSnapMode = DragableObject.SnapMode.Off;
 
     public SceneSet lastscene;
     private static bool isLoadNewGame;

@@ -5715,5 +5715,10 @@ public enum KeyTranslation
 	/// cast to KeyTranslation outside 0 to 5355 compiles and runs without error, so an out-of-range
 	/// number slips through silently; Enum.IsDefined is the check for it.
 	/// </summary>
-	None
+	None,
+	/// <summary>
+	/// Marks a label that holds a note for the scene's authors rather than game text; Translate
+	/// leaves such labels alone. Placed after None so the numbers above stay as documented.
+	/// </summary>
+	SYSTEM_COMMENT
 }

@@ -9,7 +9,6 @@ using System.IO;
 using UnityEngine;
 using Evlemex.OccupyMars.UI.Notification;
 using EasyPooling.Scripts;
-using InfoPanelManager = global::InfoPanelManager;
 using Evlemex.OccupyMars.Core.DATA;
 using Evlemex.OccupyMars.Core.DATA.TagFormat;
 using System.Linq;

@@ -38,7 +38,7 @@ public class SaveGamePausePanel : LoadGamePausePanel
         }
         else
         {
-            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50f, true, Color.red, InfoPanelManager.MType.Info);
+            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50, true, Color.red, InfoPanelManager.MType.Info);
         }
     }
     /// <summary>
@@ -187,7 +187,7 @@ public class SaveGamePausePanel : LoadGamePausePanel
         }
         else
         {
-            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50f, true, Color.red, InfoPanelManager.MType.Info);
+            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50, true, Color.red, InfoPanelManager.MType.Info);
         }
     }
     /// <summary>

@@ -224,9 +224,9 @@ public class SoundManager : MonoSingleton<SoundManager>
     void Awake()
     {
         // Only the first instance survives scene loads. Later copies are destroyed immediately.
-        if (!IsInstanceExist() || instance == this)
+        if (!IsInstanceExist() || Instance == this)
         {
-            DontDestroyOnLoad(instance);
+            DontDestroyOnLoad(Instance);
 
             index = transform.Find("SFX ONE SHOOT").GetSiblingIndex();
             _asOneShoot = transform.GetChild(index).GetComponent<AudioSource>();
@@ -371,8 +371,8 @@ public class SoundManager : MonoSingleton<SoundManager>
 
         DataManager.OnStartButtonClick -= StartGame;
 
-        if (!instance.MasterMute)
-            instance.UnMute();
+        if (!Instance.MasterMute)
+            Instance.UnMute();
 
         musicQueuePlayer = new MusicQueuePlayer();
         currentMusicQueuePusher = null;

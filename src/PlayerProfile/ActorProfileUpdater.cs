@@ -550,7 +550,7 @@ namespace PlayerProfile
             catch { }
 
             // In first person the head is hidden and helmet handling is skipped entirely.
-            if (exists && GameControllerSecond.cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.FirstPerson)
+            if (exists && GameControllerSecond.cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.FPP)
             {
                 if (headParent)
                 {

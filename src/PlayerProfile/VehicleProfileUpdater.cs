@@ -8,7 +8,7 @@ namespace PlayerProfile
         {
             // With the environment always rendered, the full look is applied. Otherwise only the
             // sex, suit colour, patch and suit texture are set.
-            if (GameSettings.Values.Graphics.ALWAYS_RENDER_ENVIROMENT)
+            if (Evlemex.OccupyMars.GameSettings.Values.Graphics.ALWAYS_RENDER_ENVIROMENT)
             {
                 base.ApplyProfileData();
                 return;

@@ -175,5 +175,12 @@ namespace UltimateSurvival
                 return;
             root.gameObject.LoadCacheLayers(layers, root.GetComponentsInChildren<Transform>(true));
         }
+
+        /// <summary>Puts the transform and all its descendants on the given layer.</summary>
+        public static void SetLayerForAllChildren(this Transform root, int layer)
+        {
+            foreach (var child in root.GetComponentsInChildren<Transform>(true))
+                child.gameObject.layer = layer;
+        }
     }
 }

@@ -663,6 +663,16 @@ namespace UltimateSurvivalMod
         /// <summary>
         /// Vehicle leaves post-processing and environment rendering as they were.
         /// </summary>
+        /// <summary>
+        /// Input layouts a save records over the last used one; stored as RewiredInputManager.InputMap
+        /// values, which the loader reads back (both come back as the rover layout).
+        /// </summary>
+        public enum InputMaps
+        {
+            InVehicle = RewiredInputManager.InputMap.Rover,
+            InRover = RewiredInputManager.InputMap.RoverCrain
+        }
+
         public enum PlayerState
         {
             Outside = 0,

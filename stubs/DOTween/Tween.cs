@@ -206,6 +206,8 @@ namespace DG.Tweening
 
         public static TweenerCore<float, float, Plugins.Options.FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
             => TweenManager.Make<float, float, Plugins.Options.FloatOptions>(getter, setter, endValue, duration, v => v, Mathf.LerpUnclamped);
+        public static TweenerCore<int, int, Plugins.Options.NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
+            => TweenManager.Make<int, int, Plugins.Options.NoOptions>(getter, setter, endValue, duration, v => v, (a, b, t) => Mathf.RoundToInt(Mathf.LerpUnclamped(a, b, t)));
         public static TweenerCore<Vector3, Vector3, Plugins.Options.VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
             => TweenManager.Make<Vector3, Vector3, Plugins.Options.VectorOptions>(getter, setter, endValue, duration, v => v, Vector3.LerpUnclamped);
         public static TweenerCore<Color, Color, Plugins.Options.ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)

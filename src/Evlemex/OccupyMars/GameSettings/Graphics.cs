@@ -1655,8 +1655,8 @@ namespace Evlemex.OccupyMars.GameSettings
             // Terrains are also set directly, so they follow the setting even when no
             // GameControllerSecond or MapMagic object exists. Only terrains present in the scene
             // at this call are changed.
-            Terrain[] terrains = (Terrain[])FindObjectsOfType(typeof(Terrain));
-            foreach (Terrain terrain in terrains)
+            UnityEngine.Terrain[] terrains = (UnityEngine.Terrain[])FindObjectsOfType(typeof(UnityEngine.Terrain));
+            foreach (UnityEngine.Terrain terrain in terrains)
             {
                 terrain.heightmapPixelError = level;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using DG.Tweening;
 using Evlemex.OccupyMars;
+using Languages = Evlemex.OccupyMars.Languages;
 using Rewired;
 using TMPro;
 using UltimateSurvival;

@@ -75,13 +75,13 @@ namespace UltimateSurvival
         // UI points
 
         /// <summary>The world position of the widget's centre.</summary>
-        public static Vector3 GetWidgetWorldPoint(RectTransform target)
+        public static Vector3 GetWidgetWorldPoint(this RectTransform target)
         {
             return target.TransformPoint(target.rect.center);
         }
 
         /// <summary>A world point in the widget's local space.</summary>
-        public static Vector3 GetWorldPointInWidget(RectTransform target, Vector3 worldPoint)
+        public static Vector3 GetWorldPointInWidget(this RectTransform target, Vector3 worldPoint)
         {
             return target.InverseTransformPoint(worldPoint);
         }

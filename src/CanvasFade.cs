@@ -1,3 +1,4 @@
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 using UnityEngine;
 using UnityEngine.UI; 
 using UltimateSurvival;

@@ -1,3 +1,4 @@
+using Values = Evlemex.OccupyMars.GameSettings.Values;
 using DG.Tweening;
 using Evlemex.OccupyMars.GameSettings;
 using Evlemex.OccupyMars.Utils.Keys;

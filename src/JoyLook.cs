@@ -1,3 +1,4 @@
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

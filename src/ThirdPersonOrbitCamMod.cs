@@ -1,3 +1,4 @@
+using Values = Evlemex.OccupyMars.GameSettings.Values;
 using System;
 using System.Collections.Generic;
 using Evlemex.OccupyMars.Controllers.Devices.Usable;

@@ -1,3 +1,4 @@
+using GameSettings = Evlemex.OccupyMars.GameSettings;
 using Cinemachine;
 using Evlemex.OccupyMars;
 using Evlemex.OccupyMars.GameSettings;

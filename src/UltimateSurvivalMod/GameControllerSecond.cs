@@ -681,16 +681,6 @@ namespace UltimateSurvivalMod
         }
 
         /// <summary>
-        /// The input map saved for a player in a vehicle or holding the rover controller; the values are
-        /// RewiredInputManager.InputMap's, which the load casts the saved number to.
-        /// </summary>
-        public enum InputMaps
-        {
-            InVehicle = RewiredInputManager.InputMap.Rover,
-            InRover = RewiredInputManager.InputMap.RoverCrain
-        }
-
-        /// <summary>
         /// Chooses which vital the base overlay colours. The field default is Structure.
         /// </summary>
         public enum ActualBaseStatus

@@ -1,4 +1,3 @@
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 using System.Collections;
 using Mirror;
 using Evlemex.OccupyMars.Cameras;

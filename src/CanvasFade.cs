@@ -1,4 +1,3 @@
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 using UnityEngine;
 using UnityEngine.UI; 
 using UltimateSurvival;

@@ -1,4 +1,3 @@
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Values = Evlemex.OccupyMars.GameSettings.Values;
 using System;
 using System.Collections.Generic;
 using Evlemex.OccupyMars.Controllers.Devices.Usable;

@@ -1,4 +1,3 @@
-using GameSettings = Evlemex.OccupyMars.GameSettings;
 using System;
 using System.Collections;
 using System.Collections.Generic;

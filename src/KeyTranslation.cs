@@ -5720,5 +5720,6 @@ public enum KeyTranslation
 	/// Marks a label that holds a note for the scene's authors rather than game text; Translate
 	/// leaves such labels alone. Placed after None so the numbers above stay as documented.
 	/// </summary>
-	SYSTEM_COMMENT
+	SYSTEM_COMMENT,
+	RVRTrailerSemiType
 }

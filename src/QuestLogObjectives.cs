@@ -142,7 +142,7 @@ public class QuestLogObjectives : MonoBehaviour, IUICancelElement
 
     private string GetTranslteText(Mission mission)
     {
-        if (mission.objectiveText == TextIDs.Empty)
+        if (mission.objectiveText == QuestTranslation.Empty)
         {
             // Missions without an objective text id show a prefixed internal name instead of
             // translated text.

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -13,7 +15,16 @@ public class SlopesSpottyController : MonoBehaviour
     [Tooltip("How fast the body follows the slope.")]
     [SerializeField] private float alignSpeed = 5f;
 
+    [Tooltip("Spotty's feet, in leg order; each one reports when it touches the ground.")]
+    [SerializeField] private List<Transform> legs = new List<Transform>();
+    private readonly List<bool> legGrounded = new List<bool>();
+
     public bool IsGrounded { get; private set; }
+    /// <summary>Degrees between the ground under Spotty and level ground (0 while in the air).</summary>
+    public float AngleMagnitude { get; private set; }
+    public List<Transform> Legs => legs;
+    /// <summary>Sent with the leg that has just touched the ground.</summary>
+    public event Action<Transform> OnLegIsGroundedSoundAction;
 
     private void Update()
     {
@@ -22,12 +33,27 @@ public class SlopesSpottyController : MonoBehaviour
         if (Physics.Raycast(origin, Vector3.down, out RaycastHit hit, groundCheckDistance + 0.1f, groundMask, QueryTriggerInteraction.Ignore))
         {
             IsGrounded = true;
+            AngleMagnitude = Vector3.Angle(hit.normal, Vector3.up);
             Quaternion slope = Quaternion.FromToRotation(target.up, hit.normal) * target.rotation;
             target.rotation = Quaternion.Slerp(target.rotation, slope, alignSpeed * Time.deltaTime);
         }
         else
         {
             IsGrounded = false;
+            AngleMagnitude = 0f;
+        }
+        UpdateLegs();
+    }
+
+    private void UpdateLegs()
+    {
+        while (legGrounded.Count < legs.Count) legGrounded.Add(true);
+        for (int i = 0; i < legs.Count; i++)
+        {
+            if (legs[i] == null) continue;
+            bool grounded = Physics.Raycast(legs[i].position + Vector3.up * 0.1f, Vector3.down, groundCheckDistance, groundMask, QueryTriggerInteraction.Ignore);
+            if (grounded && !legGrounded[i]) OnLegIsGroundedSoundAction?.Invoke(legs[i]);
+            legGrounded[i] = grounded;
         }
     }
 

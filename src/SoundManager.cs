@@ -380,7 +380,7 @@ public class SoundManager : MonoSingleton<SoundManager>
         PlayPriorityMusic(musicAudio, musicClips, defaultMusicPlayer);
     }
 
-    public void PlayClip(AudioSource _as, List<AudioClip> list, int clipID, bool loop = false)
+    public void PlayClip(AudioSource _as, List<AudioClip> list, int clipID = 0, bool loop = false)
     {
         if (DataManager.isLoadData) return;
 
@@ -1128,5 +1128,25 @@ public class SoundManager : MonoSingleton<SoundManager>
         {
             weatherMixer.SetFloat("Volume", fullVolume);
         }
+    }
+
+    /// <summary>Positions in interfaceClips, as the scene lists them.</summary>
+    public enum Sounds
+    {
+        OpenPopup
+    }
+
+    /// <summary>Positions in envClips, as the scene lists them.</summary>
+    public enum EnvClipName
+    {
+        SPACESHIP_FIRE_OPENING,
+        SPACESHIP_WIND,
+        SPACESHIP_SMASHING_GROUND_0
+    }
+
+    /// <summary>Positions in envClips of the environment effects.</summary>
+    public enum type_env_sfx
+    {
+        ITEM_RECYCLE_IN
     }
 }

@@ -686,7 +686,7 @@ public class SpottyTargetController : MonoBehaviour
     /// Finds free area for placing the machine near the player.
     /// </summary>
     /// <param name="searchDepth">From top.</param>
-    public Vector3 GetClosestPoint(Vector3 fromPoint, string[] layersNames, float searchRadius = 25f, float searchStep = 1f, float searchDepth = 25f, bool isCheckReachable = true, params Type[] components)
+    public Vector3 GetClosestPoint(Vector3 fromPoint, string[] layersNames = null, float searchRadius = 25f, float searchStep = 1f, float searchDepth = 25f, bool isCheckReachable = true, params Type[] components)
     {
         int layerMask;
         if (layersNames == null)
@@ -1009,7 +1009,7 @@ public class SpottyTargetController : MonoBehaviour
         return true;
     }
 
-    public GameObject CreateSpottyTargetPoint(Vector3 targetPosition, Vector3 offset)
+    public GameObject CreateSpottyTargetPoint(Vector3 targetPosition, Vector3 offset = default)
     {
         // Only one target point exists at a time.
         if (this.targetPoint != null) Destroy(this.targetPoint);

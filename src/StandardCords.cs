@@ -126,6 +126,8 @@ public static class StandardCords
     }
 
     /// <summary>A save key part naming the place of a scene position, the same after any shift.</summary>
+    public static string GetSaveString(CordsES2 cords) => new Cords(cords).GetSaveString();
+
     public static string GetSaveString(Vector3 relativePosition, bool rounded = true)
     {
         return GetCordsPosition(relativePosition, rounded).GetSaveString();

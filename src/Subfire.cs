@@ -9,6 +9,7 @@ using UltimateSurvival;
 using UltimateSurvival.EntityObject;
 using UltimateSurvival.Performance;
 using Random = UnityEngine.Random;
+using UltimateSurvivalMod;
 
 /// <summary>
 /// Ember thrown by a progressive Fire. It burns on a 5 s tick and is removed on terrain contact or

@@ -325,7 +325,7 @@ namespace RobotTask
 			if (!spottyAI.IsBatteryDead)
 			{
 				// The previous target is reset before the new item list is assigned.
-				spottyAI.STC.SetTarget(null, reset: true);
+				spottyAI.STC.SetTarget(null, clearUnreachableList: true);
 				spottyAI.Pickup.TargetItemsData = itemsData;
 				spottyAI.FSM.ChangeState(spottyAI.Pickup.GetType());
 			}

@@ -7,6 +7,12 @@ namespace UltimateSurvival
     /// <summary>Small helpers of the kit: explicit UI navigation, UI points, snapping to the ground and saving/restoring layers.</summary>
     public static class Extensions
     {
+        /// <summary>A sprite showing the whole texture, pivot in the middle.</summary>
+        public static Sprite ConvertTextureToSprite(this Texture2D texture)
+        {
+            return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        }
+
         // UI navigation: each call switches the selectable to explicit navigation and sets one or more links.
 
         public static void SetNavigationMode(this Selectable selectable, Navigation.Mode mode)

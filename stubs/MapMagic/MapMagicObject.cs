@@ -86,8 +86,16 @@ namespace MapMagic.Terrains
         public Coord coord;
         public bool IsGenerating { get; set; }
         public UnityEngine.Events.UnityEvent OnTileDestroyed = new UnityEngine.Events.UnityEvent();
+        /// <summary>The objects the game placed on this tile (its landmark signs).</summary>
+        public ObjectsPool objectsPool = new ObjectsPool();
 
         void OnDestroy() => OnTileDestroyed.Invoke();
+    }
+
+    /// <summary>What the game placed on a tile: the signs of its landmarks.</summary>
+    public class ObjectsPool
+    {
+        public System.Collections.Generic.List<Evlemex.OccupyMars.QuestEventSystem.Sign> SignNames = new System.Collections.Generic.List<Evlemex.OccupyMars.QuestEventSystem.Sign>();
     }
 
     /// <summary>The generator's tiles, by coordinate.</summary>

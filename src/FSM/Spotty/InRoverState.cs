@@ -32,7 +32,7 @@ namespace FSM.Spotty
         {
             Debug.LogError($"=== {GetType()}.PlayGetOutAnimation()");
             // Waits for the clip to end before continuing.
-            spottyAI.PlayAnimation(duration: 0, clip: "Spotty|GetOutFromRover", isWaitAnimationEnd: true, isPlayAnimations: true);
+            spottyAI.PlayAnimation(0, "Spotty|GetOutFromRover", true, true);
         }
 
         protected override IEnumerator TryGetOutFromRover(float delay)

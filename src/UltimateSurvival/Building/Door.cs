@@ -94,11 +94,11 @@ namespace UltimateSurvival.Building
         }
 
         /// <summary>Uses the door even while it is locked (canUse stays as it was).</summary>
-        public void forceUse(PlayerEventHandler player, bool useAnimation)
+        public void forceUse(PlayerEventHandler player, bool consumeDurability)
         {
             bool wasUsable = canUse;
             canUse = true;
-            onInteractBase(player, useAnimation);
+            onInteractBase(player, consumeDurability);
             canUse = wasUsable;
         }
 

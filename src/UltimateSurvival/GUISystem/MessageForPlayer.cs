@@ -10,7 +10,8 @@ namespace UltimateSurvival.GUISystem
 		public enum CrossairType
 		{
 			GRAB,
-			TALK
+			TALK,
+			USE_MONITOR
 		}
 
 		[SerializeField] Image m_Root;              

@@ -83,7 +83,7 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
         /// at level 1 over levels 0,1,2 leaves 0 and then the new element. Duplicates are not
         /// checked here.
         /// </summary>
-        public void AddSelectableQueueElement(IUICancelElement selectable, int level)
+        public void AddSelectableQueueElement(IUICancelElement selectable, int level = 2)
         {
             for (var i = selectableQueue.Count - 1; i >= 0; i--)
                 if (selectableQueue[i].Level >= level)

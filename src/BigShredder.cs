@@ -3,6 +3,7 @@ using BaseClasses;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvival.GUISystem;
+using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 using UnityEngine;
 using UnityEngine.Serialization;
 

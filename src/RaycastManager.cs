@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class RaycastManager : PlayerBehaviour
 {
-    [SerializeField] protected Camera m_WorldCamera;
+    [SerializeField] public Camera m_WorldCamera;
 
     [Tooltip("How far the ray reaches; prompts are shown up to here.")]
     [SerializeField] protected float m_RayLength = 3f;

@@ -185,7 +185,7 @@ public class ShredderTutorialSetup : TutorialSetup
         {
             if (spawnBuildings[i].name == item.databaseName)
             {
-                if (spawnBuildings[i].parentBuilding == ParentBuilding.ConstructionSite)
+                if (spawnBuildings[i].parentBuilding == ParentBuilding.None)
                 {
                     StartCoroutine(SpawnConstruction(i, item));
                 }

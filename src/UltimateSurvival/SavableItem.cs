@@ -42,6 +42,8 @@ namespace UltimateSurvival
                 Changed.Send(this);
             }
         }
+        /// <summary>True once the stack has its kind (always, for a stack made by a constructor).</summary>
+        public bool Initialized => m_ItemData != null;
 
         public SavableItem(ItemData data, int currentInStack = 1, List<ItemProperty.Value> customPropertyValues = null)
             : this(data, false, currentInStack, customPropertyValues) { }
@@ -103,7 +105,7 @@ namespace UltimateSurvival
         /// <summary>
         /// True when both items have the same properties with the same data, leaving out the named ones.
         /// </summary>
-        public bool checkIfHaveSamePropertyValue(SavableItem other, List<string> propertiesToIgnore = null)
+        public bool checkIfHaveSamePropertyValue(SavableItem other, ICollection<string> propertiesToIgnore = null)
         {
             if (other == null)
                 return false;
@@ -115,7 +117,7 @@ namespace UltimateSurvival
             return SameValues(otherValues, null);
         }
 
-        private bool SameValues(List<ItemProperty.Value> otherValues, List<string> ignore)
+        private bool SameValues(List<ItemProperty.Value> otherValues, ICollection<string> ignore)
         {
             if (otherValues == null)
                 otherValues = m_ItemData.PropertyValues;

@@ -49,7 +49,7 @@ namespace WBench
 					chemlabController.ActivateTable();
 					activationCollider.enabled = false;
 					MonoSingleton<GameEvents>.Instance.CallOnTableEnter(TableType.Chemlab);
-					GameController.Crossair.listOfMessages[0].Toggle(isOn: false, allowInteract: false);
+					GameController.Crossair.listOfMessages[0].Toggle(false, false);
 					GameController.Crossair.listOfMessages[0].SetText("");
 					GameControllerSecond.RewiredInput.setWorkbenchInput();
 				}
@@ -135,7 +135,7 @@ namespace WBench
 			if (!(GameController.LocalPlayer.DragObject.Active || GameController.LocalPlayer.DragObjectAnimation.Active) && buildingPiece.State == PieceState.Builded && player.EquippedItem.Get() == null)
 			{
 				base.OnRaycastStart(player, allowInteraction: true);
-				GameController.Crossair.listOfMessages[0].Toggle(isOn: true, allowInteraction);
+				GameController.Crossair.listOfMessages[0].Toggle(true, allowInteraction);
 				GameController.Crossair.listOfMessages[0].SetText(Language.Get(KeyTranslation.Use));
 			}
 		}
@@ -152,7 +152,7 @@ namespace WBench
 		public override void OnRaycastEnd(PlayerEventHandler player)
 		{
 			base.OnRaycastEnd(player);
-			GameController.Crossair.listOfMessages[0].Toggle(isOn: false, allowInteract: false);
+			GameController.Crossair.listOfMessages[0].Toggle(false, false);
 			GameController.Crossair.listOfMessages[0].SetText("");
 		}
 	}

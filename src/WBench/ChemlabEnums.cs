@@ -26,7 +26,8 @@ namespace WBench
         {
             Gas,
             Liquid,
-            Solid
+            Solid,
+            None
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace WBench
         /// Bubbles take the content colour. Every non-empty content raises the product-created
         /// event.
         /// </summary>
-        public void SetPhialContent(PhialData data, bool filled)
+        public void SetPhialContent(PhialData data, bool filled = true)
         {            
             testRenderer.gameObject.SetActive(true);
             currentPhialData = data;
@@ -101,14 +101,14 @@ namespace WBench
         /// This can run before Init, so it initialises on demand. While the tutorial lock is on,
         /// the call is ignored and is not replayed when the lock ends.
         /// </summary>
-        public void MakeInteractable(bool isTrue)
+        public void MakeInteractable(bool controller)
         {
             if (interactable == null)
                 Init();
             if (isUnderTutorial) return;
-            interactable.canInteract = isTrue;
-            interactable.canGrab = isTrue;
-            Debug.LogWarning(isTrue);
+            interactable.canInteract = controller;
+            interactable.canGrab = controller;
+            Debug.LogWarning(controller);
         }
 
         /// <summary>

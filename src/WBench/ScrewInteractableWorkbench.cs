@@ -14,9 +14,9 @@ namespace WBench
 
             // Unscrewing needs the screwdriver; any other tool or an empty hand only gets a
             // warning.
-            if (currentScrew.screwStatus == ScrewWorkbench.ScrewStatus.readyToUnscrew) 
+            if (currentScrew.screwStatus == ScrewWorkbench.ScrewStatus.screwed) 
             {
-                if(wTable.currentToolInUse != null && wTable.currentToolInUse.typeOfTool == PlayerTools.ScrewDriver)
+                if(wTable.currentToolInUse != null && wTable.currentToolInUse.typeOfTool == WorkbenchEnums.ToolType.ScrewDriver)
                 {
                     currentScrew.ProceedUnscrew();
                     return;
@@ -29,7 +29,7 @@ namespace WBench
                 // Valid cases are the hand on an unscrewed screw or the screwdriver on a screw
                 // ready to screw, both with the cover mounted. This method only warns on the rest.
                 var mountingByHand = wTable.currentToolInUse == null && currentScrew.Cover.isMounted && currentScrew.screwStatus == ScrewWorkbench.ScrewStatus.unscrewed;
-                var screwingWithScrewDriver = wTable.currentToolInUse != null && wTable.currentToolInUse.typeOfTool == PlayerTools.ScrewDriver && currentScrew.Cover.isMounted && currentScrew.screwStatus == ScrewWorkbench.ScrewStatus.readyToScrew;
+                var screwingWithScrewDriver = wTable.currentToolInUse != null && wTable.currentToolInUse.typeOfTool == WorkbenchEnums.ToolType.ScrewDriver && currentScrew.Cover.isMounted && currentScrew.screwStatus == ScrewWorkbench.ScrewStatus.readyToScrew;
 
                 if (!mountingByHand && !screwingWithScrewDriver)
                 {

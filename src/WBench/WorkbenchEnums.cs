@@ -66,7 +66,7 @@ namespace WBench
 
 		public enum InteractableType
 		{
-			Item,
+			Object,
 			Case,
 			Tool,
 			UI,

@@ -145,7 +145,7 @@ namespace WBench
             // item's TranslationName.
             MonoSingleton<InventoryController>.Instance.Database.FindItemByName(ToolsName.ToolsNames[tool], out itemData);
 
-            string translationKey = itemData.TranslationName;
+            KeyTranslation translationKey = itemData.TranslationName;
 
             string text = Language.Get(translationKey);
 

@@ -14,6 +14,7 @@ public class ES2Reader
 
     public T Read<T>() => (T)ReadValue(typeof(T));
     public T[] ReadArray<T>() => (T[])ReadValue(typeof(T[]));
+    public T[,] Read2DArray<T>() => (T[,])ReadValue(typeof(T[,]));
     public List<T> ReadList<T>() => (List<T>)ReadValue(typeof(List<T>));
     public Dictionary<TKey, TValue> ReadDictionary<TKey, TValue>() => (Dictionary<TKey, TValue>)ReadValue(typeof(Dictionary<TKey, TValue>));
 
@@ -49,6 +50,15 @@ public class ES2Reader
             Type e = t.GetElementType();
             var a = Array.CreateInstance(e, br.ReadInt32());
             for (int i = 0; i < a.Length; i++) a.SetValue(ReadValue(e), i);
+            return a;
+        }
+        if (t.IsArray && t.GetArrayRank() == 2)
+        {
+            if (!br.ReadBoolean()) return null;
+            Type e = t.GetElementType();
+            int n0 = br.ReadInt32(), n1 = br.ReadInt32();
+            var a = Array.CreateInstance(e, n0, n1);
+            for (int i = 0; i < n0; i++) for (int j = 0; j < n1; j++) a.SetValue(ReadValue(e), i, j);
             return a;
         }
         if (t.IsGenericType && ES2Writer.IsSequence(t.GetGenericTypeDefinition()))

@@ -58,6 +58,14 @@ public class ES2Writer
             bw.Write(a.Length);
             for (int i = 0; i < a.Length; i++) WriteValue(e, a.GetValue(i));
         }
+        else if (t.IsArray && t.GetArrayRank() == 2)
+        {
+            if (!Present(v)) return;
+            var a = (Array)v;
+            Type e = t.GetElementType();
+            bw.Write(a.GetLength(0)); bw.Write(a.GetLength(1));
+            for (int i = 0; i < a.GetLength(0); i++) for (int j = 0; j < a.GetLength(1); j++) WriteValue(e, a.GetValue(i, j));
+        }
         else if (t.IsGenericType && IsSequence(t.GetGenericTypeDefinition()))
         {
             if (!Present(v)) return;

@@ -17,6 +17,8 @@ namespace UltimateSurvival.GUISystem
 
         [SerializeField] protected Image m_Icon;
         [SerializeField] public Image m_ProgressBar;
+        /// <summary>The order's cancel button (its click is wired to CancelCrafting in the element's prefab).</summary>
+        [SerializeField] public Button m_CancelButton;
 
         public CraftData m_CraftData;
 

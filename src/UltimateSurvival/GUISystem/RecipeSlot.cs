@@ -10,7 +10,7 @@ namespace UltimateSurvival.GUISystem
     /// A button in a crafting list showing one craftable item. A locked slot (recipe not known) is shown greyed and cannot
     /// be crafted. PointerUp tells the inspector which slot was clicked.
     /// </summary>
-    public class RecipeSlot : Selectable
+    public class RecipeSlot : Button
     {
         public event Action<BaseEventData, RecipeSlot> PointerUp;
 

@@ -9,7 +9,7 @@ namespace Evlemex.OccupyMars.Core
     /// </summary>
     public static class RockExtensions
     {
-        public static float MultiplyRockMassByConditions(float mass)
+        public static float MultiplyRockMassByConditions(this float mass)
         {
             // The factor is (3 - WEALTH_RESOURCES) * 0.006. With WEALTH_RESOURCES 1, mass 1000
             // gives 1000 * 2 * 0.03 * 0.2 = 12. A value of 3 gives 0, and values above 3 give a
@@ -22,7 +22,7 @@ namespace Evlemex.OccupyMars.Core
             return mass;
         }
 
-        public static int MultiplyBucketCapacityByConditions(int mass)
+        public static int MultiplyBucketCapacityByConditions(this int mass)
         {
             // Same wealth factor without the 0.2 step, rounded. With WEALTH_RESOURCES 1, capacity
             // 100 gives 100 * 2 * 0.03 = 6.
@@ -34,7 +34,7 @@ namespace Evlemex.OccupyMars.Core
             return mass;
         }        
 
-        public static ItemData GetItemDataByRockResource(RockResources rockResources)
+        public static ItemData GetItemDataByRockResource(this RockResources rockResources)
         {
             InventoryController.Instance.Database.FindItemByName(GetItemNameByRockResource(rockResources), out ItemData item);
             return item;
@@ -43,7 +43,7 @@ namespace Evlemex.OccupyMars.Core
         /// <summary>
         /// None stands for silicon. Values not listed return null.
         /// </summary>
-        public static string GetItemNameByRockResource(RockResources rockResources)
+        public static string GetItemNameByRockResource(this RockResources rockResources)
         {
             switch (rockResources)
             {
@@ -66,7 +66,7 @@ namespace Evlemex.OccupyMars.Core
         /// Inverse of GetItemNameByRockResource. Unknown names also return None, so they cannot be
         /// told apart from "Silicon".
         /// </summary>
-        public static RockResources GetRockResourceByItemName(string rockResources)
+        public static RockResources GetRockResourceByItemName(this string rockResources)
         {
             switch (rockResources)
             {
@@ -85,7 +85,7 @@ namespace Evlemex.OccupyMars.Core
             return RockResources.None;
         }
 
-        public static KeyTranslation GetKeyTranslationByRockResource(RockResources rockResources)
+        public static KeyTranslation GetKeyTranslationByRockResource(this RockResources rockResources)
         {
             switch (rockResources)
             {
@@ -108,7 +108,7 @@ namespace Evlemex.OccupyMars.Core
         /// Element 0 is always the rock's own resource and the rest are three others. Order must
         /// match the indices of GetProcentageSubcomponentByIndex. Unlisted values return null.
         /// </summary>
-        public static RockResources[] GetSubComponentsByRockResource(RockResources rockResources)
+        public static RockResources[] GetSubComponentsByRockResource(this RockResources rockResources)
         {
             switch (rockResources)
             {
@@ -130,7 +130,7 @@ namespace Evlemex.OccupyMars.Core
         /// <summary>
         /// The four shares add up to 1, and index 0 gets the largest share. Any other index gets 0.
         /// </summary>
-        public static float GetProcentageSubcomponentByIndex(int index)
+        public static float GetProcentageSubcomponentByIndex(this int index)
         {
             switch (index)
             {

@@ -218,7 +218,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 			}
 			for (int i = 0; i < placesForPlants.Count; i++)
 			{
-				placesForPlants[i].SwitchVisibility(toolIsActive: false, GetActualMaxStagePlant());
+				placesForPlants[i].SwitchVisibility(false, GetActualMaxStagePlant());
 			}
 		}
 

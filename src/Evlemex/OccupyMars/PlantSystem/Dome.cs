@@ -117,7 +117,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 						{
 							break;
 						}
-						socket.DoAfterBuilding(buildingPiece);
+						socket.DoAfterBuilding.Invoke(buildingPiece);
 						break;
 					}
 				}

@@ -274,7 +274,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                     float targetGrowth = plants[i].growStatusFloatRange.Current; //in this time the current value is set. then current value is reseted
 
                     plants[i].SetPlantProperties(0, 0, 0);
-                    place.MovePlantFromCrate(plants[i]);
+                    place.MovePlantFromCrate(plants[i], null);
 
                     // A preset growth below the minimum is replaced by a random value from Min up
                     // to Max - 1.

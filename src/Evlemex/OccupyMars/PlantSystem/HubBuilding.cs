@@ -246,13 +246,13 @@ namespace Evlemex.OccupyMars.PlantSystem
 
 				case "WorkbenchTable":
 					var trigger = build.GetComponent<WorkbenchEnable>();
-					build.GetComponent<UltimateSurvival.Building.BuildStepByStep>().OnBuildComplete +=
+					build.GetComponent<BuildStepByStep>().OnBuildComplete +=
 						trigger.TriggerTutorialHQ;
 					break;
 
 				case "HQ_Chemlab":
 					var trigger2 = build.GetComponent<ChemlabEnable>();
-					build.GetComponent<UltimateSurvival.Building.BuildStepByStep>().OnBuildComplete +=
+					build.GetComponent<BuildStepByStep>().OnBuildComplete +=
 						trigger2.TriggerTutorialHQ;
 					break;
 			}

@@ -458,7 +458,7 @@ namespace Evlemex.OccupyMars.PlantSystem
         /// member indicator and shows the group indicator only if the group allows that stage.
         /// Hiding clears both the own and group indicators, but not other members' indicators.
         /// </summary>
-        public void SwitchVisibility(bool value, int plantMaxStage)
+        public void SwitchVisibility(bool value, int plantMaxStage = 0)
         {
             if (placeForPlantGroup == null)
             {

@@ -49,7 +49,7 @@ namespace Evlemex.OccupyMars.TechTree
             techName.text = tech.TechnologyName;
             techImage.sprite = tech.TechnologyImage;
 
-            if (currentTechnology.DescriptionKey != Language.StringID.NONE)
+            if (currentTechnology.DescriptionKey != KeyTranslation.None)
                 descriptionText.text = Language.Get(currentTechnology.DescriptionKey);
             else
                 descriptionText.text = "";

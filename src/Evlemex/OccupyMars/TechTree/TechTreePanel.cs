@@ -488,7 +488,7 @@ namespace Evlemex.OccupyMars.TechTree
             // sets its size on the table.
             objectToRemoteMove.transform.localScale = remotePanelScale;
 
-            changePanel.Enable();
+            changePanel.Enable(true);
 
             DisableButtons();
             DisableMiscDetails();
@@ -521,7 +521,7 @@ namespace Evlemex.OccupyMars.TechTree
 
             RestoreToolTipWindow();
 
-            changePanel.Disable();
+            changePanel.Disable(true);
 
             MonoSingleton<GameEvents>.Instance.CallOnTechTreeTableBackFromRemote();
 

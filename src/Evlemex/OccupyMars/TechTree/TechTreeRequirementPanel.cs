@@ -104,7 +104,7 @@ namespace Evlemex.OccupyMars.TechTree
                     requirementsList[requirementsIndex].gameObject.SetActive(true);
 
                     string requirementName = "";
-                    if (currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.techState == TechTreeEnums.State.Unlocked)
+                    if (currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.techState == TechTreeEnums.TechnologyState.Unlocked)
                     {
                         requirementName = Language.Get(KeyTranslation.BlueprintTechtreeUnlockedView) + ": " + currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.TechnologyName;
                     }
@@ -114,8 +114,8 @@ namespace Evlemex.OccupyMars.TechTree
                     }
                     // A required technology counts as a single step: "1/1" with a full fill when
                     // unlocked, "0/1" with an empty fill otherwise.
-                    string requirementText = string.Format("{0}/{1}", (currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.techState == TechTreeEnums.State.Unlocked) ? 1 : 0, 1);
-                    float requirementImageFillValue = (currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.techState == TechTreeEnums.State.Unlocked) ? 1 : 0;
+                    string requirementText = string.Format("{0}/{1}", (currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.techState == TechTreeEnums.TechnologyState.Unlocked) ? 1 : 0, 1);
+                    float requirementImageFillValue = (currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.techState == TechTreeEnums.TechnologyState.Unlocked) ? 1 : 0;
                     requirementsList[requirementsIndex].Init(requirementName, requirementText, requirementImageFillValue, currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.itemImage.sprite);
                     if (requirementsIndex != 0)
                     {

@@ -62,7 +62,7 @@ namespace Evlemex.OccupyMars.TechTree
 
 
         /// <summary>
-        /// Must run before anything that looks up a category in the dictionary. Category.Zero falls
+        /// Must run before anything that looks up a category in the dictionary. Category.None falls
         /// back to Botany.
         /// </summary>
         public void Init(TechTreeEnums.Category tech = TechTreeEnums.Category.Botany)
@@ -72,7 +72,7 @@ namespace Evlemex.OccupyMars.TechTree
             GameControllerSecond.Instance.DevPointsManager.AddDevPointEvent.AddListener(UpdateTechData);
             GameControllerSecond.Instance.DevPointsManager.AddDevPointEvent.AddListener(AddNotification);
             GameControllerSecond.Instance.DevPointsManager.OnSetDevPointEvent.AddListener(UpdateTechData);
-            if (tech == TechTreeEnums.Category.Zero)
+            if (tech == TechTreeEnums.Category.None)
             {
                 tech = TechTreeEnums.Category.Botany;
             }

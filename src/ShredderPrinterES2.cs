@@ -7,8 +7,55 @@ using ProceduralSubProject;
 /// queue block follows hasRover instead of leading.
 /// </summary>
 [System.Serializable]
-public class ShredderPrinterES2_V23: SaveObject
+public class ShredderPrinterES2_V23: Printer3DES2_V23
 {
+    public ShredderPrinterES2_V23() { }
+
+    /// <summary>
+    /// Snapshot of the panel: the print queue (base), then one code per magazine slot (-1 empty,
+    /// 0 container, 1 tipper, 2 tank, 3 three-in-one) with semiIdRef pointing into that kind's
+    /// array, in the layout LoadSemiTrailersV23 and ShredderSemiContainer read back.
+    /// </summary>
+    public ShredderPrinterES2_V23(ShredderPrinterPanel panel) : base(panel)
+    {
+        var magazine = panel.semiTrailersInMagazine;
+        semiType = new int[magazine.Count];
+        semiIdRef = new int[magazine.Count];
+        var containers = new List<ShredderPrinterContainerES2>();
+        var tippers = new List<float[]>();
+        var tanks = new List<ShredderSemiTank>();
+        var tanks3in1 = new List<float[]>();
+        for (int i = 0; i < magazine.Count; i++)
+        {
+            semiType[i] = -1;
+            if (magazine[i] is ShredderSemiContainer container)
+            {
+                semiType[i] = 0; semiIdRef[i] = containers.Count;
+                containers.Add(new ShredderPrinterContainerES2(container));
+            }
+            else if (magazine[i] is ShredderSemiTipper tipper)
+            {
+                semiType[i] = 1; semiIdRef[i] = tippers.Count; tippers.Add(tipper.currAmmount);
+            }
+            else if (magazine[i] is ShredderSemiTank tank)
+            {
+                semiType[i] = 2; semiIdRef[i] = tanks.Count; tanks.Add(tank);
+            }
+            else if (magazine[i] is ShredderSemiTank3In1 tank3in1)
+            {
+                semiType[i] = 3; semiIdRef[i] = tanks3in1.Count; tanks3in1.Add(tank3in1.value);
+            }
+        }
+        containerInfo = containers.ToArray();
+        tipperCurrAmmount = new float[tippers.Count, 5];
+        for (int i = 0; i < tippers.Count; i++) for (int j = 0; j < 5; j++) tipperCurrAmmount[i, j] = tippers[i][j];
+        tankSubstance = tanks.ConvertAll(t => (int)t.substance).ToArray();
+        tankValue = tanks.ConvertAll(t => t.value).ToArray();
+        tank3in1Value = new float[tanks3in1.Count, 3];
+        for (int i = 0; i < tanks3in1.Count; i++) for (int j = 0; j < 3; j++) tank3in1Value[i, j] = tanks3in1[i][j];
+        hasRover = panel.bShreder != null && panel.bShreder.HasRover();
+    }
+
     public int[] semiType;
     public int[] semiIdRef;
 
@@ -19,20 +66,13 @@ public class ShredderPrinterES2_V23: SaveObject
     public float[,] tank3in1Value;
     public bool hasRover;
 
-    //NEW
-    public float queueProgress;
-    public int[] queueIds;
-    public int[] queueAmounts;
-    public List<OneQueueElementES2> queueElementsData;
+    //NEW: the queue fields come from Printer3DES2_V23
 }
 
 [System.Serializable]
-public class ShredderPrinterES2: SaveObject
+public class ShredderPrinterES2: Printer3DES2
 {
-    //Queue
-    public float queueProgress;
-    public int[] queueIds;
-    public int[] queueAmounts;
+    //Queue: queueProgress, queueIds, queueAmounts come from Printer3DES2
 
     public int[] semiType;
     public int[] semiIdRef;
@@ -55,6 +95,47 @@ public class ShredderPrinterContainerES2 : SaveObject
     public ItemPropertyListES2[] propertyList;
 
     public string containerName;
+
+    public ShredderPrinterContainerES2() { }
+
+    /// <summary>
+    /// One entry per item; an item's Float, FloatRange, Int, IntRange, String and Bool values
+    /// (Current for the numbers) go to propertyList, the kinds ShredderSemiContainer reads back.
+    /// </summary>
+    public ShredderPrinterContainerES2(ShredderSemiContainer container)
+    {
+        containerName = container.containerName;
+        containerItemId = new int[container.items.Count];
+        containerItemStack = new int[container.items.Count];
+        containerItemPropertyId = new int[container.items.Count];
+        var lists = new List<ItemPropertyListES2>();
+        for (int i = 0; i < container.items.Count; i++)
+        {
+            var item = container.items[i];
+            containerItemId[i] = item.Id;
+            containerItemStack[i] = item.CurrentInStack;
+            var names = new List<string>();
+            var values = new List<string>();
+            foreach (var p in item.CurrentPropertyValues)
+            {
+                string v = null;
+                switch (p.Type)
+                {
+                    case UltimateSurvival.ItemProperty.Type.Float: v = p.Float.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.FloatRange: v = p.FloatRange.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.Int: v = p.Int.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.IntRange: v = p.IntRange.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.String: v = p.String; break;
+                    case UltimateSurvival.ItemProperty.Type.Bool: v = p.Bool.ToString(); break;
+                }
+                if (v != null) { names.Add(p.Name); values.Add(v); }
+            }
+            containerItemPropertyId[i] = names.Count == 0 ? -1 : lists.Count;
+            if (names.Count > 0)
+                lists.Add(new ItemPropertyListES2 { containerItemPropertyName = names.ToArray(), containerItemPropertyValue = values.ToArray() });
+        }
+        propertyList = lists.ToArray();
+    }
 }
 
 /// <summary>

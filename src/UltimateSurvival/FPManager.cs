@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Evlemex.OccupyMars.Explosions;
 using Evlemex.OccupyMars.PlantSystem;
+using Evlemex.OccupyMars.TechTree;
 using UnityEngine;
 
 namespace UltimateSurvival

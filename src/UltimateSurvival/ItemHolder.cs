@@ -14,7 +14,7 @@ namespace UltimateSurvival
         /// <summary>Sent with this holder whenever what it holds changes.</summary>
         public Message<ItemHolder> Updated = new Message<ItemHolder>();
 
-        public SavableItem CurrentItem => m_CurrentItem;
+        public SavableItem CurrentItem { get => m_CurrentItem; set => SetItem(value); }
         public bool HasItem => m_CurrentItem != null;
 
         /// <summary>Puts an item in (null empties the holder).</summary>

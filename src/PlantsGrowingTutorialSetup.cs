@@ -43,7 +43,7 @@ public class PlantsGrowingTutorialSetup : TutorialSetup
         for (int i = 0; i < mainEquipments.Count; i++)
         {
             var equipment = mainEquipments[i];
-            if (equipment.place == SpownPlace.MainInventory)
+            if (equipment.place == SpownPlace.Inventory)
                 MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(equipment.databaseName, equipment.stack, out int a);
             else if (equipment.place == SpownPlace.Hotbar)
                 MonoSingleton<InventoryController>.Instance.hotbar.m_HotbarContainer.TryAddItem(equipment.databaseName, equipment.stack, out int b);

@@ -4,10 +4,11 @@ namespace Evlemex.OccupyMars.PlantSystem
 	{
 		Water,
 		/// <summary>
-		/// Water stays 0; setting Nitrogen to 2 makes Soil 3 and Power 4, and leaves 1 unused.
+		/// Water stays 0; setting Nitrogen to 2 makes Soil 3 and Power 4; 1 is Temperature.
 		/// </summary>
 		Nitrogen = 2,
 		Soil,
-		Power
+		Power,
+		Temperature = 1
 	}
 }

@@ -6,7 +6,6 @@ using UltimateSurvival.GUISystem;
 using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 using UnityEngine;
 using UnityEngine.Serialization;
-using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
 
 public class BigShredder : ShredderBase
 {

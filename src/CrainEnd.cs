@@ -8,5 +8,7 @@ public enum CrainEnd
     welder,
     hamer,
     nothingChange,
-    transportMode
+    transportMode,
+    shovel,
+    Hook
 }

@@ -160,7 +160,7 @@ public class HeavyRoverTutorialSetup : TutorialSetup
         // Physics is switched back on only 0.2 s after the teleport.
         yield return new WaitForSeconds(0.2f);
         rover.ChangeIsKinematic(false);
-        CameraBlend.instance.Init(reversed: false, null, 2.21f);
+        CameraBlend.instance.Init(false, null, 2.21f);
         // The rover is released at 2 s, while the 2.21 s camera blend is still running.
         yield return new WaitForSeconds(2);
         rover.Dis();

@@ -57,7 +57,7 @@ public class InteractWithContainerStep : TutorialBaseStep {
             isContainerInitialized = true;
             monitor = container.GetComponentInChildren<Monitor2>();
             monitor.DoOnInteract.AddListener(SetIsInteracting);
-            MonoSingleton<TargetManager>.Instance.AddNewTransformTarget(monitor.gameObject.transform, Evlemex.OccupyMars.UI.Target.TargetType.Mission);
+            MonoSingleton<TargetManager>.Instance.AddNewTransformTarget(monitor.gameObject.transform, TargetType.Mission);
         }
         if (CheckFinishCondition()) {
             OnStepFinished();

@@ -15,7 +15,7 @@ public class PullOutHideToolStep : TutorialBaseStep
     {
         // Subscribed before any early finish, so OnStepFinished's DeInit always has a listener to
         // remove.
-        GUISystem.Hotbar.OnTryHotbarSelect.AddListener(OnTryHotbarSelect);
+        UltimateSurvival.GUISystem.Hotbar.OnTryHotbarSelect.AddListener(OnTryHotbarSelect);
 
         // Base init gets no tutorial object, so this step has no world marker.
         if (!OptionalInHands)
@@ -123,13 +123,13 @@ public class PullOutHideToolStep : TutorialBaseStep
 
     private void OnDestroy()
     {
-        GUISystem.Hotbar.OnTryHotbarSelect.RemoveListener(OnTryHotbarSelect);
+        UltimateSurvival.GUISystem.Hotbar.OnTryHotbarSelect.RemoveListener(OnTryHotbarSelect);
         DeInit();
     }
 
     public override void DeInit()
     {
-        GUISystem.Hotbar.OnTryHotbarSelect.RemoveListener(OnTryHotbarSelect);
+        UltimateSurvival.GUISystem.Hotbar.OnTryHotbarSelect.RemoveListener(OnTryHotbarSelect);
         base.DeInit();
     }
 }

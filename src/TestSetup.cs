@@ -91,7 +91,7 @@ public class TestSetup : MonoBehaviour
 		Vector3 position = roverSpawnPosition.position;
 		position.z += 10f;
 		MonoSingleton<CrainManipulation>.Instance._roverEnabler.tyl.transform.position = position;
-		CameraBlend.instance.Init(blend: false, null, 2.21f);
+		CameraBlend.instance.Init(false, null, 2.21f);
 		// The rotation is copied one frame after the moves and the camera init.
 		yield return null;
 		MonoSingleton<CrainManipulation>.Instance._roverEnabler.tyl.transform.rotation = MonoSingleton<CrainManipulation>.Instance._roverEnabler.transform.root.transform.rotation;

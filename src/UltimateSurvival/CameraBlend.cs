@@ -38,7 +38,7 @@ namespace UltimateSurvival
         /// Going dark fades alpha from 0 to 1 and hides targets. Otherwise alpha goes from 1 to 0
         /// and targets are shown. The timer restarts from now.
         /// </summary>
-        public void Init(bool blendToDark, ICameraBlend listener, float duration = 3.5f)
+        public void Init(bool blendToDark, ICameraBlend listener = null, float duration = 3.5f)
         {
             this.blendToDark = blendToDark;
             Color originalColor = blendImage.color;

@@ -9,6 +9,8 @@ using UnityEngine;
 public class ES2Reader
 {
     readonly BinaryReader br;
+    /// <summary>The underlying stream reader, for serializers that read raw values.</summary>
+    public BinaryReader reader => br;
 
     internal ES2Reader(byte[] data) { br = new BinaryReader(new MemoryStream(data, false), Encoding.UTF8); }
 

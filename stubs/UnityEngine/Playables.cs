@@ -16,6 +16,15 @@ namespace UnityEngine.Playables
     public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
     {
         public virtual double duration => 0;
+        /// <summary>The asset's tracks; a host that builds a timeline fills them, none by default.</summary>
+        public virtual System.Collections.Generic.IEnumerable<PlayableBinding> outputs => System.Array.Empty<PlayableBinding>();
+    }
+
+    /// <summary>One output (track) of a playable asset: its name and the object bindings are keyed by.</summary>
+    public struct PlayableBinding
+    {
+        public string streamName { get; set; }
+        public Object sourceObject { get; set; }
     }
 
     public class PlayableDirector : Behaviour

@@ -184,7 +184,7 @@ namespace Freeplay.MainMenu
             // STARTING_EQUIPMENT. Lists with a Null translation key show alternatveName.
             for (int i = 0; i < equipmentsLists.Count; i++)
             {
-                var equipmentList = equipmentsLists[i].translationName != KeyTranslation.Null
+                var equipmentList = equipmentsLists[i].translationName != KeyTranslation.None
                     ? Language.Get(equipmentsLists[i].translationName)
                     : equipmentsLists[i].alternatveName;
                 startingEquipment.options.Add(

@@ -195,7 +195,7 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
         /// The Count check keeps RemoveAt in range if OnCancelForce shrank the list in the
         /// meantime.
         /// </summary>
-        public virtual void RemoveFromSelectableQueue(int level)
+        public virtual void RemoveFromSelectableQueue(int level = 2)
         {
             for (var i = selectableQueue.Count - 1; i >= 0; i--)
                 if (selectableQueue[i].Level >= level)

@@ -47,7 +47,7 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
             // Runs after MasterChangePanel is set, so WhenEnable handlers already see this panel
             // as master.
             if (WhenEnable != null)
-                WhenEnable();
+                WhenEnable.Invoke();
 
             if (asMaster)
             {
@@ -107,7 +107,7 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
             }
 
             if (WhenDisable != null)
-                WhenDisable();
+                WhenDisable.Invoke();
 
             // The action element's progress is reset even when not disabled as master.
             if (actionElement != null)
@@ -218,7 +218,7 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
             }
 
             if (OnSwitchCategoryLeftEvent != null)
-                OnSwitchCategoryLeftEvent();
+                OnSwitchCategoryLeftEvent.Invoke();
         }
 
         public override void OnSwitchCategoryRight()
@@ -232,7 +232,7 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
             }
                 
             if (OnSwitchCategoryRightEvent != null)
-                OnSwitchCategoryRightEvent();
+                OnSwitchCategoryRightEvent.Invoke();
         }
     }
 

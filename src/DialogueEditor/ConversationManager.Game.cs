@@ -1,4 +1,4 @@
-// Stand-in for the game's additions to the Dialogue Editor asset's ConversationManager (namespace DialogueEditor): the dialogue panel a monitor opens and the way back to that monitor. Needs the game's Monitor2 and ChangePanel classes to compile.
+// The game's own part of the Dialogue Editor asset's ConversationManager (namespace DialogueEditor; the asset's part is a stand-in in stubs/DialogueEditor): the dialogue panel a monitor opens and the way back to that monitor.
 using Evlemex.OccupyMars.UI.ChangePanel;
 
 namespace DialogueEditor

@@ -9,6 +9,7 @@ using Xunit;
 /// </summary>
 public class J01_Start : EngineTest
 {
+
     [Fact]
     public void StartRunsUpToTheSteamCheckAndQuits()
     {

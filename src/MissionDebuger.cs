@@ -4,6 +4,7 @@ using TMPro;
 using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.UI;
+using UltimateSurvivalMod;
 
 /// <summary>
 /// One row in the quest debug panel, with controls to select, end, reopen, remove or jump to its

@@ -130,7 +130,7 @@ namespace Evlemex.QuestSystem
 
             QuestController.Instance.activeMissions.Clear();
             GameControllerSecond.TargetManager.ClearMissionTargets();
-            QuestController.Instance.SetSelectedMission(null);
+            QuestController.Instance.SetSelectedMission((Mission)null);
             QuestController.Instance.SetCampaigneStatus(true);
 
             Refresh();

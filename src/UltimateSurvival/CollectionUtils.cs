@@ -7,8 +7,8 @@ namespace UltimateSurvival
     public static class CollectionUtils
     {
         /// <summary>
-        /// This sums room over every slot. A matching stack gives its free space, and any other
-        /// slot gives a full stack capped by its custom limit. With StackSize 20, one stack of 15
+        /// This sums room over every slot. A matching stack gives its free space, and an empty
+        /// slot gives a full stack capped by its custom limit (a slot holding another item gives none). With StackSize 20, one stack of 15
         /// and one slot limited to 10, the result is 5 + 10 = 15.
         /// </summary>
         public static int CheckHowManyCanBeAdded(ItemData itemData, int amount, List<Slot> slots, bool questItem = false, List<ItemProperty.Value> customPropertyValues = null)
@@ -28,7 +28,7 @@ namespace UltimateSurvival
                         total += itemData.StackSize - slots[i].CurrentItem.CurrentInStack;
                     }
                 }
-                else
+                else if (!slots[i].HasItem)
                 {
                     if (slots[i].UseCustomStackLimit)
                     {

@@ -26,6 +26,8 @@ namespace PlayerProfile
 		/// Texture2D is a reference type, so playerPatch is shared with the source rather than
 		/// duplicated. All other fields are values or strings.
 		/// </summary>
+		public PlayerProfileData() { }
+
 		public PlayerProfileData(PlayerProfileData dataToCopy)
 		{
 			profileName = dataToCopy.profileName;

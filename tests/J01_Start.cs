@@ -12,6 +12,8 @@ public class J01_Start : EngineTest
     [Fact]
     public void StartRunsUpToTheSteamCheckAndQuits()
     {
+        // Another test's Language.Get may have left the language system up (a static); a program start begins without it.
+        typeof(Language).GetProperty("State").SetValue(null, Language.InitializationState.NotInitialized);
         StartScene.Register();
         EngineHost.OpenScene(StartScene.Name);
         EngineHost.Run(120);

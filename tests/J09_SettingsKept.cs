@@ -10,6 +10,8 @@ public class J09_SettingsKept : EngineTest
     {
         // The loader fixes its file when the game first touches it.
         string path = Get<string>(SettingJsonLoader.Loader, "path");
+        // The path is fixed by the first test that touched the loader; that test's data folder may be gone.
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.Delete(path);
         try
         {

@@ -23,7 +23,9 @@ public static class Program
         for (int i = 0; i < SceneManager.sceneCount; i++)
             Console.WriteLine("  scene loaded: " + SceneManager.GetSceneAt(i).name);
         Console.WriteLine("  active scene: " + SceneManager.GetActiveScene().name);
-        Console.WriteLine("  quit requested: " + EngineHost.QuitRequested);
+        Console.WriteLine("  quit requested: " + EngineHost.QuitRequested + " (Steam's launch check, reached through Language and SDKFacade)");
+        foreach (string entry in System.IO.Directory.GetFileSystemEntries(Application.persistentDataPath))
+            Console.WriteLine("  data folder holds: " + System.IO.Path.GetFileName(entry));
         return 0;
     }
 

@@ -159,7 +159,7 @@ namespace UnityEngine
         static bool Visible(Object o, bool includeInactive)
         {
             if (o.m_Destroyed) return false;
-            if (o is Component c) return includeInactive || c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled);
+            if (o is Component c) return includeInactive || c.gameObject != null && c.gameObject.activeInHierarchy;
             if (o is GameObject g) return includeInactive || g.activeInHierarchy;
             return true;
         }
@@ -320,12 +320,13 @@ namespace UnityEngine
                 if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
             return list.ToArray();
         }
+        // The object itself is always searched; the active check applies to its children.
         static IEnumerable<GameObject> Walk(GameObject root, bool includeInactive)
         {
-            if (!includeInactive && !root.activeInHierarchy) yield break;
             yield return root;
             foreach (var c in root.transform.m_Children.ToArray())
-                foreach (var g in Walk(c.gameObject, includeInactive)) yield return g;
+                if (includeInactive || c.gameObject.activeInHierarchy)
+                    foreach (var g in Walk(c.gameObject, includeInactive)) yield return g;
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -463,8 +464,8 @@ namespace UnityEngine
         {
             if (m_Destroyed) return;
             if (this is Transform) { m_GameObject.DestroyNow(); return; }
-            if (this is MonoBehaviour mb) mb.DestroyBehaviour(m_GameObject.activeInHierarchy);
-            m_GameObject.m_Components.Remove(this);
+            if (this is MonoBehaviour mb) mb.DestroyBehaviour(m_GameObject != null && m_GameObject.activeInHierarchy);
+            m_GameObject?.m_Components.Remove(this);
             base.DestroyNow();
         }
     }

@@ -8,7 +8,8 @@ namespace UniStorm
     /// The weather system's clock. m_TimeFloat is the fraction of the day (0 = midnight); while TimeFlow is
     /// Enabled it advances each Update by the day or night length (real minutes). Passing midnight moves the
     /// calendar and raises OnDayChangeEvent; a new hour takes that hour's temperature and raises
-    /// OnTemperatureChangeEvent when it changed. No sky, clouds or weather are drawn.
+    /// OnTemperatureChangeEvent when it changed; each new minute is handed on to the game's clock
+    /// (MainTimeControler.MinuteUpdate). No sky, clouds or weather are drawn.
     /// </summary>
     public class UniStormSystem : MonoBehaviour
     {
@@ -92,7 +93,7 @@ namespace UniStorm
         public void calculateDaysForce()
         {
             int total = Mathf.FloorToInt(m_TimeFloat * 1440f + 0.0001f);
-            int hour = Mathf.Clamp(total / 60, 0, 23);
+            int hour = Mathf.Clamp(total / 60, 0, 23), was = Minute;
             Minute = total % 60;
             bool hourChanged = hour != Hour;
             Hour = hour;
@@ -109,6 +110,7 @@ namespace UniStorm
                 Temperature = t;
                 OnTemperatureChangeEvent.Invoke();
             }
+            if (Minute != was) MainTimeControler.MinuteUpdate(Minute, Hour);
         }
 
         public int GetNextHourTemperature() => TemperatureByHour[(Hour + 1) % 24];

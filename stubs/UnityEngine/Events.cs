@@ -17,7 +17,8 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        internal readonly List<Delegate> m_Calls = new List<Delegate>();
+        // The listeners stand for the ones a scene or prefab wires: a copy made by Instantiate carries its own list of them.
+        internal List<Delegate> m_Calls = new List<Delegate>();
         protected void AddCall(Delegate d) { if (d != null) m_Calls.Add(d); }
         protected void RemoveCall(Delegate d) { int i = m_Calls.LastIndexOf(d); if (i >= 0) m_Calls.RemoveAt(i); }
         protected Delegate[] Calls => m_Calls.ToArray();

@@ -9,19 +9,13 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        internal bool m_Awoken, m_Started, m_IsEnabledCalled;
+        [NonSerialized] internal bool m_Awoken, m_Started, m_IsEnabledCalled;
         internal readonly List<InvokeEntry> m_Invokes = new List<InvokeEntry>();
         internal class InvokeEntry { public string method; public float due; public float rate; }
 
         public bool useGUILayout { get; set; } = true;
         public bool runInEditMode { get; set; }
         public static void print(object message) => Debug.Log(message);
-
-        internal void ResetRuntimeState()
-        {
-            m_Awoken = m_Started = m_IsEnabledCalled = false;
-            typeof(MonoBehaviour).GetField(nameof(m_Invokes), BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, new List<InvokeEntry>());
-        }
 
         internal void DoAwake()
         {

@@ -77,7 +77,8 @@ namespace UnityEngine
             if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
             {
-                var copy = (ScriptableObject)so.MemberwiseCloneObject();
+                var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
+                CopySerialized(so, copy, new Dictionary<Object, Object> { [so] = copy }, 0);
                 copy.name = so.name + "(Clone)";
                 return copy;
             }
@@ -91,7 +92,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject clone = GameObject.CloneHierarchy(srcGo, map);
             clone.name = srcGo.name + "(Clone)";
-            foreach (var kv in map) if (kv.Value is Component c) RemapFields(c, map);
+            foreach (var kv in map) if (kv.Value is Component c) CopySerialized(kv.Key, c, map, 0);
             Transform t = clone.transform;
             if (parent != null)
             {
@@ -130,30 +131,54 @@ namespace UnityEngine
             return s_Fields[t] = list.ToArray();
         }
 
-        // Serialized references inside the copied hierarchy point at the copies, as the engine's Instantiate does;
-        // lists and arrays are copied so that clones don't share them.
-        static void RemapFields(Component c, Dictionary<Object, Object> map)
+        // The engine's Instantiate copies serialized fields only: public or [SerializeField] fields of serializable types
+        // (of the engine's own classes: all but readonly and [NonSerialized] fields; on Odin's serialized classes: of any
+        // type, and [OdinSerialize] ones). References into the copied hierarchy point at the copies; serializable class
+        // values, lists and arrays are copies of their own (ten levels deep, as the engine's serializer goes); every
+        // other field keeps the value the new instance's initialisers gave it.
+        static void CopySerialized(object src, object dst, Dictionary<Object, Object> map, int depth, bool odin = false)
         {
-            foreach (var f in AllFields(c.GetType()))
+            odin |= src is Sirenix.OdinInspector.SerializedMonoBehaviour || src is Sirenix.OdinInspector.SerializedScriptableObject;
+            foreach (var f in AllFields(src.GetType()))
+                if (!f.IsInitOnly && !f.IsNotSerialized && (IsEngine(f.DeclaringType) || (f.IsPublic || f.IsDefined(typeof(SerializeField), true)
+                    || f.IsDefined(typeof(Sirenix.Serialization.OdinSerializeAttribute), true)) && (odin || Serializable(f.FieldType, false))))
+                    f.SetValue(dst, CopyValue(f.GetValue(src), map, depth, odin));
+        }
+        static bool IsEngine(Type t) => t.Namespace != null && (t.Namespace == "UnityEngine" || t.Namespace.StartsWith("UnityEngine.") || t.Namespace == "TMPro");
+        static bool SerializableClass(Type t) => t.Assembly == typeof(Object).Assembly && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t);
+        static bool Serializable(Type t, bool element)
+        {
+            if (!element && t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), true);
+            if (!element && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0], true);
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsEngine(t) && !typeof(Delegate).IsAssignableFrom(t) || SerializableClass(t);
+        }
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth, bool odin)
+        {
+            switch (v)
             {
-                if (f.IsInitOnly || f.DeclaringType.Assembly != c.GetType().Assembly && f.DeclaringType.Namespace == "UnityEngine") continue;
-                object v = f.GetValue(c);
-                if (v == null) continue;
-                if (v is Object o) { if (map.TryGetValue(o, out var n)) f.SetValue(c, n); }
-                else if (v is Array arr && !(v is string))
-                {
-                    var copy = (Array)arr.Clone();
-                    for (int i = 0; i < copy.Length; i++)
-                        if (copy.GetValue(i) is Object e && map.TryGetValue(e, out var n)) copy.SetValue(n, i);
-                    f.SetValue(c, copy);
-                }
-                else if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-                {
-                    var copy = (IList)Activator.CreateInstance(v.GetType());
-                    foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var n) ? n : e);
-                    f.SetValue(c, copy);
-                }
+                case Object o: return map.TryGetValue(o, out var n) ? n : o;
+                case Delegate d: return d.Target is Object t && map.TryGetValue(t, out var nt) ? Delegate.CreateDelegate(d.GetType(), nt, d.Method) : d;
+                case Array a when a.Rank == 1:
+                    var arr = (Array)a.Clone();
+                    for (int i = 0; i < arr.Length; i++) arr.SetValue(CopyValue(arr.GetValue(i), map, depth, odin), i);
+                    return arr;
+                case IList l when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    var list = (IList)Activator.CreateInstance(v.GetType());
+                    foreach (var e in l) list.Add(CopyValue(e, map, depth, odin));
+                    return list;
+                case IDictionary dict when odin && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(Dictionary<,>):
+                    var dc = (IDictionary)Activator.CreateInstance(v.GetType());
+                    foreach (DictionaryEntry e in dict) dc[CopyValue(e.Key, map, depth, odin)] = CopyValue(e.Value, map, depth, odin);
+                    return dc;
             }
+            var type = v?.GetType();
+            if (type == null || type.IsEnum || type.IsValueType && IsEngine(type)
+                || !SerializableClass(type) && !(v is Events.UnityEventBase) && !(odin && type.Assembly == typeof(Object).Assembly)) return v;
+            if (depth >= 10) return null;
+            var copy = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            CopySerialized(v, copy, map, depth + 1, odin);
+            return copy;
         }
 
         static bool Visible(Object o, bool includeInactive)
@@ -392,10 +417,8 @@ namespace UnityEngine
             foreach (var c in src.m_Components)
             {
                 if (c.m_Destroyed) continue;
-                var cc = (Component)c.MemberwiseCloneObject();
+                var cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 cc.m_GameObject = go;
-                if (cc is Transform tr) { tr.m_Children = new List<Transform>(); tr.m_Parent = null; }
-                if (cc is MonoBehaviour mb) mb.ResetRuntimeState();
                 go.m_Components.Add(cc);
                 map[c] = cc;
             }
@@ -492,8 +515,8 @@ namespace UnityEngine
 
     public class Transform : Component, IEnumerable
     {
-        internal Transform m_Parent;
-        internal List<Transform> m_Children = new List<Transform>();
+        [NonSerialized] internal Transform m_Parent;
+        [NonSerialized] internal List<Transform> m_Children = new List<Transform>();
         Vector3 m_LocalPosition;
         Quaternion m_LocalRotation = Quaternion.identity;
         Vector3 m_LocalScale = Vector3.one;

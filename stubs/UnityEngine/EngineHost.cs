@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -23,17 +24,18 @@ namespace UnityEngine
         public static float FrameTime { get; set; } = 1f / 60f;
 
         /// <summary>Opens a scene at once, as the player does with the first scene of the build.</summary>
-        public static Scene OpenScene(string name) => SceneManager.LoadNow(name, LoadSceneMode.Single, true);
+        public static Scene OpenScene(string name) { OnMainThread(); return SceneManager.LoadNow(name, LoadSceneMode.Single, true); }
 
         internal static void ScheduleDestroy(Object obj, float delay)
         {
             if (!s_PendingDestroy.Any(p => ReferenceEquals(p.obj, obj))) s_PendingDestroy.Add((obj, Time.time + delay));
         }
 
-        /// <summary>Runs one frame: scene loads, Start, FixedUpdate, Update, coroutines, Invoke, Tick, LateUpdate, end of frame, destroys.</summary>
+        /// <summary>Runs one frame: scene loads, Start, FixedUpdate, Update, async continuations, coroutines, Invoke, Tick, LateUpdate, end of frame, destroys.</summary>
         public static void Frame() => Frame(FrameTime);
         public static void Frame(float dt)
         {
+            OnMainThread();
             Time.Advance(dt);
             SceneManager.ProcessPending();
             foreach (var b in s_Behaviours.ToArray())
@@ -45,6 +47,7 @@ namespace UnityEngine
                 Resume(c => c.WaitsForFixedUpdate);
             }
             Call("Update");
+            s_MainThread.RunPosted();
             Resume(c => !c.WaitsForEndOfFrame && !c.WaitsForFixedUpdate);
             foreach (var b in s_Behaviours.ToArray()) if (!b.m_Destroyed && b.gameObject.activeInHierarchy) b.RunDueInvokes();
             Tick?.Invoke();
@@ -61,6 +64,23 @@ namespace UnityEngine
             int n = 0;
             do { Frame(); n++; } while (n < maxFrames && !QuitRequested && (until == null || !until()));
             return n;
+        }
+
+        // The main thread's context: continuations of async methods run in the player loop, after Update; what was posted
+        // while they run waits for the next frame, and an exception is logged, as the engine does.
+        static readonly MainThreadContext s_MainThread = new MainThreadContext();
+        static void OnMainThread() { if (SynchronizationContext.Current != s_MainThread) SynchronizationContext.SetSynchronizationContext(s_MainThread); }
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback d, object state)> m_Posted = new System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) => m_Posted.Enqueue((d, state));
+            public override SynchronizationContext CreateCopy() => this;
+            internal void RunPosted()
+            {
+                for (int n = m_Posted.Count; n > 0 && m_Posted.TryDequeue(out var p); n--)
+                    try { p.d(p.state); } catch (Exception ex) { Debug.LogException(ex); }
+            }
+            internal void Clear() => m_Posted.Clear();
         }
 
         static bool Runs(MonoBehaviour b) => !b.m_Destroyed && b.m_IsEnabledCalled && b.enabled && b.gameObject.activeInHierarchy;
@@ -89,7 +109,7 @@ namespace UnityEngine
             foreach (var o in Object.s_Live.ToArray())
                 if (o is GameObject g && g.transform.parent == null && !g.m_Destroyed) g.DestroyNow();
             foreach (var o in Object.s_Live.ToArray()) o.DestroyNow();
-            s_Behaviours.Clear(); s_Coroutines.Clear(); s_PendingDestroy.Clear();
+            s_Behaviours.Clear(); s_Coroutines.Clear(); s_PendingDestroy.Clear(); s_MainThread.Clear();
             Tick = null;
             QuitRequested = false; ExitCode = 0;
             Time.ResetClock();

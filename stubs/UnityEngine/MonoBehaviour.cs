@@ -141,9 +141,9 @@ namespace UnityEngine
             switch (m_Wait)
             {
                 case null: return Time.frameCount > m_WaitFrame;
-                case WaitForSeconds _: return Time.time >= m_WaitUntil;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= m_WaitUntil;
-                case CustomYieldInstruction c: return !c.keepWaiting;
+                case WaitForSeconds _: return Time.frameCount > m_WaitFrame && Time.time >= m_WaitUntil;
+                case WaitForSecondsRealtime _: return Time.frameCount > m_WaitFrame && Time.realtimeSinceStartup >= m_WaitUntil;
+                case CustomYieldInstruction c: return Time.frameCount > m_WaitFrame && !c.keepWaiting;
                 case Coroutine co: return co.m_Done;
                 case AsyncOperation op: return op.isDone;
                 case WaitForEndOfFrame _: case WaitForFixedUpdate _: return true;
@@ -168,7 +168,8 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator nested) { m_Stack.Push(nested); continue; }
+                // A yielded instruction (a CustomYieldInstruction is an IEnumerator too) resumes on a later frame; a routine runs on at once.
+                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { m_Stack.Push(nested); continue; }
                 m_Wait = y;
                 m_WaitFrame = Time.frameCount;
                 if (y is WaitForSeconds ws) m_WaitUntil = Time.time + ws.m_Seconds;

@@ -1,4 +1,5 @@
 using System;
+using Evlemex.OccupyMars.BuildingRoomSystem;
 using UnityEngine;
 
 namespace UltimateSurvival.Building
@@ -18,6 +19,8 @@ namespace UltimateSurvival.Building
 
         [SerializeField] private Color m_AllowedColor = new Color(0f, 1f, 0f, 0.5f);
         [SerializeField] private Color m_NotAllowedColor = new Color(1f, 0f, 0f, 0.5f);
+        /// <summary>Layers searched for the neighbours of a piece placed on a socket (building pieces, as PieceParameters searches them).</summary>
+        [SerializeField] private LayerMask m_BuildingPieceMask = 256;
 
         /// <summary>Placement needs no socket and no support.</summary>
         public bool FreeBuild;
@@ -31,6 +34,8 @@ namespace UltimateSurvival.Building
         public BuildingPiece LastBuilded;
 
         public BuildingPiece CurrentPreviewPiece { get; private set; }
+        /// <summary>The piece ShowPreview was given: placing copies it, not the preview.</summary>
+        private BuildingPiece m_PreviewSource;
         public bool PlacementAllowed { get; private set; }
 
         private Color m_ForcedColor = Color.clear;
@@ -54,6 +59,7 @@ namespace UltimateSurvival.Building
                 CurrentPreviewPiece = UnityEngine.Object.Instantiate(piece);
                 CurrentPreviewPiece.SetState(PieceState.Preview);
             }
+            m_PreviewSource = piece;
             CurrentPreviewPiece.transform.SetPositionAndRotation(position, rotation);
             PlacementAllowed = FreeBuild || !CurrentPreviewPiece.IsBlockedByTerrain();
             PaintPreview(m_ForcedColor != Color.clear ? m_ForcedColor : (PlacementAllowed ? m_AllowedColor : m_NotAllowedColor));
@@ -89,25 +95,59 @@ namespace UltimateSurvival.Building
             ChangeSelectedBuildableWithoutResetSlot = false;
         }
 
-        /// <summary>Places the preview as a new piece (when allowed) and tells the listeners the player placed it.</summary>
+        /// <summary>
+        /// Places a copy of the selected piece where the preview stands (when allowed), or on the socket by that socket's
+        /// offset, joined to its neighbours; tells the listeners the player placed it.
+        /// </summary>
         public bool PlacePreview(Socket socket = null)
         {
             if (CurrentPreviewPiece == null || !PlacementAllowed)
                 return false;
-            var piece = UnityEngine.Object.Instantiate(CurrentPreviewPiece, CurrentPreviewPiece.transform.position, CurrentPreviewPiece.transform.rotation);
-            piece.SetState(PieceState.Placed);
+            BuildingPiece piece;
+            if (socket != null)
+            {
+                piece = PlaceOnSocket(m_PreviewSource.gameObject, socket, PieceState.Placed, false);
+                ConnectToNeighbours(piece, socket);
+            }
+            else
+            {
+                piece = Spawn(m_PreviewSource.gameObject, CurrentPreviewPiece.transform.position, CurrentPreviewPiece.transform.rotation);
+                piece.SetState(PieceState.Placed);
+            }
+            piece.setNewObjectNotDestroyable = SetNewObjectNotDestroyable;
             LastBuilded = piece;
-            OnBuildingSpawned?.Invoke(piece.gameObject);
             OnPiecePlacedByPlayer?.Invoke(piece, socket);
             return true;
         }
 
-        /// <summary>Finishes a placed piece.</summary>
+        /// <summary>
+        /// The piece's socket named by the offset and the socket it stands on are joined both ways (as BuildingRoomCreator
+        /// joins sockets); its other sockets are joined to the pieces they overlap. Both records are written again with the links.
+        /// </summary>
+        private void ConnectToNeighbours(BuildingPiece piece, Socket socket)
+        {
+            if (piece.pieceParameters == null)
+                return;
+            socket.GetPieceOffsetByName(piece.Name, out Socket.PieceOffset offset);
+            Socket own = offset == null ? null : piece.pieceParameters.RoomHandler.Sockets.Find(s => s.name == offset.ConnectedSocketName);
+            if (own != null)
+            {
+                own.attachedSocked.Add(socket);
+                own.howManyPieceIsPlaced++;
+                socket.attachedSocked.Add(own);
+            }
+            piece.AttachedOn = socket.Piece;
+            MonoSingleton<BuildingRoomSelector>.Instance.BuildingRoomSearchingHandler.SearchAndConnectNearSocket(piece, socket, own, m_BuildingPieceMask);
+            piece.pieceParameters.refreshSave();
+            if (socket.Piece.pieceParameters)
+                socket.Piece.pieceParameters.refreshSave();
+        }
+
+        /// <summary>Records the finished piece (its state is already Builded: this is called from SetState).</summary>
         public void BuildPiece(BuildingPiece piece)
         {
             if (piece == null)
                 return;
-            piece.SetState(PieceState.Builded);
             LastBuilded = piece;
         }
 

@@ -9,7 +9,7 @@ internal class BigRockHelper : MonoBehaviour
     public List<GameObject> RocksToSpawn;
 
     List<RockDestroyerBigRock> RocksToCheck = new List<RockDestroyerBigRock>();
-    List<RockDestroyerBigRock> CheckedRocks = new List<RockDestroyerBigRock>();
+    List<RockDestroyerFinal> CheckedRocks = new List<RockDestroyerFinal>();
 
     void GenerateRocks()
     {

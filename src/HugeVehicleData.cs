@@ -83,6 +83,52 @@ public partial class HugeVehicleData : MonoBehaviour {
     }
 
 
+    /// <summary>
+    /// Restores what this class holds from the rover record: pose, picked cupboard items,
+    /// upgrades, stored oxygen and carried bodies.
+    /// </summary>
+    protected void Load_V4() {
+        var fromES2 = ES2.Load<RoverDataES2_V20>("GameData?tag=Rover");
+        var position = StandardCords.GetRelativePosition(fromES2.position);
+        transform.position = new Vector3(position.x, position.y, position.z);
+        transform.rotation = fromES2.rotation;
+
+        itemsIsPickup = fromES2.itemsIsPickup;
+        for (int i = 0; i < itemsIsPickup.Count; i++) {
+            if (itemsIsPickup[i])
+                pickupCupboardItems[i].SetActive(false);
+        }
+
+        oxygenUpgrade.OnLoad(fromES2.oxygenUpgrade);
+        powerUpgrade.OnLoad(fromES2.powerUpgrade);
+        oxygenDevice.setActualStore(fromES2.oxygenStoreValue);
+        carryRigidbodies.OnLoad(fromES2.carryRigidbodies);
+    }
+
+
+    /// <summary>
+    /// Writes the rover record's fields that this class holds; the rest keep their defaults.
+    /// </summary>
+    protected void SaveGame() {
+        ES2.Save(new RoverDataES2_V20 {
+            position = new CordsES2(StandardCords.GetCordsPosition(transform.position)),
+            rotation = transform.rotation,
+            itemsIsPickup = itemsIsPickup,
+            oxygenStoreValue = oxygenDevice.getActualStore(),
+            oxygenUpgrade = oxygenUpgrade.OnSave(),
+            powerUpgrade = powerUpgrade.OnSave(),
+            carryRigidbodies = carryRigidbodies.OnSave()
+        }, "GameData?tag=Rover");
+    }
+
+
+    /// <summary>
+    /// RoverData refreshes its battery here; this vehicle holds no battery, so nothing is left to start.
+    /// </summary>
+    protected void StartGame() {
+    }
+
+
     protected void DisableRover() {
         StartCoroutine(DisableRover2());
     }

@@ -725,7 +725,7 @@ public class Objectmaker : MonoBehaviour
         myMesh.gameObject.tag = "Import";
         myMesh.gameObject.layer = 30;
 
-        Mesh mesh = ObjImporter.Instance.ImportFile(path);
+        Mesh mesh = FastObjImporter.Instance.ImportFile(path);
         attachMeshFilter(myMesh, mesh);
 
         Material mat = createMaterial();

@@ -27,6 +27,9 @@ namespace Evlemex.OccupyMars.Tools
         private PlayerEventHandler playerEventHandler;
         private bool blockedPlacing;
 
+        [SerializeField]
+        private SoundPlayer attackSounds = new SoundPlayer();
+
         /// <summary>
         /// Hotbar slot captured on enable and selected again after each placement.
         /// </summary>
@@ -285,6 +288,8 @@ namespace Evlemex.OccupyMars.Tools
             PlayRandomSound();
             return true;
         }
+
+        private void PlayRandomSound() => attackSounds.Play(ItemSelectionMethod.Randomly, GetComponent<AudioSource>());
 
         private void OnObjectPlaced()
         {

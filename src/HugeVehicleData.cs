@@ -107,12 +107,15 @@ public partial class HugeVehicleData : MonoBehaviour {
 
 
     /// <summary>
-    /// Writes the rover record's fields that this class holds; the rest keep their defaults.
+    /// Writes the rover record's fields that this class holds; the rest keep their defaults, and
+    /// the trash arrays are empty, as RoverData writes them for a rover that is not destroyed.
     /// </summary>
     protected void SaveGame() {
         ES2.Save(new RoverDataES2_V20 {
             position = new CordsES2(StandardCords.GetCordsPosition(transform.position)),
             rotation = transform.rotation,
+            trashPositions = new CordsES2[] { },
+            trashRotations = new Vector3[] { },
             itemsIsPickup = itemsIsPickup,
             oxygenStoreValue = oxygenDevice.getActualStore(),
             oxygenUpgrade = oxygenUpgrade.OnSave(),

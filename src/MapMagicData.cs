@@ -66,7 +66,8 @@ public class MapMagicData : MonoBehaviour
 
     private void SaveTarrain()
     {
-        ES2.Save(GameControllerSecond.Instance.MapMagicObject.transform.position, "EnviroData?tag=MapMagicPos");
+        if (GameControllerSecond.Instance.MapMagicObject)
+            ES2.Save(GameControllerSecond.Instance.MapMagicObject.transform.position, "EnviroData?tag=MapMagicPos");
     }
 
     [ContextMenu("Load")]

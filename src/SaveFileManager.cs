@@ -319,6 +319,7 @@ public class SaveFileManager
             Directory.Delete(Application.persistentDataPath + "/SaveData/" + actualSaveNameInFolder, true);
         }
         Directory.CreateDirectory(Application.persistentDataPath + "/SaveData/" + actualSaveNameInFolder);
+        saveFiles = ES2.GetFolders("SaveData/");
         CopyCurrentFileToSaveFolder("GameData");
         CopyCurrentFileToSaveFolder("GameScreenshot");
         CopyCurrentFileToSaveFolder("EnviroData");
@@ -482,11 +483,12 @@ public class SaveFileManager
     }
 
     /// <summary>
-    /// This compares against the cached saveFiles, which Init, DeleteSave and HasAnySave refresh.
-    /// It does not re-read the disk.
+    /// This compares against the cached saveFiles, which Init, saving, DeleteSave and HasAnySave
+    /// refresh. It does not re-read the disk. Folder names have whitespace replaced.
     /// </summary>
     public bool CheckSaveName(string name)
     {
+        name = Regex.Replace(name, @"\s", "_");
         for(int i = 0; i < saveFiles.Length; ++i)
         {
             if( Path.GetFileNameWithoutExtension(saveFiles[saveFiles.Length - 1 - i]) == name)

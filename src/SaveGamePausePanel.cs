@@ -163,7 +163,7 @@ public class SaveGamePausePanel : LoadGamePausePanel
                 // duplicates.
                 saveNameBuilder.Append(dateTime.Month * 360 * 31 + dateTime.Hour * 360 + dateTime.Minute * 60 + dateTime.Second);
                 saveNameBuilder.Append(" ");
-                saveNameBuilder.Append(saveName);
+                saveNameBuilder.Append(SwapNotAllowedSigns(saveNameDefault));
                 if (index != 0)
                 {
                     saveNameBuilder.Append(" (");

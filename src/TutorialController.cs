@@ -104,6 +104,7 @@ public class TutorialController : MonoBehaviour, ICutscene
 	public void Awake()
 	{
 		Instance = this;
+		DataManager.OnLoadData += StartGame;
 		cutscenes = UltimateSurvivalMod.GameControllerSecond.CutscenesDirectors;
 	}
 

@@ -2,14 +2,15 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace Rewired.UI.ControlMapper
 {
     /// <summary>
     /// The remapping screen. No screen is drawn: Open/Close keep its state and raise its events, a save writes the
-    /// players' maps through ReInput.userDataStore.
+    /// players' maps through ReInput.userDataStore. A key is bound with AssignKey (RewiredEngine.cs).
     /// </summary>
-    public class ControlMapper : MonoBehaviour
+    public partial class ControlMapper : MonoBehaviour
     {
         /// <summary>Raised when a binding is changed in the mapper.</summary>
         public static event Action OnBindChange;
@@ -17,6 +18,9 @@ namespace Rewired.UI.ControlMapper
 
         public event Action ScreenOpenedEvent;
         public event Action ScreenClosedEvent;
+        /// <summary>What the scene runs when the screen opens or closes.</summary>
+        [SerializeField] UnityEvent _onScreenOpened = new UnityEvent();
+        [SerializeField] UnityEvent _onScreenClosed = new UnityEvent();
 
         public bool isOpen { get; private set; }
         /// <summary>The keyboard layout whose maps the mapper shows.</summary>
@@ -31,6 +35,7 @@ namespace Rewired.UI.ControlMapper
             if (isOpen) return;
             isOpen = true;
             ScreenOpenedEvent?.Invoke();
+            _onScreenOpened.Invoke();
         }
 
         public void Close(bool save)
@@ -39,6 +44,7 @@ namespace Rewired.UI.ControlMapper
             if (save) forceSave();
             isOpen = false;
             ScreenClosedEvent?.Invoke();
+            _onScreenClosed.Invoke();
         }
 
         /// <summary>Selects the first map category, as the screen shows on opening.</summary>

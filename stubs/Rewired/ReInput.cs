@@ -49,7 +49,7 @@ namespace Rewired
             public Controller GetLastActiveController() => m_LastActive;
         }
 
-        /// <summary>The input manager's data: actions, categories and layouts (none are authored in the stand-in).</summary>
+        /// <summary>The input manager's data: actions, categories and layouts (a scene's InputManager authors them).</summary>
         public sealed class MappingHelper
         {
             internal readonly List<InputAction> m_Actions = new List<InputAction>();
@@ -198,7 +198,7 @@ namespace Rewired
             internal void Touch() { m_LastActive = ReInput.controllers.Keyboard; ReInput.controllers.m_LastActive = m_LastActive; }
         }
 
-        /// <summary>The player's controller maps (none are authored in the stand-in); enabling and lookups act on those it holds.</summary>
+        /// <summary>The player's controller maps (a scene's InputManager authors them); enabling and lookups act on those it holds.</summary>
         public sealed class MapHelper
         {
             internal readonly List<ControllerMap> m_Maps = new List<ControllerMap>();
@@ -252,7 +252,7 @@ namespace Rewired.Data
         public abstract void Load();
     }
 
-    /// <summary>Keeps each player's map states in PlayerPrefs, one key a player.</summary>
+    /// <summary>Keeps each player's maps in PlayerPrefs, one key a player: each map's state and its bindings.</summary>
     public class UserDataStore_PlayerPrefs : UserDataStore
     {
         static string Key(Player p) => "RewiredSaveData|playerName=" + p.name + "|dataType=ControllerMaps";
@@ -260,7 +260,8 @@ namespace Rewired.Data
         public override void Save()
         {
             foreach (var p in ReInput.players.All)
-                PlayerPrefs.SetString(Key(p), string.Join(";", p.controllers.maps.m_Maps.Select(m => m.controllerType + ":" + m.categoryId + ":" + m.layoutId + ":" + (m.enabled ? 1 : 0))));
+                PlayerPrefs.SetString(Key(p), string.Join(";", p.controllers.maps.m_Maps.Select(m => m.controllerType + ":" + m.categoryId + ":" + m.layoutId + ":" + (m.enabled ? 1 : 0)
+                    + ":" + string.Join(",", m.m_Elements.Select(e => e.actionId + "." + e.elementIdentifierId + "." + (int)e.axisContribution)))));
             PlayerPrefs.Save();
         }
 
@@ -272,9 +273,15 @@ namespace Rewired.Data
                 foreach (var entry in PlayerPrefs.GetString(Key(p)).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     var f = entry.Split(':');
-                    if (f.Length != 4 || !Enum.TryParse(f[0], out ControllerType type)) continue;
+                    if (f.Length != 5 || !Enum.TryParse(f[0], out ControllerType type)) continue;
                     foreach (var m in p.controllers.maps.m_Maps)
-                        if (m.controllerType == type && m.categoryId.ToString() == f[1] && m.layoutId.ToString() == f[2]) m.enabled = f[3] == "1";
+                    {
+                        if (m.controllerType != type || m.categoryId.ToString() != f[1] || m.layoutId.ToString() != f[2]) continue;
+                        m.enabled = f[3] == "1";
+                        m.m_Elements.Clear();
+                        foreach (var e in f[4].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(e => e.Split('.').Select(int.Parse).ToArray()))
+                            m.m_Elements.Add(ActionElementMap.ForElement(m, e[0], e[1], (Pole)e[2]));
+                    }
                 }
             }
         }

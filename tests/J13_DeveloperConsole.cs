@@ -1,57 +1,73 @@
-using System.Collections.Generic;
+using System.Linq;
 using Evlemex.DevConsole;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13: a typed command runs the [Cheat] method of a [Cheatable] class and a log line is written.</summary>
+/// <summary>J13: a line typed in the console ends its edit (ConsoleViewInput.OnEndEdit) and the game's ConsoleViewController
+/// hands it to CommandsExecutor: the [Cheat] method of a [Cheatable] class runs with its parsed argument and a log line
+/// shows in the console's view; an unknown command is reported and the typed text stays.</summary>
 public class J13_DeveloperConsole : EngineTest
 {
-    /// <summary>The console's view side: keeps the lines it is given.</summary>
-    private class ConsoleLines : IConsoleViewController
+    static readonly string[] Panels = { "AddingPanel", "RoomCheatPanel", "RoverParametersPanel", "QuestCheatPanel" };
+
+    public override void Dispose()
     {
-        public readonly List<string> Lines = new List<string>();
-        public int Cleared;
-        public bool Enabled => true;
-        public void Log(Evlemex.DevConsole.LogType type, string message) => Lines.Add(type + ": " + message);
-        public void ClearInputField() => Cleared++;
-        public void Show() { }
-        public void Hide() { }
-        public void PredictCommand(string prediction) { }
-        public bool TryChangeSelectedPreviousCommand(int dir) => false;
-        public void Select() { }
-        public void InsertPrediction() { }
-        public void Execute(string command) { }
+        foreach (var p in Panels) Resources.Assets.Remove("DevConsole/" + p);
+        base.Dispose();
     }
 
     [Fact]
-    public void HelpCommandRunsAndUnknownCommandIsReported()
+    public void TypedCommandRunsWithArgumentsAndUnknownIsReported()
     {
-        var go = new GameObject("DeveloperConsole");
-        var container = go.AddComponent<CommandsContainer>();
-        var executor = go.AddComponent<CommandsExecutor>();
-        var lines = new ConsoleLines();
-        Set(executor, "consoleViewController", lines);
+        foreach (var p in Panels) Resources.Assets["DevConsole/" + p] = new GameObject(p);
+        var cheatCamera = new GameObject("CheatCamera").AddComponent<Camera>();
+        Set(new GameObject("CheatRig").AddComponent<CheatCameraController>(), "cheatCamera", cheatCamera);
+
+        var panel = new GameObject("ConsolePanel");
+        var viewGo = new GameObject("ConsoleView");
+        viewGo.SetActive(false);
+        viewGo.transform.SetParent(panel.transform);
+        var field = new GameObject("Input").AddComponent<TMP_InputField>();
+        var holder = new GameObject("Logs").AddComponent<LogHolder>();
+        var line = new GameObject("Line");
+        line.transform.SetParent(holder.transform);
+        line.SetActive(false);
+        var lineText = line.AddComponent<TextMeshProUGUI>();
+        var logView = line.AddComponent<LogView>();
+        Set(logView, "textField", lineText);
+        var view = viewGo.AddComponent<ConsoleView>();
+        Set(view, "predictionText", new GameObject("Prediction").AddComponent<TextMeshProUGUI>());
+        Set(view, "inputField", field);
+        Set(view, "logViewObject", logView);
+        Set(view, "logHolder", holder);
+        viewGo.SetActive(true);
+
+        var console = new GameObject("DeveloperConsole");
+        var container = console.AddComponent<CommandsContainer>();
+        var executor = console.AddComponent<CommandsExecutor>();
+        var controller = console.AddComponent<ConsoleViewController>();
+        Set(controller, "consoleView", view);
+        Set(controller, "commandsExecutor", executor);
+        Set(executor, "consoleViewController", controller);
         Set(executor, "container", container);
+        var input = console.AddComponent<ConsoleViewInput>();
+        Set(input, "inputListener", controller);
         Frames(1);
 
-        Assert.Contains("help", container.GetCommands());
-        Assert.Equal("help", executor.PredictCommand("he"));
+        string[] Lines() => holder.GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray();
 
-        executor.Execute("help");
-        Assert.Equal(2, lines.Lines.Count);
-        Assert.StartsWith("DEBUG: ", lines.Lines[0]);
-        Assert.Contains("help</color> : _Default : This command, show every command grouped and its parameters;", lines.Lines[0]);
-        Assert.Equal("DEBUG: Invoked command: help", lines.Lines[1]);
-        Assert.Equal(1, lines.Cleared);
+        field.text = "ChangeGameSpeed 2";
+        input.OnEndEdit(field.text);
+        Assert.Equal(2f, Time.timeScale);
+        Assert.Equal(0.04f, Time.fixedDeltaTime, 5);
+        Assert.Equal(new[] { "<color=#0000FF>DEBUG</color>: Invoked command: changegamespeed with args: 2, " }, Lines());
+        Assert.Equal("", field.text);
 
-        // Keys are kept lower-cased; anything else is not a command and the input stays as typed.
-        executor.Execute("Help");
-        Assert.Equal("ERROR: Command Help is not defined! Type 'help' to see avaliable commands", lines.Lines[2]);
-        Assert.Equal(1, lines.Cleared);
-
-        // Too many arguments: the invocation fails, the failure is logged and the field cleared.
-        executor.Execute("help", "1");
-        Assert.StartsWith("ERROR: Failed to invoke command: help!", lines.Lines[3]);
-        Assert.Equal(2, lines.Cleared);
+        field.text = "warp 3";
+        input.OnEndEdit(field.text);
+        Assert.Equal("<color=#FF0000>ERROR</color>: Command warp is not defined! Type 'help' to see avaliable commands", Lines()[1]);
+        Assert.Equal("warp 3", field.text);
+        Assert.Equal(2f, Time.timeScale);
     }
 }

@@ -138,7 +138,8 @@ namespace UltimateSurvival
 
         /// <summary>
         /// Gives the player what one unit of this item brings: the health, hunger, thirst and drunkenness changes
-        /// in its properties (a random pick for random ranges). The caller takes the unit from the stack.
+        /// in its properties (a random pick for random ranges), and tells GameEvents of the unit consumed. The caller
+        /// takes the unit from the stack.
         /// </summary>
         public void consumeItem(PlayerEventHandler player)
         {
@@ -160,6 +161,8 @@ namespace UltimateSurvival
             float drunk = ChangeAmount("Drunk Change");
             if (drunk != 0f)
                 player.Drunk.Set(Mathf.Clamp(player.Drunk.Get() + drunk, 0f, 100f));
+
+            MonoSingleton<GameEvents>.Instance.CallOnConsumed(Name, 1);
         }
 
         private float ChangeAmount(string propertyName)

@@ -180,20 +180,20 @@ namespace Evlemex.OccupyMars.TechTree
             // state cannot complete the technology alone.
             if(newState == TechTreeEnums.TechnologyState.Unlocked)
                 technologyBeforeUnlocked = true;
+            if (newState != TechTreeEnums.TechnologyState.Locked)
+            {
+                // Runs before the loop below: for any state but Locked every recipe in AllReceipes
+                // is detached first (tableRecipes are attached again), then the new state's
+                // events are assigned and stay.
+                unAssigneAllRecipes();
+            }
+
             foreach (TreeBaseReceipe receipe in UncompletedReceipes)
             {
                 // Blueprint, pickup and centrifuge recipes get events in any state. Other recipes
                 // get them only when moving to Unlocked.
                 if(receipe is TreeFindBlueprintRecipe || receipe is TreePickupReceipe || receipe is TreeCentrifugeItemCreatedReceipe || newState == TechTreeEnums.TechnologyState.Unlocked )
                     receipe.assigneEvents(this);
-            }
-
-            if (newState != TechTreeEnums.TechnologyState.Locked)
-            {
-                // Runs after the loop above, so for any state but Locked every recipe in
-                // AllReceipes gets unAssigneEvents after any assigneEvents just made. Only
-                // tableRecipes are attached again.
-                unAssigneAllRecipes();
             }
 
             techState = newState;

@@ -162,8 +162,7 @@ namespace Evlemex.OccupyMars.TechTree
         }
 
         /// <summary>
-        /// Returns the scene list itself, not a copy. Any other category, Chemistry included, gets
-        /// null.
+        /// Returns the scene list itself, not a copy. Any other category gets null.
         /// </summary>
         public List<TechTreeTechnology> GetTechnologiesByCategory(TechTreeEnums.Category category)
         {
@@ -182,6 +181,10 @@ namespace Evlemex.OccupyMars.TechTree
             else if (category == TechTreeEnums.Category.Mechanics)
             {
                 return mechanicsTechnologies;
+            }
+            else if (category == TechTreeEnums.Category.Chemistry)
+            {
+                return chemistryTechnologies;
             }
 
             return null;

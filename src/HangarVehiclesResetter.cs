@@ -270,7 +270,7 @@ public class HangarVehiclesResetter : MonoBehaviour
             enablePhysics = StartCoroutine(EnableVehiclePhysics());
             
             // Vehicles without a MarsTruckEnabler skip moving Spotty.
-            MarsTruckEnabler truckEnabler = selectedVehicleToReset.GetReference<MarsTruckEnabler>();
+            MarsTruckEnabler truckEnabler = selectedVehicleToReset.GetReference<MarsTruckEnabler>(true, out _);
             if (truckEnabler != null)
             {
                 MoveSpotty(truckEnabler);

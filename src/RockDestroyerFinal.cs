@@ -235,8 +235,8 @@ public class RockDestroyerFinal : BaseRockDestroyer
             }
         }
 
-        // first detach
-        if (!controller.WasAnySplit)
+        // first detach (a piece mined by losing its last link has no neighbour to split off)
+        if (!controller.WasAnySplit && neighbors.Count > 0)
         {
             controller.SplitRock(neighbors[0], neighbors[0]);
         }

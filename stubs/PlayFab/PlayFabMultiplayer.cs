@@ -426,8 +426,9 @@ namespace PlayFab.Multiplayer
                 return;
             }
             lobby.AddMember(newMember, joinConfiguration?.MemberProperties);
-            PlayFabCallbacks.Post(() => OnLobbyJoinCompleted?.Invoke(lobby, newMember, LobbyError.Success));
+            // As on creating: the member is added before the join completes.
             PlayFabCallbacks.Post(() => OnLobbyMemberAdded?.Invoke(lobby, newMember));
+            PlayFabCallbacks.Post(() => OnLobbyJoinCompleted?.Invoke(lobby, newMember, LobbyError.Success));
         }
 
         // Answers the open lobbies of this process that have room and match the filter.

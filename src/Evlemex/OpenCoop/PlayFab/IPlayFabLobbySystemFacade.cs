@@ -9,6 +9,10 @@ namespace Evlemex.OpenCoop.PlayFab
 
         void CreateLobby();
 
+        void JoinLobby(string connectionString);
+
+        void FindLobbies();
+
         void UpdatePlayersCount();
 
         void UpdateMemberProperties(Dictionary<string, string> memberProperties);

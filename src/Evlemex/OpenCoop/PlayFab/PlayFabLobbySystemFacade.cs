@@ -47,6 +47,22 @@ namespace Evlemex.OpenCoop.PlayFab
         }
 
         /// <summary>
+        /// Joins the lobby another player made; OnLobbyJoinCompleted takes it as the current lobby.
+        /// </summary>
+        public void JoinLobby(string connectionString)
+        {
+            PlayFabMultiplayer.JoinLobby(LocalUser, connectionString, new LobbyJoinConfiguration());
+        }
+
+        /// <summary>
+        /// Asks for the open lobbies; they arrive with PlayFabMultiplayer.OnLobbyFindLobbiesCompleted.
+        /// </summary>
+        public void FindLobbies()
+        {
+            PlayFabMultiplayer.FindLobbies(LocalUser, new LobbySearchConfiguration());
+        }
+
+        /// <summary>
         /// The owner publishes the member count in the lobby's search data, where searches read it.
         /// </summary>
         public void UpdatePlayersCount()

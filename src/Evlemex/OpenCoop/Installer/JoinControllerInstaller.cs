@@ -1,0 +1,6 @@
+namespace Evlemex.OpenCoop.Installer
+{
+    public class JoinControllerInstaller : BaseInstallerFromResolve<IJoinController, JoinController>
+    {
+    }
+}

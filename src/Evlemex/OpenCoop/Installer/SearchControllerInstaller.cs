@@ -1,0 +1,6 @@
+namespace Evlemex.OpenCoop.Installer
+{
+    public class SearchControllerInstaller : BaseInstallerFromResolve<ISearchController, SearchController>
+    {
+    }
+}

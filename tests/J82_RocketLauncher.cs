@@ -3,17 +3,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J82: RocketTargetController pairs a meteor with the nearest launcher that has ammo and power, within
-/// maxDistanceToShotTarget; a meteor below minTargetY is given up. Narrow start: the controller's AddTarget (the
-/// weather system that spawns meteors is not in the scene; launchers are registered by hand, no supplier).</summary>
+/// maxDistanceToShotTarget; a meteor below minTargetY is given up; a meteor a rocket damaged leaves the targets.
+/// Start: the game's Meteor launched (StartMeteor, as the weather system launches it; launchers are registered by
+/// hand, no supplier).</summary>
 public class J82_RocketLauncher : EngineTest
 {
-    class Meteor : IRocketAimTarget
-    {
-        public Transform Transform { get; set; }
-        public bool IsAimed { get; set; }
-        public bool IsActive => true;
-        public void OnRocketDamage() { }
-    }
 
     static RocketLauncher Launcher(RocketTargetController c, Vector3 pos, int ammo, bool power)
     {
@@ -31,7 +25,10 @@ public class J82_RocketLauncher : EngineTest
     {
         var go = new GameObject("meteor");
         go.transform.position = pos;
-        return new Meteor { Transform = go.transform };
+        go.AddComponent<Rigidbody>();
+        var meteor = go.AddComponent<Meteor>();
+        meteor.StartMeteor(null);
+        return meteor;
     }
 
     [Fact]
@@ -46,7 +43,6 @@ public class J82_RocketLauncher : EngineTest
         var dark = Launcher(c, new Vector3(0, 950, 0), 3, false);    // closest, but no power
 
         var meteor = At(new Vector3(0, 1000, 0));
-        c.AddTarget(meteor);
 
         Assert.True(meteor.IsAimed);
         Assert.Same(meteor.Transform, near.AimTarget);
@@ -56,7 +52,6 @@ public class J82_RocketLauncher : EngineTest
 
         // A second meteor: the near launcher is taken, the far one is exactly at the max, so nobody is free.
         var second = At(new Vector3(0, 1000, 0));
-        c.AddTarget(second);
         Assert.False(second.IsAimed);
         Assert.Equal(1, c.NumberOfActiveTargets());
 
@@ -64,7 +59,6 @@ public class J82_RocketLauncher : EngineTest
         int removed = 0;
         c.OnRemove += () => removed++;
         var low = At(new Vector3(0, 650, 0));
-        c.AddTarget(low);
         Assert.True(low.IsAimed);
         Assert.Null(far.AimTarget);
         Assert.Equal(1, removed);
@@ -75,5 +69,12 @@ public class J82_RocketLauncher : EngineTest
         Assert.True(second.IsAimed);
         Assert.Same(second.Transform, far.AimTarget);
         Assert.Equal(0, c.NumberOfActiveTargets());
+
+        // A rocket's hit takes the meteor out of the targets and destroys it.
+        second.OnRocketDamage();
+        Frames(1);
+        Assert.DoesNotContain(second, c.targets);
+        Assert.Equal(2, removed);
+        Assert.True(second == null);
     }
 }

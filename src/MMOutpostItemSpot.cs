@@ -262,7 +262,7 @@ public class MMOutpostItemSpot : MonoBehaviour
         {
             if (Vector3.Distance(transform.position, GameController.LocalPlayer.transform.position) > 500)
             {
-                GameControllerSecond.Instance.MMDropTable.ReturnItem(listID, itemID);
+                GameControllerSecond.Instance.MMDropTable.ReturnItem(listID, index);
                 ES2.Delete("EnviroData?tag=MMOutpostItem" + StandardCords.GetSaveString(transform.position));
             }
             else

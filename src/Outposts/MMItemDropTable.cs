@@ -211,10 +211,10 @@ namespace Outposts
 
         public GameObject RandSpecialItem(out int number)
         {
-            int n = UnityEngine.Random.Range(0, specialItemsList.Count - 1);
+            int n = UnityEngine.Random.Range(0, specialItemsList.Count);
             number = n;
             float rand = UnityEngine.Random.Range(0f, 1f);
-            if (rand < 40f)
+            if (rand < 0.4f)
                 return GetSpecialItem(n);
             else
                 return null;
@@ -222,7 +222,7 @@ namespace Outposts
 
         public int RandBoxItem(out int number)
         {
-            int n = UnityEngine.Random.Range(0, boxesItemsList.Count - 1);
+            int n = UnityEngine.Random.Range(0, boxesItemsList.Count);
             number = n;
             return n;
         }

@@ -907,7 +907,9 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        // The game's layers (project settings) at the numbers Values.LayerValue gives them.
+        static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "miniMap", "pathWorkbench", "", "", "",
+            "placePosWorkbench", "Building Piece", "", "", "", "", "", "UI_HUD", "", "MapMagic", "", "PlayerLayer", "", "WheelsColiderIgnore", "ExplosionEffect", "OnlyHelmet", "", "BuildingsOutsides", "" };
         int m_Mask;
         public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;

@@ -100,9 +100,11 @@ namespace Evlemex.OccupyMars.Explosions
             // The collider may have been destroyed during the wait.
             if (hit != null)
             {
+                // The vitals the hit reaches (pieces, vehicles) take it by distance from the closest point.
+                hit.GetComponentInParent<GenericVitals>()?.OnExplossionHit(this, hit.ClosestPoint(transform.position));
                 var iexplod = hit.GetComponentInParent<IExplosionEffect>();
                 // Objects implementing IExplosionEffect handle the hit themselves. Anything else
-                // only gets a rigidbody push with multiplier 600.
+                // gets a rigidbody push with multiplier 600.
                 if (iexplod != null) iexplod.OnExplosion(this, hit);
                 else
                 {

@@ -1,42 +1,100 @@
+using System;
 using System.IO;
+using TMPro;
+using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J08: deleting a save (SaveLoadMainMenuPanel.DeleteSave hands the slot to SaveFileManager.DeleteSave) removes
-/// its folder and moves the last-save tag to a remaining save; the last one gone, the tag goes too.
-/// Starts at SaveFileManager (the menu's panel UI is not built here).</summary>
+/// <summary>J08: in the main menu's save list (SaveLoadMainMenuPanel.Init lists two campaign saves from disk), a slot
+/// selected and deleted (SaveLoadMainMenuPanel.DeleteSave) loses its folder and button and the last-save tag moves to the
+/// remaining save; the last one gone, the tag goes and the menu's load/delete/continue turn off. While a menu
+/// transition runs, nothing is deleted.</summary>
 public class J08_DeleteSave : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
 
-    [Fact]
-    public void DeletedSaveFolderGoesAndLastSaveTagMoves()
+    static void SaveOnDisk(string folder, string name, int minute)
     {
-        var go = new GameObject("DataManager");
-        go.SetActive(false);
-        var dm = go.AddComponent<DataManager>();
-        DataManager.Instance = dm;
-        var files = dm.SaveFileManager;
-        files.Init(dm);
+        ES2.Save(name, "SaveData/" + folder + "/GameData?tag=RealSaveName");
+        ES2.Save(new RealDateES2(new DateTime(2024, 5, 1, 12, minute, 0)), "SaveData/" + folder + "/GameData?tag=RealSaveDate");
+        ES2.Save(GameMode.Campaign, "SaveData/" + folder + "/GameData?tag=GameMode");
+    }
 
-        ES2.Save("Slot A", "SaveData/Slot_A/GameData?tag=RealSaveName");
-        ES2.Save("Slot B", "SaveData/Slot_B/GameData?tag=RealSaveName");
+    static TextMeshProUGUI Text(GameObject parent)
+    {
+        var go = new GameObject("Text");
+        go.transform.SetParent(parent.transform);
+        return go.AddComponent<TextMeshProUGUI>();
+    }
+
+    [Fact]
+    public void SelectedSaveIsDeletedAndLastSaveTagMoves()
+    {
+        new GameObject("Input").AddComponent<RewiredInputManager>();
+        var dmGo = new GameObject("DataManager");
+        dmGo.SetActive(false);
+        var dm = dmGo.AddComponent<DataManager>();
+        DataManager.Instance = dm;
+        dm.SaveFileManager.Init(dm);
+        SaveOnDisk("Slot_A", "Slot A", 1);
+        SaveOnDisk("Slot_B", "Slot B", 2);
         dm.PlayerPrefsManager.SetLastSaveTag("Slot_B");
 
-        files.SetSaveData("Slot B", "Slot B");
-        Assert.True(files.DeleteSave());
+        var panelGo = new GameObject("SaveLoadPanel");
+        panelGo.SetActive(false);
+        var panel = panelGo.AddComponent<SaveLoadMainMenuPanel>();
+        var list = new GameObject("List");
+        var prefabGo = new GameObject("SaveButton");
+        prefabGo.SetActive(false);
+        prefabGo.transform.SetParent(list.transform);
+        var prefab = prefabGo.AddComponent<ButtonSave>();
+        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(prefab, f, Text(prefabGo));
+        Set(prefab, "button", prefabGo.AddComponent<Button>());
+        Set(prefab, "achievementIcon", new GameObject("Achievement"));
+        Set(prefab, "savePanelMainMenu", panel);
+
+        var menuGo = new GameObject("MainMenu");
+        menuGo.SetActive(false);
+        var menu = menuGo.AddComponent<Evlemex.MainMenu>();
+        menu.Continue = new GameObject("Continue");
+        menu.DeleteButton = new GameObject("Delete").AddComponent<Button>();
+        menu.LoadButton = new GameObject("Load").AddComponent<Button>();
+        var menuManager = new GameObject("Menu").AddComponent<UIMenuManager>();
+        Set(panel, "mainMenuManager", menuManager);
+        Set(panel, "buttonKeepSelectedStatusCategorySave", new GameObject("Tabs").AddComponent<ButtonKeepSelectedStatus>());
+        Set(panel, "saveListElementPrefab", prefab);
+        Set(panel, "mainMenu", menu);
+        foreach (var f in new[] { "deletePopUp", "loadPopUp", "versionCheckPopUp" }) Set(panel, f, new GameObject(f).AddComponent<CanvasGroup>());
+        panelGo.SetActive(true);
+        panel.Init();
+        Frames(2);
+
+        var buttons = list.GetComponentsInChildren<ButtonSave>();
+        Assert.Equal(new[] { "Slot B", "Slot A" }, Array.ConvertAll(buttons, b => b.name)); // newest first
+        var slotB = buttons[0];
+        slotB.SelectButton();
+        panel.SetLastSelected(slotB);
+
+        menuManager.IsTransitionCorutineRunning = true;
+        panel.DeleteSave();
+        Assert.True(Directory.Exists(Path.Combine(DataPath, "SaveData", "Slot_B")));
+        menuManager.IsTransitionCorutineRunning = false;
+
+        panel.DeleteSave();
+        Frames(1);
         Assert.False(Directory.Exists(Path.Combine(DataPath, "SaveData", "Slot_B")));
-        Assert.True(Directory.Exists(Path.Combine(DataPath, "SaveData", "Slot_A")));
+        Assert.True(slotB == null);
         Assert.Equal("Slot_A", dm.PlayerPrefsManager.GetLastSaveTag());
         Assert.Equal("Slot_A", ES2.Load<string>("playerProfile?tag=lastSaveTag"));
 
-        // A slot with no GameData is not deleted.
-        files.SetSaveData("Nothing", "Nothing");
-        Assert.False(files.DeleteSave());
-
-        files.SetSaveData("Slot A", "Slot A");
-        Assert.True(files.DeleteSave());
+        buttons[1].SelectButton();
+        panel.SetLastSelected(buttons[1]);
+        panel.DeleteSave();
+        Assert.False(Directory.Exists(Path.Combine(DataPath, "SaveData", "Slot_A")));
         Assert.False(dm.PlayerPrefsManager.HasLastSaveTag());
-        Assert.False(files.HasAnySave());
+        Assert.False(menu.DeleteButton.interactable);
+        Assert.False(menu.LoadButton.interactable);
+        Assert.False(menu.Continue.activeSelf);
     }
 }

@@ -1,27 +1,28 @@
-using _01_TelsaRen.Scripts.SDK;
 using Evlemex.OccupyMars.MarsCoop;
+using Evlemex.OccupyMars.MarsCoop.Installers;
 using Evlemex.OpenCoop.PlayFab;
-using Evlemex.OpenCoop.Services;
 using Evlemex.OpenCoop.Signal;
 using UnityEngine;
 using Xunit;
 using Zenject;
 
-/// <summary>J66: the co-op login (as MarsPlayfabLoginSystemInstaller binds it) logs in to PlayFab and fires the result signal.
-/// Steam's launch check refuses, so the services are not initialized and the login takes the device's custom id.</summary>
+/// <summary>J66: the co-op login, bound by the co-op menu's installers (signals, services, MarsPlayfabLoginSystemInstaller),
+/// logs in to PlayFab and fires the result signal. Steam's launch check refuses, so the services are not initialized
+/// and the login takes the device's custom id.</summary>
 public class J66_CoopLogin : EngineTest
 {
     [Fact]
     public void AutoLoginWithoutSteamUsesDeviceIdAndSignalsSuccess()
     {
-        var container = new DiContainer();
-        SignalBusInstaller.Install(container);
-        container.DeclareSignal<PlayFabLogin_ResultSignal>();
-        container.DeclareSignal<LobbyInvitesSignal>();
-        container.Bind<ISignalSystemFacade>().To<SignalSystemFacade>().AsSingle();
-        container.Bind<IServices>().FromInstance(SDKFacade.Instance);
-        container.Bind<IPlayFabLoginSystemSettings>().To<PlayFabLoginSystemSettings>().AsSingle();
-        container.Bind<IPlayFabLoginSystem>().To<MarsPlayfabLoginSystem>().AsSingle();
+        var go = new GameObject("SceneContext");
+        go.SetActive(false);
+        var context = go.AddComponent<SceneContext>();
+        var settings = go.AddComponent<PlayFabLoginSystemSettingInstaller>();
+        var loginInstaller = go.AddComponent<MarsPlayfabLoginSystemInstaller>();
+        Set(loginInstaller, "playFabLoginSystemSettingInstaller", settings);
+        context.Installers = new MonoInstaller[] { go.AddComponent<SignalSystemInstaller>(), go.AddComponent<MarsIServicesInstaller>(), loginInstaller };
+        go.SetActive(true);
+        var container = context.Container;
 
         var signals = container.Resolve<ISignalSystemFacade>();
         bool? result = null;
@@ -30,7 +31,7 @@ public class J66_CoopLogin : EngineTest
         signals.SubscribeSignal<LobbyInvitesSignal>(() => invites++);
 
         var login = (MarsPlayfabLoginSystem)container.Resolve<IPlayFabLoginSystem>();
-        login.PlayFabAutoLogin();
+        container.Resolve<IPlayFabLoginSystemFacade>().PlayAutoLogin();
         Frames(5);
 
         Assert.True(result);
@@ -38,8 +39,8 @@ public class J66_CoopLogin : EngineTest
         Assert.True(login.IsLoggedIn());
         Assert.True(PlayerPrefs.HasKey("guid"));
         Assert.Equal(PlayerPrefs.GetString("guid"), login.GetUniqueID());
-        var settings = container.Resolve<IPlayFabLoginSystemSettings>();
-        Assert.NotNull(settings.PFEntityKey);
-        Assert.False(string.IsNullOrEmpty(settings.PlayFabAuthenticationContext.EntityId));
+        var loginSettings = container.Resolve<IPlayFabLoginSystemSettings>();
+        Assert.NotNull(loginSettings.PFEntityKey);
+        Assert.False(string.IsNullOrEmpty(loginSettings.PlayFabAuthenticationContext.EntityId));
     }
 }

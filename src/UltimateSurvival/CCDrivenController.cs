@@ -5,7 +5,7 @@ namespace UltimateSurvival
     /// <summary>
     /// Moves the player with a CharacterController from the movement input: walking, running (while Run is active), crouching
     /// (a lower controller, slower), jumping and gravity. Pushes from outside (wind, storms) are added for one frame through
-    /// addNewMoveOffset. Falling below LimitY puts the player back where it last stood. Velocity and IsGrounded are told to
+    /// addNewMoveOffset. In jetpack flight (Fly) the input's y lifts the player and burns the jetpack's fuel. Falling below LimitY puts the player back where it last stood. Velocity and IsGrounded are told to
     /// the player's event hub every frame.
     /// </summary>
     public class CCDrivenController : PlayerBehaviour
@@ -22,6 +22,9 @@ namespace UltimateSurvival
         [Header("Jump and gravity")]
         [SerializeField] private float m_JumpHeight = 1f;
         public float m_Gravity = 9.81f;
+
+        [Header("Jetpack")]
+        [SerializeField] private float m_FlySpeed = 7.2f;
 
         [Header("Crouch")]
         [SerializeField] private float m_CrouchHeight = 1f;
@@ -50,6 +53,7 @@ namespace UltimateSurvival
             Player.Run.AddStartTryer(() => !Player.Crouch.Active && Player.Stamina.Get() > 0f);
             Player.Crouch.AddStartListener(() => SetHeight(m_CrouchHeight));
             Player.Crouch.AddStopListener(() => SetHeight(m_StandingHeight));
+            Player.Fly.AddStartTryer(() => Jetpack.Instance != null && Jetpack.Instance.use && Jetpack.Instance.oxygen > 0f && Jetpack.Instance.methane > 0f);
         }
 
         /// <summary>Pushes the player by the offset in the next move.</summary>
@@ -80,13 +84,25 @@ namespace UltimateSurvival
             float dt = Time.deltaTime;
             bool grounded = m_Controller.isGrounded;
 
-            Vector3 input = Vector3.ClampMagnitude(Player.MovementInput.Get(), 1f);
+            Vector3 move = Player.MovementInput.Get();
+            Vector3 input = Vector3.ClampMagnitude(new Vector3(move.x, 0f, move.z), 1f);
+            // In flight the input's y is the jetpack's thrust: it lifts and burns; out of fuel or landed, the flight ends.
+            if (Player.Fly.Active && (Jetpack.Instance.oxygen <= 0f || Jetpack.Instance.methane <= 0f || (grounded && move.y <= 0f)))
+                Player.Fly.ForceStop();
+            bool lifting = Player.Fly.Active && move.y > 0f;
+            if (Jetpack.Instance != null && Jetpack.Instance.use)
+            {
+                if (lifting) Jetpack.Instance.playJetParticle();
+                else Jetpack.Instance.stopJetParticle();
+            }
             float multiplier = Player.Crouch.Active ? m_CrouchSpeedMultiplier : (Player.Run.Active ? m_RunSpeedMultiplier : 1f);
             Vector3 target = transform.TransformDirection(new Vector3(input.x * m_SidewaysSpeed, 0f, input.z * m_ForwardSpeed)) * multiplier;
 
             Vector3 horizontal = Vector3.Lerp(new Vector3(m_CurrentVelocity.x, 0f, m_CurrentVelocity.z), target, Mathf.Clamp01(m_Acceleration * dt));
             float vertical = m_CurrentVelocity.y;
-            if (grounded)
+            if (lifting)
+                vertical += 3f * m_Gravity * dt;   // gravity taken below: the thrust climbs at 2 g up to m_FlySpeed
+            else if (grounded)
             {
                 vertical = -0.5f;
                 if (m_Jumping)
@@ -101,7 +117,7 @@ namespace UltimateSurvival
                     vertical = Mathf.Sqrt(2f * m_JumpHeight * m_Gravity);
                 }
             }
-            vertical -= m_Gravity * dt;
+            vertical = Mathf.Min(vertical - m_Gravity * dt, lifting ? m_FlySpeed : float.MaxValue);
 
             m_CurrentVelocity = new Vector3(horizontal.x, vertical, horizontal.z);
             m_Controller.Move(m_CurrentVelocity * dt + m_MoveOffset * dt);

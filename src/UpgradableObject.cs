@@ -60,6 +60,9 @@ public class UpgradableObject : InteractableObject
     private void Start()
     {
         init();
+        StartCoroutine(waitAfterStart());
+        DataManager.OnSaveData += saveData;
+        DataManager.OnLoadDataAfterBuildings += onload;
     }
     /// <summary>
     /// Restores the stage and the per-component amounts saved by saveData under the same
@@ -290,7 +293,7 @@ public class UpgradableObject : InteractableObject
                 {
                     GameControllerSecond.hotbar.m_HotbarContainer.RemoveItems(m_UpgradeStage.UpgradeLevels[actualUpgradeLvl].m_RequiredComponents[i].m_Components.Name, m_UpgradeStage.UpgradeLevels[actualUpgradeLvl].m_RequiredComponents[i].m_ComonentsAmmount - amount_removed);
                 }
-                cur_ComponentAdded[ID].m_ComonentsAmmount += m_UpgradeStage.UpgradeLevels[actualUpgradeLvl].m_RequiredComponents[i].m_ComonentsAmmount;
+                cur_ComponentAdded[i].m_ComonentsAmmount += m_UpgradeStage.UpgradeLevels[actualUpgradeLvl].m_RequiredComponents[i].m_ComonentsAmmount;
                 Progres += m_UpgradeStage.UpgradeLevels[actualUpgradeLvl].m_RequiredComponents[i].m_ComonentsAmmount;
                
             }

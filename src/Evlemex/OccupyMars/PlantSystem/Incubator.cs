@@ -32,6 +32,8 @@ namespace Evlemex.OccupyMars.PlantSystem
             initialized = true;
 
             base.Awake();
+            if (GetComponentInChildren<UpgradableObject>(true))
+                GetComponentInChildren<UpgradableObject>(true).OnUpgradeComplete += onUpgrade;
         }
 
         public override void OnDestroy()

@@ -22,6 +22,12 @@ namespace Evlemex.OccupyMars.PlantSystem
         {
             return "shelf";
         }
+        public override void Awake()
+        {
+            base.Awake();
+            if (GetComponentInChildren<UpgradableObject>(true))
+                GetComponentInChildren<UpgradableObject>(true).OnUpgradeComplete += onUpgrade;
+        }
         public void onUpgrade(UpgradableObject upgr)
         {
             grainBonus += 0.1f;

@@ -57,7 +57,8 @@ public abstract class AudioImporter : MonoBehaviour
             // The extension match is case-sensitive, so a file ending in ".MP3" is skipped.
             if (audioExtensions.ContainsKey(file.Extension))
             {
-                Initialize(path + file.Name);
+                // A file the decoder could not open is skipped.
+                if (!Initialize(path + file.Name)) continue;
                 data = GetInfo();
                 // lengthSamples counts interleaved samples, so the clip length is in frames. For
                 // example, 882000 stereo samples make a clip of 441000 frames.
@@ -109,7 +110,7 @@ public abstract class AudioImporter : MonoBehaviour
         audioClip.SetData(buffer, index / data.channels);
     }
     
-    protected abstract void Initialize(string path_);
+    protected abstract bool Initialize(string path_);
 
     protected abstract AudioData GetInfo();
 

@@ -47,15 +47,17 @@ public class NAudioImporter : AudioImporter
         finishedLoading = true;
     }
 
-    protected override void Initialize(string path_)
+    protected override bool Initialize(string path_)
     {
         try
         {
             reader = new AudioFileReader(path_);
             sampleProvider = reader.ToSampleProvider();
+            return true;
         }
         catch
         {
+            return false;
         }
     }
 

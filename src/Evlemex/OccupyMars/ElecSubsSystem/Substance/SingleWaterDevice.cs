@@ -68,6 +68,12 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 
         public Value<Coroutine> doFillEmptyCor = new Value<Coroutine>(null);
 
+        // The sections and units this device's pipes join are also kept for fill/empty transfers.
+        public override void AddConnectingWithSection(ConnectingWith newConnectingWith) { base.AddConnectingWithSection(newConnectingWith); otherConnectedSections.Add(newConnectingWith); }
+        public override void AddConnectingWith(ConnectingWith newConnectingWith) { base.AddConnectingWith(newConnectingWith); otherConnectedUnits.Add(newConnectingWith); }
+        public override void RemoveConnectingWithSection(ConnectingWith newConnectingWith) { base.RemoveConnectingWithSection(newConnectingWith); otherConnectedSections.RemoveAll(c => !connectedSections.Contains(c)); }
+        public override void removeConnectingWith(ConnectingWith newConnectingWith) { base.removeConnectingWith(newConnectingWith); otherConnectedUnits.RemoveAll(c => !connectedUnits.Contains(c)); }
+
         public override SubstanceType getSubstance()
         {
             return substanceType;
@@ -547,7 +553,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 
         /// <summary>
         /// Moves the store toward expectedVolume by at most waterTransicionPerIteraction every 0.33
-        /// s, taking from other storing devices listed in the same section. Only the size of the
+        /// s, taking from other storing devices listed in the same section, then from the sections
+        /// and storing units its pipes join. Only the size of the
         /// gap is used, so this always adds. For example, from 0 to 2500 with a step of 1000, it
         /// moves 1000, 1000 and then 500.
         /// </summary>
@@ -590,9 +597,19 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                     }
                 }
 
+                // Then from the sections and storing units its pipes join.
+                foreach (var other in otherConnectedSections.Concat(otherConnectedUnits.Where(u => u.unit.canStoring())))
+                {
+                    float moved = Mathf.Min(other.unit.getActualStore(), howManyShouldBeTransited);
+                    other.unit.setActualStore(other.unit.getActualStore() - moved);
+                    howManyShouldBeTransited -= moved;
+                }
+
                 // Only what was actually taken from the others is added: the step size minus the
-                // part left uncovered.
+                // part left uncovered. A step that changes nothing (the others share this store) ends the fill.
+                float before = getActualStore();
                 setActualStore(getActualStore() + (beforeRemove - howManyShouldBeTransited));
+                if (Mathf.Approximately(getActualStore(), before)) break;
 
                 yield return new WaitForSeconds(0.33f);
                 // A step the other devices could not fully cover ends the fill after that partial
@@ -608,7 +625,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 
         /// <summary>
         /// Counterpart of doFillEnumerator. This device gives to other storing devices in the
-        /// section, filling each up to its maxStoreValue, and only the amount they accepted leaves
+        /// section and to those its pipes join, filling each up to its maxStoreValue, and only the amount they accepted leaves
         /// this store.
         /// </summary>
         System.Collections.IEnumerator doEmptyEnumerator(float expectedVolume)
@@ -648,7 +665,16 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                     }
                 }
 
+                foreach (var other in otherConnectedSections.Concat(otherConnectedUnits.Where(u => u.unit.canStoring())))
+                {
+                    float moved = Mathf.Min(other.unit.getMaxStoreFromSection() - other.unit.getActualStore(), howManyShouldBeTransited);
+                    other.unit.setActualStore(other.unit.getActualStore() + moved);
+                    howManyShouldBeTransited -= moved;
+                }
+
+                float before = getActualStore();
                 setActualStore(getActualStore() - (beforeRemove - howManyShouldBeTransited));
+                if (Mathf.Approximately(getActualStore(), before)) break;
 
                 yield return new WaitForSeconds(0.33f);
                 if (howManyShouldBeTransited > 0)

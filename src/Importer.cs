@@ -135,6 +135,7 @@ public class Importer : MonoBehaviour
 
         newObject.transform.localScale = scale;
         newObject.transform.position = spawnPosition;
+        newObject.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
         newObject.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", textureComponent);
         // This replaces every keyword with _NORMALMAP alone, so the _BumpMap set next is sampled.
         newObject.GetComponent<MeshRenderer>().material.shaderKeywords = new[] { "_NORMALMAP" };

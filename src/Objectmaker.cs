@@ -55,12 +55,13 @@ public class Objectmaker : MonoBehaviour
     }
 
     /// <summary>
-    /// Loads a model from the data root, places it at (0, 0, 12) and applies the triangle limit.
+    /// Loads a model from StreamingAssets, where CallExplorer copies the imports, places it at
+    /// (0, 0, 12) and applies the triangle limit.
     /// </summary>
     public void Create_Object(string objectName)
     {
         string objectnameCopied = string.Copy(objectName);
-        string path = Path.Combine(Application.persistentDataPath, objectnameCopied);
+        string path = Path.Combine(Application.streamingAssetsPath, objectnameCopied);
 
         GameObject myMesh = loadAndDisplayMesh(path);
 
@@ -103,10 +104,10 @@ public class Objectmaker : MonoBehaviour
 
         string filename = GetComponentInChildren<Text>().text;
 
-        // "chair.obj" gives the folder "chair" and the file "chair/chair.obj" under the persistent
-        // data path.
+        // "chair.obj" gives the folder "chair" and the file "chair/chair.obj" under
+        // StreamingAssets.
         string filenameReduced = Path.GetFileNameWithoutExtension(filename);
-        string folderpath = Path.Combine(Application.persistentDataPath, filenameReduced);
+        string folderpath = Path.Combine(Application.streamingAssetsPath, filenameReduced);
         string objpath = Path.Combine(folderpath, filename);
 
         print(objpath);
@@ -127,8 +128,8 @@ public class Objectmaker : MonoBehaviour
         }
         else
         {
-            // A model without its own folder is read straight from the data root.
-            string lonelyObjPath = Path.Combine(Application.persistentDataPath, filename);
+            // A model without its own folder is read straight from StreamingAssets.
+            string lonelyObjPath = Path.Combine(Application.streamingAssetsPath, filename);
             GameObject myMesh = loadAndDisplayMesh(lonelyObjPath);
             float posX = -47.601f;
             float posY = 199.713f;
@@ -195,12 +196,12 @@ public class Objectmaker : MonoBehaviour
         //delete .obj
         string objectnameReduced = mapRef.Remove(mapRef.Length - 4);
 
-        // The texture is looked up in the model's folder when that folder exists, otherwise in the
-        // data root through texturepath1.
-        string folderpath = Path.Combine(Application.persistentDataPath, objectnameReduced);
+        // The texture is looked up in the model's folder when that folder exists, otherwise in
+        // StreamingAssets through texturepath1.
+        string folderpath = Path.Combine(Application.streamingAssetsPath, objectnameReduced);
 
         string texturepath = Path.Combine(folderpath, textureRef);
-        string texturepath1 = Path.Combine(Application.persistentDataPath, textureRef);
+        string texturepath1 = Path.Combine(Application.streamingAssetsPath, textureRef);
         print(texturepath1);
 
         GameObject myMesh = GameObject.FindGameObjectWithTag("Import");
@@ -637,7 +638,7 @@ public class Objectmaker : MonoBehaviour
 
         print(buttonText);
 
-        string folderpath = Path.Combine(Application.persistentDataPath, buttonText);
+        string folderpath = Path.Combine(Application.streamingAssetsPath, buttonText);
 
 
         string[] Filepaths = Directory.GetFiles(folderpath);

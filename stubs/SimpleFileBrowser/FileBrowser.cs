@@ -1,4 +1,4 @@
-// Stand-in for the Simple File Browser asset (namespace SimpleFileBrowser): there is no dialog to show, so a load dialog closes at once with nothing picked (Success false, Result null).
+// Stand-in for the Simple File Browser asset (namespace SimpleFileBrowser): there is no dialog to show, so a load dialog closes at once and answers the pick the host set (NextPick, used once), or nothing picked (Success false, Result null).
 using System.Collections;
 using UnityEngine;
 
@@ -13,10 +13,14 @@ namespace SimpleFileBrowser
         public static string Result { get; private set; }
         public static bool IsOpen { get; private set; }
 
+        /// <summary>Host side: the path the user picks in the next load dialog; null cancels it.</summary>
+        public static string NextPick { get; set; }
+
         public static IEnumerator WaitForLoadDialog(bool folderMode = false, string initialPath = null, string title = "Load", string loadButtonText = "Select")
         {
-            Success = false;
-            Result = null;
+            Result = NextPick;
+            Success = Result != null;
+            NextPick = null;
             IsOpen = false;
             yield break;
         }

@@ -9,15 +9,11 @@ namespace PlayFab
     internal static class PlayFabCallbacks
     {
         private static readonly Queue<Action> pending = new Queue<Action>();
-        private static bool hooked;
-
+        // Hooked anew on each post: EngineHost.Reset() clears Tick at the end of a run.
         internal static void Post(Action callback)
         {
-            if (!hooked)
-            {
-                hooked = true;
-                UnityEngine.EngineHost.Tick += Run;
-            }
+            UnityEngine.EngineHost.Tick -= Run;
+            UnityEngine.EngineHost.Tick += Run;
             pending.Enqueue(callback);
         }
 

@@ -246,12 +246,13 @@ namespace UnityEngine
             else if (was && !now) DeactivateTree();
         }
 
-        // Runs Awake/OnEnable on the tree's components that are now active in the hierarchy.
-        internal void ActivateTree()
+        // Runs Awake/OnEnable on the trees' components that are now active in the hierarchy, in [DefaultExecutionOrder] order.
+        internal void ActivateTree() => ActivateTrees(new[] { this });
+        internal static void ActivateTrees(IEnumerable<GameObject> roots)
         {
-            if (!activeInHierarchy) return;
-            var list = new List<MonoBehaviour>();
-            CollectBehaviours(this, list, true);
+            var found = new List<MonoBehaviour>();
+            foreach (var root in roots) if (root.activeInHierarchy) CollectBehaviours(root, found, true);
+            var list = found.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToList();
             foreach (var b in list) if (!b.m_Awoken && b.gameObject.activeInHierarchy && !b.m_Destroyed) b.DoAwake();
             foreach (var b in list) if (b.enabled && b.gameObject.activeInHierarchy && !b.m_Destroyed && !b.m_IsEnabledCalled) b.DoEnable();
         }

@@ -156,7 +156,7 @@ namespace UnityEngine.SceneManagement
             {
                 var prev = s_Building; s_Building = d;
                 try { builder(scene); } finally { s_Building = prev; }
-                foreach (var root in scene.GetRootGameObjects()) root.ActivateTree();
+                GameObject.ActivateTrees(scene.GetRootGameObjects());
             }
             sceneLoaded?.Invoke(scene, mode);
             return scene;

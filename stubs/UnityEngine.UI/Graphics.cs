@@ -12,7 +12,13 @@ namespace UnityEngine.UI
         [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual Material material { get => m_Material; set => m_Material = value; }
+        // With none set, a graphic draws with the canvas's default material: one material all such graphics share.
+        static Material s_DefaultMaterial;
+        public virtual Material material
+        {
+            get => m_Material != null ? m_Material : s_DefaultMaterial != null ? s_DefaultMaterial : s_DefaultMaterial = new Material(Shader.Find("UI/Default")) { name = "Default UI Material" };
+            set => m_Material = value;
+        }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform;
         public virtual void SetNativeSize() { }

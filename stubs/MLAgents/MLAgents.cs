@@ -124,7 +124,12 @@ namespace Unity.MLAgents
 
         Academy() { EngineHost.Tick += OnTick; }
 
-        void OnTick() { if (AutomaticSteppingEnabled) EnvironmentStep(); }
+        // The step runs from the player loop: an exception from an agent is logged, as the engine logs a behaviour's, and the frame goes on.
+        void OnTick()
+        {
+            if (!AutomaticSteppingEnabled) return;
+            try { EnvironmentStep(); } catch (Exception e) { Debug.LogException(e); }
+        }
 
         /// <summary>One step: pre-step listeners, decisions for agents that requested them, then actions.</summary>
         public void EnvironmentStep()

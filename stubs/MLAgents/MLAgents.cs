@@ -113,7 +113,17 @@ namespace Unity.MLAgents
     {
         static Academy s_Instance;
         public static bool IsInitialized => s_Instance != null;
-        public static Academy Instance => s_Instance ?? (s_Instance = new Academy());
+        // Hooked anew on each read: EngineHost.Reset() clears Tick at the end of a run.
+        public static Academy Instance
+        {
+            get
+            {
+                if (s_Instance == null) s_Instance = new Academy();
+                EngineHost.Tick -= s_Instance.OnTick;
+                EngineHost.Tick += s_Instance.OnTick;
+                return s_Instance;
+            }
+        }
 
         public int StepCount { get; private set; }
         public int EpisodeCount { get; internal set; }
@@ -122,7 +132,6 @@ namespace Unity.MLAgents
         public event Action<int> AgentPreStep;
         internal readonly List<Agent> m_Agents = new List<Agent>();
 
-        Academy() { EngineHost.Tick += OnTick; }
 
         // The step runs from the player loop: an exception from an agent is logged, as the engine logs a behaviour's, and the frame goes on.
         void OnTick()

@@ -158,7 +158,9 @@ namespace UnityEngine.SceneManagement
                 try { builder(scene); } finally { s_Building = prev; }
                 GameObject.ActivateTrees(scene.GetRootGameObjects());
             }
-            sceneLoaded?.Invoke(scene, mode);
+            // A handler's exception is logged and the other handlers still run.
+            foreach (var h in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+                try { ((UnityAction<Scene, LoadSceneMode>)h)(scene, mode); } catch (Exception e) { Debug.LogException(e); }
             return scene;
         }
         static void UnloadNow(SceneData d)

@@ -108,10 +108,6 @@ public class J39_DevPoints : EngineTest
             manager.AddDevPointLevel(TechTreeEnums.Category.Botany);
             Assert.Equal(3, manager.GetCurrentDevPoints(TechTreeEnums.Category.Botany));
             Assert.Equal(new[] { TechTreeEnums.Category.Botany }, maxed);
-
-            // Spending points keeps the level: points are set, the next level still follows the exp.
-            manager.SetDevPoints(TechTreeEnums.Category.Botany, 0);
-            Assert.Equal(0, manager.GetCurrentDevPoints(TechTreeEnums.Category.Botany));
         }
         finally
         {

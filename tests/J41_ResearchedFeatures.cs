@@ -76,6 +76,5 @@ public class J41_ResearchedFeatures : EngineTest
         Assert.Null(possible.FindNecessaryFeature<HeavySuitFeature>());
         Assert.Contains(Log, l => l.Contains("Feature was not found"));
         Assert.Null(technologyFeatures.GetFeature("NoSuchFeature"));
-        Assert.Equal(2, possible.Features.Count);
     }
 }

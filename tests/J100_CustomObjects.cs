@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using SimpleFileBrowser;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J100: custom objects. Start: the import menu's buttons (CallExplorer.ImportMesh / ImportTexture, the
+/// user picking files in the load dialog) → files copied into StreamingAssets/&lt;name&gt;/ → preview → AddObject;
+/// then a list button's Objectmaker.Create_Object_viaButton and ApplyTextureButton build the object from them.</summary>
+public class J100_CustomObjects : EngineTest
+{
+    static GameObject Ui(string name, Type t, Transform parent = null)
+    {
+        var go = new GameObject(name, t);
+        if (parent) go.transform.SetParent(parent);
+        return go;
+    }
+
+    [Fact]
+    public void PickedMeshAndTextureAreCopiedAndBuilt()
+    {
+        string assets = Application.streamingAssetsPath, folder = Path.Combine(assets, "crate");
+        Directory.CreateDirectory(assets);
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        string picks = Path.Combine(DataPath, "picks");
+        Directory.CreateDirectory(picks);
+        // A 2 × 1 × 4 box side (four corners, two triangles) and an 8 × 2 PNG header.
+        File.WriteAllText(Path.Combine(picks, "crate.obj"), "v 0 0 0\nv 2 0 0\nv 2 1 4\nv 0 1 4\nf 1 2 3 4\n");
+        File.WriteAllBytes(Path.Combine(picks, "crate.png"), new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 8, 0, 0, 0, 2 });
+        File.WriteAllText(Path.Combine(picks, "notes.txt"), "x");
+
+        try
+        {
+            var importer = new GameObject("importer").AddComponent<Importer>();
+            var menuGo = new GameObject("menu");
+            var menu = menuGo.AddComponent<ImportMenu>();
+            var explorer = new GameObject("explorer").AddComponent<CallExplorer>();
+            var content = new GameObject("content") { tag = "ContentList" };
+            foreach (var f in new[] { "importMenu", "importNewObject", "editMenu" }) Set(menu, f, Ui(f, typeof(Image)).GetComponent<Image>());
+            foreach (var f in new[] { "deleteButton", "editButton" }) Set(menu, f, Ui(f, typeof(Button)).GetComponent<Button>());
+            var listButton = Ui("button", typeof(Button));
+            Ui("label", typeof(TextMeshProUGUI), listButton.transform);
+            Set(menu, "button", listButton.GetComponent<Button>());
+            foreach (var f in new[] { "importMeshButton", "importTextureButton", "importNormalMapButton" }) Set(menu, f, Ui(f, typeof(Button)).GetComponent<Button>());
+            foreach (var f in new[] { "errorText", "errorText2" }) Set(menu, f, Ui(f, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(menu, "importer", importer); Set(menu, "explorer", explorer); Set(menu, "contentList", content);
+            Set(importer, "importMenu", menu);
+            Set(explorer, "importer", importer); Set(explorer, "importMenu", menu);
+            explorer.heavyObjectText = Ui("heavy", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            explorer.inappropriateExtensionText = Ui("wrong", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            Frames(1);
+
+            // The mesh: copied into its own folder, previewed at one unit a side.
+            FileBrowser.NextPick = Path.Combine(picks, "crate.obj");
+            explorer.ImportMesh();
+            Frames(1);
+            Assert.True(File.Exists(Path.Combine(folder, "crate.obj")));
+            var preview = explorer.objectToImport;
+            Assert.Equal(4, preview.GetComponent<MeshFilter>().mesh.vertexCount);
+            Assert.Equal(new Vector3(0.5f, 1f, 0.25f), preview.transform.localScale);
+            Assert.True(menu.importTextureButton.gameObject.activeSelf);
+
+            // A .txt picked as the texture is refused: the warning shows, nothing is copied.
+            FileBrowser.NextPick = Path.Combine(picks, "notes.txt");
+            explorer.ImportTexture();
+            Frames(1);
+            Assert.True(explorer.inappropriateExtensionText.gameObject.activeSelf);
+            Assert.False(File.Exists(Path.Combine(folder, "notes.txt")));
+
+            FileBrowser.NextPick = Path.Combine(picks, "crate.png");
+            explorer.ImportTexture();
+            Frames(1);
+            Assert.True(File.Exists(Path.Combine(folder, "crate.png")));
+            Assert.Equal(8, preview.GetComponent<MeshRenderer>().material.GetTexture("_MainTex").width);
+            // The same picture as its normal map is stored as crateNormal.png.
+            FileBrowser.NextPick = Path.Combine(picks, "crate.png");
+            explorer.ImportNormalMap();
+            Frames(1);
+            Assert.True(File.Exists(Path.Combine(folder, "crateNormal.png")));
+
+            // Added: the folder is in the importer's list, and its object rebuilt from the copies.
+            explorer.AddObject();
+            Frames(1);
+            int idx = importer.folderNames.IndexOf("crate");
+            Assert.True(idx >= 0);
+            var built = importer.CreateObjectFromComponents(importer.meshList[idx], importer.textureList[idx], importer.normalMapList[idx], idx, Vector3.zero);
+            Assert.Equal(2, built.GetComponent<MeshRenderer>().material.GetTexture("_MainTex").height);
+            Assert.NotNull(built.GetComponent<MeshRenderer>().material.GetTexture("_BumpMap"));
+
+            // The object maker's list buttons read the same folder (the normal map goes to _BumpMap).
+            var maker = Ui("list button", typeof(Objectmaker)).GetComponent<Objectmaker>();
+            maker.error = new GameObject("error");
+            Ui("text", typeof(Text), maker.transform).GetComponent<Text>().text = "crate.obj";
+            Ui("text", typeof(Text), new GameObject("butt(Clone)").transform).GetComponent<Text>().text = "crate.obj";
+            Ui("text", typeof(Text), new GameObject("Texture(Clone)").transform).GetComponent<Text>().text = "crateNormal.png";
+            maker.Create_Object_viaButton("");
+            var made = GameObject.FindGameObjectWithTag("Import");
+            Assert.Equal(new Vector3(-48.92f, 201.16f, 2730.06f), made.transform.position);
+            Assert.Equal(6, made.GetComponent<MeshFilter>().mesh.triangles.Length);
+            maker.ApplyTextureButton();
+            Frames(2);
+            Assert.Equal(8, made.GetComponent<Renderer>().material.GetTexture("_BumpMap").width);
+        }
+        finally
+        {
+            FileBrowser.NextPick = null;
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+    }
+}

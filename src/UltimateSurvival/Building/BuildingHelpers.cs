@@ -143,12 +143,44 @@ namespace UltimateSurvival.Building
                 socket.Piece.pieceParameters.refreshSave();
         }
 
-        /// <summary>Records the finished piece (its state is already Builded: this is called from SetState).</summary>
+        /// <summary>Records the finished piece (its state is already Builded: this is called from SetState) and joins a room piece to the buildings.</summary>
         public void BuildPiece(BuildingPiece piece)
         {
             if (piece == null)
                 return;
             LastBuilded = piece;
+            if (piece.pieceParameters)
+                JoinBuilding(piece.pieceParameters);
+        }
+
+        /// <summary>
+        /// A finished room piece gets a building of its own, a room for each of its room slots and its sections (as loading
+        /// makes them); the buildings of the finished pieces joined to its sockets are then merged into it (an airlock takes
+        /// them into the room on that socket's side), and the rooms' inside state is checked again.
+        /// </summary>
+        private static void JoinBuilding(PieceParameters piece)
+        {
+            var selector = MonoSingleton<BuildingRoomSelector>.Instance;
+            var factory = selector.BuildingRoomFactory;
+            BuildingHolder building = factory.CreateBuilding();
+            for (int i = 0; i < piece.RoomHandler.Rooms.Count; i++)
+            {
+                BuildingRoom room = factory.CreateRoom();
+                building.AddRoom(room);
+                room.AddPiece(piece, i);
+            }
+            building.AddPowerSection(factory.CreatePowerSection());
+            building.AddWaterSection(factory.CreateWaterSection());
+            building.AddOxygenSection(factory.CreateOxygenSection());
+            building.PowerSections[0].AddPieceToSection(piece);
+            building.WaterSections[0].AddPieceToSection(piece);
+            building.OxygenSections[0].AddPieceToSection(piece);
+            for (int i = 0; i < piece.RoomHandler.Sockets.Count; i++)
+            {
+                var neighbours = piece.RoomHandler.Sockets[i].attachedSocked.ConvertAll(s => s.Piece);
+                selector.BuildingRoomConnectingHandler.MoveAllPieceFromBuildingsToAnother(neighbours, piece.BuildingPiece, piece.BuildingPiece.airlock ? i : 0);
+            }
+            selector.BuildingRoomInsideStateHandler.CheckDoorAndRoomInsideStateAfterBuildNewPiece(piece.BuildingPiece);
         }
 
         // Placement from other scripts

@@ -44,6 +44,16 @@ namespace UltimateSurvival
         private List<ItemHolder> m_InventoryCollection;
         private List<GameObject> m_DroppedObjects = new List<GameObject>();
 
+        /// <summary>The player's containers get their holders before any Start reads them (oxygen tank, battery slots).</summary>
+        private void Awake()
+        {
+            if (mainInventory != null)
+                mainInventory.Setup(GetInventoryCollection());
+            foreach (var container in new[] { m_HelmetItemContainer, m_WaterItemContainer, m_OxygenTankItemContainer, m_BatteryItemContainer })
+                if (container != null)
+                    container.Setup();
+        }
+
         public ItemDatabase Database => m_Database != null ? m_Database : GameController.ItemDatabase;
         public ItemDropHandler ItemDropHandler => m_ItemDropHandler;
         public ItemContainer HelmetItemContainer => m_HelmetItemContainer;

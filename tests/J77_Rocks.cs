@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using UltimateSurvival;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J77: a rock hit (BaseRockDestroyer.applyDamage) turns into its next stage, the pieces a-b-c linked in a
+/// chain; mining the middle piece b mines the loose ends with it, each piece detaches, and a mined piece broken by a
+/// second full hit drops its ore as pick-ups. Start: applyDamage as a tool's hit calls it.</summary>
+public class J77_Rocks : EngineTest
+{
+    [Fact]
+    public void HitRockBreaksIntoPiecesAndOre()
+    {
+        var scene = GameScene.Build();
+        var ore = scene.AddItem("Iron Ore", 41, 20);
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var pickup = new GameObject("IronOrePickup");
+        pickup.transform.SetParent(prefabs.transform);
+        pickup.AddComponent<SimpleItemPickup>().m_DefaultItem = "Iron Ore";
+        ore.WorldObject = pickup;
+
+        // The next stage (a prefab): a controller over three pieces linked a-b-c.
+        var stage = new GameObject("RockStage2");
+        stage.transform.SetParent(prefabs.transform);
+        stage.AddComponent<RockDestroyerController>();
+        var pieces = new List<RockDestroyerFinal>();
+        foreach (var (name, x) in new[] { ("a", -1f), ("b", 0f), ("c", 1f) })
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(stage.transform);
+            go.transform.localPosition = new Vector3(x, 0, 0);
+            go.AddComponent<RockStats>();
+            go.AddComponent<MineableObject>();
+            var piece = go.AddComponent<RockDestroyerFinal>();
+            piece.maxHP = piece.HP = 100;
+            piece.m_Loot = new[] { new LootItem { ItemName = "Iron Ore", m_MinAmount = 3, m_MaxAmount = 3 } };
+            pieces.Add(piece);
+        }
+        Set(pieces[0], "neighbors", new List<RockDestroyerFinal> { pieces[1] });
+        Set(pieces[1], "neighbors", new List<RockDestroyerFinal> { pieces[0], pieces[2] });
+        Set(pieces[2], "neighbors", new List<RockDestroyerFinal> { pieces[1] });
+        GameScene.Deserialized(stage);
+
+        var rockGo = new GameObject("Rock");
+        rockGo.transform.position = new Vector3(50, 0, 80);
+        var rock = rockGo.AddComponent<BaseRockDestroyer>();
+        rock.NextLevelRock = stage;
+        rock.resources = RockResources.Iron;
+        Set(rock, "definiteResources", true);
+        GameObject spawned = null;
+        rock.OnRockSpawned += go => spawned = go;
+        Frames(2);
+
+        rock.applyDamage(10, EntityEventHandler.DamageType.Normal, null);
+        Frames(2);
+        Assert.True(rock == null);
+        Assert.NotNull(spawned);
+        var controller = spawned.GetComponent<RockDestroyerController>();
+        Assert.Equal(3, controller.SmallRocks.Count);
+        Assert.All(controller.SmallRocks, p => Assert.Equal(RockResources.Iron, p.resources));
+
+        // A hit short of its HP does nothing; mining the middle piece mines the loose ends too.
+        var b = controller.SmallRocks[1];
+        b.applyDamage(50, EntityEventHandler.DamageType.Normal, null);
+        Assert.False(b.mined);
+        b.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        Assert.All(controller.SmallRocks, p => Assert.True(p.mined));
+        Assert.All(controller.SmallRocks, p => Assert.Empty(p.neighbors));
+        Assert.NotNull(b.GetComponent<Rigidbody>());
+
+        // A mined piece broken by a second full hit drops its ore and goes.
+        int before = Object.FindObjectsOfType<SimpleItemPickup>().Length;
+        b.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        var drops = Object.FindObjectsOfType<SimpleItemPickup>();
+        Assert.InRange(drops.Length - before, 1, 2);
+        Assert.All(drops, p => Assert.Equal(3, p.ItemToAdd.CurrentInStack));
+        Assert.False(b.gameObject.activeSelf);
+    }
+}

@@ -1,0 +1,44 @@
+using UltimateSurvival;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J14: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → PlayerOxygenUsage.OxygenUpdate)
+/// draws the player's breathing from the backpack, whose fill the tank's bottle mirrors; a minute already ticked is
+/// not drawn twice; with no oxygen left, damage comes only once the grace time has run out.</summary>
+public class J14_Oxygen : EngineTest
+{
+    [Fact]
+    public void TickDrawsOxygenAndSuffocatesOnlyAfterGraceTime()
+    {
+        var scene = GameScene.Build(90);
+        var bottle = new SavableItem(scene.AddItem("Oxygen Bottle", 2, 1, GameScene.Float("Durability", 100f)));
+        bottle.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(100f) { Current = 50f });
+        scene.OxygenTank.ItemHolders[0].SetItem(bottle);
+        Assert.Equal(50f, scene.Oxygen.GetCurrentOxygenValue()); // half a bottle in a backpack of 100
+
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(10);
+        float left = scene.Oxygen.GetCurrentOxygenValue();
+        Assert.InRange(left, 40f, 49.9f);
+        Assert.Equal(left, bottle.GetPropertyValue("Durability").Float.Current, 3); // capacity 100: percent = amount
+
+        MainTimeControler.MinuteUpdate(10, 8); // the same minute again: nothing more drawn
+        Frames(10);
+        Assert.Equal(left, scene.Oxygen.GetCurrentOxygenValue());
+        MainTimeControler.MinuteUpdate(20, 8);
+        Frames(10);
+        Assert.Equal(left - (50f - left), scene.Oxygen.GetCurrentOxygenValue(), 3); // the same draw again
+
+        // The bottle taken out: no oxygen; the grace time runs before any damage.
+        scene.OxygenTank.ItemHolders[0].SetItem(null);
+        Assert.Equal(0f, scene.Oxygen.GetCurrentOxygenValue());
+        float health = scene.Player.Health.Get();
+        MainTimeControler.MinuteUpdate(30, 8);
+        Frames(10);
+        Assert.Equal(health, scene.Player.Health.Get());
+        EngineHost.Frame(61f);
+        MainTimeControler.MinuteUpdate(40, 8);
+        Frames(10);
+        Assert.True(scene.Player.Health.Get() < health);
+    }
+}

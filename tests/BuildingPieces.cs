@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using UltimateSurvival;
+using UltimateSurvival.Building;
+using UnityEngine;
+
+/// <summary>
+/// Building piece prefabs as their prefab files hold them (under an inactive holder, as assets stay out of the scene): a
+/// piece built step by step from the required items, its finished model hidden until built, one build stage.
+/// </summary>
+public static class BuildingPieces
+{
+    static GameObject s_Holder;
+
+    /// <summary>A piece with health (it can be destroyed), built as soon as it is placed.</summary>
+    public static BuildingPiece Plain(string name)
+    {
+        if (!s_Holder) { s_Holder = new GameObject("Prefabs"); s_Holder.SetActive(false); }
+        var go = Child(s_Holder, name);
+        go.AddComponent<EntityEventHandler>();
+        go.AddComponent<GenericVitals>();
+        var piece = go.AddComponent<BuildingPiece>();
+        piece.m_PieceName = name;
+        GameScene.Deserialized(go);
+        return piece;
+    }
+
+    public static BuildingPiece StepByStep(string name, ItemData item, int amount)
+    {
+        var piece = Plain(name);
+        var go = piece.gameObject;
+        var steps = go.AddComponent<BuildStepByStep>();
+        var stages = ScriptableObject.CreateInstance<BuldingStages>();
+        stages.BuildingName = name;
+        stages.BuildingStages.Add(Child(s_Holder, name + "Stage0"));
+        stages.m_Position = new List<Vector3> { Vector3.zero };
+        stages.m_Rotation = new List<Vector3> { Vector3.zero };
+        stages.m_Scale = new List<Vector3> { Vector3.one };
+        stages.m_RequiredComponents.Add(new BuildingRequiredComponents(item, amount));
+        steps.m_BuildStage = stages;
+        steps.TargetObject = Child(go, "Model");
+        GameScene.Deserialized(go);
+        return piece;
+    }
+
+    /// <summary>The player selects the piece, looks where to put it, and places it (the place attempt).</summary>
+    public static BuildingPiece Place(GameScene scene, BuildingPiece prefab, Vector3 at)
+    {
+        scene.Player.transform.position = at;
+        scene.Player.SelectedBuildable.Set(prefab);
+        EngineHost.Frame(); // the preview follows the view
+        if (!scene.Player.PlaceObject.Try()) return null;
+        EngineHost.Frame();
+        return scene.Player.GetComponent<PlayerBuilder>().m_BuildingHelpers.LastBuilded;
+    }
+
+    public static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}

@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.BuildingsUI;
+using TMPro;
+using UltimateSurvival;
+using UltimateSurvival.Building;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J29: build from the menu. BuildingButton.ClickButton → BuildingDetailsWindow.ClickBuild selects the piece;
+/// PlayerBuilder places it (PlaceObject); building-tool hits (BuildStepByStep.TryAddComponent, as FPTool's hit calls it)
+/// take the resources until the piece is finished.</summary>
+public class J29_Build : EngineTest
+{
+    [Fact]
+    public void PieceBuiltFromMenuTakesResourcesAndFinishesOnce()
+    {
+        var scene = GameScene.Build();
+        var steel = scene.AddItem("Steel", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(steel, 5, out _));
+        var prefab = BuildingPieces.StepByStep("Wall", steel, 4);
+
+        // The menu: the details window with its requirement row template, and the button for the piece.
+        var ui = new GameObject("BuildingMenu");
+        var window = ui.AddComponent<BuildingDetailsWindow>();
+        Set(window, "buildingName", BuildingPieces.Child(ui, "Name").AddComponent<TextMeshProUGUI>());
+        Set(window, "contentRequirements", BuildingPieces.Child(ui, "Content").transform);
+        Set(window, "powerInfoPanel", BuildingPieces.Child(ui, "PowerInfo").AddComponent<RectTransform>());
+        var templates = BuildingPieces.Child(ui, "Templates");
+        templates.SetActive(false);
+        var row = BuildingPieces.Child(templates, "Requirement").AddComponent<BuildingRequirement>();
+        Set(row, "icon", BuildingPieces.Child(row.gameObject, "Icon").AddComponent<Image>());
+        Set(row, "textName", BuildingPieces.Child(row.gameObject, "Name").AddComponent<TextMeshProUGUI>());
+        var value = BuildingPieces.Child(row.gameObject, "Value").AddComponent<TextMeshProUGUI>();
+        Set(row, "textValue", value);
+        Set(window, "exampleRequirement", row);
+        var button = BuildingPieces.Child(ui, "WallButton").AddComponent<BuildingButton>();
+        Set(button, "detailsWindow", window);
+        Set(button, "buildingData", new SingleBuilding("Wall", prefab, KeyTranslation.None, null));
+        Tablet(scene, ui);
+        new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
+        Frames(2);
+
+        // A locked building is not selected.
+        button.ClickButton();
+        window.ClickBuild();
+        Assert.Null(scene.Player.SelectedBuildable.Get());
+
+        Set(button, "isUnlock", true);
+        button.ClickButton();
+        var shown = window.GetComponentInChildren<BuildingRequirement>().GetComponentsInChildren<TextMeshProUGUI>()[1];
+        Assert.Equal("5 / 4", shown.text);
+        window.ClickBuild();
+        Assert.Same(prefab, scene.Player.SelectedBuildable.Get());
+        Frames(1); // the preview follows the view
+        Assert.True(scene.Player.PlaceObject.Try());
+        Frames(1);
+        var site = scene.Player.GetComponent<PlayerBuilder>().m_BuildingHelpers.LastBuilded;
+        Assert.NotSame(prefab, site);
+        Assert.Equal(PieceState.Placed, site.State);
+        var finished = new List<string>();
+        scene.GameEvents.OnBuildingFinishedConstructing += finished.Add;
+
+        // Building-tool hits: one item each (stack 50 → chunk of 1), until the four are in.
+        var build = new[] { FPTool.ToolPurpose.BuildObjects };
+        var steps = site.GetComponent<BuildStepByStep>();
+        Assert.False(steps.TryAddComponent(new[] { FPTool.ToolPurpose.CutWood }, 1f)); // not a building tool
+        int hits = 0;
+        for (int i = 0; i < 30 && steps.Progres < steps.CompletMax; i++)
+        {
+            if (steps.TryAddComponent(build, 1f)) hits++;
+            Frames(10);
+        }
+        Assert.Equal(4, hits);
+        Assert.Equal(PieceState.Builded, site.State);
+        Assert.Equal(new[] { "Wall" }, finished);
+        Assert.True(steps.TargetObject.activeSelf); // the finished model shown
+        Assert.Equal(1, scene.Backpack.GetItemCount("Steel"));
+        Assert.False(steps.TryAddComponent(build, 1f)); // finished: nothing more taken
+        Assert.Equal(1, scene.Backpack.GetItemCount("Steel"));
+    }
+
+    /// <summary>The player's tablet, open on the building menu, and the GUI parts closing it touches.</summary>
+    static void Tablet(GameScene scene, GameObject menu)
+    {
+        var gui = new GameObject("GUIController");
+        var controller = gui.AddComponent<UltimateSurvival.GUISystem.GUIController>();
+        Set(controller, "itemContextMenu", Menu<ItemContextMenu>(gui));
+        Set(controller, "itemContextCounterMenu", Menu<ItemContextCounterMenu>(gui));
+        var crosshair = BuildingPieces.Child(gui, "Crosshair").AddComponent<CrosshairManager>();
+        Set(crosshair.m_CurrentCrosshair, "m_Root", BuildingPieces.Child(crosshair.gameObject, "Dot"));
+        var interactables = scene.Player.gameObject.AddComponent<InteractablesManager>();
+        Set(interactables, "trigger", scene.Player.gameObject.AddComponent<SphereCollider>());
+        Set(scene.GameController, "interactablesManager", interactables);
+
+        var suits = new GameObject("ChangeSuitSystem");
+        suits.SetActive(false);
+        var model = BuildingPieces.Child(suits, "Actor");
+        Set(suits.AddComponent<ChangeSuitSystem>(), "actorProfileUpdater", model.AddComponent<PlayerProfile.ActorProfileUpdater>());
+        GameScene.Deserialized(suits);
+        suits.SetActive(true);
+
+        new GameObject("Rewired Event System").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        new GameObject("Touchscreen").AddComponent<Touchscreen>();
+        new GameObject("RGB").AddComponent<RGBcontroller>();
+
+        var go = new GameObject("PlayerTouchscreen");
+        var tablet = go.AddComponent<PlayerTouchscreen>();
+        tablet.canvas = BuildingPieces.Child(go, "Canvas");
+        tablet.pipboyTransform = BuildingPieces.Child(go, "Pipboy").transform;
+        tablet.normalPos = BuildingPieces.Child(go, "NormalPos").transform;
+        tablet.actor = go.AddComponent<Animator>();
+        tablet.opened = true;
+
+        // Its pages: the building menu page opened.
+        new GameObject("PadDetector").AddComponent<PadDetector>();
+        var pages = BuildingPieces.Child(go, "Pages").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanelGroup>();
+        var page = new Evlemex.OccupyMars.UI.ChangePanel.ChangePanelGroup.GroupElement(menu.AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>());
+        Set(page, "name", "Buildings");
+        Set(pages, "groups", new List<Evlemex.OccupyMars.UI.ChangePanel.ChangePanelGroup.GroupElement> { page });
+        Set(tablet, "pipboyChangePanelGroup", pages);
+        pages.EnableGroup("Buildings");
+    }
+
+    static T Menu<T>(GameObject parent) where T : Component
+    {
+        var go = BuildingPieces.Child(parent, typeof(T).Name);
+        var menu = go.AddComponent<T>();
+        Set(menu, "rectTransform", go.AddComponent<RectTransform>());
+        Set(menu, "window", go.AddComponent<UltimateSurvival.GUISystem.Window>());
+        return menu;
+    }
+}

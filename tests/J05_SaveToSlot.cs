@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using Evlemex.OccupyMars.UI.ChangePanel;
+using TMPro;
+using UltimateSurvival;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J05: the pause menu's save panel, SaveGamePausePanel.NewSaveData, on the gameplay scene. The name typed
+/// goes into a folder under SaveData/ (with the same name twice, two folders: the second gets "(1)"), holding the
+/// game's flags, the real name and what OnSaveData's subscribers wrote; the last-save tag points at it and the new
+/// save is listed. While saving is blocked (CanSave false), nothing is written and "can't save now" is shown.</summary>
+public class J05_SaveToSlot : EngineTest
+{
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void NewSaveGoesToItsOwnFolder()
+    {
+        GameScene.Build();
+
+        // The pause menu: its panel switcher (master while the menu is open), the save panel and its list.
+        var menu = new GameObject("PauseMenu");
+        new GameObject("PadDetector").AddComponent<PadDetector>();
+        var changePanel = menu.AddComponent<ChangePanel>();
+        var info = Child(menu, "InfoPanel").AddComponent<InfoPanelManager>();
+        Set(info, "m_Image", Child(info.gameObject, "Image").AddComponent<Image>());
+        info.textMessage = Child(info.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+        info.panelAnimator = info.gameObject.AddComponent<Animator>();
+        var panel = Child(menu, "SavePanel").AddComponent<SaveGamePausePanel>();
+        var nameField = Child(panel.gameObject, "SaveName").AddComponent<UIInputFieldSavePanelCancelElement>();
+        var input = nameField.gameObject.AddComponent<TMP_InputField>();
+        Set(nameField, "inputField", input);
+        Set(panel, "inputFieldPanel", nameField);
+        foreach (var f in new[] { "savePopUp", "deletePopUp", "loadPopUp", "versionCheckPopUp" }) Set(panel, f, Child(panel.gameObject, f).AddComponent<CanvasGroup>());
+        Set(panel, "pauseMenuManager", menu.AddComponent<UIMenuManager>());
+        Set(panel, "buttonKeepSelectedStatusCategorySave", menu.AddComponent<ButtonKeepSelectedStatus>());
+        var list = Child(panel.gameObject, "List");
+        var prefab = Child(list, "SaveButton");
+        prefab.SetActive(false);
+        var button = prefab.AddComponent<ButtonSave>();
+        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(button, f, Child(prefab, f).AddComponent<TextMeshProUGUI>());
+        Set(button, "button", prefab.AddComponent<Button>());
+        Set(button, "achievementIcon", Child(prefab, "Achievement"));
+        Set(button, "screenImage", Child(prefab, "Screen").AddComponent<Image>());
+        Set(button, "savePanelPauseMenu", panel);
+        Set(panel, "saveListElementPrefab", button);
+        GameScene.Deserialized(menu);
+        Frames(1);
+        changePanel.Enable(true);
+        panel.Init();
+
+        input.text = "Base: day 1";
+        panel.NewSaveData();
+        panel.NewSaveData(); // the same name again (in the same second the folder name gets " (1)")
+        Frames(2);
+
+        var folders = Array.ConvertAll(Directory.GetDirectories(Path.Combine(DataPath, "SaveData")), Path.GetFileName);
+        Array.Sort(folders);
+        Assert.Equal(2, folders.Length);
+        foreach (var folder in folders)
+        {
+            Assert.Matches(@"^\d+_Base\+_day_1(_\(1\))?$", folder);
+            Assert.Equal("Base: day 1", ES2.Load<string>("SaveData/" + folder + "/GameData?tag=RealSaveName"));
+            Assert.Equal(GameMode.Campaign, ES2.Load<GameMode>("SaveData/" + folder + "/GameData?tag=GameMode"));
+            Assert.True(ES2.Exists("SaveData/" + folder + "/GameData?tag=PlayerAndSuitParams")); // written by the suit's OnSaveData
+        }
+        Assert.Contains(DataManager.Instance.PlayerPrefsManager.GetLastSaveTag(), folders);
+        Assert.Equal(2, list.GetComponentsInChildren<ButtonSave>().Length);
+
+        // Saving blocked (a cutscene, a load under way): nothing written, the player is told.
+        DataManager.Instance.BlockCanSaveLoad();
+        panel.NewSaveData();
+        Frames(2);
+        Assert.Equal(2, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
+        Assert.Equal(Language.Get(KeyTranslation.CantSaveRightNow), Get<string>(info, "messageToDisplay"));
+    }
+}

@@ -2,9 +2,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J06: an autosave names its slot "000 AutoSave &lt;Mode&gt;" (folder "000_AutoSave_&lt;Mode&gt;") and replaces the
-/// previous autosave folder with the current working files. Starts at the step AutoSave runs after the screenshot
-/// (SetSaveData + CopyCurrentFilesToSaveFolder); the world's savers and the helmet UI are not built here.</summary>
+/// <summary>J06: SaveFileManager.AutoSave on the gameplay scene (after the intro: filed under Campaign) takes the
+/// screenshot, saves, and replaces the previous "000_AutoSave_Campaign" folder with the current game: the old
+/// folder's files are gone, the slot is named "AutoSave Campaign", marked as not made by hand, and is the last save.</summary>
 public class J06_AutoSave : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -12,27 +12,24 @@ public class J06_AutoSave : EngineTest
     [Fact]
     public void AutoSaveFolderIsReplaced()
     {
-        var go = new GameObject("DataManager");
-        go.SetActive(false);
-        var dm = go.AddComponent<DataManager>();
-        DataManager.Instance = dm;
-        var files = dm.SaveFileManager;
-        files.Init(dm);
+        GameScene.Build();
+        var dm = DataManager.Instance;
+        dm.AddModeAdditional(GameModeAdditional.AfterIntro);
 
+        // An earlier autosave, from another game.
         string folder = Path.Combine(DataPath, "SaveData", "000_AutoSave_Campaign");
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "RocksData"), "old rocks");
         ES2.Save("old", "SaveData/000_AutoSave_Campaign/GameData?tag=RealSaveName");
 
-        ES2.Save("AutoSave Campaign", "GameData?tag=RealSaveName");
-        ES2.Save(7, "ItemsData?tag=count");
-        files.SetSaveData("AutoSave " + GameMode.Campaign, "000 AutoSave " + GameMode.Campaign, false);
-        files.CopyCurrentFilesToSaveFolder();
+        dm.StartCoroutine(dm.SaveFileManager.AutoSave());
+        Frames(4);
 
-        Assert.Equal("000_AutoSave_Campaign", files.ActualSaveNameInFolder);
         Assert.False(File.Exists(Path.Combine(folder, "RocksData")));
         Assert.Equal("AutoSave Campaign", ES2.Load<string>("SaveData/000_AutoSave_Campaign/GameData?tag=RealSaveName"));
-        Assert.Equal(7, ES2.Load<int>("SaveData/000_AutoSave_Campaign/ItemsData?tag=count"));
+        Assert.False(ES2.Load<bool>("SaveData/000_AutoSave_Campaign/GameData?tag=IsSaveMadeManually"));
+        Assert.True(ES2.Exists("SaveData/000_AutoSave_Campaign/GameScreenshot?tag=SaveScreen"));
+        Assert.True(ES2.Exists("SaveData/000_AutoSave_Campaign/GameData?tag=PlayerAndSuitParams"));
         Assert.Equal("000_AutoSave_Campaign", dm.PlayerPrefsManager.GetLastSaveTag());
         Assert.Single(Directory.GetDirectories(Path.Combine(DataPath, "SaveData")));
     }

@@ -1,54 +1,52 @@
 using System.Collections.Generic;
-using UltimateSurvival;
+using Evlemex.OccupyMars.UI.ChangePanel;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J43: a container trailer parked in the shredder's magazine is saved with its items and their properties and comes back whole.</summary>
+/// <summary>
+/// J43: what the crusher takes in (ShredderBase.AddResources, called by its recycler for each rock or item crushed)
+/// goes into the crusher's inventory as the resource's item, the mass cut to whole units, and the resource change is
+/// told to the game; a resource with no item in the database is dropped. The crusher is a small shredder with its
+/// panel, as its building prefab holds them.
+/// </summary>
 public class J43_ShredderMagazine : EngineTest
 {
     [Fact]
-    public void ContainerTrailerItemsAndPropertiesSurviveSaveAndLoad()
+    public void CrushedMassLandsInTheCrusherInventory()
     {
-        var potato = new ItemData { Name = "Potato", Id = 7, StackSize = 10 };
-        potato.PropertyValues.Add(new ItemProperty.Value("Durability", ItemProperty.Type.Float, new ItemProperty.Float(100f)));
-        var iron = new ItemData { Name = "Iron", Id = 3, StackSize = 50 };
-        var category = new ItemCategory("Food");
-        category.Items.Add(potato);
-        category.Items.Add(iron);
-        var database = ScriptableObject.CreateInstance<ItemDatabase>();
-        database.Categories = new[] { category };
-        var inventory = new GameObject("Inventory").AddComponent<InventoryController>();
-        Set(inventory, "m_Database", database);
+        var scene = GameScene.Build();
+        scene.AddItem("Iron", 50, 100);
+        scene.AddItem("Calcium", 51, 100);
 
-        var rotten = new SavableItem(potato, 4);
-        var durability = rotten.GetPropertyValue("Durability").Float;
-        durability.Current = 30f;
-        rotten.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, durability);
-        var container = new ShredderSemiContainer { containerName = "Left" };
-        container.items.Add(rotten);
-        container.items.Add(new SavableItem(iron, 20));
+        var building = new GameObject("SmallShredder");
+        building.SetActive(false);
+        var shredder = building.AddComponent<SmallShredder>();
+        var panel = new GameObject("Panel");
+        panel.transform.SetParent(building.transform, false);
+        var shredderPanel = panel.AddComponent<SmallShredderPanel>();
+        Set(shredderPanel, "playerInventory", scene.Container(panel, "PlayerInventory", 24));
+        Set(shredderPanel, "crusherInventory", scene.Container(panel, "CrusherInventory", 6));
+        Set(shredderPanel, "changePanel", panel.AddComponent<ChangePanel>());
+        Set(shredderPanel, "smallShredder", shredder);
+        Set(shredder, "smallShredderPanel", shredderPanel);
+        var smokes = new GameObject("DeadSmokes");
+        smokes.transform.SetParent(building.transform, false);
+        Set(shredder, "deadSmokes", smokes.transform);
+        GameScene.Deserialized(building);
+        building.SetActive(true);
+        Frames(2);
 
-        var data = new ShredderPrinterES2_V23
-        {
-            semiType = new[] { 0, -1, 1 }, semiIdRef = new[] { 0, 0, 0 },
-            containerInfo = new[] { new ShredderPrinterContainerES2(container) },
-            tipperCurrAmmount = new float[,] { { 1f, 2f, 3f, 4f, 5f } },
-            tankSubstance = new int[0], tankValue = new float[0], tank3in1Value = new float[0, 3],
-            queueIds = new int[0], queueAmounts = new int[0], queueProgress = -1f,
-        };
-        ES2.Save(data, "BuildingSpecificData?tag=ShredderPanel1");
+        var changes = new List<(RockResources, int)>();
+        scene.GameEvents.OnResourceChange += (type, mass, removed) => changes.Add((type, mass));
+        shredder.AddResources(RockResources.Iron, 30.7f);
+        shredder.AddResources(RockResources.Calcium, 12);
+        shredder.AddResources(RockResources.Iron, 5);
+        shredder.AddResources(RockResources.Uranium, 8); // no such item here: dropped
 
-        var loaded = ES2.Load<ShredderPrinterES2_V23>("BuildingSpecificData?tag=ShredderPanel1");
-        var back = new ShredderSemiContainer(loaded, 0);
-        Assert.Equal("Left", back.containerName);
-        Assert.Equal(2, back.items.Count);
-        Assert.Equal("Potato", back.items[0].Name);
-        Assert.Equal(4, back.items[0].CurrentInStack);
-        Assert.Equal(30f, back.items[0].GetPropertyValue("Durability").Float.Current);
-        Assert.Equal(20, back.items[1].CurrentInStack);
-        // The iron has no properties of its own: nothing is stored for it.
-        Assert.Equal(-1, loaded.containerInfo[0].containerItemPropertyId[1]);
-        var tipper = new ShredderSemiTipper(loaded.tipperCurrAmmount, loaded.semiIdRef[2]);
-        Assert.Equal(new[] { 1f, 2f, 3f, 4f, 5f }, tipper.currAmmount);
+        var crusher = shredderPanel.CrusherInventory;
+        Assert.Equal(35, crusher.GetItemCount("Iron"));
+        Assert.Equal(12, crusher.GetItemCount("Calcium"));
+        Assert.Equal(0, crusher.GetItemCount("Uranium"));
+        Assert.Equal(new List<(RockResources, int)> { (RockResources.Iron, 30), (RockResources.Calcium, 12), (RockResources.Iron, 5) }, changes);
     }
 }

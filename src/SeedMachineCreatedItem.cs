@@ -7,7 +7,7 @@ public class SeedMachineCreatedItem : DeviceCreatedItem
 	/// Speed and seed bonuses add to the existing values, while durability is replaced. Example:
 	/// speed 0.1 on 0.2 gives 0.3.
 	/// </summary>
-	public void SetBonus(float seed, float speed, float durability)
+	public void SetBonus(float speed, float seed, float durability)
 	{
 		Float @float = ItemToAdd.GetPropertyValue("GHSpeedBonus").Float;
 		Float float2 = ItemToAdd.GetPropertyValue("GHSeedsBonus").Float;

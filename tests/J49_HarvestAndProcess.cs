@@ -1,0 +1,112 @@
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using Evlemex.OccupyMars.PlantSystem;
+using TMPro;
+using UltimateSurvival;
+using UnityEngine;
+using Xunit;
+using static UltimateSurvival.ItemProperty;
+
+/// <summary>
+/// J49: processing the harvest. The food processor (FoodProcessingUnit, built: its build steps' completion sets up its
+/// slots) turns the produce the player puts in its slots into ProcessedFood on its shelf when started
+/// (startProcessing), the produce taken; the seed machine (SeedMachine.startCombine) turns two seed packs into seeds
+/// on its shelf. With nothing in the slots, both refuse.
+/// </summary>
+public class J49_HarvestAndProcess : EngineTest
+{
+    GameScene m_Scene;
+
+    /// <summary>A device building as its prefab holds it: build steps, power controller, container data, its panel
+    /// with text fields and drawer, the three shelf items, and its slots; the build then completes.</summary>
+    T Device<T>(string name, int slots, string container) where T : Component
+    {
+        // The room it stands in, with the room's power socket.
+        var room = new GameObject(name + "Room");
+        room.SetActive(false);
+        room.AddComponent<EntityEventHandler>();
+        room.AddComponent<UltimateSurvival.Building.BuildingPiece>();
+        room.AddComponent<BuildStepByStep>().m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
+        room.AddComponent<SinglePowerDevice>();
+        room.AddComponent<PieceParameters>();
+        var go = Child(room, name);
+        var build = go.AddComponent<BuildStepByStep>();
+        build.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>(); // nothing left to bring
+        build.TargetObject = new GameObject("Model");
+        build.TargetObject.transform.SetParent(go.transform, false);
+        go.AddComponent<DevicePowerUsageController>();
+        go.AddComponent<ContainerData>();
+        var device = go.AddComponent<T>();
+        foreach (var field in new[] { "buildStepByStep", "powerUsageController", "PowerController", "vitals", "drawer", "extractButtonTranslate" })
+        {
+            var f = typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (f == null) continue;
+            var part = go.GetComponent(f.FieldType) ?? Child(go, field).AddComponent(f.FieldType);
+            f.SetValue(device, part);
+        }
+        foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+        {
+            if (f.FieldType == typeof(TextMeshProUGUI)) f.SetValue(device, Child(go, f.Name).AddComponent<TextMeshProUGUI>());
+            if (f.FieldType == typeof(GameObject)) f.SetValue(device, Child(go, f.Name));
+            if (typeof(DeviceCreatedItem).IsAssignableFrom(f.FieldType))
+            {
+                var shelf = Child(go, f.Name);
+                shelf.SetActive(false);
+                f.SetValue(device, shelf.AddComponent(f.FieldType));
+            }
+        }
+        Set(device, "ContainerPlayer", m_Scene.Container(go, "ContainerPlayer", m_Scene.Backpack.ItemHolders.Count));
+        Set(device, container, m_Scene.Container(go, container, slots));
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        Frames(1);
+        build.CheckIfFinished();
+        return device;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void ProduceBecomesFoodAndSeedPacksBecomeSeeds()
+    {
+        m_Scene = GameScene.Build();
+        var food = m_Scene.AddItem("ProcessedFood", 60, 400, new Value("Hunger Change", Type.RandomFloat, new RandomFloat(0f, 0f)));
+        var tomato = m_Scene.AddItem("Tomato", 61, 500, GameScene.Float("Durability", 100f),
+            new Value("Hunger Change", Type.RandomFloat, new RandomFloat(1f, 2f)), new Value("GHSpecies", Type.String, "Tomato"));
+
+        var processor = Device<FoodProcessingUnit>("FoodProcessingUnit", 4, "ContainerProcessing");
+        processor.startProcessing(); // nothing in the slots
+        Assert.True(processor.shelfIsEmpty());
+
+        var slots = processor.ContainerProcessing.ItemHolders;
+        slots[0].SetItem(new SavableItem(tomato, 30));
+        slots[1].SetItem(new SavableItem(tomato, 50));
+        processor.startProcessing();
+        Assert.Equal("ProcessedFood", processor.centerCreatedItem.ItemToAdd.Name);
+        Assert.Equal(30, processor.centerCreatedItem.ItemToAdd.CurrentInStack);
+        Assert.False(slots[0].HasItem);
+        Assert.Equal(20, slots[1].CurrentItem.CurrentInStack);
+
+        // The seed machine extracts a pack of produce: its seed count per unit times the units, with its speed bonus.
+        m_Scene.AddItem("TomatoSeeds", 62, 100, GameScene.Float("Durability", 100f), GameScene.Float("GHSpeedBonus", 0f),
+            GameScene.Float("GHSeedsBonus", 0f), new Value("GHSpecies", Type.String, "Tomato"));
+        var pack = m_Scene.AddItem("TomatoPack", 63, 20, GameScene.Float("Durability", 100f), GameScene.Float("GHSpeedBonus", 0.2f),
+            GameScene.Float("GHSeedsBonus", 0f), new Value("GHSeedCount", Type.Int, new Int(10)), new Value("GHSeedName", Type.String, "TomatoSeeds"));
+        var machine = Device<SeedMachine>("SeedMachine", 2, "ContainerCombine");
+        machine.startCombine(); // nothing in the slots
+        Assert.False(machine.centerCreatedItem.gameObject.activeSelf);
+
+        machine.ContainerCombine.ItemHolders[0].SetItem(new SavableItem(pack, 3));
+        machine.startCombine();
+        var seeds = machine.centerCreatedItem.ItemToAdd;
+        Assert.Equal("TomatoSeeds", seeds.Name);
+        Assert.Equal(30f, seeds.GetPropertyValue("Durability").Float.Current); // 30 seeds in the pack
+        Assert.Equal(0.2f, seeds.GetPropertyValue("GHSpeedBonus").Float.Current, 3);
+        Assert.Equal(0f, seeds.GetPropertyValue("GHSeedsBonus").Float.Current, 3);
+        Assert.False(machine.ContainerCombine.ItemHolders[0].HasItem);
+    }
+}

@@ -20,14 +20,7 @@ public class J49_HarvestAndProcess : EngineTest
     /// with text fields and drawer, the three shelf items, and its slots; the build then completes.</summary>
     T Device<T>(string name, int slots, string container) where T : Component
     {
-        // The room it stands in, with the room's power socket.
-        var room = new GameObject(name + "Room");
-        room.SetActive(false);
-        room.AddComponent<EntityEventHandler>();
-        room.AddComponent<UltimateSurvival.Building.BuildingPiece>();
-        room.AddComponent<BuildStepByStep>().m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
-        room.AddComponent<SinglePowerDevice>();
-        room.AddComponent<PieceParameters>();
+        var room = GameScene.Room(name + "Room");
         var go = Child(room, name);
         var build = go.AddComponent<BuildStepByStep>();
         build.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>(); // nothing left to bring

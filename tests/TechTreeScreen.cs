@@ -30,9 +30,15 @@ public class TechTreeScreen
         Controller = m_Root.AddComponent<TreeController>();
         Controller.technologyData = Data;
         // The wrist device holds the tree (its panels are not built: it stays switched off, and Start below does its start).
-        var wrist = new GameObject("PipboyGUI").AddComponent<PipboyGUI>();
+        var wristObject = new GameObject("PipboyGUI");
+        wristObject.SetActive(false);
+        var wrist = wristObject.AddComponent<PipboyGUI>();
         wrist.enabled = false;
         wrist.techTree = Controller;
+        // Its map and hacking pages (closed) keep their own saves.
+        GameScene.Set(wrist, "basePanel", Closed(wrist.gameObject, "BasePanel").AddComponent<Evlemex.OccupyMars.Minimap.BasePanel>());
+        GameScene.Set(wrist, "hackingPanel", Closed(wrist.gameObject, "HackingPanel").AddComponent<Evlemex.OccupyMars.UI.HackingMinigame.HackingPanel>());
+        wristObject.SetActive(true);
         m_Category = Child(m_Root, "Category").AddComponent<global::TechTree.TreeCategory>();
 
         UIManager = Child(m_Root, "UIManager").AddComponent<TechTreeUIManager>();
@@ -132,6 +138,13 @@ public class TechTreeScreen
         GameScene.Deserialized(Statistics.gameObject);
         Statistics.Init();
         Controller.Init();
+    }
+
+    static GameObject Closed(GameObject parent, string name)
+    {
+        var go = Child(parent, name);
+        go.SetActive(false);
+        return go;
     }
 
     static GameObject Child(GameObject parent, string name)

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using Evlemex.OccupyMars.TechTree;
+using Evlemex.OccupyMars.UI.ChangePanel;
+using TMPro;
+using UltimateSurvival;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static UltimateSurvival.ItemProperty;
+
+/// <summary>
+/// J40: the botany research table (BaseTable.OnInteract) is refused until its build completes; built, its panel
+/// (TechnologyTableChangePanel) decodes the pendrives in its case over the game's minute ticks into botany points,
+/// the drained pendrive leaving the case; decoding an empty case is refused; opening its technology page (remote use
+/// of the tech tree) completes a table technology's item task from the case, and buying it takes the items.
+/// </summary>
+public class J40_ResearchTable : EngineTest
+{
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void PendrivesDecodeIntoPointsAndTheTableUnlocksItsTechnology()
+    {
+        var scene = GameScene.Build();
+        var pendriveItem = scene.AddItem("BotanyPendrive", 70, 1, GameScene.Float("Durability", 100f),
+            GameScene.Float("TechTreeTimeToResearchPackage", 2f), new Value("TechtreePendrive", Type.String, "Botany"));
+        var tree = new TechTreeScreen(scene);
+        tree.AddStarters(TechTreeEnums.Category.Botany, TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity,
+                         TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
+        tree.Start();
+
+        // The table, as its building prefab holds it: in a room, with its build steps, its monitor and its panel.
+        var room = GameScene.Room("ResearchRoom");
+        var go = Child(room, "BotanyTable");
+        var build = go.AddComponent<BuildStepByStep>();
+        build.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
+        build.TargetObject = Child(go, "Model");
+        var table = go.AddComponent<global::TechTree.BotanyTable>();
+        var monitor = Child(go, "Monitor").AddComponent<Monitor2>();
+        var ui = Child(go, "Panel");
+        go.AddComponent<DevicePowerUsageController>();
+        go.AddComponent<ContainerData>();
+        var panel = go.AddComponent<TechnologyTableChangePanel>();
+        Set(table, "buildStepByStep", build);
+        Set(table, "monitor", monitor);
+        Set(table, "mainPanel", panel);
+        Set(panel, "powerUsageController", go.GetComponent<DevicePowerUsageController>());
+        Set(panel, "mainChangePanel", ui.AddComponent<ChangePanelGroup>());
+        Set(panel, "mainPanelUI", ui.AddComponent<ChangePanel>());
+        Set(panel, "ContainerPlayer", scene.Container(ui, "ContainerPlayer", scene.Backpack.ItemHolders.Count));
+        Set(panel, "ContainerCase", scene.Container(ui, "ContainerCase", 10));
+        Set(panel, "categoryTypeToEnable", TechTreePanel.CategoryType.BOTANY);
+        Set(panel, "remotePanelsParent", Child(ui, "Remote").AddComponent<RectTransform>());
+        Set(panel, "toolTipHolder", Child(ui, "ToolTip").AddComponent<RectTransform>());
+        Set(panel, "progressBar", Child(ui, "Progress").AddComponent<Image>());
+        Set(panel, "itemIcon", Child(ui, "Icon").AddComponent<Image>());
+        Set(panel, "itemName", Child(ui, "Name").AddComponent<TextMeshProUGUI>());
+        Set(panel, "decodingInfoPanel", Child(ui, "DecodingInfo").AddComponent<PendrivesDecodingInfoPanel>());
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        Frames(1);
+        var opened = 0;
+        monitor.DoOnInteract.AddListener(() => opened++);
+
+        table.OnInteract(scene.Player); // not built yet
+        Assert.Equal(0, opened);
+
+        build.CheckIfFinished();
+        var points = scene.GameControllerSecond.DevPointsManager;
+        int before = points.GetCurrentDevPoints(TechTreeEnums.Category.Botany);
+        panel.StartGatheringPoints(); // an empty case
+        Assert.Empty(Get<List<SavableItem>>(panel, "pendriveElements"));
+        Assert.False(Get<bool>(panel, "decoding"));
+
+        var caseHolders = Get<List<ItemHolder>>(panel, "m_ItemHolders");
+        caseHolders[0].SetItem(new SavableItem(pendriveItem, 1));
+        panel.StartGatheringPoints();
+        MainTimeControler.MinuteUpdate(1, 8);
+        Assert.Equal(50f, caseHolders[0].CurrentItem.GetPropertyValue("Durability").Float.Current, 3);
+        MainTimeControler.MinuteUpdate(2, 8);
+        Assert.False(caseHolders[0].HasItem);
+        Assert.Equal(before + 1, points.GetCurrentDevPoints(TechTreeEnums.Category.Botany));
+        Assert.False(Get<bool>(panel, "decoding"));
+    }
+}

@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Evlemex.OccupyMars.QuestSystem;
+using Evlemex.QuestSystem;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J52 (campaign missions): QuestController.StartAfterIntro starts and selects the campaign's first mission (build
+/// two solar panels); buildings finished (GameEvents, as BuildingPiece reports them) count towards it, a wrong one
+/// is ignored; the second panel completes it (OnMissionCompleted) and the next mission (research a technology)
+/// starts and is selected; a wrong technology is ignored, the right one completes it and the last one starts. The
+/// state is saved on DataManager's save event (GameData?tag=QuestController) and a new controller with the
+/// campaign's missions loads it.
+/// </summary>
+public class J52_CampaignMissions : EngineTest
+{
+    static Mission Mission(string name, WayOfCompletion way, QuestTranslation text)
+    {
+        var mission = ScriptableObject.CreateInstance<Mission>();
+        mission.name = name;
+        mission.completionType = way;
+        mission.consolText = mission.objectiveText = text;
+        mission.buildName = new List<string> { "Solar Panel" };
+        mission.buildingValue = new List<int> { 2 };
+        mission.technologyName = "Batteries";
+        return mission;
+    }
+
+    static QuestController Campaign()
+    {
+        var go = new GameObject("QuestController");
+        go.SetActive(false);
+        var controller = go.AddComponent<QuestController>();
+        controller.noneSelect = Mission("None", WayOfCompletion.Another, QuestTranslation.Empty);
+        var line = new QuestLineElement();
+        line.QuestLine.Add(new MissionElement { mission = Mission("Build", WayOfCompletion.Build, QuestTranslation.IbqOpenTabletPrompt), missionTarget = new List<Transform>() });
+        line.QuestLine.Add(new MissionElement { mission = Mission("Research", WayOfCompletion.Discover, (QuestTranslation)2), missionTarget = new List<Transform>() });
+        line.QuestLine.Add(new MissionElement { mission = Mission("Land", WayOfCompletion.Another, (QuestTranslation)3), missionTarget = new List<Transform>() });
+        controller.questLines.Add(line);
+        go.SetActive(true);
+        return controller;
+    }
+
+    static void Raise(string evt) => ((System.Delegate)typeof(DataManager).GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke();
+
+    [Fact]
+    public void MissionsCompleteInTurnAndTheCampaignIsSavedAndLoaded()
+    {
+        var scene = GameScene.Build();
+        var controller = Campaign();
+        Frames(1);
+        var completed = new List<string>();
+        scene.GameEvents.OnMissionCompleted += completed.Add;
+        var objective = scene.QuestDisplayer.objectivesHolder.GetComponentInChildren<Translate>(true);
+
+        controller.StartAfterIntro();
+        var build = controller.GetMission("Build");
+        var research = controller.GetMission("Research");
+        Assert.Equal(new[] { build }, controller.activeMissions);
+        Assert.Same(build, controller.currentSelected);
+
+        scene.GameEvents.CallOnBuildingFinished("Solar Panel");
+        scene.GameEvents.CallOnBuildingFinished("Wall");
+        Assert.False(build.MissionIsEnded);
+        scene.GameEvents.CallOnBuildingFinished("Solar Panel");
+        Assert.True(build.MissionIsEnded);
+        Assert.Equal(new[] { "Build" }, completed);
+        Assert.Equal(new[] { build }, controller.completedMissions);
+        Assert.Equal(new[] { research }, controller.activeMissions);
+        Assert.Same(research, controller.currentSelected);
+        Assert.Equal(research.objectiveText, objective.QuestTranslation); // the HUD shows the selected mission's objective
+
+        scene.GameEvents.CallOnTechnologyResearched("Lasers");
+        Assert.False(research.MissionIsEnded);
+        scene.GameEvents.CallOnTechnologyResearched("Batteries");
+        Assert.Equal(new[] { "Build", "Research" }, completed);
+        Assert.Equal("Land", controller.currentSelected.name);
+        Assert.Equal(new[] { "Land" }, controller.activeMissions.ConvertAll(m => m.name));
+
+        scene.DataManager.InvokeOnSaveData();
+        Assert.True(ES2.Exists("GameData?tag=QuestController"));
+        Object.DestroyImmediate(controller.gameObject);
+
+        // A new run: the campaign's missions fresh, the saved state loaded on DataManager's load event.
+        var loaded = Campaign();
+        Frames(1);
+        Raise("OnLoadDataAfter2xBuildings");
+        Assert.Equal(new[] { "Build", "Research" }, loaded.completedMissions.ConvertAll(m => m.name));
+        Assert.Equal(new[] { loaded.GetMission("Land") }, loaded.activeMissions);
+        Assert.True(loaded.GetMission("Research").MissionIsEnded);
+        Assert.False(loaded.GetMission("Land").MissionIsEnded);
+        Assert.Same(loaded.GetMission("Land"), loaded.currentSelected);
+    }
+}

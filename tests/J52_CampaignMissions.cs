@@ -15,7 +15,7 @@ using Xunit;
 /// </summary>
 public class J52_CampaignMissions : EngineTest
 {
-    static Mission Mission(string name, WayOfCompletion way, QuestTranslation text)
+    internal static Mission Mission(string name, WayOfCompletion way, QuestTranslation text)
     {
         var mission = ScriptableObject.CreateInstance<Mission>();
         mission.name = name;

@@ -25,11 +25,16 @@ public class J89_Death : EngineTest
         new GameObject("RGB").AddComponent<RGBcontroller>();
         for (int i = 0; i < 6; i++) scene.DataManager.infoTextList.Add(KeyTranslation.SplashscreenTextBackToMenu);
         new GameObject("Tip").transform.SetParent(scene.DataManager.transform.GetChild(0), false);
+        view = EndScreen();
+    }
 
+    /// <summary>The end screen with its buttons, panels and texts.</summary>
+    internal static EndGameView EndScreen()
+    {
         var go = new GameObject("EndGameView");
         go.SetActive(false);
         go.AddComponent<Animator>();
-        view = go.AddComponent<EndGameView>();
+        var view = go.AddComponent<EndGameView>();
         foreach (var f in new[] { "restartLevelButton", "quickLoadButton", "smallQuickLoadButton", "mainMenuButton", "detailsButton",
                                   "skipEscapeButton", "restartText", "tryAgainText", "viewPanel", "detailsPanel" })
             Set(view, f, Child(go, f));
@@ -37,6 +42,7 @@ public class J89_Death : EngineTest
             Set(view, f, Child(go, f).AddComponent<TextMeshProUGUI>());
         go.SetActive(true);
         Frames(1);
+        return view;
     }
 
     static GameObject Child(GameObject parent, string name)

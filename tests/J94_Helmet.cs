@@ -26,13 +26,16 @@ public class J94_Helmet : EngineTest
         model.AddComponent<Animator>();
         var face = model.AddComponent<FacePartsChanger>();
         var profile = model.AddComponent<ActorProfileUpdater>();
-        foreach (var f in new[] { "sourceskinnedMeshRenderer", "sourceskinnedMeshRendererFemale", "sourceskinnedMeshRendererHelmet" })
+        foreach (var f in new[] { "sourceskinnedMeshRenderer", "sourceskinnedMeshRendererFemale", "sourceskinnedMeshRendererHelmet", "backpack" })
             Set(profile, f, new GameObject(f).AddComponent<SkinnedMeshRenderer>());
+        Set(profile, "defaultBackpackMaterial", new Material((Shader)null));
         var helpers = new List<SuitProfileHelper>();
         foreach (SuitProfile p in System.Enum.GetValues(typeof(SuitProfile)))
         {
             var helper = new GameObject("Suit" + p).AddComponent<SuitProfileHelper>();
             Set(helper, "currentProfile", p);
+            foreach (var f in new[] { "maleSkinnedMeshRenderer", "femaleSkinnedMeshRenderer", "helmetSkinnedMeshRenderer" })
+                Set(helper, f, Mesh(helper.gameObject, f));
             helpers.Add(helper);
         }
         Set(profile, "avaiableSuits", helpers);
@@ -49,11 +52,25 @@ public class J94_Helmet : EngineTest
         animator.HelmetParent = new GameObject("Head");
         animator.HelmetParent.transform.SetParent(model.transform, false);
         animator.HelmetObjects.Add(new GameObject("HelmetOnHead"));
+        foreach (var helper in helpers) // each suit's helmet model
+        {
+            var helmetModel = new GameObject("HelmetModel" + helper.SuitProfile);
+            var part = new GameObject("Mesh");
+            part.transform.SetParent(helmetModel.transform, false);
+            part.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            part.AddComponent<MeshRenderer>();
+            animator.HelmetModels.Add(helmetModel);
+        }
         animator.HeadObjects.Add(new GameObject("Hair"));
         scene.Player.gameObject.AddComponent<PlayerInputHandler>();
         scene.Player.gameObject.AddComponent<CCDrivenController>();
         scene.Player.gameObject.AddComponent<RaycastManager>();
         preview.AddComponent<KickstarterModelImporter>();
+        new GameObject("Touchscreen").AddComponent<PlayerTouchscreen>().canvas = new GameObject("TabletCanvas");
+        var backpackModel = new GameObject("Backpack"); // the suit's backpack with its status lights
+        backpackModel.transform.SetParent(scene.Player.transform, false);
+        backpackModel.AddComponent<BackpackGUI>().backpackMaterial = new Material((Shader)null);
+        backpackModel.AddComponent<RGBcontroller>();
         preview.AddComponent<DragableObjectController>();
         var checker = scene.HelmetGUI.gameObject.AddComponent<PlayerHelmetChecker>();
         Set(checker, "helmetItemContainer", scene.HelmetSlot);
@@ -63,6 +80,19 @@ public class J94_Helmet : EngineTest
         model.SetActive(true);
         Frames(1);
         return animator;
+    }
+
+    /// <summary>A skinned mesh (a model's part) with its root bone, under the parent.</summary>
+    internal static SkinnedMeshRenderer Mesh(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        var mesh = go.AddComponent<SkinnedMeshRenderer>();
+        mesh.sharedMesh = new Mesh();
+        mesh.sharedMaterial = new Material((Shader)null);
+        mesh.rootBone = new GameObject("Root").transform;
+        mesh.rootBone.SetParent(go.transform, false);
+        return mesh;
     }
 
     [Fact]

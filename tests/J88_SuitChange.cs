@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.Wardrobe;
+using PlayerProfile;
+using UltimateSurvival;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J88: a built wardrobe (WardrobeSuits.OnBuild) shows its suits; a suit taken (InteractableSuit.OnInteract →
+/// ChangeSuitSystem.ChangeSuit) is put on when the camera blend ends (OnBlendFinished): the heavy-suit flag and the
+/// battery layout follow, "GameData?tag=PlayerSuit" is saved and loaded; an unknown saved suit falls back to the
+/// default one.</summary>
+public class J88_SuitChange : EngineTest
+{
+    static List<GameObject> Parts(string name, int renderers)
+    {
+        var part = new GameObject(name);
+        part.SetActive(false);
+        for (int i = 0; i < renderers; i++) J94_Helmet.Mesh(part, name + i);
+        return new List<GameObject> { part };
+    }
+
+    static object Sexes<T>(string male, string female, List<GameObject> parts) where T : new()
+    {
+        object data = new T();
+        Set(data, male, parts);
+        Set(data, female, parts);
+        return data;
+    }
+
+    [Fact]
+    public void SuitPutOnSetsHeavyFlagAndBatteriesAndIsSaved()
+    {
+        var scene = GameScene.Build();
+        var body = J94_Helmet.Body(scene);
+        // The avatar's face parts (a head with its base, skin and eyes; hair; beard) and colours.
+        var face = body.GetComponent<FacePartsChanger>();
+        Set(face, "avatarHeads", Sexes<FacePartsChanger.FacesPartsData>("maleHeads", "femaleHeads", Parts("Head", 3)));
+        Set(face, "avatarHairs", Sexes<FacePartsChanger.HairsPartsData>("maleHairs", "femaleHairs", Parts("Hair", 1)));
+        Set(face, "avatarBeards", Sexes<FacePartsChanger.BeardsPartsData>("maleBeards", "femaleBeards", Parts("Beard", 1)));
+        foreach (var f in new[] { "hairColors", "eyeColors", "skinColors" }) Set(face, f, new List<Color> { Color.gray });
+        var blendGo = new GameObject("Blend");
+        blendGo.SetActive(false);
+        Set(blendGo.AddComponent<CameraBlend>(), "blendImage", blendGo.AddComponent<Image>());
+        blendGo.SetActive(true);
+        var look = new GameObject("Look");
+        look.AddComponent<MouseLook>();
+
+        // A battery in the last slot only: the normal suit draws slot 0, the heavy one any slot.
+        var battery = scene.AddItem("Battery", 80, 1, GameScene.Float("Durability", 100f));
+        scene.BatterySlots.DragElements[2].ItemHolder.SetItem(new SavableItem(battery, 1));
+
+        // The wardrobe, built.
+        var go = new GameObject("Wardrobe");
+        go.SetActive(false);
+        var wardrobe = go.AddComponent<WardrobeSuits>();
+        var build = go.AddComponent<BuildStepByStep>();
+        build.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
+        Set(wardrobe, "buildStepByStep", build);
+        foreach (var f in new[] { "normalSuitRenderers", "alternativeSuitRenderers", "exclusiveSuitRenderers", "heavySuitRenderers", "heavyHelmetRenderers" })
+        {
+            var r = new GameObject(f).AddComponent<MeshRenderer>();
+            r.sharedMaterial = new Material((Shader)null);
+            Set(wardrobe, f, new List<MeshRenderer> { r });
+        }
+        foreach (var f in new[] { "normalSuitGameObject", "alternativeSuitGameObject", "exclusiveSuitGameObject", "heavySuitGameObject" })
+        {
+            var suit = new GameObject(f);
+            suit.SetActive(false);
+            suit.transform.SetParent(go.transform, false);
+            Set(wardrobe, f, suit);
+        }
+        var heavy = Get<GameObject>(wardrobe, "heavySuitGameObject").AddComponent<InteractableSuit>();
+        Set(heavy, "profile", SuitProfile.Heavy);
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        Frames(1);
+        wardrobe.OnBuild();
+        Assert.True(Get<GameObject>(wardrobe, "normalSuitGameObject").activeSelf);
+        Assert.False(Get<GameObject>(wardrobe, "exclusiveSuitGameObject").activeSelf); // the DLC is not owned
+
+        Assert.Equal(0f, scene.Suit.energy.Get());
+        heavy.OnInteract(scene.Player);
+        Assert.True(MouseLook.Instance.locked);
+        for (int i = 0; i < 1000 && MouseLook.Instance.locked; i++) EngineHost.Frame();
+        Assert.False(MouseLook.Instance.locked);
+        Assert.Equal(SuitProfile.Heavy, ChangeSuitSystem.Instance.SuitProfile);
+        Assert.True(GameController.Instance.getHeavySuitWorn());
+        Assert.True(scene.Suit.energy.Get() > 0f);
+
+        scene.DataManager.InvokeOnSaveData();
+        Assert.Equal((int)SuitProfile.Heavy, ES2.Load<ChangeSuitSystemES2>("GameData?tag=PlayerSuit").suitProfile);
+    }
+
+    [Fact]
+    public void AnUnknownSavedSuitFallsBackToTheDefault()
+    {
+        var scene = GameScene.Build();
+        var saved = PlayerProfileDataLoader.GetPlayerProfileData();
+        saved.playerSuit = 9;
+        PlayerProfileDataLoader.SavePlayerData(saved);
+        J94_Helmet.Body(scene);
+        Assert.Equal(SuitProfile.A12, ChangeSuitSystem.Instance.SuitProfile);
+    }
+}

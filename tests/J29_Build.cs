@@ -100,12 +100,10 @@ public class J29_Build : EngineTest
         GameScene.Deserialized(suits);
         suits.SetActive(true);
 
-        new GameObject("Rewired Event System").AddComponent<UnityEngine.EventSystems.EventSystem>();
         new GameObject("Touchscreen").AddComponent<Touchscreen>();
-        new GameObject("RGB").AddComponent<RGBcontroller>();
 
-        var go = new GameObject("PlayerTouchscreen");
-        var tablet = go.AddComponent<PlayerTouchscreen>();
+        var tablet = scene.Touchscreen;
+        var go = tablet.gameObject;
         tablet.canvas = BuildingPieces.Child(go, "Canvas");
         tablet.pipboyTransform = BuildingPieces.Child(go, "Pipboy").transform;
         tablet.normalPos = BuildingPieces.Child(go, "NormalPos").transform;

@@ -18,9 +18,8 @@ public class J84_Blueprints : EngineTest
     public void BlueprintUnlocksATechBoardOnlyWithTheTabletOpen()
     {
         var scene = GameScene.Build();
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         new GameObject("Achievements").AddComponent<AchievementsManager>().Init();
-        var touchscreen = new GameObject("Touchscreen").AddComponent<PlayerTouchscreen>();
+        var touchscreen = scene.Touchscreen;
         touchscreen.canvas = new GameObject("TabletCanvas");
 
         // The tablet's tech-board page: one category (Botany) with the button template.

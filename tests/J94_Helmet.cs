@@ -66,7 +66,7 @@ public class J94_Helmet : EngineTest
         scene.Player.gameObject.AddComponent<CCDrivenController>();
         scene.Player.gameObject.AddComponent<RaycastManager>();
         preview.AddComponent<KickstarterModelImporter>();
-        new GameObject("Touchscreen").AddComponent<PlayerTouchscreen>().canvas = new GameObject("TabletCanvas");
+        scene.Touchscreen.canvas = new GameObject("TabletCanvas");
         var backpackModel = new GameObject("Backpack"); // the suit's backpack with its status lights
         backpackModel.transform.SetParent(scene.Player.transform, false);
         backpackModel.AddComponent<BackpackGUI>().backpackMaterial = new Material((Shader)null);

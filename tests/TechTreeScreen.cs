@@ -25,7 +25,7 @@ public class TechTreeScreen
 
     public TechTreeScreen(GameScene scene)
     {
-        Statistics = new GameObject("GlobalStatistics").AddComponent<GlobalStatistics>();
+        Statistics = scene.Statistics;
         m_Root = new GameObject("TechTree");
         Controller = m_Root.AddComponent<TreeController>();
         Controller.technologyData = Data;

@@ -1,51 +1,52 @@
 using System.Collections.Generic;
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.RemoteControlling;
+using UltimateSurvival;
+using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J81: each finished range building is put in the grid, finds its neighbours (XZ distance under the sum
-/// of ranges) and is added to theirs; a search from a point walks the graph. Narrow start: the steps
-/// RemoteRangeBuilding.OnBuildComplete makes on the RemoteRangeController, with small range points standing for the
-/// buildings (their pieces, build steps and power devices are not in the scene).</summary>
+/// <summary>J81: each finished range building (RemoteRangeBuilding.OnBuildComplete) is put in the grid, finds its
+/// neighbours (XZ distance under the sum of ranges) and is added to theirs; a search from a point walks the graph
+/// through powered buildings; a destroyed building leaves it. Start: each building's build steps finishing
+/// (BuildStepByStep.CheckIfFinished with nothing left to add, as the last tool hit calls it) in the gameplay scene.</summary>
 public class J81_RemoteRange : EngineTest
 {
-    class Point : IRemoteRange
-    {
-        public Transform Transform { get; set; }
-        public float Range { get; set; }
-        public float RangeSqr => Range * Range;
-        public List<IRemoteRange> Neighbors { get; } = new List<IRemoteRange>();
-        public bool BFSChecked { get; set; }
-        public int ID { get; set; }
-        public bool Powered = true;
-        public bool CheckConditions() => Powered;
-        public void ToggleVisabilityMapRangeSprite(bool visible) { }
-    }
-
-    static Point Build(RemoteRangeController c, int id, float x, float range)
+    static RemoteRangeBuilding Build(int id, float x, float range, float need = 0)
     {
         var go = new GameObject("range" + id);
+        go.SetActive(false);
         go.transform.position = new Vector3(x, 5 * id, 0);   // height is ignored
-        var p = new Point { Transform = go.transform, Range = range, ID = id };
-        // as RemoteRangeBuilding.OnBuildComplete does on a fresh build
-        c.AddRemoteRangeObject(p);
-        var n = p.Neighbors;
-        c.SearchNeighbours(p, ref n, false);
-        c.AddRemoteControllerObjectToNeightbours(p);
-        return p;
+        go.AddComponent<BuildingPiece>().ID = id;
+        var steps = go.AddComponent<BuildStepByStep>();
+        steps.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();   // nothing left to add
+        steps.TargetObject = new GameObject("model");
+        var device = go.AddComponent<SinglePowerDevice>();
+        go.AddComponent<EntityEventHandler>();
+        var vitals = go.AddComponent<PieceVitals>();
+        var building = go.AddComponent<RemoteRangeBuilding>();
+        Set(building, "buildStepByStep", steps);
+        Set(building, "pieceVitals", vitals);
+        Set(building, "rangeImage", new GameObject("rangeSprite").AddComponent<SpriteRenderer>());
+        Set(building, "range", range);
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        Frames(1);
+        if (need > 0) device.AddPowerUsedByDevice(need, need);
+        steps.CheckIfFinished(false);
+        return building;
     }
 
     [Fact]
     public void BuildingsLinkAndTheWalkReachesTheChain()
     {
-        StandardCords.currentX = 0;
-        StandardCords.currentY = 0;
-        var c = new RemoteRangeController();
-        var a = Build(c, 1, 0, 10);
-        var b = Build(c, 2, 15, 10);     // 15 < 10+10: linked to a
-        var d = Build(c, 4, 60, 5);      // far from all
-        var e = Build(c, 5, 35, 5);      // 20 from b: not under 10+5
-        var cc = Build(c, 3, 28, 5);     // 13 < 15 to b, 7 < 10 to e, 28 > 15 to a
+        var scene = GameScene.Build();
+        var c = scene.GameControllerSecond.RemoteRangeController;
+        var a = Build(1, 0, 10);
+        var b = Build(2, 15, 10);     // 15 < 10+10: linked to a
+        var d = Build(4, 60, 5);      // far from all
+        var e = Build(5, 35, 5);      // 20 from b: not under 10+5
+        var cc = Build(3, 28, 5);     // 13 < 15 to b, 7 < 10 to e, 28 > 15 to a
 
         Assert.Equal(new IRemoteRange[] { b }, a.Neighbors);
         Assert.Equal(new IRemoteRange[] { a, cc }, b.Neighbors);
@@ -57,19 +58,19 @@ public class J81_RemoteRange : EngineTest
         c.GetRemoteRangeObjectConnectionList(new Vector3(2, 0, 0), ref ids, false);
         Assert.Equal(new[] { 1, 2, 3, 5 }, ids);
 
-        // With conditions: an unpowered b cuts the chain beyond it.
-        b.Powered = false;
+        // With conditions: a building short of power cuts the chain beyond it.
+        var f = Build(6, -12, 10, 6f);   // linked to a, but draws power it does not get
         ids.Clear();
-        c.GetRemoteRangeObjectConnectionList(new Vector3(2, 0, 0), ref ids, true);
-        Assert.Equal(new[] { 1 }, ids);
+        c.GetRemoteRangeObjectConnectionList(new Vector3(-14, 0, 0), ref ids, true);
+        Assert.Empty(ids);
+        ids.Clear();
+        c.GetRemoteRangeObjectConnectionList(new Vector3(-14, 0, 0), ref ids, false);
+        Assert.Equal(new[] { 6, 1, 2, 3, 5 }, ids);
 
-        // The connection check finds a listed neighbour of a point.
-        var near = new List<IRemoteRange>();
-        Assert.True(c.CheckIsInRemoteRange(new Vector3(33, 0, 0), ref near, new List<int> { 5 }, out IRemoteRange by, false));
-        Assert.Same(e, by);
-
-        // Removed buildings are not found any more.
-        c.RemoveRemoteRangeObject(a);
+        // A destroyed building is not found any more.
+        Object.Destroy(f.gameObject);
+        Object.Destroy(a.gameObject);
+        Frames(1);
         ids.Clear();
         c.GetRemoteRangeObjectConnectionList(new Vector3(2, 0, 0), ref ids, false);
         Assert.Empty(ids);

@@ -18,7 +18,6 @@ public class J84_Blueprints : EngineTest
     public void BlueprintUnlocksATechBoardOnlyWithTheTabletOpen()
     {
         var scene = GameScene.Build();
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         new GameObject("Achievements").AddComponent<AchievementsManager>().Init();
         var touchscreen = new GameObject("Touchscreen").AddComponent<PlayerTouchscreen>();
         touchscreen.canvas = new GameObject("TabletCanvas");

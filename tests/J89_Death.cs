@@ -21,7 +21,6 @@ public class J89_Death : EngineTest
     {
         scene = GameScene.Build();
         scene.Player.gameObject.AddComponent<PlayerDeathHandler>();
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         new GameObject("RGB").AddComponent<RGBcontroller>();
         for (int i = 0; i < 6; i++) scene.DataManager.infoTextList.Add(KeyTranslation.SplashscreenTextBackToMenu);
         new GameObject("Tip").transform.SetParent(scene.DataManager.transform.GetChild(0), false);

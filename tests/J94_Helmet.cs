@@ -65,8 +65,11 @@ public class J94_Helmet : EngineTest
         scene.Player.gameObject.AddComponent<PlayerInputHandler>();
         scene.Player.gameObject.AddComponent<CCDrivenController>();
         scene.Player.gameObject.AddComponent<RaycastManager>();
+        scene.Player.gameObject.AddComponent<PlayerAnimationController>().anim = model.GetComponent<Animator>();
         preview.AddComponent<KickstarterModelImporter>();
-        new GameObject("Touchscreen").AddComponent<PlayerTouchscreen>().canvas = new GameObject("TabletCanvas");
+        var tablet = new GameObject("Touchscreen");
+        tablet.AddComponent<PlayerTouchscreen>().canvas = new GameObject("TabletCanvas");
+        tablet.AddComponent<Touchscreen>();
         var backpackModel = new GameObject("Backpack"); // the suit's backpack with its status lights
         backpackModel.transform.SetParent(scene.Player.transform, false);
         backpackModel.AddComponent<BackpackGUI>().backpackMaterial = new Material((Shader)null);

@@ -19,8 +19,7 @@ public class J84_Blueprints : EngineTest
     {
         var scene = GameScene.Build();
         new GameObject("Achievements").AddComponent<AchievementsManager>().Init();
-        var touchscreen = new GameObject("Touchscreen").AddComponent<PlayerTouchscreen>();
-        touchscreen.canvas = new GameObject("TabletCanvas");
+        var touchscreen = scene.Touchscreen;
 
         // The tablet's tech-board page: one category (Botany) with the button template.
         var tablet = new GameObject("TechBoards");

@@ -67,9 +67,7 @@ public class J94_Helmet : EngineTest
         scene.Player.gameObject.AddComponent<RaycastManager>();
         scene.Player.gameObject.AddComponent<PlayerAnimationController>().anim = model.GetComponent<Animator>();
         preview.AddComponent<KickstarterModelImporter>();
-        var tablet = new GameObject("Touchscreen");
-        tablet.AddComponent<PlayerTouchscreen>().canvas = new GameObject("TabletCanvas");
-        tablet.AddComponent<Touchscreen>();
+        new GameObject("MonitorCamera").AddComponent<Touchscreen>(); // moves the camera to the monitors
         var backpackModel = new GameObject("Backpack"); // the suit's backpack with its status lights
         backpackModel.transform.SetParent(scene.Player.transform, false);
         backpackModel.AddComponent<BackpackGUI>().backpackMaterial = new Material((Shader)null);

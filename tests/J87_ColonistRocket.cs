@@ -14,7 +14,9 @@ using Xunit;
 
 /// <summary>J87: a colonist rocket ordered at the transmitter (AntennaController.OrderNewRocket) flies on the 10-minute
 /// ticks; when it arrives the landing mission starts and landing can be accepted (AcceptRocketLanding), which stops the
-/// ticks. The campaign ends at the transmitter (Interaction) only once the SendNotify mission is active.</summary>
+/// ticks, so the waiting colonists are not lost. The campaign ends at the transmitter (Interaction) only once the
+/// SendNotify mission is active. The landing cutscene itself (camera blend, cutscene director with its skip, pause menu)
+/// is not in the test scene.</summary>
 public class J87_ColonistRocket : EngineTest
 {
     static GameObject Child(GameObject parent, string name)
@@ -33,7 +35,7 @@ public class J87_ColonistRocket : EngineTest
     }
 
     [Fact]
-    public void RocketFliesLandsAndTheCampaignEndsAtTheTransmitter()
+    public void RocketFliesAndItsLandingIsAcceptedThenTheCampaignEndsAtTheTransmitter()
     {
         var scene = GameScene.Build();
         J94_Helmet.Body(scene);
@@ -53,15 +55,6 @@ public class J87_ColonistRocket : EngineTest
         }
         controller.questLines.Add(line);
         controller.noneSelect = ScriptableObject.CreateInstance<Mission>();
-        var displayer = Child(quests, "QuestDisplayer");
-        displayer.AddComponent<RectTransform>();
-        var display = displayer.AddComponent<QuestDisplayer>();
-        display.missionHeader = Child(displayer, "Header").AddComponent<TextMeshProUGUI>();
-        display.objectivesHolder = Child(displayer, "Objectives").AddComponent<GridLayoutGroup>().transform;
-        var message = Child(quests, "NewQuest").AddComponent<NewQuestMessageController>();
-        var messagePanel = Child(quests, "Panel");
-        messagePanel.AddComponent<TextMeshProUGUI>();
-        Set(message, "messagePanel", messagePanel);
 
         // The transmitter with its board, screens and the landing cutscene.
         var go = Child(quests, "Transmitter");
@@ -132,6 +125,5 @@ public class J87_ColonistRocket : EngineTest
         Assert.True(controller.CheckIsEnd(antenna.SendNotify));
         Assert.True(controller.CheckCampaignIsEnd());
         Assert.True(antenna.campaingEndPanel.gameObject.activeSelf);
-        System.IO.File.WriteAllLines("/tmp/death/log87.txt", Log);
     }
 }

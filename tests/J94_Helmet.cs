@@ -71,7 +71,6 @@ public class J94_Helmet : EngineTest
         var backpackModel = new GameObject("Backpack"); // the suit's backpack with its status lights
         backpackModel.transform.SetParent(scene.Player.transform, false);
         backpackModel.AddComponent<BackpackGUI>().backpackMaterial = new Material((Shader)null);
-        backpackModel.AddComponent<RGBcontroller>();
         preview.AddComponent<DragableObjectController>();
         var checker = scene.HelmetGUI.gameObject.AddComponent<PlayerHelmetChecker>();
         Set(checker, "helmetItemContainer", scene.HelmetSlot);

@@ -22,9 +22,6 @@ namespace DialogueEditor
         int m_selectedOption;
 
         public bool IsConversationActive { get; private set; }
-        /// <summary>The speech node the conversation stands at (null when none is active).</summary>
-        public SpeechNode CurrentSpeech => m_current;
-        public int SelectedOption => m_selectedOption;
 
         private void Awake()
         {
@@ -60,31 +57,6 @@ namespace DialogueEditor
         }
 
         partial void TurnOffGameUI();
-
-        public void SelectNextOption()
-        {
-            if (m_current != null && m_current.Options.Count > 0)
-                m_selectedOption = (m_selectedOption + 1) % m_current.Options.Count;
-        }
-
-        public void SelectPreviousOption()
-        {
-            if (m_current != null && m_current.Options.Count > 0)
-                m_selectedOption = (m_selectedOption + m_current.Options.Count - 1) % m_current.Options.Count;
-        }
-
-        /// <summary>Picks the selected option of the current node: its event runs and the conversation goes on where it leads.</summary>
-        public void PressSelectedOption()
-        {
-            if (!IsConversationActive || m_current == null || m_current.Options.Count == 0)
-                return;
-            SpeechNode at = m_current;
-            OptionNode option = at.Options[m_selectedOption];
-            option.Event?.Invoke();
-            // The option's event may have ended this conversation or started another.
-            if (IsConversationActive && m_current == at)
-                Walk(option.Speech);
-        }
 
         /// <summary>Enters speech nodes one after another until one offers options or the conversation runs out.</summary>
         void Walk(SpeechNode node)

@@ -28,7 +28,6 @@ namespace EZCameraShake
         internal static CameraShakeInstance Sustained(float magnitude, float roughness, float fadeInTime)
             => new CameraShakeInstance(magnitude, roughness, fadeInTime, 0f) { sustain = true };
 
-        public float NormalizedFadeTime => currentFadeTime;
         public CameraShakeState CurrentState =>
             fadingOut ? (currentFadeTime > 0 ? CameraShakeState.FadingOut : CameraShakeState.Inactive)
             : currentFadeTime < 1 ? CameraShakeState.FadingIn : CameraShakeState.Sustained;
@@ -64,8 +63,6 @@ namespace EZCameraShake
         public static CameraShaker Instance { get; private set; }
         public Vector3 RestPositionOffset = Vector3.zero;
         readonly List<CameraShakeInstance> cameraShakeInstances = new List<CameraShakeInstance>();
-
-        public List<CameraShakeInstance> ShakeInstances => new List<CameraShakeInstance>(cameraShakeInstances);
 
         void Awake() { Instance = this; }
 

@@ -37,7 +37,6 @@ namespace Epic.OnlineServices.Auth
     public struct IdToken
     {
         public EpicAccountId AccountId { get; set; }
-        public Utf8String JsonWebToken { get; set; }
     }
 
     public struct CopyIdTokenOptions

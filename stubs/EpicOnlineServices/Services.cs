@@ -36,8 +36,6 @@ namespace Epic.OnlineServices.Stats
 {
     public struct IngestData
     {
-        public Utf8String StatName { get; set; }
-        public int IngestAmount { get; set; }
     }
 
     public struct IngestStatOptions

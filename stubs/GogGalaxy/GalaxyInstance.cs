@@ -24,11 +24,6 @@ namespace Galaxy.Api
             this.value = value;
         }
 
-        public ulong ToUint64()
-        {
-            return value;
-        }
-
         public override string ToString()
         {
             return value.ToString();

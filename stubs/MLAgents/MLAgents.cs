@@ -71,7 +71,6 @@ namespace Unity.MLAgents.Actuators
             BranchSizes = discreteBranchSizes ?? Array.Empty<int>();
         }
 
-        public static ActionSpec MakeContinuous(int numActions) => new ActionSpec(numActions, null);
         public static ActionSpec MakeDiscrete(params int[] branchSizes) => new ActionSpec(0, branchSizes);
     }
 }
@@ -84,7 +83,6 @@ namespace Unity.MLAgents.Sensors
         readonly List<float> m_Observations = new List<float>();
         public string Name { get; }
         public int ObservationSize { get; }
-        public IReadOnlyList<float> Observations => m_Observations;
 
         public VectorSensor(int observationSize, string name = null)
         {
@@ -132,7 +130,6 @@ namespace Unity.MLAgents
         public event Action<int> AgentPreStep;
         internal readonly List<Agent> m_Agents = new List<Agent>();
 
-
         // The step runs from the player loop: an exception from an agent is logged, as the engine logs a behaviour's, and the frame goes on.
         void OnTick()
         {
@@ -174,9 +171,6 @@ namespace Unity.MLAgents
         ActionBuffers m_LastActions = ActionBuffers.Empty;
         readonly VectorSensor m_Sensor = new VectorSensor(0);
 
-        public IReadOnlyList<float> LastObservations => m_Sensor.Observations;
-        public ActionBuffers GetStoredActionBuffers() => m_LastActions;
-
         protected virtual void OnEnable()
         {
             Academy.Instance.m_Agents.Add(this);
@@ -203,8 +197,6 @@ namespace Unity.MLAgents
         public void RequestAction() => m_ActionRequested = true;
 
         public void AddReward(float increment) { m_Reward += increment; m_CumulativeReward += increment; }
-        public void SetReward(float reward) { m_CumulativeReward += reward - m_Reward; m_Reward = reward; }
-        public float GetCumulativeReward() => m_CumulativeReward;
 
         public void EndEpisode()
         {

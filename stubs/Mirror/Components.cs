@@ -7,9 +7,6 @@ namespace Mirror
     {
         [Tooltip("The Transform component to sync. May be on this GameObject or on a child.")]
         public Transform target;
-        public bool syncPosition = true;
-        public bool syncRotation = true;
-        public bool syncScale = false;
 
         protected override void OnValidate()
         {
@@ -25,7 +22,6 @@ namespace Mirror
 
     public class NetworkAnimator : NetworkBehaviour
     {
-        public bool clientAuthority;
         public Animator animator;
 
         public void SetTrigger(string triggerName) => Trigger("SetTrigger", triggerName);
@@ -48,6 +44,5 @@ namespace Mirror.Experimental
     public class NetworkRigidbody : NetworkBehaviour
     {
         public Rigidbody target;
-        public bool clientAuthority;
     }
 }

@@ -24,7 +24,6 @@ namespace Mirror
     public class ClientRpcAttribute : Attribute
     {
         public int channel = 0;
-        public bool includeOwner = true;
     }
     [AttributeUsage(AttributeTargets.Method)]
     public class TargetRpcAttribute : Attribute
@@ -50,7 +49,6 @@ namespace Mirror
         public bool isLocalPlayer => NetworkClient.localPlayer == this;
         public bool isOwned { get; internal set; }
         public bool hasAuthority => isOwned;
-        public bool isServerOnly => isServer && !isClient;
         public bool isClientOnly => isClient && !isServer;
         public NetworkConnectionToClient connectionToClient { get; internal set; }
         public NetworkConnection connectionToServer => isOwned ? NetworkClient.connection : null;
@@ -139,7 +137,6 @@ namespace Mirror
         public bool isServer => netIdentity != null && netIdentity.isServer;
         public bool isClient => netIdentity != null && netIdentity.isClient;
         public bool isLocalPlayer => netIdentity != null && netIdentity.isLocalPlayer;
-        public bool isServerOnly => isServer && !isClient;
         public bool isClientOnly => isClient && !isServer;
         public bool isOwned => netIdentity != null && netIdentity.isOwned;
         public bool hasAuthority => isOwned;

@@ -15,17 +15,14 @@ namespace Mirror
         public static AsyncOperation loadingSceneAsync;
 
         public bool dontDestroyOnLoad = true;
-        public bool runInBackground = true;
         public string offlineScene = "";
         public string onlineScene = "";
         public string networkAddress = "localhost";
         public int maxConnections = 100;
         public bool autoCreatePlayer = true;
         public GameObject playerPrefab;
-        public List<GameObject> spawnPrefabs = new List<GameObject>();
         public NetworkManagerMode mode { get; private set; }
         public bool isNetworkActive => NetworkServer.active || NetworkClient.active;
-        public int numPlayers => NetworkServer.connections.Count(kv => kv.Value.identity != null);
         bool m_ClientSceneLoaded, m_StoppingClient;
 
         public virtual void Awake()
@@ -73,15 +70,6 @@ namespace Mirror
             OnServerConnect(NetworkServer.localConnection);
             m_ClientSceneLoaded = string.IsNullOrEmpty(onlineScene) || SceneManager.GetActiveScene().name == networkSceneName || networkSceneName == "";
             OnClientConnect();
-        }
-        public void StartServer()
-        {
-            if (NetworkServer.active) { Debug.LogWarning("Server already started."); return; }
-            mode = NetworkManagerMode.ServerOnly;
-            NetworkServer.Listen(maxConnections);
-            OnStartServer();
-            if (!string.IsNullOrEmpty(onlineScene) && onlineScene != SceneManager.GetActiveScene().name) ServerChangeScene(onlineScene);
-            else NetworkServer.SpawnObjects();
         }
         /// <summary>There is no transport: a client can only be the host's own, so StartClient alone starts nothing.</summary>
         public void StartClient()
@@ -178,7 +166,6 @@ namespace Mirror
             player.name = playerPrefab.name + " [connId=" + conn.connectionId + "]";
             NetworkServer.AddPlayerForConnection(conn, player);
         }
-        public virtual void OnServerError(NetworkConnectionToClient conn, System.Exception exception) { }
         public virtual void OnServerChangeScene(string newSceneName) { }
         public virtual void OnServerSceneChanged(string sceneName) { }
 
@@ -194,7 +181,6 @@ namespace Mirror
             if (mode == NetworkManagerMode.Offline) return;
             StopClient();
         }
-        public virtual void OnClientError(System.Exception exception) { }
         public virtual void OnClientNotReady() { }
         public virtual void OnClientChangeScene(string newSceneName, SceneOperation sceneOperation, bool customHandling) { }
         public virtual void OnClientSceneChanged()
@@ -222,7 +208,6 @@ namespace Mirror
         public string GameplayScene = "";
         public List<NetworkRoomPlayer> roomSlots = new List<NetworkRoomPlayer>();
         public int clientIndex;
-        public bool showRoomGUI = true;
         bool m_AllPlayersReady;
 
         public bool allPlayersReady
@@ -388,7 +373,6 @@ namespace Mirror
     /// <summary>A connection's player in the lobby; its ready flag decides when the gameplay scene loads.</summary>
     public class NetworkRoomPlayer : NetworkBehaviour
     {
-        public bool showRoomGUI = true;
         [SyncVar(hook = nameof(ReadyStateChanged))] public bool readyToBegin;
         [SyncVar(hook = nameof(IndexChanged))] public int index;
 

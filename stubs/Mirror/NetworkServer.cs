@@ -13,8 +13,6 @@ namespace Mirror
         public readonly int connectionId;
         public NetworkIdentity identity { get; internal set; }
         public bool isReady { get; internal set; }
-        public bool isAuthenticated { get; set; }
-        public object authenticationData;
         public virtual string address => "localhost";
         protected NetworkConnection(int id) { connectionId = id; }
         public abstract void Send<T>(T message, int channelId = 0) where T : struct, NetworkMessage;
@@ -214,7 +212,6 @@ namespace Mirror
         public static bool active { get; internal set; }
         public static bool isConnected { get; internal set; }
         public static bool ready => connection != null && connection.isReady;
-        public static bool isHostClient => active && NetworkServer.active;
         public static NetworkConnectionToServer connection { get; internal set; }
         public static NetworkIdentity localPlayer { get; internal set; }
         public static Dictionary<uint, NetworkIdentity> spawned => NetworkServer.spawned;

@@ -475,30 +475,6 @@ namespace PlayFab.Multiplayer
             PlayFabCallbacks.Post(() => OnLobbyFindLobbiesCompleted?.Invoke(results, searchingEntity, result));
         }
 
-        public static MatchmakingTicket CreateMatchmakingTicket(MatchUser localUser, string queueName, IList<PFEntityKey> membersToMatchWith = null, uint timeoutInSeconds = 120)
-        {
-            if (!Ready())
-            {
-                RaiseError(LobbyError.NotInitialized, "PlayFabMultiplayer is not initialized");
-                return null;
-            }
-            MatchmakingTicket ticket = new MatchmakingTicket(Guid.NewGuid().ToString(), queueName, membersToMatchWith);
-            tickets.Add(ticket.TicketId, ticket);
-            ticket.Join(localUser.LocalUser);
-            return ticket;
-        }
-
-        public static MatchmakingTicket JoinMatchmakingTicketFromId(MatchUser localUser, string ticketId, string queueName, IList<PFEntityKey> membersToMatchWith)
-        {
-            if (!Ready() || !tickets.TryGetValue(ticketId ?? string.Empty, out MatchmakingTicket ticket) || ticket.QueueName != queueName)
-            {
-                RaiseError(LobbyError.NotFound, "No matchmaking ticket " + ticketId + " in queue " + queueName);
-                return null;
-            }
-            ticket.Join(localUser.LocalUser);
-            return ticket;
-        }
-
         private static bool Ready()
         {
             return initialized && entityToken != null;

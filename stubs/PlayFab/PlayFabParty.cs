@@ -36,10 +36,5 @@ namespace PlayFab.Party
                 NetworkId = networkId;
             }
         }
-
-        public void LeaveNetwork()
-        {
-            NetworkId = null;
-        }
     }
 }

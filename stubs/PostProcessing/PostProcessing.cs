@@ -74,7 +74,6 @@ namespace UnityEngine.Rendering.PostProcessing
     public sealed class PostProcessVolume : MonoBehaviour
     {
         public PostProcessProfile sharedProfile;
-        public bool isGlobal;
         public float weight = 1f;
         public float priority;
         PostProcessProfile m_Profile;

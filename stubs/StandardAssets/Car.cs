@@ -13,7 +13,6 @@ namespace UnityStandardAssets.Vehicles.Car
         private bool inFlight;
 
         public bool PlayingAudio => playingAudio;
-        public bool InFlight => inFlight;
 
         /// <summary>The wheel left the ground: its skid sound stops.</summary>
         public void DuringFlight()

@@ -29,7 +29,6 @@ namespace UnityEngine.UI
         public EndEditEvent onEndEdit { get; set; } = new EndEditEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public OnValidateInput onValidateInput { get; set; }
-        public int characterLimit { get => m_CharacterLimit; set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
         public ContentType contentType
         {
             get => m_ContentType;

@@ -5,10 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
     public enum NavMeshObstacleShape { Capsule, Box }
-    public enum OffMeshLinkType { LinkTypeManual, LinkTypeDropDown, LinkTypeJumpAcross }
-    public enum CollectObjects { All, Volume, Children }
 
     public struct NavMeshHit
     {
@@ -23,7 +20,6 @@ namespace UnityEngine.AI
     {
         public bool valid { get; internal set; }
         public bool activated { get; internal set; }
-        public OffMeshLinkType linkType { get; internal set; }
         public Vector3 startPos { get; internal set; }
         public Vector3 endPos { get; internal set; }
     }
@@ -34,19 +30,14 @@ namespace UnityEngine.AI
         public Vector3[] corners => (Vector3[])m_Corners.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
         public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
-        public int GetCornersNonAlloc(Vector3[] results) { int n = Math.Min(results.Length, m_Corners.Length); Array.Copy(m_Corners, results, n); return n; }
     }
 
     public static class NavMesh
     {
         public const int AllAreas = -1;
         public static int pathfindingIterationsPerFrame { get; set; } = 100;
-        public static float avoidancePredictionTime { get; set; } = 2f;
-        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) { hit = new NavMeshHit { position = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity), distance = float.PositiveInfinity }; return false; }
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path) { path.ClearCorners(); return false; }
         public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask) { hit = default; return false; }
-        public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask) { hit = default; return false; }
-        public static int GetAreaFromName(string areaName) => areaName == "Walkable" ? 0 : areaName == "Not Walkable" ? 1 : areaName == "Jump" ? 2 : -1;
     }
 
     public class NavMeshAgent : Behaviour
@@ -54,50 +45,32 @@ namespace UnityEngine.AI
         Vector3 m_Destination;
         bool m_HasPath;
         public float speed { get; set; } = 3.5f;
-        public float angularSpeed { get; set; } = 120f;
         public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public float baseOffset { get; set; }
-        public bool autoBraking { get; set; } = true;
-        public bool autoRepath { get; set; } = true;
         public bool autoTraverseOffMeshLink { get; set; } = true;
-        public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public bool updateUpAxis { get; set; } = true;
         public bool isStopped { get; set; }
         public int areaMask { get; set; } = NavMesh.AllAreas;
-        public int agentTypeID { get; set; }
-        public int avoidancePriority { get; set; } = 50;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public Vector3 velocity { get; set; }
         public Vector3 desiredVelocity => Vector3.zero;
         public Vector3 nextPosition { get => transform.position; set => transform.position = value; }
-        public Vector3 steeringTarget => m_HasPath ? m_Destination : transform.position;
-        public bool isOnNavMesh => false;
         public bool isOnOffMeshLink => false;
         public OffMeshLinkData currentOffMeshLinkData => default;
-        public OffMeshLinkData nextOffMeshLinkData => default;
         public bool pathPending => false;
-        public bool hasPath => m_HasPath;
-        public bool isPathStale => false;
-        public NavMeshPathStatus pathStatus => m_HasPath ? NavMeshPathStatus.PathPartial : NavMeshPathStatus.PathInvalid;
         public NavMeshPath path { get; set; } = new NavMeshPath();
         /// <summary>The agent is never moved, so what remains is the straight way from where it stands.</summary>
         public float remainingDistance => m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f;
         public Vector3 destination { get => m_HasPath ? m_Destination : transform.position; set => SetDestination(value); }
 
         public bool SetDestination(Vector3 target) { m_Destination = target; m_HasPath = true; return true; }
-        public void ResetPath() => m_HasPath = false;
-        public bool SetPath(NavMeshPath path) { this.path = path; return false; }
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path) => NavMesh.CalculatePath(transform.position, targetPosition, areaMask, path);
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; m_HasPath = false; return true; }
         public void Move(Vector3 offset) => transform.position += offset;
         public void CompleteOffMeshLink() { }
         public void Stop() => isStopped = true;
         public void Resume() => isStopped = false;
-        public bool SamplePathPosition(int areaMask, float maxDistance, out NavMeshHit hit) { hit = default; return false; }
         public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) { hit = default; return false; }
     }
 
@@ -108,25 +81,16 @@ namespace UnityEngine.AI
         public Vector3 size { get; set; } = Vector3.one;
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 1f;
-        public bool carving { get; set; }
         public Vector3 velocity { get; set; }
     }
 
     /// <summary>Bakes nothing.</summary>
     public class NavMeshSurface : Behaviour
     {
-        public int agentTypeID { get; set; }
-        public CollectObjects collectObjects { get; set; }
         public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
         public Vector3 center { get; set; } = new Vector3(0f, 2f, 0f);
         public LayerMask layerMask { get; set; } = -1;
-        public int defaultArea { get; set; }
-        public bool overrideVoxelSize { get; set; }
-        public float voxelSize { get; set; }
-        public static List<NavMeshSurface> activeSurfaces => new List<NavMeshSurface>(Object.FindObjectsOfType<NavMeshSurface>());
         public void BuildNavMesh() { }
         public AsyncOperation UpdateNavMesh(object data) { var op = new AsyncOperation(); op.Complete(); return op; }
-        public void RemoveData() { }
-        public void AddData() { }
     }
 }

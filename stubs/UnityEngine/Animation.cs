@@ -33,14 +33,11 @@ namespace UnityEngine
         internal int m_ShortHash, m_FullHash, m_TagHash;
         internal float m_Normalized, m_Length, m_Speed;
         internal bool m_Loop;
-        public int shortNameHash => m_ShortHash;
         public int fullPathHash => m_FullHash;
         public int nameHash => m_FullHash;
-        public int tagHash => m_TagHash;
         public float normalizedTime => m_Normalized;
         public float length => m_Length;
         public float speed => m_Speed;
-        public float speedMultiplier => 1f;
         public bool loop => m_Loop;
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_ShortHash || h == m_FullHash; }
         public bool IsTag(string tag) => m_TagHash != 0 && Animator.StringToHash(tag) == m_TagHash;
@@ -68,12 +65,7 @@ namespace UnityEngine
 
     public class AnimationEvent
     {
-        public string functionName { get; set; }
         public float time { get; set; }
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public string stringParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
     }
 
     public class Avatar : Object
@@ -103,10 +95,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
     }
 
     public partial class Animator
@@ -160,19 +148,12 @@ namespace UnityEngine
         }
         public Avatar avatar { get; set; }
         public bool isHuman => avatar != null && avatar.isHuman;
-        public bool hasBoundPlayables => m_Controller != null;
         public bool isInitialized => m_Controller != null;
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
         public bool keepAnimatorStateOnDisable { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get => keepAnimatorStateOnDisable; set => keepAnimatorStateOnDisable = value; }
-        public bool fireEvents { get; set; } = true;
-        public bool logWarnings { get; set; } = true;
-        public float playbackTime { get; set; }
-        public Vector3 deltaPosition => Vector3.zero;
-        public Quaternion deltaRotation => Quaternion.identity;
         public int layerCount => Math.Max(1, m_LayerWeights.Keys.Max() + 1);
 
         void Set(int id, object value) { if (!m_Params.ContainsKey(id)) m_ParamOrder.Add(id); m_Params[id] = value; }
@@ -195,11 +176,9 @@ namespace UnityEngine
         public void SetTrigger(int id) => Set(id, new Trigger { set = true });
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => Set(id, new Trigger { set = false });
-        public bool IsTriggerSet(string name) => m_Params.TryGetValue(StringToHash(name), out var v) && v is Trigger t && t.set;
         sealed class Trigger { public bool set; }
 
         public AnimatorControllerParameter[] parameters => m_ParamOrder.Select(ToParameter).ToArray();
-        public int parameterCount => m_ParamOrder.Count;
         public AnimatorControllerParameter GetParameter(int index) => ToParameter(m_ParamOrder[index]);
         AnimatorControllerParameter ToParameter(int id)
         {
@@ -218,10 +197,8 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateName, layer < 0 ? 0 : layer, normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
             => Enter(s_HashNames.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer < 0 ? 0 : layer, normalizedTime);
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) => Play(stateName, layer);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateName, layer, normalizedTimeOffset);
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateHashName, layer, normalizedTimeOffset);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateName, layer);
 
         void Enter(string stateName, int layer, float normalizedTime)
         {
@@ -251,9 +228,6 @@ namespace UnityEngine
                 m_Normalized = enabled ? (Time.time - s.start) * speed / Mathf.Max(1e-6f, s.length) : 0f,
             };
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-        public bool IsInTransition(int layerIndex) => false;
-        public bool HasState(int layerIndex, int stateID) => m_States.TryGetValue(layerIndex, out var s) && StringToHash(s.name) == stateID;
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             if (!m_States.TryGetValue(layerIndex, out var s)) return new AnimatorClipInfo[0];
@@ -278,8 +252,6 @@ namespace UnityEngine
         public void SetLookAtPosition(Vector3 lookAtPosition) { }
         public void SetLookAtWeight(float weight) { }
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) { }
-        public Vector3 GetIKPosition(AvatarIKGoal goal) => transform.position;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => transform.rotation;
     }
 
     public class AnimationState
@@ -308,13 +280,10 @@ namespace UnityEngine
         AnimationState m_Playing;
         float m_Started;
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public AnimationState this[string name] => m_States.FirstOrDefault(s => s.name == name);
-        public int GetClipCount() => m_States.Count;
         public void AddClip(AnimationClip clip, string newName) { RemoveClip(newName); m_States.Add(new AnimationState { name = newName, clip = clip }); }
         public void RemoveClip(string clipName) => m_States.RemoveAll(s => s.name == clipName);
-        public AnimationClip GetClip(string name) => this[name]?.clip;
         public bool isPlaying => m_Playing != null && IsPlaying(m_Playing.name);
         public bool IsPlaying(string name)
         {
@@ -335,7 +304,6 @@ namespace UnityEngine
         public void CrossFade(string animation, float fadeLength = 0.3f) => Play(animation);
         public void Stop() { if (m_Playing != null) m_Playing.enabled = false; m_Playing = null; }
         public void Stop(string name) { if (m_Playing != null && m_Playing.name == name) Stop(); }
-        public void Rewind() => m_Started = Time.time;
         public void Sample() { }
         public IEnumerator<AnimationState> GetEnumerator() => m_States.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
@@ -372,13 +340,6 @@ namespace UnityEngine.Animations
         public int sourceCount => m_Sources.Count;
         public int AddSource(ConstraintSource source) { m_Sources.Add(source); m_Translation.Add(Vector3.zero); m_Rotation.Add(Vector3.zero); return m_Sources.Count - 1; }
         public void RemoveSource(int index) { m_Sources.RemoveAt(index); m_Translation.RemoveAt(index); m_Rotation.RemoveAt(index); }
-        public ConstraintSource GetSource(int index) => m_Sources[index];
-        public void SetSource(int index, ConstraintSource source) => m_Sources[index] = source;
-        public void SetSources(List<ConstraintSource> sources) { while (m_Sources.Count > 0) RemoveSource(0); foreach (var s in sources) AddSource(s); }
-        public void GetSources(List<ConstraintSource> sources) { sources.Clear(); sources.AddRange(m_Sources); }
-        public Vector3 GetTranslationOffset(int index) => m_Translation[index];
         public void SetTranslationOffset(int index, Vector3 value) => m_Translation[index] = value;
-        public Vector3 GetRotationOffset(int index) => m_Rotation[index];
-        public void SetRotationOffset(int index, Vector3 value) => m_Rotation[index] = value;
     }
 }

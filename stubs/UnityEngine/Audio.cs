@@ -6,10 +6,7 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
     public enum AudioClipLoadType { DecompressOnLoad, CompressedInMemory, Streaming }
-    public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
 
     /// <summary>Sample data kept as set (interleaved floats).</summary>
     public partial class AudioClip
@@ -22,13 +19,7 @@ namespace UnityEngine
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public bool ambisonic => false;
         public AudioClipLoadType loadType => AudioClipLoadType.DecompressOnLoad;
-        public bool preloadAudioData => true;
-        public bool loadInBackground => false;
-        public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
-        public bool LoadAudioData() { loadState = AudioDataLoadState.Loaded; return true; }
-        public bool UnloadAudioData() { loadState = AudioDataLoadState.Unloaded; return true; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
             => Create(name, lengthSamples, channels, frequency, stream, null, null);
@@ -68,18 +59,10 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public int priority { get; set; } = 128;
         public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
         public float spread { get; set; }
-        public float dopplerLevel { get; set; } = 1f;
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public float reverbZoneMix { get; set; } = 1f;
-        public AudioRolloffMode rolloffMode { get; set; }
-        public bool bypassEffects { get; set; }
-        public bool bypassListenerEffects { get; set; }
-        public bool bypassReverbZones { get; set; }
         public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         float Now => Time.unscaledTime;
@@ -97,12 +80,9 @@ namespace UnityEngine
             }
             set { if (m_Start >= 0f) m_Start = (m_PausedAt >= 0f ? m_PausedAt : Now) - value / Mathf.Max(1e-6f, Mathf.Abs(pitch)); }
         }
-        public int timeSamples { get => clip != null ? (int)(time * clip.frequency) : 0; set { if (clip != null) time = (float)value / clip.frequency; } }
 
         public void Play() { if (clip == null) return; m_Start = Now; m_PausedAt = -1f; }
         public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) { if (clip == null) return; m_Start = Now + delay; m_PausedAt = -1f; }
-        public void PlayScheduled(double time) => Play();
         public void Stop() { m_Start = -1f; m_PausedAt = -1f; }
         public void Pause() { if (m_Start >= 0f && m_PausedAt < 0f) m_PausedAt = Now; }
         public void UnPause() { if (m_PausedAt >= 0f) { m_Start += Now - m_PausedAt; m_PausedAt = -1f; } }
@@ -112,19 +92,12 @@ namespace UnityEngine
         public AudioClip lastOneShot { get; private set; }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
-        public void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) => Array.Clear(samples, 0, samples.Length);
     }
-
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
 
     public class AudioListener : AudioBehaviour
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
-        public static void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
-        public static void GetSpectrumData(float[] samples, int channel, FFTWindow window) => Array.Clear(samples, 0, samples.Length);
     }
 
     public class AudioReverbZone : Behaviour { }
@@ -151,11 +124,8 @@ namespace UnityEngine.Audio
         public AudioMixerUpdateMode updateMode { get; set; }
         public bool SetFloat(string name, float value) { m_Values[name] = value; return true; }
         public bool GetFloat(string name, out float value) => m_Values.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => m_Values.Remove(name);
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
             => m_Groups.Where(g => string.IsNullOrEmpty(subPath) || g.name.IndexOf(subPath, StringComparison.OrdinalIgnoreCase) >= 0).ToArray();
-        public AudioMixerSnapshot FindSnapshot(string name) => m_Snapshots.FirstOrDefault(s => s.name == name);
-        public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach) { }
     }
 
     public class AudioMixerGroup : Object
@@ -166,7 +136,6 @@ namespace UnityEngine.Audio
     public class AudioMixerSnapshot : Object
     {
         public AudioMixer audioMixer { get; internal set; }
-        public void TransitionTo(float timeToReach) { }
     }
 }
 

@@ -74,7 +74,6 @@ namespace UnityEngine
         {
             readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback d, object state)> m_Posted = new System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback, object)>();
             public override void Post(SendOrPostCallback d, object state) => m_Posted.Enqueue((d, state));
-            public override SynchronizationContext CreateCopy() => this;
             internal void RunPosted()
             {
                 for (int n = m_Posted.Count; n > 0 && m_Posted.TryDequeue(out var p); n--)
@@ -121,24 +120,15 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static double timeAsDouble => time;
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime => deltaTime;
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float fixedTime { get; private set; }
-        public static float fixedUnscaledTime => fixedTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static double realtimeSinceStartupAsDouble => realtimeSinceStartup;
-        public static float timeSinceLevelLoad => time - s_LevelLoad;
-        public static float captureDeltaTime { get; set; }
-        public static int captureFramerate { get; set; }
-        public static bool inFixedTimeStep { get; private set; }
         static float s_LevelLoad;
 
         internal static void Advance(float dt)

@@ -6,29 +6,15 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public static class Input
     {
-        public static bool anyKey => false;
         public static bool anyKeyDown => false;
         public static Vector3 mousePosition => Vector3.zero;
-        public static Vector2 mouseScrollDelta => Vector2.zero;
-        public static bool mousePresent => false;
-        public static int touchCount => 0;
-        public static bool touchSupported => false;
         public static Touch[] touches => new Touch[0];
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static string inputString => "";
-        public static string compositionString => "";
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static IMECompositionMode imeCompositionMode { get; set; }
-        public static Vector2 compositionCursorPos { get; set; }
         public static Vector3 acceleration => Vector3.zero;
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKey(string name) => false;
@@ -44,11 +30,7 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName) => false;
         public static float GetAxis(string axisName) => 0f;
         public static float GetAxisRaw(string axisName) => 0f;
-        public static string[] GetJoystickNames() => new string[0];
-        public static void ResetInputAxes() { }
     }
-
-    public enum IMECompositionMode { Auto, On, Off }
 
     public enum KeyCode
     {

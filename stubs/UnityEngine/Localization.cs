@@ -22,10 +22,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         { m_Op = new Op { result = result, status = status, error = error }; }
         public TObject Result => m_Op != null ? m_Op.result : default;
         public AsyncOperationStatus Status => m_Op != null ? m_Op.status : AsyncOperationStatus.None;
-        public Exception OperationException => m_Op?.error;
-        public bool IsDone => m_Op != null;
         public bool IsValid() => m_Op != null;
-        public float PercentComplete => IsDone ? 1f : 0f;
         public TObject WaitForCompletion() => Result;
         public event Action<AsyncOperationHandle<TObject>> Completed { add { if (m_Op != null) value(this); } remove { } }
     }
@@ -86,7 +83,6 @@ namespace UnityEngine.Localization
         string m_LocaleName;
         public LocaleIdentifier Identifier { get; set; }
         public string LocaleName { get => m_LocaleName ?? Identifier.CultureInfo?.EnglishName ?? Identifier.Code; set => m_LocaleName = value; }
-        public ushort SortOrder { get; set; }
         public static Locale CreateLocale(string code)
         {
             var l = CreateInstance<Locale>();
@@ -106,7 +102,6 @@ namespace UnityEngine.Localization.Tables
     {
         public string Key { get; internal set; }
         public string Value { get; set; }
-        public string LocalizedValue => Value;
         public string GetLocalizedString() => Value;
     }
 
@@ -122,7 +117,6 @@ namespace UnityEngine.Localization.Tables
             return e;
         }
         public StringTableEntry GetEntry(string key) => m_Entries.TryGetValue(key, out var e) ? e : null;
-        public bool RemoveEntry(string key) => m_Entries.Remove(key);
         public ICollection<StringTableEntry> Values => m_Entries.Values;
     }
 }
@@ -205,7 +199,6 @@ namespace UnityEngine.Localization.Settings
         public static ILocalesProvider AvailableLocales => Instance.m_Locales;
         public static LocalizedStringDatabase StringDatabase => Instance.m_Strings;
         public static Locale SelectedLocale { get => Instance.GetSelectedLocale(); set => Instance.SetSelectedLocale(value); }
-        public static AsyncOperationHandle<Locale> SelectedLocaleAsync => new AsyncOperationHandle<Locale>(SelectedLocale);
         public static event Action<Locale> SelectedLocaleChanged;
 
         public Locale GetSelectedLocale() => m_Selected ?? (m_Selected = m_Locales.Locales.FirstOrDefault());
@@ -215,7 +208,6 @@ namespace UnityEngine.Localization.Settings
             m_Selected = locale;
             SelectedLocaleChanged?.Invoke(locale);
         }
-        public ILocalesProvider GetAvailableLocales() => m_Locales;
         public LocalizedStringDatabase GetStringDatabase() => m_Strings;
     }
 }

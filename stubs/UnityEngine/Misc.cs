@@ -17,7 +17,6 @@ namespace UnityEngine
     /// <summary>What the engine reports of the machine; here, the machine the stand-in runs on, with no graphics device.</summary>
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static OperatingSystemFamily operatingSystemFamily
             => OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows : OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX : OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
@@ -25,18 +24,10 @@ namespace UnityEngine
         public static int processorCount => Environment.ProcessorCount;
         public static int processorFrequency => 0;
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-        public static string deviceUniqueIdentifier => unsupportedIdentifier;
         public static string deviceName => Environment.MachineName;
-        public static string deviceModel => unsupportedIdentifier;
         public static Rendering.GraphicsDeviceType graphicsDeviceType => Rendering.GraphicsDeviceType.Null;
         public static string graphicsDeviceName => "Null Device";
         public static int graphicsDeviceID => 0;
-        public static string graphicsDeviceVendor => "";
-        public static string graphicsDeviceVersion => "NULL 1.0 [1.0]";
-        public static int graphicsMemorySize => 0;
-        public static int graphicsShaderLevel => 50;
-        public static bool supportsComputeShaders => false;
-        public static bool supportsInstancing => false;
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -45,13 +36,11 @@ namespace UnityEngine
     }
     public class AssetBundleRequest : ResourceRequest
     {
-        public Object[] allAssets => asset != null ? new[] { asset } : new Object[0];
     }
 
     /// <summary>No asset bundle ships with the stand-in: loading one answers null, as the engine does for a missing file.</summary>
     public class AssetBundle : Object
     {
-        public bool isStreamedSceneAssetBundle => false;
         public static AssetBundle LoadFromFile(string path) { Debug.LogError("Unable to open archive file: " + path); return null; }
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset = 0) => LoadFromFile(path);
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
@@ -59,10 +48,7 @@ namespace UnityEngine
             Debug.LogError("Unable to open archive file: " + path);
             var r = new AssetBundleCreateRequest(); r.Complete(); return r;
         }
-        public static AssetBundle LoadFromMemory(byte[] binary) => null;
-        public static AssetBundle[] GetAllLoadedAssetBundles() => new AssetBundle[0];
         public bool Contains(string name) => false;
-        public string[] GetAllAssetNames() => new string[0];
         public Object LoadAsset(string name) => null;
         public Object LoadAsset(string name, Type type) => null;
         public T LoadAsset<T>(string name) where T : Object => null;
@@ -70,7 +56,6 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { var r = new AssetBundleRequest(); r.Complete(); return r; }
         public T[] LoadAllAssets<T>() where T : Object => new T[0];
         public void Unload(bool unloadAllLoadedObjects) { if (IsAlive(this)) DestroyNow(); }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
     }
 
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
@@ -108,8 +93,6 @@ namespace UnityEngine
         public static void DrawMesh(Mesh mesh) { }
         public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation = default, Vector3 scale = default) { }
         public static void DrawMesh(Mesh mesh, int submeshIndex, Vector3 position = default, Quaternion rotation = default, Vector3 scale = default) { }
-        public static void DrawWireMesh(Mesh mesh, Vector3 position = default, Quaternion rotation = default, Vector3 scale = default) { }
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
     }
 }
 

@@ -13,8 +13,6 @@ namespace UnityEngine
         internal readonly List<InvokeEntry> m_Invokes = new List<InvokeEntry>();
         internal class InvokeEntry { public string method; public float due; public float rate; }
 
-        public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
         public static void print(object message) => Debug.Log(message);
 
         internal void DoAwake()
@@ -104,8 +102,6 @@ namespace UnityEngine
             => m_Invokes.Add(new InvokeEntry { method = methodName, due = Time.time + time, rate = repeatRate });
         public void CancelInvoke() => m_Invokes.Clear();
         public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(i => i.method == methodName);
-        public bool IsInvoking() => m_Invokes.Count > 0;
-        public bool IsInvoking(string methodName) => m_Invokes.Any(i => i.method == methodName);
 
         internal void RunDueInvokes()
         {

@@ -47,25 +47,15 @@ namespace UnityEngine.Networking
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
         public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
-        public int redirectLimit { get; set; } = 32;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
-        public float downloadProgress => isDone ? 1f : 0f;
-        public float uploadProgress => isDone ? 1f : 0f;
-        public ulong downloadedBytes => 0;
         public void SetRequestHeader(string name, string value) => m_Headers[name] = value;
-        public string GetRequestHeader(string name) => m_Headers.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => null;
-        public Dictionary<string, string> GetResponseHeaders() => null;
 
         /// <summary>Ends at once: the machine has no network.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -80,7 +70,6 @@ namespace UnityEngine.Networking
             return op;
         }
         public UnityWebRequestAsyncOperation Send() => SendWebRequest();
-        public void Abort() { if (!isDone) { isDone = true; result = Result.ConnectionError; error = "Request aborted"; } }
         public void Dispose() { }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
@@ -96,8 +85,6 @@ namespace UnityEngine.Networking
             if (formData != null) foreach (var h in formData.headers) r.SetRequestHeader(h.Key, h.Value);
             return r;
         }
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
     }
 }
 
@@ -146,9 +133,7 @@ namespace UnityEngine
         public byte[] bytes => m_Bytes;
         public string text => Encoding.UTF8.GetString(m_Bytes);
         public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(m_Bytes); return t; } }
-        public Texture2D textureNonReadable => texture;
         public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(m_Bytes);
         public void Dispose() { }
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
     }
 }

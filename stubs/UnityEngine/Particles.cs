@@ -12,7 +12,6 @@ namespace UnityEngine
     public enum ParticleSystemStopAction { None, Disable, Destroy, Callback }
     public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
     public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
-    public enum ParticleSystemRenderMode { Billboard, Stretch, HorizontalBillboard, VerticalBillboard, Mesh, None }
 
     public class ParticleSystem : Component
     {
@@ -88,12 +87,9 @@ namespace UnityEngine
         {
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
-            public Vector3 rotation3D { get; set; }
             public float rotation { get; set; }
             public float startSize { get; set; }
-            public Vector3 startSize3D { get; set; }
             public Color32 startColor { get; set; }
-            public float remainingLifetime { get; set; }
             public float startLifetime { get; set; }
             public uint randomSeed { get; set; }
         }
@@ -112,7 +108,6 @@ namespace UnityEngine
             public MinMaxCurve startRotation { get => d.startRotation; set => d.startRotation = value; }
             public MinMaxGradient startColor { get => d.startColor; set => d.startColor = value; }
             public MinMaxCurve gravityModifier { get => d.gravityModifier; set => d.gravityModifier = value; }
-            public float gravityModifierMultiplier { get => d.gravityModifierValue; set => d.gravityModifierValue = value; }
             public float simulationSpeed { get => d.simulationSpeed; set => d.simulationSpeed = value; }
             public ParticleSystemSimulationSpace simulationSpace { get => d.simulationSpace; set => d.simulationSpace = value; }
             public Transform customSimulationSpace { get => d.customSimulationSpace; set => d.customSimulationSpace = value; }
@@ -126,13 +121,10 @@ namespace UnityEngine
             internal EmissionModule(Data d) { this.d = d; }
             public bool enabled { get => d != null && d.emissionEnabled; set { if (d != null) d.emissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get => d?.rateOverTime ?? default; set { if (d != null) d.rateOverTime = value; } }
-            public float rateOverTimeMultiplier { get => d?.rateOverTime.constant ?? 0f; set { if (d != null) d.rateOverTime = value; } }
             public MinMaxCurve rateOverDistance { get => d?.rateOverDistance ?? default; set { if (d != null) d.rateOverDistance = value; } }
             public int burstCount { get => d?.bursts.Count ?? 0; set { if (d == null) return; while (d.bursts.Count < value) d.bursts.Add(new Burst(0f, 30)); if (d.bursts.Count > value) d.bursts.RemoveRange(value, d.bursts.Count - value); } }
             public Burst GetBurst(int index) => d.bursts[index];
             public void SetBurst(int index, Burst burst) { if (index >= d.bursts.Count) burstCount = index + 1; d.bursts[index] = burst; }
-            public void SetBursts(Burst[] bursts) { d.bursts = bursts.ToList(); }
-            public int GetBursts(Burst[] bursts) { int n = Math.Min(bursts.Length, d.bursts.Count); d.bursts.CopyTo(0, bursts, 0, n); return n; }
         }
         public struct ShapeModule
         {
@@ -165,7 +157,6 @@ namespace UnityEngine
 
         // The old direct properties, kept on the same values as the modules.
         public float emissionRate { get => m_Data.rateOverTime.constant; set => m_Data.rateOverTime = value; }
-        public bool enableEmission { get => m_Data.emissionEnabled; set => m_Data.emissionEnabled = value; }
         public float startSize { get => m_Data.startSize.constant; set => m_Data.startSize = value; }
         public float startLifetime { get => m_Data.startLifetime.constant; set => m_Data.startLifetime = value; }
         public float startSpeed { get => m_Data.startSpeed.constant; set => m_Data.startSpeed = value; }
@@ -178,10 +169,7 @@ namespace UnityEngine
         float Lifetime => Mathf.Max(m_Data.startLifetime.constant, m_Data.startLifetime.constantMax);
         /// <summary>Playing from Play until Stop, or for a one-shot system until its duration and the particles' lifetime have passed.</summary>
         public bool isPlaying => m_Start >= 0f && !m_Paused && (m_Data.loop || (Time.time - m_Start) * m_Data.simulationSpeed < m_Data.duration + Lifetime);
-        public bool isEmitting => isPlaying && m_Emitting && (m_Data.loop || (Time.time - m_Start) * m_Data.simulationSpeed < m_Data.duration);
-        public bool isPaused => m_Paused;
         public bool isStopped => m_Start < 0f || !isPlaying && !m_Paused;
-        public int particleCount => 0;
         public float time { get => m_Start < 0f ? 0f : (Time.time - m_Start) * m_Data.simulationSpeed; set => m_Start = Time.time - value / Mathf.Max(1e-6f, m_Data.simulationSpeed); }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
@@ -238,9 +226,6 @@ namespace UnityEngine
 
     public class ParticleSystemRenderer : Renderer
     {
-        public ParticleSystemRenderMode renderMode { get; set; }
         public Mesh mesh { get; set; }
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
     }
 }

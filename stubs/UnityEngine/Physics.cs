@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
     [Flags]
     public enum RigidbodyConstraints
@@ -17,7 +16,6 @@ namespace UnityEngine
     public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
     [Flags]
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-    public enum ConfigurableJointMotion { Locked, Limited, Free }
 
     public partial class Rigidbody
     {
@@ -41,7 +39,6 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         bool m_Sleeping;
-        public bool IsSleeping() => m_Sleeping;
         public void Sleep() { m_Sleeping = true; velocity = angularVelocity = Vector3.zero; }
         public void WakeUp() => m_Sleeping = false;
         public void MovePosition(Vector3 p) => transform.position = p;
@@ -84,7 +81,6 @@ namespace UnityEngine
         bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
         public PhysicMaterial sharedMaterial { get; set; }
         public PhysicMaterial material { get => sharedMaterial ?? (sharedMaterial = new PhysicMaterial()); set => sharedMaterial = value; }
         public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>(true);
@@ -112,8 +108,6 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
         public float bounciness { get; set; }
     }
 
@@ -162,12 +156,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float slopeLimit { get; set; } = 45f;
-        public float stepOffset { get; set; } = 0.3f;
-        public float skinWidth { get; set; } = 0.08f;
-        public float minMoveDistance { get; set; } = 0.001f;
         public bool detectCollisions { get; set; } = true;
-        public bool enableOverlapRecovery { get; set; } = true;
         /// <summary>Nothing stands under the controller: the stand-in has no ground to touch.</summary>
         public bool isGrounded { get; private set; }
         public Vector3 velocity => m_Velocity;
@@ -192,14 +181,13 @@ namespace UnityEngine
     public struct WheelHit
     {
         public Collider collider;
-        public Vector3 point, normal, forwardDir, sidewaysDir;
-        public float force, forwardSlip, sidewaysSlip;
+        public Vector3 point, normal;
+        public float force, forwardSlip;
     }
     public class WheelCollider : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        public float suspensionDistance { get; set; } = 0.3f;
         public float mass { get; set; } = 20f;
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
@@ -224,35 +212,20 @@ namespace UnityEngine
     {
         public Rigidbody connectedBody { get; set; }
         public Vector3 anchor { get; set; }
-        public Vector3 connectedAnchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
-        public bool autoConfigureConnectedAnchor { get; set; } = true;
-        public float breakForce { get; set; } = float.PositiveInfinity;
-        public float breakTorque { get; set; } = float.PositiveInfinity;
-        public bool enableCollision { get; set; }
     }
     public class ConfigurableJoint : Joint
     {
-        public ConfigurableJointMotion xMotion { get; set; }
-        public ConfigurableJointMotion yMotion { get; set; }
-        public ConfigurableJointMotion zMotion { get; set; }
-        public ConfigurableJointMotion angularXMotion { get; set; }
-        public ConfigurableJointMotion angularYMotion { get; set; }
-        public ConfigurableJointMotion angularZMotion { get; set; }
         public SoftJointLimit lowAngularXLimit { get; set; }
         public SoftJointLimit highAngularXLimit { get; set; }
         public SoftJointLimit angularYLimit { get; set; }
         public SoftJointLimit angularZLimit { get; set; }
-        public SoftJointLimit linearLimit { get; set; }
     }
 
     public struct ContactPoint
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
-        public Collider otherCollider { get; set; }
-        public float separation { get; set; }
     }
 
     /// <summary>What OnCollisionEnter/Stay/Exit receive; a host or test makes one to send with PhysicsMessages.</summary>
@@ -272,13 +245,6 @@ namespace UnityEngine
         public Transform transform => collider != null ? collider.transform : null;
         public ContactPoint[] contacts => (ContactPoint[])m_Contacts.Clone();
         public int contactCount => m_Contacts.Length;
-        public ContactPoint GetContact(int index) => m_Contacts[index];
-        public int GetContacts(ContactPoint[] contacts)
-        {
-            int n = Math.Min(contacts.Length, m_Contacts.Length);
-            Array.Copy(m_Contacts, contacts, n);
-            return n;
-        }
     }
 
     public struct RaycastHit
@@ -287,9 +253,7 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Vector3 barycentricCoordinate { get; set; }
         public int triangleIndex { get; set; }
-        public Vector2 textureCoord => Vector2.zero;
         public Collider collider { get => m_Collider; set => m_Collider = value; }
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
@@ -298,16 +262,12 @@ namespace UnityEngine
     /// <summary>Scene queries: the stand-in keeps no physics scene, so every cast and overlap finds nothing.</summary>
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
         static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
         static readonly HashSet<(int, int)> s_IgnoredLayers = new HashSet<(int, int)>();
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool autoSyncTransforms { get; set; }
-        public static bool autoSimulation { get; set; } = true;
         public static void SyncTransforms() { }
         public static void Simulate(float step) { }
 
@@ -320,11 +280,6 @@ namespace UnityEngine
         }
         public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
             => collider1 != null && collider2 != null && s_Ignored.Contains(Pair(collider1.GetInstanceID(), collider2.GetInstanceID()));
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) s_IgnoredLayers.Add(Pair(layer1, layer2)); else s_IgnoredLayers.Remove(Pair(layer1, layer2));
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_IgnoredLayers.Contains(Pair(layer1, layer2));
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -346,18 +301,15 @@ namespace UnityEngine
         { hitInfo = default; return false; }
         public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
         public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         { hitInfo = default; return false; }
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
         public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
-        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
         public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation = default, int mask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
-        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
         public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
     }
 
@@ -369,11 +321,7 @@ namespace UnityEngine
             if (a != null) a.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
         public static void TriggerEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnTriggerEnter", b); Send(b, "OnTriggerEnter", a); }
-        public static void TriggerStay(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnTriggerStay", b); Send(b, "OnTriggerStay", a); }
         public static void TriggerExit(Collider a, Collider b) { Send(a, "OnTriggerExit", b); Send(b, "OnTriggerExit", a); }
-        public static void CollisionEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnCollisionEnter", new Collision(b)); Send(b, "OnCollisionEnter", new Collision(a)); }
-        public static void CollisionStay(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnCollisionStay", new Collision(b)); Send(b, "OnCollisionStay", new Collision(a)); }
-        public static void CollisionExit(Collider a, Collider b) { Send(a, "OnCollisionExit", new Collision(b)); Send(b, "OnCollisionExit", new Collision(a)); }
     }
 
     public class Collider2D : Behaviour
@@ -400,6 +348,5 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public Vector3 moveDirection { get; set; }
-        public float moveLength { get; set; }
     }
 }

@@ -77,7 +77,6 @@ namespace UnityEngine.Playables
             if (was) stopped?.Invoke(this);
         }
         public void Evaluate() { }
-        public void RebuildGraph() { }
         // With no wrap, the director stops by itself at the end of the asset; its time stays at the end until it is played or stopped again.
         void CheckEnd()
         {
@@ -89,7 +88,6 @@ namespace UnityEngine.Playables
 
         public Object GetGenericBinding(Object key) => key != null && m_Bindings.TryGetValue(key, out var v) ? v : null;
         public void SetGenericBinding(Object key, Object value) { if (key != null) m_Bindings[key] = value; }
-        public void ClearGenericBinding(Object key) { if (key != null) m_Bindings.Remove(key); }
     }
 }
 
@@ -99,8 +97,6 @@ namespace UnityEngine.Timeline
 
     public class TimelineAsset : PlayableAsset
     {
-        public enum DurationMode { BasedOnClips, FixedLength }
-        public DurationMode durationMode { get; set; } = DurationMode.FixedLength;
         public double fixedDuration { get; set; }
         public override double duration => fixedDuration;
     }

@@ -7,12 +7,7 @@ using UnityEngine.Rendering;
 namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2, CustomProvided = 4 }
-    public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
     public enum ReflectionProbeMode { Baked, Realtime, Custom }
-    public enum ReflectionProbeRefreshMode { OnAwake, EveryFrame, ViaScripting }
-    public enum ReflectionProbeTimeSlicingMode { AllFacesAtOnce, IndividualFaces, NoTimeSlicing }
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
     public enum IndexFormat { UInt16, UInt32 }
 }
 
@@ -37,13 +32,9 @@ namespace UnityEngine
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Rectangle = 3, Disc = 4 }
     public enum LightShadows { None, Hard, Soft }
-    public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
     public enum LineTextureMode { Stretch, Tile, DistributePerSegment, RepeatPerSegment }
     public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
     public enum SpriteMeshType { FullRect, Tight }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
     public partial class Shader
     {
@@ -53,7 +44,6 @@ namespace UnityEngine
         static readonly Dictionary<int, object> s_Globals = new Dictionary<int, object>();
         static readonly HashSet<string> s_GlobalKeywords = new HashSet<string>();
 
-        public bool isSupported => true;
         public int renderQueue { get; set; } = 2000;
 
         /// <summary>The stand-in has every shader the game asks for: one object per name.</summary>
@@ -75,18 +65,8 @@ namespace UnityEngine
         public static void SetGlobalFloat(int id, float value) => s_Globals[id] = value;
         public static float GetGlobalFloat(string name) => GetGlobalFloat(PropertyToID(name));
         public static float GetGlobalFloat(int id) => s_Globals.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public static void SetGlobalInt(string name, int value) => s_Globals[PropertyToID(name)] = (float)value;
-        public static void SetGlobalColor(string name, Color value) => s_Globals[PropertyToID(name)] = value;
-        public static void SetGlobalColor(int id, Color value) => s_Globals[id] = value;
-        public static Color GetGlobalColor(string name) => s_Globals.TryGetValue(PropertyToID(name), out var v) && v is Color c ? c : default;
-        public static void SetGlobalVector(string name, Vector4 value) => s_Globals[PropertyToID(name)] = value;
-        public static void SetGlobalVector(int id, Vector4 value) => s_Globals[id] = value;
-        public static Vector4 GetGlobalVector(string name) => s_Globals.TryGetValue(PropertyToID(name), out var v) && v is Vector4 c ? c : default;
-        public static void SetGlobalTexture(string name, Texture value) => s_Globals[PropertyToID(name)] = value;
-        public static void SetGlobalTexture(int id, Texture value) => s_Globals[id] = value;
         public static void EnableKeyword(string keyword) => s_GlobalKeywords.Add(keyword);
         public static void DisableKeyword(string keyword) => s_GlobalKeywords.Remove(keyword);
-        public static bool IsKeywordEnabled(string keyword) => s_GlobalKeywords.Contains(keyword);
     }
 
     /// <summary>Keeps every property value set on it, by property name; keywords and render queue too.</summary>
@@ -110,13 +90,10 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public int passCount => 1;
-        public bool enableInstancing { get; set; }
         public int renderQueue { get => m_RenderQueue >= 0 ? m_RenderQueue : shader != null ? shader.renderQueue : 2000; set => m_RenderQueue = value; }
         public string[] shaderKeywords { get => m_Keywords.ToArray(); set { m_Keywords.Clear(); m_Keywords.UnionWith(value ?? new string[0]); } }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
         T Get<T>(string name, T fallback) => m_Props.TryGetValue(name, out var v) && v is T t ? t : fallback;
         public bool HasProperty(string name) => m_Props.ContainsKey(name) || m_Props.ContainsKey(name + "_ST");
@@ -143,12 +120,8 @@ namespace UnityEngine
         public Texture GetTexture(int nameID) => GetTexture(Shader.IdToName(nameID));
         public void SetTextureOffset(string name, Vector2 value) { var st = Get(name + "_ST", new Vector4(1, 1, 0, 0)); m_Props[name + "_ST"] = new Vector4(st.x, st.y, value.x, value.y); }
         public void SetTextureOffset(int nameID, Vector2 value) => SetTextureOffset(Shader.IdToName(nameID), value);
-        public Vector2 GetTextureOffset(string name) { var st = Get(name + "_ST", new Vector4(1, 1, 0, 0)); return new Vector2(st.z, st.w); }
-        public void SetTextureScale(string name, Vector2 value) { var st = Get(name + "_ST", new Vector4(1, 1, 0, 0)); m_Props[name + "_ST"] = new Vector4(value.x, value.y, st.z, st.w); }
-        public Vector2 GetTextureScale(string name) { var st = Get(name + "_ST", new Vector4(1, 1, 0, 0)); return new Vector2(st.x, st.y); }
         public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
         public void CopyPropertiesFromMaterial(Material mat)
         {
             foreach (var kv in mat.m_Props) m_Props[kv.Key] = kv.Value;
@@ -170,7 +143,6 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         internal readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
-        public bool isEmpty => m_Props.Count == 0;
         public void Clear() => m_Props.Clear();
         public void SetFloat(string name, float value) => m_Props[name] = value;
         public void SetFloat(int nameID, float value) => SetFloat(Shader.IdToName(nameID), value);
@@ -196,15 +168,8 @@ namespace UnityEngine
         /// <summary>Nothing is drawn, so no renderer is ever seen by a camera.</summary>
         public bool isVisible => false;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
-        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public bool allowOcclusionWhenDynamic { get; set; } = true;
-        public bool forceRenderingOff { get; set; }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public int lightmapIndex { get; set; } = -1;
         public virtual Bounds bounds
         {
             get
@@ -246,7 +211,6 @@ namespace UnityEngine
         }
         public void GetSharedMaterials(List<Material> m) { m.Clear(); m.AddRange(m_Shared); }
         public void GetMaterials(List<Material> m) { m.Clear(); m.AddRange(materials); }
-        public bool HasPropertyBlock() => m_Block != null && !m_Block.isEmpty;
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
             if (properties == null) { m_Block = null; return; }
@@ -271,11 +235,8 @@ namespace UnityEngine
         public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
         public SkinQuality quality { get; set; }
-        public bool updateWhenOffscreen { get; set; }
-        public Bounds localBounds { get; set; }
         public void SetBlendShapeWeight(int index, float value) => m_Weights[index] = value;
         public float GetBlendShapeWeight(int index) => m_Weights.TryGetValue(index, out var w) ? w : 0f;
-        public void BakeMesh(Mesh mesh) { if (sharedMesh != null) mesh.CopyFrom(sharedMesh); }
     }
 
     public class MeshFilter : Component
@@ -309,7 +270,6 @@ namespace UnityEngine
 
         public Mesh() { }
         public IndexFormat indexFormat { get; set; }
-        public bool isReadable => true;
         public Bounds bounds { get; set; }
         public int vertexCount => m_Vertices.Length;
         public int subMeshCount
@@ -328,7 +288,6 @@ namespace UnityEngine
             get => m_SubMeshes.SelectMany(s => s).ToArray();
             set { m_SubMeshes.Clear(); m_SubMeshes.Add((int[])(value ?? new int[0]).Clone()); RecalculateBounds(); }
         }
-        public int[] GetTriangles(int submesh) => (int[])m_SubMeshes[submesh].Clone();
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
         public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
         public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
@@ -354,13 +313,6 @@ namespace UnityEngine
         public int blendShapeCount => m_BlendShapes.Count;
         public string GetBlendShapeName(int shapeIndex) => m_BlendShapes[shapeIndex];
         public int GetBlendShapeIndex(string blendShapeName) => m_BlendShapes.IndexOf(blendShapeName);
-        public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
-        {
-            if (!m_BlendShapes.Contains(shapeName)) m_BlendShapes.Add(shapeName);
-        }
-        public void ClearBlendShapes() => m_BlendShapes.Clear();
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
         public void RecalculateBounds()
         {
             if (m_Vertices.Length == 0) { bounds = default; return; }
@@ -398,8 +350,6 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
     }
 
     /// <summary>Keeps its size, format, raw bytes and the pixels set on it; image files are not decoded and nothing is drawn.</summary>
@@ -413,12 +363,8 @@ namespace UnityEngine
             this.width = width; this.height = height; format = textureFormat;
         }
         public TextureFormat format { get; private set; }
-        public bool isReadable => true;
         Color[] m_Pixels;
         Color[] Pixels => m_Pixels != null && m_Pixels.Length == width * height ? m_Pixels : m_Pixels = new Color[Math.Max(0, width * height)];
-        public void SetPixels(Color[] colors) => Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
-        public Color[] GetPixels() => (Color[])Pixels.Clone();
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color; }
         public Color GetPixel(int x, int y) => width > 0 && height > 0 ? Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)] : default;
         /// <summary>Bilinear read at normalized coordinates, clamped at the edges.</summary>
         public Color GetPixelBilinear(float u, float v)
@@ -432,7 +378,6 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
         public void LoadRawTextureData(byte[] data) => m_Raw = (byte[])data.Clone();
-        public byte[] GetRawTextureData() => (byte[])m_Raw.Clone();
         public bool Reinitialize(int width, int height) { this.width = width; this.height = height; return true; }
         public bool Resize(int width, int height) => Reinitialize(width, height);
         /// <summary>Reads a PNG's size from its header and keeps the bytes; other formats are refused.</summary>
@@ -449,8 +394,6 @@ namespace UnityEngine
         public byte[] EncodeToPNG() => new byte[0];
         public byte[] EncodeToJPG() => new byte[0];
         public byte[] EncodeToJPG(int quality) => new byte[0];
-        public static Texture2D whiteTexture => new Texture2D(4, 4);
-        public static Texture2D blackTexture => new Texture2D(4, 4);
     }
 
     public partial class RenderTexture
@@ -463,20 +406,16 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
-        public bool IsCreated() => m_Created;
         bool m_Created;
         public bool Create() => m_Created = true;
         public void Release() => m_Created = false;
         public static RenderTexture active { get; set; }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
-        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public partial class Sprite
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
@@ -491,9 +430,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
         public Vector2 size { get; set; }
     }
 
@@ -503,7 +439,6 @@ namespace UnityEngine
         /// <summary>The first enabled camera, on an active object, tagged MainCamera.</summary>
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
-        public static int allCamerasCount => allCameras.Length;
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
@@ -516,16 +451,11 @@ namespace UnityEngine
         public float depth { get; set; }
         public RenderTexture targetTexture { get; set; }
         public bool useOcclusionCulling { get; set; } = true;
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public DepthTextureMode depthTextureMode { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public int pixelWidth => targetTexture != null ? targetTexture.width : Mathf.RoundToInt(Screen.width * rect.width);
         public int pixelHeight => targetTexture != null ? targetTexture.height : Mathf.RoundToInt(Screen.height * rect.height);
-        public Rect pixelRect => new Rect(0f, 0f, pixelWidth, pixelHeight);
         float m_Aspect = -1f;
         public float aspect { get => m_Aspect > 0f ? m_Aspect : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; set => m_Aspect = value; }
-        public void ResetAspect() => m_Aspect = -1f;
         public void Render() { }
 
         // Projection worked out from the camera's transform, field of view (or orthographic size) and aspect.
@@ -555,9 +485,7 @@ namespace UnityEngine
             Vector3 v = WorldToViewportPoint(position);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
         public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / Mathf.Max(1, pixelWidth), position.y / Mathf.Max(1, pixelHeight), position.z);
-        public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
         public Ray ViewportPointToRay(Vector3 position)
         {
             Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -573,14 +501,9 @@ namespace UnityEngine
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float bounceIntensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
-        public LightRenderMode renderMode { get; set; }
         public int cullingMask { get; set; } = -1;
-        public float colorTemperature { get; set; } = 6570f;
     }
 
     public class ReflectionProbe : Behaviour
@@ -588,12 +511,9 @@ namespace UnityEngine
         int m_NextRender = 1;
         public float intensity { get; set; } = 1f;
         public ReflectionProbeMode mode { get; set; }
-        public ReflectionProbeRefreshMode refreshMode { get; set; }
-        public ReflectionProbeTimeSlicingMode timeSlicingMode { get; set; }
         public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
         public int RenderProbe() => m_NextRender++;
         public int RenderProbe(RenderTexture targetTexture) => m_NextRender++;
-        public bool IsFinishedRendering(int renderId) => true;
     }
 
     public struct LOD
@@ -610,40 +530,30 @@ namespace UnityEngine
     {
         LOD[] m_Lods = new LOD[0];
         public bool enabled { get; set; } = true;
-        public Vector3 localReferencePoint { get; set; }
         public float size { get; set; } = 1f;
         public int lodCount => m_Lods.Length;
         public LOD[] GetLODs() => (LOD[])m_Lods.Clone();
         public void SetLODs(LOD[] lods) => m_Lods = (LOD[])(lods ?? new LOD[0]).Clone();
         public void RecalculateBounds() { }
-        public void ForceLOD(int index) { }
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] m_Positions = new Vector3[0];
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        public int numPositions { get => positionCount; set => positionCount = value; }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
-        public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
         public LineTextureMode textureMode { get; set; }
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; Array.Copy(positions, m_Positions, positions.Length); }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
     }
 
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public void Clear() { }
@@ -658,7 +568,6 @@ namespace UnityEngine
         public float aspectRatio { get; set; } = 1f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 2f;
-        public int ignoreLayers { get; set; }
     }
 
     public class OcclusionPortal : Component
@@ -691,9 +600,6 @@ namespace UnityEngine
         GradientColorKey[] m_Colors = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         GradientAlphaKey[] m_Alphas = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
         public GradientMode mode { get; set; }
-        public GradientColorKey[] colorKeys { get => (GradientColorKey[])m_Colors.Clone(); set => m_Colors = value.OrderBy(k => k.time).ToArray(); }
-        public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_Alphas.Clone(); set => m_Alphas = value.OrderBy(k => k.time).ToArray(); }
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
         public Color Evaluate(float time)
         {
             Color c = Pick(m_Colors.Select(k => (k.time, (Vector4)k.color)).ToArray(), time);
@@ -733,8 +639,6 @@ namespace UnityEngine
         List<Keyframe> m_Keys = new List<Keyframe>();
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
-        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
         public Keyframe[] keys { get => m_Keys.ToArray(); set { m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToList(); } }
         public int length => m_Keys.Count;
         public Keyframe this[int index] => m_Keys[index];
@@ -747,8 +651,6 @@ namespace UnityEngine
             m_Keys.Insert(i, key);
             return i;
         }
-        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
         public void SmoothTangents(int index, float weight)
         {
             if (index <= 0 || index >= m_Keys.Count - 1) { var e = m_Keys[index]; e.inTangent = e.outTangent = 0f; m_Keys[index] = e; return; }
@@ -796,19 +698,16 @@ namespace UnityEngine
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_Level = Mathf.Clamp(index, 0, names.Length - 1);
         public static int vSyncCount { get; set; } = 1;
         public static int masterTextureLimit { get; set; }
-        public static int globalTextureMipmapLimit { get => masterTextureLimit; set => masterTextureLimit = value; }
         public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         public static ShadowResolution shadowResolution { get; set; } = ShadowResolution.High;
         public static ShadowmaskMode shadowmaskMode { get; set; } = ShadowmaskMode.DistanceShadowmask;
         public static float shadowDistance { get; set; } = 150f;
         public static float shadowNearPlaneOffset { get; set; } = 3f;
-        public static int shadowCascades { get; set; } = 4;
         public static bool softParticles { get; set; } = true;
         public static bool realtimeReflectionProbes { get; set; } = true;
         public static int pixelLightCount { get; set; } = 4;
         public static float lodBias { get; set; } = 2f;
-        public static int maximumLODLevel { get; set; }
         public static int particleRaycastBudget { get; set; } = 4096;
         public static int antiAliasing { get; set; }
     }
@@ -818,16 +717,9 @@ namespace UnityEngine
         public static bool fog { get; set; }
         public static Color fogColor { get; set; } = Color.gray;
         public static float fogDensity { get; set; } = 0.01f;
-        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; } = 300f;
-        public static AmbientMode ambientMode { get; set; }
-        public static Color ambientLight { get; set; }
         public static Color ambientSkyColor { get; set; }
         public static Color ambientEquatorColor { get; set; }
         public static Color ambientGroundColor { get; set; }
-        public static float ambientIntensity { get; set; } = 1f;
-        public static Material skybox { get; set; }
         public static Light sun { get; set; }
     }
 
@@ -848,8 +740,6 @@ namespace UnityEngine
         static FullScreenMode s_Mode = FullScreenMode.FullScreenWindow;
         public static int width => s_Width;
         public static int height => s_Height;
-        public static float dpi => 96f;
-        public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRate = 60 };
         public static Resolution[] resolutions => new[]
         {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
@@ -862,7 +752,6 @@ namespace UnityEngine
             set => s_Mode = value ? (s_Mode == FullScreenMode.Windowed ? FullScreenMode.FullScreenWindow : s_Mode) : FullScreenMode.Windowed;
         }
         public static FullScreenMode fullScreenMode { get => s_Mode; set => s_Mode = value; }
-        public static int sleepTimeout { get; set; }
         public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate = 0)
@@ -885,10 +774,6 @@ namespace UnityEngine
     {
         public static Display main { get; } = new Display();
         public static Display[] displays { get; } = { main };
-        public int systemWidth => Screen.currentResolution.width;
-        public int systemHeight => Screen.currentResolution.height;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
         public bool active { get; private set; } = true;
         public void Activate() => active = true;
     }

@@ -26,9 +26,6 @@ namespace UnityEngine.SceneManagement
         public string path => Data == null ? "" : "Assets/Scenes/" + Data.name + ".unity";
         public int buildIndex => Data == null ? -1 : SceneManager.BuildIndexOf(Data.name);
         public bool isLoaded => Data != null && Data.loaded;
-        public bool isDirty => false;
-        public bool isSubScene { get; set; }
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects()
         {
@@ -67,8 +64,6 @@ namespace UnityEngine.SceneManagement
         internal static Scene CreationScene => s_Building != null ? new Scene(s_Building.handle) : GetActiveScene();
 
         public static int sceneCount => s_Scenes.Count;
-        public static int loadedSceneCount => s_Scenes.Count(s => s.loaded);
-        public static int sceneCountInBuildSettings => BuildScenes.Count;
         public static Scene GetActiveScene()
         {
             if (s_Active == null) { s_Active = new SceneData { handle = s_NextHandle++, name = "", loaded = true }; s_Scenes.Add(s_Active); }
@@ -93,7 +88,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByPath(string scenePath) => GetSceneByName(System.IO.Path.GetFileNameWithoutExtension(scenePath));
         public static Scene GetSceneByBuildIndex(int buildIndex) => buildIndex >= 0 && buildIndex < BuildScenes.Count ? GetSceneByName(BuildScenes[buildIndex]) : new Scene(0);
         public static void MoveGameObjectToScene(GameObject go, Scene scene) { if (go.transform.parent == null) go.MoveToScene(scene); }
-        public static Scene CreateScene(string sceneName) => LoadNow(sceneName, LoadSceneMode.Additive, false);
 
         static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < BuildScenes.Count ? BuildScenes[buildIndex] : "Scene" + buildIndex;
 

@@ -29,7 +29,6 @@ namespace UnityEngine
                 for (int x = 0; x < heights.GetLength(1); x++)
                     if (yBase + y < m_Res && xBase + x < m_Res) m_Heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
         }
-        public float GetHeight(int x, int y) => m_Heights[Mathf.Clamp(y, 0, m_Res - 1), Mathf.Clamp(x, 0, m_Res - 1)] * size.y;
         /// <summary>Bilinear height at normalized coordinates (0..1), in world units.</summary>
         public float GetInterpolatedHeight(float x, float y)
         {
@@ -43,18 +42,9 @@ namespace UnityEngine
 
     public class Terrain : Behaviour
     {
-        public static Terrain activeTerrain => Object.FindObjectOfType<Terrain>();
-        public static Terrain[] activeTerrains => Object.FindObjectsOfType<Terrain>();
         public TerrainData terrainData { get; set; }
         public float heightmapPixelError { get; set; } = 5f;
-        public float basemapDistance { get; set; } = 1000f;
-        public float treeDistance { get; set; } = 5000f;
-        public float detailObjectDistance { get; set; } = 80f;
-        public float detailObjectDensity { get; set; } = 1f;
-        public bool drawTreesAndFoliage { get; set; } = true;
-        public bool drawHeightmap { get; set; } = true;
         public Material materialTemplate { get; set; }
-        public Vector3 GetPosition() => transform.position;
         public void Flush() { }
         public float SampleHeight(Vector3 worldPosition)
         {
@@ -68,17 +58,5 @@ namespace UnityEngine
     {
         static string Hex(float v) => ((byte)Mathf.Clamp(Mathf.RoundToInt(v * 255f), 0, 255)).ToString("X2");
         public static string ToHtmlStringRGB(Color color) => Hex(color.r) + Hex(color.g) + Hex(color.b);
-        public static string ToHtmlStringRGBA(Color color) => ToHtmlStringRGB(color) + Hex(color.a);
-        public static bool TryParseHtmlString(string htmlString, out Color color)
-        {
-            color = default;
-            if (string.IsNullOrEmpty(htmlString)) return false;
-            string s = htmlString.StartsWith("#") ? htmlString.Substring(1) : htmlString;
-            if (s.Length == 3 || s.Length == 4) s = string.Concat(s.Select(ch => new string(ch, 2)));
-            if ((s.Length != 6 && s.Length != 8) || !s.All(Uri.IsHexDigit)) return false;
-            float P(int i) => Convert.ToInt32(s.Substring(i, 2), 16) / 255f;
-            color = new Color(P(0), P(2), P(4), s.Length == 8 ? P(6) : 1f);
-            return true;
-        }
     }
 }

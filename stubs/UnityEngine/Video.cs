@@ -4,8 +4,6 @@ using System;
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
-    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
     public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
 
     public sealed class VideoClip : Object
@@ -15,7 +13,6 @@ namespace UnityEngine.Video
         public double frameRate { get; set; } = 30;
         public uint width { get; set; } = 1920;
         public uint height { get; set; } = 1080;
-        public string originalPath { get; set; } = "";
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -39,18 +36,12 @@ namespace UnityEngine.Video
         public VideoClip clip { get => m_Clip; set { if (m_Clip == value) return; Stop(); m_Clip = value; source = VideoSource.VideoClip; } }
         public string url { get => m_Url; set { Stop(); m_Url = value ?? ""; source = VideoSource.Url; } }
         public bool playOnAwake { get; set; } = true;
-        public bool waitForFirstFrame { get; set; } = true;
-        public bool skipOnDrop { get; set; } = true;
         public bool isLooping { get; set; }
         public float playbackSpeed { get; set; } = 1f;
-        public VideoRenderMode renderMode { get; set; } = VideoRenderMode.MaterialOverride;
         public RenderTexture targetTexture { get; set; }
-        public Camera targetCamera { get; set; }
         public VideoAspectRatio aspectRatio { get; set; } = VideoAspectRatio.FitHorizontally;
-        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
         public bool isPrepared => m_Prepared;
         public bool isPlaying => m_StartedAt >= 0f;
-        public bool isPaused => m_StartedAt < 0f && m_Time > 0;
         public double length => source == VideoSource.VideoClip && m_Clip != null ? m_Clip.length : 0;
         public double time { get => m_StartedAt >= 0f ? m_Time + (Time.time - m_StartedAt) * playbackSpeed : m_Time; set { m_Time = value; if (m_StartedAt >= 0f) m_StartedAt = Time.time; } }
         public long frame => (long)(time * (m_Clip != null ? m_Clip.frameRate : 30));
@@ -88,9 +79,5 @@ namespace UnityEngine.Video
         }
         bool[] m_Mute = new bool[8];
         public void SetDirectAudioMute(ushort trackIndex, bool mute) => m_Mute[trackIndex] = mute;
-        public bool GetDirectAudioMute(ushort trackIndex) => m_Mute[trackIndex];
-        public void SetDirectAudioVolume(ushort trackIndex, float volume) { }
-        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
-        public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
     }
 }

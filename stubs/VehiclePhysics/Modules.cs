@@ -125,8 +125,6 @@ namespace PELLANOR.VehiclePhysics2.Modules.Trailer
     {
         public TrailerModule attachedTrailerModule;
 
-        public bool TrailerIsAttached => attachedTrailerModule != null;
-
         public void AttachTrailer(VehicleController trailer)
         {
             if (trailer == null) return;

@@ -46,9 +46,6 @@ namespace PELLANOR.VehiclePhysics2
         private bool kinematicWhenRemote;
 
         public List<WheelComponent> Wheels => powertrain.wheels;
-        public Vehicle.MultiplayerInstanceType InstanceType => instanceType;
-        public PELLANOR.Vehicle.MultiplayerInstanceType NetInstanceType => netInstanceType;
-        public bool KinematicWhenRemote => kinematicWhenRemote;
 
         private void Awake()
         {

@@ -26,16 +26,12 @@ namespace Zenject
     public class ArgConditionCopyNonLazyBinder : ConditionCopyNonLazyBinder
     {
         internal ArgConditionCopyNonLazyBinder(DiContainer c, Binding b) : base(c, b) { }
-        public ConditionCopyNonLazyBinder WithArguments(params object[] args) { B.Args.AddRange(args); return this; }
     }
 
     public class IdScopeConditionCopyNonLazyBinder : ArgConditionCopyNonLazyBinder
     {
         internal IdScopeConditionCopyNonLazyBinder(DiContainer c, Binding b) : base(c, b) { }
-        public IdScopeConditionCopyNonLazyBinder WithId(object identifier) { B.Id = identifier; return this; }
         public ArgConditionCopyNonLazyBinder AsSingle() { B.Scope = ScopeKind.Single; return this; }
-        public ArgConditionCopyNonLazyBinder AsCached() { B.Scope = ScopeKind.Cached; return this; }
-        public ArgConditionCopyNonLazyBinder AsTransient() { B.Scope = ScopeKind.Transient; return this; }
     }
 
     public class TransformIdScopeConditionCopyNonLazyBinder : IdScopeConditionCopyNonLazyBinder
@@ -48,12 +44,9 @@ namespace Zenject
     {
         internal FromBinder(DiContainer c, Binding b) : base(c, b) { }
         IdScopeConditionCopyNonLazyBinder From(FromKind kind) { B.From = kind; return this; }
-        public IdScopeConditionCopyNonLazyBinder FromNew() => From(FromKind.New);
         public IdScopeConditionCopyNonLazyBinder FromInstance(object instance) { B.Instance = instance; return From(FromKind.Instance); }
         public IdScopeConditionCopyNonLazyBinder FromComponentInHierarchy(bool includeInactive = true) => From(FromKind.ComponentInHierarchy);
         public TransformIdScopeConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab) { B.Prefab = prefab; B.From = FromKind.ComponentInNewPrefab; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
-        public TransformIdScopeConditionCopyNonLazyBinder FromComponentInNewPrefabResource(string resourcePath) => FromComponentInNewPrefab(Resources.Load(resourcePath));
-        public TransformIdScopeConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { B.From = FromKind.NewComponentOnNewGameObject; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
         public IdScopeConditionCopyNonLazyBinder FromResolve() { var contract = B.ConcretesFor(B.Contracts[0]).First(); B.Method = ctx => Container.Resolve(contract); return From(FromKind.Method); }
     }
 
@@ -61,14 +54,11 @@ namespace Zenject
     {
         internal FromBinderGeneric(DiContainer c, Binding b) : base(c, b) { }
         public IdScopeConditionCopyNonLazyBinder FromInstance(TContract instance) => base.FromInstance(instance);
-        public IdScopeConditionCopyNonLazyBinder FromMethod(Func<InjectContext, TContract> method) { B.Method = ctx => method(ctx); B.From = FromKind.Method; return this; }
-        public IdScopeConditionCopyNonLazyBinder FromMethod(Func<TContract> method) { B.Method = ctx => method(); B.From = FromKind.Method; return this; }
     }
 
     public class ConcreteIdBinderGeneric<TContract> : FromBinderGeneric<TContract>
     {
         internal ConcreteIdBinderGeneric(DiContainer c, Binding b) : base(c, b) { }
-        public new ConcreteIdBinderGeneric<TContract> WithId(object identifier) { B.Id = identifier; return this; }
         public FromBinderGeneric<TConcrete> To<TConcrete>() where TConcrete : TContract
         {
             B.Concretes.Clear(); B.Concretes.Add(typeof(TConcrete));
@@ -90,7 +80,6 @@ namespace Zenject
     public class ConcreteIdBinderNonGeneric : FromBinder
     {
         internal ConcreteIdBinderNonGeneric(DiContainer c, Binding b) : base(c, b) { }
-        public new ConcreteIdBinderNonGeneric WithId(object identifier) { B.Id = identifier; return this; }
         public FromBinder To<TConcrete>() { B.Concretes.Clear(); B.Concretes.Add(typeof(TConcrete)); return this; }
         public FromBinder To(params Type[] concreteTypes) { B.Concretes.Clear(); B.Concretes.AddRange(concreteTypes); return this; }
         public FromBinder To(Action<ConventionSelectTypesBinder> generator) => ConcreteIdBinderGeneric<object>.ConventionTo(this, generator);
@@ -101,12 +90,8 @@ namespace Zenject
     {
         readonly Binding m_Factory;
         internal FactoryFromBinder(DiContainer c, Binding made, Binding factory) : base(c, made) { m_Factory = factory; }
-        public FactoryFromBinder<TValue> WithId(object identifier) { m_Factory.Id = identifier; return this; }
         public FactoryFromBinder<TValue> To<TConcrete>() where TConcrete : TValue { B.Concretes.Clear(); B.Concretes.Add(typeof(TConcrete)); return this; }
-        public ArgConditionCopyNonLazyBinder FromNew() { B.From = FromKind.New; return this; }
         public TransformIdScopeConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab) { B.Prefab = prefab; B.From = FromKind.ComponentInNewPrefab; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
-        public TransformIdScopeConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { B.From = FromKind.NewComponentOnNewGameObject; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
-        public ArgConditionCopyNonLazyBinder FromMethod(Func<DiContainer, TValue> method) { B.Method = ctx => method(Container); B.From = FromKind.Method; return this; }
     }
 
     // ---- convention binding: To(x => x.AllTypes().DerivingFrom<T>()) ----
@@ -115,9 +100,6 @@ namespace Zenject
     {
         internal readonly ConventionFilterTypesBinder Filter = new ConventionFilterTypesBinder();
         public ConventionFilterTypesBinder AllTypes() => Filter;
-        public ConventionFilterTypesBinder AllClasses() => Filter.Where(t => t.IsClass);
-        public ConventionFilterTypesBinder AllNonAbstractClasses() => Filter.Where(t => t.IsClass && !t.IsAbstract);
-        public ConventionFilterTypesBinder AllInterfaces() => Filter.Where(t => t.IsInterface);
     }
 
     public class ConventionFilterTypesBinder
@@ -128,7 +110,6 @@ namespace Zenject
         public ConventionFilterTypesBinder DerivingFrom(Type parent) => Where(t => t != parent && parent.IsAssignableFrom(t));
         public ConventionFilterTypesBinder DerivingFromOrEqual<T>() => Where(t => typeof(T).IsAssignableFrom(t));
         public ConventionFilterTypesBinder WithAttribute<T>() where T : Attribute => Where(t => t.IsDefined(typeof(T), true));
-        public ConventionFilterTypesBinder InNamespace(string ns) => Where(t => t.Namespace == ns || t.Namespace != null && t.Namespace.StartsWith(ns + "."));
 
         // The game's types that a binding can make: concrete, non-generic classes.
         internal IEnumerable<Type> Resolve()

@@ -95,9 +95,6 @@ namespace Zenject
         internal readonly ContextKernel m_Kernel = new ContextKernel();
 
         public IEnumerable<MonoInstaller> Installers { get => _monoInstallers; set { _monoInstallers.Clear(); _monoInstallers.AddRange(value); } }
-        public IEnumerable<MonoInstaller> InstallerPrefabs { get => _installerPrefabs; set { _installerPrefabs.Clear(); _installerPrefabs.AddRange(value); } }
-        public IEnumerable<ScriptableObjectInstaller> ScriptableObjectInstallers { get => _scriptableObjectInstallers; set { _scriptableObjectInstallers.Clear(); _scriptableObjectInstallers.AddRange(value); } }
-        public void AddNormalInstaller(InstallerBase installer) => m_NormalInstallers.Add(installer);
         public abstract DiContainer Container { get; }
 
         protected void InstallInstallers(DiContainer c)
@@ -132,7 +129,6 @@ namespace Zenject
         static ProjectContext s_Instance;
         DiContainer _container;
         public override DiContainer Container => _container;
-        public static bool HasInstance => s_Instance != null;
         public static ProjectContext Instance
         {
             get
@@ -141,7 +137,6 @@ namespace Zenject
                 return s_Instance;
             }
         }
-        public void EnsureIsInitialized() { }
 
         static void Create()
         {

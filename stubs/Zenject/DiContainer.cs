@@ -76,8 +76,6 @@ namespace Zenject
         public DiContainer() { }
         public DiContainer(DiContainer parent) { ParentContainer = parent; }
         public DiContainer ParentContainer { get; }
-        public DiContainer[] ParentContainers => ParentContainer == null ? new DiContainer[0] : new[] { ParentContainer };
-        public DiContainer CreateSubContainer() => new DiContainer(this);
 
         // ---- binding ----
 
@@ -109,10 +107,6 @@ namespace Zenject
             var b = NewBinding(typeof(TContract));
             b.From = FromKind.Instance; b.Instance = instance;
             return new IdScopeConditionCopyNonLazyBinder(this, b);
-        }
-        public void BindInstances(params object[] instances)
-        {
-            foreach (var o in instances) { var b = NewBinding(o.GetType()); b.From = FromKind.Instance; b.Instance = o; }
         }
         public FactoryFromBinder<TValue> BindFactory<TValue, TFactory>() where TFactory : PlaceholderFactory<TValue> => BindFactoryOf<TValue>(typeof(TFactory));
         public FactoryFromBinder<TValue> BindFactory<TParam1, TValue, TFactory>() where TFactory : PlaceholderFactory<TParam1, TValue> => BindFactoryOf<TValue>(typeof(TFactory));
@@ -153,7 +147,6 @@ namespace Zenject
             return new MemoryPoolBinder<TItemContract>(this, made, pb, settings);
         }
 
-        public void QueueForInject(object instance) => Inject(instance);
         public void Unbind<TContract>() => m_Bindings.RemoveAll(b => b.Contracts.Contains(typeof(TContract)));
         public ConcreteIdBinderGeneric<TContract> Rebind<TContract>() { Unbind<TContract>(); return Bind<TContract>(); }
         public bool HasBinding<TContract>() => HasBinding(typeof(TContract), null);
@@ -377,7 +370,6 @@ namespace Zenject
             return go.GetComponentInChildren<T>(true);
         }
         public T InstantiatePrefabResourceForComponent<T>(string resourcePath) => InstantiatePrefabForComponent<T>(Resources.Load(resourcePath));
-        public GameObject InstantiatePrefabResource(string resourcePath) => InstantiatePrefab(Resources.Load(resourcePath));
 
         /// <summary>Copies the prefab under an inactive holder so that its scripts are injected before their Awake, then puts it in place.</summary>
         internal GameObject InstantiatePrefabInternal(Object prefab, Transform parent, Vector3? position, Quaternion? rotation, List<(Type, object)> args)
@@ -418,7 +410,6 @@ namespace Zenject
             return c;
         }
 
-        public void InjectGameObject(GameObject gameObject) => InjectGameObjectInternal(gameObject, null);
         public T InjectGameObjectForComponent<T>(GameObject gameObject) where T : Component
         {
             InjectGameObjectInternal(gameObject, null);
@@ -437,7 +428,6 @@ namespace Zenject
             }
             foreach (Transform child in root.transform) InjectGameObjectInternal(child.gameObject, args);
         }
-        internal bool WasInjected(object o) => m_Injected.Contains(o);
 
         internal void ResolveNonLazy()
         {

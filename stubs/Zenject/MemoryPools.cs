@@ -33,16 +33,9 @@ namespace Zenject
         readonly Binding m_Pool;
         readonly MemoryPoolSettings m_Settings;
         internal MemoryPoolBinder(DiContainer c, Binding made, Binding pool, MemoryPoolSettings settings) : base(c, made) { m_Pool = pool; m_Settings = settings; }
-        public MemoryPoolBinder<TItem> WithId(object identifier) { m_Pool.Id = identifier; return this; }
         public MemoryPoolBinder<TItem> WithInitialSize(int size) { m_Settings.InitialSize = size; return this; }
-        public MemoryPoolBinder<TItem> WithFixedSize(int size) { m_Settings.InitialSize = size; m_Settings.MaxSize = size; return this; }
-        public MemoryPoolBinder<TItem> WithMaxSize(int size) { m_Settings.MaxSize = size; return this; }
-        public MemoryPoolBinder<TItem> ExpandByOneAtATime() => this;
-        public MemoryPoolBinder<TItem> ExpandByDoubling() => this;
         public MemoryPoolBinder<TItem> To<TConcrete>() where TConcrete : TItem { B.Concretes.Clear(); B.Concretes.Add(typeof(TConcrete)); return this; }
-        public ConditionCopyNonLazyBinder FromNew() { B.From = FromKind.New; return this; }
         public TransformIdScopeConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab) { B.Prefab = prefab; B.From = FromKind.ComponentInNewPrefab; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
-        public TransformIdScopeConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { B.From = FromKind.NewComponentOnNewGameObject; return new TransformIdScopeConditionCopyNonLazyBinder(Container, B); }
     }
 
     public abstract class MemoryPoolBase<TValue> : IDespawnableMemoryPool<TValue>, IMemoryPoolSetup, IDisposable
@@ -95,8 +88,6 @@ namespace Zenject
             while (m_Inactive.Count < desiredPoolSize) m_Inactive.Push(AllocNew());
         }
         public void Clear() => Resize(0);
-        public void ExpandBy(int numToAdd) => Resize(m_Inactive.Count + numToAdd);
-        public void ShrinkBy(int numToRemove) => Resize(Math.Max(0, m_Inactive.Count - numToRemove));
         public virtual void Dispose() { }
 
         protected virtual void OnCreated(TValue item) { }

@@ -12,10 +12,6 @@ namespace Zenject
 
     public class DeclareSignalBinder
     {
-        internal bool m_RequireSubscriber;
-        public DeclareSignalBinder RequireSubscriber() { m_RequireSubscriber = true; return this; }
-        public DeclareSignalBinder OptionalSubscriber() { m_RequireSubscriber = false; return this; }
-        public DeclareSignalBinder RunSync() => this;
     }
 
     public static class SignalExtensions
@@ -52,7 +48,6 @@ namespace Zenject
 
         public bool IsSignalDeclared<TSignal>() => IsSignalDeclared(typeof(TSignal));
         public bool IsSignalDeclared(Type signalType) => Owner(signalType) != null;
-        public int NumSubscribers => m_Subs.Count;
 
         public void Subscribe<TSignal>(Action callback) => Subscribe(typeof(TSignal), callback, _ => callback());
         public void Subscribe<TSignal>(Action<TSignal> callback) => Subscribe(typeof(TSignal), callback, s => callback((TSignal)s));

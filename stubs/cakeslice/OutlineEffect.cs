@@ -7,7 +7,6 @@ namespace cakeslice
     /// <summary>Sits on a camera; Outline components register with it while enabled (kept as MonoBehaviour, since Outline lives in src/).</summary>
     public class OutlineEffect : MonoBehaviour
     {
-        public float lineThickness = 1.25f;
         public float lineIntensity = 0.5f;
         public float fillAmount = 0.2f;
         readonly List<MonoBehaviour> outlines = new List<MonoBehaviour>();

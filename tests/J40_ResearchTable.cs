@@ -30,8 +30,15 @@ public class J40_ResearchTable : EngineTest
         var scene = GameScene.Build();
         var pendriveItem = scene.AddItem("BotanyPendrive", 70, 1, GameScene.Float("Durability", 100f),
             GameScene.Float("TechTreeTimeToResearchPackage", 2f), new Value("TechtreePendrive", Type.String, "Botany"));
+        var iron = scene.AddItem("Iron", 71, 100);
         var tree = new TechTreeScreen(scene);
-        tree.AddStarters(TechTreeEnums.Category.Botany, TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity,
+        var seeds = tree.Add("Seeds", TechTreeEnums.Category.Botany, 0);
+        var task = ScriptableObject.CreateInstance<TreeTableInventoryRecipe>();
+        task.itemname = "Iron";
+        task.itemCount = 3;
+        var greenhouse = tree.Add("Greenhouse", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { task }, true, seeds);
+        tree.Add("Orchard", TechTreeEnums.Category.Botany, 1, null, false, greenhouse);
+        tree.AddStarters(TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity,
                          TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
         tree.Start();
 
@@ -56,7 +63,9 @@ public class J40_ResearchTable : EngineTest
         Set(panel, "ContainerPlayer", scene.Container(ui, "ContainerPlayer", scene.Backpack.ItemHolders.Count));
         Set(panel, "ContainerCase", scene.Container(ui, "ContainerCase", 10));
         Set(panel, "categoryTypeToEnable", TechTreePanel.CategoryType.BOTANY);
-        Set(panel, "remotePanelsParent", Child(ui, "Remote").AddComponent<RectTransform>());
+        var remote = Child(ui, "Remote");
+        remote.AddComponent<ChangePanel>();
+        Set(panel, "remotePanelsParent", remote.AddComponent<RectTransform>());
         Set(panel, "toolTipHolder", Child(ui, "ToolTip").AddComponent<RectTransform>());
         Set(panel, "progressBar", Child(ui, "Progress").AddComponent<Image>());
         Set(panel, "itemIcon", Child(ui, "Icon").AddComponent<Image>());
@@ -87,5 +96,17 @@ public class J40_ResearchTable : EngineTest
         Assert.False(caseHolders[0].HasItem);
         Assert.Equal(before + 1, points.GetCurrentDevPoints(TechTreeEnums.Category.Botany));
         Assert.False(Get<bool>(panel, "decoding"));
+
+        // The table's technology page: the greenhouse's task counts the iron in the case; buying it takes the iron.
+        caseHolders[1].SetItem(new SavableItem(iron, 5));
+        Assert.NotEqual(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
+        panel.EnableTechnologyPanel();
+        Assert.True(tree.Panel.InRemoteMode);
+        Assert.True(task.isCompleted);
+        Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
+        greenhouse.OnTechnologyResearchedUsePoint();
+        Assert.Equal(TechTreeEnums.TechnologyState.Completed, greenhouse.techState);
+        Assert.Equal(2, caseHolders[1].CurrentItem.CurrentInStack);
+        Assert.Equal(before, points.GetCurrentDevPoints(TechTreeEnums.Category.Botany));
     }
 }

@@ -16,6 +16,8 @@ public class TechTreeScreen
 {
     public TreeController Controller;
     public TechTreeUIManager UIManager;
+    /// <summary>The tree's panel (tabs, pages, tooltip), which a research table borrows for its technology page.</summary>
+    public TechTreePanel Panel;
     public GlobalStatistics Statistics;
     public readonly global::TechTree.TechnologyData Data = ScriptableObject.CreateInstance<global::TechTree.TechnologyData>();
     readonly Dictionary<TechTreeEnums.Category, List<TechTreeTechnology>> m_Lists = new Dictionary<TechTreeEnums.Category, List<TechTreeTechnology>>();
@@ -71,6 +73,36 @@ public class TechTreeScreen
         GameScene.Set(Controller, "electricityTechnologies", m_Lists[TechTreeEnums.Category.Electricity]);
         GameScene.Set(Controller, "materialsTechnologies", m_Lists[TechTreeEnums.Category.Materials]);
         GameScene.Set(Controller, "mechanicsTechnologies", m_Lists[TechTreeEnums.Category.Mechanics]);
+
+        var panelObject = Child(m_Root, "TechTreePanel");
+        panelObject.SetActive(false);
+        Panel = panelObject.AddComponent<TechTreePanel>();
+        Panel.techTreeController = Controller;
+        Panel.scrollRect = Child(panelObject, "Scroll").AddComponent<ScrollRect>();
+        var tips = Child(panelObject, "ToolTips");
+        Child(tips, "Canvas").AddComponent<Canvas>();
+        var toolTip = tips.AddComponent<ToolTipSystem>();
+        toolTip.ToolTip = Child(tips, "ToolTip").AddComponent<RectTransform>();
+        toolTip.ObjectRectTransform = Child(tips, "Window").AddComponent<RectTransform>();
+        GameScene.Set(Panel, "toolTipSystem", toolTip);
+        GameScene.Set(Panel, "changePanel", panelObject.AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>());
+        GameScene.Set(Panel, "uiManager", UIManager);
+        GameScene.Set(Panel, "objectToRemoteMove", Child(panelObject, "Tree").AddComponent<RectTransform>());
+        GameScene.Set(Panel, "buttonKeepSelectedStatus", panelObject.AddComponent<ButtonKeepSelectedStatus>());
+        var tabs = new List<TechTreePanel.Category>();
+        foreach (var page in pages)
+        {
+            var tab = new TechTreePanel.Category();
+            var button = Child(panelObject, page.name + "Tab");
+            Child(button, "Label");
+            GameScene.Set(tab, "categoryType", System.Enum.Parse<TechTreePanel.CategoryType>(page.name.Replace("Page", "").ToUpper()));
+            GameScene.Set(tab, "categoryButton", button.AddComponent<Button>());
+            GameScene.Set(tab, "categoryImage", button.AddComponent<Image>());
+            GameScene.Set(tab, "panel", page.gameObject);
+            tabs.Add(tab);
+        }
+        GameScene.Set(Panel, "categories", tabs);
+        GameScene.Set(Controller, "treePanel", Panel);
     }
 
     /// <summary>
@@ -103,6 +135,7 @@ public class TechTreeScreen
         tech.itemImage = Child(node, "Icon").AddComponent<Image>();
         tech.categoryImage = Child(node, "CategoryIcon").AddComponent<Image>();
         GameScene.Set(tech, "treeCategory", m_Category);
+        GameScene.Set(tech, "panelTechTree", Panel);
         // One requirement box per task, then one per needed technology.
         var boxes = new List<TechTreeRequirementElement>();
         for (int i = 0; i < tasks.Count + requires.Length; i++)
@@ -135,6 +168,7 @@ public class TechTreeScreen
     public void Start()
     {
         GameScene.Deserialized(m_Root);
+        Panel.gameObject.SetActive(true);
         GameScene.Deserialized(Statistics.gameObject);
         Statistics.Init();
         Controller.Init();

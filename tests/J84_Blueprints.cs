@@ -20,7 +20,6 @@ public class J84_Blueprints : EngineTest
         var scene = GameScene.Build();
         new GameObject("Achievements").AddComponent<AchievementsManager>().Init();
         var touchscreen = scene.Touchscreen;
-        touchscreen.canvas = new GameObject("TabletCanvas");
 
         // The tablet's tech-board page: one category (Botany) with the button template.
         var tablet = new GameObject("TechBoards");

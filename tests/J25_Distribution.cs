@@ -1,29 +1,59 @@
 using System.Collections.Generic;
+using System.Linq;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J25: a power switch's output share changed from its panel is kept on the switch, socket by socket. Narrower start
-/// than ElecSubsPanel's handlers: PowerContainer.distributionChanged on output sockets with no cable plugged
-/// (the plugged branch re-runs the hub's plug path of a built network).
+/// J25: a power switch's output share typed into its panel (PowerSwitchPanel: setCurrentIndex, then the field's
+/// setDistrbution) is kept on the switch; when the shares pass 100 % the other outputs are cut back so they sum to
+/// 100 % again, the edited output keeping what was typed; an emptied field shows the stored share again. The switch's
+/// outputs have no cable plugged (the plugged branch re-runs the hub's plug path of a built network).
 /// </summary>
 public class J25_Distribution : EngineTest
 {
     [Fact]
-    public void ShareIsStoredOnTheChangedSocketOnly()
+    public void TypedShareIsKeptAndTheOthersTrimmedTo100Percent()
     {
+        var sound = new GameObject("SoundManager");
+        sound.SetActive(false);
+        new GameObject("SFX ONE SHOOT").transform.SetParent(sound.transform);
+        new GameObject("InterfaceAudio").transform.SetParent(sound.transform);
+        sound.AddComponent<SoundManager>();
+        sound.SetActive(true);
+
         var go = new GameObject("PowerSwitch");
         go.SetActive(false); // before the build completes: no panel wiring runs
         var powerSwitch = go.AddComponent<PowerContainer>();
         var hub = go.AddComponent<PowerHubManager>();
-        hub.pluggedDragCable = new List<PowerDragCable> { null, null, null };
+        hub.pluggedDragCable = new List<PowerDragCable> { null, null, null, null };
         powerSwitch.outHub = hub;
-        powerSwitch.valueDistribution = new List<float> { 0.5f, 0.25f, 0.25f };
+        powerSwitch.valueDistribution = new List<float> { 0.5f, 0.3f, 0.2f, 0f };
 
-        powerSwitch.distributionChanged(1, 0.1f);
-        powerSwitch.distributionChanged(2, 0.4f);
+        var panel = new GameObject("PowerSwitchPanel").AddComponent<PowerSwitchPanel>();
+        panel.elecSubsSwitch = powerSwitch;
+        for (int i = 0; i < 4; i++)
+            panel.distributionTMP.Add(new GameObject("Share" + i).AddComponent<TMP_InputField>());
+        panel.totalOutputTMP = new GameObject("TotalOut").AddComponent<TextMeshProUGUI>();
+        Frames(1);
+        Assert.Equal("30", panel.distributionTMP[1].text);
 
-        Assert.Equal(new List<float> { 0.5f, 0.1f, 0.4f }, powerSwitch.valueDistribution);
+        panel.setCurrentIndex(0);
+        panel.setDistrbution("70");
+        var shares = powerSwitch.valueDistribution;
+        Assert.Equal(0.7f, shares[0]);
+        Assert.Equal(1f, shares.Sum(), 3);
+        Assert.InRange(shares[1], 0.01f, 0.29f);
+        Assert.InRange(shares[2], 0.01f, 0.19f);
+        Assert.True(shares[1] > shares[2]); // cut in proportion: the larger share keeps more
+        Assert.Equal(0f, shares[3]);
+        Assert.Equal("70", panel.distributionTMP[0].text);
+
+        // An emptied field changes nothing and shows the stored share again.
+        panel.distributionTMP[0].text = "";
+        panel.setDistrbution("");
+        Assert.Equal("70", panel.distributionTMP[0].text);
+        Assert.Equal(0.7f, shares[0]);
     }
 }

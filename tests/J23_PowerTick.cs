@@ -1,52 +1,69 @@
-using System.Collections;
 using System.Collections.Generic;
+using Evlemex.OccupyMars.ElecSubsSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J23: the power grid's running totals and the battery sum the hourly tick ends with. Narrower start than
-/// MainTimeControler: PowerManager's Add/Remove ledger and calculateMagazine (the last step of HourUppdate), since the
-/// full tick needs the sky, weather and sun objects of a whole scene.
+/// J23: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → PowerManager.HourUppdate) ends by totalling
+/// the charge of the batteries placed in the world and broadcasting it; a battery taken away no longer counts. The
+/// grid's running day/night totals are plain sums of what units add and remove, each broadcast as power.
 /// </summary>
 public class J23_PowerTick : EngineTest
 {
     [Fact]
-    public void TotalsAreRunningSumsAndOnlyBatteriesCountAsStore()
+    public void TickTotalsThePlacedBatteriesAndTotalsAreRunningSums()
     {
-        var events = new UnityEngine.GameObject("GameEvents").AddComponent<GameEvents>();
-        Assert.Same(events, MonoSingleton<GameEvents>.Instance);
-        var produced = new List<(SubstanceType, float)>();
+        var scene = GameScene.Build(3);
         var magazine = new List<(SubstanceType, float)>();
-        events.OnChangedMaxSubstanceProducedDay += (s, v) => produced.Add((s, v));
-        events.OnSubstanceMagazineChanged += (s, v) => magazine.Add((s, v));
+        var produced = new List<(SubstanceType, float)>();
+        scene.GameEvents.OnSubstanceMagazineChanged += (s, v) => magazine.Add((s, v));
+        scene.GameEvents.OnChangedMaxSubstanceProducedDay += (s, v) => produced.Add((s, v));
 
-        var power = new PowerManager();
-        power.AddProduceSubstanceDay(SubstanceType.Water, 30f);
+        var first = Battery(120f);
+        var second = Battery(80.5f);
+        Frames(2);
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(10);
+        Assert.Equal(200.5f, MainTimeControler.powerManager.allMagazinePower);
+        Assert.Equal(200.5f, magazine.FindLast(m => m.Item1 == SubstanceType.Power).Item2);
+
+        second.gameObject.SetActive(false); // taken down
+        MainTimeControler.MinuteUpdate(20, 8);
+        Frames(10);
+        Assert.Equal(120f, magazine.FindLast(m => m.Item1 == SubstanceType.Power).Item2);
+
+        var power = MainTimeControler.powerManager;
+        power.AddProduceSubstanceDay(SubstanceType.Water, 30f); // every change is counted as power
         power.AddProduceSubstanceDay(SubstanceType.Power, 20f);
         power.RemoveProduceSubstanceDay(SubstanceType.Power, 30f);
-        power.AddConsumeSubstanceNight(SubstanceType.Power, 12f);
         Assert.Equal(20f, power.maxProducePowerDay);
-        Assert.Equal(12f, power.maxConsumePowerNight);
-        // Every change is reported as power, with the new total.
         Assert.Equal(new[] { (SubstanceType.Power, 30f), (SubstanceType.Power, 50f), (SubstanceType.Power, 20f) }, produced);
+    }
 
-        var sources = Get<IList>(power, "conectedSources");
-        foreach (var charge in new[] { 120f, 80.5f })
+    /// <summary>A battery as its prefab holds it: build steps, its panel, in and out hubs.</summary>
+    static BatteryContainer Battery(float charge)
+    {
+        var go = new GameObject("Battery");
+        go.SetActive(false);
+        var build = go.AddComponent<BuildStepByStep>();
+        build.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
+        build.m_BuildStage.BuildingStages.AddRange(new Object[] { null, null });
+        var battery = go.AddComponent<BatteryContainer>();
+        battery.currentAcumulatedPower = charge;
+        battery.panelObj = new GameObject("Panel");
+        battery.panelObj.transform.SetParent(go.transform);
+        battery.panelObj.AddComponent<PowerContainerPanel>();
+        foreach (var side in new[] { "inHub", "outHub" })
         {
-            var go = new GameObject("Battery");
-            go.SetActive(false); // a placed piece before its build completes: no panel wiring runs
-            var battery = go.AddComponent<BatteryContainer>();
-            battery.currentAcumulatedPower = charge;
-            sources.Add(battery);
+            var hubGo = new GameObject(side);
+            hubGo.transform.SetParent(go.transform);
+            var hub = hubGo.AddComponent<PowerHubManager>();
+            hub.currentDeviceObj = go;
+            Set(battery, side, hub);
         }
-        var switchGo = new GameObject("Switch");
-        switchGo.SetActive(false);
-        sources.Add(switchGo.AddComponent<PowerContainer>());
-
-        power.calculateMagazine();
-        Assert.Equal(200.5f, power.allMagazinePower);
-        Assert.Equal((SubstanceType.Power, 200.5f), magazine[magazine.Count - 1]);
+        go.SetActive(true);
+        return battery;
     }
 }

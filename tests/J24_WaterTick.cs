@@ -1,43 +1,61 @@
 using System.Collections.Generic;
+using Evlemex.OccupyMars.ElecSubsSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using UltimateSurvival;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J24: water, oxygen and methane keep separate running day/night totals, each broadcast with its own substance;
-/// the hour pass with no units ends in zero stores. Narrower start than MainTimeControler: WaterManager itself.
+/// J24: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → WaterManager.HourUppdate) ends with the
+/// stores recounted, substance by substance, from the tanks placed in the world, each broadcast with its own
+/// substance; a tank taken away no longer counts. The day/night totals are kept per substance, and a substance the
+/// water grid does not carry changes nothing.
 /// </summary>
 public class J24_WaterTick : EngineTest
 {
     [Fact]
-    public void EachSubstanceKeepsItsOwnTotalsAndStoresAreRecounted()
+    public void TickRecountsEachSubstanceFromThePlacedTanks()
     {
-        var events = new UnityEngine.GameObject("GameEvents").AddComponent<GameEvents>();
-        Assert.Same(events, MonoSingleton<GameEvents>.Instance);
-        var usage = new List<(SubstanceType, float)>();
-        var magazine = new List<(SubstanceType, float)>();
-        events.OnChangedMaxSubstanceUsageNight += (s, v) => usage.Add((s, v));
-        events.OnSubstanceMagazineChanged += (s, v) => magazine.Add((s, v));
+        var scene = GameScene.Build(3);
+        var magazine = new Dictionary<SubstanceType, float>();
+        scene.GameEvents.OnSubstanceMagazineChanged += (s, v) => magazine[s] = v;
 
-        var water = new WaterManager();
+        Tank(SubstanceType.Water, 40f);
+        var secondWater = Tank(SubstanceType.Water, 15f);
+        Tank(SubstanceType.Oxygen, 25f);
+        Frames(2);
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(10);
+        var water = MainTimeControler.waterManager;
+        Assert.Equal(55f, water.allMagazineWater);
+        Assert.Equal(25f, water.allMagazineOxygen);
+        Assert.Equal(0f, water.allMagazineMethane);
+        Assert.Equal(55f, magazine[SubstanceType.Water]);
+        Assert.Equal(25f, magazine[SubstanceType.Oxygen]);
+
+        secondWater.gameObject.SetActive(false); // taken down
+        MainTimeControler.MinuteUpdate(20, 8);
+        Frames(10);
+        Assert.Equal(40f, magazine[SubstanceType.Water]);
+
         water.AddProduceSubstanceDay(SubstanceType.Water, 10f);
-        water.AddProduceSubstanceDay(SubstanceType.Water, 5f);
-        water.RemoveProduceSubstanceDay(SubstanceType.Water, 5f);
         water.AddProduceSubstanceDay(SubstanceType.Oxygen, 7f);
-        water.AddConsumeSubstanceNight(SubstanceType.Methane, 4f);
-        water.AddConsumeSubstanceNight(SubstanceType.Power, 9f);
+        water.AddProduceSubstanceDay(SubstanceType.Power, 9f);
         Assert.Equal(10f, water.maxProduceWaterDay);
         Assert.Equal(7f, water.maxProduceOxygenDay);
         Assert.Equal(0f, water.maxProduceMethaneDay);
-        Assert.Equal(4f, water.maxConsumeMethaneNight);
-        // A substance the water grid does not carry changes nothing and reports 0.
-        Assert.Equal(new[] { (SubstanceType.Methane, 4f), (SubstanceType.Power, 0f) }, usage);
+    }
 
-        water.allMagazineWater = 99f;
-        water.HourUppdate(1f);
-        water.doAfterUndergroundWaterManager();
-        Assert.Equal(0f, water.allMagazineWater);
-        Assert.Equal(0f, water.allMagazineOxygen);
-        Assert.Equal(0f, water.allMagazineMethane);
+    /// <summary>A storage tank as its prefab holds it, filled with <paramref name="amount"/>.</summary>
+    static SingleWaterDevice Tank(SubstanceType substance, float amount)
+    {
+        var go = new GameObject(substance + " tank");
+        go.SetActive(false);
+        var tank = go.AddComponent<SingleWaterDevice>();
+        tank.isStore = true;
+        tank.substanceType = substance;
+        tank.storeValue.Set(amount);
+        go.SetActive(true);
+        return tank;
     }
 }

@@ -1,0 +1,51 @@
+using System.Reflection;
+using Evlemex.OccupyMars.CircuitBoardController;
+using UltimateSurvival;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J28: a machine's installed circuit board taken out (BoardController.OnInteract) goes into the backpack as a
+/// board item at its full durability and the board model is hidden. The board's state is saved, and a machine loaded
+/// at the same place gets it back. (Installing the best board, and a full backpack, reach the hotbar's container,
+/// which the pipboy sets up: not in this scene.)</summary>
+public class J28_CircuitBoard : EngineTest
+{
+    [Fact]
+    public void InstalledBoardIsHandedBackSavedAndLoaded()
+    {
+        var scene = GameScene.Build(3);
+        scene.AddItem("BoardAntB", 20, 1, GameScene.Float("Durability", 64f));
+        var board = Machine();
+        Frames(1);
+
+        board.OnInteract(scene.Player);
+        Assert.False(board.isInstalled);
+        Assert.False(board.BoardProp.activeSelf);
+        var item = scene.Backpack.GetItem("BoardAntB");
+        Assert.Equal(64f, item.GetPropertyValue("Durability").Float.Current);
+
+        DataManager.Instance.InvokeOnSaveData();
+        Object.DestroyImmediate(board.gameObject);
+        var loaded = Machine();
+        Frames(1);
+        var load = (System.Delegate)typeof(DataManager).GetField("OnLoadDataAfter2xBuildings", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+        load.DynamicInvoke();
+        Assert.False(loaded.isInstalled);
+        Assert.False(loaded.BoardProp.activeSelf);
+    }
+
+    /// <summary>A machine with its board in, at a fixed place, as the scene holds it.</summary>
+    static BoardController Machine()
+    {
+        var go = new GameObject("Antenna");
+        go.SetActive(false);
+        go.transform.position = new Vector3(5f, 0f, 7f);
+        var board = go.AddComponent<BoardController>();
+        var prop = new GameObject("Board");
+        prop.transform.SetParent(go.transform);
+        Set(board, "boardProp", prop);
+        board.isInstalled = true;
+        go.SetActive(true);
+        return board;
+    }
+}

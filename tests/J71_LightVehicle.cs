@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using Evlemex.OccupyMars.Rover;
+using PELLANOR.NPhysics;
+using PELLANOR.VehiclePhysics2;
+using UltimateSurvival;
+using UltimateSurvival.GUISystem;
+using UnityEngine;
+using UnityStandardAssets.Vehicles.Car;
+using Xunit;
+
+/// <summary>J71: the quad entered (LightVehicleEnabler.EnableVehicle, as its OnInteract calls it): with a good board the
+/// player is seated; driving draws the battery and an emptied battery lowers the engine power and speed limit; getting
+/// off is refused at speed, stopped the player is out; with the board broken or taken out the circuit check refuses
+/// entry. Start: EnableVehicle/DisableVehicle on a quad made as its prefab holds it (the jet needs its drag-built part
+/// and is not tried).</summary>
+public class J71_LightVehicle : EngineTest
+{
+    [Fact]
+    public void SeatedWithAGoodBoardDrivingDrawsTheBatteryExitWhenStopped()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("BoardQuad", 61, 1, GameScene.Float("Durability", 64f));
+        // The player's look ray and the crosshair prompt (J29 and J92 make their own, so the scene core has none).
+        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
+        var crosshair = new GameObject("GUI").AddComponent<GUIController>().gameObject.AddComponent<CrosshairManager>();
+        var prompt = new MessageForPlayer();
+        Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());
+        Set(prompt, "m_Text", new GameObject("PromptText").AddComponent<UnityEngine.UI.Text>());
+        crosshair.listOfMessages.Add(prompt);
+
+        var go = new GameObject("Quad");
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<NRigidbody>();
+        go.AddComponent<BoxCollider>();
+        var limiter = go.AddComponent<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModuleWrapper>().module;
+        var vc = go.AddComponent<VehicleController>();
+        for (int i = 0; i < 4; i++)
+            vc.powertrain.wheels.Add(new PELLANOR.VehiclePhysics2.Powertrain.WheelComponent { wheelController = go.AddComponent<PELLANOR.WheelController3D.WheelController>() });
+        foreach (var wheel in vc.Wheels) wheel.wheelController.isGrounded = true;
+        var exits = new GameObject("ExitDetector");
+        exits.transform.SetParent(go.transform);
+        var exitDetector = exits.AddComponent<ExitVehicleObstacleDetector>();
+        Set(exitDetector, "vehicleExitPoints", new List<Transform> { new GameObject("ExitLeft").transform });
+        var holder = go.AddComponent<LightVehicleReferencesHolder>();
+        var enabler = go.AddComponent<QuadEnabler>();
+        var data = go.AddComponent<QuadData>();
+        var vitals = go.GetComponent<VehicleUnitVitals>();
+        var boardGo = new GameObject("Board");
+        boardGo.transform.SetParent(go.transform);
+        var board = boardGo.AddComponent<QuadBoardController>();
+        Set(board, "boardProp", new GameObject("BoardProp"));
+        board.boardName = "BoardQuad";
+        board.isInstalled = true;
+        board.LightVehicleReferenceHolder = holder;
+        data.LightVehicleReferenceHolder = holder;
+        vitals.LightVehicleReferenceHolder = holder;
+        holder.internalVehicleReferences = new List<Component> { enabler, data, board, vitals, exitDetector };
+        Set(enabler, "_lightVehicleReferenceHolder", holder);
+        enabler.vehicleController = vc;
+        enabler.powerDevice = go.AddComponent<SinglePowerDevice>();   // the charging socket
+        enabler.powerDevice.inHub = go.AddComponent<PowerHubManager>();
+        enabler.powerDevice.inHub.pluggedDragCable.Add(null);   // its cable slot, nothing plugged
+        enabler.actorObj = new GameObject("Actor");
+        enabler.isGroundedRayOrigin = go.transform;
+        enabler.fppCameraParent = new GameObject("Seat").transform;
+        enabler.fppCameraParent.SetParent(go.transform);
+        var music = ScriptableObject.CreateInstance<MusicPlayer>();
+        Set(music, "musicToPlay", new List<int> { 0 });
+        Set(enabler, "musicPlayer", music);
+        enabler.batteryController = new QuadBatteryController();
+        Set(enabler.batteryController, "maxBatteryWorkingTime", 100f);
+        Set(enabler, "vehicleReset", go.AddComponent<VehicleReset>());
+        enabler.jetController = new QuadJetController();
+        enabler.quadStatus = new GameObject("MapStatus");
+        Set(enabler, "lights", new GameObject("Lights"));
+        Set(enabler, "cratesObject", new GameObject("Crates"));
+        var achievements = go.AddComponent<_01_TelsaRen.Scripts.Car.QuadAchievementUnlocker>();
+        Set(achievements, "vehicleController", vc);
+        Set(enabler, "quadAchievementUnlocker", achievements);
+        var screen = new GameObject("Screen").AddComponent<QuadScreenController>();
+        screen.transform.SetParent(go.transform);
+        GameScene.Parts(screen, "noBoardSprite", "standbySprite", "screenCanvas", "buttonsContainer", "speedText", "batterySlider", "batteryLevelValueText",
+            "batteryLevelOnCharge", "lightsBasic", "lightsButton", "differentialButton", "chargeScreen");
+        Set(enabler, "screenController", screen);
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        Frames(3);
+
+        // With its board the player is seated on the quad.
+        enabler.EnableVehicle();
+        Assert.True(enabler.isInside);
+        Assert.Same(go.transform, scene.Player.transform.parent);
+
+        // Driving draws the battery; at full power the speed limit is the top speed.
+        float full = enabler.batteryController.GetBatteryLevel();
+        vc.input.Vertical = 1f;
+        for (int i = 0; i < 10; i++) EngineHost.Frame(1f);
+        Assert.True(enabler.batteryController.GetBatteryLevel() < full);
+        Assert.Equal(40f, limiter.speedLimit, 1);
+
+        // A long drive empties the battery: the engine power and the speed limit drop.
+        for (int i = 0; i < 12; i++) EngineHost.Frame(100f);
+        Assert.True(limiter.speedLimit < 40f);
+
+        // At speed the player can't get off; stopped, the player is out.
+        vc.Speed = 20f;
+        enabler.DisableVehicle();
+        Assert.True(enabler.isInside);
+        vc.Speed = 0f;
+        enabler.DisableVehicle();
+        Frames(2);
+        Assert.False(enabler.isInside);
+        Assert.NotSame(go.transform, scene.Player.transform.parent);
+
+        // A broken board fails the circuit check, and so does no board (the broken one taken out to the backpack).
+        board.BreakBoard();
+        enabler.EnableVehicle();
+        Assert.False(enabler.isInside);
+        board.ManageInventory(board.isInstalled);
+        Assert.Single(scene.Backpack.GetItems("BoardQuad"));
+        enabler.EnableVehicle();
+        Assert.False(enabler.isInside);
+    }
+}

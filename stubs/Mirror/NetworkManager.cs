@@ -25,6 +25,10 @@ namespace Mirror
         public bool isNetworkActive => NetworkServer.active || NetworkClient.active;
         bool m_ClientSceneLoaded, m_StoppingClient;
 
+        /// <summary>Run by the engine as a run starts: no server, client, scene change or manager left from a run before.</summary>
+        [RuntimeInitializeOnLoadMethod]
+        static void ResetStatics() { singleton = null; networkSceneName = ""; loadingSceneAsync = null; NetworkServer.ResetStatics(); NetworkClient.ResetStatics(); }
+
         public virtual void Awake()
         {
             if (singleton != null && singleton != this)

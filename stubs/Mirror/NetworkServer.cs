@@ -54,6 +54,12 @@ namespace Mirror
         public static Action<NetworkConnectionToClient> OnConnectedEvent;
         public static Action<NetworkConnectionToClient> OnDisconnectedEvent;
 
+        internal static void ResetStatics()
+        {
+            connections.Clear(); spawned.Clear(); s_Handlers.Clear(); s_NextNetId = 1; maxConnections = 4;
+            active = isLoadingScene = false; localConnection = null; OnConnectedEvent = OnDisconnectedEvent = null;
+        }
+
         public static void Listen(int maxConns)
         {
             maxConnections = maxConns;
@@ -217,6 +223,11 @@ namespace Mirror
         public static Dictionary<uint, NetworkIdentity> spawned => NetworkServer.spawned;
         public static Action OnConnectedEvent;
         public static Action OnDisconnectedEvent;
+
+        internal static void ResetStatics()
+        {
+            s_Handlers.Clear(); active = isConnected = false; connection = null; localPlayer = null; OnConnectedEvent = OnDisconnectedEvent = null;
+        }
 
         /// <summary>Connects the local client to the server of this process.</summary>
         internal static void ConnectHost()

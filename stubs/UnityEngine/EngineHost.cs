@@ -22,6 +22,10 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public static int ExitCode { get; internal set; }
         public static float FrameTime { get; set; } = 1f / 60f;
+        // The static methods marked [RuntimeInitializeOnLoadMethod]: the engine runs them as a run starts (libraries reset their statics there).
+        static readonly System.Reflection.MethodInfo[] s_RunStart = typeof(EngineHost).Assembly.GetTypes()
+            .SelectMany(t => t.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)).ToArray();
 
         /// <summary>Opens a scene at once, as the player does with the first scene of the build.</summary>
         public static Scene OpenScene(string name) { OnMainThread(); return SceneManager.LoadNow(name, LoadSceneMode.Single, true); }
@@ -102,7 +106,7 @@ namespace UnityEngine
             foreach (var b in s_Behaviours.ToArray()) if (!b.m_Destroyed) MonoBehaviour.InvokeMessage(b, "OnApplicationQuit");
         }
 
-        /// <summary>Ends the run: every object is destroyed, scenes, time and the quit request are reset (for tests that start the game again).</summary>
+        /// <summary>Ends the run: every object is destroyed, scenes, time and the quit request are reset, and the next run's [RuntimeInitializeOnLoadMethod] methods run (for tests that start the game again).</summary>
         public static void Reset()
         {
             foreach (var o in Object.s_Live.ToArray())
@@ -114,6 +118,7 @@ namespace UnityEngine
             Time.ResetClock();
             SceneManager.ResetScenes();
             Application.ResetEvents();
+            foreach (var m in s_RunStart) m.Invoke(null, null);
         }
     }
 

@@ -1,0 +1,103 @@
+using System.Reflection;
+using Evlemex.OccupyMars.CircuitBoardController;
+using TMPro;
+using UltimateSurvival;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J96: elevator. Start: TestElevatorButton.OnInteract (the player pressing the car's up or down button)
+/// on a three-floor lift the player has stepped into (the engine's trigger call, OnTriggerEnter, with the player's
+/// controller standing on the car: the grounded state the controller reports); the floor is saved with the game and
+/// loaded after the buildings.</summary>
+public class J96_Elevator : EngineTest
+{
+    static GameObject Part(GameObject parent, string name, Vector3 local = default)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = local;
+        return go;
+    }
+
+    static (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) Lift(Vector3 at, bool boardInstalled)
+    {
+        var go = new GameObject("Elevator");
+        go.SetActive(false);
+        go.transform.position = at;
+        var car = Part(go, "Car");
+        var ui = go.AddComponent<ElevatorEnablerUI>();
+        foreach (var f in new[] { "elevatorUI_Parent", "buttonUp", "buttonDown", "buttonUp_blank", "buttonDown_blank" }) Set(ui, f, Part(go, f));
+        Set(ui, "floorNumber", Part(go, "Floor number").AddComponent<TextMeshProUGUI>());
+        go.AddComponent<ElevatorEnablerAudio>().audioSource = go.AddComponent<AudioSource>();
+        var board = Part(go, "Board").AddComponent<ElevatorBoardController>();
+        board.elevatorEnablerUI = ui;
+        board.isInstalled = boardInstalled;
+        Set(board, "boardProp", Part(board.gameObject, "Board prop"));
+        var lift = go.AddComponent<ElevatorEnabler>();
+        Set(lift, "elevatorBoradController", board);
+        Set(lift, "elevatorTransform", car.transform);
+        Set(lift, "floors", new[] { Part(go, "Floor 0").transform, Part(go, "Floor 1", new Vector3(0f, 3f, 0f)).transform });
+        Set(lift, "numberOfFloors", 3);
+        Set(lift, "elevatorSpeed", 10f);
+        Set(lift, "elevatorCollider", Part(car, "Car floor").AddComponent<BoxCollider>());
+        go.AddComponent<ElevatorData>();
+        var up = Part(car, "Up").AddComponent<TestElevatorButton>();
+        Set(up, "elevatorEnabler", lift);
+        var down = Part(car, "Down").AddComponent<TestElevatorButton>();
+        Set(down, "elevatorEnabler", lift);
+        Set(down, "goDown", true);
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        return (lift, up, down, car.transform);
+    }
+
+    [Fact]
+    public void RidesUpToTheTopAndDownFloorSavedAndLoadedNoBoardNoRide()
+    {
+        var scene = GameScene.Build();
+        var player = scene.Player.gameObject;
+        player.AddComponent<PlayerInputHandler>().enabled = false; // its input is not read here
+        player.AddComponent<ElevatorModeHandler>();
+        var (lift, up, down, car) = Lift(Vector3.zero, true);
+        var (unboarded, unboardedUp, _, unboardedCar) = Lift(new Vector3(20f, 0f, 0f), false);
+        Frames(1);
+
+        var enter = typeof(Evlemex.OccupyMars.Core.PlayerTriggerArea).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic);
+        var feet = player.GetComponent<CharacterController>();
+        enter.Invoke(lift, new object[] { feet });
+        enter.Invoke(unboarded, new object[] { feet });
+        scene.Player.IsGrounded.Set(true);
+        void Press(TestElevatorButton button) { button.OnInteract(scene.Player); for (int i = 0; i < 20; i++) EngineHost.Frame(0.1f); }
+        GameObject UI(string name) => lift.transform.Find(name).gameObject;
+
+        Press(up);
+        Assert.Equal(1, lift.FloorIndex);
+        Assert.Equal(3f, car.localPosition.y, 3);
+        Press(up);
+        Assert.Equal(2, lift.FloorIndex);
+        Assert.Equal(6f, car.localPosition.y, 3);
+        Assert.Equal("2", lift.transform.Find("Floor number").GetComponent<TextMeshProUGUI>().text);
+        Assert.False(UI("buttonUp").activeSelf);
+        Press(up); // the top floor: refused
+        Assert.Equal(2, lift.FloorIndex);
+        Assert.Equal(6f, car.localPosition.y, 3);
+        Press(down);
+        Assert.Equal(1, lift.FloorIndex);
+        Assert.Equal(3f, car.localPosition.y, 3);
+        Assert.True(UI("buttonUp").activeSelf);
+
+        // Saved at floor 1, ridden down, then the save loaded: back at floor 1.
+        scene.DataManager.InvokeOnSaveData();
+        Press(down);
+        Assert.Equal(0f, car.localPosition.y, 3);
+        ((System.Delegate)typeof(DataManager).GetField("OnLoadDataAfter2xBuildings", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke();
+        Assert.Equal(1, lift.FloorIndex);
+        Assert.Equal(3f, car.localPosition.y, 3);
+
+        // Without its circuit board the other lift goes nowhere, and its panel stays dark.
+        Press(unboardedUp);
+        Assert.Equal(0, unboarded.FloorIndex);
+        Assert.Equal(0f, unboardedCar.localPosition.y, 3);
+        Assert.False(unboarded.transform.Find("elevatorUI_Parent").gameObject.activeSelf);
+    }
+}

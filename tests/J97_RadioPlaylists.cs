@@ -1,0 +1,115 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Evlemex.OccupyMars.Sounds;
+using Evlemex.OccupyMars.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J97: radio and playlists. Start: NAudioImporter reading the player's music folder (StreamingAssets/Music)
+/// when it starts, then the radio's RadioPanel: opened (SetContent), two tracks clicked into the playlist, named and
+/// saved (SavePlaylist), the game saved, the playlist deleted (DeletePlaylistButton), and the save loaded after the
+/// buildings.</summary>
+public class J97_RadioPlaylists : EngineTest
+{
+    /// <summary>A mono 16-bit PCM WAV file of <paramref name="samples"/> samples.</summary>
+    static void Wav(string path, int samples)
+    {
+        using var w = new BinaryWriter(File.Create(path));
+        w.Write("RIFF".ToCharArray()); w.Write(36 + samples * 2); w.Write("WAVEfmt ".ToCharArray());
+        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+        w.Write("data".ToCharArray()); w.Write(samples * 2);
+        for (int i = 0; i < samples; i++) w.Write((short)(i * 37 % 2000));
+    }
+
+    static GameObject Part(GameObject parent, string name, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    static AudioButtonTemplate Track(GameObject holder)
+    {
+        var go = Part(holder, "Track", false);
+        var t = go.AddComponent<AudioButtonTemplate>();
+        t.button = go.AddComponent<Button>();
+        t.image = go.AddComponent<Image>();
+        Set(t, "buttonText", Part(go, "Text").AddComponent<TextMeshProUGUI>());
+        return t;
+    }
+
+    [Fact]
+    public void TracksImportedPlaylistSavedDeletedAndLoaded()
+    {
+        var scene = GameScene.Build();
+        string music = Path.Combine(Application.streamingAssetsPath, "Music");
+        Directory.CreateDirectory(music);
+        Wav(Path.Combine(music, "dune.wav"), 4000);
+        Wav(Path.Combine(music, "storm.wav"), 2500);
+        File.WriteAllBytes(Path.Combine(music, "broken.wav"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+        File.WriteAllText(Path.Combine(music, "notes.txt"), "not music");
+        var importer = new GameObject("Music importer").AddComponent<NAudioImporter>();
+        Frames(1);
+        Assert.True(importer.finished);
+        Assert.Equal(new[] { ("dune.wav", 4000), ("storm.wav", 2500) }, importer.playerAudio.Select(c => (c.name, c.samples)).OrderBy(c => c.name));
+
+        // The radio's panel, as the touchscreen holds it.
+        var go = new GameObject("Radio panel");
+        go.SetActive(false);
+        var panel = go.AddComponent<RadioPanel>();
+        Set(panel, "contentCanvas", Part(go, "Content").AddComponent<CanvasGroup>());
+        Set(panel, "audioImport", importer);
+        var name = Part(go, "Name").AddComponent<TMP_InputField>();
+        name.textComponent = Part(name.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+        Set(panel, "playlistNameContainer", name);
+        var tracks = Part(go, "Tracks");
+        var playlistHolder = Part(go, "Playlist");
+        Set(panel, "audioButtonTemplate", Track(tracks));
+        Set(panel, "playlistButtonTemplate", Track(playlistHolder));
+        Set(panel, "playlistButtonTempContainer", Part(go, "Hidden tracks").transform);
+        var dots = Part(go, "Dots");
+        Part(dots, "Label");
+        Part(dots, "Dot").AddComponent<Image>();
+        Set(panel, "playlistCounter", dots.transform);
+        var dot = Part(go, "Dot template", false);
+        dot.AddComponent<Image>();
+        Set(panel, "counterTemplate", dot.transform);
+        Set(panel, "playlistNumber", 3);
+        Set(panel, "playButtonImage", Part(go, "Play").AddComponent<Image>());
+        var navigation = Part(go, "Navigation").AddComponent<RadioPanelNavigation>();
+        Set(navigation, "radioPanel", panel);
+        Set(navigation, "playlistButtonsHolder", playlistHolder.transform);
+        var radio = Part(go, "Radio", false).AddComponent<RadioTrigger>();
+        panel.radioPrefab = radio;
+        Set(panel, "radioPanelNavigation", navigation);
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        Frames(1);
+        Assert.Equal(2, panel.AudioButtons.Count);
+
+        // Opened, both tracks clicked in, named and saved.
+        panel.SetContent();
+        foreach (var track in new[] { "storm.wav", "dune.wav" }) panel.AudioButtons.Single(b => b.Clip.name == track).button.onClick.Invoke();
+        name.text = "Evening";
+        panel.SavePlaylist();
+        var playlists = scene.SoundManager.PlaylistClips;
+        Assert.Single(playlists);
+        Assert.Equal("Evening", playlists[0].playlistName);
+        Assert.Equal(new[] { "storm.wav", "dune.wav" }, playlists[0].playlist.Select(c => c.name));
+
+        // The game saved, the playlist deleted, the save loaded: the playlist comes back with the imported clips.
+        scene.DataManager.InvokeOnSaveData();
+        panel.DeletePlaylistButton();
+        Assert.Empty(playlists);
+        ((System.Delegate)typeof(DataManager).GetField("OnLoadDataAfterBuildings", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke();
+        Frames(1);
+        Assert.True(importer.finishedLoading);
+        var loaded = Assert.Single(scene.SoundManager.PlaylistClips);
+        Assert.Equal("Evening", loaded.playlistName);
+        Assert.Equal(new[] { importer.playerAudio.Single(c => c.name == "storm.wav"), importer.playerAudio.Single(c => c.name == "dune.wav") }, loaded.playlist);
+    }
+}

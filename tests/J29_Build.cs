@@ -100,7 +100,6 @@ public class J29_Build : EngineTest
         GameScene.Deserialized(suits);
         suits.SetActive(true);
 
-        new GameObject("Touchscreen").AddComponent<Touchscreen>();
 
         var tablet = scene.Touchscreen;
         var go = tablet.gameObject;

@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using Evlemex.DevConsole;
+using Evlemex.OccupyMars.Core;
+using Evlemex.OccupyMars.QuestEventSystem.Sandstorm;
+using Evlemex.QuestLog;
+using MapMagic.Terrains;
+using TMPro;
+using UltimateSurvival;
+using UltimateSurvival.Building;
+using UltimateSurvivalMod;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J65: the sandstorm crate. A storm that comes up offers the event in the quest log (SpecialEventController);
+/// accepting it (AcceptEvent) spawns the crate built, with its loot, a mission marker and a countdown; opening the crate
+/// completes the event (CompleteEvent); a countdown that runs out fails it (FailEvent).</summary>
+public class J65_SandstormCrate : EngineTest
+{
+    // The player plays with the HUD off: mission targets are kept without helmet markers.
+    readonly bool m_Hud = Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD;
+    public J65_SandstormCrate() => Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD = false;
+    public override void Dispose() { Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD = m_Hud; base.Dispose(); }
+
+    [Fact]
+    public void AcceptedCrateOpenedCompletesTheEvent()
+    {
+        var scene = GameScene.Build();
+        var events = scene.Weather.SpecialEventController;
+        var log = Setup(scene);
+        var storm = Storm(scene, new Vector3(0, 0, 40));
+        Assert.Same(storm.transform, events.ParentSpawn);
+        Assert.True(events.WasAsked);
+        Assert.False(events.IsAccepted);
+
+        var crate = Accept(log);
+        Assert.True(events.IsAccepted);
+        Assert.NotNull(crate);
+        Assert.Equal(PieceState.Builded, crate.buildingPiece.State);
+        Assert.Equal(storm.transform.position, crate.transform.position); // no ground below: it stays where the storm is
+        Assert.Equal("x3", crate.GetComponentInChildren<OneRewardData>().GetComponentsInChildren<TextMeshProUGUI>()[2].text); // the drop table's loot
+        Assert.Contains(Targets(), t => t.GetTargetPoint() == crate.transform);
+        float left = events.TimeLeftToEventEnd;
+        Assert.True(left > 0f);
+        Frames(30); // half a second counts down
+        Assert.Equal(left - 0.5f, events.TimeLeftToEventEnd, 0.05f);
+        Assert.True(scene.HelmetGUI.HelmetAllViews.SpecialEventTimer.gameObject.activeSelf);
+        Assert.False(crate.pieceVitals.Entity.ChangeHealth.Try(new HealthEventData(-500f), EntityEventHandler.DamageType.Default, true)); // unbreakable meanwhile
+
+        crate.Monitor2.DoOnInteract.Invoke(); // the crate opened (its monitor's event; the view's move to its screen is not run)
+        Assert.False(events.IsAccepted);
+        Assert.Null(events.WeatherSpecialEvent);
+        Assert.DoesNotContain(Targets(), t => t.GetTargetPoint() == crate.transform);
+        Assert.False(crate.pieceVitals.DisableChangingHP);
+    }
+
+    [Fact]
+    public void CountdownRunningOutFailsTheEvent()
+    {
+        var scene = GameScene.Build();
+        var events = scene.Weather.SpecialEventController;
+        var log = Setup(scene);
+        Storm(scene, new Vector3(0, 0, 20));
+        var crate = Accept(log);
+        for (int i = 0; i < 600 && !events.EventEnded; i++) Frames(1);
+        Assert.True(events.EventEnded);
+        Assert.False(events.IsAccepted);
+        Assert.DoesNotContain(Targets(), t => t.GetTargetPoint() == crate.transform);
+        Frames(6 * 60 + 10); // the storm carries the crate away
+        Assert.True(crate == null);
+    }
+
+    static List<Target> Targets() => (List<Target>)typeof(TargetManager).GetField("TargetList", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+
+    static QuestLog Setup(GameScene scene)
+    {
+        var loot = ScriptableObject.CreateInstance<DropEventLoot>();
+        var bolt = scene.AddItem("Bolt", 20, 10);
+        loot.itemsData = new List<ItemData> { bolt };
+        loot.items = new List<SavableItem> { new SavableItem(bolt, 3) };
+        var lootData = ScriptableObject.CreateInstance<Outposts.MMOutpostLootData>();
+        lootData.eventSimpleDropItems = new List<DropEventLoot> { loot };
+        GameObject.Find("MapMagic").AddComponent<Outposts.MMItemDropTable>().lootData = lootData;
+
+        // The crate prefab: a building piece with health, a monitor to open it, and the loot panel.
+        var crate = BuildingPieces.Plain("SandstormBox").gameObject;
+        Object.DestroyImmediate(crate.GetComponent<GenericVitals>());
+        var vitals = crate.AddComponent<PieceVitals>();
+        var monitor = crate.AddComponent<Monitor2>();
+        var rewards = BuildingPieces.Child(crate, "Rewards").AddComponent<RewardsSetupUI>();
+        var row = BuildingPieces.Child(rewards.gameObject, "Row").AddComponent<OneRewardData>();
+        foreach (var f in new[] { "itemName", "itemDescription", "itemQuantity" })
+            Set(row, f, BuildingPieces.Child(row.gameObject, f).AddComponent<TextMeshProUGUI>());
+        Set(row, "itemIcon", BuildingPieces.Child(row.gameObject, "Icon").AddComponent<Image>());
+        Set(rewards, "exampleRewardItem", row);
+        row.gameObject.SetActive(false);
+        Set(rewards, "rewardsParent", rewards.gameObject.AddComponent<RectTransform>());
+        Set(rewards, "collectAllButton", BuildingPieces.Child(rewards.gameObject, "CollectAll"));
+        Set(rewards, "allItemsCollectedText", BuildingPieces.Child(rewards.gameObject, "Collected").AddComponent<TextMeshProUGUI>());
+        Set(crate.AddComponent<EventLootRandomizer>(), "rewardsSetup", rewards);
+        var view = crate.AddComponent<SandstormInventoryBoxView>();
+        Set(view, "<Monitor2>k__BackingField", monitor);
+        Set(view, "<buildingPiece>k__BackingField", crate.GetComponent<BuildingPiece>());
+        Set(view, "<pieceVitals>k__BackingField", vitals);
+        GameScene.Deserialized(crate);
+        Set(scene.Weather.SpecialEventController.SandstormSpecialEventSettings, "<Box>k__BackingField", view);
+
+        // The quest log's group of other missions, with its entry templates.
+        var group = BuildingPieces.Child(scene.QuestLog.gameObject, "OtherMissions");
+        var buttons = group.AddComponent<QuestGroupButton>();
+        buttons.singleCompleteMisionTemplate = BuildingPieces.Child(group, "MissionTemplate");
+        buttons.specialEventAcceptMissionTemplate = BuildingPieces.Child(group, "AcceptTemplate").AddComponent<SpecialEventAcceptMissionView>();
+        Set(buttons.specialEventAcceptMissionTemplate, "description", BuildingPieces.Child(buttons.specialEventAcceptMissionTemplate.gameObject, "Text").AddComponent<TextMeshProUGUI>());
+        buttons.specialEventMissionTemplate = BuildingPieces.Child(group, "MissionViewTemplate").AddComponent<SpecialEventMissionView>();
+        Set(buttons.specialEventMissionTemplate, "time", BuildingPieces.Child(buttons.specialEventMissionTemplate.gameObject, "Time").AddComponent<TextMeshProUGUI>());
+        Set(buttons, "questGroupParent", group.transform);
+        var log = scene.QuestLog;
+        Set(log, "otherQuestGroup", buttons);
+        scene.GameControllerSecond.SandstormObjectController.SetIDFOrNotAssigned(); // the start button was clicked
+        return log;
+    }
+
+    /// <summary>A sandstorm that comes up on a terrain tile.</summary>
+    static SandstormObject Storm(GameScene scene, Vector3 at)
+    {
+        var tile = new GameObject("Tile").AddComponent<TerrainTile>();
+        var storm = BuildingPieces.Child(tile.gameObject, "Sandstorm").AddComponent<SandstormObject>();
+        storm.transform.position = at;
+        EngineHost.Frame();
+        return storm;
+    }
+
+    /// <summary>The player accepts the offer in the quest log.</summary>
+    static SandstormInventoryBoxView Accept(QuestLog log)
+    {
+        log.InitializeSpecialEventButtons();
+        log.GetComponentInChildren<SpecialEventAcceptMissionView>().AcceptMission();
+        return Object.FindObjectOfType<SandstormInventoryBoxView>();
+    }
+}

@@ -42,6 +42,32 @@ public static class BuildingPieces
         return piece;
     }
 
+    /// <summary>
+    /// A room piece (PieceParameters) built step by step, with a socket at each end (front and back, <paramref name="half"/>
+    /// from its centre); each socket takes another such piece by its opposite socket.
+    /// </summary>
+    public static BuildingPiece Module(string name, ItemData item, int amount, float half)
+    {
+        var piece = StepByStep(name, item, amount);
+        var go = piece.gameObject;
+        Object.DestroyImmediate(go.GetComponent<GenericVitals>());
+        var parameters = go.AddComponent<PieceParameters>();
+        piece.pieceParameters = parameters;
+        foreach (var (end, z, other) in new[] { ("Front", half, "Back"), ("Back", -half, "Front") })
+        {
+            var s = Child(go, end);
+            s.transform.localPosition = new Vector3(0, 0, z);
+            var socket = s.AddComponent<Socket>();
+            var offset = new Socket.PieceOffset(piece, new Vector3(0, 0, z), Vector3.zero);
+            GameScene.Set(offset, "m_ConnectedSocketName", other);
+            socket.PieceOffsets.Add(offset);
+        }
+        GameScene.Deserialized(go);
+        GameScene.Set(parameters.RoomHandler, "pieceParameters", parameters);
+        GameScene.Set(parameters.RoomHandler, "parentOfSockets", go.transform);
+        return piece;
+    }
+
     /// <summary>The player selects the piece, looks where to put it, and places it (the place attempt).</summary>
     public static BuildingPiece Place(GameScene scene, BuildingPiece prefab, Vector3 at)
     {

@@ -4,7 +4,7 @@ namespace UltimateSurvival.Building
 {
     /// <summary>
     /// The player's building component: while a buildable is selected it keeps the preview in front of the player (on the
-    /// ground the view ray hits) and places it on the PlaceObject attempt. The preview and placement rules are in m_BuildingHelpers.
+    /// ground the view ray hits, or on a free socket there that takes it) and places it on the PlaceObject attempt. The preview and placement rules are in m_BuildingHelpers.
     /// </summary>
     public class PlayerBuilder : PlayerBehaviour
     {
@@ -14,6 +14,8 @@ namespace UltimateSurvival.Building
         [SerializeField] private LayerMask m_GroundMask = Physics.DefaultRaycastLayers;
 
         private float m_RotationY;
+        /// <summary>The socket the preview stands on (placing joins the piece to it), or null.</summary>
+        private Socket m_Socket;
 
         private void Start()
         {
@@ -44,7 +46,7 @@ namespace UltimateSurvival.Building
 
         private bool Try_PlaceObject()
         {
-            return m_BuildingHelpers.PlacePreview();
+            return m_BuildingHelpers.PlacePreview(m_Socket);
         }
 
         private bool Try_RotateObject(float angle)
@@ -66,7 +68,17 @@ namespace UltimateSurvival.Building
                 ? hit.point
                 : ray.GetPoint(m_MaxDistance);
             Quaternion rotation = Quaternion.Euler(0f, camera.transform.eulerAngles.y + m_RotationY, 0f);
+            m_Socket = FindSocket(selected, position);
             m_BuildingHelpers.ShowPreview(selected, position, rotation);
+        }
+
+        /// <summary>A free socket of a placed piece that takes the piece, with the point within its radius.</summary>
+        private static Socket FindSocket(BuildingPiece piece, Vector3 point)
+        {
+            foreach (var socket in FindObjectsOfType<Socket>())
+                if (!socket.notSnap && socket.SupportsPiece(piece) && Vector3.Distance(socket.transform.position, point) <= socket.Radius)
+                    return socket;
+            return null;
         }
     }
 }

@@ -65,12 +65,12 @@ public class J94_Helmet : EngineTest
         scene.Player.gameObject.AddComponent<PlayerInputHandler>();
         scene.Player.gameObject.AddComponent<CCDrivenController>();
         scene.Player.gameObject.AddComponent<RaycastManager>();
+        scene.Player.gameObject.AddComponent<PlayerAnimationController>().anim = model.GetComponent<Animator>();
         preview.AddComponent<KickstarterModelImporter>();
-        scene.Touchscreen.canvas = new GameObject("TabletCanvas");
+        new GameObject("MonitorCamera").AddComponent<Touchscreen>(); // moves the camera to the monitors
         var backpackModel = new GameObject("Backpack"); // the suit's backpack with its status lights
         backpackModel.transform.SetParent(scene.Player.transform, false);
         backpackModel.AddComponent<BackpackGUI>().backpackMaterial = new Material((Shader)null);
-        backpackModel.AddComponent<RGBcontroller>();
         preview.AddComponent<DragableObjectController>();
         var checker = scene.HelmetGUI.gameObject.AddComponent<PlayerHelmetChecker>();
         Set(checker, "helmetItemContainer", scene.HelmetSlot);

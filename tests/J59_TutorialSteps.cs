@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.UI.Tips;
+using Rewired;
+using TMPro;
+using UltimateSurvival;
+using UltimateSurvival.Building;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J59: a tutorial room's NewTutorialController.Init on the gameplay scene, with a press-button step and an
+/// information step (assets). The first step's mission shows in the tips panel; a key the step does not ask for leaves
+/// it, Cancel finishes it and the information step's mission shows; when its time is up the tutorial ends: the
+/// controller stops and onTutorialEnd is raised once.</summary>
+public class J59_TutorialSteps : EngineTest
+{
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void StepsFollowTheirConditionsToTheEnd()
+    {
+        var scene = GameScene.Build();
+        scene.Player.gameObject.AddComponent<PlayerBuilder>();
+        GameScene.Deserialized(scene.Player.gameObject);
+        new GameObject("PadDetector").AddComponent<PadDetector>();
+        // The HUD's tips panel and quest display.
+        var hud = new GameObject("TutorialHUD");
+        var tips = Child(hud, "Tips").AddComponent<TipsController>();
+        var tipPanel = Child(tips.gameObject, "TipPanel");
+        tipPanel.AddComponent<RectTransform>();
+        tipPanel.SetActive(false);
+        Set(tips, "tipPanel", tipPanel.transform);
+        var tipText = Child(tipPanel, "Text").AddComponent<TextMeshProUGUI>();
+        Set(tips, "tipText", tipText);
+        tips.tipIcon = Child(tipPanel, "Icon").AddComponent<LeTai.Asset.TranslucentImage.TranslucentImage>();
+        Set(tips, "tipsData", ScriptableObject.CreateInstance<TipsData>());
+        var waiting = Child(tipPanel, "Waiting");
+        Child(waiting, "Icon").AddComponent<LeTai.Asset.TranslucentImage.TranslucentImage>();
+        Set(tips, "waitingTipsContent", waiting.transform);
+        var quests = Child(hud, "QuestDisplayer");
+        quests.AddComponent<RectTransform>();
+        var questDisplayer = quests.AddComponent<QuestDisplayer>();
+        questDisplayer.objectivesHolder = Child(quests, "Objectives").transform;
+        questDisplayer.missionHeader = Child(quests, "Header").AddComponent<TextMeshProUGUI>();
+
+        // The room: a press-button step, then an information step of 0.5 s.
+        var press = ScriptableObject.CreateInstance<PressButtonStep>();
+        Set(press, "missionMessage", KeyTranslation.SaveGame);
+        var info = ScriptableObject.CreateInstance<InformationStep>();
+        Set(info, "missionMessage", KeyTranslation.PlayerStats);
+        Set(info, "delay", 0.5f);
+        var room = new GameObject("Room");
+        room.SetActive(false);
+        var tutorial = room.AddComponent<NewTutorialController>();
+        Set(tutorial, "tutorialSteps", new List<TutorialBaseStep> { press, info });
+        Set(tutorial, "tutorialObjects", new List<GameObject> { null, null });
+        GameScene.Deserialized(hud);
+        GameScene.Deserialized(room);
+        int ended = 0;
+        tutorial.onTutorialEnd.AddListener(() => ended++);
+        room.SetActive(true);
+        UltimateSurvivalMod.GameControllerSecond.RewiredInput.setPlayerMovementInput(); // the player is walking
+        Frames(1);
+
+        tutorial.Init();
+        Frames(1);
+        Assert.Equal(Language.Get(KeyTranslation.SaveGame), tipText.text);
+        Assert.IsType<PressButtonStep>(tutorial.currentStep);
+
+        var player = ReInput.players.GetPlayer(0);
+        player.SetButtonState("Jump", true);
+        Frames(2);
+        Assert.IsType<PressButtonStep>(tutorial.currentStep);
+
+        player.SetButtonState("Cancel", true);
+        Frames(2);
+        Assert.IsType<InformationStep>(tutorial.currentStep);
+        Assert.Equal(Language.Get(KeyTranslation.PlayerStats), tipText.text);
+        Assert.Equal(0, ended);
+
+        for (int i = 0; i < 60 && tutorial.enabled; i++) Frames(1);
+        Assert.False(tutorial.enabled);
+        Frames(5);
+        Assert.Equal(1, ended);
+    }
+}

@@ -25,16 +25,12 @@ public class J05_SaveToSlot : EngineTest
     [Fact]
     public void NewSaveGoesToItsOwnFolder()
     {
-        GameScene.Build();
+        var scene = GameScene.Build();
 
         // The pause menu: its panel switcher (master while the menu is open), the save panel and its list.
         var menu = new GameObject("PauseMenu");
         new GameObject("PadDetector").AddComponent<PadDetector>();
         var changePanel = menu.AddComponent<ChangePanel>();
-        var info = Child(menu, "InfoPanel").AddComponent<InfoPanelManager>();
-        Set(info, "m_Image", Child(info.gameObject, "Image").AddComponent<Image>());
-        info.textMessage = Child(info.gameObject, "Text").AddComponent<TextMeshProUGUI>();
-        info.panelAnimator = info.gameObject.AddComponent<Animator>();
         var panel = Child(menu, "SavePanel").AddComponent<SaveGamePausePanel>();
         var nameField = Child(panel.gameObject, "SaveName").AddComponent<UIInputFieldSavePanelCancelElement>();
         var input = nameField.gameObject.AddComponent<TMP_InputField>();
@@ -81,6 +77,6 @@ public class J05_SaveToSlot : EngineTest
         panel.NewSaveData();
         Frames(2);
         Assert.Equal(2, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
-        Assert.Equal(Language.Get(KeyTranslation.CantSaveRightNow), Get<string>(info, "messageToDisplay"));
+        Assert.Equal(Language.Get(KeyTranslation.CantSaveRightNow), Get<string>(scene.InfoPanel, "messageToDisplay"));
     }
 }

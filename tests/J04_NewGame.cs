@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Freeplay;
+using Freeplay.Data;
+using Outposts;
+using PlayerProfile;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J04 (free play): in the main menu's free play panel the seed typed as "4x" is cleared, "-42" becomes 42;
+/// MainMenu.StartFreePlay then starts a free play game (DataManager.NewFreePlay): GameData holds the mode, and the
+/// free play scene set is loaded in order (gameplay scene, Freeplay, DestroyedBase, Teren) with the seed kept.</summary>
+public class J04_NewGame : EngineTest
+{
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
+    [Fact]
+    public void FreePlayStartsWithTheTypedSeed()
+    {
+        // The program's start (DataManager and its loading screen), then the main menu's objects.
+        StartScene.Register();
+        EngineHost.OpenScene(StartScene.Name);
+        Frames(2);
+        var dm = DataManager.Instance;
+        dm.gameObject.AddComponent<RGBcontroller>();
+        var terrains = ScriptableObject.CreateInstance<FreeplayTerrainTypes>();
+        terrains.allTerrainTypes.Add(new SingleTerrainType());
+        Set(dm.GetComponent<MapMagicData>(), "freeplayTerrainTypes", terrains);
+        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
+        PlayerProfileDataLoader.SavePlayerData(ScriptableObject.CreateInstance<PlayerProfileData>()); // the profile made at the first start
+
+        var menuGo = new GameObject("MainMenu");
+        menuGo.SetActive(false);
+        var menu = menuGo.AddComponent<Evlemex.MainMenu>();
+        var panelGo = new GameObject("FreePlayPanel");
+        panelGo.SetActive(false);
+        var panel = panelGo.AddComponent<FreePlayPanel>();
+        var seed = new GameObject("Seed").AddComponent<TMP_InputField>();
+        Set(panel, "inputNumberSeed", seed);
+        // The panel's other choices, as it opened them: the first landing site and start equipment; no seed yet.
+        FreeplayStartConditions.TERRAIN_TYPES = FreeplayStartConditions.STARTING_EQUIPMENT = 0;
+        FreeplayStartConditions.SEED_NUMBER = -1;
+
+        // The seed field's checks, as its value-changed and end-edit events call them.
+        seed.text = "4x";
+        panel.checkIfInputNumberIsvalid();
+        Assert.Equal("", seed.text);
+        panel.OnInputNumberSeedEdited();
+        Assert.Equal(-1, FreeplayStartConditions.SEED_NUMBER);
+        seed.text = "-42";
+        panel.OnInputNumberSeedEdited();
+        Assert.Equal("42", seed.text);
+
+        // The scenes the free play set loads: the gameplay scene, the free play setup, the terrain.
+        var game = GameScene.OnNextLoad();
+        EngineHost.SceneBuilders["Freeplay"] = _ =>
+        {
+            var setup = new GameObject("FreeplaySetup").AddComponent<FreeplaySetup>();
+            Set(setup, "equipmentsLists", new List<FreeplayStartEquipment> { ScriptableObject.CreateInstance<FreeplayStartEquipment>() });
+            new GameObject("VehiclesSpawner").AddComponent<VehiclesSpawner>();
+        };
+        EngineHost.SceneBuilders["Teren"] = _ =>
+        {
+            // The terrain generator's loot table (an asset, empty here); the generator itself is in the core scene.
+            var loot = ScriptableObject.CreateInstance<MMOutpostLootData>();
+            loot.firstItems = loot.secondItems = loot.boxItems = loot.specialItems = new List<GameObject>();
+            loot.eventDropItems = loot.eventSimpleDropItems = new List<DropEventLoot>();
+            Object.FindObjectOfType<MapMagic.Core.MapMagicObject>().gameObject.AddComponent<MMItemDropTable>().lootData = loot;
+        };
+        menu.StartFreePlay();
+        Frames(10);
+
+        Assert.Equal(GameMode.FreePlay, ES2.Load<GameMode>("GameData?tag=GameMode"));
+        int i = 0;
+        foreach (var scene in new[] { GameScene.SceneName, "Freeplay", "DestroyedBase", "Teren" })
+        {
+            int at = Log.FindIndex(l => l.StartsWith("[scene] loaded: " + scene));
+            Assert.True(at > i, scene);
+            i = at;
+        }
+        Assert.NotNull(game.Player);
+        // The free play setup saved the start conditions of the new game: the seed typed is the terrain's seed.
+        Assert.Equal(42, ES2.LoadList<int>("GameData?tag=FreeplayStartConditions")[6]);
+        Assert.Equal(42, FreeplayStartConditions.SEED_NUMBER);
+    }
+}

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Freeplay;
 using Freeplay.Data;
-using Outposts;
 using PlayerProfile;
 using TMPro;
 using UnityEngine;
@@ -53,20 +52,7 @@ public class J04_NewGame : EngineTest
 
         // The scenes the free play set loads: the gameplay scene, the free play setup, the terrain.
         var game = GameScene.OnNextLoad();
-        EngineHost.SceneBuilders["Freeplay"] = _ =>
-        {
-            var setup = new GameObject("FreeplaySetup").AddComponent<FreeplaySetup>();
-            Set(setup, "equipmentsLists", new List<FreeplayStartEquipment> { ScriptableObject.CreateInstance<FreeplayStartEquipment>() });
-            new GameObject("VehiclesSpawner").AddComponent<VehiclesSpawner>();
-        };
-        EngineHost.SceneBuilders["Teren"] = _ =>
-        {
-            // The terrain generator's loot table (an asset, empty here); the generator itself is in the core scene.
-            var loot = ScriptableObject.CreateInstance<MMOutpostLootData>();
-            loot.firstItems = loot.secondItems = loot.boxItems = loot.specialItems = new List<GameObject>();
-            loot.eventDropItems = loot.eventSimpleDropItems = new List<DropEventLoot>();
-            Object.FindObjectOfType<MapMagic.Core.MapMagicObject>().gameObject.AddComponent<MMItemDropTable>().lootData = loot;
-        };
+        GameScene.FreePlayScenes();
         menu.StartFreePlay();
         Frames(10);
 

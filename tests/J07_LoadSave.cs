@@ -1,0 +1,94 @@
+using Freeplay.Data;
+using PlayerProfile;
+using TMPro;
+using UltimateSurvival;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J07: a free play game saved, the player's state changed, then the pause menu's load panel lists the save and
+/// LoadGamePausePanel.Load loads it: the free play scene set is loaded again, OnLoadData gives the new scene's player
+/// the saved health and the game is a loaded free play game. A slot with no save answers false and loads nothing.</summary>
+public class J07_LoadSave : EngineTest
+{
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>The pause menu's load panel with its list of saves.</summary>
+    static LoadGamePausePanel LoadPanel(out GameObject list)
+    {
+        var menu = new GameObject("PauseMenu");
+        var panel = Child(menu, "LoadPanel").AddComponent<LoadGamePausePanel>();
+        foreach (var f in new[] { "deletePopUp", "loadPopUp", "versionCheckPopUp" }) Set(panel, f, Child(panel.gameObject, f).AddComponent<CanvasGroup>());
+        Set(panel, "pauseMenuManager", menu.AddComponent<UIMenuManager>());
+        Set(panel, "buttonKeepSelectedStatusCategorySave", menu.AddComponent<ButtonKeepSelectedStatus>());
+        list = Child(panel.gameObject, "List");
+        var prefab = Child(list, "SaveButton");
+        prefab.SetActive(false);
+        var button = prefab.AddComponent<ButtonSave>();
+        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(button, f, Child(prefab, f).AddComponent<TextMeshProUGUI>());
+        Set(button, "button", prefab.AddComponent<Button>());
+        Set(button, "achievementIcon", Child(prefab, "Achievement"));
+        Set(button, "screenImage", Child(prefab, "Screen").AddComponent<Image>());
+        Set(button, "savePanelPauseMenu", panel);
+        Set(panel, "saveListElementPrefab", button);
+        GameScene.Deserialized(menu);
+        return panel;
+    }
+
+    [Fact]
+    public void SavedGameIsLoadedBack()
+    {
+        // A new free play game, started from the menu as J04 does.
+        StartScene.Register();
+        EngineHost.OpenScene(StartScene.Name);
+        Frames(2);
+        var dm = DataManager.Instance;
+        dm.gameObject.AddComponent<RGBcontroller>();
+        dm.baseScreenTexture = new Texture2D(8, 8);
+        var terrains = ScriptableObject.CreateInstance<FreeplayTerrainTypes>();
+        terrains.allTerrainTypes.Add(new SingleTerrainType());
+        Set(dm.GetComponent<MapMagicData>(), "freeplayTerrainTypes", terrains);
+        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
+        PlayerProfileDataLoader.SavePlayerData(ScriptableObject.CreateInstance<PlayerProfileData>());
+        FreeplayStartConditions.TERRAIN_TYPES = FreeplayStartConditions.STARTING_EQUIPMENT = 0;
+        GameScene.FreePlayScenes();
+        var game = GameScene.OnNextLoad();
+        dm.NewFreePlay();
+        Frames(10);
+
+        game.Player.Health.Set(40f);
+        dm.SaveFileManager.SetSaveData("Before the storm", "1 Before the storm");
+        dm.SaveFileManager.SaveGame();
+        game.Player.Health.Set(90f);
+
+        var panel = LoadPanel(out var list);
+        panel.Init();
+        panel.OnCategoryChange((int)GameMode.FreePlay);
+        Frames(2);
+        var buttons = list.GetComponentsInChildren<ButtonSave>();
+        Assert.Single(buttons);
+        Assert.Equal("Before the storm", buttons[0].name);
+
+        var loaded = GameScene.OnNextLoad();
+        buttons[0].SelectButton();
+        panel.SetLastSelected(buttons[0]);
+        panel.Load();
+        Frames(30);
+
+        Assert.True(loaded.Player != null && game.Player == null);
+        Assert.InRange(loaded.Player.Health.Get(), 40f, 45f); // the saved health (the player heals a little since)
+        Assert.Equal(GameMode.FreePlay, dm.GetMode());
+        Assert.True(DataManager.isLoadData);
+
+        // A slot with no save: nothing is loaded.
+        dm.SaveFileManager.SetSaveData("", "Missing");
+        Assert.False(dm.SaveFileManager.LoadGame());
+    }
+}

@@ -31,6 +31,7 @@ public class J59_TutorialSteps : EngineTest
         new GameObject("PadDetector").AddComponent<PadDetector>();
         // The HUD's tips panel and quest display.
         var hud = new GameObject("TutorialHUD");
+        hud.AddComponent<UltimateSurvival.GUISystem.GUIController>().spownParent = Child(hud, "Indicators").transform;
         var tips = Child(hud, "Tips").AddComponent<TipsController>();
         var tipPanel = Child(tips.gameObject, "TipPanel");
         tipPanel.AddComponent<RectTransform>();

@@ -1,5 +1,3 @@
-using Freeplay.Data;
-using PlayerProfile;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
@@ -45,24 +43,8 @@ public class J07_LoadSave : EngineTest
     [Fact]
     public void SavedGameIsLoadedBack()
     {
-        // A new free play game, started from the menu as J04 does.
-        StartScene.Register();
-        EngineHost.OpenScene(StartScene.Name);
-        Frames(2);
+        var game = GameScene.NewFreePlay(false);
         var dm = DataManager.Instance;
-        dm.gameObject.AddComponent<RGBcontroller>();
-        dm.baseScreenTexture = new Texture2D(8, 8);
-        var terrains = ScriptableObject.CreateInstance<FreeplayTerrainTypes>();
-        terrains.allTerrainTypes.Add(new SingleTerrainType());
-        Set(dm.GetComponent<MapMagicData>(), "freeplayTerrainTypes", terrains);
-        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
-        PlayerProfileDataLoader.SavePlayerData(ScriptableObject.CreateInstance<PlayerProfileData>());
-        FreeplayStartConditions.TERRAIN_TYPES = FreeplayStartConditions.STARTING_EQUIPMENT = 0;
-        GameScene.FreePlayScenes();
-        var game = GameScene.OnNextLoad();
-        dm.NewFreePlay();
-        Frames(10);
-
         game.Player.Health.Set(40f);
         dm.SaveFileManager.SetSaveData("Before the storm", "1 Before the storm");
         dm.SaveFileManager.SaveGame();

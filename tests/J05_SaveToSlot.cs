@@ -29,7 +29,6 @@ public class J05_SaveToSlot : EngineTest
 
         // The pause menu: its panel switcher (master while the menu is open), the save panel and its list.
         var menu = new GameObject("PauseMenu");
-        new GameObject("PadDetector").AddComponent<PadDetector>();
         var changePanel = menu.AddComponent<ChangePanel>();
         var panel = Child(menu, "SavePanel").AddComponent<SaveGamePausePanel>();
         var nameField = Child(panel.gameObject, "SaveName").AddComponent<UIInputFieldSavePanelCancelElement>();

@@ -3,7 +3,6 @@ using Evlemex.OccupyMars.UI.Tips;
 using Rewired;
 using TMPro;
 using UltimateSurvival;
-using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
@@ -25,11 +24,8 @@ public class J59_TutorialSteps : EngineTest
     [Fact]
     public void StepsFollowTheirConditionsToTheEnd()
     {
-        var scene = GameScene.Build();
-        scene.Player.gameObject.AddComponent<PlayerBuilder>();
-        GameScene.Deserialized(scene.Player.gameObject);
-        new GameObject("PadDetector").AddComponent<PadDetector>();
-        // The HUD's tips panel and quest display.
+        GameScene.Build();
+        // The HUD's tips panel (the quest display is the scene's).
         var hud = new GameObject("TutorialHUD");
         hud.AddComponent<UltimateSurvival.GUISystem.GUIController>().spownParent = Child(hud, "Indicators").transform;
         var tips = Child(hud, "Tips").AddComponent<TipsController>();
@@ -44,11 +40,6 @@ public class J59_TutorialSteps : EngineTest
         var waiting = Child(tipPanel, "Waiting");
         Child(waiting, "Icon").AddComponent<LeTai.Asset.TranslucentImage.TranslucentImage>();
         Set(tips, "waitingTipsContent", waiting.transform);
-        var quests = Child(hud, "QuestDisplayer");
-        quests.AddComponent<RectTransform>();
-        var questDisplayer = quests.AddComponent<QuestDisplayer>();
-        questDisplayer.objectivesHolder = Child(quests, "Objectives").transform;
-        questDisplayer.missionHeader = Child(quests, "Header").AddComponent<TextMeshProUGUI>();
 
         // The room: a press-button step, then an information step of 0.5 s.
         var press = ScriptableObject.CreateInstance<PressButtonStep>();

@@ -1,0 +1,146 @@
+using System.Linq;
+using Evlemex.OccupyMars.ElecSubsSystem.Substance;
+using Evlemex.OccupyMars.PlantSystem;
+using TMPro;
+using UltimateSurvival;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static UltimateSurvival.ItemProperty;
+
+/// <summary>
+/// J48: plants. A seed is seated in a hydroponic shelf's place (PlaceForPlant.Seat, as the seed tool calls it) of a
+/// built base hub; the hub's panel gives the shelf its water; GHManager.hourUpdate ticks grow the plant to ripe and
+/// raise the harvest alert. With the water cut, the ticks wither the plant.
+/// </summary>
+public class J48_Plants : EngineTest
+{
+    /// <summary>The tomato's seed, its one-stage plant (a prefab under Resources/Plants) and its fruit.</summary>
+    internal static void Tomato(GameScene scene)
+    {
+        scene.AddItem("Tomato", 72, 50, GameScene.Float("GHSeedsBonus", 0f), GameScene.Float("GHSpeedBonus", 0f), new Value("UpdateDate", Type.String, ""));
+        scene.AddItem("TomatoSeeds", 70, 10, new Value("GHPlantName", Type.String, "TomatoPlant"));
+        scene.AddItem("TomatoPlant", 71, 1, GameScene.Float("Durability", 100f), new Value("GHFruitCount", Type.Int, new Int(4)),
+            new Value("GHNextStage", Type.String, "Null"), new Value("GHSpecies", Type.String, "Tomato"), new Value("PlantMaxStage", Type.Int, new Int(1)),
+            GameScene.Float("GHTimeToGrow", 1f), new Value("GHGrowStatus", Type.FloatRange, new FloatRange(0f, 100f, 0f)),
+            GameScene.Float("GHWater", 6f), GameScene.Float("GHNitrogen", 0f), GameScene.Float("GHLight", 0f), new Value("GHFruitName", Type.String, "Tomato"));
+        var prefabs = new GameObject("Resources");
+        prefabs.SetActive(false);
+        var plant = Child(prefabs, "TomatoPlant").AddComponent<PlantLastStage>();
+        Set(plant, "m_DefaultItem", "TomatoPlant");
+        Resources.Assets["Plants/TomatoPlant"] = plant.gameObject;
+    }
+
+    /// <summary>A base hub piece holding a hydroponic shelf with two plant places, its panel, and its water,
+    /// oxygen and power devices; the build then completes.</summary>
+    internal static Shelf Hub(float tank, out HubBuildingPanel panel)
+    {
+        var hub = GameScene.Room("Hub");
+        var parameters = hub.GetComponent<PieceParameters>();
+        Set(parameters.RoomHandler, "pieceParameters", parameters);
+        hub.GetComponent<UltimateSurvival.Building.BuildingPiece>().pieceParameters = parameters;
+        hub.GetComponent<BuildStepByStep>().TargetObject = Child(hub, "Model");
+        Set(parameters, "noFogZone", Child(hub, "NoFogZone"));
+        var water = hub.AddComponent<SingleWaterDevice>();
+        water.substanceType = SubstanceType.Water;
+        water.isStore = water.isConsume = true; // the hub's water tank, drawn by its plants
+        Set(water, "maxStoreValue", 100f);
+        water.storeValue.Set(tank);
+        var oxygen = hub.AddComponent<SingleWaterDevice>();
+        oxygen.substanceType = SubstanceType.Oxygen;
+        var building = hub.AddComponent<HubBuilding>();
+        building.waterDevice = water;
+        building.oxygenDevice = oxygen;
+        building.powerDevice = hub.GetComponent<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice>();
+        building.powerDevice.valuePerHour = building.powerDevice.valuePerHourNight = 0f; // the hub draws no power: its heating runs
+        Set(building, "pieceParameters", parameters);
+        Set(parameters.RoomHandler, "basePlantController", building);
+
+        panel = Child(hub, "Panel").AddComponent<HubBuildingPanel>();
+        object segment = new StatusPanel.Segment();
+        foreach (var f in typeof(StatusPanel.Segment).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            f.SetValue(segment, f.FieldType == typeof(Transform) ? Child(panel.gameObject, f.Name).transform : Child(panel.gameObject, f.Name).AddComponent(f.FieldType));
+        panel.plantsContainerUiSegment = new[] { (StatusPanel.Segment)segment };
+        building.panel = panel;
+
+        var shelf = Child(hub, "Shelf").AddComponent<Shelf>();
+        shelf.buildStepByStep = hub.GetComponent<BuildStepByStep>();
+        shelf.plantController = building;
+        shelf.maxGrowStatus = 100f;
+        building.incubatorsAndShelfs[0] = shelf;
+        for (int i = 0; i < 2; i++)
+        {
+            var place = Child(shelf.gameObject, "Place" + i).AddComponent<PlaceForPlant>();
+            var plot = Child(place.gameObject, "Plot").AddComponent<PlotIndicator>();
+            plot.gameObject.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+            Set(place, "plotIndicator", plot);
+        }
+        var npc = new GameObject("NPCcontroller"); // the prefab each building holder makes (Resources)
+        npc.SetActive(false);
+        Resources.Assets["NPCcontroller/NPCcontroller"] = npc;
+        GameScene.Deserialized(hub);
+        hub.SetActive(true);
+        Frames(1);
+        hub.GetComponent<BuildStepByStep>().CheckIfFinished();
+        Frames(1);
+        return shelf;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>The game clock's 10-minute tick (its work spread over the next frames).</summary>
+    internal static void Tick(int i)
+    {
+        for (int m = 1; m <= 10; m++)
+        {
+            int minute = (i * 10 + m) % 60;
+            MainTimeControler.MinuteUpdate(minute, 8 + (i * 10 + m) / 60);
+            Frames(minute % 10 == 0 ? 7 : 1);
+        }
+    }
+
+    bool Said(KeyTranslation key) => Log.Any(l => l.Contains(Language.Get(key)));
+
+    [Fact]
+    public void SeededPlantRipensOnTheTicksAndWithersWhenTheWaterRunsOut()
+    {
+        var scene = GameScene.Build();
+        Tomato(scene);
+        var shelf = Hub(30f, out var panel);
+        var withered = new System.Collections.Generic.List<string>();
+        scene.GameEvents.OnPlantWithered += (plant, place) => withered.Add(plant + " " + place);
+
+        shelf.PlacesForPlants[0].Seat("TomatoSeeds", "Tomato", 0f, 0f, 1);
+        var tomato = (PlantLastStage)shelf.PlacesForPlants[0].plant;
+        Assert.Equal("Tomato", shelf.mySpecieName);
+        Assert.Equal("Tomato", tomato.fruitName);
+
+        // The hub's panel: more water than it allows is refused; then the shelf gets what its plant needs.
+        panel.selectedParam = SelectedParam.Water;
+        panel.modifyTargetValue(2000f);
+        Assert.Equal(0f, shelf.water);
+        panel.modifyToNeedValue();
+        Assert.Equal(shelf.allWaterNeed, shelf.water);
+        Assert.True(shelf.water > 0f);
+
+        // The ticks (the room warming up first) grow it to ripe, with the harvest alert.
+        int ticks = 0;
+        while (tomato.growStatusFloatRange.Current < 100f && ticks < 20) Tick(ticks++);
+        Assert.Equal(100f, tomato.growStatusFloatRange.Current);
+        Assert.True(Said(KeyTranslation.PlantsReadyForHarvest));
+        Assert.Equal(100f, tomato.getDurability());
+        Assert.Empty(withered);
+
+        // The tank runs dry: the plant withers.
+        for (int i = 0; i < 40; i++) Tick(ticks++);
+        Assert.Equal(0f, shelf.plantController.waterDevice.getActualStore());
+        Assert.Equal(0f, tomato.getDurability());
+        Assert.Equal(new[] { "Tomato shelf" }, withered);
+        Assert.True(Said(KeyTranslation.PlantsAreWithering));
+    }
+}

@@ -11,7 +11,8 @@ using static UltimateSurvival.ItemProperty;
 /// <summary>
 /// J48: plants. A seed is seated in a hydroponic shelf's place (PlaceForPlant.Seat, as the seed tool calls it) of a
 /// built base hub; the hub's panel gives the shelf its water; GHManager.hourUpdate ticks grow the plant to ripe and
-/// raise the harvest alert. With the water cut, the ticks wither the plant.
+/// raise the harvest alert (the room warms up first). When the hub's water tank runs dry, the ticks wither the plant;
+/// the panel refuses more water than it allows.
 /// </summary>
 public class J48_Plants : EngineTest
 {

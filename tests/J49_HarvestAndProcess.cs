@@ -7,7 +7,9 @@ using Xunit;
 using static UltimateSurvival.ItemProperty;
 
 /// <summary>
-/// J49: processing the harvest. The food processor (FoodProcessingUnit, built: its build steps' completion sets up its
+/// J49: the harvest and its processing. A ripe plant in a base hub's shelf (grown as in J48) is picked through its
+/// place (PlaceForPlant.OnInteract → Plant.OnInteract): its fruit goes into the backpack, the place and shelf are
+/// freed, and a second pick finds nothing. The food processor (FoodProcessingUnit, built: its build steps' completion sets up its
 /// slots) turns the produce the player puts in its slots into ProcessedFood on its shelf when started
 /// (startProcessing), the produce taken; the seed machine (SeedMachine.startCombine) turns two seed packs into seeds
 /// on its shelf. With nothing in the slots, both refuse.
@@ -101,5 +103,42 @@ public class J49_HarvestAndProcess : EngineTest
         Assert.Equal(0.2f, seeds.GetPropertyValue("GHSpeedBonus").Float.Current, 3);
         Assert.Equal(0f, seeds.GetPropertyValue("GHSeedsBonus").Float.Current, 3);
         Assert.False(machine.ContainerCombine.ItemHolders[0].HasItem);
+    }
+
+    [Fact]
+    public void RipePlantIsHarvestedIntoTheBackpack()
+    {
+        m_Scene = GameScene.Build();
+        J48_Plants.Tomato(m_Scene);
+        var shelf = J48_Plants.Hub(100f, out var panel);
+        var place = shelf.PlacesForPlants[0];
+        place.Seat("TomatoSeeds", "Tomato", 0f, 0f, 1);
+        panel.selectedParam = SelectedParam.Water;
+        panel.modifyToNeedValue();
+        for (int i = 0; i < 20 && place.plant.growStatusFloatRange.Current < 100f; i++) J48_Plants.Tick(i);
+        // The HUD's crosshair prompt and progress circle the place hides when the plant is taken.
+        var gui = new GameObject("GUIController");
+        gui.AddComponent<UltimateSurvival.GUISystem.GUIController>();
+        var prompt = new UltimateSurvival.GUISystem.MessageForPlayer();
+        Set(prompt, "m_Root", Child(gui, "Prompt").AddComponent<UnityEngine.UI.Image>());
+        Set(prompt, "m_Text", Child(gui, "PromptText").AddComponent<UnityEngine.UI.Text>());
+        Child(gui, "Crosshair").AddComponent<CrosshairManager>().listOfMessages.Add(prompt);
+        var progress = Child(gui, "ProgressPanel").AddComponent<ProgressPanel>();
+        Set(progress, "panelObject", Child(progress.gameObject, "Panel"));
+        Set(progress, "progressImage", Child(progress.gameObject, "Fill").AddComponent<UnityEngine.UI.Image>());
+        new GameObject("QuestController").AddComponent<Evlemex.OccupyMars.QuestSystem.QuestController>(); // the campaign's quests (none asking for produce)
+        Frames(1);
+        var gathered = new System.Collections.Generic.List<string>();
+        m_Scene.GameEvents.OnFruitGathered += (species, count) => gathered.Add(species + " " + count);
+
+        place.OnInteract(m_Scene.Player); // the ripe plant: its fruit picked
+        int picked = m_Scene.Backpack.GetItemCount("Tomato");
+        Assert.True(picked > 4); // the plant's 4 fruit, more for the good conditions it grew in
+        Assert.Equal(new[] { "Tomato " + picked }, gathered);
+        Assert.Null(place.plant);
+        Assert.Equal("", shelf.mySpecieName); // the shelf is free for any species again
+
+        place.OnInteract(m_Scene.Player); // nothing left to pick
+        Assert.Equal(picked, m_Scene.Backpack.GetItemCount("Tomato"));
     }
 }

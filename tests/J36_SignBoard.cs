@@ -20,6 +20,7 @@ public class J36_SignBoard : EngineTest
         public BoardImageEditor image;
         public TMP_Text finalText;
         public Image finalImage;
+        public RectTransform finalRect;
         public List<Sprite> sprites;
     }
 
@@ -42,7 +43,8 @@ public class J36_SignBoard : EngineTest
         b.finalImage = new GameObject("Final").AddComponent<Image>();
         Set(b.image, "finalImage", b.finalImage);
         Set(b.image, "previewEditImage", new GameObject("Preview").AddComponent<Image>());
-        Set(b.image, "mainImageTransform", new GameObject("MainRect").AddComponent<RectTransform>());
+        b.finalRect = new GameObject("MainRect").AddComponent<RectTransform>();
+        Set(b.image, "mainImageTransform", b.finalRect);
         Set(b.image, "previewImageTransform", new GameObject("PrevRect").AddComponent<RectTransform>());
         Set(b.image, "mainImageSize", new Vector2(200, 100));
         Set(b.image, "previewImageSize", new Vector2(200, 100));
@@ -101,6 +103,7 @@ public class J36_SignBoard : EngineTest
         Assert.Equal(2, second.image.LastButtonId);
         Assert.Same(second.sprites[2], second.finalImage.sprite);
         Assert.Equal(1, Get<int>(second.interaction, "currentPanel"));
-        Assert.Equal(200f, Get<Vector2>(second.image, "mainImageSize").x);
+        // The 400x100 picture is fitted whole into the 200x100 frame, keeping its shape.
+        Assert.Equal(new Vector2(200, 50), second.finalRect.sizeDelta);
     }
 }

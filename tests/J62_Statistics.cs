@@ -5,9 +5,8 @@ using Xunit;
 
 /// <summary>
 /// J62: GlobalStatistics.Init in free play wires its groups to GameEvents (AssignEvents, once); game events are then
-/// recorded per vehicle type, and the group's save string loads back the same records. Narrowed to the vehicle
-/// group (the other groups stay unset and are skipped, as AssignEvents allows); no GameControllerSecond, so no
-/// dev points are sent. In other modes nothing is wired.
+/// recorded per vehicle type; SaveStatisticsData writes the groups and LoadStatisticsData on a new statistics object
+/// reads back the same records. No GameControllerSecond, so no dev points are sent. In other modes nothing is wired.
 /// </summary>
 public class J62_Statistics : EngineTest
 {
@@ -21,11 +20,13 @@ public class J62_Statistics : EngineTest
         base.Dispose();
     }
 
+    // As the scene holds it (its groups deserialized), set up as the tech tree's start does: LoadStatisticsData,
+    // which reads the saved groups or starts each one empty.
     static GlobalStatistics MakeStatistics()
     {
         var stats = new GameObject("Statistics").AddComponent<GlobalStatistics>();
-        stats.vehicleStatistics = new GlobalStatistics.VehicleStatistics();
-        stats.vehicleStatistics.Init();
+        GameScene.Deserialized(stats.gameObject);
+        stats.LoadStatisticsData();
         return stats;
     }
 
@@ -62,13 +63,12 @@ public class J62_Statistics : EngineTest
         Assert.Equal(42uL, v.vehicleDistanceTraveled.GetRecordValue("Rover").value);
         Assert.Equal(0uL, v.vehicleEnterCount.GetRecordValue("Motocross").value);
 
-        // Saved through ES2 as the game does, then loaded into a fresh group.
-        ES2.Save(v.Save(), "StatisticsData?tag=VehicleData");
-        var loaded = new GlobalStatistics.VehicleStatistics();
-        loaded.Load(ES2.Load<string>("StatisticsData?tag=VehicleData"));
+        // The game's save, then a new statistics object (a new run) loads it.
+        stats.SaveStatisticsData();
+        var loaded = MakeStatistics().vehicleStatistics;
         Assert.Equal(2uL, loaded.vehicleEnterCount.GetRecordValue("Rover").value);
+        Assert.Equal(1uL, loaded.vehicleEnterCount.GetRecordValue("Quad").value);
         Assert.Equal(42uL, loaded.vehicleDistanceTraveled.GetRecordValue("Rover").value);
-        Assert.NotNull(loaded.powerCharged);
 
         // Unwired: events are no longer counted.
         stats.UnassignEvents();

@@ -53,6 +53,7 @@ public static class BuildingPieces
         Object.DestroyImmediate(go.GetComponent<GenericVitals>());
         var parameters = go.AddComponent<PieceParameters>();
         piece.pieceParameters = parameters;
+        GameScene.Set(parameters, "noFogZone", Child(go, "NoFogZone")); // the room's inside
         foreach (var (end, z, other) in new[] { ("Front", half, "Back"), ("Back", -half, "Front") })
         {
             var s = Child(go, end);

@@ -4,15 +4,17 @@ using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J30: buildings saved and loaded. Two pieces placed by the player, the second on the first one's socket, one
-/// partly built, are saved (BuildingData.save with the save event: records, progress, socket links) and restored in a new
-/// run (BuildingData.Load) with their ids, positions, progress and links.</summary>
+/// <summary>J30: buildings saved and loaded. Two room pieces placed by the player, the second on the first one's socket, the
+/// first built (it gets its building and room) and the second partly built, are saved (BuildingData.save with the save
+/// event: records, progress, socket links, rooms) and restored in a new run (BuildingData.Load) with their ids, positions,
+/// state, building, progress and links.</summary>
 public class J30_SaveLoadBuildings : EngineTest
 {
     [Fact]
     public void PiecesAndTheirLinksComeBackInANewRun()
     {
         var scene = GameScene.Build();
+        new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
         var steel = scene.AddItem("Steel", 10, 50);
         Assert.True(scene.Backpack.TryAddItem(steel, 10, out _));
         var prefab = BuildingPieces.Module("Module", steel, 4, 2f);
@@ -23,9 +25,10 @@ public class J30_SaveLoadBuildings : EngineTest
         var back = second.pieceParameters.RoomHandler.Sockets[0];
         Assert.Same(back, front.attachedSocked[0]);
         Assert.Same(front, back.attachedSocked[0]);
-        var steps = first.GetComponent<BuildStepByStep>();
         Frames(1);
-        for (int i = 0; i < 2; i++) { Assert.True(steps.TryAddComponent(new[] { FPTool.ToolPurpose.BuildObjects }, 1f)); Frames(10); }
+        Hits(first, 4); // finished: it gets a building with its room
+        Hits(second, 2);
+        Assert.NotNull(first.GetBuilding());
 
         DataManager.Instance.InvokeOnSaveData();
         BuildingData.save();
@@ -53,9 +56,16 @@ public class J30_SaveLoadBuildings : EngineTest
         Assert.Equal(new Vector3(0, 0, 10), loadedSecond.transform.position);
         Assert.Same(loadedSecond.pieceParameters.RoomHandler.Sockets[0], loadedFirst.pieceParameters.RoomHandler.Sockets[1].attachedSocked[0]);
         Assert.Same(loadedFirst.pieceParameters.RoomHandler.Sockets[1], loadedSecond.pieceParameters.RoomHandler.Sockets[0].attachedSocked[0]);
-        var loadedSteps = loadedFirst.GetComponent<BuildStepByStep>();
+        Assert.Equal(PieceState.Builded, loadedFirst.State);
+        Assert.NotNull(loadedFirst.GetBuilding());
+        var loadedSteps = loadedSecond.GetComponent<BuildStepByStep>();
         Assert.Equal(2, loadedSteps.Progres);
         Assert.Equal(4, loadedSteps.CompletMax);
-        Assert.Equal(0, loadedSecond.GetComponent<BuildStepByStep>().Progres);
+    }
+
+    static void Hits(BuildingPiece piece, int count)
+    {
+        var steps = piece.GetComponent<BuildStepByStep>();
+        for (int i = 0; i < count; i++) { Assert.True(steps.TryAddComponent(new[] { FPTool.ToolPurpose.BuildObjects }, 1f)); Frames(10); }
     }
 }

@@ -36,22 +36,31 @@ public class J29_Build : EngineTest
         Set(window, "exampleRequirement", row);
         var button = BuildingPieces.Child(ui, "WallButton").AddComponent<BuildingButton>();
         Set(button, "detailsWindow", window);
-        Set(button, "buildingData", new SingleBuilding("Wall", prefab, KeyTranslation.None, null));
+        foreach (var f in new[] { "imageButton", "imageCategory" }) Set(button, f, BuildingPieces.Child(button.gameObject, f).AddComponent<Image>());
+        Set(button, "translationText", BuildingPieces.Child(button.gameObject, "Text").AddComponent<TextMeshProUGUI>());
+        Set(button, "translateComponent", button.GetComponentInChildren<TextMeshProUGUI>().gameObject.AddComponent<Translate>());
+        Set(button, "buildingPiece", button.gameObject.AddComponent<UltimateSurvival.GUISystem.BuildingPiece>());
         Tablet(scene, ui);
         new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
         Frames(2);
 
-        // A locked building is not selected.
+        button.BuildUI(new SingleBuilding("Wall", prefab, KeyTranslation.None, null)); // the menu fills its button
+
+        // A building whose recipe is not known is locked: it is not selected.
+        button.ManageColors();
         button.ClickButton();
         window.ClickBuild();
         Assert.Null(scene.Player.SelectedBuildable.Get());
 
-        Set(button, "isUnlock", true);
+        scene.Inventory.AddRecipe("Wall");
+        button.ManageColors(); // as the menu refreshes its buttons
+        Assert.True(button.IsUnlock);
         button.ClickButton();
         var shown = window.GetComponentInChildren<BuildingRequirement>().GetComponentsInChildren<TextMeshProUGUI>()[1];
         Assert.Equal("5 / 4", shown.text);
         window.ClickBuild();
         Assert.Same(prefab, scene.Player.SelectedBuildable.Get());
+        Assert.False(scene.Touchscreen.opened); // the tablet is put away
         Frames(1); // the preview follows the view
         Assert.True(scene.Player.PlaceObject.Try());
         Frames(1);
@@ -100,10 +109,8 @@ public class J29_Build : EngineTest
         GameScene.Deserialized(suits);
         suits.SetActive(true);
 
-
         var tablet = scene.Touchscreen;
         var go = tablet.gameObject;
-        tablet.canvas = BuildingPieces.Child(go, "Canvas");
         tablet.pipboyTransform = BuildingPieces.Child(go, "Pipboy").transform;
         tablet.normalPos = BuildingPieces.Child(go, "NormalPos").transform;
         tablet.actor = go.AddComponent<Animator>();

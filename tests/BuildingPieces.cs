@@ -51,7 +51,11 @@ public static class BuildingPieces
         var piece = StepByStep(name, item, amount);
         var go = piece.gameObject;
         Object.DestroyImmediate(go.GetComponent<GenericVitals>());
+        go.AddComponent<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice>(); // its lights and air use power
         var parameters = go.AddComponent<PieceParameters>();
+        var death = go.AddComponent<EntityDeathHandler>(); // a destroyed piece is removed, its room and building told
+        death.DoOnDeath.AddListener(parameters.basicDeathMethod);
+        GameScene.Set(death, "m_DestroyOnDeath", true);
         piece.pieceParameters = parameters;
         GameScene.Set(parameters, "noFogZone", Child(go, "NoFogZone")); // the room's inside
         foreach (var (end, z, other) in new[] { ("Front", half, "Back"), ("Back", -half, "Front") })

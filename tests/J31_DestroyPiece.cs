@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J31: a piece destroyed by a fatal hit (its EntityEventHandler's ChangeHealth → Death) deletes its saved record
-/// (BuildingData.DeleteData) and announces the destruction; the other piece's record stays.</summary>
+/// (BuildingData.DeleteData) and announces the destruction; the other piece's record stays. A destroyed room between two
+/// others splits their building in two.</summary>
 public class J31_DestroyPiece : EngineTest
 {
     [Fact]
@@ -33,6 +34,29 @@ public class J31_DestroyPiece : EngineTest
         Assert.False(ES2.Exists("BuildingData?tag=" + first.ID));
         Assert.True(ES2.Exists("BuildingData?tag=" + second.ID));
         Assert.Equal(new[] { "Crate" }, destroyed);
+    }
+
+    [Fact]
+    public void DestroyedMiddleRoomSplitsTheBuilding()
+    {
+        var scene = GameScene.Build();
+        new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
+        var steel = scene.AddItem("Steel", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(steel, 12, out _));
+        var prefab = BuildingPieces.Module("Module", steel, 4, 2f);
+        var rooms = new List<BuildingPiece> { BuildingPieces.Place(scene, prefab, Vector3.zero) };
+        for (int i = 0; i < 2; i++) // each next one on the front socket of the last
+            rooms.Add(BuildingPieces.Place(scene, prefab, rooms[i].pieceParameters.RoomHandler.Sockets[1].transform.position - new Vector3(0, 0, 6)));
+        Frames(1);
+        foreach (var room in rooms)
+            for (int i = 0; i < 4; i++) { Assert.True(room.GetComponent<BuildStepByStep>().TryAddComponent(new[] { FPTool.ToolPurpose.BuildObjects }, 1f)); Frames(10); }
+        Assert.Same(rooms[0].GetBuilding(), rooms[2].GetBuilding());
+
+        Hit(rooms[1].GetComponent<EntityEventHandler>(), -5000f);
+        Frames(2);
+        Assert.True(rooms[1] == null);
+        Assert.NotNull(rooms[0].GetBuilding());
+        Assert.NotSame(rooms[0].GetBuilding(), rooms[2].GetBuilding());
     }
 
     static void Hit(EntityEventHandler entity, float delta)

@@ -41,7 +41,6 @@ public class J29_Build : EngineTest
         Set(button, "translateComponent", button.GetComponentInChildren<TextMeshProUGUI>().gameObject.AddComponent<Translate>());
         Set(button, "buildingPiece", button.gameObject.AddComponent<UltimateSurvival.GUISystem.BuildingPiece>());
         Tablet(scene, ui);
-        new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
         Frames(2);
 
         button.BuildUI(new SingleBuilding("Wall", prefab, KeyTranslation.None, null)); // the menu fills its button

@@ -14,7 +14,6 @@ public class J30_SaveLoadBuildings : EngineTest
     public void PiecesAndTheirLinksComeBackInANewRun()
     {
         var scene = GameScene.Build();
-        new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
         var steel = scene.AddItem("Steel", 10, 50);
         Assert.True(scene.Backpack.TryAddItem(steel, 10, out _));
         var prefab = BuildingPieces.Module("Module", steel, 4, 2f);

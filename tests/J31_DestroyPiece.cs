@@ -40,7 +40,6 @@ public class J31_DestroyPiece : EngineTest
     public void DestroyedMiddleRoomSplitsTheBuilding()
     {
         var scene = GameScene.Build();
-        new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
         var steel = scene.AddItem("Steel", 10, 50);
         Assert.True(scene.Backpack.TryAddItem(steel, 12, out _));
         var prefab = BuildingPieces.Module("Module", steel, 4, 2f);

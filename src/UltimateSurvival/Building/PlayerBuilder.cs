@@ -69,6 +69,11 @@ namespace UltimateSurvival.Building
                 : ray.GetPoint(m_MaxDistance);
             Quaternion rotation = Quaternion.Euler(0f, camera.transform.eulerAngles.y + m_RotationY, 0f);
             m_Socket = FindSocket(selected, position);
+            if (m_Socket != null && m_Socket.GetPieceOffsetByName(selected.Name, out Socket.PieceOffset offset))
+            {
+                position = m_Socket.transform.TransformPoint(offset.PositionOffset);
+                rotation = m_Socket.transform.rotation * offset.RotationOffset;
+            }
             m_BuildingHelpers.ShowPreview(selected, position, rotation);
         }
 

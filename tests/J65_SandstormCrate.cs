@@ -28,7 +28,7 @@ public class J65_SandstormCrate : EngineTest
         var scene = GameScene.Build();
         var events = scene.Weather.SpecialEventController;
         var log = Setup(scene);
-        var storm = Storm(scene, new Vector3(0, 0, 40));
+        var storm = Storm(new Vector3(0, 0, 40));
         Assert.Same(storm.transform, events.ParentSpawn);
         Assert.True(events.WasAsked);
         Assert.False(events.IsAccepted);
@@ -60,7 +60,7 @@ public class J65_SandstormCrate : EngineTest
         var scene = GameScene.Build();
         var events = scene.Weather.SpecialEventController;
         var log = Setup(scene);
-        Storm(scene, new Vector3(0, 0, 20));
+        Storm(new Vector3(0, 0, 20));
         var crate = Accept(log);
         for (int i = 0; i < 600 && !events.EventEnded; i++) Frames(1);
         Assert.True(events.EventEnded);
@@ -121,7 +121,7 @@ public class J65_SandstormCrate : EngineTest
     }
 
     /// <summary>A sandstorm that comes up on a terrain tile.</summary>
-    static SandstormObject Storm(GameScene scene, Vector3 at)
+    static SandstormObject Storm(Vector3 at)
     {
         var tile = new GameObject("Tile").AddComponent<TerrainTile>();
         var storm = BuildingPieces.Child(tile.gameObject, "Sandstorm").AddComponent<SandstormObject>();

@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.AntiMeteorite.Launcher;
+using Evlemex.OccupyMars.QuestEventSystem;
+using Evlemex.OccupyMars.QuestEventSystem.Meteorite;
+using MapMagic.Terrains;
+using UltimateSurvivalMod;
+using UniStorm;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J54 (world events): two event spots on a terrain tile are offered to the event spawner once the player has clicked
+/// start (the spawners' part of DataManager.ClickStartButton, which also lets the clock run). EventSpawnerManager.Init
+/// starts a timer for the meteor event; when it runs out the event is spawned on a free spot: its meteorite object
+/// sends a meteor down and the event is tracked; the timer starts again and a second meteor event takes the other
+/// spot. The meteor's hit (Meteor.OnCollisionEnter, where the engine's physics calls it) turns on the crater, then
+/// the rock. The spawner's save holds both spots with their event and the tracked events.
+/// The wrist computer (PipboyGUI, whose quest tabs get a notification) is held by the scene but switched off: its
+/// start needs the settings, achievements and statistics panels, which the scene core doesn't build.
+/// </summary>
+public class J54_WorldEvents : EngineTest
+{
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>Runs the player loop for this many seconds of play, a second a frame.</summary>
+    static void Seconds(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(1f); }
+
+    static void SetAuto(object target, string property, object value) => Set(target, "<" + property + ">k__BackingField", value);
+
+    [Fact]
+    public void MeteorEventsSpawnOnFreeSpotsAreTrackedHitAndSaved()
+    {
+        var scene = GameScene.Build();
+        new GameObject("RocketTargets").AddComponent<RocketTargetController>();
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var wrist = new GameObject("PipboyGUI");
+        wrist.SetActive(false);
+        var pipboy = wrist.AddComponent<PipboyGUI>();
+        pipboy.questLog = scene.QuestLog;
+        var tabs = Child(scene.QuestLog.gameObject, "Tabs").AddComponent<TabGroupQuestPanel>();
+        tabs.objectsForNotifications = new List<GameObject>();
+        foreach (var name in new[] { "Missions", "Events", "Completed" })
+        {
+            var tab = Child(tabs.gameObject, name);
+            tab.AddComponent<RectTransform>();
+            Child(tab, "Label");
+            tabs.objectsForNotifications.Add(tab);
+        }
+        GameScene.Deserialized(tabs.gameObject);
+        Set(scene.QuestLog, "tabGroup", tabs);
+        var badge = Child(prefabs, "NotificationBadge"); // the asset the wrist's tabs show a notification with
+        badge.AddComponent<RectTransform>();
+        badge.AddComponent<UnityEngine.UI.Image>();
+        badge.AddComponent<NotificationElementTechTree>();
+        Set(GameControllerSecond.Instance.NotificationSystemManager, "notificationImage", badge);
+        Set(scene.GameControllerSecond, "pipboyGUI", pipboy);
+
+        // The assets: the falling meteor and the meteorite event (its crater and rock start hidden when it spawns).
+        var meteorGo = Child(prefabs, "Meteor");
+        meteorGo.AddComponent<Rigidbody>();
+        meteorGo.AddComponent<SphereCollider>();
+        meteorGo.AddComponent<AudioSource>();
+        var meteorPrefab = meteorGo.AddComponent<Meteor>();
+        var fire = Child(meteorGo, "Fire");
+        Child(fire, "Particles").AddComponent<ParticleSystem>();
+        Child(fire, "Glow").SetActive(false);
+        meteorPrefab.lightPoint = Child(fire, "Light").AddComponent<Light>();
+        Child(meteorGo, "Trail");
+        meteorPrefab.GroupPicableRocks = Child(meteorGo, "Rocks");
+        Set(scene.Weather, "meteoriteSinglePrefab", meteorGo);
+        var eventGo = Child(prefabs, "MeteoriteEvent");
+        var meteorite = eventGo.AddComponent<MeteoriteObject>();
+        SetAuto(meteorite, "CraterPrefab", Child(eventGo, "Crater"));
+        SetAuto(meteorite, "RockPrefab", Child(eventGo, "Rock").AddComponent<BaseRockDestroyer>());
+        var data = ScriptableObject.CreateInstance<EventData>();
+        data.mapEvent = eventGo;
+        data.minSpawnTime = data.maxSpawnTime = 5;
+        data.spawnDistance = SpawnDistance.Close;
+
+        var tile = new GameObject("Tile").AddComponent<TerrainTile>();
+        var spots = new List<EventMapObject>();
+        for (int i = 0; i < 2; i++)
+        {
+            var spot = Child(tile.gameObject, "Spot" + i);
+            spot.transform.position = new Vector3(200 * i, 0, 300);
+            spots.Add(spot.AddComponent<EventMapObject>());
+        }
+        Frames(1);
+
+        var spawner = GameControllerSecond.Instance.EventSpawnerManager;
+        spawner.PossibleEvents = new List<EventData> { data };
+        spawner.SetIDFOrNotAssigned();
+        GameControllerSecond.Instance.MeteoriteEventSystemObjectController.SetIDFOrNotAssigned();
+        scene.Clock.TimeFlow = UniStormSystem.EnableFeature.Enabled;
+        Assert.Equal(2, spawner.MapEvents.Count);
+
+        spawner.Init();
+        Seconds(12);
+        var first = tile.GetComponentsInChildren<MeteoriteObject>();
+        Assert.Single(first);
+        Assert.Single(spawner.MapEvents);
+        Assert.Single(spawner.TrackedEvents);
+        Assert.NotNull(tabs.objectsForNotifications[1].transform.GetChild(0).GetComponent<NotificationElement>()); // the wrist's event tab
+        var meteor = first[0].MeteoriteObjectNotMono.Meteorite;
+        Assert.NotNull(meteor);
+        Assert.False(first[0].CraterPrefab.activeSelf);
+
+        Seconds(12);
+        Assert.Equal(2, tile.GetComponentsInChildren<MeteoriteObject>().Length);
+        Assert.Empty(spawner.MapEvents);
+        Assert.Equal(2, spawner.TrackedEvents.Count);
+
+        // The first meteor hits the ground: the crater, then (a second later) the rock.
+        var ground = tile.gameObject.AddComponent<BoxCollider>();
+        meteor.SendMessage("OnCollisionEnter", new Collision(ground, first[0].transform.position, Vector3.down * 40f));
+        Assert.True(first[0].CraterPrefab.activeSelf);
+        Assert.True(first[0].MeteoriteObjectNotMono.MeteoriteHitGround);
+        Seconds(2);
+        Assert.True(first[0].RockPrefab.gameObject.activeSelf);
+
+        spawner.Save();
+        var saved = ES2.LoadList<EventMapObjectNotMonoES2>("TerrainObjectData?tag=EventSpawnerObjectList");
+        Assert.Equal(2, saved.Count);
+        Assert.All(saved, s => Assert.Equal(0, s.eventType));
+        Assert.Equal(2, ES2.Load<EventSpawnerManagerES2>("GameData?tag=EventSpawnerManager").trackedEventData.Length);
+        Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+    }
+}

@@ -11,7 +11,8 @@ using Xunit;
 /// <summary>
 /// J54 (world events): two event spots on a terrain tile are offered to the event spawner once the player has clicked
 /// start (the spawners' part of DataManager.ClickStartButton, which also lets the clock run). EventSpawnerManager.Init
-/// starts a timer for the meteor event; when it runs out the event is spawned on a free spot: its meteorite object
+/// (as GameControllerSecond wakes) started a timer for each event kind; when the meteor's runs out (the other kinds
+/// set far off, as SetupFreeplayEventTimers does) the event is spawned on a free spot: its meteorite object
 /// sends a meteor down and the event is tracked; the timer starts again and a second meteor event takes the other
 /// spot. The meteor's hit (Meteor.OnCollisionEnter, where the engine's physics calls it) turns on the crater, then
 /// the rock. The spawner's save holds both spots with their event and the tracked events.
@@ -78,7 +79,7 @@ public class J54_WorldEvents : EngineTest
         var meteorite = eventGo.AddComponent<MeteoriteObject>();
         SetAuto(meteorite, "CraterPrefab", Child(eventGo, "Crater"));
         SetAuto(meteorite, "RockPrefab", Child(eventGo, "Rock").AddComponent<BaseRockDestroyer>());
-        var data = ScriptableObject.CreateInstance<EventData>();
+        var data = GameControllerSecond.Instance.EventSpawnerManager.PossibleEvents[1]; // the scene's meteor event kind
         data.mapEvent = eventGo;
         data.minSpawnTime = data.maxSpawnTime = 5;
         data.spawnDistance = SpawnDistance.Close;
@@ -94,13 +95,14 @@ public class J54_WorldEvents : EngineTest
         Frames(1);
 
         var spawner = GameControllerSecond.Instance.EventSpawnerManager;
-        spawner.PossibleEvents = new List<EventData> { data };
         spawner.SetIDFOrNotAssigned();
         GameControllerSecond.Instance.MeteoriteEventSystemObjectController.SetIDFOrNotAssigned();
         scene.Clock.TimeFlow = UniStormSystem.EnableFeature.Enabled;
         Assert.Equal(2, spawner.MapEvents.Count);
 
-        spawner.Init();
+        // The timers EventSpawnerManager.Init started when GameControllerSecond woke: the free-play countdowns, the meteor due.
+        spawner.SetupFreeplayEventTimers();
+        data.currentTimer = 5;
         Seconds(12);
         var first = tile.GetComponentsInChildren<MeteoriteObject>();
         Assert.Single(first);
@@ -127,7 +129,7 @@ public class J54_WorldEvents : EngineTest
         spawner.Save();
         var saved = ES2.LoadList<EventMapObjectNotMonoES2>("TerrainObjectData?tag=EventSpawnerObjectList");
         Assert.Equal(2, saved.Count);
-        Assert.All(saved, s => Assert.Equal(0, s.eventType));
+        Assert.All(saved, s => Assert.Equal(1, s.eventType)); // the meteor kind
         Assert.Equal(2, ES2.Load<EventSpawnerManagerES2>("GameData?tag=EventSpawnerManager").trackedEventData.Length);
         Assert.DoesNotContain(Log, l => l.Contains("Exception"));
     }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evlemex.OccupyMars.QuestEventSystem.Hacking;
-using Evlemex.OccupyMars.UI.ChangePanel;
 using Evlemex.OccupyMars.UI.HackingMinigame;
 using Freeplay.Data;
 using MapMagic.Terrains;

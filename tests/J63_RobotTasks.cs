@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Evlemex.OccupyMars.ElecSubsSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
-using Evlemex.OccupyMars.UI.ChangePanel;
 using RobotTask;
 using TMPro;
 using UltimateSurvival.Building;
@@ -27,7 +26,7 @@ public class J63_RobotTasks : EngineTest
         return part;
     }
 
-    static RobotTaskPanel Panel(GameScene scene)
+    static RobotTaskPanel Panel()
     {
         var go = new GameObject("RobotTaskPanel");
         go.SetActive(false);
@@ -103,7 +102,7 @@ public class J63_RobotTasks : EngineTest
     public void TaskButtonsMoveTheStateMachineAndADeadBatteryRefuses()
     {
         var scene = GameScene.Build();
-        var panel = Panel(scene);
+        var panel = Panel();
         var spotty = Spotty(scene);
         Frames(2);
         Assert.Single(panel.availableRobots);

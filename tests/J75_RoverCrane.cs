@@ -1,0 +1,69 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J75: the rover's crane heads swapped at the rack (ChangeRoverBit.OnInteract): the welder's rack takes the
+/// grabber off and mounts the welder when the crane's run ends; a second change while one runs is refused.
+/// Start: OnInteract on the rack's bits, under the rover's panel, with the scene's rover crane.</summary>
+public class J75_RoverCrane : EngineTest
+{
+    [Fact]
+    public void WelderMountedWhenTheRunEndsSecondChangeRefused()
+    {
+        var scene = GameScene.Build();
+        var crane = Object.FindObjectOfType<CrainManipulation>();
+        var rover = crane.gameObject;
+
+        // The rover's panel with its data and the rack under it; the enabler (driving, J70) stays asleep here.
+        var panelGo = new GameObject("RoverPanel");
+        panelGo.SetActive(false);
+        panelGo.transform.SetParent(rover.transform);
+        var panel = panelGo.AddComponent<RoverPanelController>();
+        GameScene.Parts(panel, "roverData", "inLightEnabler", "mainErrorPanel", "unloadPanel", "panelProgress", "progressIMG", "progressText", "sonarRadarDoOnInteract", "blockedRadarButton", "LightsParent", "progressTitle", "CloseProgressPanel", "rSideErrorPanel");
+        panel.interiorLightMaterial = new Material((Shader)null);
+        var asleep = new GameObject("Driving");
+        asleep.SetActive(false);
+        panel.roverEnabler = asleep.AddComponent<RoverEnabler>();
+        panel.roverData.OxygenDevice = panel.roverData.gameObject.AddComponent<Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice>();
+        crane.RPC = panel;
+
+        var rack = new GameObject("Rack");
+        rack.transform.SetParent(panelGo.transform);
+        var changer = rack.AddComponent<RoverChangeBitController>();
+        changer.CM = crane;
+        changer.RPC = panel;
+        changer.ProgresBar = rack.AddComponent<Image>();
+        changer.endsInFrame = new[] { new GameObject("GrabberInFrame"), new GameObject("WelderInFrame"), new GameObject("HammerInFrame") };
+        var heads = new[] { new GameObject("Grabber"), new GameObject("Welder"), new GameObject("Hammer") };
+        ChangeRoverBit Bit(CrainEnd end)
+        {
+            var go = new GameObject(end.ToString());
+            go.transform.SetParent(rack.transform);
+            var bit = go.AddComponent<ChangeRoverBit>();
+            GameScene.Parts(bit, "unlockedPoster", "normalPoster", "redPoster", "lockedPoster", "_as");
+            bit.connectType = end;
+            bit.crainEnds = heads;
+            return bit;
+        }
+        var grabber = Bit(CrainEnd.graber);
+        var welder = Bit(CrainEnd.welder);
+        var hammer = Bit(CrainEnd.hamer);
+        GameScene.Deserialized(panelGo);
+        panelGo.SetActive(true);
+        Frames(3);
+
+        welder.OnInteract(scene.Player);
+        Assert.False(changer.canChange);
+        hammer.OnInteract(scene.Player);   // a change while one runs: refused
+        for (int i = 0; i < 60; i++) EngineHost.Frame(0.5f);   // the crane's run: ~12 s
+
+        Assert.Equal(CrainEnd.welder, ChangeRoverBit.actualUseEnd);
+        Assert.True(heads[1].activeSelf);
+        Assert.False(heads[0].activeSelf);
+        Assert.False(heads[2].activeSelf);
+        Assert.Same(welder, ChangeRoverBit.activeRoverBit);
+        Assert.True(changer.endsInFrame[0].activeSelf);    // the grabber is back in the rack's frame
+        Assert.False(changer.endsInFrame[1].activeSelf);
+        Assert.True(changer.canChange);
+    }
+}

@@ -12,20 +12,12 @@ public class J75_RoverCrane : EngineTest
     {
         var scene = GameScene.Build();
         var crane = Object.FindObjectOfType<CrainManipulation>();
-        var rover = crane.gameObject;
 
         // The rover's panel with its data and the rack under it; the enabler (driving, J70) stays asleep here.
-        var panelGo = new GameObject("RoverPanel");
-        panelGo.SetActive(false);
-        panelGo.transform.SetParent(rover.transform);
-        var panel = panelGo.AddComponent<RoverPanelController>();
-        GameScene.Parts(panel, "roverData", "inLightEnabler", "mainErrorPanel", "unloadPanel", "panelProgress", "progressIMG", "progressText", "sonarRadarDoOnInteract", "blockedRadarButton", "LightsParent", "progressTitle", "CloseProgressPanel", "rSideErrorPanel");
-        panel.interiorLightMaterial = new Material((Shader)null);
         var asleep = new GameObject("Driving");
         asleep.SetActive(false);
-        panel.roverEnabler = asleep.AddComponent<RoverEnabler>();
-        panel.roverData.OxygenDevice = panel.roverData.gameObject.AddComponent<Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice>();
-        crane.RPC = panel;
+        var panel = GameScene.RoverPanel(crane, asleep.AddComponent<RoverEnabler>());
+        var panelGo = panel.gameObject;
 
         var rack = new GameObject("Rack");
         rack.transform.SetParent(panelGo.transform);

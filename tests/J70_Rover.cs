@@ -1,0 +1,120 @@
+using Evlemex.OccupyMars.CircuitBoardController;
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using Evlemex.OccupyMars.Rover;
+using PELLANOR.NPhysics;
+using PELLANOR.VehiclePhysics2;
+using UnityEngine;
+using UnityStandardAssets.Vehicles.Car;
+using Xunit;
+
+/// <summary>J70: the rover entered (RoverEnabler.OnInteract): from outside the rover refused, from inside the player is
+/// seated; driving drains the battery and an emptied battery caps the speed; leaving at speed is refused, stopped the
+/// player is out. Start: OnInteract on the scene's rover, its body, trailer hitch, panel and seat made as the rover holds them.</summary>
+public class J70_Rover : EngineTest
+{
+    static VehicleController Body(GameObject go)
+    {
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<NRigidbody>();
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModuleWrapper>();
+        var vc = go.AddComponent<VehicleController>();
+        for (int i = 0; i < 4; i++)
+            vc.powertrain.wheels.Add(new PELLANOR.VehiclePhysics2.Powertrain.WheelComponent { wheelController = go.AddComponent<PELLANOR.WheelController3D.WheelController>() });
+        return vc;
+    }
+
+    [Fact]
+    public void SeatedFromInsideBatteryDrainsSpeedCappedExitWhenStopped()
+    {
+        var scene = GameScene.Build();
+        // The player's look ray and the crosshair prompt (as J71 makes them: the scene core has none).
+        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
+        var crosshair = new GameObject("GUI").AddComponent<UltimateSurvival.GUISystem.GUIController>().gameObject.AddComponent<CrosshairManager>();
+        var prompt = new UltimateSurvival.GUISystem.MessageForPlayer();
+        Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());
+        Set(prompt, "m_Text", new GameObject("PromptText").AddComponent<UnityEngine.UI.Text>());
+        crosshair.listOfMessages.Add(prompt);
+        var backpackModel = new GameObject("Backpack");   // the suit's backpack with its status lights (as J94 makes it)
+        backpackModel.transform.SetParent(scene.Player.transform, false);
+        backpackModel.AddComponent<BackpackGUI>().backpackMaterial = new Material((Shader)null);
+        var blendGo = new GameObject("Blend");   // the screen fade on leaving (as J88 makes it)
+        blendGo.SetActive(false);
+        Set(blendGo.AddComponent<UltimateSurvival.CameraBlend>(), "blendImage", blendGo.AddComponent<UnityEngine.UI.Image>());
+        blendGo.SetActive(true);
+        // The pause menu (closed): entering reads whether it is open, leaving blocks it a moment.
+        var pause = new GameObject("PauseMenu").AddComponent<PauseMenuManager>();
+        GameScene.Parts(pause, "backgroundCanvas", "loadGamePausePanel", "saveGamePausePanel", "options");
+        var crane = Object.FindObjectOfType<CrainManipulation>();
+        var rover = crane.gameObject;
+        rover.SetActive(false);
+        var vc = Body(rover);
+        var trailerGo = new GameObject("Trailer");
+        var trailer = Body(trailerGo);
+        trailerGo.AddComponent<Trailer>();
+
+        var enablerGo = new GameObject("Enabler");
+        enablerGo.transform.SetParent(rover.transform);
+        var enabler = enablerGo.AddComponent<RoverEnabler>();
+        var panel = GameScene.RoverPanel(crane, enabler);
+        var music = ScriptableObject.CreateInstance<MusicPlayer>();
+        Set(music, "musicToPlay", new System.Collections.Generic.List<int> { 0 });
+        Set(enabler, "musicPlayer", music);
+        Set(enabler, "vehicleReset", rover.AddComponent<VehicleReset>());
+        crane.vehicleCont = vc;
+        crane.trailer = trailer;
+        enabler.vehicleController = vc;
+        enabler.trailer = trailer;
+        enabler.Crain = crane;
+        enabler.powerDevice = enablerGo.AddComponent<SinglePowerDevice>();
+        enabler.powerDevice.inHub = enablerGo.AddComponent<PowerHubManager>();
+        enabler.powerDevice.inHub.pluggedDragCable.Add(null);   // its charging cable slot, nothing plugged
+        enabler.batteryController = new RoverBatteryController();
+        Set(enabler.batteryController, "maxBatteryWorkingTime", 100f);
+        Set(enabler.batteryController, "panelController", panel);
+        Set(enabler, "roverPanelController", panel);
+        GameScene.Parts(enabler, "RoverChair", "boardController", "placeForPlayer", "roverStatus", "playerGetOut", "transformToKeepMouseLook", "cameraParent", "actorHead",
+            "actorObj", "idleColliders", "driveColliders", "RFallDamage", "MainPanel", "MainPanelSmallTopScreens", "RightPanel", "carryRigidbodies", "roverDoor", "centerStatusPosition");
+        Set(enabler.boardController, "screenController", panel);
+        Set(enabler.boardController, "roverEnabler", enabler);
+        enabler.playerGetOut.localPosition = new Vector3(3f, 0f, 1f);   // the door's step
+        GameScene.Deserialized(rover);
+        GameScene.Deserialized(trailerGo);
+        rover.SetActive(true);
+        Frames(3);
+
+        // From outside (the player not in the cabin) entry is refused.
+        enabler.OnInteract(scene.Player);
+        Assert.False(enabler.isInside);
+
+        // From inside the cabin the player is seated.
+        panel.inLightEnabler.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>());
+        enabler.OnInteract(scene.Player);
+        Assert.True(enabler.isInside);
+        Assert.Same(enabler.placeForPlayer.transform, scene.Player.transform.parent);
+
+        // Driving drains the battery; at full charge the speed limit is the top speed.
+        var battery = enabler.batteryController;
+        var limiter = vc.moduleManager.GetModule<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModule>();
+        float full = battery.GetBatteryLevel();
+        vc.input.Vertical = 1f;
+        for (int i = 0; i < 10; i++) EngineHost.Frame(1f);
+        Assert.True(battery.GetBatteryLevel() < full);
+        Assert.Equal(40f, limiter.speedLimit, 1);
+
+        // A long drive empties the battery: the speed is capped.
+        for (int i = 0; i < 12; i++) { vc.input.Vertical = 1f; EngineHost.Frame(100f); }
+        Assert.True(limiter.speedLimit < 40f);
+
+        // At speed, off the ground, leaving is refused; stopped, the player is out at the door.
+        vc.input.Vertical = 0f;
+        vc.Speed = 20f;
+        enabler.disableRover();
+        Assert.True(enabler.isInside);
+        vc.Speed = 0f;
+        enabler.disableRover();
+        Assert.False(enabler.isInside);
+        Assert.NotSame(enabler.placeForPlayer.transform, scene.Player.transform.parent);
+        Assert.Equal(enabler.playerGetOut.position, scene.Player.transform.position);
+    }
+}

@@ -29,6 +29,7 @@ public class J18_PickupSaved : EngineTest
         // A full backpack takes nothing: the pickup stays, and so does its save entry.
         scene.AddItem("Boulder", 8, 1);
         scene.Backpack.TryAddItem("Boulder", 23, out _);
+        scene.HotbarContainer.TryAddItem("Boulder", 6, out _); // and a full hotbar
         var ice = Pickup(scene, "Ice", 9);
         PickableItemsManager.Add(ice);
         ice.OnInteract(scene.Player);

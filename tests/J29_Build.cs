@@ -38,7 +38,6 @@ public class J29_Build : EngineTest
         Set(button, "detailsWindow", window);
         Set(button, "buildingData", new SingleBuilding("Wall", prefab, KeyTranslation.None, null));
         Tablet(scene, ui);
-        new GameObject("Achievements").AddComponent<AchievementsManager>().Init(); // as the tablet GUI starts it
         Frames(2);
 
         // A locked building is not selected.

@@ -15,8 +15,7 @@ public class J38_TechnologyTasks : EngineTest
     [Fact]
     public void DrinkingWaterCompletesTheTaskAndTheTechnologyIsToClaim()
     {
-        var scene = GameScene.Build();
-        scene.DataManager.SetMode(GameMode.FreePlay);
+        var scene = GameScene.Build(mode: GameMode.FreePlay);
         int knowledge = FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE;
         FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = 2; // the free play menu's "first technologies only"
         try

@@ -18,7 +18,6 @@ public class J84_Blueprints : EngineTest
     public void BlueprintUnlocksATechBoardOnlyWithTheTabletOpen()
     {
         var scene = GameScene.Build();
-        new GameObject("Achievements").AddComponent<AchievementsManager>().Init();
         var touchscreen = scene.Touchscreen;
 
         // The tablet's tech-board page: one category (Botany) with the button template.
@@ -27,9 +26,7 @@ public class J84_Blueprints : EngineTest
         var controllerGo = new GameObject("Controller");
         controllerGo.transform.SetParent(tablet.transform, false);
         var boards = controllerGo.AddComponent<TechBoardsController>();
-        var pipboy = tablet.AddComponent<PipboyGUI>();
-        pipboy.enabled = false;
-        Set(pipboy, "techBoardsController", boards);
+        Set(scene.Pipboy, "techBoardsController", boards);
         var category = new GameObject("Botany").AddComponent<TechBoardCategory>();
         category.category = TechTreeEnums.Category.Botany;
         Set(category, "techBoardController", boards);

@@ -31,16 +31,8 @@ public class TechTreeScreen
         m_Root = new GameObject("TechTree");
         Controller = m_Root.AddComponent<TreeController>();
         Controller.technologyData = Data;
-        // The wrist device holds the tree (its panels are not built: it stays switched off, and Start below does its start).
-        var wristObject = new GameObject("PipboyGUI");
-        wristObject.SetActive(false);
-        var wrist = wristObject.AddComponent<PipboyGUI>();
-        wrist.enabled = false;
-        wrist.techTree = Controller;
-        // Its map and hacking pages (closed) keep their own saves.
-        GameScene.Set(wrist, "basePanel", Closed(wrist.gameObject, "BasePanel").AddComponent<Evlemex.OccupyMars.Minimap.BasePanel>());
-        GameScene.Set(wrist, "hackingPanel", Closed(wrist.gameObject, "HackingPanel").AddComponent<Evlemex.OccupyMars.UI.HackingMinigame.HackingPanel>());
-        wristObject.SetActive(true);
+        // The wrist device holds the tree.
+        scene.Pipboy.techTree = Controller;
         m_Category = Child(m_Root, "Category").AddComponent<global::TechTree.TreeCategory>();
 
         UIManager = Child(m_Root, "UIManager").AddComponent<TechTreeUIManager>();
@@ -164,21 +156,12 @@ public class TechTreeScreen
             Add(category + "Next", category, 1, null, false, Add(category + "Basics", category, 0));
     }
 
-    /// <summary>What the wrist device does when the scene starts: the statistics, then the tree.</summary>
+    /// <summary>What the wrist device does for its tree when the scene starts (the statistics are started by then).</summary>
     public void Start()
     {
         GameScene.Deserialized(m_Root);
         Panel.gameObject.SetActive(true);
-        GameScene.Deserialized(Statistics.gameObject);
-        Statistics.Init();
         Controller.Init();
-    }
-
-    static GameObject Closed(GameObject parent, string name)
-    {
-        var go = Child(parent, name);
-        go.SetActive(false);
-        return go;
     }
 
     static GameObject Child(GameObject parent, string name)

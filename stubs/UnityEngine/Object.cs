@@ -198,7 +198,12 @@ namespace UnityEngine
             => s_Live.Where(o => o is T && Visible(o, includeInactive)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
         public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-            => s_Live.Where(o => type.IsInstanceOfType(o) && Visible(o, includeInactive)).ToArray();
+        {
+            var found = s_Live.Where(o => type.IsInstanceOfType(o) && Visible(o, includeInactive)).ToArray();
+            var typed = (Object[])Array.CreateInstance(type, found.Length); // as the engine: an array of the type asked for
+            Array.Copy(found, typed, found.Length);
+            return typed;
+        }
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static T FindFirstObjectByType<T>(FindObjectsInactive inactive) where T : Object => FindObjectOfType<T>(inactive == FindObjectsInactive.Include);
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();

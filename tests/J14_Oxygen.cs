@@ -4,15 +4,22 @@ using Xunit;
 
 /// <summary>J14: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → PlayerOxygenUsage.OxygenUpdate)
 /// draws the player's breathing from the backpack, whose fill the tank's bottle mirrors; a minute already ticked is
-/// not drawn twice; with no oxygen left, damage comes only once the grace time has run out.</summary>
+/// not drawn twice; with no oxygen left, damage comes only once the grace time has run out; with auto-change on, a
+/// tank run dry takes the fullest spare bottle from the backpack or hotbar and the empty one goes to its slot.</summary>
 public class J14_Oxygen : EngineTest
 {
     [Fact]
     public void TickDrawsOxygenAndSuffocatesOnlyAfterGraceTime()
     {
         var scene = GameScene.Build(90);
-        var bottle = new SavableItem(scene.AddItem("Oxygen Bottle", 2, 1, GameScene.Float("Durability", 100f)));
-        bottle.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(100f) { Current = 50f });
+        var kind = scene.AddItem("Oxygen Bottle", 2, 1, GameScene.Float("Durability", 100f));
+        SavableItem Bottle(float percent)
+        {
+            var b = new SavableItem(kind);
+            b.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(100f) { Current = percent });
+            return b;
+        }
+        var bottle = Bottle(50f);
         scene.OxygenTank.ItemHolders[0].SetItem(bottle);
         Assert.Equal(50f, scene.Oxygen.GetCurrentOxygenValue()); // half a bottle in a backpack of 100
 
@@ -40,5 +47,21 @@ public class J14_Oxygen : EngineTest
         MainTimeControler.MinuteUpdate(40, 8);
         Frames(10);
         Assert.True(scene.Player.Health.Get() < health);
+
+        // Auto-change unlocked: a tank run dry takes the fullest spare (backpack 80, hotbar 90), and the emptied bottle
+        // goes into the spare's slot.
+        scene.Oxygen.UnlockAutoChange();
+        var empty = Bottle(0.05f);
+        var spare = Bottle(90f);
+        scene.OxygenTank.ItemHolders[0].SetItem(empty);
+        scene.Backpack.TryAddItem(Bottle(80f));
+        scene.HotbarContainer.ItemHolders[2].SetItem(spare);
+        MainTimeControler.MinuteUpdate(50, 8);
+        Frames(10);
+        Assert.Same(spare, scene.OxygenTank.ItemHolders[0].CurrentItem);
+        Assert.Same(empty, scene.HotbarContainer.ItemHolders[2].CurrentItem);
+        Assert.Equal(0f, empty.GetPropertyValue("Durability").Float.Current);
+        Assert.InRange(scene.Oxygen.GetCurrentOxygenValue(), 80f, 89.99f); // the rest of the draw from the spare
+        Assert.Equal(1, scene.Backpack.GetItemCount("Oxygen Bottle"));
     }
 }

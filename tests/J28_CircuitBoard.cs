@@ -6,15 +6,14 @@ using Xunit;
 
 /// <summary>J28: a machine's installed circuit board taken out (BoardController.OnInteract) goes into the backpack as a
 /// board item at its full durability and the board model is hidden. The board's state is saved, and a machine loaded
-/// at the same place gets it back. (Installing the best board, and a full backpack, reach the hotbar's container,
-/// which the pipboy sets up: not in this scene.)</summary>
+/// at the same place gets it back. A second interact installs the best board of the backpack and the hotbar.</summary>
 public class J28_CircuitBoard : EngineTest
 {
     [Fact]
     public void InstalledBoardIsHandedBackSavedAndLoaded()
     {
         var scene = GameScene.Build(3);
-        scene.AddItem("BoardAntB", 20, 1, GameScene.Float("Durability", 64f));
+        var kind = scene.AddItem("BoardAntB", 20, 1, GameScene.Float("Durability", 64f));
         var board = Machine();
         Frames(1);
 
@@ -23,6 +22,20 @@ public class J28_CircuitBoard : EngineTest
         Assert.False(board.BoardProp.activeSelf);
         var item = scene.Backpack.GetItem("BoardAntB");
         Assert.Equal(64f, item.GetPropertyValue("Durability").Float.Current);
+
+        // Installing takes the best board of backpack and hotbar: the hotbar's 60 over the backpack's 32.
+        item.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(64f) { Current = 32f });
+        var best = new SavableItem(kind);
+        best.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(64f) { Current = 60f });
+        scene.HotbarContainer.ItemHolders[3].SetItem(best);
+        board.OnInteract(scene.Player);
+        Assert.True(board.isInstalled);
+        Assert.True(board.BoardProp.activeSelf);
+        Assert.Equal(0, scene.HotbarContainer.GetItemCount("BoardAntB"));
+        Assert.Same(item, scene.Backpack.GetItem("BoardAntB"));
+        board.OnInteract(scene.Player); // and out again: the 60 board comes back
+        Assert.False(board.isInstalled);
+        Assert.Contains(scene.Backpack.GetItems("BoardAntB"), i => i.GetPropertyValue("Durability").Float.Current == 60f);
 
         DataManager.Instance.InvokeOnSaveData();
         Object.DestroyImmediate(board.gameObject);

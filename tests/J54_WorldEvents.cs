@@ -16,8 +16,7 @@ using Xunit;
 /// sends a meteor down and the event is tracked; the timer starts again and a second meteor event takes the other
 /// spot. The meteor's hit (Meteor.OnCollisionEnter, where the engine's physics calls it) turns on the crater, then
 /// the rock. The spawner's save holds both spots with their event and the tracked events.
-/// The wrist computer (PipboyGUI, whose quest tabs get a notification) is held by the scene but switched off: its
-/// start needs the settings, achievements and statistics panels, which the scene core doesn't build.
+/// The wrist computer's quest log (its tabs get a notification) is the scene's.
 /// </summary>
 public class J54_WorldEvents : EngineTest
 {
@@ -40,10 +39,6 @@ public class J54_WorldEvents : EngineTest
         new GameObject("RocketTargets").AddComponent<RocketTargetController>();
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        var wrist = new GameObject("PipboyGUI");
-        wrist.SetActive(false);
-        var pipboy = wrist.AddComponent<PipboyGUI>();
-        pipboy.questLog = scene.QuestLog;
         var tabs = Child(scene.QuestLog.gameObject, "Tabs").AddComponent<TabGroupQuestPanel>();
         tabs.objectsForNotifications = new List<GameObject>();
         foreach (var name in new[] { "Missions", "Events", "Completed" })
@@ -60,7 +55,6 @@ public class J54_WorldEvents : EngineTest
         badge.AddComponent<UnityEngine.UI.Image>();
         badge.AddComponent<NotificationElementTechTree>();
         Set(GameControllerSecond.Instance.NotificationSystemManager, "notificationImage", badge);
-        Set(scene.GameControllerSecond, "pipboyGUI", pipboy);
 
         // The assets: the falling meteor and the meteorite event (its crater and rock start hidden when it spawns).
         var meteorGo = Child(prefabs, "Meteor");

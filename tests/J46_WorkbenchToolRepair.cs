@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UltimateSurvival;
 using UnityEngine;
 using WBench;
@@ -14,21 +13,6 @@ using static UltimateSurvival.ItemProperty;
 /// </summary>
 public class J46_WorkbenchToolRepair : EngineTest
 {
-    /// <summary>Parts the prefab wires into serialized fields: a child named as the field, holding a component of the field's type.</summary>
-    static void Parts(Component owner, params string[] fields) => Parts(owner.gameObject, owner, fields);
-
-    static void Parts(GameObject at, object owner, params string[] fields)
-    {
-        foreach (var name in fields)
-        {
-            FieldInfo f = null;
-            for (var t = owner.GetType(); t != null && f == null; t = t.BaseType)
-                f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            var child = Child(at, name);
-            f.SetValue(owner, f.FieldType == typeof(GameObject) ? child : f.FieldType == typeof(Transform) ? child.transform : child.AddComponent(f.FieldType));
-        }
-    }
-
     static GameObject Child(GameObject parent, string name)
     {
         var go = new GameObject(name);
@@ -67,17 +51,17 @@ public class J46_WorkbenchToolRepair : EngineTest
         var bench = new GameObject("Workbench");
         bench.SetActive(false);
         var table = bench.AddComponent<WorkbenchTable>();
-        Parts(table, "cam", "cubeToFollow", "lights", "root", "plytka", "infoCanvas", "uIController", "slotController", "repairController",
+        GameScene.Parts(table, "cam", "cubeToFollow", "lights", "root", "plytka", "infoCanvas", "uIController", "slotController", "repairController",
             "upgradeController", "assemblyController", "dragSprite", "workbenchNotification");
         GameScene.Deserialized(bench);
-        Parts(bench, table.movementController, "magnificationCamera");
+        GameScene.Parts(bench, table.movementController, "magnificationCamera");
         var zoom = Get<ZoomCameraWorkbench>(table.movementController, "magnificationCamera");
         table.ZoomCamera = zoom.gameObject.AddComponent<Camera>();
-        Parts(zoom, "currentProfile", "camScreen", "cameraHidePos", "cameraModeMessage", "cameraFollowPos");
+        GameScene.Parts(zoom, "currentProfile", "camScreen", "cameraHidePos", "cameraModeMessage", "cameraFollowPos");
         Set(zoom, "cameraProfiles", new List<UnityEngine.PostProcessing.PostProcessingProfile> { ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>() });
-        Parts(table.uIController, "inventoryView", "repairView", "toolRepairView", "upgradeView", "toolAssemblyView", "splashView", "circuitPanel");
-        Parts(table.uIController.inventoryView, "itemName", "repairButton", "upgradeButton", "takeButton", "assemblyButton");
-        Parts(table.uIController.toolRepairView, "itemName", "progressText", "reparingProccesText", "progressBar", "itemIcon");
+        GameScene.Parts(table.uIController, "inventoryView", "repairView", "toolRepairView", "upgradeView", "toolAssemblyView", "splashView", "circuitPanel");
+        GameScene.Parts(table.uIController.inventoryView, "itemName", "repairButton", "upgradeButton", "takeButton", "assemblyButton");
+        GameScene.Parts(table.uIController.toolRepairView, "itemName", "progressText", "reparingProccesText", "progressBar", "itemIcon");
         table.uIController.splashView.gameObject.SetActive(false); // the monitor's views, hidden until shown
         table.uIController.repairView.gameObject.SetActive(false);
         // The bench's inventory panel: the player's inventory beside the bench's repair slot (set up when it starts).
@@ -92,14 +76,14 @@ public class J46_WorkbenchToolRepair : EngineTest
         Set(panel, "containerData", panel.gameObject.AddComponent<ContainerData>());
         foreach (var slots in new WorkbenchItemSlotController[] { table.repairController, table.upgradeController, table.assemblyController })
         {
-            Parts(slots, "animationController");
+            GameScene.Parts(slots, "animationController");
             Set(slots, "inventoryPanel", panel);
             var robot = Get<UpgradeAnimation>(slots, "animationController");
-            Parts(robot, "robot");
-            Parts(robot.robot, "particleEffect", "arcCreator", "originPoint", "targetPoint", "defaultPosition", "destinationPosition", "firstJoint", "secondJoint");
-            Parts(robot.robot.ArcCreator, "first", "second");
+            GameScene.Parts(robot, "robot");
+            GameScene.Parts(robot.robot, "particleEffect", "arcCreator", "originPoint", "targetPoint", "defaultPosition", "destinationPosition", "firstJoint", "secondJoint");
+            GameScene.Parts(robot.robot.ArcCreator, "first", "second");
             var arm = Child(robot.robot.gameObject, "Arm").AddComponent<AutomaticRobot.RobotArm>();
-            Parts(arm, "lookAtPosition", "rootPosition", "armEnding");
+            GameScene.Parts(arm, "lookAtPosition", "rootPosition", "armEnding");
             Set(robot.robot, "arms", new List<AutomaticRobot.RobotArm> { arm });
             robot.robot.distanceTooFar = 1f;
             Set(robot.robot, "particleColors", new List<Color> { Color.white, Color.yellow, Color.red });

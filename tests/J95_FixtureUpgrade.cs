@@ -55,10 +55,6 @@ public class J95_FixtureUpgrade : EngineTest
         var shelf = Fixture<Shelf>(new Vector3(5f, 0f, 0f), shelfStages);
         var incubator = Fixture<Incubator>(new Vector3(10f, 0f, 0f), incubatorStages);
         float fieldBonus = Bonus(field), shelfBonus = Bonus(shelf), incubatorBonus = Bonus(incubator);
-        // The hotbar's container (empty: its slots come from the pipboy, not built here).
-        var hotbarSlots = new GameObject("HotbarContainer");
-        hotbarSlots.SetActive(false);
-        scene.Hotbar.m_HotbarContainer = hotbarSlots.AddComponent<UltimateSurvival.GUISystem.ItemContainer>();
         scene.Backpack.TryAddItem(glass, 4);
         scene.Backpack.TryAddItem(steel, 2);
         Assert.False(Upgrade(field).TryAddComponent(BuildTool, 1f)); // just built: the piece settles for two seconds

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.CircuitBoardController;
+using Evlemex.OccupyMars.ElecSubsSystem.Centrifuge;
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using TMPro;
+using UltimateSurvival;
+using UltimateSurvival.GUISystem;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J85: the centrifuge (Centrifuge.OnProduceButtonAtSlot) in a built room: a slot holding less than the pipe
+/// recipe's rock stays locked; a full slot unlocks, producing there uses its rock and locks it, and the pipe's progress
+/// runs on the minute ticks only while the room gets power (a generator cabled to it); the finished pipe is in the
+/// output, the print reported, and "GameData?tag=Centrifuge&lt;ID&gt;" holds the production in progress.</summary>
+public class J85_Centrifuge : EngineTest
+{
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>A container's save, under its own key.</summary>
+    static ContainerData Data(ItemContainer container, string id)
+    {
+        var data = container.gameObject.AddComponent<ContainerData>();
+        data._cointainer = container;
+        data.useDefaultId = false;
+        data.id = id;
+        return data;
+    }
+
+    [Fact]
+    public void PowerTurnsAFullSlotOfRockIntoAPipe()
+    {
+        var scene = GameScene.Build();
+        var rock = scene.AddItem("Rock", 90, 10);
+        var pipe = scene.AddItem("RockRod", 91, 5);
+        pipe.Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Rock", 4) }, Duration = 2f };
+        var printed = new List<string>();
+        scene.GameEvents.OnPrint += (name, count) => printed.Add(name);
+
+        // The centrifuge room as its prefab holds it: the room draws 6 kW an hour, its panel, containers and board.
+        var room = GameScene.Room("Centrifuge");
+        var power = room.GetComponent<SinglePowerDevice>();
+        power.isConsume = true;
+        power.valuePerHour = 6f;
+        var ui = Child(room, "Panel");
+        var centrifuge = ui.AddComponent<Centrifuge>();
+        Set(centrifuge, "audioSource", ui.AddComponent<AudioSource>());
+        Set(centrifuge, "itemDatabase", scene.Database);
+        Set(centrifuge, "pipeItemId", 91);
+        Set(centrifuge, "containerPlayer", scene.Container(ui, "Player", scene.Backpack.ItemHolders.Count));
+        var input = scene.Container(ui, "Input", 4);
+        var output = scene.Container(ui, "Pipes", 1);
+        Set(centrifuge, "containerCentrifuge", input);
+        Set(centrifuge, "containerPipes", output);
+        centrifuge.containerCentrifugeData = Data(input, "CentrifugeInput");
+        centrifuge.containerPipesData = Data(output, "CentrifugePipes");
+        Set(centrifuge, "singlePowerDevice", power);
+        Set(centrifuge, "notEnoughPowerPanel", Child(ui, "NotEnoughPower"));
+        Set(centrifuge, "notEnoughPowerText", Child(ui, "NotEnoughPowerText").AddComponent<TextMeshProUGUI>());
+        Set(centrifuge, "pieceVitals", room.GetComponent<PieceParameters>());
+        Set(centrifuge, "buildStep", room.GetComponent<BuildStepByStep>());
+        var board = Child(room, "Board").AddComponent<BoardController>();
+        Set(board, "boardProp", Child(board.gameObject, "BoardProp"));
+        board.isInstalled = true;
+        Set(centrifuge, "boardController", board);
+        GameScene.Deserialized(room);
+        var values = Get<object>(centrifuge, "centrifugePanelValues");
+        var buttons = new List<Button>();
+        for (int i = 0; i < 4; i++)
+        {
+            var slot = Child(ui, "Slot" + i);
+            Get<List<TextMeshProUGUI>>(values, "givenValuesTexts").Add(Child(Child(slot, "Counts"), "Given").AddComponent<TextMeshProUGUI>());
+            Get<List<TextMeshProUGUI>>(values, "requiredValuesTexts").Add(slot.transform.Find("Counts").gameObject.AddComponent<TextMeshProUGUI>());
+            Get<List<Image>>(values, "progressBars").Add(Child(slot, "Bar").AddComponent<Image>());
+            Get<List<TextMeshProUGUI>>(values, "progressPercentagesTexts").Add(Child(slot, "Percent").AddComponent<TextMeshProUGUI>());
+            var button = Child(slot, "Produce").AddComponent<Button>();
+            button.targetGraphic = button.gameObject.AddComponent<Image>();
+            buttons.Add(button);
+            Get<List<Image>>(values, "buttonImages").Add(Child(slot, "ButtonIcon").AddComponent<Image>());
+            Get<List<Image>>(values, "unfinishedRodsImages").Add(Child(slot, "Rod").AddComponent<Image>());
+        }
+        Get<List<Button>>(values, "produceButtons").AddRange(buttons);
+        room.SetActive(true);
+        Frames(1);
+        room.GetComponent<BuildStepByStep>().CheckIfFinished();
+        Frames(2);
+
+        input.ItemHolders[1].SetItem(new SavableItem(rock, 3)); // too little rock: locked
+        Assert.False(buttons[1].interactable);
+        input.ItemHolders[0].SetItem(new SavableItem(rock, 4));
+        Assert.True(buttons[0].interactable);
+
+        centrifuge.OnProduceButtonAtSlot(0);
+        Assert.False(input.ItemHolders[0].HasItem);
+        Assert.False(buttons[0].interactable);
+        var percent = Get<List<TextMeshProUGUI>>(values, "progressPercentagesTexts")[0];
+        MainTimeControler.MinuteUpdate(1, 8); // no power: no progress
+        Assert.Equal("0%", percent.text);
+
+        GameScene.Cable(GameScene.Generator(12f), power);
+        MainTimeControler.MinuteUpdate(2, 8);
+        Assert.Equal("50%", percent.text);
+        scene.DataManager.InvokeOnSaveData();
+        var saved = ES2.Load<CentrifugeES2>("GameData?tag=Centrifuge" + room.GetComponent<PieceParameters>().BuildingPiece.ID);
+        Assert.True(saved.isProducing);
+        Assert.Equal(new[] { 0 }, saved.slotsProducing);
+        Assert.Equal(0.5f, saved.progresses[0]);
+
+        MainTimeControler.MinuteUpdate(3, 8);
+        Assert.Equal(1, output.GetItemCount("RockRod"));
+        Assert.Equal(new[] { "RockRod" }, printed);
+        Assert.False(input.DragElements[0].BlockSlot); // the slot takes rock again
+    }
+}

@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>J18: a pickup lying in the world is kept in the save under its item name and instance id; the player
 /// taking it (SimpleItemPickup.OnInteract) puts its stack into the backpack, deletes that save entry and removes the
-/// pickup from the world. A full backpack takes nothing.</summary>
+/// pickup from the world. A full backpack and hotbar take nothing.</summary>
 public class J18_PickupSaved : EngineTest
 {
     [Fact]
@@ -26,9 +26,10 @@ public class J18_PickupSaved : EngineTest
         Assert.False(ES2.Exists(tag));
         Assert.True(go == null); // taken from the world
 
-        // A full backpack takes nothing: the pickup stays, and so does its save entry.
+        // A full backpack and hotbar take nothing: the pickup stays, and so does its save entry.
         scene.AddItem("Boulder", 8, 1);
         scene.Backpack.TryAddItem("Boulder", 23, out _);
+        scene.HotbarContainer.TryAddItem("Boulder", 6, out _);
         var ice = Pickup(scene, "Ice", 9);
         PickableItemsManager.Add(ice);
         ice.OnInteract(scene.Player);

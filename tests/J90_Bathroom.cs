@@ -1,13 +1,14 @@
 using System.Linq;
 using UltimateSurvival;
 using UltimateSurvival.Building;
+using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using UnityEngine;
 using Xunit;
 
 /// <summary>J90: the toilet's flush (Toilet.flushToilet) makes one waste-tank item a day: a second flush while the tank
 /// stands is refused ("full"), one after the tank was taken the same day too ("already removed"), a new day allows it
-/// again, and the state is saved with the piece's ID. The sink (Sink.startChargingSuit) without a water supply warns
-/// "NoWater".</summary>
+/// again, and the state is saved with the piece's ID. The sink (Sink.startChargingSuit) in the built bathroom warns
+/// "NoWater" while no tank is piped in; with a tank piped to the room, it fills the suit's water from the room's water.</summary>
 public class J90_Bathroom : EngineTest
 {
     bool Said(KeyTranslation key) => Log.Any(l => l.Contains("\"" + Language.Get(key) + "\""));
@@ -18,15 +19,14 @@ public class J90_Bathroom : EngineTest
         var scene = GameScene.Build();
         scene.AddItem("WasteTank", 60, 1);
 
-        // The bathroom piece with its toilet and sink.
-        var bathroom = new GameObject("Bathroom");
-        bathroom.SetActive(false);
-        var piece = bathroom.AddComponent<BuildingPiece>();
+        // The bathroom room holding water, with its toilet and sink.
+        var bathroom = GameScene.Room("Bathroom");
+        var piece = bathroom.GetComponent<BuildingPiece>();
         piece.ID = 7;
-        var build = bathroom.AddComponent<BuildStepByStep>();
-        var parameters = bathroom.AddComponent<PieceParameters>();
-        parameters.BuildingPiece = piece;
-        Set(parameters, "buildStepByStepBase", build);
+        var parameters = bathroom.GetComponent<PieceParameters>();
+        var water = bathroom.AddComponent<SingleWaterDevice>();
+        water.substanceType = SubstanceType.Water;
+        water.isStore = true;
         var toiletGo = new GameObject("Toilet");
         toiletGo.transform.SetParent(bathroom.transform, false);
         var toilet = toiletGo.AddComponent<Toilet>();
@@ -68,8 +68,28 @@ public class J90_Bathroom : EngineTest
         scene.DataManager.InvokeOnSaveData();
         Assert.True(ES2.Load<bool>("BuildingSpecificData?tag=WasteTankStatus7wasteContainer"));
 
-        // The sink without water.
+        // The sink in the built bathroom: no water while no tank is piped in; a tank piped in fills the suit's water
+        // from the room's section, drawing on the tank's water.
+        bathroom.GetComponent<BuildStepByStep>().CheckIfFinished();
+        Frames(1);
+        scene.WaterSlot.ItemHolders[0].SetItem(new SavableItem(scene.AddItem("WaterBottle", 61, 1)));
+        scene.Player.Thirst.Set(40f);
         sink.startChargingSuit();
         Assert.True(Said(KeyTranslation.NoWater));
+        Assert.Equal(40f, scene.Player.Thirst.Get());
+
+        var waterTank = new GameObject("WaterTank").AddComponent<SingleWaterDevice>();
+        waterTank.substanceType = SubstanceType.Water;
+        waterTank.isStore = true;
+        waterTank.maxStoreValue = 100f;
+        waterTank.storeValue.Set(50f);
+        // Its pipe plugged into the room's water socket: the room's hub takes a plugged device into the room's section
+        // (BaseHubManager.PlugInDoIfAddToSectionHubType); pipes are not laid in this scene.
+        parameters.WaterSection.AddToSection(waterTank);
+        float stored = parameters.WaterSection.getActualStore() + waterTank.getActualStore();
+        sink.startChargingSuit();
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.5f);
+        Assert.True(scene.Player.Thirst.Get() >= 99f);
+        Assert.True(parameters.WaterSection.getActualStore() + waterTank.getActualStore() < stored);
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using Evlemex.OccupyMars.Wardrobe;
 using PlayerProfile;
 using UltimateSurvival;
@@ -12,6 +14,8 @@ using Xunit;
 /// default one.</summary>
 public class J88_SuitChange : EngineTest
 {
+    public override void Dispose() { DataManager.isLoadData = false; base.Dispose(); }
+
     static List<GameObject> Parts(string name, int renderers)
     {
         var part = new GameObject(name);
@@ -72,6 +76,8 @@ public class J88_SuitChange : EngineTest
         }
         var heavy = Get<GameObject>(wardrobe, "heavySuitGameObject").AddComponent<InteractableSuit>();
         Set(heavy, "profile", SuitProfile.Heavy);
+        var normal = Get<GameObject>(wardrobe, "normalSuitGameObject").AddComponent<InteractableSuit>();
+        Set(normal, "profile", SuitProfile.A12);
         GameScene.Deserialized(go);
         go.SetActive(true);
         Frames(1);
@@ -90,6 +96,17 @@ public class J88_SuitChange : EngineTest
 
         scene.DataManager.InvokeOnSaveData();
         Assert.Equal((int)SuitProfile.Heavy, ES2.Load<ChangeSuitSystemES2>("GameData?tag=PlayerSuit").suitProfile);
+
+        // The normal suit put on, then the save loaded as a loaded game loads it (DataManager's load after the scene
+        // loads): the saved heavy suit is worn again.
+        normal.OnInteract(scene.Player);
+        for (int i = 0; i < 1000 && MouseLook.Instance.locked; i++) EngineHost.Frame();
+        Assert.False(GameController.Instance.getHeavySuitWorn());
+        DataManager.isLoadData = true;
+        scene.DataManager.StartCoroutine((IEnumerator)typeof(DataManager).GetMethod("Load", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scene.DataManager, new object[] { false }));
+        for (int i = 0; i < 6; i++) EngineHost.Frame(0.05f);
+        Assert.Equal(SuitProfile.Heavy, ChangeSuitSystem.Instance.SuitProfile);
+        Assert.True(GameController.Instance.getHeavySuitWorn());
     }
 
     [Fact]

@@ -12,7 +12,7 @@ using Xunit;
 /// default one.</summary>
 public class J88_SuitChange : EngineTest
 {
-    static List<GameObject> Parts(string name, int renderers)
+    internal static List<GameObject> Parts(string name, int renderers)
     {
         var part = new GameObject(name);
         part.SetActive(false);
@@ -20,7 +20,7 @@ public class J88_SuitChange : EngineTest
         return new List<GameObject> { part };
     }
 
-    static object Sexes<T>(string male, string female, List<GameObject> parts) where T : new()
+    internal static object Sexes<T>(string male, string female, List<GameObject> parts) where T : new()
     {
         object data = new T();
         Set(data, male, parts);

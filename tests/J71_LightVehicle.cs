@@ -16,31 +16,23 @@ using Xunit;
 /// and is not tried).</summary>
 public class J71_LightVehicle : EngineTest
 {
-    [Fact]
-    public void SeatedWithAGoodBoardDrivingDrawsTheBatteryExitWhenStopped()
+    /// <summary>A quad (inactive) made as its prefab holds it: body, wheels, board, battery, screen, reset.</summary>
+    internal static GameObject Quad()
     {
-        var scene = GameScene.Build();
-        scene.AddItem("BoardQuad", 61, 1, GameScene.Float("Durability", 64f));
-        // The player's look ray and the crosshair prompt (J29 and J92 make their own, so the scene core has none).
-        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
-        var crosshair = new GameObject("GUI").AddComponent<GUIController>().gameObject.AddComponent<CrosshairManager>();
-        var prompt = new MessageForPlayer();
-        Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());
-        Set(prompt, "m_Text", new GameObject("PromptText").AddComponent<UnityEngine.UI.Text>());
-        crosshair.listOfMessages.Add(prompt);
-
         var go = new GameObject("Quad");
         go.SetActive(false);
         go.AddComponent<Rigidbody>();
         go.AddComponent<NRigidbody>();
         go.AddComponent<BoxCollider>();
-        var limiter = go.AddComponent<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModuleWrapper>().module;
+        go.AddComponent<UltimateSurvival.EntityEventHandler>();   // the vitals' entity
+        go.AddComponent<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModuleWrapper>();
         var vc = go.AddComponent<VehicleController>();
         for (int i = 0; i < 4; i++)
             vc.powertrain.wheels.Add(new PELLANOR.VehiclePhysics2.Powertrain.WheelComponent { wheelController = go.AddComponent<PELLANOR.WheelController3D.WheelController>() });
         foreach (var wheel in vc.Wheels) wheel.wheelController.isGrounded = true;
         var exits = new GameObject("ExitDetector");
         exits.transform.SetParent(go.transform);
+        exits.AddComponent<MeshRenderer>();
         var exitDetector = exits.AddComponent<ExitVehicleObstacleDetector>();
         Set(exitDetector, "vehicleExitPoints", new List<Transform> { new GameObject("ExitLeft").transform });
         var holder = go.AddComponent<LightVehicleReferencesHolder>();
@@ -61,6 +53,7 @@ public class J71_LightVehicle : EngineTest
         enabler.vehicleController = vc;
         enabler.powerDevice = go.AddComponent<SinglePowerDevice>();   // the charging socket
         enabler.powerDevice.inHub = go.AddComponent<PowerHubManager>();
+        enabler.powerDevice.inHub.currentDeviceObj = go;
         enabler.powerDevice.inHub.pluggedDragCable.Add(null);   // its cable slot, nothing plugged
         enabler.actorObj = new GameObject("Actor");
         enabler.isGroundedRayOrigin = go.transform;
@@ -70,8 +63,13 @@ public class J71_LightVehicle : EngineTest
         Set(music, "musicToPlay", new List<int> { 0 });
         Set(enabler, "musicPlayer", music);
         enabler.batteryController = new QuadBatteryController();
+        var accumulator = go.AddComponent<ConvertibleAccumulatorComponent>();
+        Set(accumulator, "baseVehicleEnabler", enabler);
+        Set(enabler, "accumulatorComponent", accumulator);
         Set(enabler.batteryController, "maxBatteryWorkingTime", 100f);
         Set(enabler, "vehicleReset", go.AddComponent<VehicleReset>());
+        Set(data, "vehicleReset", go.GetComponent<VehicleReset>());
+        GameScene.Parts(data, "rocketEngineUpgrade", "crateUpgrade");   // the jet and crate mounts
         enabler.jetController = new QuadJetController();
         enabler.quadStatus = new GameObject("MapStatus");
         Set(enabler, "lights", new GameObject("Lights"));
@@ -82,9 +80,30 @@ public class J71_LightVehicle : EngineTest
         var screen = new GameObject("Screen").AddComponent<QuadScreenController>();
         screen.transform.SetParent(go.transform);
         GameScene.Parts(screen, "noBoardSprite", "standbySprite", "screenCanvas", "buttonsContainer", "speedText", "batterySlider", "batteryLevelValueText",
-            "batteryLevelOnCharge", "lightsBasic", "lightsButton", "differentialButton", "chargeScreen");
+            "batteryLevelOnCharge", "lightsBasic", "lightsButton", "differentialButton", "chargeScreen", "jetSliderGameObject", "jetSlider", "overheatIcon", "jetLevelValueText");
         Set(enabler, "screenController", screen);
         GameScene.Deserialized(go);
+        return go;
+    }
+
+    [Fact]
+    public void SeatedWithAGoodBoardDrivingDrawsTheBatteryExitWhenStopped()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("BoardQuad", 61, 1, GameScene.Float("Durability", 64f));
+        // The player's look ray and the crosshair prompt (J29 and J92 make their own, so the scene core has none).
+        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
+        var crosshair = new GameObject("GUI").AddComponent<GUIController>().gameObject.AddComponent<CrosshairManager>();
+        var prompt = new MessageForPlayer();
+        Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());
+        Set(prompt, "m_Text", new GameObject("PromptText").AddComponent<UnityEngine.UI.Text>());
+        crosshair.listOfMessages.Add(prompt);
+
+        var go = Quad();
+        var vc = go.GetComponent<VehicleController>();
+        var limiter = go.GetComponent<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModuleWrapper>().module;
+        var enabler = go.GetComponent<QuadEnabler>();
+        var board = go.GetComponentInChildren<QuadBoardController>(true);
         go.SetActive(true);
         Frames(3);
 

@@ -3,7 +3,9 @@ using PELLANOR.NPhysics;
 using PELLANOR.VehiclePhysics2;
 using PELLANOR.VehiclePhysics2.Powertrain;
 using PELLANOR.WheelController3D;
+using UltimateSurvival;
 using UnityEngine;
+using UnityStandardAssets.Vehicles.Car;
 using Xunit;
 
 /// <summary>J83: a vehicle's VehicleReset records a grounded pose every 5 s once the vehicle has moved over 10 units
@@ -52,5 +54,45 @@ public class J83_VehicleRecovery : EngineTest
         Assert.Equal(new Vector3(20, 1, 0), StandardCords.GetRelativePosition(reset.VehicleCords[8]));
         Assert.Equal(Vector3.zero, reset.VehicleCords[7].position);
         Assert.False(reset.CanResetVehicle);
+    }
+
+    /// <summary>J83: two quads spawned (VehiclesSpawner.SpawnLightVehicle, as a finished vehicle build calls it) register in
+    /// VehiclesManager under their ids; the game saved and loaded (SaveFileManager.LoadGame), the manager spawns them
+    /// again from the quad prefab under the same ids, where they were.</summary>
+    [Fact]
+    public void TwoQuadsAreSavedAndReloadedUnderTheirIds()
+    {
+        var prefabs = new GameObject("Prefabs");   // assets: kept out of the scenes
+        prefabs.SetActive(false);
+        Object.DontDestroyOnLoad(prefabs);
+        var prefab = J71_LightVehicle.Quad();
+        prefab.transform.SetParent(prefabs.transform, false);
+        prefab.SetActive(true);
+        var game = GameScene.NewFreePlay(false);
+        var freeplay = EngineHost.SceneBuilders["Freeplay"];   // the free play scene's spawner holds the quad prefab
+        EngineHost.SceneBuilders["Freeplay"] = s => { freeplay(s); Set(Object.FindObjectOfType<VehiclesSpawner>(), "quadPrefab", prefab); };
+        Set(MonoSingleton<VehiclesSpawner>.Instance, "quadPrefab", prefab);
+        var first = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Quad, new Vector3(10, 0, 5), Quaternion.identity, false);
+        var second = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Quad, new Vector3(-20, 0, 8), Quaternion.Euler(0, 90, 0), false);
+        Frames(3);
+        var manager = game.GameControllerSecond.VehiclesManager;
+        int a = first.GetReference<LightVehicleData>().VehicleId, b = second.GetReference<LightVehicleData>().VehicleId;
+        Assert.NotEqual(a, b);
+        Assert.True(manager.TryGetLightVehicle(b, out var found) && found == second);
+
+        var dm = DataManager.Instance;
+        dm.SaveFileManager.SetSaveData("Two quads", "1 Two quads");
+        dm.SaveFileManager.SaveGame();
+        var loaded = GameScene.OnNextLoad();
+        Assert.True(dm.SaveFileManager.LoadGame());
+        Frames(30);
+
+        manager = loaded.GameControllerSecond.VehiclesManager;
+        Assert.NotSame(game.GameControllerSecond.VehiclesManager, manager);
+        Assert.True(manager.TryGetLightVehicle(a, out var quadA));
+        Assert.True(manager.TryGetLightVehicle(b, out var quadB));
+        Assert.Equal(new Vector3(10, 0, 5), quadA.transform.position);
+        Assert.Equal(new Vector3(-20, 0, 8), quadB.transform.position);
+        Assert.Equal(2, manager.LightVehicles.Count);
     }
 }

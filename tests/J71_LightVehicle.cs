@@ -86,18 +86,24 @@ public class J71_LightVehicle : EngineTest
         return go;
     }
 
-    [Fact]
-    public void SeatedWithAGoodBoardDrivingDrawsTheBatteryExitWhenStopped()
+    /// <summary>What a ride needs in the gameplay scene: the board item kind, the player's look ray and the crosshair
+    /// prompt (J29 and J92 make their own, so the scene core has none).</summary>
+    internal static void Rider(GameScene scene)
     {
-        var scene = GameScene.Build();
         scene.AddItem("BoardQuad", 61, 1, GameScene.Float("Durability", 64f));
-        // The player's look ray and the crosshair prompt (J29 and J92 make their own, so the scene core has none).
         scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
         var crosshair = new GameObject("GUI").AddComponent<GUIController>().gameObject.AddComponent<CrosshairManager>();
         var prompt = new MessageForPlayer();
         Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());
         Set(prompt, "m_Text", new GameObject("PromptText").AddComponent<UnityEngine.UI.Text>());
         crosshair.listOfMessages.Add(prompt);
+    }
+
+    [Fact]
+    public void SeatedWithAGoodBoardDrivingDrawsTheBatteryExitWhenStopped()
+    {
+        var scene = GameScene.Build();
+        Rider(scene);
 
         var go = Quad();
         var vc = go.GetComponent<VehicleController>();

@@ -57,8 +57,9 @@ public class J83_VehicleRecovery : EngineTest
     }
 
     /// <summary>J83: two quads spawned (VehiclesSpawner.SpawnLightVehicle, as a finished vehicle build calls it) register in
-    /// VehiclesManager under their ids; the game saved and loaded (SaveFileManager.LoadGame), the manager spawns them
-    /// again from the quad prefab under the same ids, where they were.</summary>
+    /// VehiclesManager under their ids, the first one ridden (unlocked); the game saved and loaded (SaveFileManager.LoadGame),
+    /// the manager spawns them again from the quad prefab under the same ids, where they were; the hangar's
+    /// HangarVehiclesResetter lists the unlocked quad and ResetVehicle moves it to the bay (nothing picked: nothing moves).</summary>
     [Fact]
     public void TwoQuadsAreSavedAndReloadedUnderTheirIds()
     {
@@ -69,6 +70,7 @@ public class J83_VehicleRecovery : EngineTest
         prefab.transform.SetParent(prefabs.transform, false);
         prefab.SetActive(true);
         var game = GameScene.NewFreePlay(false);
+        J71_LightVehicle.Rider(game);
         var freeplay = EngineHost.SceneBuilders["Freeplay"];   // the free play scene's spawner holds the quad prefab
         EngineHost.SceneBuilders["Freeplay"] = s => { freeplay(s); Set(Object.FindObjectOfType<VehiclesSpawner>(), "quadPrefab", prefab); };
         Set(MonoSingleton<VehiclesSpawner>.Instance, "quadPrefab", prefab);
@@ -79,6 +81,10 @@ public class J83_VehicleRecovery : EngineTest
         int a = first.GetReference<LightVehicleData>().VehicleId, b = second.GetReference<LightVehicleData>().VehicleId;
         Assert.NotEqual(a, b);
         Assert.True(manager.TryGetLightVehicle(b, out var found) && found == second);
+        var ride = first.GetReference<LightVehicleEnabler>();   // the player rides the first quad: it is unlocked
+        ride.EnableVehicle();
+        ride.DisableVehicle();
+        Frames(2);
 
         var dm = DataManager.Instance;
         dm.SaveFileManager.SetSaveData("Two quads", "1 Two quads");
@@ -94,5 +100,31 @@ public class J83_VehicleRecovery : EngineTest
         Assert.Equal(new Vector3(10, 0, 5), quadA.transform.position);
         Assert.Equal(new Vector3(-20, 0, 8), quadB.transform.position);
         Assert.Equal(2, manager.LightVehicles.Count);
+
+        // The hangar's reset panel lists the ridden (unlocked) quad; nothing picked, the reset does nothing; the quad
+        // picked, it goes to the bay.
+        var hangar = new GameObject("HangarPanel");
+        hangar.SetActive(false);
+        var resetter = hangar.AddComponent<HangarVehiclesResetter>();
+        GameScene.Parts(resetter, "vehicleSpawnPosition", "trailerSpawnPosition", "selectVehicleToResetButtonsParent", "resetButton", "tabGroupHangarGantryVehicles");
+        GameScene.Parts(Get<Evlemex.OccupyMars.BuildingsUI.TabGroupHangarGantryVehicles>(resetter, "tabGroupHangarGantryVehicles"), "selectedTabTitle", "buttonKeepSelectedStatus");
+        var gantry = new GameObject("HangarGantry");
+        gantry.AddComponent<BoxCollider>();
+        Set(resetter, "hangarGantry", gantry.AddComponent<Evlemex.OccupyMars.HangarGantry>());
+        var button = new GameObject("SelectVehicle", typeof(UnityEngine.UI.Button)).AddComponent<SelectVehicleToResetButton>();
+        button.transform.SetParent(prefabs.transform, false);
+        GameScene.Parts(button, "image", "text");
+        Set(resetter, "selectVehicleToResetButtonPrefab", button);
+        Get<Transform>(resetter, "vehicleSpawnPosition").position = new Vector3(100, 0, 50);
+        GameScene.Deserialized(hangar);
+        hangar.SetActive(true);
+        Frames(1);
+        resetter.ResetVehicle();
+        Assert.Equal(new Vector3(10, 0, 5), quadA.transform.position);
+        resetter.ShowUnlockedVehicles();
+        Assert.Single(resetter.SelectVehicleToResetButtons);
+        resetter.ResetVehicle();
+        Assert.Equal(new Vector3(100, 0, 50), quadA.transform.position);
+        Assert.Equal(new Vector3(-20, 0, 8), quadB.transform.position);
     }
 }

@@ -14,6 +14,8 @@ using Xunit;
 /// the vehicle moved by hand (the physics step is not run).</summary>
 public class J83_VehicleRecovery : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; DataManager.isLoadData = false; base.Dispose(); }
+
     [Fact]
     public void RecoveryPutsTheVehicleOnTheNewestPose()
     {

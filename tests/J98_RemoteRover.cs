@@ -1,0 +1,144 @@
+using System.Linq;
+using System.Reflection;
+using Evlemex.OccupyMars.Controllers;
+using Evlemex.OccupyMars.Controllers.Devices.Usable;
+using PELLANOR.VehiclePhysics2;
+using UltimateSurvival;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J98: the remote controller connects to the rover (UsableRover.Connect): the rover is started from the
+/// controller, the screen shows its front camera, the player stays on foot; out of the free-use range the use ends;
+/// from inside a building the rover can't be used.
+/// Start: UsableRover.Connect with the player's remote controller, in the gameplay scene.</summary>
+public class J98_RemoteRover : EngineTest
+{
+    /// <summary>Every serialized scene part (object or component) a component's fields name, made as a child.</summary>
+    static void AllParts(Component c)
+    {
+        var names = new System.Collections.Generic.List<string>();
+        for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !(f.GetValue(c) is UnityEngine.Object o && o)
+                    && (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
+                        && f.FieldType.Namespace is "UnityEngine" or "UnityEngine.UI" or "TMPro"))
+                    names.Add(f.Name);
+                else if (f.FieldType == typeof(Material) && f.GetValue(c) == null) f.SetValue(c, new Material((Shader)null));
+        GameScene.Parts(c, names.ToArray());
+    }
+
+    [Fact]
+    public void ConnectsToTheRoverAndEndsOutOfRange()
+    {
+        var scene = GameScene.Build();
+        var crane = CrainManipulation.Instance;
+        // On the player: the remote's animation, what driving from afar switches off (movement), the controls tip.
+        var player = scene.Player.gameObject;
+        J94_Helmet.Body(scene);   // the animated body that holds the remote
+        player.GetComponent<PlayerInputHandler>().enabled = false;   // no keys pressed (it reads the pause menu, not in the scene)
+        int logged = Log.Count;
+        var vehicles = player.AddComponent<ChangeWhenUsingVehicles>();
+        vehicles.ccDriven = player.GetComponent<CCDrivenController>();
+        GameScene.Parts(UltimateSurvivalMod.GameControllerSecond.cameraTypeToggler.worldCamera.gameObject.AddComponent<Evlemex.OccupyMars.Cameras.WorldCamera>(), "uiCamera");
+        var tpp = new GameObject("HelmetTPP");   // the third-person HUD messages
+        tpp.SetActive(false);
+        Set(scene.HelmetGUI, "helmetTPP", tpp.AddComponent<Evlemex.OccupyMars.HelmetGUITPP.HelmetGUITPP>());
+        GameScene.Deserialized(tpp);
+        tpp.SetActive(true);
+        var gui = new GameObject("GUIController");
+        gui.AddComponent<UltimateSurvival.GUISystem.GUIController>();
+        var crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>();   // its "use" prompt
+        crosshair.transform.SetParent(gui.transform);
+        crosshair.listOfMessages.Add(new UltimateSurvival.GUISystem.MessageForPlayer());
+        Set(crosshair.listOfMessages[0], "m_Text", gui.AddComponent<Text>());
+        var tip = new GameObject("MovementInfo").AddComponent<MovmentInfo>();
+        AllParts(tip);
+        GameScene.Parts(tip, "controlsInformation");
+        GameScene.Parts(tip.ControlsInformation, "rightArea", "leftArea");
+        tip.ControlsInformation.gameObject.SetActive(false);
+        GameScene.Deserialized(tip.gameObject);
+        var go = new GameObject("RoverBody");
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        var vehicle = go.AddComponent<VehicleController>();
+        go.AddComponent<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModuleWrapper>();
+        go.AddComponent<PELLANOR.VehiclePhysics2.Modules.Trailer.TrailerHitchModuleWrapper>();
+        var enabler = go.AddComponent<RoverEnabler>();
+        enabler.vehicleController = vehicle;
+        AllParts(enabler);
+        var panelGo = new GameObject("RoverPanel");
+        panelGo.transform.SetParent(go.transform);
+        var panel = panelGo.AddComponent<RoverPanelController>();
+        AllParts(panel);
+        GameScene.Parts(panel, "inLightEnabler", "sonarRadarDoOnInteract");
+        panel.frontCamera.targetTexture = new RenderTexture(8, 8, 0);   // the feed the remote's screen shows
+        panel.frontCamera.gameObject.SetActive(false);
+        new GameObject("Body").AddComponent<BoxCollider>().transform.SetParent(go.transform);   // the collider that lets the rover be used
+        panel.vController = vehicle;
+        panel.roverEnabler = enabler;
+        panel.roverData = go.AddComponent<RoverData>();
+        panel.roverData.CM = crane;
+        panel.roverData.OxygenDevice = go.AddComponent<Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice>();
+        var bits = new GameObject("ChangeBit");
+        bits.transform.SetParent(panelGo.transform);
+        AllParts(bits.AddComponent<RoverChangeBitController>());
+        enabler.powerDevice = go.AddComponent<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice>();
+        crane.RPC = panel;
+        crane._roverEnabler = enabler;
+        enabler.Crain = crane;
+        var usableGo = new GameObject("RoverController");
+        usableGo.transform.SetParent(go.transform);
+        var usable = usableGo.AddComponent<UsableRover>();
+        Set(usableGo.AddComponent<Evlemex.OccupyMars.Controllers.Handlers.Validators.DistanceValidator>(), "maxDistance", 100f);   // free use within 25
+        GameScene.Deserialized(go);
+        Set(enabler.batteryController, "panelController", panel);
+        GameScene.Parts(enabler, "boardController", "roverDoor", "RFallDamage", "trailer", "vehicleReset", "carryRigidbodies");
+        enabler.VehicleReset.vehicle = go.transform;
+        enabler.VehicleReset.vehicleVC = vehicle;
+        enabler.trailer.gameObject.AddComponent<Rigidbody>();
+        Set(Get<CarryRigidbodies>(enabler, "carryRigidbodies"), "trigger", go.AddComponent<BoxCollider>());
+        Set(enabler.boardController, "boardProp", new GameObject("Board"));
+        go.SetActive(true);
+        Frames(2);
+        Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
+
+        var hands = new GameObject("FPManager");   // the player's held tools
+        hands.SetActive(false);
+        hands.transform.SetParent(player.transform);
+        hands.AddComponent<FPManager>();
+        var remote = new GameObject("RemoteController");
+        remote.SetActive(false);
+        remote.transform.SetParent(hands.transform);
+        var user = remote.AddComponent<RemoteController>();
+        Set(user, "outputStream", remote.AddComponent<RawImage>());
+        Set(user, "RCAnimator", remote.AddComponent<Animator>());
+        Set(user, "deviceHandler", remote.GetComponent<Evlemex.OccupyMars.Controllers.Handlers.VehiclesControllerHandler>());
+        Set(user, "KeepTransform", hands.transform);   // held in the player's hand
+        AllParts(user);
+        GameScene.Deserialized(hands);
+        hands.SetActive(true);
+        remote.SetActive(true);
+        Frames(1);
+        // From inside a building the rover can't be used.
+        scene.GameControllerSecond.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Inside;
+        Assert.False(usable.CanBeUsed());
+        scene.GameControllerSecond.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Outside;
+
+        usable.Connect(user);
+        Assert.True(usable.InUse);
+        Assert.Same(usable, crane.remoteController);
+        Assert.Same(panel.frontCamera.targetTexture, user.OutputStream.texture);   // the screen shows the rover's front camera
+        Assert.True(panel.frontCamera.gameObject.activeSelf);
+        Assert.True(enabler.isInside && crane.Enable);                      // the rover started, driven from the controller
+        Assert.Same(enabler, vehicles.CurrentVehicleEnabler);
+        Assert.Equal(UltimateSurvivalMod.GameControllerSecond.PlayerState.Outside, scene.GameControllerSecond.PlayerState1);   // the player stays on foot
+
+        // The rover driven off: within the free-use range the use goes on; beyond it (no relay learned) it ends.
+        go.transform.position = player.transform.position + new Vector3(20, 0, 0);
+        Assert.False(usable.ShouldEndUse());
+        go.transform.position = player.transform.position + new Vector3(40, 0, 0);
+        Assert.True(usable.ShouldEndUse());
+        Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
+    }
+}

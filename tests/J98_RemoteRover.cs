@@ -33,31 +33,18 @@ public class J98_RemoteRover : EngineTest
     {
         var scene = GameScene.Build();
         var crane = CrainManipulation.Instance;
-        // On the player: the remote's animation, what driving from afar switches off (movement), the controls tip.
+        // The player's body; the crosshair's prompts.
         var player = scene.Player.gameObject;
         J94_Helmet.Body(scene);   // the animated body that holds the remote
         player.GetComponent<PlayerInputHandler>().enabled = false;   // no keys pressed (it reads the pause menu, not in the scene)
         int logged = Log.Count;
-        var vehicles = player.AddComponent<ChangeWhenUsingVehicles>();
-        vehicles.ccDriven = player.GetComponent<CCDrivenController>();
-        GameScene.Parts(UltimateSurvivalMod.GameControllerSecond.cameraTypeToggler.worldCamera.gameObject.AddComponent<Evlemex.OccupyMars.Cameras.WorldCamera>(), "uiCamera");
-        var tpp = new GameObject("HelmetTPP");   // the third-person HUD messages
-        tpp.SetActive(false);
-        Set(scene.HelmetGUI, "helmetTPP", tpp.AddComponent<Evlemex.OccupyMars.HelmetGUITPP.HelmetGUITPP>());
-        GameScene.Deserialized(tpp);
-        tpp.SetActive(true);
+        var vehicles = player.GetComponent<ChangeWhenUsingVehicles>();
         var gui = new GameObject("GUIController");
         gui.AddComponent<UltimateSurvival.GUISystem.GUIController>();
         var crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>();   // its "use" prompt
         crosshair.transform.SetParent(gui.transform);
         crosshair.listOfMessages.Add(new UltimateSurvival.GUISystem.MessageForPlayer());
         Set(crosshair.listOfMessages[0], "m_Text", gui.AddComponent<Text>());
-        var tip = new GameObject("MovementInfo").AddComponent<MovmentInfo>();
-        AllParts(tip);
-        GameScene.Parts(tip, "controlsInformation");
-        GameScene.Parts(tip.ControlsInformation, "rightArea", "leftArea");
-        tip.ControlsInformation.gameObject.SetActive(false);
-        GameScene.Deserialized(tip.gameObject);
         var go = new GameObject("RoverBody");
         go.SetActive(false);
         go.AddComponent<Rigidbody>();

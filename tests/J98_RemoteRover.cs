@@ -28,17 +28,12 @@ public class J98_RemoteRover : EngineTest
         GameScene.Parts(c, names.ToArray());
     }
 
-    [Fact]
-    public void ConnectsToTheRoverAndEndsOutOfRange()
+    /// <summary>The rover's body as the scene holds it (drive, battery, panel with its cameras, board, door, trailer,
+    /// remote-control device) under the crane GameScene holds, woken; and the crosshair's prompts.</summary>
+    internal static RoverEnabler Rover(GameScene scene)
     {
-        var scene = GameScene.Build();
         var crane = CrainManipulation.Instance;
-        // The player's body; the crosshair's prompts.
-        var player = scene.Player.gameObject;
-        J94_Helmet.Body(scene);   // the animated body that holds the remote
-        player.GetComponent<PlayerInputHandler>().enabled = false;   // no keys pressed (it reads the pause menu, not in the scene)
-        int logged = Log.Count;
-        var vehicles = player.GetComponent<ChangeWhenUsingVehicles>();
+                var player = scene.Player.gameObject;
         var gui = new GameObject("GUIController");
         gui.AddComponent<UltimateSurvival.GUISystem.GUIController>();
         var crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>();   // its "use" prompt
@@ -86,7 +81,29 @@ public class J98_RemoteRover : EngineTest
         enabler.trailer.gameObject.AddComponent<Rigidbody>();
         Set(Get<CarryRigidbodies>(enabler, "carryRigidbodies"), "trigger", go.AddComponent<BoxCollider>());
         Set(enabler.boardController, "boardProp", new GameObject("Board"));
+        Set(enabler, "usableRover", usable);
+        Set(enabler, "roverPanelController", panel);
+        enabler.tyl.AddComponent<Trailer>();
+        go.transform.SetParent(new GameObject("Rover").transform);
         go.SetActive(true);
+        Frames(2);
+        return enabler;
+    }
+
+    [Fact]
+    public void ConnectsToTheRoverAndEndsOutOfRange()
+    {
+        var scene = GameScene.Build();
+        var player = scene.Player.gameObject;
+        J94_Helmet.Body(scene);   // the animated body that holds the remote
+        player.GetComponent<PlayerInputHandler>().enabled = false;   // no keys pressed (it reads the pause menu, not in the scene)
+        int logged = Log.Count;
+        var enabler = Rover(scene);
+        var crane = enabler.Crain;
+        var panel = enabler.RoverPanelController;
+        var usable = enabler.UsableRover;
+        var go = enabler.gameObject;
+        var vehicles = player.GetComponent<ChangeWhenUsingVehicles>();
         Frames(2);
         Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
 

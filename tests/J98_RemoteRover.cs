@@ -33,7 +33,6 @@ public class J98_RemoteRover : EngineTest
     internal static RoverEnabler Rover(GameScene scene)
     {
         var crane = CrainManipulation.Instance;
-                var player = scene.Player.gameObject;
         var gui = new GameObject("GUIController");
         gui.AddComponent<UltimateSurvival.GUISystem.GUIController>();
         var crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>();   // its "use" prompt

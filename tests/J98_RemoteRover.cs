@@ -15,7 +15,7 @@ using Xunit;
 public class J98_RemoteRover : EngineTest
 {
     /// <summary>Every serialized scene part (object or component) a component's fields name, made as a child.</summary>
-    static void AllParts(Component c)
+    internal static void AllParts(Component c)
     {
         var names = new System.Collections.Generic.List<string>();
         for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
@@ -82,6 +82,7 @@ public class J98_RemoteRover : EngineTest
         Set(enabler.boardController, "boardProp", new GameObject("Board"));
         Set(enabler, "usableRover", usable);
         Set(enabler, "roverPanelController", panel);
+        enabler.tyl.AddComponent<Rigidbody>();
         enabler.tyl.AddComponent<Trailer>();
         go.transform.SetParent(new GameObject("Rover").transform);
         go.SetActive(true);

@@ -96,7 +96,6 @@ public class J98_RemoteRover : EngineTest
         var scene = GameScene.Build();
         var player = scene.Player.gameObject;
         J94_Helmet.Body(scene);   // the animated body that holds the remote
-        player.GetComponent<PlayerInputHandler>().enabled = false;   // no keys pressed (it reads the pause menu, not in the scene)
         int logged = Log.Count;
         var enabler = Rover(scene);
         var crane = enabler.Crain;

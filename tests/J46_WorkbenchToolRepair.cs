@@ -13,12 +13,7 @@ using static UltimateSurvival.ItemProperty;
 /// </summary>
 public class J46_WorkbenchToolRepair : EngineTest
 {
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
+    static GameObject Child(GameObject parent, string name) => WorkbenchPrefab.Child(parent, name);
 
     [Fact]
     public void WornDrillIsRepairedOnTheBenchAndTaken()
@@ -47,56 +42,10 @@ public class J46_WorkbenchToolRepair : EngineTest
         var pickup = repaired.AddComponent<ItemPickup>();
         Set(pickup, "m_DefaultItem", "HandDrill");
 
-        new GameObject("TutorialController").AddComponent<TutorialController>(); // the older tutorial chain (not running)
-        var bench = new GameObject("Workbench");
-        bench.SetActive(false);
-        var table = bench.AddComponent<WorkbenchTable>();
-        GameScene.Parts(table, "cam", "cubeToFollow", "lights", "root", "plytka", "infoCanvas", "uIController", "slotController", "repairController",
-            "upgradeController", "assemblyController", "dragSprite", "workbenchNotification");
-        GameScene.Deserialized(bench);
-        GameScene.Parts(bench, table.movementController, "magnificationCamera");
-        var zoom = Get<ZoomCameraWorkbench>(table.movementController, "magnificationCamera");
-        table.ZoomCamera = zoom.gameObject.AddComponent<Camera>();
-        GameScene.Parts(zoom, "currentProfile", "camScreen", "cameraHidePos", "cameraModeMessage", "cameraFollowPos");
-        Set(zoom, "cameraProfiles", new List<UnityEngine.PostProcessing.PostProcessingProfile> { ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>() });
-        GameScene.Parts(table.uIController, "inventoryView", "repairView", "toolRepairView", "upgradeView", "toolAssemblyView", "splashView", "circuitPanel");
-        GameScene.Parts(table.uIController.inventoryView, "itemName", "repairButton", "upgradeButton", "takeButton", "assemblyButton");
-        GameScene.Parts(table.uIController.toolRepairView, "itemName", "progressText", "reparingProccesText", "progressBar", "itemIcon");
-        table.uIController.splashView.gameObject.SetActive(false); // the monitor's views, hidden until shown
-        table.uIController.repairView.gameObject.SetActive(false);
-        // The bench's inventory panel: the player's inventory beside the bench's repair slot (set up when it starts).
-        var panel = Child(bench, "InventoryPanel").AddComponent<ConteinerInventoryPanel>();
-        panel.ContainerPlayer = scene.Container(panel.gameObject, "Player", scene.Backpack.ItemHolders.Count);
-        panel.ContainerConteiner = scene.Container(panel.gameObject, "Bench", 1);
-        Set(panel.ContainerConteiner, "createElementsOnSetup", false); // its one slot, the repair slot, placed in the prefab
-        var benchSlot = Object.Instantiate(Get<UltimateSurvival.GUISystem.Slot>(panel.ContainerConteiner, "dragElementTemplate"), panel.ContainerConteiner.transform);
-        table.slotController.repairSlot = benchSlot;
-        panel.SlotsFoContainer = 1;
-        Set(panel, "alternateSetup", true);
-        Set(panel, "containerData", panel.gameObject.AddComponent<ContainerData>());
-        foreach (var slots in new WorkbenchItemSlotController[] { table.repairController, table.upgradeController, table.assemblyController })
-        {
-            GameScene.Parts(slots, "animationController");
-            Set(slots, "inventoryPanel", panel);
-            var robot = Get<UpgradeAnimation>(slots, "animationController");
-            GameScene.Parts(robot, "robot");
-            GameScene.Parts(robot.robot, "particleEffect", "arcCreator", "originPoint", "targetPoint", "defaultPosition", "destinationPosition", "firstJoint", "secondJoint");
-            GameScene.Parts(robot.robot.ArcCreator, "first", "second");
-            var arm = Child(robot.robot.gameObject, "Arm").AddComponent<AutomaticRobot.RobotArm>();
-            GameScene.Parts(arm, "lookAtPosition", "rootPosition", "armEnding");
-            Set(robot.robot, "arms", new List<AutomaticRobot.RobotArm> { arm });
-            robot.robot.distanceTooFar = 1f;
-            Set(robot.robot, "particleColors", new List<Color> { Color.white, Color.yellow, Color.red });
-        }
+        var table = WorkbenchPrefab.Build(scene, t => t.repairController.tools = new List<ToolRepairPackage> { new ToolRepairPackage { toolType = PlayerTools.HandDrill,
+            root = Child(t.gameObject, "DrillOnTable"), pickables = new List<ItemPickup> { pickup }, animationSpots = new List<Transform> { Child(t.gameObject, "Spot0").transform, Child(t.gameObject, "Spot1").transform },
+            tool = new List<MeshRenderer>(), materials = new List<Material> { new Material((Shader)null) } } });
         var repair = table.repairController;
-        repair.slotController = table.slotController;
-        repair.uiController = table.uIController;
-        repair.tools = new List<ToolRepairPackage> { new ToolRepairPackage { toolType = PlayerTools.HandDrill, root = Child(bench, "DrillOnTable"),
-            pickables = new List<ItemPickup> { pickup }, animationSpots = new List<Transform> { Child(bench, "Spot0").transform, Child(bench, "Spot1").transform }, tool = new List<MeshRenderer>(), materials = new List<Material> { new Material((Shader)null) } } };
-        table.slotController.uiController = table.uIController;
-        table.slotController.slots = new List<WorkbenchItemSlotController> { repair, table.upgradeController, table.assemblyController };
-        GameScene.Deserialized(bench);
-        bench.SetActive(true);
         Frames(2);
 
         // The drill in the bench's repair slot: Repair is offered.

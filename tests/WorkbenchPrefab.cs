@@ -25,14 +25,19 @@ public static class WorkbenchPrefab
         bench.SetActive(false);
         var table = bench.AddComponent<WorkbenchTable>();
         Parts(table, "cam", "cubeToFollow", "lights", "root", "plytka", "infoCanvas", "uIController", "slotController", "repairController",
-            "upgradeController", "assemblyController", "dragSprite", "workbenchNotification");
+            "upgradeController", "assemblyController", "dragSprite", "workbenchNotification", "monitorArm");
         Deserialized(bench);
         Parts(bench, table.movementController, "magnificationCamera");
         var zoom = Get<ZoomCameraWorkbench>(table.movementController, "magnificationCamera");
         table.ZoomCamera = zoom.gameObject.AddComponent<Camera>();
         Parts(zoom, "currentProfile", "camScreen", "cameraHidePos", "cameraModeMessage", "cameraFollowPos");
         Set(zoom, "cameraProfiles", new List<UnityEngine.PostProcessing.PostProcessingProfile> { ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>() });
-        Parts(table.uIController, "inventoryView", "repairView", "toolRepairView", "upgradeView", "toolAssemblyView", "splashView", "circuitPanel");
+        Parts(table.uIController, "inventoryView", "repairView", "toolRepairView", "upgradeView", "toolAssemblyView", "splashView", "circuitPanel", "BadComponentsListObject");
+        Parts(table.uIController.repairView, "boardName", "boardImage", "partImage", "faultText", "faultNr");
+        Set(table.uIController.repairView, "table", table);
+        Parts(table.workbenchNotification, "notificationText", "notificationAnimator");
+        Set(table.workbenchNotification, "notificationColors", new List<Color> { Color.white, Color.cyan, Color.red }); // information, instruction, warning
+        table.workbenchNotification.cam = table.cam;
         Parts(table.uIController.inventoryView, "itemName", "repairButton", "upgradeButton", "takeButton", "assemblyButton");
         Parts(table.uIController.toolRepairView, "itemName", "progressText", "reparingProccesText", "progressBar", "itemIcon");
         table.uIController.splashView.gameObject.SetActive(false); // the monitor's views, hidden until shown

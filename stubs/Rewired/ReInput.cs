@@ -117,7 +117,8 @@ namespace Rewired
             public bool before, after;
             public int frame;
             public float downTime = float.NegativeInfinity, prevDownTime = float.NegativeInfinity;
-            public bool Pressed => Time.frameCount >= frame ? after : before;
+            // A change shows from the next frame; a frame further ahead is from before the clock was reset (a new run): settled.
+            public bool Pressed => Time.frameCount >= frame || frame > Time.frameCount + 1 ? after : before;
             public bool Changed => Time.frameCount == frame && after != before;
         }
 

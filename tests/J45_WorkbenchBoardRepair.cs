@@ -5,11 +5,14 @@ using UnityEngine;
 using WBench;
 using Xunit;
 using static UltimateSurvival.ItemProperty;
+using Evlemex.OccupyMars.TechTree;
+using Tool = WBench.WorkbenchEnums.ToolType;
 
 /// <summary>
 /// J45: board repair on the workbench. WorkbenchEnable.OnInteract enters the bench; a worn board put in the repair slot
-/// (CheckItemToRepair) is laid out with a broken part; the hot-air stage on the part's mount spot with the soldering
-/// iron warns, with the hot air the spot minigame repairs the part and the board (OnBoardRepaired).
+/// (CheckItemToRepair) is laid out with a broken part; the soldering iron on the part's hot-air spot warns, with the hot
+/// air the spot minigame repairs the part and the board (OnBoardRepaired); three missed rings fail a board; a repaired
+/// tablet raises OnTabletRepaired and completes its technology task.
 /// </summary>
 public class J45_WorkbenchBoardRepair : EngineTest
 {
@@ -19,35 +22,52 @@ public class J45_WorkbenchBoardRepair : EngineTest
     public void BoardPartIsRepairedWithTheRightTool()
     {
         var scene = GameScene.Build();
-        var boardItem = scene.AddItem("BoardTest", 95, 1, GameScene.Float("Durability", 0f), new Value("UseOnWorkbench", Type.Bool, true));
-        Assert.True(scene.Backpack.TryAddItem("BoardTest"));
-        BaseVariant variant = null;
-        var spots = new List<MountSpotWorkbench>();
+        scene.DataManager.SetMode(GameMode.FreePlay); // the statistics the tablet task reads record there
+        string[] boards = { "BoardTest", "BoardWorn", "BlueprintTablet" };
+        foreach (var name in boards)
+        {
+            scene.AddItem(name, 95 + System.Array.IndexOf(boards, name), 1, GameScene.Float("Durability", 0f), new Value("UseOnWorkbench", Type.Bool, true));
+            Assert.True(scene.Backpack.TryAddItem(name));
+        }
+        var tree = new TechTreeScreen(scene);
+        var tabletTask = ScriptableObject.CreateInstance<TreeBlueprintRepairReciple>();
+        tabletTask.taskRequirement = 1f;
+        var basics = tree.Add("Basics", TechTreeEnums.Category.Electricity, 0);
+        var tablets = tree.Add("Tablets", TechTreeEnums.Category.Electricity, 1, new List<TreeBaseReceipe> { tabletTask }, false, basics);
+        tree.AddStarters(TechTreeEnums.Category.Botany, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
+        int knowledge = Freeplay.Data.FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE;
+        Freeplay.Data.FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = 2; // the free play menu's "first technologies only"
+        try { tree.Start(); } finally { Freeplay.Data.FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
+        var variants = new List<BaseVariant>();
         ToolInteractableWorkbench hotAir = null, solder = null;
         var table = WorkbenchPrefab.Build(scene, t =>
         {
-            var board = Child(t.gameObject, "BoardTest");
-            board.SetActive(false);
-            variant = board.AddComponent<BaseVariant>();
-            board.AddComponent<RotationWorkbench>();
-            GameScene.Parts(variant, "pathMask");
-            for (int i = 0; i < 7; i++)
+            foreach (var name in boards)
             {
-                var part = Child(board, "Part" + i);
-                part.AddComponent<MeshRenderer>();
-                part.AddComponent<ItemInteractableWorkbench>();
-                var vp = part.AddComponent<VariantPart>();
-                vp.repairProfile = new RepairProcedure { repairOrder = new List<WorkbenchEnums.ToolType> { WorkbenchEnums.ToolType.HotAir } };
-                var spot = Child(Child(part, "Spots"), "Spot");
-                spot.transform.parent.gameObject.AddComponent<SpotControllerWorkbench>();
-                spot.AddComponent<BoxCollider>();
-                spot.AddComponent<MeshRenderer>();
-                spots.Add(spot.AddComponent<MountSpotWorkbench>());
-                Child(part, "Shadow").AddComponent<VariantShadow>();
+                var board = Child(t.gameObject, name);
+                board.SetActive(false);
+                var variant = board.AddComponent<BaseVariant>();
+                board.AddComponent<RotationWorkbench>();
+                GameScene.Parts(variant, "pathMask", "RepairedTabletPosition", "BluePrintCanvas");
+                if (name.StartsWith("Blueprint")) GameScene.Set(variant, "typeOfItem", WorkbenchEnums.ItemType.Blueprint);
+                for (int i = 0; i < 7; i++) // seven parts: one breaks on a worn board
+                {
+                    var part = Child(board, "Part" + i);
+                    part.AddComponent<MeshRenderer>();
+                    part.AddComponent<ItemInteractableWorkbench>();
+                    part.AddComponent<VariantPart>().repairProfile = new RepairProcedure { repairOrder = new List<Tool> { Tool.HotAir } };
+                    var spot = Child(Child(part, "Spots"), "Spot");
+                    spot.transform.parent.gameObject.AddComponent<SpotControllerWorkbench>();
+                    spot.AddComponent<BoxCollider>();
+                    spot.AddComponent<MeshRenderer>();
+                    spot.AddComponent<MountSpotWorkbench>();
+                    Child(part, "Shadow").AddComponent<VariantShadow>();
+                }
+                variants.Add(variant);
             }
-            t.availableVariants = new List<BaseVariant> { variant };
-            t.variantsNames = new List<string> { "BoardTest" };
-            ToolInteractableWorkbench Tool<T>(string name, WorkbenchEnums.ToolType type) where T : BaseTool
+            t.availableVariants = variants;
+            t.variantsNames = new List<string>(boards);
+            ToolInteractableWorkbench Grab<T>(string name, Tool type) where T : BaseTool
             {
                 var tool = Child(Child(t.gameObject, name + "Holder"), name);
                 GameScene.Set(tool.AddComponent<T>(), "typeOfTool", type);
@@ -55,8 +75,8 @@ public class J45_WorkbenchBoardRepair : EngineTest
                 grab.canGrab = true;
                 return grab;
             }
-            hotAir = Tool<HotairWorkbench>("HotAir", WorkbenchEnums.ToolType.HotAir);
-            solder = Tool<SolderingWorkbench>("Soldering", WorkbenchEnums.ToolType.Soldering);
+            hotAir = Grab<HotairWorkbench>("HotAir", Tool.HotAir);
+            solder = Grab<SolderingWorkbench>("Soldering", Tool.Soldering);
             GameScene.Parts(t, "spotMinigame", "handTool");
             GameScene.Parts(t.spotMinigame, "targetRing", "movingRing", "BoardBrokenText", "minigameObject");
             GameScene.Set(t.spotMinigame, "table", t);
@@ -64,8 +84,7 @@ public class J45_WorkbenchBoardRepair : EngineTest
             GameScene.Set(t.spotMinigame, "textToShow", new List<GameObject> { Child(t.spotMinigame.gameObject, "Good") });
             GameScene.Set(t.spotMinigame, "textToShowFail", new List<GameObject> { Child(t.spotMinigame.gameObject, "Bad") });
         });
-        var pause = new GameObject("PauseMenu");
-        GameScene.Parts(pause.AddComponent<PauseMenuManager>(), "loadGamePausePanel", "saveGamePausePanel", "options");
+        GameScene.Parts(new GameObject("PauseMenu").AddComponent<PauseMenuManager>(), "loadGamePausePanel", "saveGamePausePanel", "options");
         var piece = new GameObject("WorkbenchPiece");
         piece.SetActive(false);
         var enable = piece.AddComponent<WorkbenchEnable>();
@@ -89,34 +108,63 @@ public class J45_WorkbenchBoardRepair : EngineTest
 
         enable.OnInteract(scene.Player);
         Assert.True(GameControllerSecond.isInWorkingStation);
-
-        // The worn board in the bench's slot: laid out with one broken part, taken from the backpack.
-        UnityEngine.Random.InitState(1);
-        table.slotController.repairSlot.ItemHolder.SetItem(scene.Backpack.ItemHolders.Find(h => h.HasItem && h.CurrentItem.Name == "BoardTest").CurrentItem);
-        table.slotController.CheckItemToRepair();
-        Frames(20);
-        Assert.Equal(0, scene.Backpack.GetItemCount("BoardTest"));
-        var broken = Assert.Single(variant.brokenParts);
-        var spot = broken.GetComponentInChildren<MountSpotWorkbench>();
         var receiver = table.interactionReceiver;
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        var repaired = new List<string>();
+        var tabletRepaired = new List<string>();
+        GameEvents.Instance.OnBoardRepaired += repaired.Add;
+        GameEvents.Instance.OnTabletRepaired += tabletRepaired.Add;
+        MountSpotWorkbench Place(int board)
+        {
+            // The worn board in the bench's slot: laid out with one broken part, taken from the backpack.
+            UnityEngine.Random.InitState(1);
+            table.slotController.repairSlot.ItemHolder.SetItem(scene.Backpack.ItemHolders.Find(h => h.HasItem && h.CurrentItem.Name == boards[board]).CurrentItem);
+            table.slotController.CheckItemToRepair();
+            Frames(20);
+            Assert.Equal(0, scene.Backpack.GetItemCount(boards[board]));
+            return Assert.Single(variants[board].brokenParts).GetComponentInChildren<MountSpotWorkbench>();
+        }
+        void Hold(int frames)
+        {
+            input.SetButtonState("Interact", true);
+            Frames(frames);
+            input.SetButtonState("Interact", false);
+            Frames(150);
+        }
+
+        // The wrong tool on the spot warns; with the hot air the minigame starts, a release in its window repairs the board.
+        var spot = Place(0);
         receiver.OnInteraction(solder);
         receiver.OnInteraction(spot);
         Assert.True(table.workbenchNotification.gameObject.activeSelf);
         Assert.Equal(Color.red, Get<TMPro.TextMeshProUGUI>(table.workbenchNotification, "notificationText").color); // a warning
         Assert.False(table.spotMinigame.IsActive());
-
-        // With the hot air the spot's minigame starts; releasing the ring inside its window repairs the part and the board.
-        var repaired = new List<string>();
-        GameEvents.Instance.OnBoardRepaired += repaired.Add;
         receiver.OnInteraction(hotAir);
         receiver.OnInteraction(spot);
         Assert.True(table.spotMinigame.IsActive());
-        var input = Rewired.ReInput.players.GetPlayer(0);
-        input.SetButtonState("Interact", true);
-        Frames(27);
-        input.SetButtonState("Interact", false);
-        Frames(5);
-        Assert.Empty(variant.brokenParts);
+        Hold(27);
+        Assert.Empty(variants[0].brokenParts);
         Assert.Equal(new[] { "BoardTest" }, repaired);
+
+        // Three times held until the ring vanishes: the repair fails, the board is put away unrepaired and not returned.
+        spot = Place(1);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.NotNull(table.currentVariant);
+            receiver.OnInteraction(spot);
+            Hold(60);
+        }
+        Assert.Null(table.currentVariant);
+        Assert.False(variants[1].gameObject.activeSelf);
+        Assert.Equal(0, scene.Backpack.GetItemCount("BoardWorn"));
+        Assert.Equal(new[] { "BoardTest" }, repaired);
+
+        // The tablet: repaired, OnTabletRepaired, and the tablet task completes.
+        spot = Place(2);
+        receiver.OnInteraction(spot);
+        Hold(27);
+        Assert.Equal(new[] { "Tablet" }, tabletRepaired);
+        Assert.True(tabletTask.isCompleted);
+        Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, tablets.techState);
     }
 }

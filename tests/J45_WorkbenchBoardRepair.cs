@@ -21,8 +21,7 @@ public class J45_WorkbenchBoardRepair : EngineTest
     [Fact]
     public void BoardPartIsRepairedWithTheRightTool()
     {
-        var scene = GameScene.Build();
-        scene.DataManager.SetMode(GameMode.FreePlay); // the statistics the tablet task reads record there
+        var scene = GameScene.Build(mode: GameMode.FreePlay); // the statistics the tablet task reads record there
         string[] boards = { "BoardTest", "BoardWorn", "BlueprintTablet" };
         foreach (var name in boards)
         {
@@ -84,7 +83,6 @@ public class J45_WorkbenchBoardRepair : EngineTest
             GameScene.Set(t.spotMinigame, "textToShow", new List<GameObject> { Child(t.spotMinigame.gameObject, "Good") });
             GameScene.Set(t.spotMinigame, "textToShowFail", new List<GameObject> { Child(t.spotMinigame.gameObject, "Bad") });
         });
-        GameScene.Parts(new GameObject("PauseMenu").AddComponent<PauseMenuManager>(), "loadGamePausePanel", "saveGamePausePanel", "options");
         var piece = new GameObject("WorkbenchPiece");
         piece.SetActive(false);
         var enable = piece.AddComponent<WorkbenchEnable>();

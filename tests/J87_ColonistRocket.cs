@@ -4,6 +4,7 @@ using Evlemex.OccupyMars.CircuitBoardController;
 using Evlemex.OccupyMars.QuestSystem;
 using Evlemex.OccupyMars.UI;
 using Evlemex.OccupyMars.Utils;
+using Utils;
 using Vehicle.Rocket;
 using Evlemex.QuestSystem;
 using TMPro;
@@ -14,9 +15,9 @@ using Xunit;
 
 /// <summary>J87: a colonist rocket ordered at the transmitter (AntennaController.OrderNewRocket) flies on the 10-minute
 /// ticks; when it arrives the landing mission starts and landing can be accepted (AcceptRocketLanding), which stops the
-/// ticks, so the waiting colonists are not lost. The campaign ends at the transmitter (Interaction) only once the
-/// SendNotify mission is active. The landing cutscene itself (camera blend, cutscene director with its skip, pause menu)
-/// is not in the test scene.</summary>
+/// ticks; the landing cutscene locks the player and the pause menu until the rocket has landed, which ends the landing
+/// mission and frees ordering. The campaign ends at the transmitter (Interaction) only once the SendNotify mission is
+/// active.</summary>
 public class J87_ColonistRocket : EngineTest
 {
     static GameObject Child(GameObject parent, string name)
@@ -92,6 +93,20 @@ public class J87_ColonistRocket : EngineTest
         go.AddComponent<CampaignTransmitter>();
         var cutscene = Child(quests, "RocketLanding").AddComponent<CutsceneRocketLanding>();
         cutscene.rocketPrefab = Child(cutscene.gameObject, "Rocket").AddComponent<RocketLander>();
+        cutscene.rocketPrefab.dustParticles = Child(cutscene.rocketPrefab.gameObject, "Dust").AddComponent<ParticleSystem>();
+        cutscene.rocketDistance = 30; cutscene.cameraDistance = 20; cutscene.landingDuration = 1;
+        cutscene.cameraSpeed = 10; cutscene.rocketRadius = 5; cutscene.cameraRadius = 1;
+        // The landing cutscene's helpers: camera blend, landing-spot finder, camera move, player lock, skip control.
+        var blend = Child(quests, "CameraBlend");
+        Set(blend.AddComponent<CameraBlend>(), "blendImage", blend.AddComponent<Image>());
+        quests.AddComponent<PositionFinder>();
+        quests.AddComponent<SimpleCutscene>();
+        Child(scene.Player.gameObject, "spacesuit");   // the player's suit model
+        quests.AddComponent<PlayerActivator>();
+        var directors = Child(quests, "CutscenesDirector");
+        var skip = directors.AddComponent<SkipCutscene>();
+        skip.circleImage = Child(Child(directors, "Skip"), "Circle").AddComponent<Image>();
+        directors.AddComponent<CutscenesDirector>();
         GameScene.Deserialized(quests);
         quests.SetActive(true);
         Frames(1);
@@ -116,9 +131,14 @@ public class J87_ColonistRocket : EngineTest
 
         antenna.AcceptRocketLanding();
         Assert.False(antenna.agreeLanding.interactable);
-        Tick(); Tick(); Tick(); // the waiting window would be over by now: the rocket is not lost
-        Assert.False(antenna.orderNew.interactable);
-        Assert.False(controller.CheckIsEnd(antenna.MissionLanding));
+        EngineHost.Frame(0.5f);   // the panel closes, the landing cutscene starts
+        Assert.True(scene.PauseMenu.Blocked);
+        Assert.False(scene.Player.GetComponent<PlayerInputHandler>().enabled);   // the player is locked
+        for (int i = 0; i < 20; i++) EngineHost.Frame(0.1f);   // the rocket lands (1 s), the camera's 1.4 s end
+        Assert.True(controller.CheckIsEnd(antenna.MissionLanding));   // landed
+        Assert.True(antenna.orderNew.interactable);
+        Assert.False(scene.PauseMenu.Blocked);
+        Assert.True(scene.Player.GetComponent<PlayerInputHandler>().enabled);
 
         controller.StartMission(antenna.SendNotify);
         antenna.Interaction();

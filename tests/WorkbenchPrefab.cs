@@ -15,7 +15,7 @@ public static class WorkbenchPrefab
         return go;
     }
 
-    static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+    public static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 
     /// <summary>Builds the bench; <paramref name="more"/> adds the caller's parts before it starts.</summary>
     public static WorkbenchTable Build(GameScene scene, Action<WorkbenchTable> more = null)

@@ -90,6 +90,15 @@ public class J47_Chemlab : EngineTest
         }
         var water = Holder("WaterHolder", 2, TypeOfSubstance.Water);
         var empty = Holder("EmptyHolder", 2, TypeOfSubstance.Empty);
+        // The tap station: a water spot and a carbon dioxide spot, each a holder, with its lights and water.
+        var tap = Child(lab, "Tap").AddComponent<TapStationChemlab>();
+        var tapButton = tap.gameObject.AddComponent<StationInteractableChemlab>();
+        tapButton.functionality = tap;
+        tapButton.canInteract = true;
+        var tapWater = Holder("TapWater", 1, TypeOfSubstance.Water);
+        GameScene.Set(tap, "waterSpot", tapWater.BasePhialPositions[0]);
+        GameScene.Set(tap, "dioxideSpot", Holder("TapDioxide", 1, TypeOfSubstance.Water).BasePhialPositions[0]);
+        foreach (var light in new[] { "waterTapLight", "waterRenderer", "dioxideTapLight" }) GameScene.Set(tap, light, Shaded(Child(tap.gameObject, light)));
         var station = Child(lab, "Electrolysis").AddComponent<ElectrolysisStationChemlab>();
         station.gameObject.AddComponent<StationInteractableChemlab>().functionality = station;
         GameScene.Parts(station, "uIElectrolysis", "waterLevel");
@@ -147,6 +156,14 @@ public class J47_Chemlab : EngineTest
             receiver.OnInteraction(holder.interactable);
             Frames(120);
         }
+        // The tap pours water into the first phial: locked while it fills, full and free again afterwards.
+        Move(phials[0], tapWater);
+        receiver.OnInteraction(tap.interactable);
+        Frames(30);
+        Assert.False(phials[0].interactable.canInteract);
+        Frames(200);
+        Assert.True(phials[0].interactable.canInteract);
+        Assert.InRange(phials[0].testRenderer.material.GetFloat("_Fill"), 0.9f, 1f);
         // Into the station's water spots; the refill empties them into its tank.
         foreach (var p in phials) Move(p, water);
         station.TryToRefill();

@@ -17,7 +17,10 @@ using Xunit;
 public class J71_LightVehicle : EngineTest
 {
     /// <summary>A quad (inactive) made as its prefab holds it: body, wheels, board, battery, screen, reset.</summary>
-    internal static GameObject Quad()
+    internal static GameObject Quad() => Quad<QuadEnabler>();
+
+    /// <summary>The same body with another light vehicle's enabler (the truck's prefab is a variant of it).</summary>
+    internal static GameObject Quad<T>() where T : LightVehicleEnabler
     {
         var go = new GameObject("Quad");
         go.SetActive(false);
@@ -36,7 +39,7 @@ public class J71_LightVehicle : EngineTest
         var exitDetector = exits.AddComponent<ExitVehicleObstacleDetector>();
         Set(exitDetector, "vehicleExitPoints", new List<Transform> { new GameObject("ExitLeft").transform });
         var holder = go.AddComponent<LightVehicleReferencesHolder>();
-        var enabler = go.AddComponent<QuadEnabler>();
+        var enabler = go.AddComponent<T>();
         var data = go.AddComponent<QuadData>();
         var vitals = go.GetComponent<VehicleUnitVitals>();
         var boardGo = new GameObject("Board");
@@ -70,13 +73,16 @@ public class J71_LightVehicle : EngineTest
         Set(enabler, "vehicleReset", go.AddComponent<VehicleReset>());
         Set(data, "vehicleReset", go.GetComponent<VehicleReset>());
         GameScene.Parts(data, "rocketEngineUpgrade", "crateUpgrade");   // the jet and crate mounts
-        enabler.jetController = new QuadJetController();
+        if (enabler is QuadEnabler quad) quad.jetController = new QuadJetController();
         enabler.quadStatus = new GameObject("MapStatus");
         Set(enabler, "lights", new GameObject("Lights"));
-        Set(enabler, "cratesObject", new GameObject("Crates"));
-        var achievements = go.AddComponent<_01_TelsaRen.Scripts.Car.QuadAchievementUnlocker>();
-        Set(achievements, "vehicleController", vc);
-        Set(enabler, "quadAchievementUnlocker", achievements);
+        if (enabler is QuadEnabler)
+        {
+            Set(enabler, "cratesObject", new GameObject("Crates"));
+            var achievements = go.AddComponent<_01_TelsaRen.Scripts.Car.QuadAchievementUnlocker>();
+            Set(achievements, "vehicleController", vc);
+            Set(enabler, "quadAchievementUnlocker", achievements);
+        }
         var screen = new GameObject("Screen").AddComponent<QuadScreenController>();
         screen.transform.SetParent(go.transform);
         GameScene.Parts(screen, "noBoardSprite", "standbySprite", "screenCanvas", "buttonsContainer", "speedText", "batterySlider", "batteryLevelValueText",

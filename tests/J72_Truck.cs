@@ -36,14 +36,6 @@ public class J72_Truck : EngineTest
         go.transform.SetParent(root.transform);
         var attachments = Child<LightVehicleAttachmentHolder>(root, "Attachments");
         attachments.LightVehicleReferenceHolder = holder;
-        Set(truck, "_marsTruckState_Idle_NothingAttached", new MarsTruckState_Idle_NothingAttached());
-        Set(truck, "_marsTruckState_Idle_VehicleAttached", new MarsTruckState_Idle_VehicleAttached());
-        Set(truck, "_marsTruckState_Idle_ResourcesAttached", new MarsTruckState_Idle_ResourcesAttached());
-        Set(truck, "_marsTruckState_Drivable_NothingAttached", new MarsTruckState_Drivable_NothingAttached());
-        Set(truck, "_marsTruckState_Drivable_VehicleAttached", new MarsTruckState_Drivable_VehicleAttached());
-        Set(truck, "_marsTruckState_Drivable_ResourcesAttached", new MarsTruckState_Drivable_ResourcesAttached());
-        Set(truck, "_marsTruckState_Unloading", new MarsTruckState_Unloading());
-        Set(truck, "_gameObjectSetsToEnable", new LightVehicleStateAbstract.ObjectsArray[0]);
         var hood = Child<QuadHood>(go, "Hood");
         Set(hood, "doorOpener", hood.gameObject.AddComponent<SimpleDoorOpener>());
         Set(hood, "boardController", go.GetComponentInChildren<QuadBoardController>(true));

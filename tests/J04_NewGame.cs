@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Freeplay;
 using Freeplay.Data;
 using PlayerProfile;
@@ -68,5 +69,64 @@ public class J04_NewGame : EngineTest
         // The free play setup saved the start conditions of the new game: the seed typed is the terrain's seed.
         Assert.Equal(42, ES2.LoadList<int>("GameData?tag=FreeplayStartConditions")[6]);
         Assert.Equal(42, FreeplayStartConditions.SEED_NUMBER);
+    }
+
+    /// <summary>J04 (campaign): MainMenu.StartNewGame → GameData holds the campaign mode, the intro's scene set loads in
+    /// order (gameplay scene, IntroBaseTerrain, IntroBaseSceneNewSystem), the start button waits; clicking it
+    /// (DataManager.ClickStartButton) starts the game.</summary>
+    [Fact]
+    public void CampaignStartsInTheIntroBase()
+    {
+        // The main menu's scene: the menu, and the sounds (kept into the game).
+        Evlemex.MainMenu menu = null;
+        SoundManager menuSound = null;
+        EngineHost.SceneBuilders["mainMenuNewUI"] = _ =>
+        {
+            menu = new GameObject("MainMenu").AddComponent<Evlemex.MainMenu>();
+            menu.gameObject.SetActive(false);
+            menuSound = GameScene.MakeSound();
+        };
+        StartScene.Register();
+        EngineHost.OpenScene(StartScene.Name);
+        Frames(2);
+        var dm = DataManager.Instance;
+        dm.gameObject.AddComponent<RGBcontroller>();
+        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
+        PlayerProfileDataLoader.SavePlayerData(ScriptableObject.CreateInstance<PlayerProfileData>());
+
+        // The intro's scenes: the gameplay scene (its terrain is the intro's, with no MapMagic), the intro base with its rooms.
+        var game = GameScene.OnNextLoad(g => Object.DestroyImmediate(Object.FindObjectOfType<MapMagic.Core.MapMagicObject>().gameObject));
+        Evlemex.OccupyMars.IntroBaseNewSystem.IntroBaseNewSystemInitializer intro = null;
+        EngineHost.SceneBuilders["IntroBaseSceneNewSystem"] = _ =>
+        {
+            intro = new GameObject("IntroBase").AddComponent<Evlemex.OccupyMars.IntroBaseNewSystem.IntroBaseNewSystemInitializer>();
+            GameScene.Parts(intro, "introBasePresentationTimeline");
+            J98_RemoteRover.AllParts(intro);
+            Set(intro, "buildingRoomCreator", intro.gameObject.AddComponent<Evlemex.OccupyMars.BuildingRoomSystem.Tools.BuildingRoomCreator>());
+        };
+        int logged = Log.Count;
+        menu.StartNewGame();
+        Frames(10);
+
+        Assert.Equal(GameMode.Campaign, ES2.Load<GameMode>("GameData?tag=GameMode"));
+        int i = 0;
+        foreach (var scene in new[] { GameScene.SceneName, "IntroBaseTerrain", "IntroBaseSceneNewSystem" })
+        {
+            int at = Log.FindIndex(l => l.StartsWith("[scene] loaded: " + scene));
+            Assert.True(at > i, scene);
+            i = at;
+        }
+        Assert.NotNull(intro);
+        Assert.False(dm.GameStarted);
+        var startButton = Get<GameObject>(dm, "startGameButton");
+        Assert.True(startButton.activeSelf);
+        Assert.Equal(0, Time.timeScale);   // the world waits for the start button
+
+        dm.ClickStartButton();   // the start button's click
+        Assert.True(dm.GameStarted);
+        Assert.False(startButton.activeSelf);
+        Assert.Equal(1, Time.timeScale);
+        Assert.NotNull(menuSound.musicQueuePlayer);   // the menu's sound manager, kept, started the game's music
+        Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
     }
 }

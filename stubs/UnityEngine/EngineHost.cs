@@ -106,14 +106,14 @@ namespace UnityEngine
             foreach (var b in s_Behaviours.ToArray()) if (!b.m_Destroyed) MonoBehaviour.InvokeMessage(b, "OnApplicationQuit");
         }
 
-        /// <summary>Ends the run: every object is destroyed, scenes, time and the quit request are reset, and the next run's [RuntimeInitializeOnLoadMethod] methods run (for tests that start the game again).</summary>
+        /// <summary>Ends the run: every object is destroyed, scenes (and their builders), time and the quit request are reset, and the next run's [RuntimeInitializeOnLoadMethod] methods run (for tests that start the game again).</summary>
         public static void Reset()
         {
             foreach (var o in Object.s_Live.ToArray())
                 if (o is GameObject g && g.transform.parent == null && !g.m_Destroyed) g.DestroyNow();
             foreach (var o in Object.s_Live.ToArray()) o.DestroyNow();
             s_Behaviours.Clear(); s_Coroutines.Clear(); s_PendingDestroy.Clear(); s_MainThread.Clear();
-            Tick = null;
+            Tick = null; SceneBuilders.Clear();
             QuitRequested = false; ExitCode = 0;
             Time.ResetClock();
             SceneManager.ResetScenes();

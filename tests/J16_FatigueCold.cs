@@ -1,8 +1,17 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.UI.ChangePanel;
+using UltimateSurvival.GUISystem;
+using UltimateSurvival;
+using UnityEngine;
+using UnityEngine.UI;
+using Utils;
 using Xunit;
 
 /// <summary>J16: PlayerDayCycle on the game clock (UniStorm's minutes → MainTimeControler): each 10-minute tick adds a
 /// tick awake and the tired warning fires once the player has been awake over 13.6 hours; a temperature under the
-/// cold limit hurts the player every second minute, and a mild one does not.</summary>
+/// cold limit hurts the player every second minute, and a mild one does not. Sleep: Bed.OnInteract opens the tablet's
+/// sleep page (TimerPanel), its dial picks the wake time (capped by the oxygen left), TimerPanel.FallASleep → ProceedSleep
+/// runs the clock to it and OnWakeUp reports the hours slept, hours awake reset and health full; on a tilted rover refused.</summary>
 public class J16_FatigueCold : EngineTest
 {
     [Fact]
@@ -38,5 +47,125 @@ public class J16_FatigueCold : EngineTest
         Assert.Equal(afterSecond, scene.Player.Health.Get());
         scene.Clock.updateFromForce(9, 4);
         Assert.Equal(afterSecond - (health - afterSecond), scene.Player.Health.Get(), 3);
+    }
+
+    [Fact]
+    public void BedSleepAdvancesTimeResetsFatigueAndHeals()
+    {
+        var scene = GameScene.Build(2);
+        J94_Helmet.Body(scene);
+        var rover = J98_RemoteRover.Rover(scene); // the rover with its bed (and the crosshair's prompts)
+        var timer = Tablet(scene);
+        CrainManipulation.Instance.vehicleCont = rover.vehicleController;
+        var bed = new GameObject("RoverBed").AddComponent<Bed>();
+        bed.camPos = new GameObject("CamPos").transform;
+        Set(bed, "animationStartTransform", new GameObject("LieDown").transform);
+        Frames(2);
+
+        // 22:00, awake 15 h, hurt; in the rover (its interior trigger, the engine's call); oxygen: a bottle at 60 %.
+        var inside = rover.RoverPanelController.inLightEnabler;
+        Set(inside, "screens", new GameObject("Screens"));
+        inside.RPC = rover.RoverPanelController;
+        inside.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>());
+        var bottle = new SavableItem(scene.AddItem("Oxygen Bottle", 2, 1, GameScene.Float("Durability", 100f)));
+        bottle.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(100f) { Current = 60f });
+        scene.OxygenTank.ItemHolders[0].SetItem(bottle);
+        scene.Player.IsGrounded.Set(true); // on the floor (the walking controller's ground check)
+        scene.Clock.updateFromForce(22, 0);
+        int day = scene.Clock.Day;
+        scene.DayCycle.HoursAwake = 90;
+        scene.Player.Health.Set(50f);
+        int slept = -1;
+        scene.GameEvents.OnSleepCompleted += h => slept = h;
+
+        void OpenBedAndPick(float hours)
+        {
+            bed.OnInteract(scene.Player);
+            Frames(2);
+            PlayerAnimatorController.Instance.LookingPipboy(); // the look animation's event: the tablet is up
+            Get<Slider>(timer, "timeSlider").value = hours; // hours ahead, dragged on the dial
+            timer.SetHourFromSlider();
+        }
+
+        // The rover parked on a 30° slope: sleeping is refused, the night goes on.
+        rover.vehicleController.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
+        OpenBedAndPick(8f);
+        timer.FallASleep();
+        Frames(60);
+        Assert.False(scene.Player.Lie.Active); // not lying down
+        Assert.Equal(UniStorm.UniStormSystem.EnableFeature.Enabled, scene.Clock.TimeFlow); // the time runs on
+
+        // Level again, at 22:00: ten hours asked for, but oxygen allows 50 ten-minute steps (60 % less the 10 % border): 06:20.
+        rover.vehicleController.transform.rotation = Quaternion.identity;
+        scene.Player.GetComponent<CCDrivenController>().enabled = false; // on the floor: the stand-in has no ground for the
+        scene.Player.IsGrounded.Set(true);                                // walking controller (back on since the tablet closed)
+        inside.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>()); // its controller on again in the trigger
+        scene.Clock.updateFromForce(22, 0);
+        OpenBedAndPick(10f);
+        Assert.Equal("06:20", Get<TMPro.TextMeshProUGUI>(timer, "chosenHour").text);
+        timer.FallASleep();
+        for (int i = 0; i < 2000 && slept < 0; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(8, slept);
+        Assert.Equal((day + 1, 6), (scene.Clock.Day, scene.Clock.Hour)); // woken at 06:20 the next day, the clock running since
+        Assert.InRange(scene.Clock.Minute, 20, 40);
+        Frames(400);
+        Assert.InRange(scene.DayCycle.HoursAwake, 1, 5); // reset: under an hour awake (ticks of 10 minutes)
+        Assert.Equal(100f, scene.Player.Health.Get());
+    }
+
+    /// <summary>The wrist tablet's parts (as the scene holds them): its transforms and view, its "Idle" and "Time" pages
+    /// (the sleep page on its screen), the player's hands, the things around it its opening touches, and the sleep cutscene's helpers.</summary>
+    static TimerPanel Tablet(GameScene scene)
+    {
+        Set(GameController.Crossair.listOfMessages[0], "m_Root", new GameObject("UsePrompt").AddComponent<Image>());
+        GameController.Crossair.m_GrabMessageParent = new GameObject("GrabPrompts");
+        var holder = new GameObject("TabletParts");
+        holder.SetActive(false);
+        var gui = GameController.controllerGUI;
+        Set(gui, "itemContextMenu", J29_Build.Menu<ItemContextMenu>(holder));
+        Set(gui, "itemContextCounterMenu", J29_Build.Menu<ItemContextCounterMenu>(holder));
+        holder.transform.SetParent(scene.Player.transform);
+        holder.AddComponent<FPManager>(); // the player's held tools (none)
+        var interactables = holder.AddComponent<InteractablesManager>();
+        Set(interactables, "trigger", holder.AddComponent<SphereCollider>());
+        Set(scene.GameController, "interactablesManager", interactables);
+        Set(holder.AddComponent<CameraBlend>(), "blendImage", holder.AddComponent<Image>());
+        holder.AddComponent<PositionFinder>();
+        holder.AddComponent<SimpleCutscene>();
+        new GameObject("spacesuit").transform.SetParent(scene.Player.transform);
+        holder.AddComponent<PlayerActivator>();
+        var circle = new GameObject("Circle");
+        circle.transform.SetParent(new GameObject("Skip").transform);
+        holder.AddComponent<SkipCutscene>().circleImage = circle.AddComponent<Image>();
+        holder.AddComponent<CutscenesDirector>();
+        Set(holder.AddComponent<Evlemex.OccupyMars.UI.Tips.TipsController>(), "tipPanel", new GameObject("TipPanel").AddComponent<RectTransform>()); // the HUD's tips
+        Set(scene.Player.GetComponent<PlayerInputHandler>(), "changePanelInputHandler", holder.AddComponent<ChangePanelInputHandler>());
+        GameScene.Deserialized(holder);
+        holder.SetActive(true);
+
+        var tablet = scene.Touchscreen;
+        tablet.pipboyTransform = new GameObject("Pipboy").transform;
+        tablet.normalPos = new GameObject("NormalPos").transform;
+        tablet.newPos = new GameObject("NewPos").transform;
+        tablet.actor = tablet.gameObject.AddComponent<Animator>();
+        tablet.crouchMask = new GameObject("CrouchMask").AddComponent<PipboyMaskForCrouch>();
+        tablet.toolCamera = scene.Player.GetComponent<CameraTypeToggler>().toolCamera;
+        var breakPoint = typeof(PlayerTouchscreen).GetNestedType("ResolutionBreakPoints", System.Reflection.BindingFlags.NonPublic);
+        var screens = System.Array.CreateInstance(breakPoint, 1); // the tablet's view for a 16:9 screen
+        screens.SetValue(System.Activator.CreateInstance(breakPoint), 0);
+        Set(screens.GetValue(0), "screenAspectRatio", 1.78f);
+        Set(tablet, "resolutions", screens);
+        var pages = tablet.gameObject.AddComponent<ChangePanelGroup>();
+        var idle = new ChangePanelGroup.GroupElement(new GameObject("Idle").AddComponent<ChangePanel>());
+        Set(idle, "name", "Idle");
+        var timer = scene.Pipboy.timerPanel;
+        var time = new ChangePanelGroup.GroupElement(timer.timePanel);
+        Set(time, "name", "Time");
+        Set(pages, "groups", new List<ChangePanelGroup.GroupElement> { idle, time });
+        Set(tablet, "pipboyChangePanelGroup", pages);
+        Get<Slider>(timer, "timeSlider").maxValue = 24f; // the dial: hours ahead of now
+        timer.transform.SetParent(tablet.canvas.transform);
+        timer.gameObject.SetActive(true);
+        return timer;
     }
 }

@@ -125,7 +125,7 @@ public class J29_Build : EngineTest
         pages.EnableGroup("Buildings");
     }
 
-    static T Menu<T>(GameObject parent) where T : Component
+    internal static T Menu<T>(GameObject parent) where T : Component
     {
         var go = BuildingPieces.Child(parent, typeof(T).Name);
         var menu = go.AddComponent<T>();

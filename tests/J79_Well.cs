@@ -10,8 +10,10 @@ using Xunit;
 /// <summary>J79: a well finished near a water spot (Well.BuildFinish, raised by its build steps) is joined to the spot
 /// with an efficiency from its distance; each 10-minute tick of the spots (WaterSpotController.AfterMinutes10Update, as
 /// the clock runs it) stores water, and methane and oxygen for its tanks, at that efficiency; a well short of power
-/// gives nothing. Start: the build steps finishing (CheckIfFinished, nothing left to add) on a terrain tile holding a
-/// spot linked as the loading screen's start button links spots; tanks built on its sockets.</summary>
+/// gives nothing; its panel's fill button (WellPanel.createWaterBottle) with no bottle refuses, with a part-empty bottle
+/// in the hotbar fills a full one from the stored water. Start: the build steps finishing (CheckIfFinished, nothing left
+/// to add) on a terrain tile holding a spot linked as the loading screen's start button links spots; tanks built on its
+/// sockets.</summary>
 public class J79_Well : EngineTest
 {
     static GameObject Child(GameObject parent, string name)
@@ -89,6 +91,14 @@ public class J79_Well : EngineTest
         well._waterSectionManager = Section(go, "Water", SubstanceType.Water);
         well._MethaneSectionManager = Section(go, "Methane", SubstanceType.Methane);
         well._OxygenSectionManager = Section(go, "Oxygen", SubstanceType.Oxygen);
+        well.waterCreatedItem = Holder(go, "WaterBottle");
+        well.oxygenCreatedItem = Holder(go, "OxygenBottle");
+        var panel = Child(go, "Panel").AddComponent<WellPanel>();   // its panel: the fill button, bar and figures
+        Set(panel, "well", well);
+        panel.progress = Child(panel.gameObject, "Progress").AddComponent<UnityEngine.UI.Image>();
+        foreach (var text in new[] { "infoOnBarText", "storedWaterText", "storedOxygenText", "storedMethaneText", "producingWaterText", "producingOxygenText", "producingMethaneText",
+            "suppiledPowerText", "neededPowerText", "currentWaterInSpotText", "maxWaterInSpotText", "flowInWaterSpotText", "currentWaterEfficiencyText", "currentOxygenEfficiencyText", "currentMethanEfficiencyText" })
+            Set(panel, text, Child(panel.gameObject, text).AddComponent<TMPro.TextMeshProUGUI>());
         well.leftTankSocket.DoAfterBuilding.AddListener(well.DoAfterBuilding);
         well.rightTankSocket.DoAfterBuilding.AddListener(well.DoAfterBuilding);
         GameScene.Deserialized(go);
@@ -124,5 +134,31 @@ public class J79_Well : EngineTest
         spots.AfterMinutes10Update();
         Assert.Equal(0f, well.lastProduction);
         Assert.Equal(1f, well._waterSectionManager.getActualStore(), 3);
+
+        // The panel's fill button, powered again: with no bottle refused; a bottle at 75 of 100 in the hotbar is taken
+        // and a full one made in the well's holder from the stored water, which the player can take after the filling.
+        Supply(well._singlePowerDevice, true);
+        panel.createWaterBottle();
+        Frames(1);
+        Assert.Equal(Language.Get(KeyTranslation.NoBottleToFill).ToUpper(), Get<TMPro.TextMeshProUGUI>(panel, "infoOnBarText").text);
+        Assert.False(well.waterCreatedItem.gameObject.activeSelf);
+        var bottle = new SavableItem(scene.AddItem("Water Bottle", 90, 1, GameScene.Float("Durability", 100f)));
+        bottle.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(100f) { Current = 75f });
+        scene.HotbarContainer.TryAddItem(bottle);
+        panel.createWaterBottle();
+        Assert.Null(scene.HotbarContainer.GetItem("Water Bottle"));
+        float left = well._waterSectionManager.getActualStore();
+        Assert.True(left > 0f && left < 1f);
+        Assert.Equal(100f, well.waterCreatedItem.ItemToAdd.GetPropertyValue("Durability").Float.Current);
+        Frames(110);
+        Assert.True(well.waterCreatedItem.GetComponent<Collider>().enabled);
+    }
+
+    static DeviceCreatedItem Holder(GameObject parent, string name)
+    {
+        var go = Child(parent, name);
+        go.SetActive(false);
+        go.AddComponent<BoxCollider>();
+        return go.AddComponent<DeviceCreatedItem>();
     }
 }

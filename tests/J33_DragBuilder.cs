@@ -67,7 +67,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>A loose part lying in the world.</summary>
-    static DragBuilderPart Part(string name, Vector3 at)
+    internal static DragBuilderPart Part(string name, Vector3 at)
     {
         var go = new GameObject(name);
         go.SetActive(false);
@@ -83,7 +83,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>The player carries the part against the socket (the trigger contact) and presses interact.</summary>
-    static void Snap(GameScene scene, DragBuilderPart part, Socket socket)
+    internal static void Snap(GameScene scene, DragBuilderPart part, Socket socket)
     {
         scene.Player.SelectedDragableObject.Set(part);
         part.OnTriggerEnterWrap(socket.GetComponent<Collider>());

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Evlemex.OccupyMars.DragBuilder;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.Rover;
 using PELLANOR.NPhysics;
@@ -12,8 +13,8 @@ using Xunit;
 /// <summary>J71: the quad entered (LightVehicleEnabler.EnableVehicle, as its OnInteract calls it): with a good board the
 /// player is seated; driving draws the battery and an emptied battery lowers the engine power and speed limit; getting
 /// off is refused at speed, stopped the player is out; with the board broken or taken out the circuit check refuses
-/// entry. Start: EnableVehicle/DisableVehicle on a quad made as its prefab holds it (the jet needs its drag-built part
-/// and is not tried).</summary>
+/// entry; boost (the player's input, read by the quad's update) fires no jet until the rocket engine part is drag-built
+/// onto its mount, then the jet pushes the quad and heats. Start: EnableVehicle/DisableVehicle on a quad made as its prefab holds it.</summary>
 public class J71_LightVehicle : EngineTest
 {
     /// <summary>A quad (inactive) made as its prefab holds it: body, wheels, board, battery, screen, reset.</summary>
@@ -73,7 +74,23 @@ public class J71_LightVehicle : EngineTest
         Set(enabler, "vehicleReset", go.AddComponent<VehicleReset>());
         Set(data, "vehicleReset", go.GetComponent<VehicleReset>());
         GameScene.Parts(data, "rocketEngineUpgrade", "crateUpgrade");   // the jet and crate mounts
-        if (enabler is QuadEnabler quad) quad.jetController = new QuadJetController();
+        if (enabler is QuadEnabler quad)
+        {
+            quad.jetController = new QuadJetController { usageTime = 2f, minPossibleMaxSpeed = 40f, maxPossibleMaxSpeed = 60f, maxPossibleForce = 500f };
+            GameScene.Parts(go, quad.jetController, "jetParticles");
+            // The jet's mount: one socket that takes the rocket engine part; a part built there installs the jet.
+            var socket = BuildingPieces.Child(data.RocketEngineUpgrade.gameObject, "JetSocket").AddComponent<UltimateSurvival.Building.Socket>();
+            socket.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            var engine = new GameObject("RocketEnginePrefab");
+            engine.SetActive(false);
+            engine.AddComponent<UltimateSurvival.Building.BuildingPiece>().m_PieceName = "QuadRocketEngine";
+            socket.PieceOffsets.Add(new UltimateSurvival.Building.Socket.PieceOffset(engine.GetComponent<UltimateSurvival.Building.BuildingPiece>(), Vector3.zero, Vector3.zero));
+            Set(data.RocketEngineUpgrade, "sockets", new[] { new DragBuilderSocket { Socket = socket, EnableOnPlace = new int[0], OutlineColliderOnSnap = new GameObject[0] } });
+            var onAdd = new DragBuilderStatic.OnBSomethingDoOnSocket();
+            onAdd.AddListener(data.AddRocketEngine);
+            Set(data.RocketEngineUpgrade, "onAddPart", onAdd);
+            Set(quad.jetController, "quadJetDragBuilder", data.RocketEngineUpgrade);
+        }
         enabler.quadStatus = new GameObject("MapStatus");
         Set(enabler, "lights", new GameObject("Lights"));
         if (enabler is QuadEnabler)
@@ -116,6 +133,7 @@ public class J71_LightVehicle : EngineTest
         var limiter = go.GetComponent<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModuleWrapper>().module;
         var enabler = go.GetComponent<QuadEnabler>();
         var board = go.GetComponentInChildren<QuadBoardController>(true);
+        var data = go.GetComponent<QuadData>();
         go.SetActive(true);
         Frames(3);
 
@@ -130,6 +148,29 @@ public class J71_LightVehicle : EngineTest
         for (int i = 0; i < 10; i++) EngineHost.Frame(1f);
         Assert.True(enabler.batteryController.GetBatteryLevel() < full);
         Assert.Equal(40f, limiter.speedLimit, 1);
+
+        // Boost held with no engine on the jet mount: no jet, no push, no jet gauge.
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        var body = go.GetComponent<Rigidbody>();
+        var screen = go.GetComponentInChildren<QuadScreenController>(true);
+        float before = Vector3.Dot(body.velocity, go.transform.forward);
+        input.SetButtonState("Boost", true);
+        Frames(5);
+        Assert.False(enabler.jetController.isJetInUse);
+        Assert.Equal(before, Vector3.Dot(body.velocity, go.transform.forward), 3);
+        Assert.False(screen.jetSliderGameObject.activeSelf);
+
+        // The rocket engine part carried to the mount and snapped in: boost now fires the jet, pushing the quad and heating it.
+        scene.AddItem("QuadRocketEngine", 455);
+        J33_DragBuilder.Snap(scene, J33_DragBuilder.Part("QuadRocketEngine", go.transform.position), data.RocketEngineUpgrade.GetSockets()[0].Socket);
+        Frames(5);
+        Assert.True(enabler.jetController.isJetInUse);
+        Assert.True(Vector3.Dot(body.velocity, go.transform.forward) > before);
+        Assert.True(screen.jetSliderGameObject.activeSelf);
+        Assert.NotEqual("0%", screen.jetLevelValueText.text);
+        input.SetButtonState("Boost", false);
+        Frames(2);
+        Assert.False(enabler.jetController.isJetInUse);
 
         // A long drive empties the battery: the engine power and the speed limit drop.
         for (int i = 0; i < 12; i++) EngineHost.Frame(100f);

@@ -1,9 +1,12 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.Controllers.Devices.Data;
 using Evlemex.OccupyMars.Controllers.Devices.Usable;
 using Evlemex.OccupyMars.DroneHelicopter;
 using Evlemex.OccupyMars.DroneHelicopter.Batteries;
 using Evlemex.OccupyMars.DroneHelicopter.Boards;
 using Evlemex.OccupyMars.DroneHelicopter.CollisionDetectors;
 using Evlemex.OccupyMars.DroneHelicopter.Engines;
+using Rewired;
 using UltimateSurvival;
 using UnityEngine;
 using Xunit;
@@ -39,11 +42,18 @@ public class J80_HelicopterDrone : EngineTest
         Set(drone, "engines", engines);
         Set(drone, "collisionController", new CollisionDetectorController());
         Set(drone, "groundTransform", new GameObject("ground").transform);
+        var forces = Get<object>(drone, "forces");
+        Set(forces, "Up", 20f);   // climbing, a velocity change a second at full power
+        Set(drone, "forces", forces);
+        Set(drone, "slowdownThreshold", 1f);
         var device = new GameObject("Controller");
         device.transform.SetParent(go.transform);
         var usable = device.AddComponent<UsableHelicopterDrone>();
         Set(usable, "drone", drone);
         Set(usable, "pickable", go.AddComponent<SimpleItemPickup>());
+        var view = new UsableControllerDevice.CameraContainer { CameraObject = new GameObject("DroneCamera"), Mode = CameraModesEditor.FirstScreen };
+        Set(usable, "defaultCameraMode", CameraModesEditor.FirstScreen);
+        Set(usable, "cameraModes", new List<UsableControllerDevice.CameraContainer> { view });
         var boardGo = new GameObject("Board");
         boardGo.transform.SetParent(go.transform);
         var board = boardGo.AddComponent<HelicopterDroneBoard>();
@@ -61,12 +71,30 @@ public class J80_HelicopterDrone : EngineTest
         for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
         Assert.Equal(100f, battery.Amount);
 
-        drone.Activate();
-        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);   // one second: 4 engines idling at 0.5 x 2 a second
+        // The player's remote controller connects to the drone: its controls take the sticks, the engines start.
+        J94_Helmet.Body(scene);
+        var remote = J98_RemoteRover.Remote(scene);
+        usable.Connect(remote);
+        Assert.True(usable.InUse && usable.Active);
+        // Each frame the connected remote hands the sticks to the drone (RemoteController.Update's drive, which its
+        // own connecting can't reach here: the stand-in's physics finds no ground under the player).
+        void Fly(float seconds) { for (int i = 0; i < seconds * 10; i++) { usable.Use(); EngineHost.Frame(0.1f); } }
+        Fly(1);   // sticks at rest: one second of 4 engines idling at 0.5 x 2 a second, and no movement
         Assert.Equal(96f, battery.Amount, 2);
         Assert.All(engines, e => Assert.True(e.Enabled && e.AbsolutePower > 0.5f));
+        Assert.Equal(Vector3.zero, go.GetComponent<Rigidbody>().velocity);
 
+        // Throttle up: the drone climbs, and the engines draw more than idling.
+        var sticks = ReInput.players.GetPlayer(0);
+        sticks.SetAxisValue("Engine Power HelicopterDrone", 1f);
+        Fly(1);
+        Assert.True(go.GetComponent<Rigidbody>().velocity.y > 1f);
+        Assert.True(battery.Amount < 92f);
+
+        // Switched off (as the remote's disconnecting does): the engines stop drawing and the drone goes back to landing.
+        sticks.SetAxisValue("Engine Power HelicopterDrone", 0f);
         drone.Deactivate();
+        Assert.True(drone.Landing);
         EngineHost.Frame(0.1f);
         float left = battery.Amount;
         for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);

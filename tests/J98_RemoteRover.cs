@@ -90,6 +90,29 @@ public class J98_RemoteRover : EngineTest
         return enabler;
     }
 
+    /// <summary>The remote controller in the player's hands, taken out.</summary>
+    internal static RemoteController Remote(GameScene scene)
+    {
+        var hands = new GameObject("FPManager");   // the player's held tools
+        hands.SetActive(false);
+        hands.transform.SetParent(scene.Player.transform);
+        hands.AddComponent<FPManager>();
+        var remote = new GameObject("RemoteController");
+        remote.SetActive(false);
+        remote.transform.SetParent(hands.transform);
+        var user = remote.AddComponent<RemoteController>();
+        Set(user, "outputStream", remote.AddComponent<RawImage>());
+        Set(user, "RCAnimator", remote.AddComponent<Animator>());
+        Set(user, "deviceHandler", remote.GetComponent<Evlemex.OccupyMars.Controllers.Handlers.VehiclesControllerHandler>());
+        Set(user, "KeepTransform", hands.transform);   // held in the player's hand
+        AllParts(user);
+        GameScene.Deserialized(hands);
+        hands.SetActive(true);
+        remote.SetActive(true);
+        Frames(1);
+        return user;
+    }
+
     [Fact]
     public void ConnectsToTheRoverAndEndsOutOfRange()
     {
@@ -106,23 +129,7 @@ public class J98_RemoteRover : EngineTest
         Frames(2);
         Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
 
-        var hands = new GameObject("FPManager");   // the player's held tools
-        hands.SetActive(false);
-        hands.transform.SetParent(player.transform);
-        hands.AddComponent<FPManager>();
-        var remote = new GameObject("RemoteController");
-        remote.SetActive(false);
-        remote.transform.SetParent(hands.transform);
-        var user = remote.AddComponent<RemoteController>();
-        Set(user, "outputStream", remote.AddComponent<RawImage>());
-        Set(user, "RCAnimator", remote.AddComponent<Animator>());
-        Set(user, "deviceHandler", remote.GetComponent<Evlemex.OccupyMars.Controllers.Handlers.VehiclesControllerHandler>());
-        Set(user, "KeepTransform", hands.transform);   // held in the player's hand
-        AllParts(user);
-        GameScene.Deserialized(hands);
-        hands.SetActive(true);
-        remote.SetActive(true);
-        Frames(1);
+        var user = Remote(scene);
         // From inside a building the rover can't be used.
         scene.GameControllerSecond.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Inside;
         Assert.False(usable.CanBeUsed());

@@ -11,15 +11,15 @@ using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J80: the helicopter drone switched on (HelicopterDrone.Activate, as its controller device does on
-/// connecting): its engines start, spin up and draw on the solar battery each frame; switched off they stop drawing.
-/// Its circuit board breaking takes the board from the drone, and the device then refuses use; the broken board
-/// taken out goes to the player's inventory. Start: Activate and the board's calls (the remote controller tool that
-/// connects to the drone and feeds it the stick input is not built).</summary>
+/// <summary>J80: the helicopter drone flown from the player's remote controller (UsableHelicopterDrone.Connect, which
+/// switches the input to the drone's controls and calls HelicopterDrone.Activate): idling it draws on the solar battery
+/// and stays put; on throttle input it climbs and draws more; switched off its engines stop drawing and it goes back
+/// to landing. Its circuit board breaking takes the board from the drone, and the device then refuses use; the broken
+/// board taken out goes to the player's inventory. Start: UsableHelicopterDrone.Connect, the sticks through Rewired.</summary>
 public class J80_HelicopterDrone : EngineTest
 {
     [Fact]
-    public void EnginesDrawTheBatteryAndABrokenBoardStopsUse()
+    public void ClimbsOnThrottleDrawingTheBatteryAndABrokenBoardStopsUse()
     {
         var scene = GameScene.Build();
         scene.AddItem("BoardDrone", 60, 1, GameScene.Float("Durability", 64f));

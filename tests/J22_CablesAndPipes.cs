@@ -1,4 +1,7 @@
+using Evlemex.OccupyMars.ElecSubsSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using Evlemex.OccupyMars.ElecSubsSystem.Substance;
+using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
@@ -7,7 +10,9 @@ using Xunit;
 /// J22: the player carrying a power cable plugs its ends in at two power sockets (PowerPlugSocket.OnInteract: a closed
 /// socket opens first, an open one takes the carried end → BaseHubManager.PlugIn): a generator's out socket to a room's
 /// in socket links them and the room gets the generator's power; a cable from one generator's out socket to another's
-/// out socket is refused.
+/// out socket is refused. CableSystemFPObject.On_Draw (the player equips cable, FPManager draws the cable tool): a cable
+/// takes 15 from hand and inventory, too little is refused; the player holds the laid cable's end. WaterPlugSocket.OnInteract:
+/// a drawn pipe's ends plugged in at a pump's out socket and a tank's in socket link pump and tank.
 /// </summary>
 public class J22_CablesAndPipes : EngineTest
 {
@@ -69,5 +74,125 @@ public class J22_CablesAndPipes : EngineTest
         start.sparkParticle = BuildingPieces.Child(start.gameObject, "Spark").AddComponent<ParticleSystem>();
         end.sparkParticle = BuildingPieces.Child(end.gameObject, "Spark").AddComponent<ParticleSystem>();
         return (start, end);
+    }
+
+    [Fact]
+    public void DrawingTheCableTakesItFromHandAndInventoryAndTooLittleIsRefused()
+    {
+        var scene = GameScene.Build();
+        var kind = scene.AddItem("Power Cable", 200, 50);
+        Hands(scene, kind.Name, CablePrefab<PowerDragCable>("PowerCable"));
+        scene.HotbarContainer.TryAddItem(kind, 10);
+        scene.Backpack.TryAddItem(kind, 4);
+        Frames(2);
+
+        var inHand = scene.HotbarContainer.ItemHolders[0].CurrentItem;
+        Assert.True(scene.Player.ChangeEquippedItem.Try(inHand, false)); // 14 cable: too little
+        Frames(2);
+        Assert.Equal(10, scene.HotbarContainer.GetItemCount(kind.Name));
+        Assert.Equal(4, scene.Backpack.GetItemCount(kind.Name));
+        Assert.Null(scene.Player.EquippedItem.Get()); // put away
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+
+        scene.Backpack.TryAddItem(kind, 8);
+        Assert.True(scene.Player.ChangeEquippedItem.Try(inHand, false)); // 18
+        Frames(2);
+        Assert.Equal(0, scene.HotbarContainer.GetItemCount(kind.Name));
+        Assert.Equal(7, scene.Backpack.GetItemCount(kind.Name));
+        var held = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
+        Assert.NotNull(held.GetComponentInParent<BuildingCable>());
+        Assert.True(held.isEnd);
+    }
+
+    [Fact]
+    public void PipeLinksPumpToTank()
+    {
+        var scene = GameScene.Build();
+        var kind = scene.AddItem("Pipe", 201, 50);
+        Hands(scene, kind.Name, CablePrefab<WaterDragCable>("Pipe"));
+        scene.HotbarContainer.TryAddItem(kind, 15);
+        var pump = Water("Pump", d => { d.isProduce = true; d.valuePerHour = 5f; });
+        var tank = Water("Tank", d => d.isStore = true);
+        Frames(2);
+
+        scene.Player.ChangeEquippedItem.Try(scene.HotbarContainer.ItemHolders[0].CurrentItem, false);
+        Frames(2);
+        var end = scene.Player.SelectedDragableObject.Get().GetComponent<WaterDragCable>();
+        pump.outHub.GetComponentInChildren<WaterPlugSocket>().OnInteract(scene.Player);
+        Frames(30);
+        end.secondDragCable.OnInteract(scene.Player); // the other end picked up
+        tank.inHub.GetComponentInChildren<WaterPlugSocket>().OnInteract(scene.Player);
+        Frames(30);
+        Assert.Same(pump.outHub, end.connectedHub);
+        Assert.Same(tank.inHub, end.secondDragCable.connectedHub);
+        Assert.Equal(SubstanceType.Water, end.SubstanceType);
+        Assert.Contains(pump.connectedUnits, c => c.unit == tank);
+        Assert.Contains(tank.connectedUnits, c => c.unit == pump);
+    }
+
+    /// <summary>The player's hands (FPManager) holding the cable tool, which lays <paramref name="prefab"/>.</summary>
+    static void Hands(GameScene scene, string item, BuildingCable prefab)
+    {
+        var hands = BuildingPieces.Child(scene.Player.gameObject, "FPManager");
+        var tool = BuildingPieces.Child(hands, item).AddComponent<CableSystemFPObject>();
+        Set(tool, "m_ObjectName", item);
+        tool.cablePrefab = prefab.gameObject;
+        hands.AddComponent<FPManager>();
+        var rover = new GameObject("Driving"); // the rover's panel, whose light trigger tells whether the player is in the rover
+        rover.SetActive(false);
+        GameScene.RoverPanel(CrainManipulation.Instance, rover.AddComponent<RoverEnabler>());
+    }
+
+    /// <summary>A laid cable's prefab (under an inactive holder, as assets stay out of the scene): a tube of nodes with a plug at each end.</summary>
+    static BuildingCable CablePrefab<T>(string name) where T : MonoBehaviour, IDragCable
+    {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        var node = BuildingPieces.Child(holder, "Node").AddComponent<CableSystemNode>();
+        var go = BuildingPieces.Child(holder, name);
+        var piece = go.AddComponent<BuildingCable>();
+        piece.m_PieceName = name;
+        var tube = go.AddComponent<CableSystemFreezeTube>();
+        piece.Cable = tube;
+        tube.BuildingCable = piece;
+        Set(tube, "prefabNode", node.transform);
+        Set(tube, "numberOfNodes", 4);
+        var renderer = BuildingPieces.Child(go, "Tube");
+        renderer.AddComponent<MeshRenderer>();
+        tube.tubeRenderer = renderer.AddComponent<TubeRenderer>();
+        tube.tubeRenderer.cable = tube;
+        var storage = ScriptableObject.CreateInstance<ElecSubsDataStorage>();
+        foreach (var field in new[] { "objectInsideStart", "objectInsideEnd" })
+        {
+            var plug = BuildingPieces.Child(go, field).AddComponent<T>();
+            Set(plug, "elecSubsDataStorage", storage);
+            Set(plug, "isEnd", field == "objectInsideEnd");
+            Set(tube, field, plug.gameObject);
+        }
+        GameScene.Deserialized(go);
+        return piece;
+    }
+
+    /// <summary>A water device as its prefab holds it: an in and an out hub, each with a water plug and its socket.</summary>
+    static SingleWaterDevice Water(string name, System.Action<SingleWaterDevice> settings)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        var device = go.AddComponent<SingleWaterDevice>();
+        settings(device);
+        foreach (var side in new[] { "inHub", "outHub" })
+        {
+            var hub = BuildingPieces.Child(go, side).AddComponent<WaterHubManager>();
+            hub.currentDeviceObj = go;
+            var plug = BuildingPieces.Child(hub.gameObject, "Plug");
+            plug.AddComponent<BoxCollider>();
+            var plugSocket = plug.AddComponent<WaterPlugSocket>();
+            Set(plugSocket, "socket", BuildingPieces.Child(plug, "Socket").AddComponent<Socket>());
+            Set(plugSocket, "substanceType", SubstanceType.Water);
+            Set(device, side, hub);
+        }
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        return device;
     }
 }

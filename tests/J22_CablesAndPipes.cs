@@ -86,8 +86,7 @@ public class J22_CablesAndPipes : EngineTest
         scene.Backpack.TryAddItem(kind, 4);
         Frames(2);
 
-        var inHand = scene.HotbarContainer.ItemHolders[0].CurrentItem;
-        Assert.True(scene.Player.ChangeEquippedItem.Try(inHand, false)); // 14 cable: too little
+        Assert.True(scene.Hotbar.TrySelectSlot(0)); // 14 cable: too little
         Frames(2);
         Assert.Equal(10, scene.HotbarContainer.GetItemCount(kind.Name));
         Assert.Equal(4, scene.Backpack.GetItemCount(kind.Name));
@@ -95,7 +94,7 @@ public class J22_CablesAndPipes : EngineTest
         Assert.Null(scene.Player.SelectedDragableObject.Get());
 
         scene.Backpack.TryAddItem(kind, 8);
-        Assert.True(scene.Player.ChangeEquippedItem.Try(inHand, false)); // 18
+        Assert.True(scene.Hotbar.TrySelectSlot(0)); // 18: the same slot again draws it
         Frames(2);
         Assert.Equal(0, scene.HotbarContainer.GetItemCount(kind.Name));
         Assert.Equal(7, scene.Backpack.GetItemCount(kind.Name));

@@ -58,7 +58,7 @@ namespace UltimateSurvival.GUISystem
         }
 
         /// <summary>
-        /// Selects the slot and equips its item; the selected slot again deselects it and puts the item away.
+        /// Selects the slot and equips its item; the selected slot again deselects it and puts the item away (equips it again when it was put away meanwhile).
         /// False when there is no such slot or the player may not change the item now.
         /// </summary>
         public bool TrySelectSlot(int index)
@@ -68,7 +68,7 @@ namespace UltimateSurvival.GUISystem
                 return false;
 
             var player = GameController.LocalPlayer;
-            if (index == m_SelectedIndex)
+            if (index == m_SelectedIndex && (player == null || player.EquippedItem.Get() != null))
             {
                 if (player != null && !player.ChangeEquippedItem.Try(null, false))
                     return false;

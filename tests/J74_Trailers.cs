@@ -1,56 +1,28 @@
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
+using Evlemex.OccupyMars.UI.ChangePanel;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J74: a semi-trailer picked up and dropped by the rover's hook (Trailer.TryChangeStatus): a tank trailer in
 /// reach is lifted onto the hook and the panel shows its fill; dropped, it is on the ground again and the hook is free;
 /// with nothing in reach nothing happens. Start: TryChangeStatus on the rover's hook (the trailer's reach is the
-/// engine's trigger call, the hook's states the animator's; TrailerChanger is not tried).</summary>
+/// engine's trigger call, the hook's states the animator's). And the crusher-printer's trailer changer (TrailerChanger)
+/// swapping the rover's trailer for one from its magazine. Start: the screen's apply button (ShredderPrinterPanel.ApplyMove)
+/// after the player moved the trailers between its slots (the slots' submit, as a pad does).</summary>
 public class J74_Trailers : EngineTest
 {
     [Fact]
     public void TankTrailerPickedUpAndDropped()
     {
         var scene = GameScene.Build();
-        var crane = Object.FindObjectOfType<CrainManipulation>();
-        var asleep = new GameObject("Driving");
-        asleep.SetActive(false);
-        var panel = GameScene.RoverPanel(crane, asleep.AddComponent<RoverEnabler>());
-        GameScene.Parts(panel, "semiTruckImage", "semiTruckImageFill", "semiTruckBar", "multiTankText", "attachHookEmis", "rSideMissingContainerPanel");
-        panel.semiTruckImage.material = new Material((Shader)null);
-        panel.semiTruckImageFill.material = new Material((Shader)null);
-        var rack = new GameObject("Rack");
-        rack.transform.SetParent(panel.transform);
-        rack.AddComponent<RoverChangeBitController>().RPC = panel;
-        GameScene.Deserialized(panel.gameObject);
-        panel.gameObject.SetActive(true);
-
-        var hookGo = new GameObject("Hook");
-        var hook = hookGo.AddComponent<Trailer>();
-        hook.m_Animator = hookGo.AddComponent<Animator>();
-        GameScene.Parts(hook, "ParentPoint", "checkPlace", "_as");
-        GameScene.Deserialized(hookGo);
-
-        var tank = new GameObject("TankTrailer") { tag = "RoverPickupElement" };
-        tank.SetActive(false);
-        tank.AddComponent<Rigidbody>();
-        tank.AddComponent<BoxCollider>();
-        tank.AddComponent<SemiTrailerData>().semiTrailerType = Trailer.SemiTruckType.Tank;
-        var body = new GameObject("Body");
-        body.transform.SetParent(tank.transform);
-        body.AddComponent<BoxCollider>();
-        var device = body.AddComponent<SingleWaterDevice>();
-        device.maxStoreValue = 100f;
-        var tanks = body.AddComponent<TanksPanel>();
-        tanks.tankType = Trailer.SemiTruckType.Tank;
-        tanks.waterDevices.Add(device);
-        Set(tanks, "currentWaterDevivesVolume", new System.Collections.Generic.List<TMPro.TextMeshProUGUI> { new GameObject("Volume").AddComponent<TMPro.TextMeshProUGUI>() });
-        GameScene.Deserialized(tank);
+        var hook = RoverHook(out var panel);
+        var tank = TankTrailer("TankTrailer");
         tank.transform.position = new Vector3(4f, 0f, 0f);
         tank.SetActive(true);
         Frames(3);
-        device.setActualStore(40f);
+        tank.GetComponentInChildren<SingleWaterDevice>().setActualStore(40f);
 
         hook.TryChangeStatus();   // nothing in reach
         Assert.False(hook.isPicking);
@@ -72,5 +44,173 @@ public class J74_Trailers : EngineTest
         Assert.Null(tank.transform.parent);
         Assert.False(tank.GetComponent<SemiTrailerData>().attached);
         Assert.Equal(Trailer.SemiTruckType.None, hook.WhatIsConnected);
+    }
+
+    [Fact]
+    public void CrusherSwapsTheRoversTankForOneFromItsMagazine()
+    {
+        var scene = GameScene.Build();
+        var hook = RoverHook(out var panel);
+        var tank = TankTrailer("TankTrailer");
+        tank.SetActive(true);
+        Frames(3);
+        tank.GetComponentInChildren<SingleWaterDevice>().setActualStore(40f);
+        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
+
+        // The crusher-printer: its gantry crane, the tank prefab it makes a stored tank from, its screen and drop zone.
+        var room = GameScene.Room("CrusherPrinter");
+        Set(room.AddComponent<BigShredder>(), "pieceVitals", room.AddComponent<UltimateSurvival.PieceVitals>());
+        GameScene.Parts(room.GetComponent<BigShredder>(), "deadSmokes");
+        var changer = room.AddComponent<TrailerChanger>();
+        GameScene.Parts(changer, "mainGantry", "gantry", "gantryGrabber", "mover", "spownPlaceTank", "steelRope", "magazineDoors", "_as", "_as2");
+        changer.steelRope.material = new Material((Shader)null);
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        changer.Tank = TankTrailer("TankPrefab");
+        changer.Tank.transform.SetParent(prefabs.transform);
+        changer.Tank.SetActive(true);
+        var screen = CrusherScreen(scene, room);
+        var zone = new GameObject("DropZone");
+        zone.transform.SetParent(room.transform);
+        Set(zone.AddComponent<SemiTrailerCheck>(), "semiTrailerHandler", room);
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        for (int i = 0; i < 3; i++) EngineHost.Frame(3f);   // the crusher looks up the rover's hook
+        zone.SendMessage("OnTriggerEnter", hook.GetComponent<Collider>());
+        screen.semiTrailersInMagazine[0] = new ShredderSemiTank((int)SubstanceType.Water, 70f);   // a tank stored earlier
+        var trailersTab = Get<ChangePanel>(screen, "semiTrailersChangePanel");
+        trailersTab.WhenEnable.AddListener(screen.RefreshSlots);   // as the screen's prefab wires it: opened, the slots are filled
+        trailersTab.Enable(true);   // the player opens the screen's trailers tab
+
+        // Applied with nothing moved: no swap; the slots show the rover's tank and the stored one.
+        var onRover = Get<SemiTrailerDragContainer>(screen, "semiTrailerContainerRover").DragElements[0];
+        var stored = Get<SemiTrailerDragContainer>(screen, "semiTrailerContainerShredder").DragElements[0];
+        screen.ApplyMove();
+        Assert.False(changer.isWorking);
+        Assert.Equal(40f, ((ShredderSemiTank)onRover.SemiTrailer).value);
+
+        // The stored tank moved onto the rover's slot (the rover's goes to the magazine), applied: the crane swaps them.
+        stored.OnSubmit(new BaseEventData(EventSystem.current));
+        onRover.OnSubmit(new BaseEventData(EventSystem.current));
+        screen.ApplyMove();
+        Assert.True(changer.isWorking);
+        for (int i = 0; i < 200 && changer.isWorking; i++) EngineHost.Frame(1f);
+        Assert.False(changer.isWorking);
+        Assert.True(tank == null);   // the rover's tank went into the magazine...
+        Assert.Equal(40f, ((ShredderSemiTank)screen.semiTrailersInMagazine[0]).value);
+        Assert.Same(hook.ParentPoint, hook.ConnectedObject.parent);   // ...and the stored one is on the hook
+        Assert.True(hook.ConnectedObject.GetComponent<SemiTrailerData>().attached);
+        Assert.Equal(70f, hook.ConnectedObject.GetComponentInChildren<SingleWaterDevice>().getActualStore());
+        Assert.Equal(70f, ((ShredderSemiTank)onRover.SemiTrailer).value);
+    }
+
+    /// <summary>The rover's hook, with the rover's panel and its enabler (asleep: not driven here).</summary>
+    static Trailer RoverHook(out RoverPanelController panel)
+    {
+        var crane = Object.FindObjectOfType<CrainManipulation>();
+        var driving = new GameObject("Driving");
+        driving.SetActive(false);
+        var enabler = driving.AddComponent<RoverEnabler>();
+        Set(enabler, "vehicleReset", driving.AddComponent<Evlemex.OccupyMars.Rover.VehicleReset>());
+        crane._roverEnabler = enabler;
+        panel = GameScene.RoverPanel(crane, enabler);
+        GameScene.Parts(panel, "semiTruckImage", "semiTruckImageFill", "semiTruckBar", "multiTankText", "attachHookEmis", "rSideMissingContainerPanel");
+        panel.semiTruckImage.material = new Material((Shader)null);
+        panel.semiTruckImageFill.material = new Material((Shader)null);
+        var rack = new GameObject("Rack");
+        rack.transform.SetParent(panel.transform);
+        rack.AddComponent<RoverChangeBitController>().RPC = panel;
+        GameScene.Deserialized(panel.gameObject);
+        panel.gameObject.SetActive(true);
+
+        var hookGo = new GameObject("Hook");
+        hookGo.AddComponent<Rigidbody>();
+        hookGo.AddComponent<BoxCollider>();
+        var hook = hookGo.AddComponent<Trailer>();
+        hook.m_Animator = hookGo.AddComponent<Animator>();
+        GameScene.Parts(hook, "ParentPoint", "checkPlace", "_as", "tankGrabPoint");
+        GameScene.Deserialized(hookGo);
+        enabler.tyl = hookGo;
+        return hook;
+    }
+
+    /// <summary>A tank semi-trailer (asleep): its body (tank, panel) and the points a crane takes it by.</summary>
+    static GameObject TankTrailer(string name)
+    {
+        var tank = new GameObject(name) { tag = "RoverPickupElement" };
+        tank.SetActive(false);
+        tank.AddComponent<Rigidbody>();
+        tank.AddComponent<BoxCollider>();
+        tank.AddComponent<UltimateSurvival.EntityEventHandler>();
+        tank.AddComponent<UnitVitals>();
+        tank.AddComponent<SemiTrailerData>().semiTrailerType = Trailer.SemiTruckType.Tank;
+        var body = new GameObject("Body");
+        body.transform.SetParent(tank.transform);
+        body.AddComponent<BoxCollider>();
+        var device = body.AddComponent<SingleWaterDevice>();
+        device.maxStoreValue = 100f;
+        var tanks = body.AddComponent<TanksPanel>();
+        tanks.tankType = Trailer.SemiTruckType.Tank;
+        tanks.waterDevices.Add(device);
+        Set(tanks, "currentWaterDevivesVolume", new System.Collections.Generic.List<TMPro.TextMeshProUGUI> { new GameObject("Volume").AddComponent<TMPro.TextMeshProUGUI>() });
+        new GameObject("Hitch").transform.SetParent(tank.transform);
+        new GameObject("GrabPoint").transform.SetParent(tank.transform);
+        GameScene.Deserialized(tank);
+        return tank;
+    }
+
+    /// <summary>The crusher-printer's screen: the rover's and the magazine's trailer slots, the printer's slots and recipe window.</summary>
+    static ShredderPrinterPanel CrusherScreen(GameScene scene, GameObject room)
+    {
+        var ui = new GameObject("Screen");
+        ui.transform.SetParent(room.transform);
+        var screen = ui.AddComponent<ShredderPrinterPanel>();
+        screen.bShreder = room.GetComponent<BigShredder>();
+        screen.bShreder.shredderPrinterPanel = screen;
+        screen.powerDevice = room.GetComponent<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice>();
+        Set(screen, "vitals", room.GetComponent<UltimateSurvival.PieceVitals>());
+        GameScene.Parts(screen, "ProgresBar", "semiTrailersChangePanel", "semiTrailerButtonsPanel", "semiTrailerInfoPanel", "semiTrailerApplyButton", "errorPanel", "energyErrorPanelText", "errorUnloadRocks");
+        foreach (var (field, count) in new[] { ("semiTrailerContainerRover", 1), ("semiTrailerContainerShredder", 2) })
+        {
+            var slots = new GameObject(field);
+            slots.transform.SetParent(ui.transform);
+            var container = slots.AddComponent<SemiTrailerDragContainer>();
+            Set(container, "createElementsOnSetup", false);   // its slots placed in the prefab
+            Set(container, "elementsCount", count);
+            Set(container, "allowSwap", true);
+            var down = new UltimateSurvival.ReorderableSelectableList();
+            down.List.Add(null);   // the way down from the slot row: the apply button while a move waits
+            Set(container, "customDownNavigationObjects", down);
+            for (int i = 0; i < count; i++)
+            {
+                var slot = new GameObject("Slot" + i);
+                slot.transform.SetParent(slots.transform);
+                slot.AddComponent<Image>();
+                var element = slot.AddComponent<SemiTrailerDragElement>();
+                GameScene.Parts(element, "icon");
+                Set(element, "parent", container);
+                Set(container, "dragElementTemplate", element);
+            }
+            Set(screen, field, container);
+        }
+        var slotsUi = ui.AddComponent<ShredderPrinterPanelInventoryDropDown>();
+        Set(slotsUi, "printerPanel", screen);
+        Set(slotsUi, "shredderPrinterPanel", screen);
+        Set(slotsUi, "changePanel", ui.AddComponent<ChangePanel>());
+        slotsUi.ContainerPlayer = scene.Container(ui, "Player", scene.Backpack.ItemHolders.Count);
+        slotsUi.ContainerToPrinter = scene.Container(ui, "ToPrinter", 4);
+        slotsUi.ContainerFromPrinter = scene.Container(ui, "FromPrinter", 4);
+        slotsUi.selectedSTailerContainer = scene.Container(ui, "Trailer", 4);
+        slotsUi.selectedSTailerContainerSecond = scene.Container(ui, "TrailerSecond", 4);
+        screen.printerPanelInventoryDropDown = slotsUi;
+        screen.toPrinterItemSlotCount = screen.fromPrinterItemSlotCount = screen.containerItemSlotCount = 4;
+        var inspector = new GameObject("Inspector");
+        inspector.transform.SetParent(ui.transform);
+        Set(screen, "recipeInspector", inspector.AddComponent<RecipeInspectorCustomCanvas>());
+        GameScene.Parts(screen.RecipeInspector, "m_Window");
+        return screen;
     }
 }

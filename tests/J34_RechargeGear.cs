@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.Buildings.BatteryRack;
+using Evlemex.OccupyMars.CircuitBoardController;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using Evlemex.OccupyMars.Utils.Keys;
 using UltimateSurvival;
 using UnityEngine;
 using Xunit;
@@ -6,7 +10,9 @@ using Xunit;
 /// <summary>J34: the suit charged at a charging handler (SuitBatteryChargingHandler.OnInteract): from a running
 /// generator the suit gains energy while the player stays and the battery's charge follows it, until the player lets
 /// go; at a device that gets no power nothing is charged. The mini CO2 scrubber fills the emptiest bottle of backpack
-/// and hotbar from its store, and refuses when the store is too small.</summary>
+/// and hotbar from its store, and refuses when the store is too small. The battery rack (BatteryRack, once built)
+/// charges the battery put on its shelf on the 10-minute tick (MainTimeControler.MinuteUpdate) only while a generator
+/// cabled to its room powers it.</summary>
 public class J34_RechargeGear : EngineTest
 {
     [Fact]
@@ -73,6 +79,74 @@ public class J34_RechargeGear : EngineTest
         Assert.Equal(1f, store.getActualStore(), 3);
         var filled = room.GetComponentInChildren<DeviceCreatedItem>(); // the full bottle waiting on the device
         Assert.Equal(100f, filled.ItemToAdd.GetPropertyValue("Durability").Float.Current);
+    }
+
+    [Fact]
+    public void RackChargesItsBatteriesOnTheTickWhilePowered()
+    {
+        var scene = GameScene.Build(3);
+        var kind = scene.AddItem(Values.BatteryType.SUIT_BATTER, 3, 1, GameScene.Float("Durability", 100f));
+        var room = GameScene.Room("BatteryRackRoom");
+        var rack = Child(room, "Rack").AddComponent<BatteryRack>();
+        GameScene.Parts(rack, "powerUsageController", "boardController", "suitBatteryChargingHandler", "requiredPowerTxt");
+        Set(rack, "vitals", room.AddComponent<PieceVitals>());
+        Set(rack, "playerInventoryContainer", scene.Container(rack.gameObject, "PlayerInventory", scene.Backpack.ItemHolders.Count));
+        var board = Get<ChangePanelBoardController>(rack, "boardController");
+        Set(board, "boardProp", Child(room, "BoardProp"));
+        board.isInstalled = true;
+        var socketGo = Child(room, "Socket");
+        socketGo.AddComponent<BoxCollider>();
+        socketGo.AddComponent<UltimateSurvival.Building.Socket>();
+        var socket = socketGo.AddComponent<BatteryRackSocket>();
+        Set(socket, "batteryName", Values.BatteryType.SUIT_BATTER);
+        GameScene.Parts(socket, "outline", "deviceCreatedItem");
+        var shelf = Child(room, "Shelf").AddComponent<BatteryRackShelf>();
+        Set(shelf, "allSockets", new List<BatteryRackSocket> { socket });
+        var socketUI = Child(room, "SocketUI").AddComponent<BatteryRackSocketUI>();
+        Set(socketUI, "batteryName", Values.BatteryType.SUIT_BATTER);
+        GameScene.Parts(socketUI, "chargingPercentTxt", "chargingProgressBar", "button", "canvasGroup");
+        var shelfUI = Child(room, "ShelfUI").AddComponent<BatteryRackShelfUI>();
+        Set(shelfUI, "allBatterySockets", new List<BatteryRackSocketUI> { socketUI });
+        Set(rack, "shelves", new[] { shelf });
+        Set(rack, "shelvesUIs", new[] { shelfUI });
+        var info = new BatteryRack.BatteryPowerInfo();
+        Set(info, "batteryName", Values.BatteryType.SUIT_BATTER);
+        Set(info, "requiredPower", 2f);
+        Set(info, "chargePercentPer10MinUpdate", 10f);
+        Set(rack, "batteryPowerInfos", new List<BatteryRack.BatteryPowerInfo> { info });
+        object transfer = Get<object>(rack, "transferPanel");
+        GameScene.Parts(rack.gameObject, transfer, "ChargeBTN", "TransferToInventoryBTN", "PowerToChargeTxt", "BatteryCapacityTxt", "BatteryNameTxt", "NotEnoughSpaceTxt");
+        var slot = scene.Container(rack.gameObject, "Transfer", 1);
+        Set(transfer, "ItemContainer", slot);
+        Set(rack, "transferPanel", transfer);
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        Frames(1);
+        room.GetComponent<BuildStepByStep>().CheckIfFinished();
+        Frames(2);
+
+        var battery = new SavableItem(kind);
+        battery.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(100f) { Current = 50f });
+        slot.ItemHolders[0].SetItem(battery); // the player puts it in the rack's slot and presses charge
+        rack.onChargeBTNClick();
+        Assert.Same(battery, socket.BatteryInside);
+        Assert.False(slot.ItemHolders[0].HasItem);
+        MainTimeControler.MinuteUpdate(10, 8); // no power reaches the room
+        Frames(10);
+        Assert.Equal(50f, battery.GetPropertyValue("Durability").Float.Current);
+
+        GameScene.Cable(GameScene.Generator(12f), room.GetComponent<SinglePowerDevice>());
+        MainTimeControler.MinuteUpdate(20, 8);
+        Frames(10);
+        Assert.Equal(60f, battery.GetPropertyValue("Durability").Float.Current, 3); // 10 % of its capacity a tick
+        Assert.Equal("60%", Get<TMPro.TextMeshProUGUI>(socketUI, "chargingPercentTxt").text);
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
     }
 
     static SinglePowerDevice Device(string name, bool producing)

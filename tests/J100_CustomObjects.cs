@@ -102,6 +102,10 @@ public class J100_CustomObjects : EngineTest
             maker.ApplyTextureButton();
             Frames(2);
             Assert.Equal(8, made.GetComponent<Renderer>().material.GetTexture("_BumpMap").width);
+            GameObject.Find("Texture(Clone)").GetComponentInChildren<Text>().text = "crate.png";
+            maker.ApplyTextureButton();
+            Frames(2);
+            Assert.Equal(2, made.GetComponent<Renderer>().material.GetTexture("_MainTex").height);
         }
         finally
         {

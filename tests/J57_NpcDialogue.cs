@@ -16,14 +16,14 @@ using Xunit;
 /// </summary>
 public class J57_NpcDialogue : EngineTest
 {
-    static T Event<T>(GameObject holder, SpeechNode node) where T : BaseDialogueEvent
+    static T Event<T>(GameObject holder, ConversationNode node) where T : BaseDialogueEvent
     {
         var e = holder.AddComponent<T>();
         node.Event.AddListener(e.RunDialogueEvent);
         return e;
     }
 
-    static InventoryEvent Items(GameObject holder, SpeechNode node, string item, int amount, int type)
+    static InventoryEvent Items(GameObject holder, ConversationNode node, string item, int amount, int type)
     {
         var e = Event<InventoryEvent>(holder, node);
         Set(e, "itemName", item);
@@ -95,5 +95,41 @@ public class J57_NpcDialogue : EngineTest
         Assert.Equal(1, again.dialogue_index);
         again.OpenConversation();
         Assert.Equal(2, scene.Backpack.GetItemCount("Ration"));
+    }
+
+    [Fact]
+    public void TheAnswerThePlayerPicksRunsItsEventsAndTheConversationEnds()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("Ration", 9, 10);
+        var manager = new GameObject("DialogueUI").AddComponent<ConversationManager>();
+        var go = new GameObject("NPC");
+        go.SetActive(false);
+        go.AddComponent<Monitor2>();
+        var npc = go.AddComponent<DialogueController>();
+        var talk = new GameObject("Conversation").AddComponent<NPCConversation>();
+        var no = new OptionNode { Text = "No." };
+        var yes = new OptionNode { Text = "Yes.", Speech = new SpeechNode { Text = "Thanks." } };
+        talk.Root = new SpeechNode { Text = "Help me?", Options = { no, yes } };
+        Items(talk.gameObject, no, "Ration", 5, 0);
+        Items(talk.gameObject, yes, "Ration", 2, 0);
+        var exp = Event<AddExpEvent>(talk.gameObject, yes.Speech);
+        Set(exp, "expAmount", 0.5f);
+        Set(exp, "ActivityType", TechTreeEnums.ActivityType.BotanyPendriveUsed);
+        Set(npc, "conversation", new[] { talk });
+        go.SetActive(true);
+        Frames(1);
+
+        npc.OpenConversation();
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetAxisValue("UIVertical", -1f);
+        Frames(1);
+        input.SetAxisValue("UIVertical", 0f);
+        input.SetButtonState("UISubmit", true);
+        Frames(2);
+        input.SetButtonState("UISubmit", false);
+        Assert.Equal(2, scene.Backpack.GetItemCount("Ration"));
+        Assert.True(GameControllerSecond.Instance.DevPointsManager.GetCurrentExp(TechTreeEnums.Category.Botany) > 0f);
+        Assert.False(manager.IsConversationActive);
     }
 }

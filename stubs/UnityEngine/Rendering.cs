@@ -44,6 +44,14 @@ namespace UnityEngine
         static readonly Dictionary<int, object> s_Globals = new Dictionary<int, object>();
         static readonly HashSet<string> s_GlobalKeywords = new HashSet<string>();
 
+        // The properties the built-in shaders the game's materials use declare (of those the game sets or asks for).
+        static readonly Dictionary<string, string[]> s_Declared = new Dictionary<string, string[]>
+        {
+            ["Standard"] = new[] { "_Color", "_MainTex", "_BumpMap", "_MetallicGlossMap", "_ParallaxMap", "_OcclusionMap", "_DetailMask", "_DetailAlbedoMap", "_EmissionColor" },
+            ["UI/Default"] = new[] { "_Color", "_MainTex" },
+        };
+        internal string[] m_Properties = new string[0];
+
         public int renderQueue { get; set; } = 2000;
 
         /// <summary>The stand-in has every shader the game asks for: one object per name.</summary>
@@ -51,7 +59,7 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(name)) return null;
             if (s_Shaders.TryGetValue(name, out var s) && s) return s;
-            return s_Shaders[name] = new Shader { name = name };
+            return s_Shaders[name] = new Shader { name = name, m_Properties = s_Declared.TryGetValue(name, out var p) ? p : new string[0] };
         }
         public static int PropertyToID(string name)
         {
@@ -69,7 +77,7 @@ namespace UnityEngine
         public static void DisableKeyword(string keyword) => s_GlobalKeywords.Remove(keyword);
     }
 
-    /// <summary>Keeps every property value set on it, by property name; keywords and render queue too.</summary>
+    /// <summary>Keeps every property value set on it, by property name; keywords and render queue too. It has the properties its shader declares and those set.</summary>
     public partial class Material
     {
         Owned<Dictionary<string, object>> m_PropsBox;
@@ -96,7 +104,7 @@ namespace UnityEngine
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         T Get<T>(string name, T fallback) => m_Props.TryGetValue(name, out var v) && v is T t ? t : fallback;
-        public bool HasProperty(string name) => m_Props.ContainsKey(name) || m_Props.ContainsKey(name + "_ST");
+        public bool HasProperty(string name) => m_Props.ContainsKey(name) || m_Props.ContainsKey(name + "_ST") || shader != null && Array.IndexOf(shader.m_Properties, name) >= 0;
         public bool HasProperty(int nameID) => HasProperty(Shader.IdToName(nameID));
         public void SetFloat(string name, float value) => m_Props[name] = value;
         public void SetFloat(int nameID, float value) => SetFloat(Shader.IdToName(nameID), value);

@@ -20,9 +20,9 @@ using Xunit;
 using Zenject;
 using static Evlemex.OccupyMars.Utils.Keys.Keys;
 
-/// <summary>J67: from MarsCoopManager.OnCoopBTNClicked the co-op menu scene loads, the player logs in, and Create
-/// opens the pre-game over a new PlayFab lobby; the seed typed goes into the lobby, Start hosts the game, the
-/// gameplay scene loads and the player is spawned. Join takes the player into the lobby another player made.
+/// <summary>J67: from MarsCoopManager.OnCoopBTNClicked the co-op menu scene loads, the player logs in (a second visit
+/// finds him logged in), and Create opens the pre-game over a new PlayFab lobby; the seed typed goes into the lobby,
+/// Start hosts the game, the gameplay scene loads and the player is spawned. Join takes the player into the lobby another player made.
 /// The co-op menu scene is made as its scene file holds it (context, installers, controllers, views).</summary>
 public class J67_CoopHostJoin : EngineTest
 {
@@ -149,6 +149,9 @@ public class J67_CoopHostJoin : EngineTest
     [Fact]
     public void CreateWithSeedThenStartHostsTheGameplayScene()
     {
+        // A second visit in the run: logged in on the first, back to the main menu, into co-op again.
+        OpenCoopMenuLoggedIn();
+        MarsCoopManager.Instance.OnReturnToMainMenu();
         OpenCoopMenuLoggedIn();
 
         mainMenuView.OnCreateButton();

@@ -5,8 +5,12 @@ namespace Evlemex.OpenCoop.PlayFab
 {
     public class PlayFabLoginSystemSettings : IPlayFabLoginSystemSettings
     {
-        public PlayFabAuthenticationContext PlayFabAuthenticationContext { get; set; }
+        // Kept for the run, as the client's login is: a later co-op scene's settings hand out the same entity.
+        private static PlayFabAuthenticationContext playFabAuthenticationContext;
+        private static PFEntityKey pfEntityKey;
 
-        public PFEntityKey PFEntityKey { get; set; }
+        public PlayFabAuthenticationContext PlayFabAuthenticationContext { get => playFabAuthenticationContext; set => playFabAuthenticationContext = value; }
+
+        public PFEntityKey PFEntityKey { get => pfEntityKey; set => pfEntityKey = value; }
     }
 }

@@ -1,14 +1,17 @@
 using System.IO;
-using Evlemex.OccupyMars.Core.DATA;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J02: a start with another version than the stored one backs the data folder up into BackupData/&lt;old version&gt;.</summary>
+/// <summary>J02: DataManager waking on data of another version backs the data folder up into BackupData/&lt;old version&gt;, once.</summary>
 public class J02_VersionBackup : EngineTest
 {
-    // As SaveFileManager.Init makes it.
-    private static PersistentDataInitializer Initializer() =>
-        new PersistentDataInitializer(Application.persistentDataPath, Application.persistentDataPath + "/BackupData/", "version.txt");
+    static void Start()
+    {
+        NewRun();
+        StartScene.Register();
+        EngineHost.OpenScene(StartScene.Name);
+        EngineHost.Frame();
+    }
 
     [Fact]
     public void VersionChangeBacksUpDataUnderOldVersion()
@@ -17,11 +20,9 @@ public class J02_VersionBackup : EngineTest
         Directory.CreateDirectory(Path.Combine(DataPath, "SaveData", "slot A"));
         File.WriteAllText(Path.Combine(DataPath, "SaveData", "slot A", "GameData"), "world");
         File.WriteAllText(Path.Combine(DataPath, "version.txt"), "0.199.0");
-        // An older backup already there is not copied into the new one.
         Directory.CreateDirectory(Path.Combine(DataPath, "BackupData", "0.150.0"));
-        File.WriteAllText(Path.Combine(DataPath, "BackupData", "0.150.0", "old"), "x");
 
-        Initializer().InitializePersistentData();
+        Start();
 
         string backup = Path.Combine(DataPath, "BackupData", "0.199.0");
         Assert.Equal("world", File.ReadAllText(Path.Combine(backup, "SaveData", "slot A", "GameData")));
@@ -31,7 +32,9 @@ public class J02_VersionBackup : EngineTest
 
         // The next start with the same version backs nothing up again.
         File.WriteAllText(Path.Combine(DataPath, "SaveData", "slot A", "GameData"), "changed");
-        Initializer().InitializePersistentData();
+        var first = DataManager.Instance;
+        Start();
+        Assert.NotSame(first, DataManager.Instance); // the new run's DataManager woke
         Assert.Equal("world", File.ReadAllText(Path.Combine(backup, "SaveData", "slot A", "GameData")));
         Assert.Equal(2, Directory.GetDirectories(Path.Combine(DataPath, "BackupData")).Length);
     }
@@ -42,7 +45,7 @@ public class J02_VersionBackup : EngineTest
         Application.version = "0.200.1";
         File.WriteAllText(Path.Combine(DataPath, "setting.ini"), "{}");
 
-        Initializer().InitializePersistentData();
+        Start();
 
         Assert.True(File.Exists(Path.Combine(DataPath, "BackupData", "0.122.2", "setting.ini")));
         Assert.Equal("0.200.1", File.ReadAllText(Path.Combine(DataPath, "version.txt")));

@@ -12,8 +12,6 @@ using Xunit;
 /// transition runs, nothing is deleted.</summary>
 public class J08_DeleteSave : EngineTest
 {
-    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
-
     static void SaveOnDisk(string folder, string name, int minute)
     {
         ES2.Save(name, "SaveData/" + folder + "/GameData?tag=RealSaveName");
@@ -31,15 +29,15 @@ public class J08_DeleteSave : EngineTest
     [Fact]
     public void SelectedSaveIsDeletedAndLastSaveTagMoves()
     {
-        new GameObject("Input").AddComponent<RewiredInputManager>();
-        var dmGo = new GameObject("DataManager");
-        dmGo.SetActive(false);
-        var dm = dmGo.AddComponent<DataManager>();
-        DataManager.Instance = dm;
-        dm.SaveFileManager.Init(dm);
         SaveOnDisk("Slot_A", "Slot A", 1);
         SaveOnDisk("Slot_B", "Slot B", 2);
-        dm.PlayerPrefsManager.SetLastSaveTag("Slot_B");
+        ES2.Save("Slot_B", "playerProfile?tag=lastSaveTag");
+        // The program starts (DataManager wakes) and its start scene gives way to the menu's.
+        StartScene.Register();
+        EngineHost.OpenScene(StartScene.Name);
+        Frames(3);
+        var dm = DataManager.Instance;
+        new GameObject("Input").AddComponent<RewiredInputManager>();
 
         var panelGo = new GameObject("SaveLoadPanel");
         panelGo.SetActive(false);

@@ -1,11 +1,22 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J12 (quit part only): the pause menu's "exit to Windows" button asks the program to quit.
-/// The back-to-menu path (DataManager.BackToMainManu) needs the loading screen, sound and input pieces of a full
-/// scene and is not covered here. The panel's object stays inactive, so none of its scene wiring runs.</summary>
+/// <summary>J12: from the pause menu, "back to menu" (PauseMenuManager.BackToMainManu) swaps the gameplay scene for the
+/// menu's scenes; "exit to Windows" asks the program to quit.</summary>
 public class J12_QuitFromPause : EngineTest
 {
+    [Fact]
+    public void BackToMenuLoadsTheMenuScenes()
+    {
+        GameScene.Build().PauseMenu.BackToMainManu();
+        Frames(30);
+
+        Assert.Equal("mainMenuNewUI", SceneManager.GetActiveScene().name);
+        Assert.True(SceneManager.GetSceneByName("MainMenuTeren").isLoaded);
+        Assert.False(SceneManager.GetSceneByName(GameScene.SceneName).isLoaded);
+    }
+
     [Fact]
     public void ExitToWindowsQuits()
     {

@@ -61,8 +61,9 @@ public class J27_DevicePowerDraw : EngineTest
         Assert.False(second.IsActivated);
     }
 
-    /// <summary>A fridge as its prefab holds it: its build steps, containers and a power controller drawing 8 kW/h.</summary>
-    static Fridge Fridge(GameScene scene, GameObject room, string name)
+    /// <summary>A fridge as its prefab holds it: its build steps, containers (the fridge's own keeps its food from the clock's
+    /// decay) and a power controller drawing 8 kW/h.</summary>
+    internal static Fridge Fridge(GameScene scene, GameObject room, string name)
     {
         var go = Child(room, name);
         var build = go.AddComponent<BuildStepByStep>();
@@ -79,7 +80,9 @@ public class J27_DevicePowerDraw : EngineTest
         Set(fridge, "powerUsageController", power);
         Set(fridge, "vitals", room.GetComponent<PieceParameters>());
         Set(fridge, "ContainerPlayer", scene.Container(go, "ContainerPlayer", scene.Backpack.ItemHolders.Count));
-        Set(fridge, "ContainerFridge", scene.Container(go, "ContainerFridge", 25));
+        var food = scene.Container(go, "ContainerFridge", 25);
+        Set(food, "updateItemDurability", false);
+        Set(fridge, "ContainerFridge", food);
         return fridge;
     }
 }

@@ -4,6 +4,7 @@ using Evlemex.OccupyMars.PlantSystem;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 using Xunit;
 using static UltimateSurvival.ItemProperty;
@@ -105,11 +106,17 @@ public class J48_Plants : EngineTest
         }
     }
 
-    bool Said(KeyTranslation key) => Log.Any(l => l.Contains(Language.Get(key)));
+    const string Ripe = "Plants ready for harvest", Withering = "Plants are withering";
+
+    bool Said(string alert) => Log.Any(l => l.Contains($"[Messages] Displaying message \"{alert}\""));
 
     [Fact]
     public void SeededPlantRipensOnTheTicksAndWithersWhenTheWaterRunsOut()
     {
+        LocalizationSettings.Instance = null; // the project's string table, with the two alerts' texts
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.PlantsReadyForHarvest), Ripe);
+        table.AddEntry(nameof(KeyTranslation.PlantsAreWithering), Withering);
         var scene = GameScene.Build();
         Tomato(scene);
         var shelf = Hub(30f, out var panel);
@@ -133,7 +140,8 @@ public class J48_Plants : EngineTest
         int ticks = 0;
         while (tomato.growStatusFloatRange.Current < 100f && ticks < 20) Tick(ticks++);
         Assert.Equal(100f, tomato.growStatusFloatRange.Current);
-        Assert.True(Said(KeyTranslation.PlantsReadyForHarvest));
+        Assert.True(Said(Ripe));
+        Assert.False(Said(Withering));
         Assert.Equal(100f, tomato.getDurability());
         Assert.Empty(withered);
 
@@ -142,6 +150,6 @@ public class J48_Plants : EngineTest
         Assert.Equal(0f, shelf.plantController.waterDevice.getActualStore());
         Assert.Equal(0f, tomato.getDurability());
         Assert.Equal(new[] { "Tomato shelf" }, withered);
-        Assert.True(Said(KeyTranslation.PlantsAreWithering));
+        Assert.True(Said(Withering));
     }
 }

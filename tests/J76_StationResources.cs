@@ -1,44 +1,86 @@
 using System.Collections.Generic;
 using Evlemex.OccupyMars.MinerSpotSytem;
-using Evlemex.OccupyMars.SemiTrailer;
 using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J76: a station (a miner built on a deposit) seen as the trailer's ISemiTrailerHandler: unloading adds
-/// mass to its store, loading takes whole units of the deposit's resource back, each reported as a resource change.
-/// Starts at the handler (the rover bucket that calls it is not built).</summary>
+/// <summary>J76: a station (a miner built on an iron deposit) takes a tipper's load: the rover carrying a full tipper
+/// enters the station's drop zone and the trailer is unloaded (Trailer.DropRocksFromKeeper); the bucket hands its rock
+/// to the station (ISemiTrailerHandler.AddResources) tick by tick, each reported as a resource change, until it is empty.</summary>
 public class J76_StationResources : EngineTest
 {
-    [Fact]
-    public void ResourcesAddedAndRemovedThroughTheHandler()
+    static GameObject Child(GameObject parent, string name)
     {
-        new GameObject("gameEvents").AddComponent<GameEvents>();
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void ATipperUnloadedAtTheStationAddsItsRock()
+    {
+        var scene = GameScene.Build();
         var changes = new List<(RockResources, int)>();
-        MonoSingleton<GameEvents>.Instance.OnResourceChange += (r, v, total) => changes.Add((r, v));
+        scene.GameEvents.OnResourceChange += (r, v, total) => changes.Add((r, v));
+        float unloaded = 0;
+        scene.GameEvents.OnSemiTrailerUnload += amount => unloaded = amount;
+        var rover = J98_RemoteRover.Rover(scene);
+        GameScene.Parts(rover.RoverPanelController, "progressTitle");   // the panel's progress notice
+        var hook = rover.tyl.GetComponent<Trailer>();   // the rover's hook
+        hook.m_Animator = hook.gameObject.AddComponent<Animator>();
+        hook.gameObject.AddComponent<BoxCollider>();
+        GameScene.Parts(hook, "ParentPoint", "checkPlace", "_as");
+        GameScene.Deserialized(hook.gameObject);
 
-        var go = new GameObject("miner");
-        go.SetActive(false);
-        var miner = go.AddComponent<Miner>();
-        Set(miner, "buildStepByStep", go.AddComponent<BuildStepByStep>());
-        Set(miner, "m_AudioSource", go.AddComponent<AudioSource>());
-        go.SetActive(true);
-
+        // The station: the miner, its drop zone.
+        var station = new GameObject("Miner");
+        station.SetActive(false);
+        var miner = station.AddComponent<Miner>();
+        var build = station.AddComponent<BuildStepByStep>();
+        build.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
+        build.TargetObject = Child(station, "Model");
+        Set(miner, "buildStepByStep", build);
+        GameScene.Parts(miner, "m_AudioSource", "rocksDropAudioSource", "playerDeadTrigger");
         var variation = new MinerSpotDatabase.Element();
         Set(variation, "resourceType", RockResources.Iron);
-        var spot = new MinerSpotNotMono { MinerSpotVariation = variation };
-        Set(miner, "spotNotMono", spot);
+        Set(miner, "spotNotMono", new MinerSpotNotMono { MinerSpotVariation = variation });
+        var zone = Child(station, "DropZone");
+        Set(zone.AddComponent<SemiTrailerCheck>(), "semiTrailerHandler", station);
+        GameScene.Deserialized(station);
+        station.SetActive(true);
 
-        ISemiTrailerHandler handler = go.GetComponent<ISemiTrailerHandler>();
-        Assert.Same(miner, handler);
-        handler.AddResources(RockResources.Iron, 5);
-        handler.AddResources(RockResources.Iron, 2.6f);
-        Assert.Equal(7.6f, miner.MinedResources, 3);
+        // The tipper (its bucket three levels under its body) on the rover's hook, its bucket full of iron as a save left it.
+        var tipper = new GameObject("Tipper") { tag = "RoverPickupElement" };
+        tipper.SetActive(false);
+        tipper.AddComponent<Rigidbody>();
+        tipper.AddComponent<BoxCollider>();
+        tipper.AddComponent<EntityEventHandler>();
+        tipper.AddComponent<UnitVitals>();
+        tipper.AddComponent<SemiTrailerData>().semiTrailerType = Trailer.SemiTruckType.Tipper;
+        var keeper = Child(tipper, "Keeper");
+        keeper.tag = "Feeder";   // the load's collider, which the drop zone answers
+        keeper.AddComponent<BoxCollider>();
+        var bucketGo = Child(Child(keeper, "Frame"), "Bucket");
+        bucketGo.AddComponent<AudioSource>();
+        var bucket = bucketGo.AddComponent<RoverBucket>();
+        GameScene.Parts(bucket, "bucket", "Doors", "rocksParticle", "tipperTrigger");
+        bucket.Bucket.material = new Material((Shader)null);
+        GameScene.Deserialized(tipper);
+        tipper.SetActive(true);
+        Frames(1);
+        bucket.FromLoad(new RoverBucketES2_V15 { actualRb = 250, mass = new[] { 0, 250, 0, 0, 0 } });
+        hook.SendMessage("OnTriggerEnter", tipper.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
 
-        Assert.Equal(7, handler.RemoveResources(out var kind, 10));
-        Assert.Equal(RockResources.Iron, kind);
-        Assert.Equal(0.6f, miner.MinedResources, 3);
-        Assert.Equal(0, handler.RemoveResources(out kind, 10));
-        Assert.Equal(new[] { (RockResources.Iron, 5), (RockResources.Iron, 2), (RockResources.Iron, -7), (RockResources.Iron, 0) }, changes);
+        zone.SendMessage("OnTriggerEnter", keeper.GetComponent<Collider>());
+        Assert.True(hook.DropRocksFromKeeper());
+        for (int i = 0; i < 100 && unloaded == 0; i++) EngineHost.Frame(0.1f);
+
+        Assert.Equal(250f, unloaded);
+        Assert.True(bucket.IsEmpty());
+        Assert.Equal(250f, miner.MinedResources);
+        Assert.Equal(new[] { (RockResources.Iron, 100), (RockResources.Iron, 100), (RockResources.Iron, 50) }, changes);
     }
 }

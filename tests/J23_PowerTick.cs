@@ -42,6 +42,34 @@ public class J23_PowerTick : EngineTest
         Assert.Equal(new[] { (SubstanceType.Power, 30f), (SubstanceType.Power, 50f), (SubstanceType.Power, 20f) }, produced);
     }
 
+    [Fact]
+    public void DeviceCabledStraightToAGeneratorIsSupplied()
+    {
+        GameScene.Build(3);
+        var lamp = LampPost();
+        GameScene.Cable(GameScene.Generator(6f), lamp);
+        var unplugged = LampPost();
+        GameScene.Cable(GameScene.Generator(6f), unplugged).ForceDisconnect(); // the generator's end pulled out
+        Frames(2);
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(10);
+        Assert.Equal(0.5f, lamp.getValueGained(), 3); // 3 an hour, a tenth of it
+        Assert.True(lamp.haveSupply());
+        Assert.Equal(0f, unplugged.getValueGained());
+        Assert.False(unplugged.haveSupply());
+    }
+
+    static SinglePowerDevice LampPost()
+    {
+        var go = new GameObject("LampPost");
+        go.SetActive(false);
+        var lamp = go.AddComponent<SinglePowerDevice>();
+        lamp.isConsume = true;
+        lamp.valuePerHour = 3f;
+        go.SetActive(true);
+        return lamp;
+    }
+
     /// <summary>A battery as its prefab holds it: build steps, its panel, in and out hubs.</summary>
     static BatteryContainer Battery(float charge)
     {

@@ -1106,8 +1106,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
                 None,
                 ToCalcInput,
                 ToCalcOutput,
-                ToConsumer,
-                ToInSwitch,
+                ToConsumer = In,
+                ToInSwitch = In,
                 PlugIn = In,
                 connectSelf = In
             }

@@ -143,6 +143,23 @@ namespace UltimateSurvival
             return addedAmount;
         }
 
+        public override void initSave()
+        {
+            if (useItemPickupSave)
+            {
+                PickableItemsManager.Remove(this);
+                PickableItemsManager.Add(this);
+            }
+        }
+
+        public override void deinitSave()
+        {
+            if (useItemPickupSave)
+            {
+                PickableItemsManager.Remove(this);
+            }
+        }
+
         /// <summary>Marks this pickup as taken in the ItemParentSaver it was saved under (if any).</summary>
         public void ItemParentSaverOnInteract()
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// J43: what the crusher takes in (ShredderBase.AddResources, called by its recycler for each rock or item crushed)
-/// goes into the crusher's inventory as the resource's item, the mass cut to whole units, and the resource change is
+/// goes into the crusher's inventory as the resource's item, the mass cut to whole units and spread over stacks, and the resource change is
 /// told to the game; a resource with no item in the database is dropped. The crusher is a small shredder with its
 /// panel, as its building prefab holds them.
 /// </summary>
@@ -15,7 +15,7 @@ public class J43_ShredderMagazine : EngineTest
     public void CrushedMassLandsInTheCrusherInventory()
     {
         var scene = GameScene.Build();
-        scene.AddItem("Iron", 50, 100);
+        scene.AddItem("Iron", 50, 40);
         scene.AddItem("Calcium", 51, 100);
 
         var building = new GameObject("SmallShredder");
@@ -38,15 +38,15 @@ public class J43_ShredderMagazine : EngineTest
 
         var changes = new List<(RockResources, int)>();
         scene.GameEvents.OnResourceChange += (type, mass, removed) => changes.Add((type, mass));
-        shredder.AddResources(RockResources.Iron, 30.7f);
+        shredder.AddResources(RockResources.Iron, 64.7f); // more than a stack of 40
         shredder.AddResources(RockResources.Calcium, 12);
         shredder.AddResources(RockResources.Iron, 5);
         shredder.AddResources(RockResources.Uranium, 8); // no such item here: dropped
 
         var crusher = shredderPanel.CrusherInventory;
-        Assert.Equal(35, crusher.GetItemCount("Iron"));
+        Assert.Equal(69, crusher.GetItemCount("Iron"));
         Assert.Equal(12, crusher.GetItemCount("Calcium"));
         Assert.Equal(0, crusher.GetItemCount("Uranium"));
-        Assert.Equal(new List<(RockResources, int)> { (RockResources.Iron, 30), (RockResources.Calcium, 12), (RockResources.Iron, 5) }, changes);
+        Assert.Equal(new List<(RockResources, int)> { (RockResources.Iron, 64), (RockResources.Calcium, 12), (RockResources.Iron, 5) }, changes);
     }
 }

@@ -57,7 +57,7 @@ namespace UltimateSurvival
                 throw new ArgumentNullException(nameof(data));
             m_ItemData = data;
             m_QuestItem = questItem;
-            m_CurrentInStack = Mathf.Clamp(currentInStack, 0, data.StackSize);
+            m_CurrentInStack = Mathf.Max(currentInStack, 0);
             foreach (var property in customPropertyValues ?? data.PropertyValues)
             {
                 var copy = property.GetClone();

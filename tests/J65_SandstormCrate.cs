@@ -52,6 +52,15 @@ public class J65_SandstormCrate : EngineTest
         Assert.Null(events.WeatherSpecialEvent);
         Assert.DoesNotContain(Targets(), t => t.GetTargetPoint() == crate.transform);
         Assert.False(crate.pieceVitals.DisableChangingHP);
+
+        // A later storm's offer fails unaccepted (its weather over at the clock's tick): the opened crate keeps container and loot.
+        Storm(new Vector3(0, 0, 80));
+        Assert.True(events.WasAsked);
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(6 * 60 + 10);
+        Assert.True(events.EventEnded);
+        Assert.NotNull(crate.GetComponent<ContainerData>());
+        Assert.Equal("x3", crate.GetComponentInChildren<OneRewardData>().GetComponentsInChildren<TextMeshProUGUI>()[2].text);
     }
 
     [Fact]
@@ -102,6 +111,7 @@ public class J65_SandstormCrate : EngineTest
         Set(view, "<Monitor2>k__BackingField", monitor);
         Set(view, "<buildingPiece>k__BackingField", crate.GetComponent<BuildingPiece>());
         Set(view, "<pieceVitals>k__BackingField", vitals);
+        Set(view, "containerData", crate.AddComponent<ContainerData>());
         GameScene.Deserialized(crate);
         Set(scene.Weather.SpecialEventController.SandstormSpecialEventSettings, "<Box>k__BackingField", view);
 

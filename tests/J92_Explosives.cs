@@ -46,6 +46,9 @@ public class J92_Explosives : EngineTest
             go.SetActive(true);
             return dynamite;
         }
+        scene.Player.gameObject.AddComponent<PlayerDeathHandler>();
+        var endScreen = J89_Death.EndScreen();
+        scene.Player.transform.position = new Vector3(-8f, 0f, 0f);
         var stack = Charge(3, new Vector3(0f, 0f, 6f));
         var charge = Charge(1, Vector3.zero);
         detonatorGo.SetActive(true);
@@ -100,12 +103,25 @@ public class J92_Explosives : EngineTest
         Assert.NotNull(effect);
         Assert.Null(effect.transform.parent);
         Assert.Empty(Detonator.DetonatingItems);
-        foreach (var hit in new Collider[] { rockCollider, near.GetComponent<Collider>(), far.GetComponent<Collider>() })
+        var body = scene.Player.GetComponent<Collider>();
+        foreach (var hit in new Collider[] { rockCollider, near.GetComponent<Collider>(), far.GetComponent<Collider>(), body })
             effect.StartCoroutine(effect.aterTimeDo(hit, 0f));
         Frames(2);
         Assert.InRange(rockPart.HP, 1f, 19999f);
         float nearHealth = near.Entity.Health.Get(), farHealth = far.Entity.Health.Get();
         Assert.True(nearHealth < farHealth, $"near {nearHealth}, far {farHealth}");
         Assert.True(farHealth < 1000f);
+        Assert.InRange(scene.Player.Health.Get(), 1f, 99f);
+        Assert.False(endScreen.ViewPanel.activeSelf);
+
+        // A charge armed and fired at the player's feet kills: the end screen tells the blast.
+        var lethal = Charge(1, scene.Player.transform.position);
+        Press("AlternativeInteract", lethal);
+        var lethalEffect = lethal.GetComponentInChildren<ExplosionEffect>(true);
+        Press("Interact", null);
+        lethalEffect.StartCoroutine(lethalEffect.aterTimeDo(body, 0f));
+        Frames(2);
+        Assert.Equal(0f, scene.Player.Health.Get());
+        Assert.EndsWith(Language.Get(KeyTranslation.DeadTypeExplosion).ToUpper(), endScreen.headerGameOver.text);
     }
 }

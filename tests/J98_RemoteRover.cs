@@ -1,7 +1,10 @@
 using System.Linq;
 using System.Reflection;
 using Evlemex.OccupyMars.Controllers;
+using Evlemex.OccupyMars.Controllers.Devices;
 using Evlemex.OccupyMars.Controllers.Devices.Usable;
+using Evlemex.OccupyMars.Controllers.Handlers;
+using Evlemex.OccupyMars.Controllers.Handlers.Getters;
 using PELLANOR.VehiclePhysics2;
 using UltimateSurvival;
 using UnityEngine;
@@ -106,6 +109,7 @@ public class J98_RemoteRover : EngineTest
         Set(user, "deviceHandler", remote.GetComponent<Evlemex.OccupyMars.Controllers.Handlers.VehiclesControllerHandler>());
         Set(user, "KeepTransform", hands.transform);   // held in the player's hand
         AllParts(user);
+        AllParts(remote.GetComponent<VehiclesControllerHandler>());   // its screen's render object
         GameScene.Deserialized(hands);
         hands.SetActive(true);
         remote.SetActive(true);
@@ -130,6 +134,19 @@ public class J98_RemoteRover : EngineTest
         Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
 
         var user = Remote(scene);
+        // The rover's device, listed on the remote (its handler's check every 2.2 s, through the scene's getter) and picked
+        // with interact; the remote's own connecting stops there, the stand-in's physics finding no ground under the player.
+        new GameObject("RemoteControllerGetter").AddComponent<RemoteControllerGetter>();
+        usable.gameObject.AddComponent<ControllerDevice>();
+        EngineHost.Frame(2f);
+        go.transform.position = player.transform.position + new Vector3(5, 0, 0);
+        Frames(20);
+        var buttons = Rewired.ReInput.players.GetPlayer(0);
+        UltimateSurvivalMod.GameControllerSecond.RewiredInput.setPlayerMovementInput();
+        buttons.SetButtonState("Interact", true);
+        Frames(2);
+        buttons.SetButtonState("Interact", false);
+        Assert.False(usable.InUse);
         // From inside a building the rover can't be used.
         scene.GameControllerSecond.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Inside;
         Assert.False(usable.CanBeUsed());
@@ -150,5 +167,12 @@ public class J98_RemoteRover : EngineTest
         go.transform.position = player.transform.position + new Vector3(40, 0, 0);
         Assert.True(usable.ShouldEndUse());
         Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
+        // What the remote's watcher then does: the use ends, the rover is free, the remote picks again.
+        usable.OnLostConnection();
+        usable.Disconnect();
+        Assert.False(usable.InUse);
+        Assert.True(user.GetComponent<VehiclesControllerHandler>().InteractionAllowed);
+        usable.Connect(user);
+        Assert.True(usable.InUse);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Evlemex.OccupyMars.Explosions;
 using UnityEngine;
 
 namespace UltimateSurvival
@@ -63,6 +64,18 @@ namespace UltimateSurvival
         public void ChangeHealthOnVehicleCrash(float delta)
         {
             Try_ChangeHealth(new HealthEventData(delta), EntityEventHandler.DamageType.Default, true);
+        }
+
+        /// <summary>A blast hurts the player less the farther from its centre (as it does pieces); only a blast that can kill takes the last health.</summary>
+        public override void OnExplossionHit(ExplosionEffect expEffect, Vector3 expCollidPos)
+        {
+            float distance = Vector3.Distance(expEffect.transform.position, expCollidPos);
+            if (distance >= expEffect.radius)
+                return;
+            float damage = 17.5f * (1f - distance / expEffect.radius) * expEffect.radius * expEffect.forceModifier;
+            if (!expEffect.CanKill)
+                damage = Mathf.Min(damage, Mathf.Max(0f, Entity.Health.Get() - 1f));
+            Try_ChangeHealth(new HealthEventData(-damage), EntityEventHandler.DamageType.Explosion, expEffect.CanKill);
         }
 
         /// <summary>No health comes back for the next <paramref name="seconds"/>.</summary>

@@ -70,6 +70,7 @@ namespace Evlemex.OccupyMars.Core
             spawnedLoot.pieceVitals.Entity.Death.RemoveListener(MonoSingleton<WeatherEventSystem>.Instance.SpecialEventController.FailEvent);
             MonoSingleton<WeatherEventSystem>.Instance.SpecialEventController.CompleteEvent();
             spawnedLoot.Monitor2.DoOnInteract.RemoveListener(CompleteEvent);
+            spawnedLoot = null;
         }
         
         public void EndEvent()

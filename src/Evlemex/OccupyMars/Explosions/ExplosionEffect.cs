@@ -10,7 +10,6 @@ using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Localization;
-using UltimateSurvivalMod;
 namespace Evlemex.OccupyMars.Explosions
 {
     /// <summary>

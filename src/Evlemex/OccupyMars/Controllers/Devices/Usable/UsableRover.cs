@@ -207,7 +207,7 @@ namespace Evlemex.OccupyMars.Controllers.Devices.Usable
 
         public override void SaveUseTime()
         {
-            MonoSingleton<GameEvents>.Instance.OnRoverControllerEnd.Invoke((int)UseTime);
+            MonoSingleton<GameEvents>.Instance.CallOnRoverControllerEnd((int)UseTime);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ public static class BuildingPieces
     /// <summary>A piece with health (it can be destroyed), built as soon as it is placed.</summary>
     public static BuildingPiece Plain(string name)
     {
-        if (!s_Holder) { s_Holder = new GameObject("Prefabs"); s_Holder.SetActive(false); }
+        if (!s_Holder) { s_Holder = new GameObject("Prefabs"); s_Holder.SetActive(false); Object.DontDestroyOnLoad(s_Holder); }
         var go = Child(s_Holder, name);
         go.AddComponent<EntityEventHandler>();
         go.AddComponent<GenericVitals>();

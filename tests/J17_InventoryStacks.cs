@@ -1,60 +1,51 @@
-using System.Collections.Generic;
+using Evlemex.OccupyMars.UI.ChangePanel;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>J17: items put into an inventory container top up stacks of the same item first, then take empty slots;
-/// what does not fit stays out; removing by name takes from the stacks. Narrow start: an ItemContainer whose slots
-/// are linked to their holders as Setup links them (the slot prefab and the drag handler are not built).</summary>
+/// <summary>J17: the player drags backpack slots: onto a stack of the same item the stacks merge (what does not fit
+/// stays behind), onto another kind the two swap, and with the split modifier held half the stack is lifted into
+/// an empty slot.</summary>
 public class J17_InventoryStacks : EngineTest
 {
-    [Fact]
-    public void AddTopsUpStacksThenFillsEmptySlotsAndRemoveTakesBack()
+    static void Drag(Slot from, Slot to)
     {
-        var container = new GameObject("Inventory").AddComponent<ItemContainer>();
-        var slots = new List<Slot>();
-        var holders = new List<ItemHolder>();
-        for (int i = 0; i < 3; i++)
-        {
-            var holder = new ItemHolder();
-            var slot = new GameObject("Slot" + i).AddComponent<Slot>();
-            slot.LinkWithHolder(holder);
-            slots.Add(slot);
-            holders.Add(holder);
-        }
-        Set(container, "dragElements", slots);
-        Set(container, "itemHolders", holders);
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = to.gameObject } };
+        from.OnBeginDrag(data);
+        from.OnDrag(data);
+        from.OnEndDrag(data);
+    }
 
-        var rock = new ItemData { Id = 7, Name = "Rock", StackSize = 10 };
-        var bolt = new ItemData { Id = 8, Name = "Bolt", StackSize = 5 };
-        Assert.True(container.IsEmpty());
+    [Fact]
+    public void DraggedSlotsMergeSwapAndSplit()
+    {
+        var scene = GameScene.Build();
+        // The tablet open on its inventory page: the page takes the UI's input, the UI's input map read.
+        new GameObject("InventoryPage").AddComponent<ChangePanel>().Enable(true);
+        UltimateSurvivalMod.GameControllerSecond.RewiredInput.setTouchscreenInput();
+        var rock = scene.AddItem("Rock", 7, 10);
+        var bolt = scene.AddItem("Bolt", 8, 5);
+        var slots = scene.Backpack.DragElements;
+        slots[0].ItemHolder.SetItem(new SavableItem(rock, false, 6));
+        slots[1].ItemHolder.SetItem(new SavableItem(rock, false, 7));
+        slots[2].ItemHolder.SetItem(new SavableItem(bolt, false, 3));
 
-        Assert.True(container.TryAddItem(bolt, 2, out int added));
-        Assert.Equal(2, added);
-        Assert.True(container.TryAddItem(rock, 4, out added));
-        Assert.Equal(4, added);
-        // 6 to the rock stack (4 -> 10), the other 8 to the last empty slot; 0 left over.
-        Assert.True(container.TryAddItem(rock, 14, out added));
-        Assert.Equal(14, added);
-        Assert.Equal(18, container.GetItemCount("Rock"));
-        Assert.Equal(10, holders[1].CurrentItem.CurrentInStack);
-        Assert.Equal(8, holders[2].CurrentItem.CurrentInStack);
+        Drag(slots[0], slots[1]); // 7 + 6: the stack fills to 10, 3 stay behind
+        Assert.Equal(10, slots[1].CurrentItem.CurrentInStack);
+        Assert.Equal(3, slots[0].CurrentItem.CurrentInStack);
 
-        // Room left: 2 rocks; 5 asked, 2 go in.
-        Assert.True(container.TryAddItem(rock, 5, out added));
-        Assert.Equal(2, added);
-        Assert.Equal(20, container.GetItemCount(7));
-        Assert.False(container.TryAddItem(rock, 1, out added));
-        Assert.Equal(0, container.CheckHowManyCanBeAdded(rock, 3));
-        Assert.Equal(3, container.CheckHowManyCanBeAdded(bolt, 3));
+        Drag(slots[2], slots[0]); // bolts onto rocks: swapped
+        Assert.Equal("Bolt", slots[0].CurrentItem.Name);
+        Assert.Equal(3, slots[2].CurrentItem.CurrentInStack);
+        Assert.Equal("Rock", slots[2].CurrentItem.Name);
 
-        container.RemoveItems("Rock", 12, out int removed);
-        Assert.Equal(12, removed);
-        Assert.Equal(8, container.GetItemCount("Rock"));
-        Assert.Equal(2, container.GetItemCount("Bolt"));
-        Assert.True(container.TryRemoveItem(holders[0].CurrentItem, 5));
-        Assert.Equal(0, container.GetItemCount("Bolt"));
-        Assert.False(container.HasItem("Bolt"));
+        Rewired.ReInput.players.GetPlayer(0).SetButtonState("UISplitModifier", true);
+        Frames(2);
+        Drag(slots[1], slots[3]); // half of the 10 lifted
+        Assert.Equal(5, slots[3].CurrentItem.CurrentInStack);
+        Assert.Equal(5, slots[1].CurrentItem.CurrentInStack);
+        Assert.Equal(13, scene.Backpack.GetItemCount("Rock"));
     }
 }

@@ -1,54 +1,53 @@
 using System.Collections.Generic;
 using Evlemex.OccupyMars.GameSettings;
+using Evlemex.OccupyMars.Minimap;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>J21: targets and map pins handed to TargetManager are tracked; with the HUD off they are kept without
-/// helmet markers (ShowAllTargets rebuilds them later). Narrow start: TargetManager alone, HUD switched off, so no
-/// marker prefabs, GUIController or player camera are needed; the tablet map's BaseMap is not built.</summary>
+/// <summary>J21: on the tablet's map page a right click places a pin; its menu's Track option and a colour track it
+/// (TargetManager keeps it in that colour). The game saved and loaded, the pin is back where it was, still tracked.
+/// The HUD is off in the settings, so no helmet markers are made.</summary>
 public class J21_TargetTracking : EngineTest
 {
+    readonly bool m_Hud = Values.Interface.ENABLE_HUD;
+    public J21_TargetTracking() => Values.Interface.ENABLE_HUD = false;
+    public override void Dispose() { Values.Interface.ENABLE_HUD = m_Hud; DataManager.Instance = null; DataManager.isLoadData = false; base.Dispose(); }
+
     [Fact]
-    public void TargetsAreTrackedOnceAndRemovedByTransform()
+    public void PinPlacedTrackedSavedAndLoaded()
     {
-        bool hud = Values.Interface.ENABLE_HUD;
-        Values.Interface.ENABLE_HUD = false;
-        try
-        {
-            var tm = new GameObject("TargetManager").AddComponent<TargetManager>();
-            var list = Get<List<Target>>(tm, "TargetList");
-            list.Clear();
+        var game = GameScene.NewFreePlay(false);
+        var page = game.Pipboy.BasePanel;
+        page.Enable(true); // the tablet's map page opened
+        Frames(1);
+        var map = page.BaseMap;
+        map.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right, position = new Vector2(100, -50) });
+        var pin = Assert.Single(map.MapPins);
+        var menu = Get<MapPinContextMenu>(map, "mapPinContextMenu");
+        var options = Get<Transform>(menu, "optionsParent").GetComponentsInChildren<MapPinContextMenuOption>();
+        options[pin.ActionsTypes.IndexOf(MapPinContextMenuActionType.TRACK)].OnButtonClick();
+        var colours = Get<MapPinContextTrackMenu>(menu, "mapPinContextTrackMenu");
+        colours.ButtonClick(TrackButton.SearchButton(Get<List<TrackButton>>(colours, "trackButtons"), TrackButtonColor.RED));
 
-            var rock = new GameObject("Rock");
-            rock.transform.position = new Vector3(10, 0, 5);
-            tm.AddNewTransformTarget(rock.transform, TargetType.Mission);
-            tm.AddNewTransformTarget(rock.transform, TargetType.Mission);
-            // Another object of the same name on the same spot counts as the same target.
-            var twin = new GameObject("Rock");
-            twin.transform.position = rock.transform.position;
-            tm.AddNewTransformTarget(twin.transform, TargetType.Mission);
-            // The same object as another type is a second target.
-            tm.AddNewTransformTarget(rock.transform, TargetType.Danger);
-            tm.AddNewTransformTarget(null, TargetType.Mission);
+        Assert.Equal(TrackButtonColor.RED, pin.TrackButtonColor);
+        var tracked = Assert.Single(Get<List<Target>>(game.TargetManager, "mapPinsTargets"));
+        Assert.Same(pin.transform.parent, tracked.GetTargetPoint());
+        Assert.Equal(Color.red, tracked.Color);
+        var placed = pin.transform.parent.position;
 
-            Assert.Equal(2, list.Count);
-            Assert.Contains(Log, l => l.Contains("Double Target"));
-            Assert.Null(list[0].GetGUILookAt());
-            Assert.Same(rock.transform, list[0].GetTargetPoint());
-            Assert.Equal(TargetType.Danger, list[1].GetTargetType());
+        var dm = DataManager.Instance;
+        dm.SaveFileManager.SetSaveData("Pinned", "1 Pinned");
+        dm.SaveFileManager.SaveGame();
+        var loaded = GameScene.OnNextLoad();
+        Assert.True(dm.SaveFileManager.LoadGame());
+        Frames(30);
 
-            TargetManager.RemoveTransformTarget(rock.transform);
-            Assert.Single(list);
-            Assert.Equal(TargetType.Danger, list[0].GetTargetType());
-
-            var pin = new GameObject("Pin");
-            tm.AddMapPinTarget(pin, Color.red);
-            var pins = Get<List<Target>>(tm, "mapPinsTargets");
-            Assert.Single(pins);
-            Assert.Equal(Color.red, pins[0].Color);
-            Assert.Equal(TargetType.MapPin, pins[0].GetTargetType());
-            list.Clear();
-        }
-        finally { Values.Interface.ENABLE_HUD = hud; }
+        pin = Assert.Single(loaded.Pipboy.BasePanel.BaseMap.MapPins);
+        Assert.Equal(TrackButtonColor.RED, pin.TrackButtonColor);
+        Assert.True(Vector3.Distance(placed, pin.transform.parent.position) < 0.01f);
+        tracked = Assert.Single(Get<List<Target>>(loaded.TargetManager, "mapPinsTargets"));
+        Assert.Same(pin.transform.parent, tracked.GetTargetPoint());
+        Assert.Equal(Color.red, tracked.Color);
     }
 }

@@ -1,47 +1,62 @@
-using System.Reflection;
 using KnowlageTarget;
+using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// J51: opening a knowledge section is saved in "GameData?tag=KnowledgeTargets" (comma list, no repeats), and a target
-/// whose section is in the save counts as shown once it initialises. Narrower start: Interact needs the whole player
-/// (animator, touchscreen, camera), so the test starts at the section-open step it ends in (ShowKnowledge's save) and
-/// at Initialize, which Start schedules.
-/// </summary>
+/// <summary>J51: the player examines a knowledge target (KnowledgeTargetNavigation.Interact): the tablet opens on the
+/// knowledge base at the target's section, and the section is saved in "GameData?tag=KnowledgeTargets"; a target of a
+/// saved section counts as shown once it wakes, one of another section does not.</summary>
 public class J51_KnowledgeBase : EngineTest
 {
-    static KnowledgeTargetNavigation NewTarget(string section)
+    static KnowledgeTargetNavigation Target(string section)
     {
         var go = new GameObject("Knowledge_" + section);
         go.AddComponent<LODGroup>();
-        var nav = go.AddComponent<KnowledgeTargetNavigation>();
-        nav.knowledgeSection = section;
-        nav.navigationsThreshold = 1;
-        return nav;
+        var target = go.AddComponent<KnowledgeTargetNavigation>();
+        target.knowledgeSection = section;
+        return target;
     }
 
-    static void Call(object target, string method) =>
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
-
     [Fact]
-    public void OpenedSectionsAreSavedOnceAndReadBack()
+    public void ExaminedSectionOpensAndIsSaved()
     {
-        var rovers = NewTarget("Rovers");
-        var plants = NewTarget("Plants");
+        var scene = GameScene.Build();
+        var body = J94_Helmet.Body(scene);
+        var gui = new GameObject("GUIController").AddComponent<UltimateSurvival.GUISystem.GUIController>(); // the HUD's prompts, which the tablet hides
+        var crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>(); // its "use" prompt
+        crosshair.transform.SetParent(gui.transform);
+        crosshair.listOfMessages.Add(new UltimateSurvival.GUISystem.MessageForPlayer());
+        J16_FatigueCold.Tablet(scene);
+        var rover = Target("vehicles_rovers");
+        body.animator.Play("Locomotion"); // the engine's: the animator starts in its controller's entry state
+        void Examine(KnowledgeTargetNavigation target)
+        {
+            foreach (var walk in scene.Player.GetComponents<CCDrivenController>()) walk.enabled = false; // on the floor: the stand-in
+            scene.Player.IsGrounded.Set(true);                                                           // has no ground to walk on
+            Frames(2);
+            target.Interact();
+            for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        }
 
-        Call(rovers, "TrySave");
-        Call(plants, "TrySave");
-        Call(rovers, "TrySave"); // already in the list: not added again
-        Assert.Equal("Rovers,Plants", ES2.Load<string>("GameData?tag=KnowledgeTargets"));
+        Examine(rover);
+        Assert.Equal("vehicles_rovers", ES2.Load<string>("GameData?tag=KnowledgeTargets"));
+        Assert.True(rover.InformationWasShow());
+        var knowledge = scene.Pipboy.knowledge;
+        Assert.True(knowledge.categoryButtons[0].IsCategoryButtonOpen);
+        Assert.Equal("Rovers explained", knowledge.pagesObjects[0].PageTextContent.text);
+        Assert.True(knowledge.pagesObjects[0].gameObject.activeSelf);
 
-        // A new target of a saved section reads it as shown; a section not saved is not.
-        var again = NewTarget("Plants");
-        var other = NewTarget("Plant");
-        Frames(1); // Start: finds the LODGroup and schedules Initialize
-        Call(again, "Initialize");
-        Call(other, "Initialize");
+        var again = Target("vehicles_rovers");
+        var other = Target("plants_tomato");
+        for (int i = 0; i < 5; i++) EngineHost.Frame(0.1f); // they wake and read the save
         Assert.True(again.InformationWasShow());
         Assert.False(other.InformationWasShow());
+
+        PlayerAnimatorController.Instance.LookingPipboy(); // the look animation's event: the tablet is up
+        scene.Touchscreen.Hide(); // put away
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        Examine(other);
+        Assert.Equal("vehicles_rovers,plants_tomato", ES2.Load<string>("GameData?tag=KnowledgeTargets"));
+        Assert.Equal("Tomato explained", knowledge.pagesObjects[0].PageTextContent.text);
     }
 }

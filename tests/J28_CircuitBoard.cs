@@ -1,21 +1,21 @@
-using System.Reflection;
 using Evlemex.OccupyMars.CircuitBoardController;
 using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
 /// <summary>J28: a machine's installed circuit board taken out (BoardController.OnInteract) goes into the backpack as a
-/// board item at its full durability and the board model is hidden. The board's state is saved, and a machine loaded
-/// at the same place gets it back. A second interact installs the best board of the backpack and the hotbar.</summary>
+/// board item at its full durability and the board model is hidden. A second interact installs the best board of the
+/// backpack and the hotbar. The game saved and loaded, the new scene's machine at the same place gets its state back.</summary>
 public class J28_CircuitBoard : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     [Fact]
     public void InstalledBoardIsHandedBackSavedAndLoaded()
     {
-        var scene = GameScene.Build(3);
+        var scene = GameScene.NewFreePlay(false, _ => Machine());
         var kind = scene.AddItem("BoardAntB", 20, 1, GameScene.Float("Durability", 64f));
-        var board = Machine();
-        Frames(1);
+        var board = Object.FindObjectOfType<BoardController>();
 
         board.OnInteract(scene.Player);
         Assert.False(board.isInstalled);
@@ -37,12 +37,8 @@ public class J28_CircuitBoard : EngineTest
         Assert.False(board.isInstalled);
         Assert.Contains(scene.Backpack.GetItems("BoardAntB"), i => i.GetPropertyValue("Durability").Float.Current == 60f);
 
-        DataManager.Instance.InvokeOnSaveData();
-        Object.DestroyImmediate(board.gameObject);
-        var loaded = Machine();
-        Frames(1);
-        var load = (System.Delegate)typeof(DataManager).GetField("OnLoadDataAfter2xBuildings", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
-        load.DynamicInvoke();
+        scene.SaveAndLoad(); // the new scene's machine is made with its board in
+        var loaded = Object.FindObjectOfType<BoardController>();
         Assert.False(loaded.isInstalled);
         Assert.False(loaded.BoardProp.activeSelf);
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Evlemex.OccupyMars.QuestSystem;
 using Evlemex.QuestSystem;
 using UnityEngine;
@@ -10,11 +9,13 @@ using Xunit;
 /// two solar panels); buildings finished (GameEvents, as BuildingPiece reports them) count towards it, a wrong one
 /// is ignored; the second panel completes it (OnMissionCompleted) and the next mission (research a technology)
 /// starts and is selected; a wrong technology is ignored, the right one completes it and the last one starts. The
-/// state is saved on DataManager's save event (GameData?tag=QuestController) and a new controller with the
-/// campaign's missions loads it.
+/// game saved (GameData?tag=QuestController) and loaded, the new scene's controller with the campaign's missions
+/// reads the state back.
 /// </summary>
 public class J52_CampaignMissions : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     internal static Mission Mission(string name, WayOfCompletion way, QuestTranslation text)
     {
         var mission = ScriptableObject.CreateInstance<Mission>();
@@ -42,14 +43,12 @@ public class J52_CampaignMissions : EngineTest
         return controller;
     }
 
-    static void Raise(string evt) => ((System.Delegate)typeof(DataManager).GetField(evt, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke();
-
     [Fact]
     public void MissionsCompleteInTurnAndTheCampaignIsSavedAndLoaded()
     {
-        var scene = GameScene.Build();
-        var controller = Campaign();
-        Frames(1);
+        var scene = GameScene.NewFreePlay(true, _ => Campaign()); // the campaign going on after the intro
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
+        var controller = Object.FindObjectOfType<QuestController>();
         var completed = new List<string>();
         scene.GameEvents.OnMissionCompleted += completed.Add;
         var objective = scene.QuestDisplayer.objectivesHolder.GetComponentInChildren<Translate>(true);
@@ -78,14 +77,9 @@ public class J52_CampaignMissions : EngineTest
         Assert.Equal("Land", controller.currentSelected.name);
         Assert.Equal(new[] { "Land" }, controller.activeMissions.ConvertAll(m => m.name));
 
-        scene.DataManager.InvokeOnSaveData();
+        scene.SaveAndLoad(); // the new scene's campaign missions fresh
         Assert.True(ES2.Exists("GameData?tag=QuestController"));
-        Object.DestroyImmediate(controller.gameObject);
-
-        // A new run: the campaign's missions fresh, the saved state loaded on DataManager's load event.
-        var loaded = Campaign();
-        Frames(1);
-        Raise("OnLoadDataAfter2xBuildings");
+        var loaded = Object.FindObjectOfType<QuestController>();
         Assert.Equal(new[] { "Build", "Research" }, loaded.completedMissions.ConvertAll(m => m.name));
         Assert.Equal(new[] { loaded.GetMission("Land") }, loaded.activeMissions);
         Assert.True(loaded.GetMission("Research").MissionIsEnded);

@@ -11,11 +11,12 @@ using Xunit;
 /// J57 (NPC dialogue): DialogueController.OpenConversation runs the NPC's current conversation through the dialogue
 /// manager; the node events the conversation asset wires give items (InventoryEvent; an unknown item gives nothing),
 /// exp (AddExpEvent), set the clock (ChangeTimeEvent) and move the NPC to its next conversation (ChangeDialogueEvent).
-/// The index is saved on DataManager's save event and a new NPC with the same ID loads it, so the next conversation
-/// opens.
+/// The game saved and loaded, the new scene's NPC (the same ID) reads its index back, so the next conversation opens.
 /// </summary>
 public class J57_NpcDialogue : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     static T Event<T>(GameObject holder, ConversationNode node) where T : BaseDialogueEvent
     {
         var e = holder.AddComponent<T>();
@@ -68,11 +69,13 @@ public class J57_NpcDialogue : EngineTest
     [Fact]
     public void NodeEventsGiveItemsExpTimeAndTheNextConversationIsSavedAndOpened()
     {
-        var scene = GameScene.Build();
-        scene.AddItem("Ration", 9, 10);
-        new GameObject("DialogueUI").AddComponent<ConversationManager>();
-        var npc = Npc();
-        Frames(1);
+        var scene = GameScene.NewFreePlay(false, g =>
+        {
+            g.AddItem("Ration", 9, 10);
+            new GameObject("DialogueUI").AddComponent<ConversationManager>();
+            Npc();
+        });
+        var npc = UnityEngine.Object.FindObjectOfType<DialogueController>();
         var devPoints = GameControllerSecond.Instance.DevPointsManager;
 
         npc.OpenConversation();
@@ -84,17 +87,12 @@ public class J57_NpcDialogue : EngineTest
         Assert.Equal(30, scene.Clock.Minute);
         Assert.Equal(1, npc.dialogue_index);
 
-        scene.DataManager.InvokeOnSaveData();
+        var loaded = scene.SaveAndLoad(); // the new scene's NPC at its first conversation
         Assert.Equal(1, ES2.Load<DialogueControllerES2>("BuildingSpecificData?tag=Dialogue7").indexToSave);
-        UnityEngine.Object.DestroyImmediate(npc.gameObject);
-
-        // The NPC again (a new run): the load event gives it its saved conversation, which opens next.
-        var again = Npc();
-        Frames(1);
-        ((Delegate)typeof(DataManager).GetField("OnLoadDataAfter3xBuildings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke();
+        var again = UnityEngine.Object.FindObjectOfType<DialogueController>();
         Assert.Equal(1, again.dialogue_index);
         again.OpenConversation();
-        Assert.Equal(2, scene.Backpack.GetItemCount("Ration"));
+        Assert.Equal(2, loaded.Backpack.GetItemCount("Ration"));
     }
 
     [Fact]

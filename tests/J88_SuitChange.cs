@@ -1,6 +1,4 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using Evlemex.OccupyMars.Wardrobe;
 using PlayerProfile;
 using UltimateSurvival;
@@ -14,7 +12,7 @@ using Xunit;
 /// default one.</summary>
 public class J88_SuitChange : EngineTest
 {
-    public override void Dispose() { DataManager.isLoadData = false; base.Dispose(); }
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
 
     internal static List<GameObject> Parts(string name, int renderers)
     {
@@ -32,13 +30,11 @@ public class J88_SuitChange : EngineTest
         return data;
     }
 
-    [Fact]
-    public void SuitPutOnSetsHeavyFlagAndBatteriesAndIsSaved()
+    /// <summary>The player's body with the avatar's face parts (a head with its base, skin and eyes; hair; beard) and
+    /// colours, the camera blend and the mouse look, as the gameplay scene holds them.</summary>
+    static void Body(GameScene scene)
     {
-        var scene = GameScene.Build();
-        var body = J94_Helmet.Body(scene);
-        // The avatar's face parts (a head with its base, skin and eyes; hair; beard) and colours.
-        var face = body.GetComponent<FacePartsChanger>();
+        var face = J94_Helmet.Body(scene, true).GetComponent<FacePartsChanger>();
         Set(face, "avatarHeads", Sexes<FacePartsChanger.FacesPartsData>("maleHeads", "femaleHeads", Parts("Head", 3)));
         Set(face, "avatarHairs", Sexes<FacePartsChanger.HairsPartsData>("maleHairs", "femaleHairs", Parts("Hair", 1)));
         Set(face, "avatarBeards", Sexes<FacePartsChanger.BeardsPartsData>("maleBeards", "femaleBeards", Parts("Beard", 1)));
@@ -47,8 +43,14 @@ public class J88_SuitChange : EngineTest
         blendGo.SetActive(false);
         Set(blendGo.AddComponent<CameraBlend>(), "blendImage", blendGo.AddComponent<Image>());
         blendGo.SetActive(true);
-        var look = new GameObject("Look");
-        look.AddComponent<MouseLook>();
+        new GameObject("Look").AddComponent<MouseLook>();
+    }
+
+    [Fact]
+    public void SuitPutOnSetsHeavyFlagAndBatteriesAndIsSaved()
+    {
+        var scene = GameScene.NewFreePlay(false, Body);
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
 
         // A battery in the last slot only: the normal suit draws slot 0, the heavy one any slot.
         var battery = scene.AddItem("Battery", 80, 1, GameScene.Float("Durability", 100f));
@@ -94,17 +96,14 @@ public class J88_SuitChange : EngineTest
         Assert.True(GameController.Instance.getHeavySuitWorn());
         Assert.True(scene.Suit.energy.Get() > 0f);
 
-        scene.DataManager.InvokeOnSaveData();
-        Assert.Equal((int)SuitProfile.Heavy, ES2.Load<ChangeSuitSystemES2>("GameData?tag=PlayerSuit").suitProfile);
-
-        // The normal suit put on, then the save loaded as a loaded game loads it (DataManager's load after the scene
-        // loads): the saved heavy suit is worn again.
-        normal.OnInteract(scene.Player);
-        for (int i = 0; i < 1000 && MouseLook.Instance.locked; i++) EngineHost.Frame();
-        Assert.False(GameController.Instance.getHeavySuitWorn());
-        DataManager.isLoadData = true;
-        scene.DataManager.StartCoroutine((IEnumerator)typeof(DataManager).GetMethod("Load", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scene.DataManager, new object[] { false }));
-        for (int i = 0; i < 6; i++) EngineHost.Frame(0.05f);
+        // The game saved, the normal suit put on, then the save loaded: the saved heavy suit is worn again.
+        scene.SaveAndLoad(() =>
+        {
+            Assert.Equal((int)SuitProfile.Heavy, ES2.Load<ChangeSuitSystemES2>("GameData?tag=PlayerSuit").suitProfile);
+            normal.OnInteract(scene.Player);
+            for (int i = 0; i < 1000 && MouseLook.Instance.locked; i++) EngineHost.Frame();
+            Assert.False(GameController.Instance.getHeavySuitWorn());
+        });
         Assert.Equal(SuitProfile.Heavy, ChangeSuitSystem.Instance.SuitProfile);
         Assert.True(GameController.Instance.getHeavySuitWorn());
     }

@@ -14,8 +14,9 @@ using Xunit;
 /// outside, the player dies and the end screen shows; HelmetPickup.OnInteract puts a helmet on.</summary>
 public class J94_Helmet : EngineTest
 {
-    /// <summary>The player's body: the suit system (with the wearable suit helpers) and the animated model with its helmet.</summary>
-    internal static PlayerAnimatorController Body(GameScene scene)
+    /// <summary>The player's body: the suit system (with the wearable suit helpers) and the animated model with its helmet.
+    /// <paramref name="loading"/>: made as the gameplay scene loads (its player has his input handler; it wakes with the scene).</summary>
+    internal static PlayerAnimatorController Body(GameScene scene, bool loading = false)
     {
         var suits = new GameObject("SuitSystem");
         suits.SetActive(false);
@@ -62,7 +63,7 @@ public class J94_Helmet : EngineTest
             animator.HelmetModels.Add(helmetModel);
         }
         animator.HeadObjects.Add(new GameObject("Hair"));
-        scene.Player.gameObject.AddComponent<PlayerInputHandler>();
+        if (!loading) scene.Player.gameObject.AddComponent<PlayerInputHandler>();
         scene.Player.gameObject.AddComponent<CCDrivenController>();
         scene.Player.gameObject.AddComponent<RaycastManager>();
         scene.Player.gameObject.AddComponent<PlayerAnimationController>().anim = model.GetComponent<Animator>();
@@ -78,7 +79,7 @@ public class J94_Helmet : EngineTest
         GameScene.Deserialized(model);
         suits.SetActive(true);
         model.SetActive(true);
-        Frames(1);
+        if (!loading) Frames(1);
         return animator;
     }
 

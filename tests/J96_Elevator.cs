@@ -7,10 +7,12 @@ using Xunit;
 
 /// <summary>J96: elevator. Start: TestElevatorButton.OnInteract (the player pressing the car's up or down button)
 /// on a three-floor lift the player has stepped into (the engine's trigger call, OnTriggerEnter, with the player's
-/// controller standing on the car: the grounded state the controller reports); the floor is saved with the game and
-/// loaded after the buildings.</summary>
+/// controller standing on the car: the grounded state the controller reports); the floor is saved with the game, and
+/// the new scene's lift is back at it when the save is loaded.</summary>
 public class J96_Elevator : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     static GameObject Part(GameObject parent, string name, Vector3 local = default)
     {
         var go = new GameObject(name);
@@ -54,18 +56,21 @@ public class J96_Elevator : EngineTest
     [Fact]
     public void RidesUpToTheTopAndDownFloorSavedAndLoadedNoBoardNoRide()
     {
-        var scene = GameScene.Build();
+        (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) boarded = default, unboarded = default;
+        var scene = GameScene.NewFreePlay(false, g =>
+        {
+            g.Player.gameObject.AddComponent<ElevatorModeHandler>();
+            boarded = Lift(Vector3.zero, true);
+            unboarded = Lift(new Vector3(20f, 0f, 0f), false);
+        });
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
         var player = scene.Player.gameObject;
-        player.AddComponent<PlayerInputHandler>().enabled = false; // its input is not read here
-        player.AddComponent<ElevatorModeHandler>();
-        var (lift, up, down, car) = Lift(Vector3.zero, true);
-        var (unboarded, unboardedUp, _, unboardedCar) = Lift(new Vector3(20f, 0f, 0f), false);
-        Frames(1);
+        var (lift, up, down, car) = boarded;
 
         var enter = typeof(Evlemex.OccupyMars.Core.PlayerTriggerArea).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic);
         var feet = player.GetComponent<CharacterController>();
         enter.Invoke(lift, new object[] { feet });
-        enter.Invoke(unboarded, new object[] { feet });
+        enter.Invoke(unboarded.lift, new object[] { feet });
         scene.Player.IsGrounded.Set(true);
         void Press(TestElevatorButton button) { button.OnInteract(scene.Player); for (int i = 0; i < 20; i++) EngineHost.Frame(0.1f); }
         GameObject UI(string name) => lift.transform.Find(name).gameObject;
@@ -86,18 +91,19 @@ public class J96_Elevator : EngineTest
         Assert.Equal(3f, car.localPosition.y, 3);
         Assert.True(UI("buttonUp").activeSelf);
 
-        // Saved at floor 1, ridden down, then the save loaded: back at floor 1.
-        scene.DataManager.InvokeOnSaveData();
-        Press(down);
-        Assert.Equal(0f, car.localPosition.y, 3);
-        ((System.Delegate)typeof(DataManager).GetField("OnLoadDataAfter2xBuildings", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke();
-        Assert.Equal(1, lift.FloorIndex);
-        Assert.Equal(3f, car.localPosition.y, 3);
-
         // Without its circuit board the other lift goes nowhere, and its panel stays dark.
-        Press(unboardedUp);
-        Assert.Equal(0, unboarded.FloorIndex);
-        Assert.Equal(0f, unboardedCar.localPosition.y, 3);
-        Assert.False(unboarded.transform.Find("elevatorUI_Parent").gameObject.activeSelf);
+        Press(unboarded.up);
+        Assert.Equal(0, unboarded.lift.FloorIndex);
+        Assert.Equal(0f, unboarded.car.localPosition.y, 3);
+        Assert.False(unboarded.lift.transform.Find("elevatorUI_Parent").gameObject.activeSelf);
+
+        // Saved at floor 1, ridden down, then the save loaded: the new scene's lift is back at floor 1.
+        scene.SaveAndLoad(() =>
+        {
+            Press(down);
+            Assert.Equal(0f, car.localPosition.y, 3);
+        });
+        Assert.Equal(1, boarded.lift.FloorIndex);
+        Assert.Equal(3f, boarded.car.localPosition.y, 3);
     }
 }

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Evlemex.OccupyMars.Sounds;
 using Evlemex.OccupyMars.UI;
 using TMPro;
@@ -10,10 +9,12 @@ using Xunit;
 
 /// <summary>J97: radio and playlists. Start: NAudioImporter reading the player's music folder (StreamingAssets/Music)
 /// when it starts, then the radio's RadioPanel: opened (SetContent), two tracks clicked into the playlist, named and
-/// saved (SavePlaylist), the game saved, the playlist deleted (DeletePlaylistButton), and the save loaded after the
-/// buildings.</summary>
+/// saved (SavePlaylist), the game saved, the playlist deleted (DeletePlaylistButton), and the save loaded: the new
+/// scene's importer gives the playlist back after the buildings.</summary>
 public class J97_RadioPlaylists : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     /// <summary>A mono 16-bit PCM WAV file of <paramref name="samples"/> samples.</summary>
     static void Wav(string path, int samples)
     {
@@ -42,22 +43,10 @@ public class J97_RadioPlaylists : EngineTest
         return t;
     }
 
-    [Fact]
-    public void TracksImportedPlaylistSavedDeletedAndLoaded()
+    /// <summary>The music importer and the radio's panel, as the gameplay scene and its touchscreen hold them.</summary>
+    static RadioPanel Radio()
     {
-        var scene = GameScene.Build();
-        string music = Path.Combine(Application.streamingAssetsPath, "Music");
-        Directory.CreateDirectory(music);
-        Wav(Path.Combine(music, "dune.wav"), 4000);
-        Wav(Path.Combine(music, "storm.wav"), 2500);
-        File.WriteAllBytes(Path.Combine(music, "broken.wav"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
-        File.WriteAllText(Path.Combine(music, "notes.txt"), "not music");
         var importer = new GameObject("Music importer").AddComponent<NAudioImporter>();
-        Frames(1);
-        Assert.True(importer.finished);
-        Assert.Equal(new[] { ("dune.wav", 4000), ("storm.wav", 2500) }, importer.playerAudio.Select(c => (c.name, c.samples)).OrderBy(c => c.name));
-
-        // The radio's panel, as the touchscreen holds it.
         var go = new GameObject("Radio panel");
         go.SetActive(false);
         var panel = go.AddComponent<RadioPanel>();
@@ -88,8 +77,25 @@ public class J97_RadioPlaylists : EngineTest
         Set(panel, "radioPanelNavigation", navigation);
         GameScene.Deserialized(go);
         go.SetActive(true);
-        Frames(1);
+        return panel;
+    }
+
+    [Fact]
+    public void TracksImportedPlaylistSavedDeletedAndLoaded()
+    {
+        string music = Path.Combine(Application.streamingAssetsPath, "Music");
+        Directory.CreateDirectory(music);
+        Wav(Path.Combine(music, "dune.wav"), 4000);
+        Wav(Path.Combine(music, "storm.wav"), 2500);
+        File.WriteAllBytes(Path.Combine(music, "broken.wav"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+        File.WriteAllText(Path.Combine(music, "notes.txt"), "not music");
+        RadioPanel panel = null;
+        var scene = GameScene.NewFreePlay(false, _ => panel = Radio());
+        var importer = Get<NAudioImporter>(panel, "audioImport");
+        Assert.True(importer.finished);
+        Assert.Equal(new[] { ("dune.wav", 4000), ("storm.wav", 2500) }, importer.playerAudio.Select(c => (c.name, c.samples)).OrderBy(c => c.name));
         Assert.Equal(2, panel.AudioButtons.Count);
+        var name = Get<TMP_InputField>(panel, "playlistNameContainer");
 
         // Opened, both tracks clicked in, named and saved.
         panel.SetContent();
@@ -102,14 +108,15 @@ public class J97_RadioPlaylists : EngineTest
         Assert.Equal(new[] { "storm.wav", "dune.wav" }, playlists[0].playlist.Select(c => c.name));
 
         // The game saved, the playlist deleted, the save loaded: the playlist comes back with the imported clips.
-        scene.DataManager.InvokeOnSaveData();
-        panel.DeletePlaylistButton();
-        Assert.Empty(playlists);
-        ((System.Delegate)typeof(DataManager).GetField("OnLoadDataAfterBuildings", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke();
-        Frames(1);
+        scene.SaveAndLoad(() =>
+        {
+            panel.DeletePlaylistButton();
+            Assert.Empty(playlists);
+        });
+        importer = Get<NAudioImporter>(panel, "audioImport"); // the new scene's
         Assert.True(importer.finishedLoading);
-        var loaded = Assert.Single(scene.SoundManager.PlaylistClips);
-        Assert.Equal("Evening", loaded.playlistName);
-        Assert.Equal(new[] { importer.playerAudio.Single(c => c.name == "storm.wav"), importer.playerAudio.Single(c => c.name == "dune.wav") }, loaded.playlist);
+        var playlist = Assert.Single(playlists); // the sound manager is kept across loads
+        Assert.Equal("Evening", playlist.playlistName);
+        Assert.Equal(new[] { importer.playerAudio.Single(c => c.name == "storm.wav"), importer.playerAudio.Single(c => c.name == "dune.wav") }, playlist.playlist);
     }
 }

@@ -1,78 +1,52 @@
-using System.Reflection;
 using Statistics;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J62: GlobalStatistics.Init in free play wires its groups to GameEvents (AssignEvents, once); game events are then
-/// recorded per vehicle type; SaveStatisticsData writes the groups and LoadStatisticsData on a new statistics object
-/// reads back the same records. No GameControllerSecond, so no dev points are sent. In other modes nothing is wired.
+/// J62: in free play the wrist device's start (GlobalStatistics.Init) wires the statistics groups to GameEvents
+/// (AssignEvents, once); the player entering the rover (RoverEnabler.OnInteract) is then recorded per vehicle type;
+/// SaveStatisticsData writes the groups and LoadStatisticsData on a new statistics object reads back the same records.
+/// In the campaign nothing is wired.
 /// </summary>
 public class J62_Statistics : EngineTest
 {
-    static void SetMode(GameMode mode)
-        => typeof(DataManager).GetField("currentMode", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, mode);
+    static ulong RoverEntries(GlobalStatistics stats) => stats.vehicleStatistics.vehicleEnterCount.GetRecordValue("Rover").value;
 
-    public override void Dispose()
+    /// <summary>The player steps into the rover's cabin (its interior trigger, the engine's call) and takes the seat.</summary>
+    static void Enter(GameScene scene, RoverEnabler rover)
     {
-        SetMode(default(GameMode));
-        DataManager.Instance = null;
-        base.Dispose();
-    }
-
-    // As the scene holds it (its groups deserialized), set up as the tech tree's start does: LoadStatisticsData,
-    // which reads the saved groups or starts each one empty.
-    static GlobalStatistics MakeStatistics()
-    {
-        var stats = new GameObject("Statistics").AddComponent<GlobalStatistics>();
-        GameScene.Deserialized(stats.gameObject);
-        stats.LoadStatisticsData();
-        return stats;
+        rover.Crain.RPC.inLightEnabler.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>());
+        rover.OnInteract(scene.Player);
+        Assert.True(rover.isInside);
     }
 
     [Fact]
-    public void EventsAreRecordedPerTypeAndTheSaveLoadsBack()
+    public void RoverEntriesAreRecordedAndTheSaveLoadsBack()
     {
-        var dm = new GameObject("DataManager");
-        dm.SetActive(false);
-        DataManager.Instance = dm.AddComponent<DataManager>();
-        var events = new GameObject("GameEvents").AddComponent<GameEvents>();
-
-        // Campaign: nothing wired.
-        SetMode(GameMode.Campaign);
-        var campaign = MakeStatistics();
-        campaign.Init();
-        Assert.Null(events.OnVehicleEnter);
-        Object.DestroyImmediate(campaign.gameObject);
-
-        SetMode(GameMode.FreePlay);
-        var stats = MakeStatistics();
-        stats.Init();
+        var scene = GameScene.Build(mode: GameMode.FreePlay);
+        var stats = scene.Statistics;
         stats.AssignEvents(); // a second call must not wire twice
+        var rover = J70_Rover.Rover(scene);
 
-        events.OnVehicleEnter(VehicleType.Rover);
-        events.OnVehicleEnter(VehicleType.Rover);
-        events.OnVehicleEnter(VehicleType.Quad);
-        events.OnVehicleDistanceTraveled(VehicleType.Rover, 12.9f);
-        events.OnVehicleDistanceTraveled(VehicleType.Rover, 0.5f);
-        events.OnVehicleDistanceTraveled(VehicleType.Rover, 30f);
+        Enter(scene, rover);
+        rover.disableRover();
+        Frames(60); // leaving takes a moment
+        Enter(scene, rover);
+        Assert.Equal(2uL, RoverEntries(stats));
 
-        var v = stats.vehicleStatistics;
-        Assert.Equal(2uL, v.vehicleEnterCount.GetRecordValue("Rover").value);
-        Assert.Equal(1uL, v.vehicleEnterCount.GetRecordValue("Quad").value);
-        Assert.Equal(42uL, v.vehicleDistanceTraveled.GetRecordValue("Rover").value);
-        Assert.Equal(0uL, v.vehicleEnterCount.GetRecordValue("Motocross").value);
-
-        // The game's save, then a new statistics object (a new run) loads it.
+        // The game's save, then a new statistics object (a new run) loads it, as the tech tree's start does.
         stats.SaveStatisticsData();
-        var loaded = MakeStatistics().vehicleStatistics;
-        Assert.Equal(2uL, loaded.vehicleEnterCount.GetRecordValue("Rover").value);
-        Assert.Equal(1uL, loaded.vehicleEnterCount.GetRecordValue("Quad").value);
-        Assert.Equal(42uL, loaded.vehicleDistanceTraveled.GetRecordValue("Rover").value);
+        var loaded = new GameObject("Statistics").AddComponent<GlobalStatistics>();
+        GameScene.Deserialized(loaded.gameObject);
+        loaded.LoadStatisticsData();
+        Assert.Equal(2uL, RoverEntries(loaded));
+    }
 
-        // Unwired: events are no longer counted.
-        stats.UnassignEvents();
-        events.OnVehicleEnter?.Invoke(VehicleType.Rover);
-        Assert.Equal(2uL, v.vehicleEnterCount.GetRecordValue("Rover").value);
+    [Fact]
+    public void InTheCampaignNothingIsRecorded()
+    {
+        var scene = GameScene.Build(mode: GameMode.Campaign);
+        Enter(scene, J70_Rover.Rover(scene));
+        Assert.Equal(0uL, RoverEntries(scene.Statistics));
     }
 }

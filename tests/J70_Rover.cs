@@ -24,10 +24,10 @@ public class J70_Rover : EngineTest
         return vc;
     }
 
-    [Fact]
-    public void SeatedFromInsideBatteryDrainsSpeedCappedExitWhenStopped()
+    /// <summary>The scene's rover made whole (body, trailer, enabler, panel, seat) and woken, with what entering it reads
+    /// in the scene (the look ray, the crosshair prompt, the suit's backpack, the screen fade, the pause menu).</summary>
+    internal static RoverEnabler Rover(GameScene scene)
     {
-        var scene = GameScene.Build();
         // The player's look ray and the crosshair prompt (as J71 makes them: the scene core has none).
         scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
         var crosshair = new GameObject("GUI").AddComponent<UltimateSurvival.GUISystem.GUIController>().gameObject.AddComponent<CrosshairManager>();
@@ -66,6 +66,7 @@ public class J70_Rover : EngineTest
         enabler.vehicleController = vc;
         enabler.trailer = trailer;
         enabler.Crain = crane;
+        crane._roverEnabler = enabler;
         enabler.powerDevice = enablerGo.AddComponent<SinglePowerDevice>();
         enabler.powerDevice.inHub = enablerGo.AddComponent<PowerHubManager>();
         enabler.powerDevice.inHub.pluggedDragCable.Add(null);   // its charging cable slot, nothing plugged
@@ -82,6 +83,16 @@ public class J70_Rover : EngineTest
         GameScene.Deserialized(trailerGo);
         rover.SetActive(true);
         Frames(3);
+        return enabler;
+    }
+
+    [Fact]
+    public void SeatedFromInsideBatteryDrainsSpeedCappedExitWhenStopped()
+    {
+        var scene = GameScene.Build();
+        var enabler = Rover(scene);
+        var vc = enabler.vehicleController;
+        var panel = enabler.Crain.RPC;
 
         // From outside (the player not in the cabin) entry is refused.
         enabler.OnInteract(scene.Player);

@@ -61,8 +61,10 @@ public class J90_Bathroom : EngineTest
         scene.DataManager.InvokeOnSaveData();
         Assert.False(ES2.Load<bool>("BuildingSpecificData?tag=WasteTankStatus7"));
 
-        // A new day: one more tank.
-        scene.Clock.OnDayChangeEvent.Invoke();
+        // The clock running (the loading screen's start button sets it going) from 23:59 past midnight: one more tank.
+        scene.DataManager.ClickStartButton();
+        scene.Clock.updateFromForce(23, 59);
+        for (int i = 0; i < 3; i++) EngineHost.Frame(0.5f);
         toilet.flushToilet();
         Assert.True(tankGo.activeSelf);
         scene.DataManager.InvokeOnSaveData();

@@ -1,25 +1,46 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Evlemex.OccupyMars.PlantSystem;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J95: greenhouse fixture upgrades. Start: UpgradableObject.TryAddComponent, the build tool's hit on a
-/// built Field, Shelf and Incubator (their pieces restored as built by the building loader); the stage's materials
-/// come from the backpack, the fixture's onUpgrade raises its grain bonus, and the stages survive a save and a
-/// load into fresh fixtures.</summary>
+/// <summary>J95: greenhouse fixture upgrades. Start: UpgradableObject.TryAddComponent, the build tool's hit on a Field,
+/// Shelf and Incubator the player placed and built; the stage's materials come from the backpack, the fixture's onUpgrade
+/// raises its grain bonus, and the stages survive the game's save and load (the fixtures restored by the building load).</summary>
 public class J95_FixtureUpgrade : EngineTest
 {
     static readonly FPTool.ToolPurpose[] BuildTool = { FPTool.ToolPurpose.BuildObjects };
+    static readonly string[] Kinds = { nameof(Field), nameof(Shelf), nameof(Incubator) };
+
+    public override void Dispose()
+    {
+        DataManager.Instance = null;
+        foreach (var kind in Kinds) Resources.Assets.Remove("Buildings/" + kind);
+        base.Dispose();
+    }
+
+    /// <summary>The fixture's prefab: a piece built from one concrete, its upgrade stages on a child.</summary>
+    static BuildingPiece Prefab<T>(ItemData concrete, UpgradeStages stages) where T : BasePlantsContainer
+    {
+        var piece = BuildingPieces.StepByStep(typeof(T).Name, concrete, 1);
+        var container = piece.gameObject.AddComponent<T>();
+        container.buildStepByStep = piece.GetComponent<BuildStepByStep>();
+        container.buildingPiece = piece;
+        BuildingPieces.Child(piece.gameObject, "Upgrade").AddComponent<UpgradableObject>().m_UpgradeStage = stages;
+        GameScene.Deserialized(piece.gameObject);
+        Resources.Assets["Buildings/" + typeof(T).Name] = piece.gameObject;
+        return piece;
+    }
 
     [Fact]
     public void HitsTakeTheStageMaterialsRaiseTheBonusAndSurviveSaveLoad()
     {
-        var scene = GameScene.Build();
+        var scene = GameScene.NewFreePlay(false);
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
         var glass = scene.AddItem("Glass", 60, 50);
         var steel = scene.AddItem("Steel", 61, 50);
+        var concrete = scene.AddItem("Concrete", 62, 50);
         UpgradeStages Stages(bool wholeStage, params BuildingRequiredComponents[] needs)
         {
             var stages = ScriptableObject.CreateInstance<UpgradeStages>();
@@ -27,33 +48,22 @@ public class J95_FixtureUpgrade : EngineTest
             stages.UpgradeLevels.Add(new UpgradeLevel { m_RequiredComponents = { new BuildingRequiredComponents(steel, 1) } });
             return stages;
         }
-        var fieldStages = Stages(false, new BuildingRequiredComponents(glass, 2));
-        var shelfStages = Stages(true, new BuildingRequiredComponents(glass, 2), new BuildingRequiredComponents(steel, 1));
-        var incubatorStages = Stages(true, new BuildingRequiredComponents(steel, 3));
-        T Fixture<T>(Vector3 at, UpgradeStages stages) where T : BasePlantsContainer
+        var prefabs = new[] { Prefab<Field>(concrete, Stages(false, new BuildingRequiredComponents(glass, 2))),
+            Prefab<Shelf>(concrete, Stages(true, new BuildingRequiredComponents(glass, 2), new BuildingRequiredComponents(steel, 1))),
+            Prefab<Incubator>(concrete, Stages(true, new BuildingRequiredComponents(steel, 3))) };
+        scene.Backpack.TryAddItem(concrete, 3);
+        var fixtures = new BasePlantsContainer[3];
+        for (int i = 0; i < 3; i++)
         {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            go.transform.position = at;
-            var piece = go.AddComponent<BuildingPiece>();
-            var container = go.AddComponent<T>();
-            container.buildStepByStep = go.AddComponent<BuildStepByStep>();
-            container.buildingPiece = piece;
-            var upgrade = new GameObject("Upgrade");
-            upgrade.transform.SetParent(go.transform, false);
-            upgrade.AddComponent<UpgradableObject>().m_UpgradeStage = stages;
-            GameScene.Deserialized(go);
-            DataManager.isLoadData = true;
-            try { go.SetActive(true); piece.SetState(PieceState.Builded); Frames(1); }
-            finally { DataManager.isLoadData = false; }
-            return container;
+            var piece = BuildingPieces.Place(scene, prefabs[i], new Vector3(5f * i, 0f, 0f));
+            Assert.True(piece.GetComponent<BuildStepByStep>().TryAddComponent(BuildTool, 1f));
+            Frames(2);
+            Assert.Equal(PieceState.Builded, piece.State);
+            fixtures[i] = piece.GetComponent<BasePlantsContainer>();
         }
+        var (field, shelf, incubator) = (fixtures[0], fixtures[1], fixtures[2]);
         float Bonus(BasePlantsContainer c) => c.getGrainBonusPerOneProcentGrow(100f);
         UpgradableObject Upgrade(Component c) => c.GetComponentInChildren<UpgradableObject>();
-
-        var field = Fixture<Field>(new Vector3(0f, 0f, 0f), fieldStages);
-        var shelf = Fixture<Shelf>(new Vector3(5f, 0f, 0f), shelfStages);
-        var incubator = Fixture<Incubator>(new Vector3(10f, 0f, 0f), incubatorStages);
         float fieldBonus = Bonus(field), shelfBonus = Bonus(shelf), incubatorBonus = Bonus(incubator);
         scene.Backpack.TryAddItem(glass, 4);
         scene.Backpack.TryAddItem(steel, 2);
@@ -80,16 +90,13 @@ public class J95_FixtureUpgrade : EngineTest
         Assert.Equal(0, scene.Backpack.GetItemCount("Steel"));
         Assert.True(Bonus(incubator) > incubatorBonus);
 
-        // Saved, then loaded into fresh fixtures at the same places: the stages and bonuses come back.
-        scene.DataManager.InvokeOnSaveData();
+        // The game saved and loaded: the building load makes the fixtures anew, with their stages and bonuses.
         float[] upgraded = { Bonus(field), Bonus(shelf), Bonus(incubator) };
-        foreach (var c in new BasePlantsContainer[] { field, shelf, incubator }) Object.Destroy(c.gameObject);
-        Frames(1);
-        var loaded = new BasePlantsContainer[] { Fixture<Field>(new Vector3(0f, 0f, 0f), fieldStages),
-            Fixture<Shelf>(new Vector3(5f, 0f, 0f), shelfStages), Fixture<Incubator>(new Vector3(10f, 0f, 0f), incubatorStages) };
-        ((System.Delegate)typeof(DataManager).GetField("OnLoadDataAfterBuildings", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke();
+        scene.SaveAndLoad();
+        var loaded = new BasePlantsContainer[] { Object.FindObjectOfType<Field>(), Object.FindObjectOfType<Shelf>(), Object.FindObjectOfType<Incubator>() };
         for (int i = 0; i < 3; i++)
         {
+            Assert.NotSame(fixtures[i], loaded[i]);
             Assert.Equal(1, Upgrade(loaded[i]).actualUpgradeLvl);
             Assert.Equal(upgraded[i], Bonus(loaded[i]));
         }

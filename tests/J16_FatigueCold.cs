@@ -115,7 +115,7 @@ public class J16_FatigueCold : EngineTest
 
     /// <summary>The wrist tablet's parts (as the scene holds them): its transforms and view, its "Idle" and "Time" pages
     /// (the sleep page on its screen), the player's hands, the things around it its opening touches, and the sleep cutscene's helpers.</summary>
-    static TimerPanel Tablet(GameScene scene)
+    internal static TimerPanel Tablet(GameScene scene)
     {
         Set(GameController.Crossair.listOfMessages[0], "m_Root", new GameObject("UsePrompt").AddComponent<Image>());
         GameController.Crossair.m_GrabMessageParent = new GameObject("GrabPrompts");

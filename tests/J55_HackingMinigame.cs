@@ -1,30 +1,32 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evlemex.OccupyMars.QuestEventSystem.Hacking;
+using Evlemex.OccupyMars.UI.ChangePanel;
 using Evlemex.OccupyMars.UI.HackingMinigame;
 using Freeplay.Data;
 using MapMagic.Terrains;
 using TMPro;
+using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J55: a hacking terminal's round: the terminal on a terrain tile links its state once the game is started, and the
-/// round is played on the wrist's HackingPanel as the terminal opens it (InitPanel, what
-/// MinigameObject.SetupMinigame calls) with the player's clicks on its icon buttons (HackingPanel.AddToGuesses):
+/// J55: a hacking terminal's round: the terminal on a terrain tile links its state once the player clicks start, and the
+/// player interacts with it (HackingMinigameEnabler.OnInteract): the tablet opens on its hacking page
+/// (MinigameObject.SetupMinigame) and the player clicks its icon buttons (HackingPanel.AddToGuesses):
 /// three picks make a guess, a miss costs a try and shows how many icons were right, no tries left loses (cooldown),
-/// CheckDelay (hourly) counts the cooldown down to a new round, the right code in any order wins the prize.
-/// The player has seen the panel's tutorial (its saved flag, loaded by HackingPanel.OnLoad).
+/// the clock's hours count the cooldown down to a new round, the right code in any order wins the prize.
 /// </summary>
 public class J55_HackingMinigame : EngineTest
 {
-    static HackingPanel MakePanel()
+    /// <summary>The tablet's hacking page's parts (the scene's HackingPanel), and its page in the tablet's pages.</summary>
+    static HackingPanel Panel(GameScene scene)
     {
-        var go = new GameObject("HackingPanel");
-        go.SetActive(false);
-        var panel = go.AddComponent<HackingPanel>();
+        var panel = scene.Pipboy.HackingPanel;
+        var shown = panel.gameObject.activeSelf;
+        panel.gameObject.SetActive(false);   // its parts are wired before they wake
         GameScene.Parts(panel, "changePanelGroup", "tweenManager", "tutorialButton", "exampleHackingUI", "exampleHackingUIEmpty", "UIButtonsParent",
             "exampleGuessesUI", "UIGuessesParent", "rewardsSetup", "infoPanelCanvasGroup", "tutorialPanelCanvasGroup", "infoPanelBackground");
         Texts(panel, "wonDelayText", "lostDelayText", "infoPanelHeader", "infoPanelDescription");
@@ -48,7 +50,10 @@ public class J55_HackingMinigame : EngineTest
         Texts(Get<OneRewardData>(rewards, "exampleRewardItem"), "itemName", "itemDescription", "itemQuantity");
         Get<OneRewardData>(rewards, "exampleRewardItem").gameObject.SetActive(false);
         GameScene.Parts(panel.GetComponentInChildren<HackingPanelTweenManager>(true), "lockImage", "lockCanvasGroup");
-        go.SetActive(true);
+        var page = new ChangePanelGroup.GroupElement(panel.GetComponent<ChangePanel>());
+        Set(page, "name", "Hacking");
+        Get<List<ChangePanelGroup.GroupElement>>(scene.Touchscreen.PipboyChangePanelGroup, "groups").Add(page);
+        panel.gameObject.SetActive(shown);
         return panel;
     }
 
@@ -84,22 +89,34 @@ public class J55_HackingMinigame : EngineTest
         for (int i = 0; i < 6; i++) data.minigameIcons.Add(Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
         for (int i = 0; i < 3; i++) data.difficultyVersions.Add(new HackingDifficultyData { iconsNumber = 6, triesNumber = 2 });
 
-        // The terminal on a terrain tile, linked once the player has clicked start (the minigame controller's part of it).
+        // The tablet with its hacking page, the crosshair's prompt, and the terminal on a terrain tile with its interaction point.
+        var crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>();
+        crosshair.transform.SetParent(new GameObject("GUIController").AddComponent<UltimateSurvival.GUISystem.GUIController>().transform);
+        crosshair.listOfMessages.Add(new UltimateSurvival.GUISystem.MessageForPlayer());
+        Set(crosshair.listOfMessages[0], "m_Text", crosshair.gameObject.AddComponent<Text>());
+        J94_Helmet.Body(scene);
+        J16_FatigueCold.Tablet(scene);
+        var panel = Panel(scene);
         var go = new GameObject("Terminal");
         go.SetActive(false);
         go.transform.SetParent(new GameObject("Tile").AddComponent<TerrainTile>().transform, false);
         var terminal = go.AddComponent<MinigameObject>();
         Set(terminal, "hackingData", data);
-        Set(terminal, "containerData", go.AddComponent<RewardContainerData>());
+        var container = go.AddComponent<RewardContainerData>();   // the prize kept for the terminal
+        Set(container, "minigameObject", terminal);
+        Set(container, "getDataFromMinigame", true);
+        Set(terminal, "containerData", container);
+        var enabler = go.AddComponent<HackingMinigameEnabler>();
+        Set(enabler, "minigameObject", terminal);
         go.SetActive(true);
         Frames(1);
-        GameControllerSecond.Instance.MinigameObjectController.SetIDFOrNotAssigned();
+        GameControllerSecond.Instance.MinigameObjectController.SetIDFOrNotAssigned();   // linked once the player clicks start (the controller's part of it)
         var state = terminal.MinigameObjectNotMono;
 
-        ES2.Save(true, "GameData?tag=MinigameDataPanel");
-        var panel = MakePanel();
-        panel.OnLoad();
-        panel.InitPanel(terminal);
+        enabler.OnInteract(scene.Player);
+        PlayerAnimatorController.Instance.LookingPipboy();   // the look animation's event: the tablet is up
+        Assert.True(scene.Touchscreen.opened);
+        Assert.Equal(1f, panel.GetComponent<CanvasGroup>().alpha);   // on its hacking page
         var icons = data.minigameIcons;
         Assert.Equal(2, state.TriesRemaining);
         var code = state.CorrectOrder.order;
@@ -119,17 +136,22 @@ public class J55_HackingMinigame : EngineTest
         Assert.Equal(3f, state.Delay);
         Assert.Equal(2, state.AllGuesedOrders.Count);
 
-        // Cooldown: three game hours, then a new round.
-        state.CheckDelay();
-        state.CheckDelay();
+        // The tablet put away; three game hours of cooldown, then a new round.
+        Frames(10);
+        scene.Touchscreen.Hide();   // the player's cancel
+        Assert.False(scene.Touchscreen.opened);
+        void Hour(int h) { scene.Clock.updateFromForce(h - 1, 59); scene.Clock.updateFromForce(h, 0); }
+        Hour(9);
+        Hour(10);
         Assert.Equal(0, state.TriesRemaining);
-        state.CheckDelay();
+        Hour(11);
         Assert.Equal(2, state.TriesRemaining);
         Assert.Empty(state.AllGuesedOrders);
 
-        // The terminal opened again: the right code, in any order, wins; the prize is the one picked for this round.
-        Frames(5);
-        panel.InitPanel(terminal);
+        // The terminal used again: the right code, in any order, wins; the prize is the one picked for this round.
+        Frames(60);
+        enabler.OnInteract(scene.Player);
+        PlayerAnimatorController.Instance.LookingPipboy();
         code = state.CorrectOrder.order;
         Click(panel, icons, code[2], code[0], code[1]);
         Assert.True(state.GameWon);

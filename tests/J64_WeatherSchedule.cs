@@ -1,87 +1,71 @@
-using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using Evlemex.DevConsole;
 using Evlemex.OccupyMars.Core;
-using Freeplay.Data;
+using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J64 (schedule part): WeatherEventInvoker.Initialize draws the first interval, UpdateHour counts game hours and,
-/// when the interval is up, starts the chosen weather (OnWeatherEventStarted with a duration from its settings) and
-/// draws the next interval scaled by the free-play intensification; campaign mode schedules nothing; the schedule
-/// is saved and loaded (EnviroData weatherTypeData). Narrowed: hours inside the 6-hour warning window (notification,
-/// sound, wind) are not run here; the test starts where more than 6 hours are left.
+/// J64: in free play the clock's hours (MainTimeControler's hour event → WeatherEventSystem → WeatherEventInvoker.UpdateHour)
+/// count down to the next weather event: 6, 3 and 1 hours before it the player is warned (the warning icon, the message)
+/// and the wind rises; at zero the event starts (StartWeather: the sandstorm's effect on, sleep refused) for a duration
+/// from its settings, and the next interval is drawn; its 10-minute ticks run out and it stops (StopWeather).
 /// </summary>
 public class J64_WeatherSchedule : EngineTest
 {
-    static void SetMode(GameMode mode)
-        => typeof(DataManager).GetField("currentMode", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, mode);
-
-    static void Call(object target, string method)
-        => target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
-
-    public override void Dispose()
-    {
-        SetMode(default(GameMode));
-        DataManager.Instance = null;
-        base.Dispose();
-    }
-
     [Fact]
-    public void HoursCountDownThenTheWeatherStartsAndTheNextIntervalIsDrawn()
+    public void HoursCountDownWarnStartTheWeatherAndItStops()
     {
-        var dmObject = new GameObject("DataManager");
-        dmObject.SetActive(false);
-        DataManager.Instance = dmObject.AddComponent<DataManager>();
-        SetMode(GameMode.FreePlay);
-        FreeplayStartConditions.INTENSIFICATION_WEATHER = 1;
-
-        var sandstorm = ScriptableObject.CreateInstance<SandstormSettings>();
-        Set(sandstorm, "minTimeToPlayEvent", 4);
+        Freeplay.Data.FreeplayStartConditions.INTENSIFICATION_WEATHER = 1;   // the new game's weather picked in the menu: intervals doubled
+        var scene = GameScene.Build(mode: GameMode.FreePlay);
+        var sandstorm = Get<System.Collections.Generic.List<WeatherSettings>>(scene.Weather, "weatherSettings").OfType<SandstormSettings>().First();
+        Set(sandstorm, "minTimeToPlayEvent", 4);   // the asset's duration: 4 ten-minute ticks
         Set(sandstorm, "maxTimeToPlayEvent", 5);
-        var invoker = new WeatherEventInvoker(
-            new Dictionary<WeatherType, WeatherSettings> { { WeatherType.SAND_STORM, sandstorm } },
-            ScriptableObject.CreateInstance<WeatherEventProbabilitySettings>());
-        invoker.Initialize();
-        try
-        {
-            Assert.InRange(invoker.TillNextEvent, 60, 79);
+        var invoker = scene.Weather.WeatherEventInvoker;
+        var info = scene.InfoPanel;   // the helmet's message panel
+        var wind = WindManager.Instance;
+        var icon = Get<Animator>(WarningIconsView.Instance.WarningIcons.Find(i => i.IconType == sandstorm.WarningIconType), "iconAnimator");
+        Assert.InRange(invoker.TillNextEvent, 60, 79);
 
-            var started = new List<WeatherEventInvoker.WeatherInvokeData>();
-            invoker.OnWeatherEventStarted += d => started.Add(d);
-            Set(invoker, "currentTime", 0);
-            Set(invoker, "timeTillNextEvent", 10);
-            Set(invoker, "chosenEvent", WeatherType.SAND_STORM);
-            for (int i = 0; i < 3; i++) invoker.UpdateHour(WeatherType.NONE);
-            Assert.Equal(7, invoker.TillNextEvent);
-            Assert.Empty(started);
+        void Tick(int frames = 7) { int m = scene.Clock.Hour * 60 + scene.Clock.Minute + 10; scene.Clock.updateFromForce(m / 60 % 24, m % 60); Frames(frames); }
+        void Hour() { for (int i = 0; i < 6; i++) Tick(i < 5 ? 1 : 7); }
+        while (invoker.TillNextEvent > 7) Hour();
+        Assert.Equal(WeatherType.NONE, invoker.ChosenEvent);
+        Assert.False(icon.GetBool("ShowIcon"));
 
-            // Saved, then changed, then loaded back.
-            Call(invoker, "Save");
-            Assert.Equal(new[] { 3, 10, (int)WeatherType.SAND_STORM }, ES2.LoadArray<int>("EnviroData?tag=weatherTypeData"));
-            invoker.ResetCurrentTime();
-            Set(invoker, "chosenEvent", WeatherType.NONE);
-            Call(invoker, "Load");
-            Assert.Equal(7, invoker.TillNextEvent);
-            Assert.Equal(WeatherType.SAND_STORM, invoker.ChosenEvent);
+        // Six hours before: the event is drawn and the player warned; then again at 3 and 1 (the messages queue on the busy panel).
+        int Warnings() => info.messageQueue.Count(m => m.messageType == InfoPanelManager.MType.Warning);
+        Hour();
+        Assert.Equal(6, invoker.TillNextEvent);
+        Assert.Equal(WeatherType.SAND_STORM, invoker.ChosenEvent);
+        Assert.True(icon.GetBool("ShowIcon"));
+        int warned = Warnings();
+        Hour();
+        Hour();
+        Assert.Equal(warned, Warnings());
+        Hour();
+        Assert.Equal(warned + 1, Warnings());
+        float calm = wind.WindRatio;
+        Hour();
+        Hour();
+        Assert.Equal(1, invoker.TillNextEvent);
+        Assert.Equal(warned + 2, Warnings());
+        Assert.Equal(WeatherType.NONE, scene.Weather.CurrentEvent);
 
-            // Campaign: the clock does not move.
-            SetMode(GameMode.Campaign);
-            invoker.UpdateHour(WeatherType.NONE);
-            Assert.Equal(7, invoker.TillNextEvent);
-            SetMode(GameMode.FreePlay);
-
-            // The interval runs out: the sandstorm starts for 4 hours, and the next interval is 60-79 doubled.
-            Set(invoker, "currentTime", 9);
-            invoker.UpdateHour(WeatherType.NONE);
-            var e = Assert.Single(started);
-            Assert.Equal(WeatherType.SAND_STORM, e.WeatherType);
-            Assert.Equal(4, e.Duration);
-            Assert.False(e.IsLooped);
-            Assert.Equal(WeatherType.NONE, invoker.ChosenEvent);
-            Assert.InRange(invoker.TillNextEvent, 120, 159);
-        }
-        finally { invoker.Dispose(); }
+        // The hour it comes: the sandstorm starts for 4 ticks, sleep refused, and the next interval is drawn.
+        Hour();
+        Assert.Equal(WeatherType.SAND_STORM, scene.Weather.CurrentEvent);
+        Assert.True(scene.Weather.GetComponentInChildren<SandStormAuraPart>().partBeforeStorm.GetComponent<ParticleSystem>().isPlaying);   // the storm coming up
+        Assert.False(scene.DayCycle.CanSleep);
+        Assert.True(wind.WindRatio > calm);   // risen over its last hour
+        Assert.Equal(WeatherType.NONE, invoker.ChosenEvent);
+        Assert.InRange(invoker.TillNextEvent, 120, 159);
+        Tick();   // its starting tick counted, two more: still on; the fourth: over
+        Tick();
+        Assert.Equal(WeatherType.SAND_STORM, scene.Weather.CurrentEvent);
+        Tick();
+        Assert.Equal(WeatherType.NONE, scene.Weather.CurrentEvent);
+        Assert.True(scene.DayCycle.CanSleep);
+        Assert.DoesNotContain(Log, l => l.Contains("Exception"));
     }
 }

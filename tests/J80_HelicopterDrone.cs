@@ -11,11 +11,12 @@ using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J80: the helicopter drone flown from the player's remote controller (UsableHelicopterDrone.Connect, which
-/// switches the input to the drone's controls and calls HelicopterDrone.Activate): idling it draws on the solar battery
-/// and stays put; on throttle input it climbs and draws more; switched off its engines stop drawing and it goes back
-/// to landing. Its circuit board breaking takes the board from the drone, and the device then refuses use; the broken
-/// board taken out goes to the player's inventory. Start: UsableHelicopterDrone.Connect, the sticks through Rewired.</summary>
+/// <summary>J80: the helicopter drone flown from the player's remote controller: the remote finds the drone in range, the
+/// player presses interact (RemoteController.Update: UsableHelicopterDrone.Connect switches the input to the drone's
+/// controls and calls HelicopterDrone.Activate), and each frame the remote hands the sticks to the drone: idling it draws
+/// on the solar battery and stays put; on throttle input it climbs and draws more; the player's cancel disconnects it, its
+/// engines stop drawing and it goes back to landing. Its circuit board breaking takes the board from the drone, and the
+/// device then refuses use; the broken board taken out goes to the player's inventory.</summary>
 public class J80_HelicopterDrone : EngineTest
 {
     [Fact]
@@ -23,9 +24,16 @@ public class J80_HelicopterDrone : EngineTest
     {
         var scene = GameScene.Build();
         scene.AddItem("BoardDrone", 60, 1, GameScene.Float("Durability", 64f));
+        J94_Helmet.Body(scene);
+        var remote = J98_RemoteRover.Remote(scene);   // in the player's hands, with its device list's view
+        GameScene.Parts(remote.GetComponent<Evlemex.OccupyMars.Controllers.Handlers.VehiclesControllerHandler>(), "renderObject");
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>();   // the ground the player stands on
+        ground.center = new Vector3(0f, -0.5f, 0f);
+        ground.size = new Vector3(200f, 1f, 200f);
 
         var go = new GameObject("HelicopterDrone");
         go.SetActive(false);
+        go.transform.position = new Vector3(10f, 0f, 0f);
         go.AddComponent<Rigidbody>();
         var drone = go.AddComponent<HelicopterDrone>();
         var battery = new SolarBattery();
@@ -47,8 +55,10 @@ public class J80_HelicopterDrone : EngineTest
         Set(drone, "forces", forces);
         Set(drone, "slowdownThreshold", 1f);
         var device = new GameObject("Controller");
-        device.transform.SetParent(go.transform);
+        device.transform.SetParent(go.transform, false);
         var usable = device.AddComponent<UsableHelicopterDrone>();
+        Set(device.AddComponent<Evlemex.OccupyMars.Controllers.Handlers.Validators.DistanceValidator>(), "maxDistance", 100f);
+        Set(device.AddComponent<Evlemex.OccupyMars.Controllers.Devices.ControllerDevice>(), "deviceType", DeviceType.Drone);   // what the remote lists
         Set(usable, "drone", drone);
         Set(usable, "pickable", go.AddComponent<SimpleItemPickup>());
         var view = new UsableControllerDevice.CameraContainer { CameraObject = new GameObject("DroneCamera"), Mode = CameraModesEditor.FirstScreen };
@@ -63,41 +73,40 @@ public class J80_HelicopterDrone : EngineTest
         board.isInstalled = true;
         GameScene.Deserialized(go);
         go.SetActive(true);
-        Frames(2);
         Assert.True(drone.HasBoard);
         Assert.True(drone.HasPower);
 
-        // Off, the engines draw nothing.
-        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        // Off, the engines draw nothing. Meanwhile the remote finds the drone (its handler's check, every 2.2 s).
+        Frames(25, 0.1f);
         Assert.Equal(100f, battery.Amount);
 
-        // The player's remote controller connects to the drone: its controls take the sticks, the engines start.
-        J94_Helmet.Body(scene);
-        var remote = J98_RemoteRover.Remote(scene);
-        usable.Connect(remote);
+        // The player presses interact: the drone connects, and each frame the remote hands it the sticks.
+        var sticks = ReInput.players.GetPlayer(0);
+        sticks.SetButtonState("Interact", true);
+        EngineHost.Frame(0.1f);
+        sticks.SetButtonState("Interact", false);
         Assert.True(usable.InUse && usable.Active);
-        // Each frame the connected remote hands the sticks to the drone (RemoteController.Update's drive, which its
-        // own connecting can't reach here: the stand-in's physics finds no ground under the player).
-        void Fly(float seconds) { for (int i = 0; i < seconds * 10; i++) { usable.Use(); EngineHost.Frame(0.1f); } }
-        Fly(1);   // sticks at rest: one second of 4 engines idling at 0.5 x 2 a second, and no movement
-        Assert.Equal(96f, battery.Amount, 2);
+        float full = battery.Amount;
+        Frames(10, 0.1f);   // sticks at rest: one second of 4 engines idling at 0.5 x 2 a second, and no movement
+        Assert.Equal(full - 4f, battery.Amount, 1);
         Assert.All(engines, e => Assert.True(e.Enabled && e.AbsolutePower > 0.5f));
         Assert.Equal(Vector3.zero, go.GetComponent<Rigidbody>().velocity);
 
         // Throttle up: the drone climbs, and the engines draw more than idling.
-        var sticks = ReInput.players.GetPlayer(0);
         sticks.SetAxisValue("Engine Power HelicopterDrone", 1f);
-        Fly(1);
+        float idled = battery.Amount;
+        Frames(10, 0.1f);
         Assert.True(go.GetComponent<Rigidbody>().velocity.y > 1f);
-        Assert.True(battery.Amount < 92f);
+        Assert.True(battery.Amount < idled - 4f);
 
-        // Switched off (as the remote's disconnecting does): the engines stop drawing and the drone goes back to landing.
+        // The player's cancel: the remote disconnects, the engines stop drawing and the drone goes back to landing.
         sticks.SetAxisValue("Engine Power HelicopterDrone", 0f);
-        drone.Deactivate();
+        remote.OnEndUsage();
+        Assert.False(usable.Active);
         Assert.True(drone.Landing);
         EngineHost.Frame(0.1f);
         float left = battery.Amount;
-        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        Frames(10, 0.1f);
         Assert.Equal(left, battery.Amount);
 
         // The board breaks: the drone loses it and its device refuses use; taken out, it goes to the backpack.
@@ -109,5 +118,8 @@ public class J80_HelicopterDrone : EngineTest
         Assert.False(board.isBroken);   // an empty slot is not broken
         Assert.Single(scene.Backpack.GetItems("BoardDrone"));
         Assert.False(drone.HasBoard);
+        Assert.DoesNotContain(Log, l => l.Contains("Exception"));
     }
+
+    static void Frames(int n, float dt) { for (int i = 0; i < n; i++) EngineHost.Frame(dt); }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics module (UnityEngine.PhysicsModule, Physics2DModule, VehiclesModule, ClothModule): bodies and colliders keep what is set; nothing is simulated, queries answer "no hit"; a host or test sends the trigger/collision messages through PhysicsMessages.
+// Stand-in for Unity's physics module (UnityEngine.PhysicsModule, Physics2DModule, VehiclesModule, ClothModule): bodies and colliders keep what is set; nothing is simulated; rays hit the colliders placed in the scene (their world boxes), other queries answer "no hit"; a host or test sends the trigger/collision messages through PhysicsMessages.
 using System;
 using System.Collections.Generic;
 
@@ -157,19 +157,23 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public bool detectCollisions { get; set; } = true;
-        /// <summary>Nothing stands under the controller: the stand-in has no ground to touch.</summary>
+        /// <summary>The last move ended on a collider below the controller (the ground a ray finds under its feet).</summary>
         public bool isGrounded { get; private set; }
         public Vector3 velocity => m_Velocity;
         public CollisionFlags collisionFlags { get; private set; }
         public override Bounds bounds => WorldBox(transform, center, new Vector3(radius * 2f, height, radius * 2f));
 
-        // Moves by the motion with nothing in the way.
+        // Moves by the motion; a move down stops on the first collider under the feet, nothing else is in the way.
         public CollisionFlags Move(Vector3 motion)
         {
             if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
+            Bounds b = bounds;
+            RaycastHit ground = default;
+            isGrounded = motion.y <= 0f && Physics.Raycast(b.center - new Vector3(0f, b.extents.y - 0.01f, 0f), Vector3.down, out ground, 0.01f - motion.y, Physics.AllLayers, QueryTriggerInteraction.Ignore);
+            if (isGrounded) motion.y = 0.01f - ground.distance;
             transform.position += motion;
             m_Velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-            return collisionFlags = CollisionFlags.None;
+            return collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
         public bool SimpleMove(Vector3 speed)
         {
@@ -259,9 +263,27 @@ namespace UnityEngine
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
     }
 
-    /// <summary>Scene queries: the stand-in keeps no physics scene, so every cast and overlap finds nothing.</summary>
+    /// <summary>Scene queries: a ray hits the nearest active, enabled collider on a layer in its mask whose world box it enters
+    /// (not one it starts inside; triggers unless the query ignores them); every other cast and overlap finds nothing.</summary>
     public static class Physics
     {
+        static bool Cast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
+        {
+            hit = default;
+            for (int k = 0; k < Object.s_Live.Count; k++)
+            {
+                if (!(Object.s_Live[k] is Collider c) || !c.gameObject.activeInHierarchy) continue;
+                Bounds b = c.bounds;
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && triggers == QueryTriggerInteraction.Ignore
+                    || b.size == Vector3.zero || b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > maxDistance || hit.collider != null && d >= hit.distance) continue;
+                Vector3 p = ray.GetPoint(d), n = Vector3.zero;
+                for (int i = 0; i < 3; i++)
+                    if (Mathf.Abs(p[i] - b.min[i]) < 1e-4f) n[i] = -1f; else if (Mathf.Abs(p[i] - b.max[i]) < 1e-4f) n[i] = 1f;
+                hit = new RaycastHit { collider = c, point = p, normal = n.normalized, distance = d };
+            }
+            return hit.collider != null;
+        }
+
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
         static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
@@ -281,12 +303,14 @@ namespace UnityEngine
         public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
             => collider1 != null && collider2 != null && s_Ignored.Contains(Pair(collider1.GetInstanceID(), collider2.GetInstanceID()));
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Cast(new Ray(origin, direction), out _, maxDistance, layerMask, queryTriggerInteraction);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+            => Cast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Cast(ray, out _, maxDistance, layerMask, queryTriggerInteraction);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        { hitInfo = default; return false; }
+            => Cast(ray, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;

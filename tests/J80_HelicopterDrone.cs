@@ -25,11 +25,7 @@ public class J80_HelicopterDrone : EngineTest
         var scene = GameScene.Build();
         scene.AddItem("BoardDrone", 60, 1, GameScene.Float("Durability", 64f));
         J94_Helmet.Body(scene);
-        var remote = J98_RemoteRover.Remote(scene);   // in the player's hands, with its device list's view
-        GameScene.Parts(remote.GetComponent<Evlemex.OccupyMars.Controllers.Handlers.VehiclesControllerHandler>(), "renderObject");
-        var ground = new GameObject("Ground").AddComponent<BoxCollider>();   // the ground the player stands on
-        ground.center = new Vector3(0f, -0.5f, 0f);
-        ground.size = new Vector3(200f, 1f, 200f);
+        var remote = J98_RemoteRover.Remote(scene);   // in the player's hands, on the ground, with its device list's view
 
         var go = new GameObject("HelicopterDrone");
         go.SetActive(false);

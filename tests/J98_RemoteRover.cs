@@ -4,7 +4,6 @@ using Evlemex.OccupyMars.Controllers;
 using Evlemex.OccupyMars.Controllers.Devices;
 using Evlemex.OccupyMars.Controllers.Devices.Usable;
 using Evlemex.OccupyMars.Controllers.Handlers;
-using Evlemex.OccupyMars.Controllers.Handlers.Getters;
 using PELLANOR.VehiclePhysics2;
 using UltimateSurvival;
 using UnityEngine;
@@ -14,7 +13,7 @@ using Xunit;
 /// <summary>J98: the remote controller connects to the rover (UsableRover.Connect): the rover is started from the
 /// controller, the screen shows its front camera, the player stays on foot; out of the free-use range the use ends;
 /// from inside a building the rover can't be used.
-/// Start: UsableRover.Connect with the player's remote controller, in the gameplay scene.</summary>
+/// Start: the player's interact on the remote controller in hand (RemoteController.Update), in the gameplay scene.</summary>
 public class J98_RemoteRover : EngineTest
 {
     /// <summary>Every serialized scene part (object or component) a component's fields name, made as a child.</summary>
@@ -80,8 +79,11 @@ public class J98_RemoteRover : EngineTest
         GameScene.Parts(enabler, "boardController", "roverDoor", "RFallDamage", "trailer", "vehicleReset", "carryRigidbodies");
         enabler.VehicleReset.vehicle = go.transform;
         enabler.VehicleReset.vehicleVC = vehicle;
+        enabler.RFallDamage.vc = vehicle;   // its fall watch while driven
+        Set(enabler.RFallDamage, "raycastOrigin", go.transform);
         enabler.trailer.gameObject.AddComponent<Rigidbody>();
-        Set(Get<CarryRigidbodies>(enabler, "carryRigidbodies"), "trigger", go.AddComponent<BoxCollider>());
+        var carry = Get<CarryRigidbodies>(enabler, "carryRigidbodies");
+        Set(carry, "trigger", carry.gameObject.AddComponent<BoxCollider>());   // its own, not the one that lets the rover be used
         Set(enabler.boardController, "boardProp", new GameObject("Board"));
         Set(enabler, "usableRover", usable);
         Set(enabler, "roverPanelController", panel);
@@ -93,9 +95,12 @@ public class J98_RemoteRover : EngineTest
         return enabler;
     }
 
-    /// <summary>The remote controller in the player's hands, taken out.</summary>
+    /// <summary>The remote controller in the player's hands, taken out, the player standing on the ground.</summary>
     internal static RemoteController Remote(GameScene scene)
     {
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>();   // what the remote's devices look for under the player
+        ground.center = new Vector3(0f, -0.5f, 0f);
+        ground.size = new Vector3(200f, 1f, 200f);
         var hands = new GameObject("FPManager");   // the player's held tools
         hands.SetActive(false);
         hands.transform.SetParent(scene.Player.transform);
@@ -104,7 +109,6 @@ public class J98_RemoteRover : EngineTest
         remote.SetActive(false);
         remote.transform.SetParent(hands.transform);
         var user = remote.AddComponent<RemoteController>();
-        Set(user, "outputStream", remote.AddComponent<RawImage>());
         Set(user, "RCAnimator", remote.AddComponent<Animator>());
         Set(user, "deviceHandler", remote.GetComponent<Evlemex.OccupyMars.Controllers.Handlers.VehiclesControllerHandler>());
         Set(user, "KeepTransform", hands.transform);   // held in the player's hand
@@ -124,35 +128,25 @@ public class J98_RemoteRover : EngineTest
         var player = scene.Player.gameObject;
         J94_Helmet.Body(scene);   // the animated body that holds the remote
         int logged = Log.Count;
+        var user = Remote(scene);
         var enabler = Rover(scene);
         var crane = enabler.Crain;
         var panel = enabler.RoverPanelController;
         var usable = enabler.UsableRover;
         var go = enabler.gameObject;
         var vehicles = player.GetComponent<ChangeWhenUsingVehicles>();
-        Frames(2);
-        Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
-
-        var user = Remote(scene);
-        // The rover's device, listed on the remote (its handler's check every 2.2 s, through the scene's getter) and picked
-        // with interact; the remote's own connecting stops there, the stand-in's physics finding no ground under the player.
-        new GameObject("RemoteControllerGetter").AddComponent<RemoteControllerGetter>();
-        usable.gameObject.AddComponent<ControllerDevice>();
-        EngineHost.Frame(2f);
+        usable.gameObject.AddComponent<ControllerDevice>();   // what the remote lists
         go.transform.position = player.transform.position + new Vector3(5, 0, 0);
-        Frames(20);
+        EngineHost.Frame(2.5f);   // the remote's handler finds it (its check every 2.2 s)
         var buttons = Rewired.ReInput.players.GetPlayer(0);
-        UltimateSurvivalMod.GameControllerSecond.RewiredInput.setPlayerMovementInput();
-        buttons.SetButtonState("Interact", true);
-        Frames(2);
-        buttons.SetButtonState("Interact", false);
-        Assert.False(usable.InUse);
+        void Interact() { buttons.SetButtonState("Interact", true); Frames(1); buttons.SetButtonState("Interact", false); Frames(1); }
         // From inside a building the rover can't be used.
         scene.GameControllerSecond.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Inside;
-        Assert.False(usable.CanBeUsed());
+        Interact();
+        Assert.False(usable.InUse);
         scene.GameControllerSecond.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Outside;
 
-        usable.Connect(user);
+        Interact();
         Assert.True(usable.InUse);
         Assert.Same(usable, crane.remoteController);
         Assert.Same(panel.frontCamera.targetTexture, user.OutputStream.texture);   // the screen shows the rover's front camera
@@ -161,18 +155,20 @@ public class J98_RemoteRover : EngineTest
         Assert.Same(enabler, vehicles.CurrentVehicleEnabler);
         Assert.Equal(UltimateSurvivalMod.GameControllerSecond.PlayerState.Outside, scene.GameControllerSecond.PlayerState1);   // the player stays on foot
 
-        // The rover driven off: within the free-use range the use goes on; beyond it (no relay learned) it ends.
+        // The rover driven off: within the free-use range the use goes on; beyond it (no relay learned) the remote's check ends it.
         go.transform.position = player.transform.position + new Vector3(20, 0, 0);
-        Assert.False(usable.ShouldEndUse());
-        go.transform.position = player.transform.position + new Vector3(40, 0, 0);
-        Assert.True(usable.ShouldEndUse());
-        Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
-        // What the remote's watcher then does: the use ends, the rover is free, the remote picks again.
-        usable.OnLostConnection();
-        usable.Disconnect();
-        Assert.False(usable.InUse);
-        Assert.True(user.GetComponent<VehiclesControllerHandler>().InteractionAllowed);
-        usable.Connect(user);
+        EngineHost.Frame(2.5f);
         Assert.True(usable.InUse);
+        go.transform.position = player.transform.position + new Vector3(40, 0, 0);
+        EngineHost.Frame(2.5f);
+        Assert.False(usable.InUse);
+        Assert.Null(crane.remoteController);
+        Assert.True(user.GetComponent<VehiclesControllerHandler>().InteractionAllowed);
+        // Back in range, the remote connects it again.
+        go.transform.position = player.transform.position + new Vector3(5, 0, 0);
+        EngineHost.Frame(2.5f);
+        Interact();
+        Assert.True(usable.InUse);
+        Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
     }
 }

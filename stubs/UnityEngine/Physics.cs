@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics module (UnityEngine.PhysicsModule, Physics2DModule, VehiclesModule, ClothModule): bodies and colliders keep what is set; nothing is simulated; rays hit the colliders placed in the scene (their world boxes), other queries answer "no hit"; a host or test sends the trigger/collision messages through PhysicsMessages.
+// Stand-in for Unity's physics module (UnityEngine.PhysicsModule, Physics2DModule, VehiclesModule, ClothModule): bodies and colliders keep what is set; nothing is simulated; rays and sphere/box overlaps find the colliders placed in the scene (their world boxes), other casts answer "no hit"; a host or test sends the trigger/collision messages through PhysicsMessages.
 using System;
 using System.Collections.Generic;
 
@@ -263,25 +263,62 @@ namespace UnityEngine
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
     }
 
-    /// <summary>Scene queries: a ray hits the nearest active, enabled collider on a layer in its mask whose world box it enters
-    /// (not one it starts inside; triggers unless the query ignores them); every other cast and overlap finds nothing.</summary>
+    /// <summary>Scene queries against the active, enabled colliders on the mask's layers (triggers unless the query ignores them):
+    /// a ray hits the world boxes it enters (not one it starts inside), nearest first; a sphere or box overlap finds the world boxes
+    /// that come within it; every other cast finds nothing.</summary>
     public static class Physics
     {
         static bool Cast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
         {
-            hit = default;
+            List<RaycastHit> hits = Hits(ray, maxDistance, layerMask, triggers);
+            hit = hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0;
+        }
+
+        static bool Queried(Collider c, int layerMask, QueryTriggerInteraction triggers)
+            => c.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && triggers == QueryTriggerInteraction.Ignore);
+
+        // Every collider the ray enters within maxDistance, nearest first.
+        static List<RaycastHit> Hits(Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
+        {
+            var hits = new List<RaycastHit>();
             for (int k = 0; k < Object.s_Live.Count; k++)
             {
-                if (!(Object.s_Live[k] is Collider c) || !c.gameObject.activeInHierarchy) continue;
+                if (!(Object.s_Live[k] is Collider c) || !Queried(c, layerMask, triggers)) continue;
                 Bounds b = c.bounds;
-                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && triggers == QueryTriggerInteraction.Ignore
-                    || b.size == Vector3.zero || b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > maxDistance || hit.collider != null && d >= hit.distance) continue;
+                if (b.size == Vector3.zero || b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > maxDistance) continue;
                 Vector3 p = ray.GetPoint(d), n = Vector3.zero;
                 for (int i = 0; i < 3; i++)
                     if (Mathf.Abs(p[i] - b.min[i]) < 1e-4f) n[i] = -1f; else if (Mathf.Abs(p[i] - b.max[i]) < 1e-4f) n[i] = 1f;
-                hit = new RaycastHit { collider = c, point = p, normal = n.normalized, distance = d };
+                hits.Add(new RaycastHit { collider = c, point = p, normal = n.normalized, distance = d });
             }
-            return hit.collider != null;
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits;
+        }
+
+        // The colliders whose world box comes within the shape (the distance from its centre to the box's nearest point within the test).
+        static Collider[] Overlaps(Func<Bounds, bool> within, int layerMask, QueryTriggerInteraction triggers)
+        {
+            var found = new List<Collider>();
+            for (int k = 0; k < Object.s_Live.Count; k++)
+                if (Object.s_Live[k] is Collider c && Queried(c, layerMask, triggers) && within(c.bounds)) found.Add(c);
+            return found.ToArray();
+        }
+        static Collider[] Sphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction triggers)
+            => Overlaps(b => (b.ClosestPoint(position) - position).sqrMagnitude <= radius * radius, layerMask, triggers);
+        static Collider[] Box(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction triggers)
+        {
+            Bounds box = new Bounds(center, Vector3.zero);
+            Quaternion q = orientation == default ? Quaternion.identity : orientation;
+            for (int i = 0; i < 8; i++)
+                box.Encapsulate(center + q * new Vector3((i & 1) == 0 ? -halfExtents.x : halfExtents.x, (i & 2) == 0 ? -halfExtents.y : halfExtents.y, (i & 4) == 0 ? -halfExtents.z : halfExtents.z));
+            return Overlaps(b => b.Intersects(box), layerMask, triggers);
+        }
+        static int Fill<T>(T[] found, T[] results)
+        {
+            int n = Math.Min(found.Length, results.Length);
+            Array.Copy(found, results, n);
+            return n;
         }
 
         public const int DefaultRaycastLayers = -5;
@@ -311,10 +348,10 @@ namespace UnityEngine
             => Cast(ray, out _, maxDistance, layerMask, queryTriggerInteraction);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Cast(ray, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Hits(ray, maxDistance, layerMask, queryTriggerInteraction).ToArray();
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
+        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Fill(RaycastAll(ray, maxDistance, layerMask, queryTriggerInteraction), results);
+        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Fill(RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction), results);
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         { hitInfo = default; return false; }
@@ -330,10 +367,10 @@ namespace UnityEngine
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
         public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
-        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation = default, int mask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Sphere(position, radius, layerMask, queryTriggerInteraction);
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Fill(Sphere(position, radius, layerMask, queryTriggerInteraction), results);
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Box(center, halfExtents, orientation, layerMask, queryTriggerInteraction);
+        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation = default, int mask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Fill(Box(center, halfExtents, orientation, mask, queryTriggerInteraction), results);
         public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
     }
 
@@ -346,6 +383,7 @@ namespace UnityEngine
         }
         public static void TriggerEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnTriggerEnter", b); Send(b, "OnTriggerEnter", a); }
         public static void TriggerExit(Collider a, Collider b) { Send(a, "OnTriggerExit", b); Send(b, "OnTriggerExit", a); }
+        public static void CollisionEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnCollisionEnter", new Collision(b)); Send(b, "OnCollisionEnter", new Collision(a)); }
     }
 
     public class Collider2D : Behaviour

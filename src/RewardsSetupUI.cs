@@ -129,10 +129,7 @@ public class RewardsSetupUI : MonoBehaviour
 
             oneRewardDatas[i].CollectItem();
             oneRewardDatas[i].gameObject.SetActive(false);
-            if (items[i].ItemData == oneRewardDatas[i].GetItem().ItemData)
-            {
-                items.RemoveAt(i);
-            }
+            items.Remove(oneRewardDatas[i].GetItem());
         }
 
         if (allItemsCollected)
@@ -163,10 +160,9 @@ public class RewardsSetupUI : MonoBehaviour
             MonoSingleton<InventoryController>.Instance.hotbar.m_HotbarContainer.TryAddItem(oneRewardDatas[rewardIndex].GetItem().ItemData,howManyCanBeAddedToHotbar);
         }
         
-        if (items[rewardIndex].ItemData == oneRewardDatas[rewardIndex].GetItem().ItemData &&
-            oneRewardDatas[rewardIndex].IsItemCollected())
+        if (oneRewardDatas[rewardIndex].IsItemCollected())
         {
-            items.RemoveAt(rewardIndex); 
+            items.Remove(oneRewardDatas[rewardIndex].GetItem()); 
             oneRewardDatas[rewardIndex].gameObject.SetActive(false);
         }
     }

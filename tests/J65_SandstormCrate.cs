@@ -61,6 +61,14 @@ public class J65_SandstormCrate : EngineTest
         Assert.True(events.EventEnded);
         Assert.NotNull(crate.GetComponent<ContainerData>());
         Assert.Equal("x3", crate.GetComponentInChildren<OneRewardData>().GetComponentsInChildren<TextMeshProUGUI>()[2].text);
+
+        // Collect all (the panel's button): both kinds of loot land in the inventory and the panel shows collected.
+        var rewards = crate.GetComponentInChildren<RewardsSetupUI>();
+        rewards.CollectAllItems();
+        Assert.Equal(3, scene.Backpack.GetItemCount("Bolt"));
+        Assert.Equal(2, scene.Backpack.GetItemCount("Wire"));
+        Assert.True(rewards.AreAllRewardsCollected());
+        Assert.False(Get<GameObject>(rewards, "collectAllButton").activeSelf);
     }
 
     [Fact]
@@ -85,8 +93,9 @@ public class J65_SandstormCrate : EngineTest
     {
         var loot = ScriptableObject.CreateInstance<DropEventLoot>();
         var bolt = scene.AddItem("Bolt", 20, 10);
-        loot.itemsData = new List<ItemData> { bolt };
-        loot.items = new List<SavableItem> { new SavableItem(bolt, 3) };
+        var wire = scene.AddItem("Wire", 21, 10);
+        loot.itemsData = new List<ItemData> { bolt, wire };
+        loot.items = new List<SavableItem> { new SavableItem(bolt, 3), new SavableItem(wire, 2) };
         var lootData = ScriptableObject.CreateInstance<Outposts.MMOutpostLootData>();
         lootData.eventSimpleDropItems = new List<DropEventLoot> { loot };
         GameObject.Find("MapMagic").AddComponent<Outposts.MMItemDropTable>().lootData = lootData;

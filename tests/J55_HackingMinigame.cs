@@ -110,7 +110,8 @@ public class J55_HackingMinigame : EngineTest
         Set(enabler, "minigameObject", terminal);
         go.SetActive(true);
         Frames(1);
-        GameControllerSecond.Instance.MinigameObjectController.SetIDFOrNotAssigned();   // linked once the player clicks start (the controller's part of it)
+        scene.DataManager.ClickStartButton();   // the loading screen's start button: the terminal's state linked
+        int started = Log.Count;   // (the scene's player, built without its input handler at wake, logs its start's miss)
         var state = terminal.MinigameObjectNotMono;
 
         enabler.OnInteract(scene.Player);
@@ -148,7 +149,7 @@ public class J55_HackingMinigame : EngineTest
         Assert.Equal(2, state.TriesRemaining);
         Assert.Empty(state.AllGuesedOrders);
 
-        // The terminal used again: the right code, in any order, wins; the prize is the one picked for this round.
+        // The terminal used again: the right code, in any order, wins the prize picked for this round; collected through the rewards panel.
         Frames(60);
         enabler.OnInteract(scene.Player);
         PlayerAnimatorController.Instance.LookingPipboy();
@@ -157,7 +158,9 @@ public class J55_HackingMinigame : EngineTest
         Assert.True(state.GameWon);
         Assert.Equal(0, state.TriesRemaining);
         Assert.Equal(3f, state.Delay);
-        Assert.Same(prizes[state.RewardID], terminal.GetPrize());
-        Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+        Frames(10);   // the access-granted panel shown and gone: the prize on the panel
+        panel.GetComponentInChildren<RewardsSetupUI>().CollectAllItems();   // its Collect all
+        Assert.Equal(prizes[state.RewardID].stack, scene.Backpack.GetItemCount("Battery"));
+        Assert.DoesNotContain(Log.Skip(started), l => l.Contains("Exception"));
     }
 }

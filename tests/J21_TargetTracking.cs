@@ -3,11 +3,13 @@ using Evlemex.OccupyMars.GameSettings;
 using Evlemex.OccupyMars.Minimap;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Localization.Settings;
 using Xunit;
 
-/// <summary>J21: on the tablet's map page a right click places a pin; its menu's Track option and a colour track it
-/// (TargetManager keeps it in that colour). The game saved and loaded, the pin is back where it was, still tracked.
-/// The HUD is off in the settings, so no helmet markers are made.</summary>
+/// <summary>J21: on the tablet's map page a right click on a building places a pin named after it; a right click on
+/// the pin opens its menu again (no second pin); its menu's Track option and a colour track it (TargetManager keeps it
+/// in that colour). A left click on the building opens its info panel. The game saved and loaded, the pin is back
+/// where it was, still tracked. The HUD is off in the settings, so no helmet markers are made.</summary>
 public class J21_TargetTracking : EngineTest
 {
     readonly bool m_Hud = Values.Interface.ENABLE_HUD;
@@ -17,14 +19,22 @@ public class J21_TargetTracking : EngineTest
     [Fact]
     public void PinPlacedTrackedSavedAndLoaded()
     {
+        LocalizationSettings.Instance = null; // the project's string table, with the solar panel's name
+        LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]).AddEntry(nameof(KeyTranslation.SolarPanel), "Solar panel");
         var game = GameScene.NewFreePlay(false);
+        SolarPanel(game.Player.transform.position); // at the player's place: the map's centre
         var page = game.Pipboy.BasePanel;
         page.Enable(true); // the tablet's map page opened
         Frames(1);
         var map = page.BaseMap;
-        map.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right, position = new Vector2(100, -50) });
+        Click(map, PointerEventData.InputButton.Right); // on the panel, at the map's centre (the player's place)
         var pin = Assert.Single(map.MapPins);
+        Assert.Equal("Solar panel", pin.TextName);
         var menu = Get<MapPinContextMenu>(map, "mapPinContextMenu");
+        Click(map, PointerEventData.InputButton.Left); // closes the pin's menu
+        Click(map, PointerEventData.InputButton.Right); // on the pin: its menu again, no second pin
+        Assert.Same(pin, Assert.Single(map.MapPins));
+        Assert.Same(menu, page.GetSelectableQueueElement()?.Selectable);
         var options = Get<Transform>(menu, "optionsParent").GetComponentsInChildren<MapPinContextMenuOption>();
         options[pin.ActionsTypes.IndexOf(MapPinContextMenuActionType.TRACK)].OnButtonClick();
         var colours = Get<MapPinContextTrackMenu>(menu, "mapPinContextTrackMenu");
@@ -35,6 +45,10 @@ public class J21_TargetTracking : EngineTest
         Assert.Same(pin.transform.parent, tracked.GetTargetPoint());
         Assert.Equal(Color.red, tracked.Color);
         var placed = pin.transform.parent.position;
+        Click(map, PointerEventData.InputButton.Left); // closes the pin's menu
+        Click(map, PointerEventData.InputButton.Left); // on the panel: its info panel
+        Assert.Same(page.BuildingInfoPanel, page.GetSelectableQueueElement()?.Selectable);
+        Assert.Equal("Solar panel", Get<TMPro.TextMeshProUGUI>(page.BuildingInfoPanel, "buildingName").text);
 
         var dm = DataManager.Instance;
         dm.SaveFileManager.SetSaveData("Pinned", "1 Pinned");
@@ -49,5 +63,27 @@ public class J21_TargetTracking : EngineTest
         tracked = Assert.Single(Get<List<Target>>(loaded.TargetManager, "mapPinsTargets"));
         Assert.Same(pin.transform.parent, tracked.GetTargetPoint());
         Assert.Equal(Color.red, tracked.Color);
+    }
+
+    static void Click(BaseMap map, PointerEventData.InputButton button)
+        => map.OnPointerClick(new PointerEventData(EventSystem.current) { button = button, position = Vector2.zero });
+
+    /// <summary>A finished solar panel (nothing left to build), its collider on the buildings' layer (8).</summary>
+    static void SolarPanel(Vector3 at)
+    {
+        var go = new GameObject("SolarPanel") { layer = 8 };
+        go.SetActive(false);
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().size = new Vector3(10, 4, 10);
+        go.AddComponent<UltimateSurvival.Building.BuildingPiece>();
+        var steps = go.AddComponent<BuildStepByStep>();
+        steps.m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
+        steps.TargetObject = new GameObject("Model");
+        go.AddComponent<UltimateSurvival.EntityEventHandler>();
+        go.AddComponent<UltimateSurvival.PieceVitals>().translateKey = KeyTranslation.SolarPanel;
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        EngineHost.Frame();
+        steps.CheckIfFinished(false);
     }
 }

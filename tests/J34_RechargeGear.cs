@@ -99,6 +99,7 @@ public class J34_RechargeGear : EngineTest
         socketGo.AddComponent<UltimateSurvival.Building.Socket>();
         var socket = socketGo.AddComponent<BatteryRackSocket>();
         Set(socket, "batteryName", Values.BatteryType.SUIT_BATTER);
+        Set(socket, "boundsSize", new Vector3(0.2f, 0.3f, 0.1f)); // a battery in it blocks the sockets within this box, itself too
         GameScene.Parts(socket, "outline", "deviceCreatedItem");
         var shelf = Child(room, "Shelf").AddComponent<BatteryRackShelf>();
         Set(shelf, "allSockets", new List<BatteryRackSocket> { socket });
@@ -131,6 +132,12 @@ public class J34_RechargeGear : EngineTest
         rack.onChargeBTNClick();
         Assert.Same(battery, socket.BatteryInside);
         Assert.False(slot.ItemHolders[0].HasItem);
+        var second = new SavableItem(kind);
+        slot.ItemHolders[0].SetItem(second); // a second battery for the rack's only socket: refused, it stays in the slot
+        rack.onChargeBTNClick();
+        Assert.Same(battery, socket.BatteryInside);
+        Assert.Same(second, slot.ItemHolders[0].CurrentItem);
+        Assert.True(Get<TMPro.TextMeshProUGUI>(transfer, "NotEnoughSpaceTxt").gameObject.activeSelf);
         MainTimeControler.MinuteUpdate(10, 8); // no power reaches the room
         Frames(10);
         Assert.Equal(50f, battery.GetPropertyValue("Durability").Float.Current);

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class TabletPages
 {
     /// <summary>The map page with its map, kept off until the page opens: the map's camera and pin prefabs, its colours
-    /// (an asset), and the pin's menu with its "Track" colour buttons.</summary>
+    /// (an asset), the pin's menu with its "Track" colour buttons, and the building info panel.</summary>
     public static void Map(BasePanel page)
     {
         var map = page.BaseMap;
@@ -32,6 +32,8 @@ public static class TabletPages
         var pinRoot = Child(prefabs, "PinPoint", true);
         pinRoot.AddComponent<TweenManagerPin>();
         var pin = Child(pinRoot, "Pin", true).AddComponent<MapPin>();
+        pin.gameObject.layer = 8; // the map's rays look for pins and buildings on layer 8
+        pin.gameObject.AddComponent<BoxCollider>();
         GameScene.Parts(pin, "textTMP", "textRectTransform", "sprite");
         pin.ActionsTypes = new List<MapPinContextMenuActionType> { MapPinContextMenuActionType.REMOVE, MapPinContextMenuActionType.NAME,
             MapPinContextMenuActionType.TRACK, MapPinContextMenuActionType.ICON, MapPinContextMenuActionType.ADD_TO_LIST };
@@ -73,6 +75,14 @@ public static class TabletPages
             GameScene.Parts(sub, "window", "rectTransform");
             GameScene.Set(sub, "keepOnScreenInspectorsRect", screen);
         }
+
+        // The building info panel: its name, icon, opening tweens, and its readings, each on a row of its own.
+        GameScene.Parts(page, "buildingInfoPanel");
+        var info = page.BuildingInfoPanel;
+        GameScene.Parts(info, "icon", "buildingName", "tweenManager", "tweenManagerRemote");
+        foreach (var text in new[] { "hPText", "powerText", "powerAllBuildingText", "pressureText", "radiationText", "waterText", "oxygenText",
+                                     "methaneText", "magazinePowerText", "magazineWaterText", "magazineOxygenText", "magazineMethaneText" })
+            GameScene.Parts(Child(info.gameObject, text + "Row", true), info, text);
 
         page.gameObject.AddComponent<CanvasGroup>();
         page.gameObject.SetActive(true);

@@ -1,6 +1,7 @@
 using System.Linq;
 using Evlemex.OccupyMars.AntiMeteorite.Launcher;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
+using Evlemex.OccupyMars.Explosions;
 using Evlemex.OccupyMars.Tools.Detonating;
 using UltimateSurvival;
 using UltimateSurvival.Building;
@@ -8,15 +9,16 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J82: RocketTargetController pairs a meteor with the nearest launcher that has rockets and power, within
-/// maxDistanceToShotTarget; a meteor below minTargetY is given up; a meteor a rocket damaged leaves the targets; a launcher
-/// loaded later takes a waiting meteor. The launchers are built by the player (placed, then built with the building tool:
-/// OnBuildComplete), powered on the clock's 10-minute tick by cables from the outlet of a base room a generator feeds, and
-/// loaded at their supply point with a crate of rockets the player carries. Start: the game's Meteor launched (StartMeteor, as the weather system
-/// launches it).</summary>
+/// maxDistanceToShotTarget; a meteor below minTargetY is given up; a launcher loaded later takes a waiting meteor. The
+/// launchers are built by the player (placed, then built with the building tool: OnBuildComplete), powered on the clock's
+/// 10-minute tick by cables from the outlet of a base room a generator feeds, and loaded at their supply point with a crate
+/// of rockets the player carries. Each aimed launcher turns to its meteor and shoots; where its rocket meets the meteor the
+/// engine's contact (Rocket.OnCollisionEnter) sets it off, and the blast's overlap finds the meteor and destroys it. Start:
+/// the game's Meteor launched (StartMeteor, as the weather system launches it).</summary>
 public class J82_RocketLauncher : EngineTest
 {
     [Fact]
-    public void NearestArmedPoweredLauncherIsAimed()
+    public void NearestArmedPoweredLauncherShootsItsMeteorDown()
     {
         var scene = GameScene.Build();
         var steel = scene.AddItem("Steel", 10, 50);
@@ -48,7 +50,7 @@ public class J82_RocketLauncher : EngineTest
         Assert.Equal(3, near.AmmoAmount);
         int logged = Log.Count;
 
-        var meteor = At(new Vector3(0, 1000, 0));
+        var meteor = At(new Vector3(-30, 1000, 0));
         Assert.True(meteor.IsAimed);
         Assert.Same(meteor.Transform, near.AimTarget);
         Assert.Null(far.AimTarget);
@@ -75,12 +77,27 @@ public class J82_RocketLauncher : EngineTest
         Assert.Same(second.Transform, empty.AimTarget);
         Assert.Equal(0, controller.NumberOfActiveTargets());
 
-        // A rocket's hit (the explosion's overlap finding the meteor) takes it out of the targets and destroys it.
-        second.OnRocketDamage();
-        Frames(1);
-        Assert.DoesNotContain(second, controller.targets);
-        Assert.Equal(2, removed);
-        Assert.True(second == null);
+        // The launchers turn and shoot; where a rocket meets its meteor (the engine's contact), the meteor is gone a frame later.
+        int hits = 0;
+        for (int frame = 0; frame < 1500 && hits < 2; frame++)
+        {
+            Frames(1);
+            foreach (var target in new[] { meteor, second })
+            {
+                var body = target ? target.GetComponent<Collider>() : null;
+                var rocket = body ? Object.FindObjectsOfType<Rocket>().Select(r => r.GetComponent<Collider>()).FirstOrDefault(r => r.bounds.Intersects(body.bounds)) : null;
+                if (rocket == null) continue;
+                PhysicsMessages.CollisionEnter(rocket, body);
+                Frames(1);
+                Assert.True(target == null, "the blast left " + body.name);
+                hits++;
+            }
+        }
+        Assert.Equal(2, hits);
+        Assert.Equal(2, near.AmmoAmount);
+        Assert.Equal(1, empty.AmmoAmount);
+        Assert.Equal(new IRocketAimTarget[] { low }, controller.targets);
+        Assert.Equal(3, removed);
         Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
     }
 
@@ -106,9 +123,26 @@ public class J82_RocketLauncher : EngineTest
         launcher.pistonA = BuildingPieces.Child(go, "PistonA").transform;
         launcher.pistonB = BuildingPieces.Child(go, "PistonB").transform;
         Set(launcher, "maxAmountOfAmmo", 3);
+        Set(launcher, "shotPeriod", 2f);
+        Set(launcher, "launchTime", 0.5f);
         Set(launcher, "suppliedRocketModels", new[] { BuildingPieces.Child(go, "Rocket0"), BuildingPieces.Child(go, "Rocket1"), BuildingPieces.Child(go, "Rocket2") });
-        var rocket = BuildingPieces.Child(go.transform.parent.gameObject, "LauncherRocket").AddComponent<Rocket>();
-        Set(rocket, "rocketObject", rocket.gameObject);
+        // Its rocket: body, flame, blast; up to 100 m/s in a second, its engine burning 30 s.
+        var rocketGo = BuildingPieces.Child(go.transform.parent.gameObject, "LauncherRocket");
+        rocketGo.AddComponent<CapsuleCollider>();
+        var pickup = rocketGo.AddComponent<ItemPickup>();
+        pickup.m_DefaultItem = "Rocket";
+        var rocket = rocketGo.AddComponent<Rocket>();
+        Set(rocket, "rocketObject", rocketGo);
+        Set(rocket, "pickup", pickup);
+        Set(rocket, "body", rocketGo.AddComponent<Rigidbody>());
+        Set(rocket, "particleObject", BuildingPieces.Child(rocketGo, "Flame"));
+        Set(rocket, "groundTransform", rocketGo.transform);
+        var blast = BuildingPieces.Child(rocketGo, "Explosion");
+        blast.SetActive(false);
+        Set(rocket, "expEff", blast.AddComponent<ExplosionEffect>());
+        foreach (var (field, value) in new[] { ("speedStart", 20f), ("speedEnd", 100f), ("accelerationTime", 1f), ("powerTime", 30f), ("rotationAlignmentSpeed", 20f) })
+            Set(rocket, field, value);
+        GameScene.Deserialized(rocketGo);
         Set(launcher, "rocketPrefab", rocket);
         GameScene.Deserialized(go);
         return piece;
@@ -142,12 +176,20 @@ public class J82_RocketLauncher : EngineTest
         scene.Player.SelectedDragableObject.Set(null);
     }
 
+    /// <summary>A meteor as its prefab holds it (its fire, trail and rocks), launched at <paramref name="pos"/>.</summary>
     static Meteor At(Vector3 pos)
     {
         var go = new GameObject("meteor");
         go.transform.position = pos;
         go.AddComponent<Rigidbody>();
+        go.AddComponent<SphereCollider>().radius = 2f;
         var meteor = go.AddComponent<Meteor>();
+        var fire = BuildingPieces.Child(go, "Fire");
+        BuildingPieces.Child(fire, "Particles").AddComponent<ParticleSystem>();
+        BuildingPieces.Child(fire, "Glow").SetActive(false);
+        meteor.lightPoint = BuildingPieces.Child(fire, "Light").AddComponent<Light>();
+        BuildingPieces.Child(go, "Trail");
+        meteor.GroupPicableRocks = BuildingPieces.Child(go, "Rocks");
         meteor.StartMeteor(null);
         return meteor;
     }

@@ -3,17 +3,23 @@ using Evlemex.OccupyMars.Tools.Detonating;
 using Rewired;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using Xunit;
 
 /// <summary>J92: explosives. Start: the held Detonator's Update on the player's buttons (alternative interact marks the
 /// charge the player looks at, interact fires the first marked one), the look being the raycast's result the player
-/// keeps; the blast's hits are the handler the overlap query starts for each collider in range (aterTimeDo), the
-/// stand-in keeping no physics scene.</summary>
+/// keeps; the fired charge's blast (ExplosionEffect's start) finds what lies in its radius by the overlap query and hits
+/// each after its distance's delay.</summary>
 public class J92_Explosives : EngineTest
 {
     [Fact]
-    public void ArmedDynamiteDamagesARockAndPiecesByDistance()
+    public void FiredChargesBlastARockPiecesAndThePlayerByDistance()
     {
+        LocalizationSettings.Instance = null; // the project's string table, with the end screen's words
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.YouDiedBy), "You died by");
+        table.AddEntry(nameof(KeyTranslation.DeadTypeExplosion), "a blast");
+        table.AddEntry(nameof(KeyTranslation.DeadTypeEnvironment), "the planet");
         var scene = GameScene.Build();
         scene.AddItem("Dynamite", 40, 10, new ItemProperty.Value("Activated", ItemProperty.Type.Bool, false));
         int alerts = 0;
@@ -22,7 +28,7 @@ public class J92_Explosives : EngineTest
         detonatorGo.SetActive(false);
         detonatorGo.AddComponent<FPTool>().toolDurability = detonatorGo.AddComponent<ToolDurability>();
         detonatorGo.AddComponent<Detonator>();
-        Dynamite Charge(int stack, Vector3 at)
+        Dynamite Charge(int stack, Vector3 at, bool canKill = true)
         {
             var go = new GameObject("Dynamite");
             go.SetActive(false);
@@ -38,6 +44,8 @@ public class J92_Explosives : EngineTest
             blast.SetActive(false);
             var effect = blast.AddComponent<ExplosionEffect>();
             effect.radius = 10f;
+            Set(effect, "layer", (LayerMask)~0);
+            Set(effect, "canKill", canKill);
             Set(dynamite, "expEff", effect);
             var collider = new GameObject("Collider");
             collider.transform.SetParent(go.transform, false);
@@ -48,7 +56,7 @@ public class J92_Explosives : EngineTest
         }
         scene.Player.gameObject.AddComponent<PlayerDeathHandler>();
         var endScreen = J89_Death.EndScreen();
-        scene.Player.transform.position = new Vector3(-8f, 0f, 0f);
+        scene.Player.transform.position = new Vector3(-9f, 0f, 0f);   // his body 8.5 m from the charge
         var stack = Charge(3, new Vector3(0f, 0f, 6f));
         var charge = Charge(1, Vector3.zero);
         detonatorGo.SetActive(true);
@@ -65,6 +73,15 @@ public class J92_Explosives : EngineTest
             input.SetButtonState(button, false);
             Frames(1);
         }
+        // Arms the charge and fires it; the blast's last hit is due half a second later.
+        float Fire(Dynamite dynamite)
+        {
+            float health = scene.Player.Health.Get();
+            Press("AlternativeInteract", dynamite);
+            Press("Interact", null);
+            Frames(40);
+            return health - scene.Player.Health.Get();
+        }
         // A stack of three can't be armed: an alert, nothing marked.
         Press("AlternativeInteract", stack);
         Assert.Empty(Detonator.DetonatingItems);
@@ -73,11 +90,13 @@ public class J92_Explosives : EngineTest
         Press("AlternativeInteract", charge);
         Assert.Equal(new IDetonatingItem[] { charge }, Detonator.DetonatingItems);
         Assert.True(charge.Pickup.ItemToAdd.GetPropertyValue("Activated").Bool);
+        Press("AlternativeInteract", charge);   // unmarked again
+        Assert.Empty(Detonator.DetonatingItems);
 
-        // Around it: a rock 2 m away, building pieces 4 m and 8 m away.
+        // Around it: a rock 2 m away, building pieces 4 m and 8 m away, one 12 m away (out of reach).
         var rock = new GameObject("Rock");
         rock.transform.position = new Vector3(2f, 0f, 0f);
-        var rockCollider = rock.AddComponent<BoxCollider>();
+        rock.AddComponent<BoxCollider>();
         var rockPart = rock.AddComponent<RockDestroyerFinal>();
         rockPart.maxHP = rockPart.HP = 20000f;
         UnitVitals Piece(float distance)
@@ -95,33 +114,32 @@ public class J92_Explosives : EngineTest
         }
         var near = Piece(4f);
         var far = Piece(8f);
+        var away = Piece(12f);
         Frames(1);
 
-        // Fired: the charge goes off and leaves the list.
-        Press("Interact", null);
-        var effect = Object.FindObjectOfType<ExplosionEffect>();
-        Assert.NotNull(effect);
-        Assert.Null(effect.transform.parent);
+        // Fired: the charge goes off, leaves the list, and its blast reaches all but the farthest piece.
+        float farther = Fire(charge);
         Assert.Empty(Detonator.DetonatingItems);
-        var body = scene.Player.GetComponent<Collider>();
-        foreach (var hit in new Collider[] { rockCollider, near.GetComponent<Collider>(), far.GetComponent<Collider>(), body })
-            effect.StartCoroutine(effect.aterTimeDo(hit, 0f));
-        Frames(2);
         Assert.InRange(rockPart.HP, 1f, 19999f);
         float nearHealth = near.Entity.Health.Get(), farHealth = far.Entity.Health.Get();
         Assert.True(nearHealth < farHealth, $"near {nearHealth}, far {farHealth}");
         Assert.True(farHealth < 1000f);
-        Assert.InRange(scene.Player.Health.Get(), 1f, 99f);
+        Assert.Equal(1000f, away.Entity.Health.Get());
+        Assert.True(farther > 0f);
+
+        // A charge 2 m nearer the player hurts him more, and he lives.
+        float nearer = Fire(Charge(1, scene.Player.transform.position + new Vector3(0f, 0f, 7f)));
+        Assert.True(nearer > farther, $"nearer {nearer}, farther {farther}");
+        Assert.True(scene.Player.Health.Get() > 0f);
+        // A charge that can't kill, at his feet, leaves him alive.
+        Fire(Charge(1, scene.Player.transform.position, canKill: false));
+        Assert.Equal(1f, scene.Player.Health.Get(), 3);
         Assert.False(endScreen.ViewPanel.activeSelf);
 
-        // A charge armed and fired at the player's feet kills: the end screen tells the blast.
-        var lethal = Charge(1, scene.Player.transform.position);
-        Press("AlternativeInteract", lethal);
-        var lethalEffect = lethal.GetComponentInChildren<ExplosionEffect>(true);
-        Press("Interact", null);
-        lethalEffect.StartCoroutine(lethalEffect.aterTimeDo(body, 0f));
-        Frames(2);
+        // One that can kills: the end screen tells the blast.
+        Fire(Charge(1, scene.Player.transform.position));
         Assert.Equal(0f, scene.Player.Health.Get());
-        Assert.EndsWith(Language.Get(KeyTranslation.DeadTypeExplosion).ToUpper(), endScreen.headerGameOver.text);
+        Assert.True(endScreen.ViewPanel.activeSelf);
+        Assert.Equal("YOU DIED BY A BLAST", endScreen.headerGameOver.text);
     }
 }

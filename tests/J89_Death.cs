@@ -3,6 +3,7 @@ using Evlemex.OccupyMars.Core;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -19,6 +20,12 @@ public class J89_Death : EngineTest
 
     void Build()
     {
+        LocalizationSettings.Instance = null; // the project's string table, with the end screen's words
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.YouDiedBy), "You died by");
+        table.AddEntry(nameof(KeyTranslation.DeadTypeEnvironment), "the planet");
+        table.AddEntry(nameof(KeyTranslation.DeadTypeSuffocation), "no air");
+        table.AddEntry(nameof(KeyTranslation.DeadTypeFire), "fire");
         scene = GameScene.Build();
         scene.Player.gameObject.AddComponent<PlayerDeathHandler>();
         for (int i = 0; i < 6; i++) scene.DataManager.infoTextList.Add(KeyTranslation.SplashscreenTextBackToMenu);
@@ -50,8 +57,6 @@ public class J89_Death : EngineTest
         return child;
     }
 
-    static string Cause(KeyTranslation cause) => Language.Get(cause).ToUpper();
-
     [Fact]
     public void FatalTriggerShowsTheEndScreenThenRespawnAndQuickLoad()
     {
@@ -64,7 +69,7 @@ public class J89_Death : EngineTest
         Assert.Equal(0f, scene.Player.Health.Get());
         Assert.True(view.ViewPanel.activeSelf);
         Assert.True(view.hasDied);
-        Assert.EndsWith(Cause(KeyTranslation.DeadTypeEnvironment), view.headerGameOver.text);
+        Assert.Equal("YOU DIED BY THE PLANET", view.headerGameOver.text);
 
         view.Respawn();
         Assert.Equal(scene.Vitals.m_MaxHealth, scene.Player.Health.Get());
@@ -72,7 +77,7 @@ public class J89_Death : EngineTest
 
         // Suffocation (the oxygen callers' damage) tells its own cause.
         scene.Player.ChangeHealth.Try(new HealthEventData(-1000f), EntityEventHandler.DamageType.Suffocation, true);
-        Assert.EndsWith(Cause(KeyTranslation.DeadTypeSuffocation), view.headerGameOver.text);
+        Assert.Equal("YOU DIED BY NO AIR", view.headerGameOver.text);
 
         // No last save: nothing is loaded.
         view.QuickLoad();
@@ -91,7 +96,7 @@ public class J89_Death : EngineTest
     {
         Build();
         scene.Player.ChangeHealth.Try(new HealthEventData(-1000f), EntityEventHandler.DamageType.Fire, true);
-        Assert.EndsWith(Cause(KeyTranslation.DeadTypeFire), view.headerGameOver.text);
+        Assert.Equal("YOU DIED BY FIRE", view.headerGameOver.text);
 
         view.BackToMenu();
         Frames(30);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Evlemex.OccupyMars.MarsCoop;
 using Evlemex.OccupyMars.MarsCoop.Installers;
 using Evlemex.OpenCoop;
@@ -16,7 +17,7 @@ using static GameScene;
 
 /// <summary>
 /// The co-op menu scene (MarsCoopMainMenuScene) as its scene file holds it: the context with its installers, the room
-/// manager, the root facade, the controllers and the views; with the assets it refers to (the pre-game rows' and the
+/// manager, the root facade, the controllers, the views and the scene cleanup; with the assets it refers to (the pre-game rows' and the
 /// room player's prefabs). Made each time the scene loads; the fields hold the objects of the last one made.
 /// </summary>
 public class CoopMenuScene
@@ -59,7 +60,7 @@ public class CoopMenuScene
         manager.offlineScene = Name;
         manager.maxConnections = 4;
         manager.roomPlayerPrefab = roomPlayer;
-        new GameObject("Root").AddComponent<RootFacade>();
+        var root = new GameObject("Root").AddComponent<RootFacade>().gameObject;
 
         var controllers = new GameObject("Controllers");
         controllers.AddComponent<MarsCoopMainMenuController>();
@@ -69,6 +70,13 @@ public class CoopMenuScene
         var join = controllers.AddComponent<JoinController>();
         controllers.AddComponent<SearchController>();
         controllers.AddComponent<MarsCoopPreGameController>();
+        // Kept over loads: on the co-op manager's cleanup request it disposes the menu's controllers and destroys the scene's objects.
+        var cleanup = new GameObject("SceneCleanup").AddComponent<MarsCoopSceneCleanup>();
+        Set(cleanup, "invitationController", controllers.GetComponent<InvitationController>());
+        Set(cleanup, "joinController", join);
+        Set(cleanup, "mainMenuController", controllers.GetComponent<MarsCoopMainMenuController>());
+        Set(cleanup, "createGameController", controllers.GetComponent<CreateGameController>());
+        Set(cleanup, "searchController", controllers.GetComponent<SearchController>());
 
         var canvas = new GameObject("Canvas");
         LoginView = Child(canvas, "LoginView").AddComponent<LoginView>();
@@ -84,6 +92,7 @@ public class CoopMenuScene
         Set(PreGameView, "startButton", Child(PreGameView.gameObject, "Start").AddComponent<Button>());
         Set(PreGameView, "inputNumberSeed", SeedInput = Child(PreGameView.gameObject, "Seed").AddComponent<TMP_InputField>());
         Rows = Child(PreGameView.gameObject, "Players").transform;
+        Set(cleanup, "objectsToDestroy", new List<GameObject> { context, manager.gameObject, root, controllers, canvas });
 
         var settings = context.AddComponent<PlayFabLoginSystemSettingInstaller>();
         var loginSystem = context.AddComponent<MarsPlayfabLoginSystemInstaller>();

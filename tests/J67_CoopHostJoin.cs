@@ -15,7 +15,8 @@ using static Evlemex.OccupyMars.Utils.Keys.Keys;
 /// <summary>J67: from MarsCoopManager.OnCoopBTNClicked the co-op menu scene loads, the player logs in (a second visit
 /// finds him logged in), and Create opens the pre-game over a new PlayFab lobby; the seed typed goes into the lobby,
 /// Start hosts the game, the gameplay scene loads and the player is spawned. Join takes the player into the lobby
-/// another player made. The co-op menu scene is CoopMenuScene's.</summary>
+/// another player made. Back to the main menu from a hosted game (the pause menu), the player hosts again. The co-op menu
+/// scene is CoopMenuScene's.</summary>
 public class J67_CoopHostJoin : EngineTest
 {
     const string Gameplay = "MarsCoopGameplay";
@@ -56,6 +57,7 @@ public class J67_CoopHostJoin : EngineTest
         // A second visit in the run: logged in on the first, back to the main menu, into co-op again.
         OpenCoopMenuLoggedIn();
         MarsCoopManager.Instance.OnReturnToMainMenu();
+        Frames(1);
         OpenCoopMenuLoggedIn();
 
         menu.MainMenuView.OnCreateButton();
@@ -89,6 +91,35 @@ public class J67_CoopHostJoin : EngineTest
         Assert.Equal(Gameplay, SceneManager.GetActiveScene().name);
         Assert.NotNull(NetworkClient.localPlayer);
         Assert.NotNull(NetworkClient.localPlayer.GetComponent<EvlemexNetworkRoomPlayer>());
+    }
+
+    [Fact]
+    public void HostsAgainAfterBackToTheMenuFromTheGame()
+    {
+        // The co-op gameplay scene holds the gameplay core, with the pause menu; DataManager and the co-op manager are kept.
+        GameScene.Build();
+        GameScene.OnNextLoad();
+        EngineHost.SceneBuilders[Gameplay] = EngineHost.SceneBuilders[GameScene.SceneName];
+        for (int game = 0; game < 2; game++)
+        {
+            MarsCoopManager.Instance.OnCoopBTNClicked();
+            Frames(6);
+            menu.MainMenuView.OnCreateButton();
+            Frames(3);
+            menu.PreGameInput.OnStartGameButton();
+            Frames(4);
+            Assert.True(NetworkServer.active);
+            Assert.Equal(Gameplay, SceneManager.GetActiveScene().name);
+            Assert.NotNull(NetworkClient.localPlayer);
+            if (game == 0)
+            {
+                Object.FindObjectOfType<PauseMenuManager>().BackToMainManu();
+                Frames(30);
+                Assert.False(NetworkServer.active);
+                Assert.Equal("mainMenuNewUI", SceneManager.GetActiveScene().name);
+            }
+        }
+        Assert.DoesNotContain(Log, l => l.Contains("already started"));
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Mirror's NetworkManager, NetworkRoomManager and NetworkRoomPlayer: the game runs as host; StartHost starts the server and the local client and adds the host's player, ServerChangeScene loads the scene through SceneManager.
+// Stand-in for Mirror's NetworkManager, NetworkRoomManager and NetworkRoomPlayer: the game runs as host; StartHost starts the server and the local client and adds the host's player, ServerChangeScene loads the scene through SceneManager; a destroyed manager ends the server and client it ran.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -43,7 +43,15 @@ namespace Mirror
         public virtual void Start() { }
         public virtual void Update() { }
         public virtual void LateUpdate() => UpdateScene();
-        public virtual void OnDestroy() { if (singleton == this) singleton = null; }
+        /// <summary>The manager's object holds the transport: the server and client that run on it end with it (a destroyed manager changes no scene).</summary>
+        public virtual void OnDestroy()
+        {
+            if (singleton != this) return;
+            singleton = null;
+            if (NetworkServer.active) OnStopServer();
+            NetworkServer.Shutdown();
+            NetworkClient.Shutdown();
+        }
         public virtual void OnApplicationQuit()
         {
             if (NetworkServer.active && NetworkClient.isConnected) StopHost();

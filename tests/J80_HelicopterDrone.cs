@@ -11,11 +11,11 @@ using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J80: the helicopter drone flown from the player's remote controller: the remote finds the drone in range, the
+/// <summary>J80: the helicopter drone flown from the player's remote controller: resting on the ground it has landed; the remote finds the drone in range, the
 /// player presses interact (RemoteController.Update: UsableHelicopterDrone.Connect switches the input to the drone's
 /// controls and calls HelicopterDrone.Activate), and each frame the remote hands the sticks to the drone: idling it draws
-/// on the solar battery and stays put; on throttle input it climbs and draws more; the player's cancel disconnects it, its
-/// engines stop drawing and it goes back to landing. Its circuit board breaking takes the board from the drone, and the
+/// on the solar battery and stays put; on throttle input it climbs (or descends) and draws more; the player's cancel disconnects it, its
+/// engines stop drawing and, slowed over the ground, it lands (onLand, grounded). Its circuit board breaking takes the board from the drone, and the
 /// device then refuses use; the broken board taken out goes to the player's inventory.</summary>
 public class J80_HelicopterDrone : EngineTest
 {
@@ -42,14 +42,28 @@ public class J80_HelicopterDrone : EngineTest
             engines[i] = new DroneEngine();
             Set(engines[i], "powerConsumption", 2f);
             Set(engines[i], "powerIdleConsumption", 0.5f);
+            var blades = new GameObject("Blades" + i);
+            blades.transform.SetParent(go.transform, false);
+            Set(engines[i], "blades", blades.transform);
         }
         Set(drone, "engines", engines);
         Set(drone, "collisionController", new CollisionDetectorController());
-        Set(drone, "groundTransform", new GameObject("ground").transform);
+        var feet = new GameObject("GroundCheck");   // under the body, looking down to the terrain's layer
+        feet.transform.SetParent(go.transform, false);
+        feet.transform.localPosition = new Vector3(0f, 0.2f, 0f);
+        Set(drone, "groundTransform", feet.transform);
+        Set(drone, "groundMask", (LayerMask)LayerMask.GetMask("MapMagic"));
+        Set(drone, "groundCheck", 0.5f);
+        var landed = new UnityEngine.Events.UnityEvent();
+        int landings = 0;
+        landed.AddListener(() => landings++);
+        Set(drone, "onLand", landed);
         var forces = Get<object>(drone, "forces");
         Set(forces, "Up", 20f);   // climbing, a velocity change a second at full power
+        Set(forces, "Down", -20f);   // descending (the stick pushed down scales it by its size)
         Set(drone, "forces", forces);
         Set(drone, "slowdownThreshold", 1f);
+        Set(drone, "maxSpeed", new Vector2(10f, 10f));
         var device = new GameObject("Controller");
         device.transform.SetParent(go.transform, false);
         var usable = device.AddComponent<UsableHelicopterDrone>();
@@ -68,13 +82,18 @@ public class J80_HelicopterDrone : EngineTest
         board.boardName = "BoardDrone";
         board.isInstalled = true;
         GameScene.Deserialized(go);
+        var terrain = new GameObject("Terrain") { layer = LayerMask.NameToLayer("MapMagic") };
+        terrain.transform.position = new Vector3(10f, -0.5f, 0f);
+        terrain.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
         go.SetActive(true);
         Assert.True(drone.HasBoard);
         Assert.True(drone.HasPower);
 
-        // Off, the engines draw nothing. Meanwhile the remote finds the drone (its handler's check, every 2.2 s).
+        // Off, it settles on the ground and the engines draw nothing. Meanwhile the remote finds the drone (its handler's check, every 2.2 s).
         Frames(25, 0.1f);
         Assert.Equal(100f, battery.Amount);
+        Assert.True(drone.Grounded);
+        Assert.Equal(1, landings);
 
         // The player presses interact: the drone connects, and each frame the remote hands it the sticks.
         var sticks = ReInput.players.GetPlayer(0);
@@ -95,15 +114,23 @@ public class J80_HelicopterDrone : EngineTest
         Assert.True(go.GetComponent<Rigidbody>().velocity.y > 1f);
         Assert.True(battery.Amount < idled - 4f);
 
-        // The player's cancel: the remote disconnects, the engines stop drawing and the drone goes back to landing.
+        // Throttle down: it descends.
+        sticks.SetAxisValue("Engine Power HelicopterDrone", -1f);
+        Frames(10, 0.1f);
+        Assert.True(go.GetComponent<Rigidbody>().velocity.y < -1f);
+
+        // The player's cancel: the remote disconnects, the engines stop drawing, and the drone lands once it has slowed over the ground.
         sticks.SetAxisValue("Engine Power HelicopterDrone", 0f);
         remote.OnEndUsage();
         Assert.False(usable.Active);
         Assert.True(drone.Landing);
         EngineHost.Frame(0.1f);
+        Assert.False(drone.Grounded);   // still falling faster than it may land
         float left = battery.Amount;
-        Frames(10, 0.1f);
+        Frames(30, 0.1f);
         Assert.Equal(left, battery.Amount);
+        Assert.True(drone.Grounded && !drone.Landing);
+        Assert.Equal(2, landings);
 
         // The board breaks: the drone loses it and its device refuses use; taken out, it goes to the backpack.
         board.BreakBoard();

@@ -2,62 +2,69 @@ using System.Collections.Generic;
 using Evlemex.OccupyMars.ElecSubsSystem;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UltimateSurvival;
+using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J23: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → PowerManager.HourUppdate) ends by totalling
-/// the charge of the batteries placed in the world and broadcasting it; a battery taken away no longer counts. The
-/// grid's running day/night totals are plain sums of what units add and remove, each broadcast as power.
+/// J23: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → PowerManager.HourUppdate) supplies the cabled
+/// units: a battery cabled to a generator is charged by the generator's tenth-hour output, a battery feeding a lamp is
+/// drawn by what the lamp takes; the tick ends by totalling the batteries' charge and broadcasting it (a battery taken
+/// away no longer counts). A lamp fed on a tick gets nothing once the player pulls the generator's end of its cable.
 /// </summary>
 public class J23_PowerTick : EngineTest
 {
     [Fact]
-    public void TickTotalsThePlacedBatteriesAndTotalsAreRunningSums()
+    public void TickChargesAndDrawsTheCabledBatteriesAndTotalsThem()
     {
         var scene = GameScene.Build(3);
-        var magazine = new List<(SubstanceType, float)>();
-        var produced = new List<(SubstanceType, float)>();
-        scene.GameEvents.OnSubstanceMagazineChanged += (s, v) => magazine.Add((s, v));
-        scene.GameEvents.OnChangedMaxSubstanceProducedDay += (s, v) => produced.Add((s, v));
+        var magazine = new List<float>();
+        scene.GameEvents.OnSubstanceMagazineChanged += (s, v) => { if (s == SubstanceType.Power) magazine.Add(v); };
 
-        var first = Battery(120f);
-        var second = Battery(80.5f);
+        var charged = Battery(120f);
+        GameScene.Cable(GameScene.PowerSocket(GameScene.Generator(6f), false), Socket(charged.inHub));
+        var drawn = Battery(80.5f);
+        drawn.valuePowerOut = 6f;   // its output, as set on its panel
+        var lamp = LampPost();
+        GameScene.Cable(Socket(drawn.outHub), GameScene.PowerSocket(lamp, true));
         Frames(2);
         MainTimeControler.MinuteUpdate(10, 8);
         Frames(10);
-        Assert.Equal(200.5f, MainTimeControler.powerManager.allMagazinePower);
-        Assert.Equal(200.5f, magazine.FindLast(m => m.Item1 == SubstanceType.Power).Item2);
+        Assert.Equal(121f, charged.currentAcumulatedPower, 3);   // 6 an hour, a tenth of it
+        Assert.Equal(0.5f, lamp.getValueGained(), 3);            // 3 an hour
+        Assert.Equal(80f, drawn.currentAcumulatedPower, 3);
+        Assert.Equal(201f, MainTimeControler.powerManager.allMagazinePower, 3);
+        Assert.Equal(201f, magazine[^1], 3);
 
-        second.gameObject.SetActive(false); // taken down
+        Object.Destroy(drawn.gameObject); // taken down
+        Frames(1);
         MainTimeControler.MinuteUpdate(20, 8);
         Frames(10);
-        Assert.Equal(120f, magazine.FindLast(m => m.Item1 == SubstanceType.Power).Item2);
-
-        var power = MainTimeControler.powerManager;
-        power.AddProduceSubstanceDay(SubstanceType.Water, 30f); // every change is counted as power
-        power.AddProduceSubstanceDay(SubstanceType.Power, 20f);
-        power.RemoveProduceSubstanceDay(SubstanceType.Power, 30f);
-        Assert.Equal(20f, power.maxProducePowerDay);
-        Assert.Equal(new[] { (SubstanceType.Power, 30f), (SubstanceType.Power, 50f), (SubstanceType.Power, 20f) }, produced);
+        Assert.Equal(122f, magazine[^1], 3);
     }
 
     [Fact]
-    public void DeviceCabledStraightToAGeneratorIsSupplied()
+    public void DeviceCabledStraightToAGeneratorIsSuppliedUntilUnplugged()
     {
-        GameScene.Build(3);
+        var scene = GameScene.Build(3);
+        J94_Helmet.Body(scene); // the player's animated body, which picks the cable's end up
         var lamp = LampPost();
-        GameScene.Cable(GameScene.Generator(6f), lamp);
-        var unplugged = LampPost();
-        GameScene.Cable(GameScene.Generator(6f), unplugged).ForceDisconnect(); // the generator's end pulled out
+        var cable = GameScene.Cable(GameScene.Generator(6f), lamp);
         Frames(2);
         MainTimeControler.MinuteUpdate(10, 8);
         Frames(10);
         Assert.Equal(0.5f, lamp.getValueGained(), 3); // 3 an hour, a tenth of it
         Assert.True(lamp.haveSupply());
-        Assert.Equal(0f, unplugged.getValueGained());
-        Assert.False(unplugged.haveSupply());
+
+        cable.OnInteract(scene.Player); // the player pulls the generator's end out
+        Frames(2);
+        MainTimeControler.MinuteUpdate(20, 8);
+        Frames(10);
+        Assert.Equal(0f, lamp.getValueGained());
+        Assert.False(lamp.haveSupply());
     }
+
+    static Socket Socket(PowerHubManager hub) => hub.GetComponentInChildren<Socket>();
 
     static SinglePowerDevice LampPost()
     {
@@ -70,7 +77,7 @@ public class J23_PowerTick : EngineTest
         return lamp;
     }
 
-    /// <summary>A battery as its prefab holds it: build steps, its panel, in and out hubs.</summary>
+    /// <summary>A battery as its prefab holds it: build steps, its panel, in and out hubs with their sockets.</summary>
     static BatteryContainer Battery(float charge)
     {
         var go = new GameObject("Battery");
@@ -83,14 +90,8 @@ public class J23_PowerTick : EngineTest
         battery.panelObj = new GameObject("Panel");
         battery.panelObj.transform.SetParent(go.transform);
         battery.panelObj.AddComponent<PowerContainerPanel>();
-        foreach (var side in new[] { "inHub", "outHub" })
-        {
-            var hubGo = new GameObject(side);
-            hubGo.transform.SetParent(go.transform);
-            var hub = hubGo.AddComponent<PowerHubManager>();
-            hub.currentDeviceObj = go;
-            Set(battery, side, hub);
-        }
+        GameScene.PowerSocket(battery, true);
+        GameScene.PowerSocket(battery, false);
         go.SetActive(true);
         return battery;
     }

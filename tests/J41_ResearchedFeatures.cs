@@ -1,13 +1,17 @@
+using Evlemex.OccupyMars.PlantSystem;
 using Evlemex.OccupyMars.TechTree;
 using TechTree.Features;
+using UltimateSurvival;
+using UnityEngine;
 using Xunit;
 
 /// <summary>J41: a technology bought (TechTreeTechnology.OnTechnologyResearchedUsePoint) runs its features' DoAfterResearch;
-/// the feature unlocks at the technology's level and FindNecessaryFeature answers with it learned.</summary>
+/// the feature unlocks at the technology's level and FindNecessaryFeature answers with it learned: a growing plant then
+/// grows faster on the clock's ticks.</summary>
 public class J41_ResearchedFeatures : EngineTest
 {
     [Fact]
-    public void ABoughtTechnologyUnlocksItsFeature()
+    public void ABoughtTechnologyMakesPlantsGrowFaster()
     {
         var scene = GameScene.Build();
         var tree = new TechTreeScreen(scene);
@@ -17,15 +21,37 @@ public class J41_ResearchedFeatures : EngineTest
         tree.Start();
         var features = scene.GameControllerSecond.PossibleFeatures;
         Assert.False(features.FindNecessaryFeature<FasterGrowFeature>().WasLearned);
-        Assert.Equal(1f, features.FindNecessaryFeature<FasterGrowFeature>().CalculateMultiplayer());
+
+        // A tomato sprout (the first of its two stages, two hours to grow) seated in a watered hub's shelf.
+        J48_Plants.Tomato(scene);
+        scene.AddItem("SproutSeeds", 74, 10, new ItemProperty.Value("GHPlantName", ItemProperty.Type.String, "TomatoSprout"));
+        scene.AddItem("TomatoSprout", 73, 1, GameScene.Float("Durability", 100f), new ItemProperty.Value("GHNextStage", ItemProperty.Type.String, "TomatoPlant"),
+            new ItemProperty.Value("GHSpecies", ItemProperty.Type.String, "Tomato"), new ItemProperty.Value("PlantMaxStage", ItemProperty.Type.Int, new ItemProperty.Int(2)),
+            GameScene.Float("GHTimeToGrow", 2f), new ItemProperty.Value("GHGrowStatus", ItemProperty.Type.FloatRange, new ItemProperty.FloatRange(0f, 100f, 0f)),
+            GameScene.Float("GHWater", 6f), GameScene.Float("GHNitrogen", 0f), GameScene.Float("GHLight", 0f));
+        var prefab = new GameObject("TomatoSprout");   // its prefab under Resources (kept out of the scene under an inactive holder)
+        var holder = new GameObject("Resources");
+        holder.SetActive(false);
+        prefab.transform.SetParent(holder.transform);
+        Set(prefab.AddComponent<Plant>(), "m_DefaultItem", "TomatoSprout");
+        Resources.Assets["Plants/TomatoSprout"] = prefab;
+        var shelf = J48_Plants.Hub(30f, out var panel);
+        shelf.PlacesForPlants[0].Seat("SproutSeeds", "Tomato", 0f, 0f, 1);
+        var sprout = shelf.PlacesForPlants[0].plant;
+        panel.selectedParam = SelectedParam.Water;
+        panel.modifyToNeedValue();
+        for (int i = 0; i < 2; i++) J48_Plants.Tick(i);   // the room warms up
+        float before = sprout.growStatusFloatRange.Current;
+        J48_Plants.Tick(2);
+        float normal = sprout.growStatusFloatRange.Current - before;
+        Assert.True(normal > 0f);
 
         scene.GameControllerSecond.DevPointsManager.AddDevPointLevel(TechTreeEnums.Category.Botany);
         farming.OnTechnologyResearchedUsePoint();
-
-        var grow = features.FindNecessaryFeature<FasterGrowFeature>();
         Assert.Equal(TechTreeEnums.TechnologyState.Completed, farming.techState);
-        Assert.True(grow.WasLearned);
-        Assert.Equal(50f, grow.PercentageModifier);
-        Assert.Equal(0.5f, grow.CalculateMultiplayer());
+        Assert.True(features.FindNecessaryFeature<FasterGrowFeature>().WasLearned);
+        before = sprout.growStatusFloatRange.Current;
+        J48_Plants.Tick(3);
+        Assert.Equal(normal * 1.5f, sprout.growStatusFloatRange.Current - before, 3);   // the technology's level: 150 % of the normal speed
     }
 }

@@ -3,12 +3,14 @@ using System.IO;
 using SimpleFileBrowser;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J100: custom objects. Start: the import menu's buttons (CallExplorer.ImportMesh / ImportTexture, the
 /// user picking files in the load dialog) → files copied into StreamingAssets/&lt;name&gt;/ → preview → AddObject;
-/// then a list button's Objectmaker.Create_Object_viaButton and ApplyTextureButton build the object from them.</summary>
+/// the menu's list button clicked (ImportMenu.ClickHandler) builds the object from them; an object maker's list button
+/// (Objectmaker.Create_Object_viaButton, ApplyTextureButton) builds it too.</summary>
 public class J100_CustomObjects : EngineTest
 {
     static GameObject Ui(string name, Type t, Transform parent = null)
@@ -33,6 +35,7 @@ public class J100_CustomObjects : EngineTest
 
         try
         {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
             var importer = new GameObject("importer").AddComponent<Importer>();
             var menuGo = new GameObject("menu");
             var menu = menuGo.AddComponent<ImportMenu>();
@@ -80,14 +83,19 @@ public class J100_CustomObjects : EngineTest
             Frames(1);
             Assert.True(File.Exists(Path.Combine(folder, "crateNormal.png")));
 
-            // Added: the folder is in the importer's list, and its object rebuilt from the copies.
+            // Added: the menu lists the folder with a button; the player clicks it and the object is built from the copies.
             explorer.AddObject();
             Frames(1);
-            int idx = importer.folderNames.IndexOf("crate");
-            Assert.True(idx >= 0);
-            var built = importer.CreateObjectFromComponents(importer.meshList[idx], importer.textureList[idx], importer.normalMapList[idx], idx, Vector3.zero);
+            var listed = content.transform.Find("button_" + importer.folderNames.IndexOf("crate")).GetComponent<Button>();
+            Assert.Equal("crate", listed.GetComponentInChildren<TextMeshProUGUI>().text);
+            var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            listed.OnPointerDown(click);
+            listed.OnPointerClick(click);
+            var built = menu.readyObject;
+            Assert.Equal("crate", built.name);
             Assert.Equal(2, built.GetComponent<MeshRenderer>().material.GetTexture("_MainTex").height);
             Assert.NotNull(built.GetComponent<MeshRenderer>().material.GetTexture("_BumpMap"));
+            Assert.Equal(6, built.GetComponent<MeshFilter>().mesh.triangles.Length);
 
             // The object maker's list buttons read the same folder (the normal map goes to _BumpMap).
             var maker = Ui("list button", typeof(Objectmaker)).GetComponent<Objectmaker>();

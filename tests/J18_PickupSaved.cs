@@ -8,69 +8,68 @@ using Xunit;
 
 /// <summary>J18: a stack dragged off the inventory (the slot's drag released off any slot → ItemDropHandler) lies in the
 /// world as a pickup; landed on the ground, it is kept in the save under its item name and instance id. The player
-/// taking it (SimpleItemPickup.OnInteract) puts its stack into the backpack, deletes that save entry and removes the
-/// pickup from the world; a full backpack and hotbar take nothing. Loaded in a new run, the pickup left lying is back
-/// with its stack, the one taken is not.</summary>
+/// looking at it and pressing interact (PlayerInputHandler → SimpleItemPickup.OnInteract) puts its stack into the
+/// backpack, deletes that save entry and removes the pickup from the world; a full backpack and hotbar take nothing.
+/// The game saved and loaded, the pickup left lying is back with its stack, the one taken is not.</summary>
 public class J18_PickupSaved : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     [Fact]
     public void DroppedPickupIsSavedAndTakingItLeavesTheSave()
     {
-        var scene = GameScene.Build(3);
-        Kinds(scene);
+        var scene = GameScene.NewFreePlay(false, Kinds);
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
+        Frames(2);
         Assert.True(scene.Backpack.TryAddItem("Rock", 5, out _));
         Assert.True(scene.Backpack.TryAddItem("Ice", 3, out _));
-        var hands = new GameObject("FPManager"); // the player's hands, with the point things are thrown from
-        hands.transform.SetParent(scene.Player.transform);
-        hands.AddComponent<FPManager>();
-        hands.AddComponent<ChangeParentAfterStart>().where = new GameObject("DropPoint").transform;
+        var ground = new GameObject("Ground") { layer = 22 }.AddComponent<BoxCollider>(); // the ground the player stands on
+        ground.size = new Vector3(20f, 1f, 20f);
+        ground.transform.position = new Vector3(0f, -0.5f, 0f);
         new GameObject("InventoryPage").AddComponent<ChangePanel>().Enable(true); // the tablet's inventory page opened
-        var rock = Drop(scene, 0);
-        var ice = Drop(scene, 1);
-        Assert.Equal(0, scene.Backpack.GetItemCount("Rock"));
+
+        // The ice dropped in front of the player, then taken: into the backpack, out of the save and the world.
+        var ice = Drop(scene, 1, ground).gameObject;
+        string iceTag = "ItemsData?tag=Ice" + ice.GetInstanceID();
+        Assert.Equal(3, ES2.Load<ItemPickupES2_V28>(iceTag).stackValue);
+        Assert.Equal(0, scene.Backpack.GetItemCount("Ice"));
+        Interact();
+        Assert.Equal(3, scene.Backpack.GetItemCount("Ice"));
+        Assert.False(ES2.Exists(iceTag));
+        Assert.True(ice == null);
+
+        // The rock dropped there, kept in the save; with a full backpack and hotbar it is not taken.
+        var rock = Drop(scene, 0, ground);
         string tag = "ItemsData?tag=Rock" + rock.gameObject.GetInstanceID();
         var saved = ES2.Load<ItemPickupES2_V28>(tag);
         Assert.Equal(7, saved.itemID);
         Assert.Equal(5, saved.stackValue);
-
-        var iceGo = ice.gameObject;
-        string iceTag = "ItemsData?tag=Ice" + iceGo.GetInstanceID();
-        Assert.True(ES2.Exists(iceTag));
-        ice.OnInteract(scene.Player);
-        Frames(1);
-        Assert.Equal(3, scene.Backpack.GetItemCount("Ice"));
-        Assert.False(ES2.Exists(iceTag));
-        Assert.True(iceGo == null); // taken from the world
-
-        // A full backpack and hotbar take nothing: the pickup stays, and so does its save entry.
-        scene.AddItem("Boulder", 8, 1);
         scene.Backpack.TryAddItem("Boulder", 23, out _);
         scene.HotbarContainer.TryAddItem("Boulder", 6, out _);
-        rock.OnInteract(scene.Player);
-        Frames(1);
+        Interact();
         Assert.Equal(0, scene.Backpack.GetItemCount("Rock"));
         Assert.True(ES2.Exists(tag));
+        Assert.True(rock != null);
 
-        // A new run loads the save.
-        DataManager.Instance.InvokeOnSaveData();
-        EngineHost.Reset();
-        typeof(Language).GetProperty(nameof(Language.State)).SetValue(null, Language.InitializationState.NotInitialized);
-        scene = GameScene.Build(3);
-        Kinds(scene);
-        DataManager.isLoadData = true;
-        try
-        {
-            scene.DataManager.StartCoroutine(PickableItemsManager.Load());
-            for (int i = 0; i < 100 && PickableItemsManager.GetProgress() < 1; i++) Frames(1);
-        }
-        finally { DataManager.isLoadData = false; }
+        // The game saved and loaded: the rock lies there again with its stack, the ice does not.
+        scene.SaveAndLoad();
         var loaded = Object.FindObjectsOfType<SimpleItemPickup>();
         Assert.Equal("Rock", Assert.Single(loaded).ItemToAdd.Name);
         Assert.Equal(5, loaded[0].ItemToAdd.CurrentInStack);
     }
 
+    /// <summary>The player presses interact (a frame down, then up).</summary>
+    static void Interact()
+    {
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState("Interact", true);
+        Frames(2);
+        input.SetButtonState("Interact", false);
+        Frames(2);
+    }
+
     /// <summary>The player drags the slot's stack and lets go off the inventory; it lands on the ground and rests.</summary>
-    static ItemPickup Drop(GameScene scene, int slot)
+    static ItemPickup Drop(GameScene scene, int slot, Collider ground)
     {
         var dropped = new List<GameObject>();
         scene.Inventory.ItemDropHandler.OnItemDropped += dropped.Add;
@@ -78,13 +77,13 @@ public class J18_PickupSaved : EngineTest
         scene.Backpack.DragElements[slot].OnBeginDrag(data);
         scene.Backpack.DragElements[slot].OnEndDrag(data);
         scene.Inventory.ItemDropHandler.OnItemDropped -= dropped.Add;
-        var ground = new GameObject("Ground") { layer = 22 }.AddComponent<BoxCollider>();
         Assert.Single(dropped).SendMessage("OnCollisionEnter", new Collision(ground));
         for (int i = 0; i < 10; i++) EngineHost.Frame(1f);
         return dropped[0].GetComponent<ItemPickup>();
     }
 
-    /// <summary>Rock and ice (stacks of 10), each with its world pickup (a prefab: body, collider, pickup).</summary>
+    /// <summary>Rock and ice (stacks of 10), each with its world pickup (a prefab: body, collider, pickup), and boulders; the player's
+    /// body and hands, with the point in front of him that things are dropped at; the crosshair's prompt.</summary>
     static void Kinds(GameScene scene)
     {
         var prefabs = new GameObject("Prefabs");
@@ -94,9 +93,19 @@ public class J18_PickupSaved : EngineTest
             var go = new GameObject(name);
             go.transform.SetParent(prefabs.transform);
             go.AddComponent<Rigidbody>();
-            go.AddComponent<BoxCollider>();
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
             go.AddComponent<SimpleItemPickup>().m_DefaultItem = name;
             scene.AddItem(name, id, 10).WorldObject = go;
         }
+        scene.AddItem("Boulder", 8, 1);
+        J94_Helmet.Body(scene, true);
+        var hands = new GameObject("FPManager");
+        hands.transform.SetParent(scene.Player.transform);
+        hands.AddComponent<FPManager>();
+        var dropPoint = new GameObject("DropPoint").transform;
+        dropPoint.SetParent(scene.Player.transform);
+        dropPoint.localPosition = new Vector3(0f, 0f, 1f);
+        hands.AddComponent<ChangeParentAfterStart>().where = dropPoint;
+        GameScene.Crosshair();
     }
 }

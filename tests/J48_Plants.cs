@@ -10,18 +10,48 @@ using Xunit;
 using static UltimateSurvival.ItemProperty;
 
 /// <summary>
-/// J48: plants. A seed is seated in a hydroponic shelf's place (PlaceForPlant.Seat, as the seed tool calls it) of a
-/// built base hub; the hub's panel gives the shelf its water; GHManager.hourUpdate ticks grow the plant to ripe and
-/// raise the harvest alert (the room warms up first). When the hub's water tank runs dry, the ticks wither the plant;
-/// the panel refuses more water than it allows.
+/// J48: plants. The seed tool, taken from the hotbar and aimed at a hydroponic shelf's place of a built base hub with
+/// interact held (SeedTool.Update), seats a seed from its magazine there; the hub's panel gives the shelf its water;
+/// GHManager.hourUpdate ticks grow the plant to ripe and raise the harvest alert (the room warms up first). When the
+/// hub's water tank runs dry, the ticks wither the plant; the panel refuses more water than it allows.
 /// </summary>
 public class J48_Plants : EngineTest
 {
+    /// <summary>The seed tool (an item, and its object in the player's hands, drawn by FPManager) with a tomato seed magazine
+    /// of <paramref name="seeds"/> seeds in the backpack; the tool in the hotbar's first slot.</summary>
+    static SeedTool Tool(GameScene scene, float seeds)
+    {
+        J94_Helmet.Body(scene);
+        GameScene.Crosshair();
+        var tool = scene.AddItem("SeedTool", 39, 1, GameScene.Float("Durability", 100f));
+        var hands = new GameObject("FPManager");
+        hands.SetActive(false);
+        hands.transform.SetParent(scene.Player.transform, false);
+        hands.AddComponent<UltimateSurvival.FPManager>();
+        var go = Child(hands, "SeedTool");
+        go.AddComponent<AudioSource>();
+        var seedTool = go.AddComponent<SeedTool>();
+        Set(seedTool, "m_ObjectName", "SeedTool");
+        seedTool.toolDurability = go.AddComponent<ToolDurability>();
+        seedTool.speedSeeding = 0.5f;
+        GameScene.Parts(seedTool, "magazinePrefab", "_animator", "plantName", "_icon", "seedValuePercent", "_fillBar", "dustParticle", "shootParticle", "ToolModel");
+        GameScene.Deserialized(hands);
+        hands.SetActive(true);
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+        Frames(1);
+        scene.Backpack.TryAddItem("TomatoSeeds", 1, out _);
+        scene.Backpack.GetItem("TomatoSeeds").GetPropertyValue("Durability").SetValue(Type.Float, new Float(100f) { Current = seeds });
+        scene.HotbarContainer.TryAddItem(tool, 1);
+        return seedTool;
+    }
+
     /// <summary>The tomato's seed, its one-stage plant (a prefab under Resources/Plants) and its fruit.</summary>
     internal static void Tomato(GameScene scene)
     {
         scene.AddItem("Tomato", 72, 50, GameScene.Float("GHSeedsBonus", 0f), GameScene.Float("GHSpeedBonus", 0f), new Value("UpdateDate", Type.String, ""));
-        scene.AddItem("TomatoSeeds", 70, 10, new Value("GHPlantName", Type.String, "TomatoPlant"));
+        scene.AddItem("TomatoSeeds", 40, 10, new Value("GHPlantName", Type.String, "TomatoPlant"), GameScene.Float("Durability", 100f), // a magazine of seeds
+            new Value("GHSeedName", Type.String, "TomatoSeeds"), new Value("GHSpecies", Type.String, "Tomato"), GameScene.Float("GHSeedsBonus", 0f),
+            GameScene.Float("GHSpeedBonus", 0f), new Value("PlantMaxStage", Type.Int, new Int(1)));
         scene.AddItem("TomatoPlant", 71, 1, GameScene.Float("Durability", 100f), new Value("GHFruitCount", Type.Int, new Int(4)),
             new Value("GHNextStage", Type.String, "Null"), new Value("GHSpecies", Type.String, "Tomato"), new Value("PlantMaxStage", Type.Int, new Int(1)),
             GameScene.Float("GHTimeToGrow", 1f), new Value("GHGrowStatus", Type.FloatRange, new FloatRange(0f, 100f, 0f)),
@@ -65,6 +95,9 @@ public class J48_Plants : EngineTest
         panel.plantsContainerUiSegment = new[] { (StatusPanel.Segment)segment };
         building.panel = panel;
 
+        var floor = Child(hub, "Floor").AddComponent<BoxCollider>(); // the floor the player stands on
+        floor.size = new Vector3(10f, 1f, 10f);
+        floor.center = new Vector3(0f, -0.5f, 0f);
         var shelf = Child(hub, "Shelf").AddComponent<Shelf>();
         shelf.buildStepByStep = hub.GetComponent<BuildStepByStep>();
         shelf.plantController = building;
@@ -73,6 +106,8 @@ public class J48_Plants : EngineTest
         for (int i = 0; i < 2; i++)
         {
             var place = Child(shelf.gameObject, "Place" + i).AddComponent<PlaceForPlant>();
+            place.transform.position = new Vector3(i, 0f, 1f); // side by side on the shelf, the first in front of the player
+            place.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.3f, 0.5f);
             var plot = Child(place.gameObject, "Plot").AddComponent<PlotIndicator>();
             plot.gameObject.AddComponent<MeshRenderer>().material = new Material((Shader)null);
             Set(place, "plotIndicator", plot);
@@ -123,7 +158,17 @@ public class J48_Plants : EngineTest
         var withered = new System.Collections.Generic.List<string>();
         scene.GameEvents.OnPlantWithered += (plant, place) => withered.Add(plant + " " + place);
 
-        shelf.PlacesForPlants[0].Seat("TomatoSeeds", "Tomato", 0f, 0f, 1);
+        // The seed tool taken from the hotbar (its draw animation's event shows it), aimed at the first place, interact held.
+        var seedTool = Tool(scene, 2f);
+        Assert.True(scene.Hotbar.TrySelectSlot(0));
+        seedTool.On_ShowTool(1);
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState("Interact", true);
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        input.SetButtonState("Interact", false);
+        Frames(1);
+        Assert.Null(shelf.PlacesForPlants[1].plant);
+        Assert.Equal(1f, scene.Backpack.GetItem("TomatoSeeds").GetPropertyValue("Durability").Float.Current); // a seed spent
         var tomato = (PlantLastStage)shelf.PlacesForPlants[0].plant;
         Assert.Equal("Tomato", shelf.mySpecieName);
         Assert.Equal("Tomato", tomato.fruitName);

@@ -5,11 +5,13 @@ using Xunit;
 /// <summary>
 /// J62: in free play the wrist device's start (GlobalStatistics.Init) wires the statistics groups to GameEvents
 /// (AssignEvents, once); the player entering the rover (RoverEnabler.OnInteract) is then recorded per vehicle type;
-/// SaveStatisticsData writes the groups and LoadStatisticsData on a new statistics object reads back the same records.
-/// In the campaign nothing is wired.
+/// the game's save writes the groups, and in the loaded game the tech tree's start (TreeController.Init) reads back the
+/// same records. In the campaign nothing is wired.
 /// </summary>
 public class J62_Statistics : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     static ulong RoverEntries(GlobalStatistics stats) => stats.vehicleStatistics.vehicleEnterCount.GetRecordValue("Rover").value;
 
     /// <summary>The player steps into the rover's cabin (its interior trigger, the engine's call) and takes the seat.</summary>
@@ -23,7 +25,8 @@ public class J62_Statistics : EngineTest
     [Fact]
     public void RoverEntriesAreRecordedAndTheSaveLoadsBack()
     {
-        var scene = GameScene.Build(mode: GameMode.FreePlay);
+        var scene = GameScene.NewFreePlay(false, g => new TechTreeScreen(g)); // the wrist device holds the tech tree
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
         var stats = scene.Statistics;
         stats.AssignEvents(); // a second call must not wire twice
         var rover = J70_Rover.Rover(scene);
@@ -34,12 +37,10 @@ public class J62_Statistics : EngineTest
         Enter(scene, rover);
         Assert.Equal(2uL, RoverEntries(stats));
 
-        // The game's save, then a new statistics object (a new run) loads it, as the tech tree's start does.
-        stats.SaveStatisticsData();
-        var loaded = new GameObject("Statistics").AddComponent<GlobalStatistics>();
-        GameScene.Deserialized(loaded.gameObject);
-        loaded.LoadStatisticsData();
-        Assert.Equal(2uL, RoverEntries(loaded));
+        // The game saved and the save loaded: the new scene's tree (TreeController.Init) loads the statistics.
+        var loaded = scene.SaveAndLoad();
+        Assert.NotSame(stats, loaded.Statistics);
+        Assert.Equal(2uL, RoverEntries(loaded.Statistics));
     }
 
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J08: in the main menu's save list (SaveLoadMainMenuPanel.Init lists two campaign saves from disk), a slot
+/// <summary>J08: in the main menu's save list (the menu's start has SaveLoadMainMenuPanel.Init list two campaign saves from disk), a slot
 /// selected and deleted (SaveLoadMainMenuPanel.DeleteSave) loses its folder and button and the last-save tag moves to the
 /// remaining save; the last one gone, the tag goes and the menu's load/delete/continue turn off. While a menu
 /// transition runs, nothing is deleted.</summary>
@@ -55,6 +55,9 @@ public class J08_DeleteSave : EngineTest
         var menuGo = new GameObject("MainMenu");
         menuGo.SetActive(false);
         var menu = menuGo.AddComponent<Evlemex.MainMenu>();
+        var closed = new GameObject("Panels"); // the menu's other panels, closed
+        closed.SetActive(false);
+        GameScene.Parts(closed, menu, "freeplayPanel", "marsGlobeController", "menuOptions", "_eventSystem", "profileEditor", "profileEditorUi", "avatarEditor");
         menu.Continue = new GameObject("Continue");
         menu.DeleteButton = new GameObject("Delete").AddComponent<Button>();
         menu.LoadButton = new GameObject("Load").AddComponent<Button>();
@@ -63,10 +66,11 @@ public class J08_DeleteSave : EngineTest
         Set(panel, "buttonKeepSelectedStatusCategorySave", new GameObject("Tabs").AddComponent<ButtonKeepSelectedStatus>());
         Set(panel, "saveListElementPrefab", prefab);
         Set(panel, "mainMenu", menu);
+        Set(menu, "saveLoadMainMenuPanel", panel);
         foreach (var f in new[] { "deletePopUp", "loadPopUp", "versionCheckPopUp" }) Set(panel, f, new GameObject(f).AddComponent<CanvasGroup>());
         panelGo.SetActive(true);
-        panel.Init();
-        Frames(2);
+        menuGo.SetActive(true); // the menu starts: its panels are set up a moment later
+        for (int i = 0; i < 3; i++) EngineHost.Frame(0.1f);
 
         var buttons = list.GetComponentsInChildren<ButtonSave>();
         Assert.Equal(new[] { "Slot B", "Slot A" }, Array.ConvertAll(buttons, b => b.name)); // newest first

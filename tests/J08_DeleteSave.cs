@@ -6,10 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J08: in the main menu's save list (the menu's start has SaveLoadMainMenuPanel.Init list two campaign saves from disk), a slot
-/// selected and deleted (SaveLoadMainMenuPanel.DeleteSave) loses its folder and button and the last-save tag moves to the
-/// remaining save; the last one gone, the tag goes and the menu's load/delete/continue turn off. While a menu
-/// transition runs, nothing is deleted.</summary>
+/// <summary>J08: in the main menu's save list (the menu's start, MainMenu.LoadPanelDelayCoroutine, has
+/// SaveLoadMainMenuPanel.Init list two campaign saves from disk), a slot selected and deleted
+/// (SaveLoadMainMenuPanel.DeleteSave) loses its folder and button and the last-save tag moves to the remaining save; the
+/// last one gone, the tag goes and the menu's load/delete/continue turn off. While a menu transition runs, nothing is
+/// deleted.</summary>
 public class J08_DeleteSave : EngineTest
 {
     static void SaveOnDisk(string folder, string name, int minute)

@@ -2,19 +2,35 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J12: from the pause menu, "back to menu" (PauseMenuManager.BackToMainManu) swaps the gameplay scene for the
-/// menu's scenes; "exit to Windows" asks the program to quit.</summary>
+/// <summary>J12: the game paused (PlayerTouchscreen.ShowPausePanel: time stops, the pause menu opens), "back to menu"
+/// (PauseMenuManager.BackToMainManu) clears the working save files, keeps the saved slot and swaps the gameplay scene
+/// for the menu's scenes; "exit to Windows" asks the program to quit.</summary>
 public class J12_QuitFromPause : EngineTest
 {
     [Fact]
     public void BackToMenuLoadsTheMenuScenes()
     {
-        GameScene.Build().PauseMenu.BackToMainManu();
+        var scene = GameScene.Build();
+        J94_Helmet.Body(scene);
+        GameScene.Crosshair();
+        J16_FatigueCold.Tablet(scene); // the tablet, the HUD's tips, the interactables around the player
+        var saves = DataManager.Instance.SaveFileManager;
+        saves.SetSaveData("Base", "1 Base");
+        saves.SaveGame();
+        Assert.True(ES2.Exists("GameData"));
+
+        scene.Touchscreen.ShowPausePanel();
+        Frames(2);
+        Assert.True(scene.PauseMenu.IsActive);
+        Assert.Equal(0f, Time.timeScale);
+        scene.PauseMenu.BackToMainManu();
         Frames(30);
 
         Assert.Equal("mainMenuNewUI", SceneManager.GetActiveScene().name);
         Assert.True(SceneManager.GetSceneByName("MainMenuTeren").isLoaded);
         Assert.False(SceneManager.GetSceneByName(GameScene.SceneName).isLoaded);
+        Assert.False(ES2.Exists("GameData")); // the working files cleared
+        Assert.Equal("Base", ES2.Load<string>("SaveData/1_Base/GameData?tag=RealSaveName")); // the slot kept
     }
 
     [Fact]

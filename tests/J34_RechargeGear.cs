@@ -94,20 +94,32 @@ public class J34_RechargeGear : EngineTest
         var board = Get<ChangePanelBoardController>(rack, "boardController");
         Set(board, "boardProp", Child(room, "BoardProp"));
         board.isInstalled = true;
-        var socketGo = Child(room, "Socket");
-        socketGo.AddComponent<BoxCollider>();
-        socketGo.AddComponent<UltimateSurvival.Building.Socket>();
-        var socket = socketGo.AddComponent<BatteryRackSocket>();
-        Set(socket, "batteryName", Values.BatteryType.SUIT_BATTER);
-        Set(socket, "boundsSize", new Vector3(0.2f, 0.3f, 0.1f)); // a battery in it blocks the sockets within this box, itself too
-        GameScene.Parts(socket, "outline", "deviceCreatedItem");
+        var sockets = new List<BatteryRackSocket>();
+        var socketUIs = new List<BatteryRackSocketUI>();
+        for (int i = 0; i < 2; i++) // the second one beside the first, outside its box
+        {
+            var socketGo = Child(room, "Socket" + i);
+            socketGo.transform.localPosition = new Vector3(i, 0f, 0f);
+            socketGo.AddComponent<BoxCollider>();
+            socketGo.AddComponent<UltimateSurvival.Building.Socket>();
+            var s = socketGo.AddComponent<BatteryRackSocket>();
+            Set(s, "batteryName", Values.BatteryType.SUIT_BATTER);
+            Set(s, "socketIndex", i);
+            Set(s, "boundsSize", new Vector3(0.2f, 0.3f, 0.1f)); // a battery in it blocks the sockets within this box, itself too
+            GameScene.Parts(s, "outline", "deviceCreatedItem");
+            sockets.Add(s);
+            var ui = Child(room, "SocketUI" + i).AddComponent<BatteryRackSocketUI>();
+            Set(ui, "batteryName", Values.BatteryType.SUIT_BATTER);
+            Set(ui, "socketIndex", i);
+            GameScene.Parts(ui, "chargingPercentTxt", "chargingProgressBar", "button", "canvasGroup");
+            socketUIs.Add(ui);
+        }
+        var socket = sockets[0];
+        var socketUI = socketUIs[0];
         var shelf = Child(room, "Shelf").AddComponent<BatteryRackShelf>();
-        Set(shelf, "allSockets", new List<BatteryRackSocket> { socket });
-        var socketUI = Child(room, "SocketUI").AddComponent<BatteryRackSocketUI>();
-        Set(socketUI, "batteryName", Values.BatteryType.SUIT_BATTER);
-        GameScene.Parts(socketUI, "chargingPercentTxt", "chargingProgressBar", "button", "canvasGroup");
+        Set(shelf, "allSockets", sockets);
         var shelfUI = Child(room, "ShelfUI").AddComponent<BatteryRackShelfUI>();
-        Set(shelfUI, "allBatterySockets", new List<BatteryRackSocketUI> { socketUI });
+        Set(shelfUI, "allBatterySockets", socketUIs);
         Set(rack, "shelves", new[] { shelf });
         Set(rack, "shelvesUIs", new[] { shelfUI });
         var info = new BatteryRack.BatteryPowerInfo();
@@ -133,10 +145,14 @@ public class J34_RechargeGear : EngineTest
         Assert.Same(battery, socket.BatteryInside);
         Assert.False(slot.ItemHolders[0].HasItem);
         var second = new SavableItem(kind);
-        slot.ItemHolders[0].SetItem(second); // a second battery for the rack's only socket: refused, it stays in the slot
+        slot.ItemHolders[0].SetItem(second); // the second socket, outside the first one's box, still takes one
+        rack.onChargeBTNClick();
+        Assert.Same(second, sockets[1].BatteryInside);
+        var third = new SavableItem(kind);
+        slot.ItemHolders[0].SetItem(third); // no socket left: refused, it stays in the slot
         rack.onChargeBTNClick();
         Assert.Same(battery, socket.BatteryInside);
-        Assert.Same(second, slot.ItemHolders[0].CurrentItem);
+        Assert.Same(third, slot.ItemHolders[0].CurrentItem);
         Assert.True(Get<TMPro.TextMeshProUGUI>(transfer, "NotEnoughSpaceTxt").gameObject.activeSelf);
         MainTimeControler.MinuteUpdate(10, 8); // no power reaches the room
         Frames(10);

@@ -25,7 +25,7 @@ public class J80_HelicopterDrone : EngineTest
         var scene = GameScene.Build();
         scene.AddItem("BoardDrone", 60, 1, GameScene.Float("Durability", 64f));
         J94_Helmet.Body(scene);
-        var remote = J98_RemoteRover.Remote(scene);   // in the player's hands, on the ground, with its device list's view
+        J98_RemoteRover.Remote(scene);   // in the player's hands, on the ground, with its device list's view
 
         var go = new GameObject("HelicopterDrone");
         go.SetActive(false);
@@ -121,7 +121,9 @@ public class J80_HelicopterDrone : EngineTest
 
         // The player's cancel: the remote disconnects, the engines stop drawing, and the drone lands once it has slowed over the ground.
         sticks.SetAxisValue("Engine Power HelicopterDrone", 0f);
-        remote.OnEndUsage();
+        sticks.SetButtonState("Cancel", true);
+        EngineHost.Frame(0.1f);
+        sticks.SetButtonState("Cancel", false);
         Assert.False(usable.Active);
         Assert.True(drone.Landing);
         EngineHost.Frame(0.1f);
@@ -136,7 +138,7 @@ public class J80_HelicopterDrone : EngineTest
         board.BreakBoard();
         Assert.False(drone.HasBoard);
         Assert.False(usable.CanBeUsed());
-        board.ManageInventory(board.isInstalled);
+        board.OnInteract(scene.Player);   // the player takes the board out
         Assert.False(board.isInstalled);
         Assert.False(board.isBroken);   // an empty slot is not broken
         Assert.Single(scene.Backpack.GetItems("BoardDrone"));

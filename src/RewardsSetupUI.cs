@@ -100,7 +100,8 @@ public class RewardsSetupUI : MonoBehaviour
                     oneRewardDatas[i].GetItem().CurrentInStack,
                     out int howManyCanBeAddedToInventory);
             
-            // Neither container can take the whole stack, so each takes as much as it reports. The
+            // Neither container can take the whole stack, so the inventory takes as much as it reports
+            // and the hotbar what is left, up to its room. The
             // reward stays uncollected only if both amounts together fall short. For example, with
             // a stack of 10, a hotbar room of 3 and an inventory room of 4, 7 are moved and 3
             // remain.
@@ -143,7 +144,7 @@ public class RewardsSetupUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the inventory share first and then the hotbar share, skipping zero amounts. The row is
+    /// Moves the inventory share first and then the rest, up to the hotbar share, skipping zero amounts. The row is
     /// hidden only when the reward reports itself fully collected.
     /// </summary>
     private void CollectPartOfItems(int rewardIndex, int howManyCanBeAddedToHotbar, int howManyCanBeAddedToInventory)
@@ -154,6 +155,7 @@ public class RewardsSetupUI : MonoBehaviour
             MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(oneRewardDatas[rewardIndex].GetItem().ItemData,howManyCanBeAddedToInventory);
         }
 
+        howManyCanBeAddedToHotbar = Mathf.Min(howManyCanBeAddedToHotbar, oneRewardDatas[rewardIndex].GetItem().CurrentInStack);
         if (howManyCanBeAddedToHotbar > 0)
         {
             oneRewardDatas[rewardIndex].CollectAmountOfItem(howManyCanBeAddedToHotbar);

@@ -4,6 +4,7 @@ using Evlemex.OccupyMars.UI.ChangePanel;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 using Xunit;
 
@@ -25,6 +26,10 @@ public class J05_SaveToSlot : EngineTest
     [Fact]
     public void NewSaveGoesToItsOwnFolder()
     {
+        LocalizationSettings.Instance = null; // the project's string table, with the save panel's words
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.SaveDone), "Game saved");
+        table.AddEntry(nameof(KeyTranslation.CantSaveRightNow), "Can't save right now");
         var scene = GameScene.Build();
 
         // The pause menu: its panel switcher (master while the menu is open), the save panel and its list.
@@ -76,6 +81,7 @@ public class J05_SaveToSlot : EngineTest
         panel.NewSaveData();
         Frames(2);
         Assert.Equal(2, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
-        Assert.Equal(Language.Get(KeyTranslation.CantSaveRightNow), Get<string>(scene.InfoPanel, "messageToDisplay"));
+        Assert.Equal("Game saved", Get<string>(scene.InfoPanel, "messageToDisplay")); // the save's message still on the panel,
+        Assert.Equal("Can't save right now", scene.InfoPanel.messageQueue[^1].message); // the refusal shown after it
     }
 }

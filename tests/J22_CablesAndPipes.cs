@@ -38,7 +38,7 @@ public class J22_CablesAndPipes : EngineTest
         Assert.True(roomIn.Connected);
         Assert.Same(grid.inHub, end.connectedHub);
         Assert.True(grid.isEnoughValue());
-        Assert.True(grid.getValueGained() > 0f);
+        Assert.Equal(6f / 6, grid.getValueGained(), 3); // the tick's 10 minutes of the room's 6 an hour (the generator gives 12 / 6)
 
         var (start2, end2) = Cable();
         Plug(scene, GameScene.PowerSocket(GameScene.Generator(5f), false), start2);

@@ -62,11 +62,19 @@ public class J65_SandstormCrate : EngineTest
         Assert.NotNull(crate.GetComponent<ContainerData>());
         Assert.Equal("x3", crate.GetComponentInChildren<OneRewardData>().GetComponentsInChildren<TextMeshProUGUI>()[2].text);
 
-        // Collect all (the panel's button): both kinds of loot land in the inventory and the panel shows collected.
+        // Collect all (the panel's button) with room for 2 of the 3 bolts in the backpack and 2 on the hotbar: exactly
+        // the loot lands (the backpack's share, the rest on the hotbar) and the panel shows collected.
+        scene.AddItem("Rock", 22);
+        scene.Backpack.TryAddItem("Bolt", 8);
+        scene.Backpack.TryAddItem("Wire", 8);
+        scene.Backpack.TryAddItem("Rock", 22);
+        scene.HotbarContainer.TryAddItem("Bolt", 8);
+        scene.HotbarContainer.TryAddItem("Rock", 5);
         var rewards = crate.GetComponentInChildren<RewardsSetupUI>();
         rewards.CollectAllItems();
-        Assert.Equal(3, scene.Backpack.GetItemCount("Bolt"));
-        Assert.Equal(2, scene.Backpack.GetItemCount("Wire"));
+        Assert.Equal(10, scene.Backpack.GetItemCount("Bolt"));
+        Assert.Equal(9, scene.HotbarContainer.GetItemCount("Bolt"));
+        Assert.Equal(10, scene.Backpack.GetItemCount("Wire"));
         Assert.True(rewards.AreAllRewardsCollected());
         Assert.False(Get<GameObject>(rewards, "collectAllButton").activeSelf);
     }

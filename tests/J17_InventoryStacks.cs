@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>J17: the player drags backpack slots: onto a stack of the same item the stacks merge (what does not fit
 /// stays behind), onto another kind the two swap, and with the split modifier held half the stack is lifted into
-/// an empty slot.</summary>
+/// an empty slot. A double click on a ration on the hotbar eats one.</summary>
 public class J17_InventoryStacks : EngineTest
 {
     static void Drag(Slot from, Slot to)
@@ -19,7 +19,7 @@ public class J17_InventoryStacks : EngineTest
     }
 
     [Fact]
-    public void DraggedSlotsMergeSwapAndSplit()
+    public void DraggedSlotsMergeSwapAndSplitAndADoubleClickEats()
     {
         var scene = GameScene.Build();
         // The tablet open on its inventory page: the page takes the UI's input, the UI's input map read.
@@ -47,5 +47,16 @@ public class J17_InventoryStacks : EngineTest
         Assert.Equal(5, slots[3].CurrentItem.CurrentInStack);
         Assert.Equal(5, slots[1].CurrentItem.CurrentInStack);
         Assert.Equal(13, scene.Backpack.GetItemCount("Rock"));
+
+        var ration = scene.AddItem("Ration", 9, 5, GameScene.Float("Hunger Change", 15f), new ItemProperty.Value("Can Consume", ItemProperty.Type.Bool, true));
+        GameScene.Crosshair(); // the HUD's GUI controller
+        var quick = scene.HotbarContainer.DragElements[0];
+        quick.ItemHolder.SetItem(new SavableItem(ration, false, 3));
+        scene.Player.Hunger.Set(40f);
+        var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = quick.gameObject } };
+        quick.OnPointerDown(click);
+        quick.OnPointerDown(click);
+        Assert.Equal(2, quick.CurrentItem.CurrentInStack);
+        Assert.Equal(55f, scene.Player.Hunger.Get());
     }
 }

@@ -2,16 +2,25 @@ using System.Collections.Generic;
 using Evlemex.OccupyMars.TechTree;
 using Freeplay.Data;
 using UltimateSurvival;
+using UltimateSurvival.GUISystem;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>
 /// J38: a technology's task counts what the player consumes. In free play (the statistics record consumption there),
-/// drinking water from the backpack (ItemContainer.ConsumeElement, the inventory's Consume action) raises OnConsumed;
+/// water drunk by a double click on its hotbar slot (the inventory's Consume action, the tablet's inventory page open) raises OnConsumed;
 /// the task's event reaches checkRecipe, and once the water drunk reaches the task's requirement the task is completed
 /// and the technology is ToClaim. A quest item is not drunk and counts nothing.
 /// </summary>
 public class J38_TechnologyTasks : EngineTest
 {
+    static void DoubleClick(Slot slot)
+    {
+        var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = slot.gameObject } };
+        slot.OnPointerDown(click);
+        slot.OnPointerDown(click);
+    }
+
     [Fact]
     public void DrinkingWaterCompletesTheTaskAndTheTechnologyIsToClaim()
     {
@@ -20,7 +29,7 @@ public class J38_TechnologyTasks : EngineTest
         FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = 2; // the free play menu's "first technologies only"
         try
         {
-            var water = scene.AddItem("Water", 40, 5, GameScene.Float("Thirst Change", 10f));
+            var water = scene.AddItem("Water", 40, 5, GameScene.Float("Thirst Change", 10f), new ItemProperty.Value("Can Consume", ItemProperty.Type.Bool, true));
             var tree = new TechTreeScreen(scene);
             var task = UnityEngine.ScriptableObject.CreateInstance<TreePlayerRecipe>();
             GameScene.Set(task, "requirementType", TechTreeEnums.PlayerRequirementType.consume);
@@ -33,20 +42,23 @@ public class J38_TechnologyTasks : EngineTest
             Assert.Equal(TechTreeEnums.TechnologyState.Unlocked, hydration.techState);
 
             scene.Player.Thirst.Set(50f);
-            scene.Backpack.TryAddItem(new SavableItem(water, true, 1));
-            scene.Backpack.TryAddItem(new SavableItem(water, 3));
-            var questSlot = scene.Backpack.DragElements.Find(s => s.CurrentItem != null && s.CurrentItem.QuestItem);
-            var bottles = scene.Backpack.DragElements.Find(s => s.CurrentItem != null && !s.CurrentItem.QuestItem);
+            scene.HotbarContainer.TryAddItem(new SavableItem(water, true, 1));
+            scene.HotbarContainer.TryAddItem(new SavableItem(water, 3));
+            var questSlot = scene.HotbarContainer.DragElements.Find(s => s.CurrentItem != null && s.CurrentItem.QuestItem);
+            var bottles = scene.HotbarContainer.DragElements.Find(s => s.CurrentItem != null && !s.CurrentItem.QuestItem);
+            new UnityEngine.GameObject("InventoryPage").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>().Enable(true);
+            GameScene.Crosshair(); // the HUD's GUI controller
 
-            scene.Backpack.ConsumeElement(questSlot); // a quest item is kept
+            DoubleClick(questSlot); // a quest item is kept
             Assert.Equal(1, questSlot.CurrentItem.CurrentInStack);
-            scene.Backpack.ConsumeElement(bottles);
+            DoubleClick(bottles);
             Assert.Equal(2, bottles.CurrentItem.CurrentInStack);
             Assert.Equal(60f, scene.Player.Thirst.Get());
             Assert.Equal(TechTreeEnums.TechnologyState.Unlocked, hydration.techState);
             Assert.Equal(1f, task.currentValue);
 
-            scene.Backpack.ConsumeElement(bottles);
+            UnityEngine.EngineHost.Frame(0.5f); // past the double click's 0.4 s
+            DoubleClick(bottles);
             Assert.True(task.isCompleted);
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, hydration.techState);
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, tree.Controller.technologyStatus[hydration.TechnologyId]);

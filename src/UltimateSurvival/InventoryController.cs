@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Evlemex.OccupyMars.Utils.Keys;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 
@@ -8,8 +9,9 @@ namespace UltimateSurvival
     /// <summary>
     /// The player's inventory: the item database, the main inventory and hotbar containers, the equipment
     /// containers (helmet, water, oxygen tank, battery), the known recipes and dropping items into the world.
+    /// It gives an item's context menu (and double click) Consume and Open, which ContextMenuActionItem leaves to its Dependables.
     /// </summary>
-    public class InventoryController : MonoSingleton<InventoryController>
+    public class InventoryController : MonoSingleton<InventoryController>, IContextMenuDependable
     {
         /// <summary>The player's containers, to be combined as flags (ItemContainers, inventory copies).</summary>
         [Flags]
@@ -52,6 +54,19 @@ namespace UltimateSurvival
             foreach (var container in new[] { m_HelmetItemContainer, m_WaterItemContainer, m_OxygenTankItemContainer, m_BatteryItemContainer })
                 if (container != null)
                     container.Setup();
+            ContextMenuActionItem.Dependables.Add(this);
+        }
+
+        private void OnDestroy() => ContextMenuActionItem.Dependables.Remove(this);
+
+        /// <summary>Consume for an item its slot can consume ("Can Consume"), Open for one it can open ("Can Open").</summary>
+        public List<ContextMenuActionType> ModifyContextMenuActions(List<ContextMenuActionType> actions, SavableItem item)
+        {
+            if (item.HasProperty("Can Consume"))
+                actions.Add(ContextMenuActionType.CONSUME);
+            if (item.HasProperty("Can Open"))
+                actions.Add(ContextMenuActionType.OPEN);
+            return actions;
         }
 
         public ItemDatabase Database => m_Database != null ? m_Database : GameController.ItemDatabase;

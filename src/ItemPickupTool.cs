@@ -132,6 +132,7 @@ public class ItemPickupTool : ItemPickup
             {
                 ShowFullInventoryMessage();
                 ItemToAdd.CurrentInStack -= amountAdded;
+                initSave();
                 return added;
             }
 
@@ -236,6 +237,7 @@ public class ItemPickupTool : ItemPickup
             {
                 ShowFullInventoryMessage();
                 ItemToAdd.CurrentInStack -= amountAdded;
+                initSave();
             }
             else
                 Destroy(destroingObjAfterPickUp ? destroingObjAfterPickUp : gameObject);

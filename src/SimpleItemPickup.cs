@@ -84,6 +84,7 @@ public class SimpleItemPickup : ItemPickup
             {
                 ShowFullInventoryMessage();
                 ItemToAdd.CurrentInStack -= amountAdded;
+                initSave();
                     return;
             }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Evlemex.OccupyMars.SaveSystem;
 using Evlemex.OccupyMars.UI.ChangePanel;
 using UltimateSurvival;
 using UnityEngine;
@@ -10,7 +11,9 @@ using Xunit;
 /// world as a pickup; landed on the ground, it is kept in the save under its item name and instance id. The player
 /// looking at it and pressing interact (PlayerInputHandler → SimpleItemPickup.OnInteract) puts its stack into the
 /// backpack, deletes that save entry and removes the pickup from the world; a full backpack and hotbar take nothing.
-/// The game saved and loaded, the pickup left lying is back with its stack, the one taken is not.</summary>
+/// The game saved and loaded, the pickup left lying is back with its stack, the one taken is not. Items placed in the
+/// scene (saved by their ItemParentSaver): one taken stays gone after a load, one refused for a full inventory is
+/// still there; a stack partly taken comes back with its rest.</summary>
 public class J18_PickupSaved : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -18,15 +21,9 @@ public class J18_PickupSaved : EngineTest
     [Fact]
     public void DroppedPickupIsSavedAndTakingItLeavesTheSave()
     {
-        var scene = GameScene.NewFreePlay(false, Kinds);
-        scene.DataManager.ClickStartButton(); // the loading screen's start button
-        Frames(2);
+        var scene = Start(Kinds, out var ground);
         Assert.True(scene.Backpack.TryAddItem("Rock", 5, out _));
         Assert.True(scene.Backpack.TryAddItem("Ice", 3, out _));
-        var ground = new GameObject("Ground") { layer = 22 }.AddComponent<BoxCollider>(); // the ground the player stands on
-        ground.size = new Vector3(20f, 1f, 20f);
-        ground.transform.position = new Vector3(0f, -0.5f, 0f);
-        new GameObject("InventoryPage").AddComponent<ChangePanel>().Enable(true); // the tablet's inventory page opened
 
         // The ice dropped in front of the player, then taken: into the backpack, out of the save and the world.
         var ice = Drop(scene, 1, ground).gameObject;
@@ -56,6 +53,50 @@ public class J18_PickupSaved : EngineTest
         var loaded = Object.FindObjectsOfType<SimpleItemPickup>();
         Assert.Equal("Rock", Assert.Single(loaded).ItemToAdd.Name);
         Assert.Equal(5, loaded[0].ItemToAdd.CurrentInStack);
+    }
+
+    [Fact]
+    public void PlacedItemTakenStaysGoneRefusedStaysAndPartlyTakenStackKeepsItsRest()
+    {
+        var scene = Start(Placed, out var ground);
+        Assert.True(scene.Backpack.TryAddItem("Rock", 8, out _));
+        Interact(); // the placed ice in front of him: taken
+        Assert.Equal(3, scene.Backpack.GetItemCount("Ice") + scene.HotbarContainer.GetItemCount("Ice"));
+
+        // The rock dropped in front of him; with room for 4 rocks left, 4 of its 8 are taken.
+        Drop(scene, 0, ground);
+        scene.Backpack.TryAddItem("Rock", 6, out _);
+        scene.Backpack.TryAddItem("Boulder", 30, out _);
+        scene.HotbarContainer.TryAddItem("Boulder", 30, out _);
+        Interact();
+        Assert.Equal(10, scene.Backpack.GetItemCount("Rock"));
+
+        // He turns to the placed rock at his side; the full inventory takes none of it.
+        scene.Player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        Interact();
+        Assert.Equal(10, scene.Backpack.GetItemCount("Rock"));
+
+        // Saved and loaded: the placed ice is gone, the placed rock lies where it was, the dropped rock's rest is back.
+        scene.SaveAndLoad();
+        var loaded = Object.FindObjectsOfType<SimpleItemPickup>();
+        Assert.All(loaded, p => Assert.Equal("Rock", p.ItemName));
+        Assert.Equal(new[] { 4, 5 }, loaded.Select(p => p.ItemToAdd.CurrentInStack).OrderBy(n => n));
+        Assert.Equal(1f, loaded.Single(p => p.ItemToAdd.CurrentInStack == 5).transform.position.x, 2);
+    }
+
+    /// <summary>The free play game started (the loading screen's start button), the ground under the player, the
+    /// tablet's inventory page opened.</summary>
+    static GameScene Start(System.Action<GameScene> more, out Collider ground)
+    {
+        var scene = GameScene.NewFreePlay(false, more);
+        scene.DataManager.ClickStartButton();
+        Frames(2);
+        var box = new GameObject("Ground") { layer = 22 }.AddComponent<BoxCollider>();
+        box.size = new Vector3(20f, 1f, 20f);
+        box.transform.position = new Vector3(0f, -0.5f, 0f);
+        new GameObject("InventoryPage").AddComponent<ChangePanel>().Enable(true);
+        ground = box;
+        return scene;
     }
 
     /// <summary>The player presses interact (a frame down, then up).</summary>
@@ -107,5 +148,25 @@ public class J18_PickupSaved : EngineTest
         dropPoint.localPosition = new Vector3(0f, 0f, 1f);
         hands.AddComponent<ChangeParentAfterStart>().where = dropPoint;
         GameScene.Crosshair();
+    }
+
+    /// <summary>The kinds, and a place whose ItemParentSaver lists what lies there: ice ×3 in front of the player,
+    /// rock ×5 at his right.</summary>
+    static void Placed(GameScene scene)
+    {
+        Kinds(scene);
+        var saver = new GameObject("Outpost").AddComponent<ItemParentSaver>();
+        foreach (var (name, amount, at) in new[] { ("Ice", 3, new Vector3(0f, 0f, 1f)), ("Rock", 5, new Vector3(1f, 0f, 0f)) })
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(saver.transform);
+            go.transform.position = at;
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+            var pickup = go.AddComponent<SimpleItemPickup>();
+            pickup.m_DefaultItem = name;
+            pickup.m_DefaultAmount = amount;
+            saver.Elements.Add(new ItemParentSaver.ItemParentSaverElement(saver.Elements.Count, false, go, amount));
+        }
     }
 }

@@ -160,15 +160,27 @@ namespace UltimateSurvival
             }
         }
 
-        /// <summary>Marks this pickup as taken in the ItemParentSaver it was saved under (if any).</summary>
+        /// <summary>
+        /// Marks this pickup in the ItemParentSaver it was placed under (if any) to be destroyed after a load; from the
+        /// first mark on it is saved as a pickup of its own (where it lies), which its taker removes.
+        /// </summary>
         public void ItemParentSaverOnInteract()
         {
             var saver = ItemParentSaver;
-            if (saver == null)
+            if (saver != null && saver.SetToDestroyAfterLoad(gameObject))
+                initSave();
+        }
+
+        /// <summary>A placed pickup its ItemParentSaver loaded as marked is destroyed (its own save brings it back if kept).</summary>
+        protected override void Start()
+        {
+            var saver = ItemParentSaver;
+            if (saver != null && saver.CheckIsNeedToDestroy(gameObject))
+            {
+                Destroy(gameObject);
                 return;
-            foreach (var element in saver.Elements)
-                if (element.Gameobject == gameObject)
-                    element.ToDelete = true;
+            }
+            base.Start();
         }
 
         /// <summary>Tells the player the inventory is full (alert voice and a red console line) and notes the time.</summary>

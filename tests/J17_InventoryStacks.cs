@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>J17: the player drags backpack slots: onto a stack of the same item the stacks merge (what does not fit
 /// stays behind), onto another kind the two swap, and with the split modifier held half the stack is lifted into
-/// an empty slot. A double click on a ration on the hotbar eats one.</summary>
+/// an empty slot. A double click on a ration in the backpack eats one.</summary>
 public class J17_InventoryStacks : EngineTest
 {
     static void Drag(Slot from, Slot to)
@@ -50,7 +50,7 @@ public class J17_InventoryStacks : EngineTest
 
         var ration = scene.AddItem("Ration", 9, 5, GameScene.Float("Hunger Change", 15f), new ItemProperty.Value("Can Consume", ItemProperty.Type.Bool, true));
         GameScene.Crosshair(); // the HUD's GUI controller
-        var quick = scene.HotbarContainer.DragElements[0];
+        var quick = slots[4]; // a backpack slot: the container allows drops (DRAG), and the ration can be split (SPLIT)
         quick.ItemHolder.SetItem(new SavableItem(ration, false, 3));
         scene.Player.Hunger.Set(40f);
         var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = quick.gameObject } };

@@ -38,6 +38,7 @@ namespace Evlemex.OccupyMars.Utils.Keys
                 {ContextMenuActionType.CONSUME, 10},
                 {ContextMenuActionType.READ, 11},
                 {ContextMenuActionType.SURVEY, 12},
+                {ContextMenuActionType.DRAG, 13},
                 {ContextMenuActionType.NONE, default},
             };
         

@@ -6,8 +6,9 @@ using Xunit;
 
 /// <summary>J19: picking a hotbar slot equips its item through the player's FPManager (which answers the player's
 /// ChangeEquippedItem); picking it again puts the item away; a slot the hotbar does not have is refused, and so is
-/// any change while the rover door blocks tools. Narrow start: Hotbar.TrySelectSlot (what TryPickItemFromHotbar calls
-/// for a number key) with its slots linked to holders; the tool's On_Hit is not reached.</summary>
+/// any change while the rover door blocks tools (Hotbar.TrySelectSlot, what TryPickItemFromHotbar calls for a number
+/// key). The drill drawn by its key (PlayerInputHandler → Hotbar.TryPickItemFromHotbar) swings while the attack button
+/// is held; each swing's hit (FPTool.On_Hit) breaks into the rock looked at and wears the drill.</summary>
 public class J19_HotbarEquip : EngineTest
 {
     [Fact]
@@ -58,5 +59,46 @@ public class J19_HotbarEquip : EngineTest
             Assert.Null(player.EquippedItem.Get());
         }
         finally { Hotbar.OnTryHotbarSelect.RemoveListener(tried.Add); }
+    }
+
+    [Fact]
+    public void DrillDrawnByItsKeyBreaksARockWithTheAttackButton()
+    {
+        var scene = GameScene.Build();
+        Draw(scene, scene.AddItem("Drill", 30, 1, GameScene.Float("Durability", 100f)), PlayerTools.HandDrill, FPTool.ToolPurpose.BreakRocks);
+
+        // A rock of 15 health looked at: a drill hit takes 15 x 0.5 (its damage by its efficiency).
+        var rock = new GameObject("Rock");
+        rock.transform.position = new Vector3(0f, 0f, 1.5f);
+        rock.AddComponent<BoxCollider>();
+        Set(rock.AddComponent<MineableObject>(), "m_Health", 15f);
+        Hold("Interact", 30);
+        Assert.True(rock == null);
+        Assert.Equal(99.5f, scene.Player.EquippedItem.Get().GetPropertyValue("Durability").Float.Current); // two hits, 0.25 each
+    }
+
+    /// <summary>The game started (the loading screen's start button), the player on the ground with his body (J94) and his
+    /// hands holding the tool for <paramref name="item"/>; the item put in the hotbar's first slot and drawn by its key.</summary>
+    internal static void Draw(GameScene scene, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes)
+    {
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+        ground.center = new Vector3(0f, -0.5f, 0f);
+        ground.size = new Vector3(200f, 1f, 200f);
+        J94_Helmet.Body(scene);
+        scene.DataManager.ClickStartButton();
+        scene.Hands(item.Name, kind, purposes);
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+        Assert.True(scene.HotbarContainer.TryAddItem(item, 1));
+        Hold("Hotbar1", 1);
+    }
+
+    /// <summary>The player holds the button for <paramref name="frames"/> frames of a tenth of a second, then lets go.</summary>
+    internal static void Hold(string button, int frames)
+    {
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState(button, true);
+        for (int i = 0; i < frames; i++) EngineHost.Frame(0.1f);
+        input.SetButtonState(button, false);
+        Frames(1);
     }
 }

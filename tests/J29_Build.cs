@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J29: build from the menu. BuildingButton.ClickButton → BuildingDetailsWindow.ClickBuild selects the piece;
-/// PlayerBuilder places it (PlaceObject); building-tool hits (BuildStepByStep.TryAddComponent, as FPTool's hit calls it)
-/// take the resources until the piece is finished.</summary>
+/// PlayerBuilder places it (PlaceObject); the welder drawn from the hotbar, the attack button held (PlayerInputHandler →
+/// FPTool's hits on the site) takes the resources until the piece is finished.</summary>
 public class J29_Build : EngineTest
 {
     [Fact]
@@ -19,6 +19,7 @@ public class J29_Build : EngineTest
         var steel = scene.AddItem("Steel", 10, 50);
         Assert.True(scene.Backpack.TryAddItem(steel, 5, out _));
         var prefab = BuildingPieces.StepByStep("Wall", steel, 4);
+        prefab.gameObject.AddComponent<BoxCollider>(); // what the player looks at
 
         // The menu: the details window with its requirement row template, and the button for the piece.
         var ui = new GameObject("BuildingMenu");
@@ -69,23 +70,19 @@ public class J29_Build : EngineTest
         var finished = new List<string>();
         scene.GameEvents.OnBuildingFinishedConstructing += finished.Add;
 
-        // Building-tool hits: one item each (stack 50 → chunk of 1), until the four are in.
-        var build = new[] { FPTool.ToolPurpose.BuildObjects };
+        // The welder drawn from the hotbar; the tablet key leaves building (it drops the selected piece); the player walks
+        // up to the site and holds the attack button: each hit puts in one item (stack 50 → chunk of 1) until the four are in.
+        J19_HotbarEquip.Draw(scene, scene.AddItem("Welder", 31, 1, GameScene.Float("Durability", 100f)), PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
+        J19_HotbarEquip.Hold("Tablet", 1);
+        scene.Player.transform.position = site.transform.position - new Vector3(0f, 0f, 1.5f);
+        J19_HotbarEquip.Hold("Interact", 40);
         var steps = site.GetComponent<BuildStepByStep>();
-        Assert.False(steps.TryAddComponent(new[] { FPTool.ToolPurpose.CutWood }, 1f)); // not a building tool
-        int hits = 0;
-        for (int i = 0; i < 30 && steps.Progres < steps.CompletMax; i++)
-        {
-            if (steps.TryAddComponent(build, 1f)) hits++;
-            Frames(10);
-        }
-        Assert.Equal(4, hits);
         Assert.Equal(PieceState.Builded, site.State);
-        Assert.Equal(new[] { "Wall" }, finished);
         Assert.True(steps.TargetObject.activeSelf); // the finished model shown
         Assert.Equal(1, scene.Backpack.GetItemCount("Steel"));
-        Assert.False(steps.TryAddComponent(build, 1f)); // finished: nothing more taken
+        J19_HotbarEquip.Hold("Interact", 10); // finished: nothing more taken
         Assert.Equal(1, scene.Backpack.GetItemCount("Steel"));
+        Assert.Equal(new[] { "Wall" }, finished);
     }
 
     /// <summary>The player's tablet, open on the building menu, and the GUI parts closing it touches.</summary>

@@ -162,8 +162,9 @@ namespace UltimateSurvival
             m_CurrentObject = next;
             if (next != null)
             {
-                next.gameObject.SetActive(true);
                 next.On_Draw(item);
+                if (m_CurrentObject == next)
+                    next.gameObject.SetActive(true);
             }
         }
 

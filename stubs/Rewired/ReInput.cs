@@ -32,6 +32,11 @@ namespace Rewired
             internal PlayerHelper() { }
             public int playerCount => m_Players.Count;
             internal IList<Player> All => m_Players;
+
+            /// <summary>Run by the engine as a run starts: no button held or axis moved from a run before.</summary>
+            [RuntimeInitializeOnLoadMethod]
+            static void ResetInput() { foreach (var p in players.m_Players) p.ClearInput(); }
+
             /// <summary>The player with this id, or null when there is none.</summary>
             public Player GetPlayer(int playerId) => m_Players.FirstOrDefault(p => p.id == playerId);
         }
@@ -124,6 +129,8 @@ namespace Rewired
 
         readonly Dictionary<string, ButtonState> m_Buttons = new Dictionary<string, ButtonState>();
         readonly Dictionary<string, float> m_Axes = new Dictionary<string, float>();
+
+        internal void ClearInput() { m_Buttons.Clear(); m_Axes.Clear(); }
 
         internal Player(int id, string name, string descriptiveName)
         {

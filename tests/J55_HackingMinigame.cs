@@ -14,7 +14,7 @@ using Xunit;
 
 /// <summary>
 /// J55: a hacking terminal's round: the terminal on a terrain tile links its state once the player clicks start, and the
-/// player interacts with it (HackingMinigameEnabler.OnInteract): the tablet opens on its hacking page
+/// player looks at it and presses interact (PlayerInputHandler → HackingMinigameEnabler.OnInteract): the tablet opens on its hacking page
 /// (MinigameObject.SetupMinigame) and the player clicks its icon buttons (HackingPanel.AddToGuesses):
 /// three picks make a guess, a miss costs a try and shows how many icons were right, no tries left loses (cooldown),
 /// the clock's hours count the cooldown down to a new round, the right code in any order wins the prize.
@@ -108,13 +108,22 @@ public class J55_HackingMinigame : EngineTest
         Set(terminal, "containerData", container);
         var enabler = go.AddComponent<HackingMinigameEnabler>();
         Set(enabler, "minigameObject", terminal);
+        go.transform.position = new Vector3(0f, 1.6f, 1f);   // at eye height in front of the player on the ground, his look ray from the eyes
+        go.AddComponent<BoxCollider>();
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+        ground.center = new Vector3(0f, -0.5f, 0f);
+        ground.size = new Vector3(200f, 1f, 200f);
+        scene.Player.GetComponent<RaycastManagerFromObj>().fromObj.localPosition = new Vector3(0f, 1.6f, 0f);
         go.SetActive(true);
         Frames(1);
         scene.DataManager.ClickStartButton();   // the loading screen's start button: the terminal's state linked
         int started = Log.Count;   // (the scene's player, built without its input handler at wake, logs its start's miss)
         var state = terminal.MinigameObjectNotMono;
 
-        enabler.OnInteract(scene.Player);
+        EngineHost.Frame(1f);   // the player's input handler picks the walking controls a second in
+        J19_HotbarEquip.Hold("Interact", 4);   // the interact key, then the double click's wait (250 ms of real time) out
+        System.Threading.Thread.Sleep(300);
+        Frames(1);
         PlayerAnimatorController.Instance.LookingPipboy();   // the look animation's event: the tablet is up
         Assert.True(scene.Touchscreen.opened);
         Assert.Equal(1f, panel.GetComponent<CanvasGroup>().alpha);   // on its hacking page

@@ -65,7 +65,6 @@ public class J94_Helmet : EngineTest
         animator.HeadObjects.Add(new GameObject("Hair"));
         if (!loading) scene.Player.gameObject.AddComponent<PlayerInputHandler>();
         scene.Player.gameObject.AddComponent<CCDrivenController>();
-        scene.Player.gameObject.AddComponent<RaycastManager>();
         scene.Player.gameObject.AddComponent<PlayerAnimationController>().anim = model.GetComponent<Animator>();
         preview.AddComponent<KickstarterModelImporter>();
         new GameObject("MonitorCamera").AddComponent<Touchscreen>(); // moves the camera to the monitors

@@ -8,8 +8,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J29: build from the menu. BuildingButton.ClickButton → BuildingDetailsWindow.ClickBuild selects the piece;
-/// PlayerBuilder places it (PlaceObject); the welder drawn from the hotbar, the attack button held (PlayerInputHandler →
-/// FPTool's hits on the site) takes the resources until the piece is finished.</summary>
+/// the Interact press places it (PlayerInputHandler → PlayerBuilder's PlaceObject) and drops the selection; the welder drawn
+/// from the hotbar, the attack button held (FPTool's hits on the site) takes the resources until the piece is finished.
+/// One item short, the site waits for it.</summary>
 public class J29_Build : EngineTest
 {
     [Fact]
@@ -17,7 +18,7 @@ public class J29_Build : EngineTest
     {
         var scene = GameScene.Build();
         var steel = scene.AddItem("Steel", 10, 50);
-        Assert.True(scene.Backpack.TryAddItem(steel, 5, out _));
+        Assert.True(scene.Backpack.TryAddItem(steel, 3, out _)); // one short of the four
         var prefab = BuildingPieces.StepByStep("Wall", steel, 4);
         prefab.gameObject.AddComponent<BoxCollider>(); // what the player looks at
 
@@ -57,26 +58,32 @@ public class J29_Build : EngineTest
         Assert.True(button.IsUnlock);
         button.ClickButton();
         var shown = window.GetComponentInChildren<BuildingRequirement>().GetComponentsInChildren<TextMeshProUGUI>()[1];
-        Assert.Equal("5 / 4", shown.text);
+        Assert.Equal("3 / 4", shown.text);
         window.ClickBuild();
         Assert.Same(prefab, scene.Player.SelectedBuildable.Get());
         Assert.False(scene.Touchscreen.opened); // the tablet is put away
-        Frames(1); // the preview follows the view
-        Assert.True(scene.Player.PlaceObject.Try());
-        Frames(1);
+
+        // The welder drawn from the hotbar; the Interact press places the site where the player looks, and building ends.
+        J19_HotbarEquip.Draw(scene, scene.AddItem("Welder", 31, 1, GameScene.Float("Durability", 100f)), PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
+        J19_HotbarEquip.Hold("Interact", 1);
         var site = scene.Player.GetComponent<PlayerBuilder>().m_BuildingHelpers.LastBuilded;
+        Assert.NotNull(site);
         Assert.NotSame(prefab, site);
         Assert.Equal(PieceState.Placed, site.State);
+        Assert.Null(scene.Player.SelectedBuildable.Get());
         var finished = new List<string>();
         scene.GameEvents.OnBuildingFinishedConstructing += finished.Add;
 
-        // The welder drawn from the hotbar; the tablet key leaves building (it drops the selected piece); the player walks
-        // up to the site and holds the attack button: each hit puts in one item (stack 50 → chunk of 1) until the four are in.
-        J19_HotbarEquip.Draw(scene, scene.AddItem("Welder", 31, 1, GameScene.Float("Durability", 100f)), PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
-        J19_HotbarEquip.Hold("Tablet", 1);
+        // The player walks up to the site and holds the attack button: each hit puts in one item (stack 50 → chunk of 1).
+        // One short: the three go in, and the hits after them take nothing; the site waits for the fourth.
         scene.Player.transform.position = site.transform.position - new Vector3(0f, 0f, 1.5f);
         J19_HotbarEquip.Hold("Interact", 40);
         var steps = site.GetComponent<BuildStepByStep>();
+        Assert.Equal(3, steps.Progres);
+        Assert.Equal(PieceState.Placed, site.State);
+        Assert.Empty(finished);
+        Assert.True(scene.Backpack.TryAddItem(steel, 2, out _));
+        J19_HotbarEquip.Hold("Interact", 40);
         Assert.Equal(PieceState.Builded, site.State);
         Assert.True(steps.TargetObject.activeSelf); // the finished model shown
         Assert.Equal(1, scene.Backpack.GetItemCount("Steel"));

@@ -97,7 +97,7 @@ namespace UltimateSurvival.Building
 
         /// <summary>
         /// Places a copy of the selected piece where the preview stands (when allowed), or on the socket by that socket's
-        /// offset, joined to its neighbours; tells the listeners the player placed it.
+        /// offset, joined to its neighbours; tells the listeners the player placed it, and drops the selected piece.
         /// </summary>
         public bool PlacePreview(Socket socket = null)
         {
@@ -117,6 +117,7 @@ namespace UltimateSurvival.Building
             piece.setNewObjectNotDestroyable = SetNewObjectNotDestroyable;
             LastBuilded = piece;
             OnPiecePlacedByPlayer?.Invoke(piece, socket);
+            ClearPreview(cancelBuilding: true);
             return true;
         }
 

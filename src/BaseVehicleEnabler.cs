@@ -33,6 +33,8 @@ public partial class BaseVehicleEnabler : InteractableObject {
     [HideInInspector] public List<GameObject> trashAfterDestroy = new List<GameObject>();
 
     protected bool interactable = true;
+    // Where the player took the vehicle (StandardCords' absolute frame, so a world shift changes nothing); leaving reports the distance from here.
+    protected Vector3 drivenFrom;
 
     [SerializeField] private UnityEvent onVehicleEnabled;
     [SerializeField] private UnityEvent onVehicleDisabled;

@@ -926,14 +926,16 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
     }
 
     /// <summary>
-    /// Guards: the vehicle must be allowed to be enabled and not already enabled, and no save may
-    /// be running. The inner block also needs interactable and an installed, unbroken board.
+    /// Guards: the vehicle must be allowed to be enabled and not already enabled, no save may
+    /// be running and no item may be equipped (checked before any state is set). The inner block
+    /// also needs interactable and an installed, unbroken board.
     /// </summary>
     public override void EnableVehicle()
     {
         
 
         if (!CanLightVehicleBeEnabled || IsLightVehicleEnabled || DataManager.Instance.GetIsDuringSave() == true) return;// DataManager.Instance.GetIsDuringSave() == true means we are still during saving SaveId
+        if (GameController.LocalPlayer.EquippedItem.Get() != null) return;
         if (interactable && CheckVehicleCircuit())
         {
             IsLightVehicleEnabled = true;
@@ -956,6 +958,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
             // Detaches before the body is made non-kinematic below, so the vehicle starts at the
             // carrier's spawn point.
             DetachFromAnotherVehicle();
+            drivenFrom = StandardCords.GetAbsolutePosition(vehicleController.transform.position, false);
             if (isKinematicAfterTouchedGroundCor != null)
             {
                 StopCoroutine(isKinematicAfterTouchedGroundCor);
@@ -1150,6 +1153,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
 
         if (isInside)
         {
+            MonoSingleton<GameEvents>.Instance.CallOnVehicleDistanceTraveled(vehicleType, Vector3.Distance(drivenFrom, StandardCords.GetAbsolutePosition(vehicleController.transform.position, false)));
             GameController.LocalPlayer.transform.localRotation = Quaternion.Euler(new Vector3(0f, 90f, 0f));
 
             nonObstructedExitPosition = ExitVehicleObstacleDetectorInstance.GetNonObstructedExitPosition();

@@ -941,6 +941,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 		GameController.LocalPlayer.GetComponentInChildren<MouseLook>(true).limitX = true;
 		MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Vehicle;
 		isInside = true;
+		drivenFrom = StandardCords.GetAbsolutePosition(vehicleController.transform.position, false);
 		candrive = false;
 		for (int i = 0; i < ToControll.Length; i++)
 		{
@@ -999,6 +1000,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 		RightPanel.SetActive(false);
 
 		isInside = true;
+		drivenFrom = StandardCords.GetAbsolutePosition(vehicleController.transform.position, false);
 		if (!isPreparedForCampaigne)
 		{
 			trailer.Wake();
@@ -1252,6 +1254,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 		RoverChair.transform.localPosition = roverChairBasePos;
 
 		Crain.onRoverExit();
+		MonoSingleton<GameEvents>.Instance.CallOnVehicleDistanceTraveled(VehicleType.Rover, Vector3.Distance(drivenFrom, StandardCords.GetAbsolutePosition(vehicleController.transform.position, false)));
 		isInside = false;
 		vehicleController.Sleep();
 		Crain.Enable = false;

@@ -10,7 +10,8 @@ using Xunit;
 /// J38: a technology's task counts what the player consumes. In free play (the statistics record consumption there),
 /// water drunk by a double click on its hotbar slot (the inventory's Consume action, the tablet's inventory page open) raises OnConsumed;
 /// the task's event reaches checkRecipe, and once the water drunk reaches the task's requirement the task is completed
-/// and the technology is ToClaim. A quest item is not drunk and counts nothing.
+/// and the technology is ToClaim. A quest item is not drunk and counts nothing. The rover left (its cancel handler) reports
+/// the distance it was driven: a task of driving it 50 m is done after a longer drive, not after a shorter one.
 /// </summary>
 public class J38_TechnologyTasks : EngineTest
 {
@@ -63,6 +64,45 @@ public class J38_TechnologyTasks : EngineTest
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, hydration.techState);
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, tree.Controller.technologyStatus[hydration.TechnologyId]);
             Assert.Contains(hydration.completedReceipes, r => r == task);
+        }
+        finally { FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
+    }
+
+    [Fact]
+    public void DrivingTheRoverCompletesADistanceTask()
+    {
+        var scene = GameScene.Build(mode: GameMode.FreePlay);
+        int knowledge = FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE;
+        FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = 2;
+        try
+        {
+            var rover = J70_Rover.Rover(scene);
+            var tree = new TechTreeScreen(scene);
+            var task = UnityEngine.ScriptableObject.CreateInstance<TechTree.TreeVehicleReceipe>();
+            GameScene.Set(task, "requirementType", TechTreeEnums.VehicleRequirementType.DistanceTraveled);
+            GameScene.Set(task, "targetVehicle", VehicleType.Rover);
+            task.taskRequirement = 50f;
+            var basics = tree.Add("Basics", TechTreeEnums.Category.Mechanics, 0);
+            var roads = tree.Add("Roads", TechTreeEnums.Category.Mechanics, 1, new List<TreeBaseReceipe> { task }, false, basics);
+            tree.AddStarters(TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Botany);
+            tree.Start();
+
+            // A drive of 20.5 m (the stand-in moves no bodies: the run moves the rover), then out: 20 counted, not done.
+            J62_Statistics.Enter(scene, rover);
+            rover.vehicleController.transform.position += new UnityEngine.Vector3(12.3f, 0f, 16.4f);
+            rover.disableRover();
+            Frames(60); // leaving takes a moment
+            Assert.False(rover.isInside);
+            Assert.Equal(20f, task.currentValue);
+            Assert.False(task.isCompleted);
+
+            // A drive of 55 m: done.
+            J62_Statistics.Enter(scene, rover);
+            rover.vehicleController.transform.position += new UnityEngine.Vector3(0f, 0f, -55f);
+            rover.disableRover();
+            Assert.Equal(75f, task.currentValue);
+            Assert.True(task.isCompleted);
+            Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, roads.techState);
         }
         finally { FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
     }

@@ -15,7 +15,7 @@ public class J62_Statistics : EngineTest
     static ulong RoverEntries(GlobalStatistics stats) => stats.vehicleStatistics.vehicleEnterCount.GetRecordValue("Rover").value;
 
     /// <summary>The player steps into the rover's cabin (its interior trigger, the engine's call) and takes the seat.</summary>
-    static void Enter(GameScene scene, RoverEnabler rover)
+    internal static void Enter(GameScene scene, RoverEnabler rover)
     {
         rover.Crain.RPC.inLightEnabler.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>());
         rover.OnInteract(scene.Player);

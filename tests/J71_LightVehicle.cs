@@ -14,7 +14,8 @@ using Xunit;
 /// player is seated; driving draws the battery and an emptied battery lowers the engine power and speed limit; getting
 /// off is refused at speed, stopped the player is out; with the board broken or taken out the circuit check refuses
 /// entry; boost (the player's input, read by the quad's update) fires no jet until the rocket engine part is drag-built
-/// onto its mount, then the jet pushes the quad and heats. Start: EnableVehicle/DisableVehicle on a quad made as its prefab holds it.</summary>
+/// onto its mount, then the jet pushes the quad and heats. With the welder drawn the quad's interact refuses entry and leaves
+/// the player on foot and able to save; with it put away the player is seated. Start: EnableVehicle/DisableVehicle on a quad made as its prefab holds it.</summary>
 public class J71_LightVehicle : EngineTest
 {
     /// <summary>A quad (inactive) made as its prefab holds it: body, wheels, board, battery, screen, reset.</summary>
@@ -194,5 +195,31 @@ public class J71_LightVehicle : EngineTest
         Assert.Single(scene.Backpack.GetItems("BoardQuad"));
         enabler.EnableVehicle();
         Assert.False(enabler.isInside);
+    }
+
+    [Fact]
+    public void WithAToolDrawnTheQuadRefusesEntryAndLeavesThePlayerFree()
+    {
+        var scene = GameScene.Build();
+        Rider(scene);
+        var go = Quad();
+        var enabler = go.GetComponent<QuadEnabler>();
+        go.SetActive(true);
+        J19_HotbarEquip.Draw(scene, scene.AddItem("Welder", 31, 1, GameScene.Float("Durability", 100f)), PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
+        Assert.True(scene.DataManager.CanSave);
+
+        // The welder in hand: the quad's interact refuses, and the player stays outside, on foot and able to save.
+        enabler.OnInteract(scene.Player);
+        Assert.False(enabler.isInside);
+        Assert.Null(scene.Player.transform.parent);
+        Assert.True(scene.Player.GetComponent<CharacterController>().enabled);
+        Assert.True(scene.DataManager.CanSave);
+
+        // The welder put away by its key: the player is seated.
+        J19_HotbarEquip.Hold("Hotbar1", 1);
+        Assert.Null(scene.Player.EquippedItem.Get());
+        enabler.OnInteract(scene.Player);
+        Assert.True(enabler.isInside);
+        Assert.False(scene.DataManager.CanSave);
     }
 }

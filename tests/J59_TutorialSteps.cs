@@ -4,6 +4,7 @@ using Rewired;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using Xunit;
 
 /// <summary>J59: a tutorial room's NewTutorialController.Init on the gameplay scene, with a press-button step and an
@@ -24,6 +25,10 @@ public class J59_TutorialSteps : EngineTest
     [Fact]
     public void StepsFollowTheirConditionsToTheEnd()
     {
+        LocalizationSettings.Instance = null; // the project's string table, with the two steps' missions
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.SaveGame), "Save the game");
+        table.AddEntry(nameof(KeyTranslation.PlayerStats), "Your vitals");
         GameScene.Build();
         // The HUD's tips panel (the quest display is the scene's).
         var hud = new GameObject("TutorialHUD");
@@ -61,19 +66,20 @@ public class J59_TutorialSteps : EngineTest
         Frames(1);
 
         tutorial.Init();
-        Frames(1);
-        Assert.Equal(Language.Get(KeyTranslation.SaveGame), tipText.text);
+        Frames(15);   // the tip fades out and shows the step's mission
+        Assert.Equal("Save the game", tipText.text);
         Assert.IsType<PressButtonStep>(tutorial.currentStep);
 
         var player = ReInput.players.GetPlayer(0);
         player.SetButtonState("Jump", true);
         Frames(2);
         Assert.IsType<PressButtonStep>(tutorial.currentStep);
+        Assert.Equal("Save the game", tipText.text);
 
         player.SetButtonState("Cancel", true);
-        Frames(2);
+        Frames(15);
         Assert.IsType<InformationStep>(tutorial.currentStep);
-        Assert.Equal(Language.Get(KeyTranslation.PlayerStats), tipText.text);
+        Assert.Equal("Your vitals", tipText.text);
         Assert.Equal(0, ended);
 
         for (int i = 0; i < 60 && tutorial.enabled; i++) Frames(1);

@@ -5,53 +5,50 @@ using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
 
-/// <summary>J73: a rover's BatteryController tied to its charging socket (SinglePowerDevice): driving drains the
-/// built-in store, energy gained per 10 minutes (while the power manager calculates) fills it back, reported as
-/// vehicle power, and reaching the maximum fires the recharge-completed event and stops the socket drawing.
-/// Starts at the controller (the rover around it is not built).</summary>
+/// <summary>J73: the quad's charging port (its SinglePowerDevice, which its BatteryController listens to) cabled to a generator,
+/// charged on the game clock's 10-minute tick (MainTimeControler → PowerManager.HourUppdate → the port's gain →
+/// BatteryController.OnEnergyGained): a drained battery draws its port's rate, 10 minutes' worth each tick, reported as
+/// vehicle power; reaching the maximum fires the recharge-completed event once and stops the port drawing.</summary>
 public class J73_ChargeVehicle : EngineTest
 {
     [Fact]
-    public void EnergyGainedRefillsBatteryUpToMaximum()
+    public void TicksRefillTheBatteryThroughItsPortUpToMaximum()
     {
-        new GameObject("gameEvents").AddComponent<GameEvents>();
-        var go = new GameObject("roverSocket");
-        var hub = go.AddComponent<PowerHubManager>();
-        hub.pluggedDragCable.Add(null);
-        var device = go.AddComponent<SinglePowerDevice>();
-        device.inHub = hub;
-        Set(device, "initialValuePerHourDay", 6f);
-
-        var battery = new BatteryController();
-        Set(battery, "maxBatteryWorkingTime", 100f);
-        Set(battery, "currentBatteryLevel", 100f);
-        battery.Init(device);
+        var scene = GameScene.Build(3);
+        var quad = J71_LightVehicle.Quad();
+        var enabler = quad.GetComponent<QuadEnabler>();
+        var port = enabler.powerDevice;
+        port.isConsume = true;   // it draws from what it is cabled to
+        Set(port, "initialValuePerHourDay", 60f);   // what the port draws while charging: 10 a tick
+        Set(port, "initialValuePerHourNight", 60f);
+        quad.SetActive(true);
+        Frames(3);
+        var battery = enabler.batteryController;
         Assert.True(battery.isCharged);
-        Assert.Equal(0f, Get<float>(device, "valuePerHour"));
+        GameScene.Cable(GameScene.Generator(120f), port);   // more than the port takes
+        Frames(2);
 
         var gained = new List<float>();
         var completed = new List<VehicleType>();
-        MonoSingleton<GameEvents>.Instance.OnVehicleGetPower += (t, p) => gained.Add(p);
-        MonoSingleton<GameEvents>.Instance.OnVehicleRechargeCompleted += t => completed.Add(t);
+        scene.GameEvents.OnVehicleGetPower += (t, p) => gained.Add(p);
+        scene.GameEvents.OnVehicleRechargeCompleted += t => completed.Add(t);
+        battery.UnChargeBattery(25f);   // driven
+        Assert.Equal(60f, port.valuePerHour);
 
-        battery.UnChargeBattery(40f);
-        Assert.Equal(60f, battery.GetBatteryLevel());
-        Assert.False(battery.isCharged);
-        Assert.Equal(6f, Get<float>(device, "valuePerHour"));
-
-        MainTimeControler.powerManager.calculating = true;
-        try
+        var ticks = new List<float>();
+        var levels = new List<float>();
+        for (int minute = 10; minute <= 40; minute += 10)
         {
-            device.setValueGained(15f);
-            Assert.Equal(75f, battery.GetBatteryLevel());
-            Assert.Equal(new[] { 15f }, gained);
-
-            device.setValueGained(50f);
-            Assert.Equal(100f, battery.GetBatteryLevel());
-            Assert.True(battery.isCharged);
-            Assert.Single(completed);
-            Assert.Equal(0f, Get<float>(device, "valuePerHour"));
+            MainTimeControler.MinuteUpdate(minute, 8);
+            Frames(10);
+            ticks.Add(port.getValueGained());
+            levels.Add(battery.GetBatteryLevel());
         }
-        finally { MainTimeControler.powerManager.calculating = false; }
+        Assert.Equal(new[] { 10f, 10f, 10f, 0f }, ticks);       // 10 minutes of its 60 an hour, until it is full
+        Assert.Equal(new[] { 85f, 95f, 100f, 100f }, levels);
+        Assert.Equal(new[] { 10f, 10f, 5f }, gained);           // what the battery took
+        Assert.True(battery.isCharged);
+        Assert.Single(completed);
+        Assert.Equal(0f, port.valuePerHour);
     }
 }

@@ -114,10 +114,11 @@ public class J80_HelicopterDrone : EngineTest
         Assert.True(go.GetComponent<Rigidbody>().velocity.y > 1f);
         Assert.True(battery.Amount < idled - 4f);
 
-        // Throttle down: it descends.
-        sticks.SetAxisValue("Engine Power HelicopterDrone", -1f);
-        Frames(10, 0.1f);
-        Assert.True(go.GetComponent<Rigidbody>().velocity.y < -1f);
+        // Throttle half down: it descends, each physics step of 0.02 s adding half the Down force's step and damping over
+        // slowdownThreshold (1 s), so its speed settles at 0.5 x 20 x 1 = 10 m/s.
+        sticks.SetAxisValue("Engine Power HelicopterDrone", -0.5f);
+        Frames(30, 0.1f);
+        Assert.InRange(go.GetComponent<Rigidbody>().velocity.y, -10f, -9.5f);
 
         // The player's cancel: the remote disconnects, the engines stop drawing, and the drone lands once it has slowed over the ground.
         sticks.SetAxisValue("Engine Power HelicopterDrone", 0f);

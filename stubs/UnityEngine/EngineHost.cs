@@ -44,12 +44,14 @@ namespace UnityEngine
             SceneManager.ProcessPending();
             foreach (var b in s_Behaviours.ToArray())
                 if (!b.m_Started && Runs(b)) { b.m_Started = true; MonoBehaviour.InvokeMessage(b, "Start"); }
+            float frameDelta = Time.deltaTime;
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {
-                Time.StepFixed();
+                Time.StepFixed();   // inside FixedUpdate, deltaTime reads the fixed step
                 Call("FixedUpdate");
                 Resume(c => c.WaitsForFixedUpdate);
             }
+            Time.deltaTime = frameDelta;
             Call("Update");
             s_MainThread.RunPosted();
             Resume(c => !c.WaitsForEndOfFrame && !c.WaitsForFixedUpdate);
@@ -125,7 +127,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
+        public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime => deltaTime;
@@ -145,7 +147,7 @@ namespace UnityEngine
             unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
-        internal static void StepFixed() { fixedTime += fixedDeltaTime; }
+        internal static void StepFixed() { fixedTime += fixedDeltaTime; deltaTime = fixedDeltaTime; }
         internal static void LevelLoaded() { s_LevelLoad = time; }
         internal static void ResetClock()
         {

@@ -1,3 +1,4 @@
+using System.Linq;
 using Evlemex.OccupyMars.UI.ChangePanel;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
@@ -7,7 +8,8 @@ using Xunit;
 
 /// <summary>J17: the player drags backpack slots: onto a stack of the same item the stacks merge (what does not fit
 /// stays behind), onto another kind the two swap, and with the split modifier held half the stack is lifted into
-/// an empty slot. A double click on a ration in the backpack eats one.</summary>
+/// an empty slot. A double click on a ration in the backpack eats one; one on a board box opens it in the board panel,
+/// one on a tool equips it into the hotbar and one there puts it back; the gamepad's double submit eats too.</summary>
 public class J17_InventoryStacks : EngineTest
 {
     static void Drag(Slot from, Slot to)
@@ -17,6 +19,10 @@ public class J17_InventoryStacks : EngineTest
         from.OnDrag(data);
         from.OnEndDrag(data);
     }
+
+    static void Click(Slot slot) => slot.OnPointerDown(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = slot.gameObject } });
+
+    static float Durability(Slot slot) => slot.CurrentItem.GetPropertyValue("Durability").Float.Current;
 
     [Fact]
     public void DraggedSlotsMergeSwapAndSplitAndADoubleClickEats()
@@ -53,10 +59,60 @@ public class J17_InventoryStacks : EngineTest
         var quick = slots[4]; // a backpack slot: the container allows drops (DRAG), and the ration can be split (SPLIT)
         quick.ItemHolder.SetItem(new SavableItem(ration, false, 3));
         scene.Player.Hunger.Set(40f);
-        var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = quick.gameObject } };
-        quick.OnPointerDown(click);
-        quick.OnPointerDown(click);
+        Click(quick);
+        Click(quick);
         Assert.Equal(2, quick.CurrentItem.CurrentInStack);
         Assert.Equal(55f, scene.Player.Hunger.Get());
+
+        // The GUI's board box panel, and a box (it can be opened) holding two boards with their durabilities.
+        var panel = new GameObject("CircuitBoardsPanel");
+        panel.SetActive(false);
+        panel.transform.SetParent(scene.Backpack.transform.parent, false); // on the GUI's canvas
+        var boards = panel.AddComponent<CircuitBoardsContainerPanel>();
+        GameScene.Set(boards, "container", scene.Container(panel, "Boards", 4));
+        GameScene.Deserialized(panel);
+        panel.SetActive(true);
+        GameScene.Set(GUIController.Instance, "circuitBoardsContainerPanel", boards);
+        scene.AddItem("Circuit Board", 10, 1, GameScene.Float("Durability", 100f));
+        var box = scene.AddItem("Board Box", 11, 1, new ItemProperty.Value("Box", ItemProperty.Type.String, "10:1:40;10:1:75"), new ItemProperty.Value("Can Open", ItemProperty.Type.Bool, true));
+        slots[5].ItemHolder.SetItem(new SavableItem(box, false, 1));
+        Frames(1);
+        Click(slots[5]);
+        Click(slots[5]);
+        var shown = boards.Container.DragElements;
+        Assert.Equal(new[] { 40f, 75f }, shown.Where(s => s.HasItem).Select(Durability));
+        Drag(shown[0], slots[6]); // one board taken into the backpack
+        boards.Close();
+        Assert.Equal(40f, Durability(slots[6]));
+        Assert.Equal("10:1:75", slots[5].CurrentItem?.GetPropertyValue("Box").String); // the box stays in its slot
+
+        // A tool: a double click equips it into the hotbar, one there puts it back.
+        var drill = scene.AddItem("Drill", 12, 1, GameScene.Float("Durability", 100f));
+        slots[7].ItemHolder.SetItem(new SavableItem(drill, false, 1));
+        Click(slots[7]);
+        Click(slots[7]);
+        var hotbarSlot = scene.HotbarContainer.DragElements[0];
+        Assert.Equal("Drill", hotbarSlot.CurrentItem?.Name);
+        Assert.False(slots[7].HasItem);
+        Click(hotbarSlot);
+        Click(hotbarSlot);
+        Assert.False(hotbarSlot.HasItem);
+        Assert.Equal("Drill", slots[7].CurrentItem?.Name);
+
+        // The gamepad: after a click on the bolts, the ration selected and its submit pressed twice.
+        var pad = new GameObject("TabletInput");
+        pad.SetActive(false);
+        GameScene.Set(pad.AddComponent<ChangePanelInputHandler>(), "selfMode", true);
+        pad.SetActive(true);
+        Click(slots[0]);
+        EventSystem.current.SetSelectedGameObject(quick.gameObject);
+        var player = Rewired.ReInput.players.GetPlayer(0);
+        foreach (var pressed in new[] { true, false, true })
+        {
+            player.SetButtonState("UISubmit", pressed);
+            Frames(1);
+        }
+        Assert.Equal(1, quick.CurrentItem?.CurrentInStack);
+        Assert.Equal(70f, scene.Player.Hunger.Get());
     }
 }

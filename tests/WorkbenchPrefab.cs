@@ -33,6 +33,7 @@ public static class WorkbenchPrefab
         Parts(zoom, "currentProfile", "camScreen", "cameraHidePos", "cameraModeMessage", "cameraFollowPos");
         Set(zoom, "cameraProfiles", new List<UnityEngine.PostProcessing.PostProcessingProfile> { ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>() });
         Parts(table.uIController, "inventoryView", "repairView", "toolRepairView", "upgradeView", "toolAssemblyView", "splashView", "circuitPanel", "BadComponentsListObject");
+        Set(table.uIController.CircuitPanel, "container", scene.Container(table.uIController.CircuitPanel.gameObject, "Boards", 4)); // the board box panel's slots
         Parts(table.uIController.repairView, "boardName", "boardImage", "partImage", "faultText", "faultNr");
         Set(table.uIController.repairView, "table", table);
         Parts(table.workbenchNotification, "notificationText", "notificationAnimator");

@@ -32,6 +32,11 @@ namespace UltimateSurvival.GUISystem
 
         private GameObject PanelObject => panel != null ? panel.gameObject : gameObject;
 
+        private void Start()
+        {
+            container.Setup();
+        }
+
         public void Open(RectTransform slotTransform, Slot boxSlot)
         {
             LoadItems(boxSlot);

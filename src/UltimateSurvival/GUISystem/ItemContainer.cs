@@ -833,9 +833,8 @@ namespace UltimateSurvival.GUISystem {
         }
         
         /// <summary>
-        /// Open does not return, so it can combine with one later action. After that, the priority
-        /// is Repair, Consume, Use, Equip, Unequip. Equip and Unequip do not ask the slot whether
-        /// they apply.
+        /// The priority is Open, Repair, Consume, Use, Equip, Unequip. Equip and Unequip do not ask
+        /// the slot whether they apply.
         /// </summary>
         protected override void ConsumeUseOrEquip(Slot slot) {
             bool changeableConsume = false;
@@ -863,6 +862,7 @@ namespace UltimateSurvival.GUISystem {
 
             if (changeableOpen && slot.CanOpen()) {
                 OpenElement(slot);
+                return;
             }
             
             if (changeableRepair && slot.CanRepair()) {
@@ -1274,6 +1274,16 @@ namespace UltimateSurvival.GUISystem {
             // item.
             CreateContextMenu(dragElement);
             base.On_Slot_PointerDown(data, dragElement);
+        }
+
+        protected override void OnSlotSubmitHold(Slot dragElement) {
+            CreateContextMenu(dragElement);
+            base.OnSlotSubmitHold(dragElement);
+        }
+
+        protected override void OnSubmitDouble(Slot dragElement) {
+            CreateContextMenu(dragElement);
+            base.OnSubmitDouble(dragElement);
         }
 
         private void CreateContextMenu(Slot dragElement) {

@@ -39,6 +39,8 @@ namespace Evlemex.OccupyMars.Utils.Keys
                 {ContextMenuActionType.READ, 11},
                 {ContextMenuActionType.SURVEY, 12},
                 {ContextMenuActionType.DRAG, 13},
+                {ContextMenuActionType.EQUIP, 14},
+                {ContextMenuActionType.UNEQUIP, 15},
                 {ContextMenuActionType.NONE, default},
             };
         

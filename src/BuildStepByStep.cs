@@ -1392,8 +1392,6 @@ public class BuildStepByStep : BuildStepByStepBase
     public void COOP_Initialize(BuildStepByStepSynchronization buildStepByStepSynchronization)
     {
         COOP_synchronization = buildStepByStepSynchronization;
-        // The array is sized from cur_ComponentAdded, so this must run after normalStart or
-        // loadedStart has filled it.
         COOP_materialsAmounts = new int[cur_ComponentAdded.Count];
     }
 
@@ -1402,6 +1400,13 @@ public class BuildStepByStep : BuildStepByStepBase
         if (COOP_synchronization == null)
         {
             return;
+        }
+
+        // A site spawned on the network is initialized before its Start fills cur_ComponentAdded:
+        // the buffer is sized to it here.
+        if (COOP_materialsAmounts.Length != cur_ComponentAdded.Count)
+        {
+            COOP_materialsAmounts = new int[cur_ComponentAdded.Count];
         }
 
         for (int i = 0; i < cur_ComponentAdded.Count; i++)

@@ -1,10 +1,14 @@
 using Evlemex.OccupyMars.MarsCoop;
 using Evlemex.OccupyMars.MarsCoop.Synchronization;
+using System.Collections.Generic;
+using System.Linq;
 using Mirror;
+using UltimateSurvival;
+using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J68: co-op sync of a storage container through Command/ClientRpc on the host. Start: the host started
+/// <summary>J68: co-op sync through Command/ClientRpc on the host: a storage container, and (below) a site built. Start: the host started
 /// (NetworkManager.StartHost, its player spawned), the building's network object spawned and its
 /// GameObjectSynchronizer initialized on the storage, as NetworkBuilding.Initialize does; the monitor's close and open
 /// are its DoOnExit/DoOnInteract events (the touchscreen camera is not in the scene); the slots are set up as the
@@ -60,5 +64,88 @@ public class J68_CoopContainerSync : EngineTest
         Assert.Equal("Iron Ore", slots.ItemHolders[0].CurrentItem.Name);
         Assert.Equal(7, slots.ItemHolders[0].CurrentItem.CurrentInStack);
         Assert.False(slots.ItemHolders[1].HasItem);
+    }
+
+    /// <summary>In a hosted free play game (Start in the co-op menu hosts it, the free play scenes load beside the co-op
+    /// gameplay scene): the site the player places is spawned on the network (NetworkBuildingsHelper → NetworkBuilding),
+    /// the welder drawn from the hotbar builds it with the attack button held, and each hit reaches the player's network
+    /// welder (NetworkFPTool), which shows its trail where the welder hits.</summary>
+    [Fact]
+    public void WelderBuildsASiteInAHostedFreePlayGame()
+    {
+        const string Gameplay = "MarsCoopGameplay";
+        var menu = CoopMenuScene.Register(Gameplay);
+        var first = GameScene.Build();
+        Object.Destroy(first.CoopManager.gameObject); // the start scene's co-op manager, set to start free play:
+        Set(new GameObject("MarsCoopManager").AddComponent<MarsCoopManager>(), "startFreeplay", true);
+        GameScene.FreePlayMenu(first.DataManager);
+        var scene = GameScene.OnNextLoad(s => J94_Helmet.Body(s, true));
+        var prefabs = new GameObject("Prefabs"); // assets: kept, never woken themselves
+        prefabs.SetActive(false);
+        Object.DontDestroyOnLoad(prefabs);
+        var building = BuildingPieces.Child(prefabs, "NetworkBuilding"); // the buildings' network helper's prefab
+        building.AddComponent<NetworkIdentity>();
+        building.AddComponent<GameObjectSynchronizer>();
+        building.AddComponent<NetworkInteractablesController>();
+        building.AddComponent<BuildStepByStepSynchronization>();
+        var networkBuilding = building.AddComponent<NetworkBuilding>();
+        EngineHost.SceneBuilders[Gameplay] = _ =>
+        {
+            var helper = new GameObject("NetworkBuildingsHelper");
+            helper.AddComponent<NetworkIdentity>();
+            Set(helper.AddComponent<NetworkBuildingsHelper>(), "networkBuildingPrefab", networkBuilding);
+        };
+        MarsCoopManager.Instance.OnCoopBTNClicked();
+        Frames(6);
+        menu.MainMenuView.OnCreateButton();
+        Frames(3);
+        menu.PreGameInput.OnStartGameButton();
+        Frames(20);
+        Assert.True(NetworkServer.active);
+        Assert.Equal(GameMode.FreePlay, scene.DataManager.GetMode());
+
+        var sheets = scene.AddItem("Sheet", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(sheets, 5, out _));
+        var shelf = BuildingPieces.StepByStep("Shelf", sheets, 3);
+        shelf.gameObject.AddComponent<BoxCollider>(); // what the player looks at
+        var site = BuildingPieces.Place(scene, shelf, Vector3.zero);
+        J19_HotbarEquip.Draw(scene, true, scene.AddItem("Welder", 31, 1, GameScene.Float("Durability", 100f)), PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
+        J19_HotbarEquip.Hold("Tablet", 1); // leaves building (drops the selected piece)
+
+        // The player's network tools (a part of his network player), spawned owned by him, with their sounds; the network
+        // welder is told its local tool before it is enabled, as it asks.
+        var tools = new GameObject("NetworkFPRoot");
+        tools.SetActive(false);
+        tools.AddComponent<NetworkIdentity>();
+        var root = tools.AddComponent<NetworkFPRoot>();
+        Set(root, "networkTools", new List<NetworkFPObject>());
+        tools.AddComponent<AudioSource>();
+        var sounds = tools.AddComponent<SoundTools>();
+        sounds.StartWelder = sounds.EndWelder = AudioClip.Create("Welder", 4410, 1, 44100, false);
+        sounds.WelderLoop = new[] { sounds.StartWelder };
+        Set(root, "soundTools", sounds);
+        var networkWelder = BuildingPieces.Child(tools, "Welder").AddComponent<NetworkFPTool>();
+        networkWelder.gameObject.SetActive(false);
+        Set(networkWelder, "toolType", PlayerTools.Welder);
+        tools.SetActive(true);
+        NetworkServer.Spawn(tools, NetworkServer.localConnection);
+        var welder = scene.Player.GetComponentInChildren<FPTool>();
+        networkWelder.LocalInitialize(welder, root);
+        networkWelder.Initialize();
+        networkWelder.gameObject.SetActive(true);
+        Frames(1);
+        var logged = Log.Count;
+
+        scene.Player.transform.position = site.transform.position - new Vector3(0f, 0f, 1.5f);
+        J19_HotbarEquip.Hold("Interact", 40);
+        Assert.Equal(PieceState.Builded, site.State);
+        Assert.Equal(2, scene.Backpack.GetItemCount("Sheet"));
+        var trail = Get<WelderTrail>(networkWelder, "welderTrail");
+        Assert.NotNull(trail);
+        Assert.True(trail.gameObject.activeSelf);
+        Assert.Equal(0f, Vector3.Distance(welder.ToolRay.hit.point, trail.transform.position), 3); // at the welder's hit on the site
+        Assert.Same(sounds.StartWelder, tools.GetComponent<AudioSource>().clip);
+        Assert.Equal(NetworkClient.localPlayer.netId, NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(site).GetComponent<BuildStepByStepSynchronization>().CurrentBuilder); // the host's builders queue
+        Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
     }
 }

@@ -837,6 +837,8 @@ namespace UltimateSurvival
                     break;
             }
 
+            OnHitTool?.Invoke();
+
             // Effects start on the first hit only. Every hit pushes ParticleStop back to 0.4 s
             // later, so hits spaced under 0.4 s keep the effects running.
             if (_ps != null)

@@ -141,6 +141,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         [ClientRpc]
         private void RpcOnHitTool(OnHitParameters onHitParameters)
         {
+            currentOnHitParameters = onHitParameters;
             // Does nothing before Initialize or for tool types without a handler.
             OnToolHit?.Invoke();
         }
@@ -150,6 +151,11 @@ namespace Evlemex.OccupyMars.MarsCoop
             MarsCoopLog.Log(this,"Welder hit", MarsCoopLog.LogColor.Cyan);
             
             soundTools.Play(SoundType.Welder);
+            // Made on a hit from the asset FPTool's own trail comes from; ParticleStop's Clean destroys it.
+            if (welderTrail == null)
+            {
+                welderTrail = (Instantiate(Resources.Load("WelderTrail", typeof(GameObject))) as GameObject).GetComponent<WelderTrail>();
+            }
             welderTrail.gameObject.SetActive(true);
             welderTrail.transform.position = currentOnHitParameters.ToolRayHitPoint;
         }

@@ -18,7 +18,7 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
         public int ProgressStep;
         private void Start()
         {
-            if(Application.isBatchMode)
+            if(isServer)
             {
                 builderQueue = new Queue<uint>();
             }
@@ -42,7 +42,7 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
         }
         void Update()
         {
-            if (!Application.isBatchMode)
+            if (!isServer)
                 return;
             if (builderQueue.Count == 0)
                 return;

@@ -14,7 +14,6 @@ public class J33_DragBuilder : EngineTest
     {
         var scene = GameScene.Build();
         foreach (var item in new[] { "Frame", "Leg", "Wheel" }) scene.AddItem(item, 30 + item.Length);
-        scene.Player.gameObject.AddComponent<RaycastManager>(); // the player's look ray
         var leg1 = Part("Leg", new Vector3(5, 0, 0));
         var leg2 = Part("Leg", new Vector3(6, 0, 0));
         var wheel = Part("Wheel", new Vector3(7, 0, 0));

@@ -96,8 +96,7 @@ public class J45_WorkbenchBoardRepair : EngineTest
         GameScene.Deserialized(piece);
         piece.SetActive(true);
         scene.Player.GetComponent<RaycastManagerFromObj>().m_WorldCamera.tag = "MainCamera"; // the player's view
-        // The player's look ray and the crosshair prompt (as J71 makes them).
-        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
+        // The crosshair prompt (as J71 makes it).
         var prompt = new UltimateSurvival.GUISystem.MessageForPlayer();
         GameScene.Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());
         GameScene.Set(prompt, "m_Text", new GameObject("PromptText").AddComponent<UnityEngine.UI.Text>());

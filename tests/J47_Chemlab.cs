@@ -121,7 +121,6 @@ public class J47_Chemlab : EngineTest
         GameScene.Deserialized(piece);
         piece.SetActive(true);
         scene.Player.GetComponent<RaycastManagerFromObj>().m_WorldCamera.tag = "MainCamera";
-        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
         var prompt = new UltimateSurvival.GUISystem.MessageForPlayer();
         GameScene.Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());
         GameScene.Set(prompt, "m_Text", new GameObject("PromptText").AddComponent<UnityEngine.UI.Text>());

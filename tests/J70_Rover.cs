@@ -25,11 +25,10 @@ public class J70_Rover : EngineTest
     }
 
     /// <summary>The scene's rover made whole (body, trailer, enabler, panel, seat) and woken, with what entering it reads
-    /// in the scene (the look ray, the crosshair prompt, the suit's backpack, the screen fade, the pause menu).</summary>
+    /// in the scene (the crosshair prompt, the suit's backpack, the screen fade, the pause menu).</summary>
     internal static RoverEnabler Rover(GameScene scene)
     {
-        // The player's look ray and the crosshair prompt (as J71 makes them: the scene core has none).
-        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
+        // The crosshair prompt (as J71 makes it: the scene core has none).
         var crosshair = new GameObject("GUI").AddComponent<UltimateSurvival.GUISystem.GUIController>().gameObject.AddComponent<CrosshairManager>();
         var prompt = new UltimateSurvival.GUISystem.MessageForPlayer();
         Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());

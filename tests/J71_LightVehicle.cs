@@ -110,12 +110,11 @@ public class J71_LightVehicle : EngineTest
         return go;
     }
 
-    /// <summary>What a ride needs in the gameplay scene: the board item kind, the player's look ray and the crosshair
+    /// <summary>What a ride needs in the gameplay scene: the board item kind and the crosshair
     /// prompt (J29 and J92 make their own, so the scene core has none).</summary>
     internal static void Rider(GameScene scene)
     {
         scene.AddItem("BoardQuad", 61, 1, GameScene.Float("Durability", 64f));
-        scene.Player.gameObject.AddComponent<RaycastManager>().enabled = false;
         var crosshair = new GameObject("GUI").AddComponent<GUIController>().gameObject.AddComponent<CrosshairManager>();
         var prompt = new MessageForPlayer();
         Set(prompt, "m_Root", new GameObject("Prompt").AddComponent<UnityEngine.UI.Image>());

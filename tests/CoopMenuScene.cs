@@ -31,6 +31,8 @@ public class CoopMenuScene
     public TMP_InputField LobbyAddress, SeedInput;
     public TMP_Text LobbyText;
     public Transform Rows;
+    /// <summary>The room player's prefab (NetworkPlayer), which a job gives its network parts.</summary>
+    public GameObject RoomPlayer;
 
     /// <summary>Registers the scene's builder; the room manager's game is <paramref name="gameplayScene"/>.</summary>
     public static CoopMenuScene Register(string gameplayScene)
@@ -46,7 +48,7 @@ public class CoopMenuScene
         roomPlayer.AddComponent<Mirror.NetworkIdentity>();
         var player = roomPlayer.AddComponent<EvlemexNetworkRoomPlayer>();
 
-        var scene = new CoopMenuScene();
+        var scene = new CoopMenuScene { RoomPlayer = roomPlayer };
         EngineHost.SceneBuilders[Name] = _ => scene.Make(gameplayScene, row, mirrorRow, player);
         return scene;
     }
@@ -117,12 +119,13 @@ public class CoopMenuScene
         };
     }
 
-    static GameObject Prefab(string name)
+    /// <summary>An asset: kept over scene loads, under a holder that is off, so it never wakes itself while its copies start on.</summary>
+    internal static GameObject Prefab(string name)
     {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        Object.DontDestroyOnLoad(go);
-        return go;
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        Object.DontDestroyOnLoad(holder);
+        return Child(holder, name);
     }
 
     static GameObject Child(GameObject parent, string name, bool active = true)

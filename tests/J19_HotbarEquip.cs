@@ -81,7 +81,7 @@ public class J19_HotbarEquip : EngineTest
     /// hands holding the tool for <paramref name="item"/>; the item put in the hotbar's first slot and drawn by its key.</summary>
     internal static void Draw(GameScene scene, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes) => Draw(scene, false, item, kind, purposes);
 
-    /// <summary>As above; <paramref name="loaded"/>: the game loaded the scene, the player's body made with it (J94).</summary>
+    /// <summary>As above; <paramref name="loaded"/>: the game loaded the scene, the player's body (J94) and hands made with it.</summary>
     internal static void Draw(GameScene scene, bool loaded, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes)
     {
         var ground = new GameObject("Ground").AddComponent<BoxCollider>();
@@ -89,7 +89,7 @@ public class J19_HotbarEquip : EngineTest
         ground.size = new Vector3(200f, 1f, 200f);
         if (!loaded) J94_Helmet.Body(scene);
         scene.DataManager.ClickStartButton();
-        scene.Hands(item.Name, kind, purposes);
+        if (!loaded) scene.Hands(item.Name, kind, purposes);
         EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
         Assert.True(scene.HotbarContainer.TryAddItem(item, 1));
         Hold("Hotbar1", 1);

@@ -1,5 +1,7 @@
 using Evlemex.OccupyMars.MarsCoop;
 using Evlemex.OccupyMars.MarsCoop.Synchronization;
+using Evlemex.OpenCoop.MirrorAsset;
+using PlayerProfile;
 using System.Collections.Generic;
 using System.Linq;
 using Mirror;
@@ -67,23 +69,54 @@ public class J68_CoopContainerSync : EngineTest
     }
 
     /// <summary>In a hosted free play game (Start in the co-op menu hosts it, the free play scenes load beside the co-op
-    /// gameplay scene): the site the player places is spawned on the network (NetworkBuildingsHelper → NetworkBuilding),
-    /// the welder drawn from the hotbar builds it with the attack button held, and each hit reaches the player's network
-    /// welder (NetworkFPTool), which shows its trail where the welder hits.</summary>
+    /// gameplay scene): the host's network player finds the local player and binds his hands' tools to its network tools
+    /// (LocalPlayer.AttachNetworkPlayer); the site the player places is spawned on the network (NetworkBuildingsHelper →
+    /// NetworkBuilding), the welder drawn from the hotbar builds it with the attack button held, and each hit reaches the
+    /// network welder (NetworkFPTool), which shows its trail where the welder hits.</summary>
     [Fact]
     public void WelderBuildsASiteInAHostedFreePlayGame()
     {
         const string Gameplay = "MarsCoopGameplay";
         var menu = CoopMenuScene.Register(Gameplay);
+        // The network player (the room player's prefab) with its network tools: the welder shown to the others, off until
+        // drawn, with the tools' sounds.
+        var avatar = menu.RoomPlayer;
+        var networkPlayer = avatar.AddComponent<NetworkPlayer>();
+        Set(networkPlayer, "evlemexNetworkRoomPlayer", avatar.GetComponent<EvlemexNetworkRoomPlayer>());
+        Set(networkPlayer, "networkTransform", avatar.AddComponent<NetworkTransformUnreliable>());
+        var tools = BuildingPieces.Child(avatar, "NetworkFPRoot");
+        var root = tools.AddComponent<NetworkFPRoot>();
+        Set(networkPlayer, "networkFpRoot", root);
+        tools.AddComponent<AudioSource>();
+        var sounds = tools.AddComponent<SoundTools>();
+        sounds.StartWelder = sounds.EndWelder = AudioClip.Create("Welder", 4410, 1, 44100, false);
+        sounds.WelderLoop = new[] { sounds.StartWelder };
+        Set(root, "soundTools", sounds);
+        var welderCopy = BuildingPieces.Child(tools, "Welder");
+        welderCopy.SetActive(false);
+        Set(welderCopy.AddComponent<NetworkFPTool>(), "toolType", PlayerTools.Welder);
+        var networkTool = welderCopy.AddComponent<NetworkFPObject>();
+        Set(networkTool, "objectName", "Welder");
+        Set(root, "networkTools", new List<NetworkFPObject> { networkTool });
+
         var first = GameScene.Build();
         Object.Destroy(first.CoopManager.gameObject); // the start scene's co-op manager, set to start free play:
         Set(new GameObject("MarsCoopManager").AddComponent<MarsCoopManager>(), "startFreeplay", true);
         GameScene.FreePlayMenu(first.DataManager);
-        var scene = GameScene.OnNextLoad(s => J94_Helmet.Body(s, true));
-        var prefabs = new GameObject("Prefabs"); // assets: kept, never woken themselves
-        prefabs.SetActive(false);
-        Object.DontDestroyOnLoad(prefabs);
-        var building = BuildingPieces.Child(prefabs, "NetworkBuilding"); // the buildings' network helper's prefab
+        var scene = GameScene.OnNextLoad(s =>
+        {
+            // The player's body and hands (their tools under the local root), bound to the network player by his LocalPlayer.
+            var model = J94_Helmet.Body(s, true).gameObject;
+            var welder = s.Hands("Welder", PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
+            var localRoot = welder.transform.parent.gameObject.AddComponent<LocalFPRoot>();
+            Set(localRoot, "fpObjects", new List<FPObject> { welder });
+            var local = s.Player.gameObject.AddComponent<LocalPlayer>();
+            Set(local, "localFpRoot", localRoot);
+            Set(local, "animatorSync", model.AddComponent<AnimatorSync>());
+            Set(local, "facePartChanger", model.GetComponent<FacePartsChanger>());
+            Set(local, "actorProfileUpdater", model.GetComponent<ActorProfileUpdater>());
+        });
+        var building = CoopMenuScene.Prefab("NetworkBuilding"); // the buildings' network helper's prefab
         building.AddComponent<NetworkIdentity>();
         building.AddComponent<GameObjectSynchronizer>();
         building.AddComponent<NetworkInteractablesController>();
@@ -111,40 +144,17 @@ public class J68_CoopContainerSync : EngineTest
         var site = BuildingPieces.Place(scene, shelf, Vector3.zero);
         J19_HotbarEquip.Draw(scene, true, scene.AddItem("Welder", 31, 1, GameScene.Float("Durability", 100f)), PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
         J19_HotbarEquip.Hold("Tablet", 1); // leaves building (drops the selected piece)
-
-        // The player's network tools (a part of his network player), spawned owned by him, with their sounds; the network
-        // welder is told its local tool before it is enabled, as it asks.
-        var tools = new GameObject("NetworkFPRoot");
-        tools.SetActive(false);
-        tools.AddComponent<NetworkIdentity>();
-        var root = tools.AddComponent<NetworkFPRoot>();
-        Set(root, "networkTools", new List<NetworkFPObject>());
-        tools.AddComponent<AudioSource>();
-        var sounds = tools.AddComponent<SoundTools>();
-        sounds.StartWelder = sounds.EndWelder = AudioClip.Create("Welder", 4410, 1, 44100, false);
-        sounds.WelderLoop = new[] { sounds.StartWelder };
-        Set(root, "soundTools", sounds);
-        var networkWelder = BuildingPieces.Child(tools, "Welder").AddComponent<NetworkFPTool>();
-        networkWelder.gameObject.SetActive(false);
-        Set(networkWelder, "toolType", PlayerTools.Welder);
-        tools.SetActive(true);
-        NetworkServer.Spawn(tools, NetworkServer.localConnection);
-        var welder = scene.Player.GetComponentInChildren<FPTool>();
-        networkWelder.LocalInitialize(welder, root);
-        networkWelder.Initialize();
-        networkWelder.gameObject.SetActive(true);
-        Frames(1);
         var logged = Log.Count;
 
         scene.Player.transform.position = site.transform.position - new Vector3(0f, 0f, 1.5f);
         J19_HotbarEquip.Hold("Interact", 40);
         Assert.Equal(PieceState.Builded, site.State);
         Assert.Equal(2, scene.Backpack.GetItemCount("Sheet"));
+        var networkWelder = NetworkClient.localPlayer.GetComponentInChildren<NetworkFPTool>(); // the host's copy, shown as drawn
         var trail = Get<WelderTrail>(networkWelder, "welderTrail");
-        Assert.NotNull(trail);
         Assert.True(trail.gameObject.activeSelf);
-        Assert.Equal(0f, Vector3.Distance(welder.ToolRay.hit.point, trail.transform.position), 3); // at the welder's hit on the site
-        Assert.Same(sounds.StartWelder, tools.GetComponent<AudioSource>().clip);
+        Assert.Equal(0f, Vector3.Distance(scene.Player.GetComponentInChildren<FPTool>().ToolRay.hit.point, trail.transform.position), 3); // at the welder's hit on the site
+        Assert.Same(sounds.StartWelder, networkWelder.GetComponentInParent<AudioSource>().clip);
         Assert.Equal(NetworkClient.localPlayer.netId, NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(site).GetComponent<BuildStepByStepSynchronization>().CurrentBuilder); // the host's builders queue
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
     }

@@ -42,6 +42,11 @@ namespace Evlemex.OccupyMars.MarsCoop
                     fpObjectStateEvents.OnParticlePlayStateChanged += onParticleStateChanged;
                     fpObjectStateEvents.OnSoundPlayStateChanged += onSoundStateChanged;   
                 }
+
+                if (fpObject is FPTool fpTool)
+                {
+                    networkFpRoot.GetNetworkFpObject(fpTool.ObjectName)?.GetComponent<NetworkFPTool>()?.LocalInitialize(fpTool, networkFpRoot);
+                }
             }
 
             this.networkFpRoot = networkFpRoot;

@@ -31,6 +31,7 @@ namespace Evlemex.OccupyMars.MarsCoop
             foreach (var networkTool in networkTools)
             {
                 toolsDict.Add(networkTool.ObjectName, networkTool);
+                networkTool.GetComponent<NetworkFPTool>()?.Initialize();
                 networkTool.Initialize();
             }
         }

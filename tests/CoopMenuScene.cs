@@ -119,6 +119,17 @@ public class CoopMenuScene
         };
     }
 
+    /// <summary>The player hosts: the co-op button, Create, then Start, with the frames each takes (after Start, <paramref name="frames"/>).</summary>
+    public void Host(int frames)
+    {
+        MarsCoopManager.Instance.OnCoopBTNClicked();
+        for (int i = 0; i < 6; i++) EngineHost.Frame();
+        MainMenuView.OnCreateButton();
+        for (int i = 0; i < 3; i++) EngineHost.Frame();
+        PreGameInput.OnStartGameButton();
+        for (int i = 0; i < frames; i++) EngineHost.Frame();
+    }
+
     /// <summary>An asset: kept over scene loads, under a holder that is off, so it never wakes itself while its copies start on.</summary>
     internal static GameObject Prefab(string name)
     {

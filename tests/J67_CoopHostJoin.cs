@@ -102,12 +102,7 @@ public class J67_CoopHostJoin : EngineTest
         EngineHost.SceneBuilders[Gameplay] = EngineHost.SceneBuilders[GameScene.SceneName];
         for (int game = 0; game < 2; game++)
         {
-            MarsCoopManager.Instance.OnCoopBTNClicked();
-            Frames(6);
-            menu.MainMenuView.OnCreateButton();
-            Frames(3);
-            menu.PreGameInput.OnStartGameButton();
-            Frames(4);
+            menu.Host(4);
             Assert.True(NetworkServer.active);
             Assert.Equal(Gameplay, SceneManager.GetActiveScene().name);
             Assert.NotNull(NetworkClient.localPlayer);

@@ -128,12 +128,7 @@ public class J68_CoopContainerSync : EngineTest
             helper.AddComponent<NetworkIdentity>();
             Set(helper.AddComponent<NetworkBuildingsHelper>(), "networkBuildingPrefab", networkBuilding);
         };
-        MarsCoopManager.Instance.OnCoopBTNClicked();
-        Frames(6);
-        menu.MainMenuView.OnCreateButton();
-        Frames(3);
-        menu.PreGameInput.OnStartGameButton();
-        Frames(20);
+        menu.Host(20);
         Assert.True(NetworkServer.active);
         Assert.Equal(GameMode.FreePlay, scene.DataManager.GetMode());
 

@@ -61,7 +61,8 @@ public class J83_VehicleRecovery : EngineTest
     /// <summary>J83: two quads spawned (VehiclesSpawner.SpawnLightVehicle, as a finished vehicle build calls it) register in
     /// VehiclesManager under their ids, the first one ridden (unlocked); the game saved and loaded (SaveFileManager.LoadGame),
     /// the manager spawns them again from the quad prefab under the same ids, where they were; the hangar's
-    /// HangarVehiclesResetter lists the unlocked quad and ResetVehicle moves it to the bay (nothing picked: nothing moves).</summary>
+    /// HangarVehiclesResetter lists the unlocked quad and ResetVehicle moves it to the bay (nothing picked: nothing moves;
+    /// the other quad parked in the bay: refused).</summary>
     [Fact]
     public void TwoQuadsAreSavedAndReloadedUnderTheirIds()
     {
@@ -110,8 +111,9 @@ public class J83_VehicleRecovery : EngineTest
         var resetter = hangar.AddComponent<HangarVehiclesResetter>();
         GameScene.Parts(resetter, "vehicleSpawnPosition", "trailerSpawnPosition", "selectVehicleToResetButtonsParent", "resetButton", "tabGroupHangarGantryVehicles");
         GameScene.Parts(Get<Evlemex.OccupyMars.BuildingsUI.TabGroupHangarGantryVehicles>(resetter, "tabGroupHangarGantryVehicles"), "selectedTabTitle", "buttonKeepSelectedStatus");
-        var gantry = new GameObject("HangarGantry");
-        gantry.AddComponent<BoxCollider>();
+        var gantry = new GameObject("HangarGantry");   // the bay's box, around the spawn point
+        gantry.transform.position = new Vector3(100, 1, 50);
+        gantry.AddComponent<BoxCollider>().size = new Vector3(4, 2, 6);
         Set(resetter, "hangarGantry", gantry.AddComponent<Evlemex.OccupyMars.HangarGantry>());
         var button = new GameObject("SelectVehicle", typeof(UnityEngine.UI.Button)).AddComponent<SelectVehicleToResetButton>();
         button.transform.SetParent(prefabs.transform, false);
@@ -125,6 +127,10 @@ public class J83_VehicleRecovery : EngineTest
         Assert.Equal(new Vector3(10, 0, 5), quadA.transform.position);
         resetter.ShowUnlockedVehicles();
         Assert.Single(resetter.SelectVehicleToResetButtons);
+        quadB.transform.position = new Vector3(101, 0, 48);   // the other quad parked in the bay: refused
+        resetter.ResetVehicle();
+        Assert.Equal(new Vector3(10, 0, 5), quadA.transform.position);
+        quadB.transform.position = new Vector3(-20, 0, 8);
         resetter.ResetVehicle();
         Assert.Equal(new Vector3(100, 0, 50), quadA.transform.position);
         Assert.Equal(new Vector3(-20, 0, 8), quadB.transform.position);

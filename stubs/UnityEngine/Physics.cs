@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics module (UnityEngine.PhysicsModule, Physics2DModule, VehiclesModule, ClothModule): bodies and colliders keep what is set; nothing is simulated; rays and sphere/box overlaps find the colliders placed in the scene (their world boxes), other casts answer "no hit"; a host or test sends the trigger/collision messages through PhysicsMessages.
+// Stand-in for Unity's physics module (UnityEngine.PhysicsModule, Physics2DModule, VehiclesModule, ClothModule): bodies and colliders keep what is set; nothing is simulated; rays, sphere/box overlaps and sphere/box casts find the colliders placed in the scene (their world boxes), other casts answer "no hit"; a host or test sends the trigger/collision messages through PhysicsMessages.
 using System;
 using System.Collections.Generic;
 
@@ -265,7 +265,8 @@ namespace UnityEngine
 
     /// <summary>Scene queries against the active, enabled colliders on the mask's layers (triggers unless the query ignores them):
     /// a ray hits the world boxes it enters (not one it starts inside), nearest first; a sphere or box overlap finds the world boxes
-    /// that come within it; every other cast finds nothing.</summary>
+    /// that come within it; a swept sphere or box the world boxes it meets (All/NonAlloc also those it overlaps at the start, at distance 0);
+    /// every other cast finds nothing.</summary>
     public static class Physics
     {
         static bool Cast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
@@ -296,6 +297,49 @@ namespace UnityEngine
             return hits;
         }
 
+        static bool Swept(Ray ray, Vector3 extents, float radius, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
+        {
+            List<RaycastHit> hits = Sweep(ray, extents, radius, maxDistance, layerMask, triggers, false);
+            hit = hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0;
+        }
+
+        // Every collider the box (its world box, as the overlap takes it) or sphere meets moving along the ray within maxDistance, nearest
+        // first: the shape's centre enters the collider's world box grown by the shape's extents; a sphere then goes on to where it first
+        // comes within its radius of the box (the distance to a box along a line is convex: its least found by thirds, the touch by halving).
+        // One the shape overlaps at the start is at distance 0, point zero and normal against the sweep, unless the query skips those.
+        static List<RaycastHit> Sweep(Ray ray, Vector3 extents, float radius, float maxDistance, int layerMask, QueryTriggerInteraction triggers, bool atStart)
+        {
+            var hits = new List<RaycastHit>();
+            for (int k = 0; k < Object.s_Live.Count; k++)
+            {
+                if (!(Object.s_Live[k] is Collider c) || !Queried(c, layerMask, triggers)) continue;
+                Bounds b = c.bounds, grown = new Bounds(b.center, b.size + (extents + Vector3.one * radius) * 2f);
+                if (b.size == Vector3.zero) continue;
+                Func<float, float> gap = t => radius > 0f ? (b.ClosestPoint(ray.GetPoint(t)) - ray.GetPoint(t)).magnitude - radius : 0f;
+                if (grown.Contains(ray.origin) && gap(0f) <= 0f)
+                {
+                    if (atStart) hits.Add(new RaycastHit { collider = c, normal = -ray.direction });
+                    continue;
+                }
+                if (!grown.IntersectRay(ray, out float d)) continue;
+                if (gap(d) > 0f)
+                {
+                    float lo = d, hi = d + grown.size.magnitude;
+                    for (int i = 0; i < 40; i++) { float m1 = lo + (hi - lo) / 3f, m2 = hi - (hi - lo) / 3f; if (gap(m1) < gap(m2)) hi = m2; else lo = m1; }
+                    if (gap(lo) > 0f) continue;
+                    hi = lo; lo = d;
+                    for (int i = 0; i < 40; i++) { float m = (lo + hi) * 0.5f; if (gap(m) > 0f) lo = m; else hi = m; }
+                    d = hi;
+                }
+                if (d > maxDistance) continue;
+                Vector3 p = ray.GetPoint(d), q = b.ClosestPoint(p);
+                hits.Add(new RaycastHit { collider = c, point = q, normal = (p - q).normalized, distance = d });
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits;
+        }
+
         // The colliders whose world box comes within the shape (the distance from its centre to the box's nearest point within the test).
         static Collider[] Overlaps(Func<Bounds, bool> within, int layerMask, QueryTriggerInteraction triggers)
         {
@@ -306,12 +350,17 @@ namespace UnityEngine
         }
         static Collider[] Sphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction triggers)
             => Overlaps(b => (b.ClosestPoint(position) - position).sqrMagnitude <= radius * radius, layerMask, triggers);
-        static Collider[] Box(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction triggers)
+        static Bounds WorldBox(Vector3 center, Vector3 halfExtents, Quaternion orientation)
         {
             Bounds box = new Bounds(center, Vector3.zero);
             Quaternion q = orientation == default ? Quaternion.identity : orientation;
             for (int i = 0; i < 8; i++)
                 box.Encapsulate(center + q * new Vector3((i & 1) == 0 ? -halfExtents.x : halfExtents.x, (i & 2) == 0 ? -halfExtents.y : halfExtents.y, (i & 4) == 0 ? -halfExtents.z : halfExtents.z));
+            return box;
+        }
+        static Collider[] Box(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction triggers)
+        {
+            Bounds box = WorldBox(center, halfExtents, orientation);
             return Overlaps(b => b.Intersects(box), layerMask, triggers);
         }
         static int Fill<T>(T[] found, T[] results)
@@ -356,16 +405,18 @@ namespace UnityEngine
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         { hitInfo = default; return false; }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        { hitInfo = default; return false; }
-        public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
+            => Swept(new Ray(origin, direction), Vector3.zero, radius, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Swept(ray, Vector3.zero, radius, out _, maxDistance, layerMask, queryTriggerInteraction);
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        { hitInfo = default; return false; }
-        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
-        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+            => Swept(ray, Vector3.zero, radius, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Fill(Sweep(ray, Vector3.zero, radius, maxDistance, layerMask, queryTriggerInteraction, true).ToArray(), results);
+        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => SphereCastNonAlloc(new Ray(origin, direction), radius, results, maxDistance, layerMask, queryTriggerInteraction);
         public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        { hitInfo = default; return false; }
-        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
-        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => 0;
+            => Swept(new Ray(center, direction), WorldBox(center, halfExtents, orientation).extents, 0f, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Sweep(new Ray(center, direction), WorldBox(center, halfExtents, orientation).extents, 0f, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
+        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation = default, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Fill(BoxCastAll(center, halfExtents, direction, orientation, maxDistance, layerMask, queryTriggerInteraction), results);
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Sphere(position, radius, layerMask, queryTriggerInteraction);
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => Fill(Sphere(position, radius, layerMask, queryTriggerInteraction), results);

@@ -44,12 +44,13 @@ public class PickupItemStep : TutorialBaseStep
     }
 
     /// <summary>
-    /// Adds the stack size of every hotbar slot holding an item named itemName to hotbarItemsCount,
-    /// then tests the totals.
+    /// Counts into hotbarItemsCount the stack size of every hotbar slot holding an item named
+    /// itemName, then tests the totals.
     /// </summary>
     bool IsItemInHotbar()
     {
         var itemList = MonoSingleton<InventoryController>.Instance.hotbar.m_HotbarContainer.GetItemHolderList();
+        hotbarItemsCount = 0;
 
         foreach (var element in itemList)
         {
@@ -66,12 +67,13 @@ public class PickupItemStep : TutorialBaseStep
     }
 
     /// <summary>
-    /// Adds the stack size of every inventory slot holding an item named itemName to
-    /// inventoryItemsCount, then tests the totals.
+    /// Counts into inventoryItemsCount the stack size of every inventory slot holding an item named
+    /// itemName, then tests the totals.
     /// </summary>
     bool IsItemInInventory()
     {
         var itemList = MonoSingleton<InventoryController>.Instance.mainInventory.GetItemHolderList();
+        inventoryItemsCount = 0;
 
         foreach (var element in itemList)
         {

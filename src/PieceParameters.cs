@@ -1090,6 +1090,7 @@ public class PieceParameters : PieceVitals
             return;
         }
 
+        damageController.AddNewLeaks((int)((1 - Entity.Health.Get() / m_MaxHealth) * damageController.allDamages.Count));
         previousHealth = Entity.Health.Get();
     }
 

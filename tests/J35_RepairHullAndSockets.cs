@@ -8,6 +8,7 @@ using Xunit;
 /// <summary>J35: the welder drawn by its hotbar key, the attack button held (PlayerInputHandler → FPTool's hits): each hit on a
 /// broken socket (BasePlugSocket.Repair) puts 25 HP in until it works again at 100; each hit on a hull leak
 /// (HullDamage.ProcessRepair) puts in 450 HP a second of the frame, until the leak is back in the hull's undamaged list.
+/// A room's hull opens leaks as a blast takes its health (PieceParameters.manageDamageParticle), by the share of health lost.
 /// With empty hands the attack button repairs nothing.</summary>
 public class J35_RepairHullAndSockets : EngineTest
 {
@@ -42,25 +43,60 @@ public class J35_RepairHullAndSockets : EngineTest
         Assert.Equal(PlugSocketStatus.Work, Get<PlugSocketStatus>(socket, "socketStatus"));
         Assert.False(Get<GameObject>(socket, "BrokenFX").activeSelf);
 
-        // A hull with one leak, the player walks up to it.
-        var hull = new GameObject("Hull");
-        hull.transform.position = new Vector3(5f, 0f, 1.5f);
-        var controller = hull.AddComponent<HullDamageController>();
-        var leak = new GameObject("Leak");
-        leak.transform.SetParent(hull.transform, false);
-        leak.AddComponent<BoxCollider>();
-        leak.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-        var damage = leak.AddComponent<HullDamage>();
-        damage.particles = leak.AddComponent<ParticleSystem>();
-        controller.Init(null);
-        controller.AddNewLeaks(1);
-        Assert.True(damage.isBroken);
-        scene.Player.transform.position = new Vector3(5f, 0f, 0f);
-        var repair = Held(() => damage.currentHp, 30);
-        Assert.Equal(new[] { 0f, 45f, 90f, 135f }, repair); // 450 x 0.1 s a hit
-        Assert.False(damage.isBroken);
-        Assert.Same(hull.transform, leak.transform.parent);
-        Assert.Equal(new[] { damage }, controller.unDamaged);
+        // A room whose hull holds four leaks (their colliders, kept off the piece's, are off until they open) and ten slots
+        // for its damage effects, placed and built away from the player.
+        var steel = scene.AddItem("Steel", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(steel, 4, out _));
+        var prefab = BuildingPieces.Module("Hull", steel, 4, 2f);
+        var shell = BuildingPieces.Child(prefab.gameObject, "Shell");
+        shell.AddComponent<BoxCollider>();
+        var hull = shell.AddComponent<HullDamageController>();
+        for (int i = 0; i < 4; i++)
+        {
+            var leak = BuildingPieces.Child(shell, "Leak" + i);
+            leak.transform.localPosition = new Vector3(3f + 2f * i, 0f, 3f);
+            Get<List<Collider>>(prefab, "m_IgnoredColliders").Add(leak.AddComponent<BoxCollider>());
+            leak.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+            leak.AddComponent<HullDamage>().particles = leak.AddComponent<ParticleSystem>();
+        }
+        var fx = BuildingPieces.Child(prefab.gameObject, "DamageFX");
+        for (int i = 0; i < 10; i++) BuildingPieces.Child(fx, "Slot" + i);
+        var smoke = new GameObject("Smoke");
+        smoke.AddComponent<ParticleSystem>();
+        prefab.pieceParameters.damageController = hull;
+        prefab.pieceParameters.damgeParticle = new[] { new UnitVitals.DamageParticle { particleSubstance = SubstanceType.Oxygen, particlePrefab = smoke, particleParent = fx.transform } };
+        var room = BuildingPieces.Place(scene, prefab, new Vector3(30f, 0f, 0f));
+        for (int i = 0; i < 4; i++) { Assert.True(room.GetComponent<BuildStepByStep>().TryAddComponent(new[] { FPTool.ToolPurpose.BuildObjects }, 1f)); Frames(10); }
+        scene.Player.transform.position = Vector3.zero;
+        var controller = room.pieceParameters.damageController;
+        var damages = controller.allDamages;
+        Assert.DoesNotContain(damages, d => d.isBroken);
+
+        // A meteor strikes 6 m from the hull: its blast takes 70 of the room's 100 HP, and 70% of four leaks opens two.
+        var blast = new GameObject("MeteorImpact");
+        blast.SetActive(false);
+        blast.transform.position = room.transform.position + new Vector3(0f, 0f, -6.5f);
+        var effect = blast.AddComponent<Evlemex.OccupyMars.Explosions.ExplosionEffect>();
+        effect.radius = 10f;
+        Set(effect, "layer", (LayerMask)~0);
+        GameScene.Deserialized(blast);
+        blast.SetActive(true);
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(30f, room.GetComponent<EntityEventHandler>().Health.Get(), 3);
+        var open = damages.FindAll(d => d.isBroken);
+        Assert.Equal(2, open.Count);
+
+        // The player walks up to each open leak and welds it.
+        foreach (var damage in open)
+        {
+            scene.Player.transform.position = damage.transform.position - new Vector3(0f, 0f, 1.5f);
+            var repair = Held(() => damage.currentHp, 30);
+            Assert.Equal(new[] { 0f, 45f, 90f, 135f }, repair); // 450 x 0.1 s a hit
+            Assert.False(damage.isBroken);
+            Assert.Same(controller.transform, damage.transform.parent);
+        }
+        Assert.Empty(controller.currentDamaged);
+        Assert.Equal(4, controller.unDamaged.Count);
     }
 
     /// <summary>The attack button held for frames of a tenth of a second: the values read after each frame, as they change.</summary>

@@ -9,7 +9,8 @@ using Xunit;
 
 /// <summary>J59: a tutorial room's NewTutorialController.Init on the gameplay scene, with a press-button step and an
 /// information step (assets). The first step's mission shows in the tips panel; a key the step does not ask for leaves
-/// it, Cancel finishes it and the information step's mission shows; when its time is up the tutorial ends: the
+/// it, Cancel finishes it and the pickup step's mission shows; it waits while fewer Steel are held than it asks for
+/// (more than 2), and once 3 are held the information step's mission shows; when its time is up the tutorial ends: the
 /// controller stops and onTutorialEnd is raised once.</summary>
 public class J59_TutorialSteps : EngineTest
 {
@@ -29,7 +30,10 @@ public class J59_TutorialSteps : EngineTest
         var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
         table.AddEntry(nameof(KeyTranslation.SaveGame), "Save the game");
         table.AddEntry(nameof(KeyTranslation.PlayerStats), "Your vitals");
-        GameScene.Build();
+        table.AddEntry(nameof(KeyTranslation.PickUp), "Pick up Steel");
+        var scene = GameScene.Build();
+        var steel = scene.AddItem("Steel", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(steel, 1, out _));
         // The HUD's tips panel (the quest display is the scene's).
         var hud = new GameObject("TutorialHUD");
         hud.AddComponent<UltimateSurvival.GUISystem.GUIController>().spownParent = Child(hud, "Indicators").transform;
@@ -46,17 +50,21 @@ public class J59_TutorialSteps : EngineTest
         Child(waiting, "Icon").AddComponent<LeTai.Asset.TranslucentImage.TranslucentImage>();
         Set(tips, "waitingTipsContent", waiting.transform);
 
-        // The room: a press-button step, then an information step of 0.5 s.
+        // The room: a press-button step, a step to pick up more than 2 Steel, then an information step of 0.5 s.
         var press = ScriptableObject.CreateInstance<PressButtonStep>();
         Set(press, "missionMessage", KeyTranslation.SaveGame);
+        var pickup = ScriptableObject.CreateInstance<PickupItemStep>();
+        Set(pickup, "missionMessage", KeyTranslation.PickUp);
+        Set(pickup, "itemName", "Steel");
+        Set(pickup, "amountToPick", 2);
         var info = ScriptableObject.CreateInstance<InformationStep>();
         Set(info, "missionMessage", KeyTranslation.PlayerStats);
         Set(info, "delay", 0.5f);
         var room = new GameObject("Room");
         room.SetActive(false);
         var tutorial = room.AddComponent<NewTutorialController>();
-        Set(tutorial, "tutorialSteps", new List<TutorialBaseStep> { press, info });
-        Set(tutorial, "tutorialObjects", new List<GameObject> { null, null });
+        Set(tutorial, "tutorialSteps", new List<TutorialBaseStep> { press, pickup, info });
+        Set(tutorial, "tutorialObjects", new List<GameObject> { null, null, null });
         GameScene.Deserialized(hud);
         GameScene.Deserialized(room);
         int ended = 0;
@@ -77,6 +85,11 @@ public class J59_TutorialSteps : EngineTest
         Assert.Equal("Save the game", tipText.text);
 
         player.SetButtonState("Cancel", true);
+        Frames(15);   // 1 Steel held
+        Assert.IsType<PickupItemStep>(tutorial.currentStep);
+        Assert.Equal("Pick up Steel", tipText.text);
+
+        Assert.True(scene.Backpack.TryAddItem(steel, 2, out _));
         Frames(15);
         Assert.IsType<InformationStep>(tutorial.currentStep);
         Assert.Equal("Your vitals", tipText.text);

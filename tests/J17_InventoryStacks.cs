@@ -85,6 +85,15 @@ public class J17_InventoryStacks : EngineTest
         boards.Close();
         Assert.Equal(40f, Durability(slots[6]));
         Assert.Equal("10:1:75", slots[5].CurrentItem?.GetPropertyValue("Box").String); // the box stays in its slot
+        // Opened again, its last board taken and the box dragged onto that board (they swap) before the panel closes:
+        // the box it was taken from no longer holds it.
+        Click(slots[5]);
+        Click(slots[5]);
+        Drag(shown[0], slots[8]);
+        Drag(slots[5], slots[8]);
+        boards.Close();
+        Assert.Equal(75f, Durability(slots[5]));
+        Assert.Equal("", slots[8].CurrentItem?.GetPropertyValue("Box").String);
 
         // A tool: a double click equips it into the hotbar, one there puts it back.
         var drill = scene.AddItem("Drill", 12, 1, GameScene.Float("Durability", 100f));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Evlemex.DevConsole;
 using Evlemex.OccupyMars.Core;
 using Evlemex.OccupyMars.QuestEventSystem.Sandstorm;
@@ -95,15 +96,43 @@ public class J65_SandstormCrate : EngineTest
         Assert.True(crate == null);
     }
 
+    [Fact]
+    public void RowAboveOneStackKeepsItsExcessUntilThereIsRoom()
+    {
+        // 7 air filters (a stack of 4) in the crate; the backpack has room for 1 of them (3 held), the hotbar none.
+        var scene = GameScene.Build();
+        var log = Setup(scene, new SavableItem(scene.AddItem("Air Filter", 22, 4), 7));
+        Storm(new Vector3(0, 0, 40));
+        var crate = Accept(log);
+        crate.Monitor2.DoOnInteract.Invoke();
+        scene.AddItem("Rock", 23);
+        scene.Backpack.TryAddItem("Air Filter", 3);
+        scene.Backpack.TryAddItem("Rock", 23);
+        scene.HotbarContainer.TryAddItem("Rock", 6);
+        var rewards = crate.GetComponentInChildren<RewardsSetupUI>();
+        var quantity = crate.GetComponentInChildren<OneRewardData>().GetComponentsInChildren<TextMeshProUGUI>()[2];
+        rewards.CollectAllItems();
+        Assert.Equal(4, scene.Backpack.GetItemCount("Air Filter"));
+        Assert.Equal("x6", quantity.text);
+        Assert.False(rewards.AreAllRewardsCollected());
+
+        // Two slots made free: the rest lands, all 7 in the backpack with the 3 held.
+        scene.Backpack.RemoveItems("Rock", 2);
+        rewards.CollectAllItems();
+        Assert.Equal(10, scene.Backpack.GetItemCount("Air Filter"));
+        Assert.True(rewards.AreAllRewardsCollected());
+    }
+
     static List<Target> Targets() => (List<Target>)typeof(TargetManager).GetField("TargetList", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
 
-    static QuestLog Setup(GameScene scene)
+    /// <summary>The drop table's loot: the given rows, else 3 bolts and 2 wires.</summary>
+    static QuestLog Setup(GameScene scene, params SavableItem[] rows)
     {
         var loot = ScriptableObject.CreateInstance<DropEventLoot>();
-        var bolt = scene.AddItem("Bolt", 20, 10);
-        var wire = scene.AddItem("Wire", 21, 10);
-        loot.itemsData = new List<ItemData> { bolt, wire };
-        loot.items = new List<SavableItem> { new SavableItem(bolt, 3), new SavableItem(wire, 2) };
+        if (rows.Length == 0)
+            rows = new[] { new SavableItem(scene.AddItem("Bolt", 20, 10), 3), new SavableItem(scene.AddItem("Wire", 21, 10), 2) };
+        loot.itemsData = rows.Select(r => r.ItemData).ToList();
+        loot.items = rows.ToList();
         var lootData = ScriptableObject.CreateInstance<Outposts.MMOutpostLootData>();
         lootData.eventSimpleDropItems = new List<DropEventLoot> { loot };
         GameObject.Find("MapMagic").AddComponent<Outposts.MMItemDropTable>().lootData = lootData;

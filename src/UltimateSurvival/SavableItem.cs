@@ -35,7 +35,7 @@ namespace UltimateSurvival
             get => m_CurrentInStack;
             set
             {
-                int clamped = Mathf.Clamp(value, 0, m_ItemData.StackSize);
+                int clamped = Mathf.Max(value, 0);
                 if (clamped == m_CurrentInStack)
                     return;
                 m_CurrentInStack = clamped;

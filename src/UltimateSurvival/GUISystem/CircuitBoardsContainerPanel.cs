@@ -30,6 +30,8 @@ namespace UltimateSurvival.GUISystem
 
         public bool IsOpen { get; private set; }
 
+        private SavableItem loadedBox;
+
         private GameObject PanelObject => panel != null ? panel.gameObject : gameObject;
 
         private void Start()
@@ -63,7 +65,7 @@ namespace UltimateSurvival.GUISystem
             BoardBoxSlot = boxSlot;
             container.RemoveAllItems();
 
-            SavableItem box = boxSlot != null ? boxSlot.CurrentItem : null;
+            SavableItem box = loadedBox = boxSlot != null ? boxSlot.CurrentItem : null;
             if (box == null || !box.FindPropertyValue(BOX_PROPERTY, out ItemProperty.Value value) || string.IsNullOrEmpty(value.String))
                 return;
 
@@ -97,7 +99,7 @@ namespace UltimateSurvival.GUISystem
         /// </summary>
         public void SaveItems()
         {
-            SavableItem box = BoardBoxSlot != null ? BoardBoxSlot.CurrentItem : null;
+            SavableItem box = BoardBoxSlot != null ? loadedBox : null;
             if (box == null || !box.FindPropertyValue(BOX_PROPERTY, out ItemProperty.Value value))
                 return;
 

@@ -11,7 +11,8 @@ using Xunit;
 /// <summary>J05: the pause menu's save panel, SaveGamePausePanel.NewSaveData, on the gameplay scene. The name typed
 /// goes into a folder under SaveData/ (with the same name twice, two folders: the second gets "(1)"), holding the
 /// game's flags, the real name and what OnSaveData's subscribers wrote; the last-save tag points at it and the new
-/// save is listed. While saving is blocked (CanSave false), nothing is written and "can't save now" is shown.</summary>
+/// save is listed. While saving is blocked (CanSave false), nothing is written and "can't save now" is shown. SaveGame on a
+/// save picked in the list writes over that save: no new one is made, and loading it gives the state saved last.</summary>
 public class J05_SaveToSlot : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -23,27 +24,20 @@ public class J05_SaveToSlot : EngineTest
         return go;
     }
 
-    [Fact]
-    public void NewSaveGoesToItsOwnFolder()
+    /// <summary>The pause menu: its panel switcher (master while the menu is open), the save panel and its list; the menu opened.</summary>
+    static SaveGamePausePanel SavePanel(out TMP_InputField input, out GameObject list)
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the save panel's words
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.SaveDone), "Game saved");
-        table.AddEntry(nameof(KeyTranslation.CantSaveRightNow), "Can't save right now");
-        var scene = GameScene.Build();
-
-        // The pause menu: its panel switcher (master while the menu is open), the save panel and its list.
         var menu = new GameObject("PauseMenu");
         var changePanel = menu.AddComponent<ChangePanel>();
         var panel = Child(menu, "SavePanel").AddComponent<SaveGamePausePanel>();
         var nameField = Child(panel.gameObject, "SaveName").AddComponent<UIInputFieldSavePanelCancelElement>();
-        var input = nameField.gameObject.AddComponent<TMP_InputField>();
+        input = nameField.gameObject.AddComponent<TMP_InputField>();
         Set(nameField, "inputField", input);
         Set(panel, "inputFieldPanel", nameField);
         foreach (var f in new[] { "savePopUp", "deletePopUp", "loadPopUp", "versionCheckPopUp" }) Set(panel, f, Child(panel.gameObject, f).AddComponent<CanvasGroup>());
         Set(panel, "pauseMenuManager", menu.AddComponent<UIMenuManager>());
         Set(panel, "buttonKeepSelectedStatusCategorySave", menu.AddComponent<ButtonKeepSelectedStatus>());
-        var list = Child(panel.gameObject, "List");
+        list = Child(panel.gameObject, "List");
         var prefab = Child(list, "SaveButton");
         prefab.SetActive(false);
         var button = prefab.AddComponent<ButtonSave>();
@@ -57,7 +51,19 @@ public class J05_SaveToSlot : EngineTest
         Frames(1);
         changePanel.Enable(true);
         panel.Init();
+        return panel;
+    }
 
+    [Fact]
+    public void NewSaveGoesToItsOwnFolder()
+    {
+        LocalizationSettings.Instance = null; // the project's string table, with the save panel's words
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.SaveDone), "Game saved");
+        table.AddEntry(nameof(KeyTranslation.CantSaveRightNow), "Can't save right now");
+        var scene = GameScene.Build();
+
+        var panel = SavePanel(out var input, out var list);
         input.text = "Base: day 1";
         panel.NewSaveData();
         panel.NewSaveData(); // the same name again (in the same second the folder name gets " (1)")
@@ -83,5 +89,32 @@ public class J05_SaveToSlot : EngineTest
         Assert.Equal(2, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
         Assert.Equal("Game saved", Get<string>(scene.InfoPanel, "messageToDisplay")); // the save's message still on the panel,
         Assert.Equal("Can't save right now", scene.InfoPanel.messageQueue[^1].message); // the refusal shown after it
+    }
+
+    [Fact]
+    public void SavingOnASelectedSlotOverwritesIt()
+    {
+        var game = GameScene.NewFreePlay(false);
+        var panel = SavePanel(out var input, out var list);
+        game.Player.Health.Set(40f);
+        input.text = "Outpost";
+        panel.NewSaveData();
+        Frames(2);
+
+        // The player's state changes, then he picks the listed save and saves over it.
+        game.Player.Health.Set(70f);
+        var slot = Assert.Single(list.GetComponentsInChildren<ButtonSave>());
+        slot.SelectButton();
+        panel.SetLastSelected(slot);
+        panel.SaveGame();
+        Frames(2);
+        Assert.Single(Directory.GetDirectories(Path.Combine(DataPath, "SaveData"))); // no new save made
+        Assert.Single(list.GetComponentsInChildren<ButtonSave>());
+
+        game.Player.Health.Set(90f);
+        var loaded = GameScene.OnNextLoad();
+        Assert.True(DataManager.Instance.SaveFileManager.LoadGame());
+        Frames(30);
+        Assert.InRange(loaded.Player.Health.Get(), 70f, 75f); // the overwritten save's health (the player heals a little since)
     }
 }

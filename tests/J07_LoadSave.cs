@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>J07: a free play game saved, the player's state changed, then the pause menu's load panel lists the save and
 /// LoadGamePausePanel.Load loads it: the free play scene set is loaded again, OnLoadData gives the new scene's player
-/// the saved health and the game is a loaded free play game. A slot with no save answers false and loads nothing.</summary>
+/// the saved health, the hotbar gets its tool back and the game is a loaded free play game. A slot with no save answers false and loads nothing.</summary>
 public class J07_LoadSave : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -43,9 +43,11 @@ public class J07_LoadSave : EngineTest
     [Fact]
     public void SavedGameIsLoadedBack()
     {
-        var game = GameScene.NewFreePlay(false);
+        System.Action<GameScene> drill = g => g.AddItem("Drill", 30); // a hand tool's kind in the item database (an asset)
+        var game = GameScene.NewFreePlay(false, drill);
         var dm = DataManager.Instance;
         game.Player.Health.Set(40f);
+        Assert.True(game.HotbarContainer.TryAddItem("Drill"));
         dm.SaveFileManager.SetSaveData("Before the storm", "1 Before the storm");
         dm.SaveFileManager.SaveGame();
         game.Player.Health.Set(90f);
@@ -58,7 +60,7 @@ public class J07_LoadSave : EngineTest
         Assert.Single(buttons);
         Assert.Equal("Before the storm", buttons[0].name);
 
-        var loaded = GameScene.OnNextLoad();
+        var loaded = GameScene.OnNextLoad(drill);
         buttons[0].SelectButton();
         panel.SetLastSelected(buttons[0]);
         panel.Load();
@@ -66,6 +68,7 @@ public class J07_LoadSave : EngineTest
 
         Assert.True(loaded.Player != null && game.Player == null);
         Assert.InRange(loaded.Player.Health.Get(), 40f, 45f); // the saved health (the player heals a little since)
+        Assert.Equal(1, loaded.HotbarContainer.GetItemCount("Drill")); // the hotbar's tool
         Assert.Equal(GameMode.FreePlay, dm.GetMode());
         Assert.True(DataManager.isLoadData);
 

@@ -8,7 +8,8 @@ using static WBench.ChemlabEnums;
 /// <summary>
 /// J47: the chemistry lab. ChemlabEnable.OnInteract enters the table; water from the inventory (an item with the
 /// chemlab property) becomes a phial on the table, an item without it is refused; two water phials put in the
-/// electrolysis station refill its tank and, set in its empty spots, the reaction turns them into oxygen and hydrogen.
+/// electrolysis station refill its tank and, set in its empty spots, the reaction turns them into oxygen and hydrogen,
+/// which the lab's hide puts away into the backpack.
 /// </summary>
 public class J47_Chemlab : EngineTest
 {
@@ -36,6 +37,8 @@ public class J47_Chemlab : EngineTest
         var scene = GameScene.Build();
         scene.AddItem("Water", 60, 5, new ItemProperty.Value("UseOnChemlab", ItemProperty.Type.Bool, true));
         scene.AddItem("Rock", 61, 5);
+        scene.AddItem("Oxygen", 62, 5);
+        scene.AddItem("Hydrogen", 63, 5);
         Assert.True(scene.Backpack.TryAddItem("Water", 2));
         Assert.True(scene.Backpack.TryAddItem("Rock", 1));
         new GameObject("TutorialController").AddComponent<TutorialController>();
@@ -178,5 +181,17 @@ public class J47_Chemlab : EngineTest
         ChemlabTable.OnReactionFinish -= finished.Add;
         Assert.Equal(new[] { ChemlabTable.ReactionType.Electrolysis }, finished);
         Assert.Equal(new[] { "Oxygen", "Hydrogen" }, new[] { empty.BasePhialPositions[0].currentPhial.name, empty.BasePhialPositions[1].currentPhial.name });
+        // Each product phial taken up and put away (the lab's hide, its K key): the substance is in the backpack, the phial off the table.
+        foreach (var spot in empty.BasePhialPositions)
+        {
+            var product = spot.currentPhial;
+            receiver.OnInteraction(product.interactable);
+            Frames(120);
+            receiver.HideToInventory();
+            Frames(2);
+            Assert.DoesNotContain(product.interactable, table.interactables);
+        }
+        Assert.Equal(1, scene.Backpack.GetItemCount("Oxygen"));
+        Assert.Equal(1, scene.Backpack.GetItemCount("Hydrogen"));
     }
 }

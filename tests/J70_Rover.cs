@@ -25,7 +25,7 @@ public class J70_Rover : EngineTest
     }
 
     /// <summary>The scene's rover made whole (body, trailer, enabler, panel, seat) and woken, with what entering it reads
-    /// in the scene (the crosshair prompt, the suit's backpack, the screen fade, the pause menu).</summary>
+    /// in the scene (the crosshair prompt, the suit's backpack, the screen fade).</summary>
     internal static RoverEnabler Rover(GameScene scene)
     {
         // The crosshair prompt (as J71 makes it: the scene core has none).
@@ -41,9 +41,6 @@ public class J70_Rover : EngineTest
         blendGo.SetActive(false);
         Set(blendGo.AddComponent<UltimateSurvival.CameraBlend>(), "blendImage", blendGo.AddComponent<UnityEngine.UI.Image>());
         blendGo.SetActive(true);
-        // The pause menu (closed): entering reads whether it is open, leaving blocks it a moment.
-        var pause = new GameObject("PauseMenu").AddComponent<PauseMenuManager>();
-        GameScene.Parts(pause, "backgroundCanvas", "loadGamePausePanel", "saveGamePausePanel", "options");
         var crane = Object.FindObjectOfType<CrainManipulation>();
         var rover = crane.gameObject;
         rover.SetActive(false);
@@ -59,7 +56,11 @@ public class J70_Rover : EngineTest
         var music = ScriptableObject.CreateInstance<MusicPlayer>();
         Set(music, "musicToPlay", new System.Collections.Generic.List<int> { 0 });
         Set(enabler, "musicPlayer", music);
-        Set(enabler, "vehicleReset", rover.AddComponent<VehicleReset>());
+        var reset = rover.AddComponent<VehicleReset>();
+        reset.vehicle = rover.transform;
+        reset.trailer = trailerGo.transform;
+        reset.vehicleVC = vc;
+        Set(enabler, "vehicleReset", reset);
         crane.vehicleCont = vc;
         crane.trailer = trailer;
         enabler.vehicleController = vc;
@@ -68,6 +69,7 @@ public class J70_Rover : EngineTest
         crane._roverEnabler = enabler;
         enabler.powerDevice = enablerGo.AddComponent<SinglePowerDevice>();
         enabler.powerDevice.inHub = enablerGo.AddComponent<PowerHubManager>();
+        enabler.powerDevice.inHub.currentDeviceObj = enablerGo;
         enabler.powerDevice.inHub.pluggedDragCable.Add(null);   // its charging cable slot, nothing plugged
         enabler.batteryController = new RoverBatteryController();
         Set(enabler.batteryController, "maxBatteryWorkingTime", 100f);
@@ -77,6 +79,19 @@ public class J70_Rover : EngineTest
             "actorObj", "idleColliders", "driveColliders", "RFallDamage", "MainPanel", "MainPanelSmallTopScreens", "RightPanel", "carryRigidbodies", "roverDoor", "centerStatusPosition");
         Set(enabler.boardController, "screenController", panel);
         Set(enabler.boardController, "roverEnabler", enabler);
+        Set(enabler.boardController, "boardProp", BuildingPieces.Child(enabler.boardController.gameObject, "BoardProp"));
+        // The fall check: the body it reads, the ray's origin under the rover, the drop it takes without damage.
+        enabler.RFallDamage.vc = vc;
+        Set(enabler.RFallDamage, "raycastOrigin", rover.transform);
+        Set(enabler.RFallDamage, "heightWithoutDamage", 3f);
+        // The cabin's light trigger: the cabin screens it lights, the panel whose interior lights it switches.
+        panel.inLightEnabler.screens = BuildingPieces.Child(rover, "CabinScreens");
+        panel.inLightEnabler.RPC = panel;
+        // The cargo bed's trigger that catches what is carried.
+        var carry = Get<CarryRigidbodies>(enabler, "carryRigidbodies");
+        var carryTrigger = BuildingPieces.Child(carry.gameObject, "CarryTrigger").AddComponent<BoxCollider>();
+        carryTrigger.isTrigger = true;
+        Set(carry, "trigger", carryTrigger);
         enabler.playerGetOut.localPosition = new Vector3(3f, 0f, 1f);   // the door's step
         GameScene.Deserialized(rover);
         GameScene.Deserialized(trailerGo);
@@ -126,5 +141,7 @@ public class J70_Rover : EngineTest
         Assert.False(enabler.isInside);
         Assert.NotSame(enabler.placeForPlayer.transform, scene.Player.transform.parent);
         Assert.Equal(enabler.playerGetOut.position, scene.Player.transform.position);
+        // The rover as the scene holds it runs the whole ride without an exception logged.
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 }

@@ -12,7 +12,7 @@ using Xunit;
 
 /// <summary>J71: the quad entered (LightVehicleEnabler.EnableVehicle, as its OnInteract calls it): with a good board the
 /// player is seated; driving draws the battery and an emptied battery lowers the engine power and speed limit; getting
-/// off is refused at speed, stopped the player is out; with the board broken or taken out the circuit check refuses
+/// off is refused at speed, stopped the player is out and the ride is reported as the quad's with its distance; with the board broken or taken out the circuit check refuses
 /// entry; boost (the player's input, read by the quad's update) fires no jet until the rocket engine part is drag-built
 /// onto its mount, then the jet pushes the quad and heats. With the welder drawn the quad's interact refuses entry and leaves
 /// the player on foot and able to save; with it put away the player is seated. Start: EnableVehicle/DisableVehicle on a quad made as its prefab holds it.</summary>
@@ -42,6 +42,7 @@ public class J71_LightVehicle : EngineTest
         Set(exitDetector, "vehicleExitPoints", new List<Transform> { new GameObject("ExitLeft").transform });
         var holder = go.AddComponent<LightVehicleReferencesHolder>();
         var enabler = go.AddComponent<T>();
+        Set(enabler, "vehicleType", enabler is QuadEnabler ? VehicleType.Quad : VehicleType.Truck);
         var data = go.AddComponent<QuadData>();
         var vitals = go.GetComponent<VehicleUnitVitals>();
         var boardGo = new GameObject("Board");
@@ -137,6 +138,9 @@ public class J71_LightVehicle : EngineTest
         go.SetActive(true);
         Frames(3);
 
+        var traveled = new List<(VehicleType, float)>();
+        scene.GameEvents.OnVehicleDistanceTraveled += (type, distance) => traveled.Add((type, distance));
+
         // With its board the player is seated on the quad.
         enabler.EnableVehicle();
         Assert.True(enabler.isInside);
@@ -176,6 +180,9 @@ public class J71_LightVehicle : EngineTest
         for (int i = 0; i < 12; i++) EngineHost.Frame(100f);
         Assert.True(limiter.speedLimit < 40f);
 
+        // The way driven, as the engine's physics moves the quad (the stand-in moves no body).
+        go.transform.position += new Vector3(30f, 0f, 40f);
+
         // At speed the player can't get off; stopped, the player is out.
         vc.Speed = 20f;
         enabler.DisableVehicle();
@@ -185,6 +192,10 @@ public class J71_LightVehicle : EngineTest
         Frames(2);
         Assert.False(enabler.isInside);
         Assert.NotSame(go.transform, scene.Player.transform.parent);
+        // Leaving reports the quad's ride: its type and the distance from where it was entered.
+        var (type, distance) = Assert.Single(traveled);
+        Assert.Equal(VehicleType.Quad, type);
+        Assert.Equal(50f, distance, 3);
 
         // A broken board fails the circuit check, and so does no board (the broken one taken out to the backpack).
         board.BreakBoard();

@@ -47,8 +47,19 @@ public class J38_TechnologyTasks : EngineTest
             scene.HotbarContainer.TryAddItem(new SavableItem(water, 3));
             var questSlot = scene.HotbarContainer.DragElements.Find(s => s.CurrentItem != null && s.CurrentItem.QuestItem);
             var bottles = scene.HotbarContainer.DragElements.Find(s => s.CurrentItem != null && !s.CurrentItem.QuestItem);
-            new UnityEngine.GameObject("InventoryPage").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>().Enable(true);
+            var page = new UnityEngine.GameObject("InventoryPage").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>();
+            GameScene.Deserialized(page.gameObject);
+            page.Enable(true);
             GameScene.Crosshair(); // the HUD's GUI controller
+            // Its item inspector: the window a selected slot's item is shown in, closed when the slot loses the selection.
+            var inspectorGo = new UnityEngine.GameObject("ItemInspector");
+            inspectorGo.SetActive(false);
+            inspectorGo.transform.SetParent(GUIController.Instance.transform, false);
+            var inspector = inspectorGo.AddComponent<ItemInspectorWindow>();
+            GameScene.Set(inspector, "window", inspectorGo.AddComponent<Window>());
+            GameScene.Set(inspector, "rectTransform", inspectorGo.AddComponent<UnityEngine.RectTransform>());
+            inspectorGo.SetActive(true);
+            GameScene.Set(GUIController.Instance, "itemInspector", inspector);
 
             DoubleClick(questSlot); // a quest item is kept
             Assert.Equal(1, questSlot.CurrentItem.CurrentInStack);
@@ -64,6 +75,8 @@ public class J38_TechnologyTasks : EngineTest
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, hydration.techState);
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, tree.Controller.technologyStatus[hydration.TechnologyId]);
             Assert.Contains(hydration.completedReceipes, r => r == task);
+            // The inventory page and the HUD as the scene holds them: the slots' selection runs without an exception logged.
+            Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
         }
         finally { FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
     }

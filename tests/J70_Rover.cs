@@ -12,7 +12,8 @@ using Xunit;
 /// player is out. Start: OnInteract on the scene's rover, its body, trailer hitch, panel and seat made as the rover holds them.</summary>
 public class J70_Rover : EngineTest
 {
-    static VehicleController Body(GameObject go)
+    /// <summary>A vehicle's body as the rover's prefab holds it: rigidbody, collider, speed limiter, four wheels.</summary>
+    internal static VehicleController Body(GameObject go)
     {
         go.AddComponent<Rigidbody>();
         go.AddComponent<NRigidbody>();

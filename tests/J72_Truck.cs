@@ -84,11 +84,13 @@ public class J72_Truck : EngineTest
         go.SetActive(true);
         Frames(3);
 
-        // The station (a miner on an iron deposit) and its drop zone.
+        // The station (a miner on an iron deposit, its build stages) and its drop zone; it looks up the rover's hook (J74).
+        J74_Trailers.RoverHook(out _);
         var station = new GameObject("Station");
         station.SetActive(false);
         var miner = station.AddComponent<Miner>();
         Set(miner, "buildStepByStep", station.AddComponent<BuildStepByStep>());
+        miner.GetComponent<BuildStepByStep>().m_BuildStage = ScriptableObject.CreateInstance<BuldingStages>();
         Set(miner, "m_AudioSource", station.AddComponent<AudioSource>());
         Set(miner, "rocksDropAudioSource", miner.GetComponent<AudioSource>());
         GameScene.Parts(miner, "playerDeadTrigger");
@@ -126,5 +128,7 @@ public class J72_Truck : EngineTest
         Assert.Equal(0, bucket.ActualRB);
         Assert.Equal(30f, miner.MinedResources, 3);
         Assert.Same(truck._marsTruckState_Drivable_NothingAttached, truck.CurrentState);
+        // The truck and the station as the scene holds them run without an exception logged.
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 }

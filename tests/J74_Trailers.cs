@@ -44,6 +44,8 @@ public class J74_Trailers : EngineTest
         Assert.Null(tank.transform.parent);
         Assert.False(tank.GetComponent<SemiTrailerData>().attached);
         Assert.Equal(Trailer.SemiTruckType.None, hook.WhatIsConnected);
+        // The rover's panel and hook as the scene holds them run without an exception logged.
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 
     [Fact]
@@ -107,8 +109,8 @@ public class J74_Trailers : EngineTest
         Assert.Equal(70f, ((ShredderSemiTank)onRover.SemiTrailer).value);
     }
 
-    /// <summary>The rover's hook, with the rover's panel and its enabler (asleep: not driven here).</summary>
-    static Trailer RoverHook(out RoverPanelController panel)
+    /// <summary>The rover's hook, with the rover's body, its panel and its enabler (asleep: not driven here).</summary>
+    internal static Trailer RoverHook(out RoverPanelController panel)
     {
         var crane = Object.FindObjectOfType<CrainManipulation>();
         var driving = new GameObject("Driving");
@@ -117,7 +119,10 @@ public class J74_Trailers : EngineTest
         Set(enabler, "vehicleReset", driving.AddComponent<Evlemex.OccupyMars.Rover.VehicleReset>());
         crane._roverEnabler = enabler;
         panel = GameScene.RoverPanel(crane, enabler);
-        GameScene.Parts(panel, "semiTruckImage", "semiTruckImageFill", "semiTruckBar", "multiTankText", "attachHookEmis", "rSideMissingContainerPanel");
+        GameScene.Deserialized(driving);
+        panel.vController = J70_Rover.Body(crane.gameObject);   // the rover's body whose speed the panel shows
+        panel.roverData.CM = crane;
+        GameScene.Parts(panel, "speedText", "speedImage", "semiTruckImage", "semiTruckImageFill", "semiTruckBar", "multiTankText", "attachHookEmis", "rSideMissingContainerPanel");
         panel.semiTruckImage.material = new Material((Shader)null);
         panel.semiTruckImageFill.material = new Material((Shader)null);
         var rack = new GameObject("Rack");
@@ -211,6 +216,10 @@ public class J74_Trailers : EngineTest
         inspector.transform.SetParent(ui.transform);
         Set(screen, "recipeInspector", inspector.AddComponent<RecipeInspectorCustomCanvas>());
         GameScene.Parts(screen.RecipeInspector, "m_Window");
+        var queue = inspector.AddComponent<CraftingQueueCustomDevice>();   // the print queue whose full printer the inspector reports
+        Set(queue, "elementsGridLayoutGroupRectTransform", inspector.AddComponent<RectTransform>());
+        Set(screen.RecipeInspector, "printerPanel", screen);
+        Set(screen.RecipeInspector, "craftingQueueCustomDevice", queue);
         return screen;
     }
 }

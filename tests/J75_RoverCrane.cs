@@ -18,6 +18,10 @@ public class J75_RoverCrane : EngineTest
         asleep.SetActive(false);
         var panel = GameScene.RoverPanel(crane, asleep.AddComponent<RoverEnabler>());
         var panelGo = panel.gameObject;
+        GameScene.Deserialized(asleep);
+        panel.vController = J70_Rover.Body(crane.gameObject);   // the rover's body whose speed the panel shows
+        panel.roverData.CM = crane;
+        GameScene.Parts(panel, "speedText", "speedImage");
 
         var rack = new GameObject("Rack");
         rack.transform.SetParent(panelGo.transform);
@@ -57,5 +61,7 @@ public class J75_RoverCrane : EngineTest
         Assert.True(changer.endsInFrame[0].activeSelf);    // the grabber is back in the rack's frame
         Assert.False(changer.endsInFrame[1].activeSelf);
         Assert.True(changer.canChange);
+        // The rover's panel as the scene holds it runs the change without an exception logged.
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 }

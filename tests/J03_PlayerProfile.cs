@@ -20,24 +20,24 @@ public class J03_PlayerProfile : EngineTest
         var model = new GameObject(name);
         model.SetActive(false);
         var face = model.AddComponent<FacePartsChanger>();
-        List<GameObject> Parts(string part, int count, int renderers) => Enumerable.Range(0, count).Select(i => J88_SuitChange.Parts(part + i, renderers)[0]).ToList();
-        Set(face, "avatarHeads", J88_SuitChange.Sexes<FacePartsChanger.FacesPartsData>("maleHeads", "femaleHeads", Parts("Head", 3, 3)));
-        Set(face, "avatarHairs", J88_SuitChange.Sexes<FacePartsChanger.HairsPartsData>("maleHairs", "femaleHairs", Parts("Hair", 2, 1)));
-        Set(face, "avatarBeards", J88_SuitChange.Sexes<FacePartsChanger.BeardsPartsData>("maleBeards", "femaleBeards", J88_SuitChange.Parts("Beard", 1)));
+        List<GameObject> Parts(string part, int count, int renderers) => Enumerable.Range(0, count).Select(i => GameScene.FaceParts(part + i, renderers)[0]).ToList();
+        Set(face, "avatarHeads", GameScene.Sexes<FacePartsChanger.FacesPartsData>("maleHeads", "femaleHeads", Parts("Head", 3, 3)));
+        Set(face, "avatarHairs", GameScene.Sexes<FacePartsChanger.HairsPartsData>("maleHairs", "femaleHairs", Parts("Hair", 2, 1)));
+        Set(face, "avatarBeards", GameScene.Sexes<FacePartsChanger.BeardsPartsData>("maleBeards", "femaleBeards", GameScene.FaceParts("Beard", 1)));
         foreach (var f in new[] { "hairColors", "eyeColors", "skinColors" }) Set(face, f, new List<Color> { Color.gray, Color.red });
         var actor = model.AddComponent<T>();
         foreach (var f in new[] { "sourceskinnedMeshRenderer", "sourceskinnedMeshRendererFemale", "sourceskinnedMeshRendererHelmet", "backpack" })
-            Set(actor, f, J94_Helmet.Mesh(model, f));
-        Set(actor, "maleSuit", J94_Helmet.Mesh(model, "maleSuit").gameObject);
+            Set(actor, f, GameScene.Mesh(model, f));
+        Set(actor, "maleSuit", GameScene.Mesh(model, "maleSuit").gameObject);
         Set(actor, "currentBody", Get<GameObject>(actor, "maleSuit"));
-        Set(actor, "femaleSuit", J94_Helmet.Mesh(model, "femaleSuit").gameObject);
+        Set(actor, "femaleSuit", GameScene.Mesh(model, "femaleSuit").gameObject);
         var suits = new List<SuitProfileHelper>();
         foreach (SuitProfile p in System.Enum.GetValues(typeof(SuitProfile)))
         {
             var helper = new GameObject("Suit" + p).AddComponent<SuitProfileHelper>();
             Set(helper, "currentProfile", p);
             foreach (var f in new[] { "maleSkinnedMeshRenderer", "femaleSkinnedMeshRenderer", "helmetSkinnedMeshRenderer" })
-                Set(helper, f, J94_Helmet.Mesh(helper.gameObject, f));
+                Set(helper, f, GameScene.Mesh(helper.gameObject, f));
             suits.Add(helper);
         }
         Set(actor, "avaiableSuits", suits);

@@ -11,7 +11,7 @@ public class J12_QuitFromPause : EngineTest
     public void BackToMenuLoadsTheMenuScenes()
     {
         var scene = GameScene.Build();
-        J94_Helmet.Body(scene);
+        scene.Player.gameObject.AddComponent<UltimateSurvival.PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         GameScene.Crosshair();
         J16_FatigueCold.Tablet(scene); // the tablet, the HUD's tips, the interactables around the player
         var saves = DataManager.Instance.SaveFileManager;

@@ -53,7 +53,7 @@ public class J16_FatigueCold : EngineTest
     public void BedSleepAdvancesTimeResetsFatigueAndHeals()
     {
         var scene = GameScene.Build(2);
-        J94_Helmet.Body(scene);
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         var rover = J98_RemoteRover.Rover(scene); // the rover with its bed (and the crosshair's prompts)
         var timer = Tablet(scene);
         CrainManipulation.Instance.vehicleCont = rover.vehicleController;

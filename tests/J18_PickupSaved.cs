@@ -124,7 +124,7 @@ public class J18_PickupSaved : EngineTest
     }
 
     /// <summary>Rock and ice (stacks of 10), each with its world pickup (a prefab: body, collider, pickup), and boulders; the player's
-    /// body and hands, with the point in front of him that things are dropped at; the crosshair's prompt.</summary>
+    /// hands, with the point in front of him that things are dropped at; the crosshair's prompt.</summary>
     static void Kinds(GameScene scene)
     {
         var prefabs = new GameObject("Prefabs");
@@ -139,7 +139,6 @@ public class J18_PickupSaved : EngineTest
             scene.AddItem(name, id, 10).WorldObject = go;
         }
         scene.AddItem("Boulder", 8, 1);
-        J94_Helmet.Body(scene, true);
         var hands = new GameObject("FPManager");
         hands.transform.SetParent(scene.Player.transform);
         hands.AddComponent<FPManager>();

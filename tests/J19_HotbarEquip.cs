@@ -77,17 +77,17 @@ public class J19_HotbarEquip : EngineTest
         Assert.Equal(99.5f, scene.Player.EquippedItem.Get().GetPropertyValue("Durability").Float.Current); // two hits, 0.25 each
     }
 
-    /// <summary>The game started (the loading screen's start button), the player on the ground with his body (J94) and his
+    /// <summary>The game started (the loading screen's start button), the player on the ground with his input handler and his
     /// hands holding the tool for <paramref name="item"/>; the item put in the hotbar's first slot and drawn by its key.</summary>
     internal static void Draw(GameScene scene, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes) => Draw(scene, false, item, kind, purposes);
 
-    /// <summary>As above; <paramref name="loaded"/>: the game loaded the scene, the player's body (J94) and hands made with it.</summary>
+    /// <summary>As above; <paramref name="loaded"/>: the game loaded the scene, the player's input handler and hands made with it.</summary>
     internal static void Draw(GameScene scene, bool loaded, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes)
     {
         var ground = new GameObject("Ground").AddComponent<BoxCollider>();
         ground.center = new Vector3(0f, -0.5f, 0f);
         ground.size = new Vector3(200f, 1f, 200f);
-        if (!loaded) J94_Helmet.Body(scene);
+        if (!loaded) scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         scene.DataManager.ClickStartButton();
         if (!loaded) scene.Hands(item.Name, kind, purposes);
         EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in

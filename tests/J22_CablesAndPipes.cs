@@ -20,7 +20,7 @@ public class J22_CablesAndPipes : EngineTest
     public void CableLinksOutToInAndRefusesOutToOut()
     {
         var scene = GameScene.Build();
-        J94_Helmet.Body(scene); // the player's animated body, which carries what he drags
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         Frames(2);
         var room = GameScene.Room("Workshop");
         var grid = room.GetComponent<SinglePowerDevice>();

@@ -47,7 +47,7 @@ public class J23_PowerTick : EngineTest
     public void DeviceCabledStraightToAGeneratorIsSuppliedUntilUnplugged()
     {
         var scene = GameScene.Build(3);
-        J94_Helmet.Body(scene); // the player's animated body, which picks the cable's end up
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         var lamp = LampPost();
         var cable = GameScene.Cable(GameScene.Generator(6f), lamp);
         Frames(2);

@@ -21,7 +21,7 @@ public class J48_Plants : EngineTest
     /// of <paramref name="seeds"/> seeds in the backpack; the tool in the hotbar's first slot.</summary>
     static SeedTool Tool(GameScene scene, float seeds)
     {
-        J94_Helmet.Body(scene);
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         GameScene.Crosshair();
         var tool = scene.AddItem("SeedTool", 39, 1, GameScene.Float("Durability", 100f));
         var hands = new GameObject("FPManager");

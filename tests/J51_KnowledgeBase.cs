@@ -21,7 +21,8 @@ public class J51_KnowledgeBase : EngineTest
     public void ExaminedSectionOpensAndIsSaved()
     {
         var scene = GameScene.Build();
-        var body = J94_Helmet.Body(scene);
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
+        var body = scene.Body;
         var gui = new GameObject("GUIController").AddComponent<UltimateSurvival.GUISystem.GUIController>(); // the HUD's prompts, which the tablet hides
         var crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>(); // its "use" prompt
         crosshair.transform.SetParent(gui.transform);

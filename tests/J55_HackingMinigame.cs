@@ -94,7 +94,7 @@ public class J55_HackingMinigame : EngineTest
         crosshair.transform.SetParent(new GameObject("GUIController").AddComponent<UltimateSurvival.GUISystem.GUIController>().transform);
         crosshair.listOfMessages.Add(new UltimateSurvival.GUISystem.MessageForPlayer());
         Set(crosshair.listOfMessages[0], "m_Text", crosshair.gameObject.AddComponent<Text>());
-        J94_Helmet.Body(scene);
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         J16_FatigueCold.Tablet(scene);
         var panel = Panel(scene);
         var go = new GameObject("Terminal");

@@ -17,7 +17,7 @@ public class J58_TutorialReturn : EngineTest
     {
         var scene = GameScene.Build();
         var player = scene.Player.gameObject;
-        J94_Helmet.Body(scene);   // the player's animated body
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>();   // the player's input handler (Build leaves it out)
         player.GetComponent<PlayerInputHandler>().enabled = false;   // as the intro leaves it until the player gets up
         int logged = Log.Count;
         J98_RemoteRover.Rover(scene);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Statistics;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,7 @@ public class J62_Statistics : EngineTest
     {
         var scene = GameScene.NewFreePlay(false, g => new TechTreeScreen(g)); // the wrist device holds the tech tree
         scene.DataManager.ClickStartButton(); // the loading screen's start button
+        int logged = Log.Count;
         var stats = scene.Statistics;
         stats.AssignEvents(); // a second call must not wire twice
         var rover = J70_Rover.Rover(scene);
@@ -36,6 +38,7 @@ public class J62_Statistics : EngineTest
         Frames(60); // leaving takes a moment
         Enter(scene, rover);
         Assert.Equal(2uL, RoverEntries(stats));
+        Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]")); // the player's input handler with his body, each frame
 
         // The game saved and the save loaded: the new scene's tree (TreeController.Init) loads the statistics.
         var loaded = scene.SaveAndLoad();

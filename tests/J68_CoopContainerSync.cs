@@ -106,7 +106,7 @@ public class J68_CoopContainerSync : EngineTest
         var scene = GameScene.OnNextLoad(s =>
         {
             // The player's body and hands (their tools under the local root), bound to the network player by his LocalPlayer.
-            var model = J94_Helmet.Body(s, true).gameObject;
+            var model = s.Body.gameObject;
             var welder = s.Hands("Welder", PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
             var localRoot = welder.transform.parent.gameObject.AddComponent<LocalFPRoot>();
             Set(localRoot, "fpObjects", new List<FPObject> { welder });

@@ -24,7 +24,7 @@ public class J80_HelicopterDrone : EngineTest
     {
         var scene = GameScene.Build();
         scene.AddItem("BoardDrone", 60, 1, GameScene.Float("Durability", 64f));
-        J94_Helmet.Body(scene);
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         J98_RemoteRover.Remote(scene);   // in the player's hands, on the ground, with its device list's view
 
         var go = new GameObject("HelicopterDrone");

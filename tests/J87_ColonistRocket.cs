@@ -39,7 +39,7 @@ public class J87_ColonistRocket : EngineTest
     public void RocketFliesAndItsLandingIsAcceptedThenTheCampaignEndsAtTheTransmitter()
     {
         var scene = GameScene.Build();
-        J94_Helmet.Body(scene);
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
 
         // The campaign's transmitter missions.
         var quests = new GameObject("Quests");

@@ -14,31 +14,9 @@ public class J88_SuitChange : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
 
-    internal static List<GameObject> Parts(string name, int renderers)
+    /// <summary>The camera blend and the mouse look, as the gameplay scene holds them.</summary>
+    static void Blend(GameScene scene)
     {
-        var part = new GameObject(name);
-        part.SetActive(false);
-        for (int i = 0; i < renderers; i++) J94_Helmet.Mesh(part, name + i);
-        return new List<GameObject> { part };
-    }
-
-    internal static object Sexes<T>(string male, string female, List<GameObject> parts) where T : new()
-    {
-        object data = new T();
-        Set(data, male, parts);
-        Set(data, female, parts);
-        return data;
-    }
-
-    /// <summary>The player's body with the avatar's face parts (a head with its base, skin and eyes; hair; beard) and
-    /// colours, the camera blend and the mouse look, as the gameplay scene holds them.</summary>
-    static void Body(GameScene scene)
-    {
-        var face = J94_Helmet.Body(scene, true).GetComponent<FacePartsChanger>();
-        Set(face, "avatarHeads", Sexes<FacePartsChanger.FacesPartsData>("maleHeads", "femaleHeads", Parts("Head", 3)));
-        Set(face, "avatarHairs", Sexes<FacePartsChanger.HairsPartsData>("maleHairs", "femaleHairs", Parts("Hair", 1)));
-        Set(face, "avatarBeards", Sexes<FacePartsChanger.BeardsPartsData>("maleBeards", "femaleBeards", Parts("Beard", 1)));
-        foreach (var f in new[] { "hairColors", "eyeColors", "skinColors" }) Set(face, f, new List<Color> { Color.gray });
         var blendGo = new GameObject("Blend");
         blendGo.SetActive(false);
         Set(blendGo.AddComponent<CameraBlend>(), "blendImage", blendGo.AddComponent<Image>());
@@ -49,7 +27,7 @@ public class J88_SuitChange : EngineTest
     [Fact]
     public void SuitPutOnSetsHeavyFlagAndBatteriesAndIsSaved()
     {
-        var scene = GameScene.NewFreePlay(false, Body);
+        var scene = GameScene.NewFreePlay(false, Blend);
         scene.DataManager.ClickStartButton(); // the loading screen's start button
 
         // A battery in the last slot only: the normal suit draws slot 0, the heavy one any slot.
@@ -111,11 +89,10 @@ public class J88_SuitChange : EngineTest
     [Fact]
     public void AnUnknownSavedSuitFallsBackToTheDefault()
     {
-        var scene = GameScene.Build();
-        var saved = PlayerProfileDataLoader.GetPlayerProfileData();
+        var saved = ScriptableObject.CreateInstance<PlayerProfileData>(); // the player's profile, saved from the menu before the game
         saved.playerSuit = 9;
         PlayerProfileDataLoader.SavePlayerData(saved);
-        J94_Helmet.Body(scene);
+        GameScene.Build();
         Assert.Equal(SuitProfile.A12, ChangeSuitSystem.Instance.SuitProfile);
     }
 }

@@ -126,7 +126,7 @@ public class J98_RemoteRover : EngineTest
     {
         var scene = GameScene.Build();
         var player = scene.Player.gameObject;
-        J94_Helmet.Body(scene);   // the animated body that holds the remote
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>();   // the player's input handler (Build leaves it out)
         int logged = Log.Count;
         var user = Remote(scene);
         var enabler = Rover(scene);

@@ -34,7 +34,7 @@ public class FastObjImporter
         List<Vector2> meshUvs = new List<Vector2>();
         List<Vector3> meshNormals = new List<Vector3>();
         List<int> triangles = new List<int>();
-        Dictionary<string, int> corners = new Dictionary<string, int>();
+        Dictionary<(int, int?, int?), int> corners = new Dictionary<(int, int?, int?), int>();
 
         foreach (string rawLine in File.ReadAllLines(filePath))
         {
@@ -56,14 +56,15 @@ public class FastObjImporter
                     int[] face = new int[parts.Length - 1];
                     for (int i = 1; i < parts.Length; i++)
                     {
-                        if (!corners.TryGetValue(parts[i], out int index))
+                        string[] ids = parts[i].Split('/');
+                        var corner = (ObjIndex(ids[0], positions.Count), ids.Length > 1 && ids[1].Length > 0 ? ObjIndex(ids[1], uvs.Count) : (int?)null, ids.Length > 2 && ids[2].Length > 0 ? ObjIndex(ids[2], normals.Count) : (int?)null);
+                        if (!corners.TryGetValue(corner, out int index))
                         {
-                            string[] ids = parts[i].Split('/');
                             index = meshVertices.Count;
-                            meshVertices.Add(positions[ObjIndex(ids[0], positions.Count)]);
-                            meshUvs.Add(ids.Length > 1 && ids[1].Length > 0 ? uvs[ObjIndex(ids[1], uvs.Count)] : Vector2.zero);
-                            meshNormals.Add(ids.Length > 2 && ids[2].Length > 0 ? normals[ObjIndex(ids[2], normals.Count)] : Vector3.zero);
-                            corners.Add(parts[i], index);
+                            meshVertices.Add(positions[corner.Item1]);
+                            meshUvs.Add(corner.Item2.HasValue ? uvs[corner.Item2.Value] : Vector2.zero);
+                            meshNormals.Add(corner.Item3.HasValue ? normals[corner.Item3.Value] : Vector3.zero);
+                            corners.Add(corner, index);
                         }
                         face[i - 1] = index;
                     }

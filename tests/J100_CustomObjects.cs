@@ -114,11 +114,20 @@ public class J100_CustomObjects : EngineTest
             maker.ApplyTextureButton();
             Frames(2);
             Assert.Equal(2, made.GetComponent<Renderer>().material.GetTexture("_MainTex").height);
+
+            // Relative indices: each face takes the three vertices read just before it (6 × 6 × 5 in all).
+            File.WriteAllText(Path.Combine(picks, "pair.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf -3 -2 -1\nv 5 5 5\nv 6 5 5\nv 5 6 5\nf -3 -2 -1\n");
+            FileBrowser.NextPick = Path.Combine(picks, "pair.obj");
+            explorer.ImportMesh();
+            Frames(1);
+            Assert.Equal(6, explorer.objectToImport.GetComponent<MeshFilter>().mesh.vertexCount);
+            Assert.Equal(new Vector3(1f / 6f, 1f / 6f, 0.2f), explorer.objectToImport.transform.localScale);
         }
         finally
         {
             FileBrowser.NextPick = null;
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            if (Directory.Exists(Path.Combine(assets, "pair"))) Directory.Delete(Path.Combine(assets, "pair"), true);
         }
     }
 }

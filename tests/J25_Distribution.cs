@@ -27,14 +27,19 @@ public class J25_Distribution : EngineTest
         go.SetActive(false); // before the build completes: no panel wiring runs
         var powerSwitch = go.AddComponent<PowerContainer>();
         var hub = go.AddComponent<PowerHubManager>();
-        hub.pluggedDragCable = new List<PowerDragCable> { null, null, null, null };
+        hub.pluggedDragCable = new List<PowerDragCable>(new PowerDragCable[12]);
         powerSwitch.outHub = hub;
-        powerSwitch.valueDistribution = new List<float> { 0.5f, 0.3f, 0.2f, 0f };
+        powerSwitch.upgradesCount = 1; // 12 outputs, three pages of 4
+        powerSwitch.valueDistribution = new List<float> { 0.5f, 0.3f, 0.2f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f };
 
         var panel = new GameObject("PowerSwitchPanel").AddComponent<PowerSwitchPanel>();
         panel.elecSubsSwitch = powerSwitch;
         for (int i = 0; i < 4; i++)
+        {
             panel.distributionTMP.Add(new GameObject("Share" + i).AddComponent<TMP_InputField>());
+            panel.outNumber.Add(new GameObject("OutLabel" + i).AddComponent<TextMeshProUGUI>());
+        }
+        panel.totalInputTMP = new GameObject("TotalIn").AddComponent<TextMeshProUGUI>();
         panel.totalOutputTMP = new GameObject("TotalOut").AddComponent<TextMeshProUGUI>();
         Frames(1);
         Assert.Equal("30", panel.distributionTMP[1].text);
@@ -55,5 +60,16 @@ public class J25_Distribution : EngineTest
         panel.setDistrbution("");
         Assert.Equal("70", panel.distributionTMP[0].text);
         Assert.Equal(0.7f, shares[0]);
+
+        // On the second output page the second slot is output 6; its emptied field shows output 6's share again.
+        panel.PageRight();
+        Assert.Equal("6", panel.outNumber[1].text);
+        panel.setCurrentIndex(panel.outNumber[1]);
+        panel.setDistrbution("30");
+        Assert.Equal(0.3f, shares[5]);
+        panel.distributionTMP[1].text = "";
+        panel.setDistrbution("");
+        Assert.Equal("30", panel.distributionTMP[1].text);
+        Assert.Equal(0.3f, shares[5]);
     }
 }

@@ -75,4 +75,23 @@ public class J81_RemoteRange : EngineTest
         c.GetRemoteRangeObjectConnectionList(new Vector3(2, 0, 0), ref ids, false);
         Assert.Empty(ids);
     }
+
+    [Fact]
+    public void ADestroyedBuildingNoLongerLinksItsNeighbours()
+    {
+        var scene = GameScene.Build();
+        var c = scene.GameControllerSecond.RemoteRangeController;
+        var a = Build(1, 0, 10);
+        var b = Build(2, 15, 10);
+        Build(5, 35, 5);
+        var cc = Build(3, 28, 5);     // the only link from b to e
+
+        // Destroyed before any search: the walk from a reaches b, and nothing beyond the gone cc.
+        Object.Destroy(cc.gameObject);
+        Frames(1);
+        Assert.Equal(new IRemoteRange[] { a }, b.Neighbors);
+        var ids = new List<int>();
+        c.GetRemoteRangeObjectConnectionList(new Vector3(2, 0, 0), ref ids, false);
+        Assert.Equal(new[] { 1, 2 }, ids);
+    }
 }

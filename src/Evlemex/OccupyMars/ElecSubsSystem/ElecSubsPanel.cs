@@ -282,7 +282,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         {
             if (value == "" || value == "-")
             {
-                distributionTMP[currentIndex%4].text = Mathf.Round((elecSubsSwitch.valueDistribution[currentIndex + outPageManager.actualPage*4]) * 100f).ToString();
+                distributionTMP[currentIndex%4].text = Mathf.Round((elecSubsSwitch.valueDistribution[currentIndex]) * 100f).ToString();
                 return;
             }
 

@@ -66,6 +66,7 @@ namespace Evlemex.OccupyMars.RemoteControlling
             // still in the cell it was added under. If that row or column was never created, the
             // indexer throws KeyNotFoundException.
             remoteRangeObjectsList[cords.x][cords.y].Remove(remoteRangeObject);
+            foreach (var neighbor in remoteRangeObject.Neighbors) neighbor.Neighbors.Remove(remoteRangeObject);
         }
 
         public bool CheckIsInRemoteRange(Vector3 actualPosition,ref List <IRemoteRange> neighbors, List<int> remoteRangeObjectsId, out IRemoteRange connectionBy, bool checkConditions)

@@ -15,6 +15,7 @@ public static class BuildingPieces
     public static BuildingPiece Plain(string name)
     {
         if (!s_Holder) { s_Holder = new GameObject("Prefabs"); s_Holder.SetActive(false); Object.DontDestroyOnLoad(s_Holder); }
+        if (!Resources.Load("NPCcontroller/NPCcontroller")) Resources.Assets["NPCcontroller/NPCcontroller"] = Child(s_Holder, "NPCcontroller"); // the prefab each building holder makes (Resources)
         var go = Child(s_Holder, name);
         go.AddComponent<EntityEventHandler>();
         go.AddComponent<GenericVitals>();

@@ -28,8 +28,11 @@ public class J17_InventoryStacks : EngineTest
     public void DraggedSlotsMergeSwapAndSplitAndADoubleClickEats()
     {
         var scene = GameScene.Build();
+        GameScene.Crosshair(); // the HUD's GUI controller, with its item inspector
         // The tablet open on its inventory page: the page takes the UI's input, the UI's input map read.
-        new GameObject("InventoryPage").AddComponent<ChangePanel>().Enable(true);
+        var page = new GameObject("InventoryPage").AddComponent<ChangePanel>();
+        GameScene.Deserialized(page.gameObject);
+        page.Enable(true);
         UltimateSurvivalMod.GameControllerSecond.RewiredInput.setTouchscreenInput();
         var rock = scene.AddItem("Rock", 7, 10);
         var bolt = scene.AddItem("Bolt", 8, 5);
@@ -55,7 +58,6 @@ public class J17_InventoryStacks : EngineTest
         Assert.Equal(13, scene.Backpack.GetItemCount("Rock"));
 
         var ration = scene.AddItem("Ration", 9, 5, GameScene.Float("Hunger Change", 15f), new ItemProperty.Value("Can Consume", ItemProperty.Type.Bool, true));
-        GameScene.Crosshair(); // the HUD's GUI controller
         var quick = slots[4]; // a backpack slot: the container allows drops (DRAG), and the ration can be split (SPLIT)
         quick.ItemHolder.SetItem(new SavableItem(ration, false, 3));
         scene.Player.Hunger.Set(40f);

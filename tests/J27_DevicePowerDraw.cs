@@ -59,6 +59,7 @@ public class J27_DevicePowerDraw : EngineTest
         Assert.Equal(State.Activated, firstPower.CurrentStateName);
         Assert.True(first.IsActivated);
         Assert.False(second.IsActivated);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the fridge's containers in their grids, the building holder's NPC controller: nothing threw
     }
 
     /// <summary>A fridge as its prefab holds it: its build steps, containers (the fridge's own keeps its food from the clock's

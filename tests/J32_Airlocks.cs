@@ -64,6 +64,7 @@ public class J32_Airlocks : EngineTest
         Frames(200);
         Assert.True(second.getPressure() < 100f);
         Assert.True(first.getPressure() > second.getPressure()); // the middle door closed keeps the first room
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holders made their NPC controllers: nothing threw
     }
 
     /// <summary>An airlock piece as its prefab holds it: the door with its animator and the in and out room points.</summary>

@@ -97,6 +97,7 @@ public class J35_RepairHullAndSockets : EngineTest
         }
         Assert.Empty(controller.currentDamaged);
         Assert.Equal(4, controller.unDamaged.Count);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holder made its NPC controller: nothing threw
     }
 
     /// <summary>The attack button held for frames of a tenth of a second: the values read after each frame, as they change.</summary>

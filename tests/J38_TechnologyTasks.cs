@@ -50,16 +50,7 @@ public class J38_TechnologyTasks : EngineTest
             var page = new UnityEngine.GameObject("InventoryPage").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>();
             GameScene.Deserialized(page.gameObject);
             page.Enable(true);
-            GameScene.Crosshair(); // the HUD's GUI controller
-            // Its item inspector: the window a selected slot's item is shown in, closed when the slot loses the selection.
-            var inspectorGo = new UnityEngine.GameObject("ItemInspector");
-            inspectorGo.SetActive(false);
-            inspectorGo.transform.SetParent(GUIController.Instance.transform, false);
-            var inspector = inspectorGo.AddComponent<ItemInspectorWindow>();
-            GameScene.Set(inspector, "window", inspectorGo.AddComponent<Window>());
-            GameScene.Set(inspector, "rectTransform", inspectorGo.AddComponent<UnityEngine.RectTransform>());
-            inspectorGo.SetActive(true);
-            GameScene.Set(GUIController.Instance, "itemInspector", inspector);
+            GameScene.Crosshair(); // the HUD's GUI controller, with its item inspector
 
             DoubleClick(questSlot); // a quest item is kept
             Assert.Equal(1, questSlot.CurrentItem.CurrentInStack);

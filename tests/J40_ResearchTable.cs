@@ -108,5 +108,6 @@ public class J40_ResearchTable : EngineTest
         Assert.Equal(TechTreeEnums.TechnologyState.Completed, greenhouse.techState);
         Assert.Equal(2, caseHolders[1].CurrentItem.CurrentInStack);
         Assert.Equal(before, points.GetCurrentDevPoints(TechTreeEnums.Category.Botany));
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the panel's containers in their grids: their navigation built without an exception
     }
 }

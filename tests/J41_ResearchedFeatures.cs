@@ -14,6 +14,7 @@ public class J41_ResearchedFeatures : EngineTest
     public void ABoughtTechnologyMakesPlantsGrowFaster()
     {
         var scene = GameScene.Build();
+        GameScene.Crosshair(); // the HUD's crosshair, prompting at the plant the player looks at
         var tree = new TechTreeScreen(scene);
         var farming = tree.Add("Farming", TechTreeEnums.Category.Botany, 1, null, false, tree.Add("Seeds", TechTreeEnums.Category.Botany, 0));
         tree.Data.GetTechnology(farming.TechnologyId).featuresList.Add("FasterGrow2");
@@ -53,5 +54,6 @@ public class J41_ResearchedFeatures : EngineTest
         before = sprout.growStatusFloatRange.Current;
         J48_Plants.Tick(3);
         Assert.Equal(normal * 1.5f, sprout.growStatusFloatRange.Current - before, 3);   // the technology's level: 150 % of the normal speed
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the HUD's crosshair prompted at the plant without an exception
     }
 }

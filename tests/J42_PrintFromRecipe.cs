@@ -32,6 +32,7 @@ public class J42_PrintFromRecipe : EngineTest
     public void EnoughResourcesArePrintedIntoTheOutput()
     {
         var scene = GameScene.Build();
+        GameScene.Crosshair(); // the HUD's GUI controller, with its item inspector
         var iron = scene.AddItem("Iron", 80, 100);
         var bolt = scene.AddItem("Bolt", 81, 10);
         bolt.Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Iron", 2) }, Duration = 1f };

@@ -103,12 +103,14 @@ public class J49_HarvestAndProcess : EngineTest
         Assert.Equal(0.2f, seeds.GetPropertyValue("GHSpeedBonus").Float.Current, 3);
         Assert.Equal(0f, seeds.GetPropertyValue("GHSeedsBonus").Float.Current, 3);
         Assert.False(machine.ContainerCombine.ItemHolders[0].HasItem);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the devices' containers in their grids: their navigation built without an exception
     }
 
     [Fact]
     public void RipePlantIsHarvestedIntoTheBackpack()
     {
         m_Scene = GameScene.Build();
+        GameScene.Crosshair(); // the HUD's crosshair prompt and progress circle the place hides when the plant is taken
         J48_Plants.Tomato(m_Scene);
         var shelf = J48_Plants.Hub(100f, out var panel);
         var place = shelf.PlacesForPlants[0];
@@ -116,16 +118,6 @@ public class J49_HarvestAndProcess : EngineTest
         panel.selectedParam = SelectedParam.Water;
         panel.modifyToNeedValue();
         for (int i = 0; i < 20 && place.plant.growStatusFloatRange.Current < 100f; i++) J48_Plants.Tick(i);
-        // The HUD's crosshair prompt and progress circle the place hides when the plant is taken.
-        var gui = new GameObject("GUIController");
-        gui.AddComponent<UltimateSurvival.GUISystem.GUIController>();
-        var prompt = new UltimateSurvival.GUISystem.MessageForPlayer();
-        Set(prompt, "m_Root", Child(gui, "Prompt").AddComponent<UnityEngine.UI.Image>());
-        Set(prompt, "m_Text", Child(gui, "PromptText").AddComponent<UnityEngine.UI.Text>());
-        Child(gui, "Crosshair").AddComponent<CrosshairManager>().listOfMessages.Add(prompt);
-        var progress = Child(gui, "ProgressPanel").AddComponent<ProgressPanel>();
-        Set(progress, "panelObject", Child(progress.gameObject, "Panel"));
-        Set(progress, "progressImage", Child(progress.gameObject, "Fill").AddComponent<UnityEngine.UI.Image>());
         new GameObject("QuestController").AddComponent<Evlemex.OccupyMars.QuestSystem.QuestController>(); // the campaign's quests (none asking for produce)
         Frames(1);
         var gathered = new System.Collections.Generic.List<string>();
@@ -140,5 +132,6 @@ public class J49_HarvestAndProcess : EngineTest
 
         place.OnInteract(m_Scene.Player); // nothing left to pick
         Assert.Equal(picked, m_Scene.Backpack.GetItemCount("Tomato"));
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the HUD's crosshair prompted at the plant without an exception
     }
 }

@@ -39,6 +39,7 @@ public class J50_FridgeSpoilage : EngineTest
         fridge.subscribeEvent(); // the fridge's screen opened
         Assert.Equal(70f, slot.CurrentItem.GetPropertyValue("Durability").Float.Current);
         Assert.Equal(0, fridge.HowManyUpdatesWithoutElectricity);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the fridge's containers in their grids, the building holder's NPC controller: nothing threw
     }
 
     static void Tick(int minute)

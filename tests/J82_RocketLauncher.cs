@@ -99,6 +99,7 @@ public class J82_RocketLauncher : EngineTest
         Assert.Equal(new IRocketAimTarget[] { low }, controller.targets);
         Assert.Equal(3, removed);
         Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holder made its NPC controller: nothing threw
     }
 
     /// <summary>The launcher as its prefab holds it: a piece built from one steel, drawing 2 kW/h, its supply point, barrel,

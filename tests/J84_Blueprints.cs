@@ -18,6 +18,7 @@ public class J84_Blueprints : EngineTest
     public void BlueprintUnlocksATechBoardOnlyWithTheTabletOpen()
     {
         var scene = GameScene.Build();
+        GameScene.Crosshair(); // the HUD's GUI controller, with its item inspector
         var touchscreen = scene.Touchscreen;
 
         // The tablet's tech-board page: one category (Botany) with the button template.

@@ -115,5 +115,6 @@ public class J85_Centrifuge : EngineTest
         Assert.Equal(1, output.GetItemCount("RockRod"));
         Assert.Equal(new[] { "RockRod" }, printed);
         Assert.False(input.DragElements[0].BlockSlot); // the slot takes rock again
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the containers in their grids, the building holder's NPC controller: nothing threw
     }
 }

@@ -106,6 +106,7 @@ public class J86_CO2Scrubber : EngineTest
         Assert.Equal(CO2Scrubber.OXYGEN_BOTTLE, scrubber.oxygenCreatedItem.ItemToAdd.Name);
         Frames(110); // the filling shown, then the bottle can be taken
         Assert.True(scrubber.OxygenCreatedItemCollider.enabled);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holder made its NPC controller: nothing threw
     }
 
     /// <summary>A bottle holder: hidden until a bottle is made, its collider lets the player take it.</summary>

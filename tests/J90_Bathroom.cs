@@ -93,5 +93,6 @@ public class J90_Bathroom : EngineTest
         for (int i = 0; i < 10; i++) EngineHost.Frame(0.5f);
         Assert.True(scene.Player.Thirst.Get() >= 99f);
         Assert.True(parameters.WaterSection.getActualStore() + waterTank.getActualStore() < stored);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holder made its NPC controller: nothing threw
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>J35: the welder drawn by its hotbar key, the attack button held (PlayerInputHandler → FPTool's hits): each hit on a
 /// broken socket (BasePlugSocket.Repair) puts 25 HP in until it works again at 100; each hit on a hull leak
 /// (HullDamage.ProcessRepair) puts in 450 HP a second of the frame, until the leak is back in the hull's undamaged list.
-/// A room's hull opens leaks as a blast takes its health (PieceParameters.manageDamageParticle), by the share of health lost.
+/// A room's hull opens leaks as a blast and a further hit take its health (PieceParameters.manageDamageParticle), by the share of health lost.
 /// With empty hands the attack button repairs nothing.</summary>
 public class J35_RepairHullAndSockets : EngineTest
 {
@@ -83,8 +83,11 @@ public class J35_RepairHullAndSockets : EngineTest
         blast.SetActive(true);
         for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
         Assert.Equal(30f, room.GetComponent<EntityEventHandler>().Health.Get(), 3);
+        Assert.Equal(2, damages.FindAll(d => d.isBroken).Count);
+        // A further hit takes the room to 20 HP: 80% of four leaks keeps three open.
+        room.GetComponent<EntityEventHandler>().ChangeHealth.Try(new HealthEventData(-10f), EntityEventHandler.DamageType.Default, true);
         var open = damages.FindAll(d => d.isBroken);
-        Assert.Equal(2, open.Count);
+        Assert.Equal(3, open.Count);
 
         // The player walks up to each open leak and welds it.
         foreach (var damage in open)

@@ -10,7 +10,7 @@ using Xunit;
 /// is ignored; the second panel completes it (OnMissionCompleted) and the next mission (research a technology)
 /// starts and is selected; a wrong technology is ignored, the right one completes it and the last one starts. The
 /// game saved (GameData?tag=QuestController) and loaded, the new scene's controller with the campaign's missions
-/// reads the state back.
+/// reads the state back. A repair mission for two boards stays running after the first board and ends with the second.
 /// </summary>
 public class J52_CampaignMissions : EngineTest
 {
@@ -28,16 +28,14 @@ public class J52_CampaignMissions : EngineTest
         return mission;
     }
 
-    static QuestController Campaign()
+    static QuestController Campaign(params Mission[] missions)
     {
         var go = new GameObject("QuestController");
         go.SetActive(false);
         var controller = go.AddComponent<QuestController>();
         controller.noneSelect = Mission("None", WayOfCompletion.Another, QuestTranslation.Empty);
         var line = new QuestLineElement();
-        line.QuestLine.Add(new MissionElement { mission = Mission("Build", WayOfCompletion.Build, QuestTranslation.IbqOpenTabletPrompt), missionTarget = new List<Transform>() });
-        line.QuestLine.Add(new MissionElement { mission = Mission("Research", WayOfCompletion.Discover, (QuestTranslation)2), missionTarget = new List<Transform>() });
-        line.QuestLine.Add(new MissionElement { mission = Mission("Land", WayOfCompletion.Another, (QuestTranslation)3), missionTarget = new List<Transform>() });
+        foreach (var mission in missions) line.QuestLine.Add(new MissionElement { mission = mission, missionTarget = new List<Transform>() });
         controller.questLines.Add(line);
         go.SetActive(true);
         return controller;
@@ -46,7 +44,8 @@ public class J52_CampaignMissions : EngineTest
     [Fact]
     public void MissionsCompleteInTurnAndTheCampaignIsSavedAndLoaded()
     {
-        var scene = GameScene.NewFreePlay(true, _ => Campaign()); // the campaign going on after the intro
+        var scene = GameScene.NewFreePlay(true, _ => Campaign(Mission("Build", WayOfCompletion.Build, QuestTranslation.IbqOpenTabletPrompt),
+            Mission("Research", WayOfCompletion.Discover, (QuestTranslation)2), Mission("Land", WayOfCompletion.Another, (QuestTranslation)3))); // the campaign going on after the intro
         scene.DataManager.ClickStartButton(); // the loading screen's start button
         var controller = Object.FindObjectOfType<QuestController>();
         var completed = new List<string>();
@@ -85,5 +84,24 @@ public class J52_CampaignMissions : EngineTest
         Assert.True(loaded.GetMission("Research").MissionIsEnded);
         Assert.False(loaded.GetMission("Land").MissionIsEnded);
         Assert.Same(loaded.GetMission("Land"), loaded.currentSelected);
+    }
+
+    [Fact]
+    public void ARepairMissionEndsOnlyWhenEveryBoardIsRepaired()
+    {
+        var repair = Mission("Repair", WayOfCompletion.Repair, QuestTranslation.IbqOpenTabletPrompt);
+        repair.itemToRepairs = new List<WBench.WorkbenchEnums.BoardType> { WBench.WorkbenchEnums.BoardType.Ant_A, WBench.WorkbenchEnums.BoardType.Ant_B };
+        var scene = GameScene.NewFreePlay(true, _ => Campaign(repair, Mission("Land", WayOfCompletion.Another, (QuestTranslation)3)));
+        scene.DataManager.ClickStartButton();
+        var controller = Object.FindObjectOfType<QuestController>();
+        controller.StartAfterIntro();
+        Assert.Equal(new[] { repair }, controller.activeMissions);
+
+        scene.GameEvents.CallOnBoardRepaired("Ant_A"); // the workbench reports a repaired board
+        Assert.False(repair.MissionIsEnded);
+        Assert.Equal(new[] { repair }, controller.activeMissions);
+        scene.GameEvents.CallOnBoardRepaired("Ant_B");
+        Assert.True(repair.MissionIsEnded);
+        Assert.Equal(new[] { "Land" }, controller.activeMissions.ConvertAll(m => m.name));
     }
 }

@@ -42,9 +42,9 @@ namespace Buildings.Damage
         public List<BuildingPanel> AddNewLeaks(int howManyShouldBe)
         {
             List<BuildingPanel> touchingPanels = new List<BuildingPanel>();
-            if (howManyShouldBe > unDamaged.Count)
+            if (howManyShouldBe > allDamages.Count)
             {
-                howManyShouldBe = unDamaged.Count;
+                howManyShouldBe = allDamages.Count;
             }
 
             // After the last leak is repaired, the next call only resets the counter. Leaks return

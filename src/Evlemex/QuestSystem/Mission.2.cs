@@ -840,9 +840,6 @@ namespace Evlemex.QuestSystem
                 if (wasRepaires.Exists(s => s == itemName))
                 {
                     wasRepaires.Remove(itemName);
-
-                    if (wasRepaires.Count == 0)
-                        return true;
                 }
                 else
                 {
@@ -874,9 +871,6 @@ namespace Evlemex.QuestSystem
                 if (wasCook.Exists(s => s == itemName))
                 {
                     wasCook.Remove(itemName);
-
-                    if (wasCook.Count == 0)
-                        return true;
                 }
                 else
                 {

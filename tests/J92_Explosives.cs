@@ -4,12 +4,13 @@ using Rewired;
 using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J92: explosives. Start: the held Detonator's Update on the player's buttons (alternative interact marks the
-/// charge the player looks at, interact fires the first marked one), the look being the raycast's result the player
-/// keeps; the fired charge's blast (ExplosionEffect's start) finds what lies in its radius by the overlap query and hits
-/// each after its distance's delay.</summary>
+/// charge the player looks at, interact fires the first marked one), the look being what his look ray hits; the fired
+/// charge's blast (ExplosionEffect's start) finds what lies in its radius by the overlap query and hits each after its
+/// distance's delay.</summary>
 public class J92_Explosives : EngineTest
 {
     [Fact]
@@ -21,12 +22,32 @@ public class J92_Explosives : EngineTest
         table.AddEntry(nameof(KeyTranslation.DeadTypeExplosion), "a blast");
         table.AddEntry(nameof(KeyTranslation.DeadTypeEnvironment), "the planet");
         var scene = GameScene.Build();
+        var gui = GameScene.Crosshair().GetComponentInParent<UltimateSurvival.GUISystem.GUIController>();   // the HUD, its crosshair
+        // The HUD's danger marks on an armed charge: its point (a Resources prefab), the helmet's compass mark, the screen indicator.
+        var point = new GameObject("CurrentMissionPrefab");
+        new GameObject("Spike").AddComponent<SpriteRenderer>().transform.SetParent(point.transform, false);
+        Resources.Assets["CurrentMissionPrefab"] = point;
+        var mark = new GameObject("HelmetTarget");
+        mark.AddComponent<RectTransform>();
+        mark.AddComponent<GUILookAtCurrentTarget>()._image = mark.AddComponent<Image>();
+        Set(scene.TargetManager, "helmetTargetPrefab", mark);
+        var indicator = new GameObject("Indicator");
+        indicator.SetActive(false);
+        gui.templateIndicator = indicator.AddComponent<Indicator>();
+        GameScene.Parts(gui.templateIndicator, "distanceValueText", "distanceUnitText");
+        foreach (var image in new[] { "indicatorImage", "arrowImage" })
+        {
+            var part = new GameObject(image);
+            part.transform.SetParent(indicator.transform, false);
+            Set(gui.templateIndicator, image, part.AddComponent<Image>().transform);
+        }
+        gui.spownParent = new GameObject("Indicators").transform;
+        gui.spownParent.SetParent(gui.transform, false);
         scene.AddItem("Dynamite", 40, 10, new ItemProperty.Value("Activated", ItemProperty.Type.Bool, false));
         int alerts = 0;
         scene.GameEvents.OnConsoleNotification += (t, p, b) => alerts++;
-        var detonatorGo = new GameObject("Detonator");
+        var detonatorGo = scene.Hands("Detonator", PlayerTools.Detonator).gameObject;   // held in the player's hands
         detonatorGo.SetActive(false);
-        detonatorGo.AddComponent<FPTool>().toolDurability = detonatorGo.AddComponent<ToolDurability>();
         detonatorGo.AddComponent<Detonator>();
         Dynamite Charge(int stack, Vector3 at, bool canKill = true)
         {
@@ -56,7 +77,11 @@ public class J92_Explosives : EngineTest
         }
         scene.Player.gameObject.AddComponent<PlayerDeathHandler>();
         var endScreen = J89_Death.EndScreen();
-        scene.Player.transform.position = new Vector3(-9f, 0f, 0f);   // his body 8.5 m from the charge
+        var spot = new Vector3(-9f, 0f, 0f);   // where he fires from: his body 8.5 m from the charge
+        scene.Player.transform.position = spot;
+        var eyes = scene.Player.GetComponent<RaycastManagerFromObj>().fromObj;
+        eyes.localPosition = new Vector3(0f, 1.6f, 0f);   // his look ray from the eyes, along his view
+        var view = scene.Player.GetComponent<RaycastManagerFromObj>().m_WorldCamera.transform;
         var stack = Charge(3, new Vector3(0f, 0f, 6f));
         var charge = Charge(1, Vector3.zero);
         detonatorGo.SetActive(true);
@@ -65,32 +90,42 @@ public class J92_Explosives : EngineTest
         // The walking controls, as the player's input handler sets them a second into play.
         UltimateSurvivalMod.GameControllerSecond.RewiredInput.setPlayerMovementInput();
         var input = ReInput.players.GetPlayer(0);
-        void Press(string button, Component lookedAt)
+        // He walks up to a charge and looks down at it from 1.5 m off: his look ray meets it.
+        void LookAt(Component charge)
         {
-            scene.Player.RaycastData.Set(lookedAt ? new RaycastData(new RaycastHit { collider = lookedAt.GetComponentInChildren<Collider>() }) : null);
+            scene.Player.transform.position = charge.transform.position - new Vector3(1.5f, 0f, 0f);
+            view.rotation = Quaternion.LookRotation(charge.transform.position - eyes.position);
+            Frames(1);
+        }
+        void Press(string button)
+        {
             input.SetButtonState(button, true);
             Frames(2);
             input.SetButtonState(button, false);
             Frames(1);
         }
-        // Arms the charge and fires it; the blast's last hit is due half a second later.
+        // Arms the charge, walks back to his spot and fires it; the blast's last hit is due half a second later.
         float Fire(Dynamite dynamite)
         {
             float health = scene.Player.Health.Get();
-            Press("AlternativeInteract", dynamite);
-            Press("Interact", null);
+            LookAt(dynamite);
+            Press("AlternativeInteract");
+            scene.Player.transform.position = spot;
+            Press("Interact");
             Frames(40);
             return health - scene.Player.Health.Get();
         }
         // A stack of three can't be armed: an alert, nothing marked.
-        Press("AlternativeInteract", stack);
+        LookAt(stack);
+        Press("AlternativeInteract");
         Assert.Empty(Detonator.DetonatingItems);
         Assert.Equal(1, alerts);
         // A single charge is armed, and its item says so.
-        Press("AlternativeInteract", charge);
+        LookAt(charge);
+        Press("AlternativeInteract");
         Assert.Equal(new IDetonatingItem[] { charge }, Detonator.DetonatingItems);
         Assert.True(charge.Pickup.ItemToAdd.GetPropertyValue("Activated").Bool);
-        Press("AlternativeInteract", charge);   // unmarked again
+        Press("AlternativeInteract");   // unmarked again
         Assert.Empty(Detonator.DetonatingItems);
 
         // Around it: a rock 2 m away, building pieces 4 m and 8 m away, one 12 m away (out of reach).
@@ -128,18 +163,19 @@ public class J92_Explosives : EngineTest
         Assert.True(farther > 0f);
 
         // A charge 2 m nearer the player hurts him more, and he lives.
-        float nearer = Fire(Charge(1, scene.Player.transform.position + new Vector3(0f, 0f, 7f)));
+        float nearer = Fire(Charge(1, spot + new Vector3(0f, 0f, 7f)));
         Assert.True(nearer > farther, $"nearer {nearer}, farther {farther}");
         Assert.True(scene.Player.Health.Get() > 0f);
         // A charge that can't kill, at his feet, leaves him alive.
-        Fire(Charge(1, scene.Player.transform.position, canKill: false));
+        Fire(Charge(1, spot, canKill: false));
         Assert.Equal(1f, scene.Player.Health.Get(), 3);
         Assert.False(endScreen.ViewPanel.activeSelf);
 
         // One that can kills: the end screen tells the blast.
-        Fire(Charge(1, scene.Player.transform.position));
+        Fire(Charge(1, spot));
         Assert.Equal(0f, scene.Player.Health.Get());
         Assert.True(endScreen.ViewPanel.activeSelf);
         Assert.Equal("YOU DIED BY A BLAST", endScreen.headerGameOver.text);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 }

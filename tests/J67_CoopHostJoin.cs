@@ -13,10 +13,10 @@ using Zenject;
 using static Evlemex.OccupyMars.Utils.Keys.Keys;
 
 /// <summary>J67: from MarsCoopManager.OnCoopBTNClicked the co-op menu scene loads, the player logs in (a second visit
-/// finds him logged in), and Create opens the pre-game over a new PlayFab lobby; the seed typed goes into the lobby,
-/// Start hosts the game, the gameplay scene loads and the player is spawned. Join takes the player into the lobby
-/// another player made. Back to the main menu from a hosted game (the pause menu), the player hosts again. The co-op menu
-/// scene is CoopMenuScene's.</summary>
+/// finds him logged in), and Create opens the pre-game over a new PlayFab lobby (Back leaves it for the menu); the seed
+/// typed goes into the lobby, Start hosts the game, the gameplay scene loads and the player is spawned. Join takes the
+/// player into the lobby another player made. Back to the main menu from a hosted game (the pause menu), the player
+/// hosts again. The co-op menu scene is CoopMenuScene's.</summary>
 public class J67_CoopHostJoin : EngineTest
 {
     const string Gameplay = "MarsCoopGameplay";
@@ -60,11 +60,22 @@ public class J67_CoopHostJoin : EngineTest
         Frames(1);
         OpenCoopMenuLoggedIn();
 
+        // Create, then Back: the lobby is left and the main menu comes back.
+        menu.MainMenuView.OnCreateButton();
+        Frames(3);
+        var left = Object.FindObjectOfType<SceneContext>().Container.Resolve<IPlayFabLobbySystemFacade>().GetCurrentLobby();
+        menu.PreGameInput.OnBackButton();
+        Frames(3);
+        Assert.Empty(left.GetMembers());
+        Assert.True(menu.MainMenuView.gameObject.activeSelf);
+        Assert.False(menu.PreGameView.gameObject.activeSelf);
+
         menu.MainMenuView.OnCreateButton();
         Frames(3);
         Assert.False(menu.MainMenuView.gameObject.activeSelf);
         Assert.True(menu.PreGameView.gameObject.activeSelf);
         var lobby = Object.FindObjectOfType<SceneContext>().Container.Resolve<IPlayFabLobbySystemFacade>().GetCurrentLobby();
+        Assert.NotEqual(left.Id, lobby.Id);
         Assert.Equal(lobby.Id, menu.LobbyText.text);
         var localRow = menu.Rows.GetComponentInChildren<PreGameLobbyPlayer>();
         Assert.True(lobby.TryGetOwner(out var owner));

@@ -140,6 +140,22 @@ public class J87_ColonistRocket : EngineTest
         Assert.False(scene.PauseMenu.Blocked);
         Assert.True(scene.Player.GetComponent<PlayerInputHandler>().enabled);
 
+        // A second rocket: its landing mission starts again and its landing is accepted.
+        antenna.OrderNewRocket();
+        Tick(); Tick();
+        Assert.False(controller.CheckIsActive(antenna.MissionLanding));
+        Tick();
+        Assert.True(controller.CheckIsActive(antenna.MissionLanding));
+        Assert.False(controller.CheckIsEnd(antenna.MissionLanding));
+        antenna.AcceptRocketLanding();
+        EngineHost.Frame(0.5f);
+        for (int i = 0; i < 20; i++) EngineHost.Frame(0.1f);
+        Assert.True(controller.CheckIsEnd(antenna.MissionLanding));
+        Assert.False(controller.CheckIsActive(antenna.MissionLanding));
+        Assert.Single(controller.completedMissions, m => m == antenna.MissionLanding);
+        Assert.True(antenna.orderNew.interactable);
+        Assert.False(scene.PauseMenu.Blocked);
+
         controller.StartMission(antenna.SendNotify);
         antenna.Interaction();
         Assert.True(controller.CheckIsEnd(antenna.SendNotify));

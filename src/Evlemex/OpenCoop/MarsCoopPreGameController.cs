@@ -502,6 +502,7 @@ namespace Evlemex.OpenCoop
             else
             {
                 this.playFabLobbySystemFacade.LeaveLobby();
+                SceneManager.LoadSceneAsync(evlemexNetworkRoomManager.offlineScene, LoadSceneMode.Single);
             }
         }
 

@@ -110,8 +110,7 @@ namespace Evlemex.OccupyMars.QuestSystem
         public void RestartEscapeFromDestroyedBase()
         {
           
-            // The lists must be emptied before Init. StartMission ignores any mission still listed
-            // in completedMissions, so a stale list would stop the main mission from restarting.
+            // The lists must be emptied before Init.
             activeMissions.Clear();
             completedMissions.Clear();
             currentSelected = noneSelect;
@@ -244,13 +243,15 @@ namespace Evlemex.OccupyMars.QuestSystem
 
         public void StartMission(Evlemex.QuestSystem.Mission missionToStart)
         {
-            // Missions flagged isUnlocked or already completed are skipped entirely: they get no
-            // sound, no event and no tip.
+            // Missions flagged isUnlocked, or completed and still ended, are skipped entirely: they
+            // get no sound, no event and no tip. A completed mission whose ended flag was cleared
+            // starts again and leaves the completed list.
             if (missionToStart.isUnlocked)
                 return;
 
-            if (completedMissions.Contains(missionToStart))
+            if (completedMissions.Contains(missionToStart) && missionToStart.MissionIsEnded)
                 return;
+            completedMissions.Remove(missionToStart);
 
 
 

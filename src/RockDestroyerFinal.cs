@@ -335,6 +335,8 @@ public class RockDestroyerFinal : BaseRockDestroyer
 
                 GetComponent<MineableObject>()?.Spown(2, 1);
                 SpawnParticles();
+                if (controller.UseSave)
+                    SaveAsDestroyed();
 
                 // A co-op piece not spawned on the server reports itself. Single player with a
                 // display hides the piece locally. Otherwise the server manager disables it by

@@ -5,14 +5,58 @@ using Xunit;
 
 /// <summary>J77: a rock hit (BaseRockDestroyer.applyDamage) turns into its next stage, the pieces a-b-c linked in a
 /// chain; mining the middle piece b mines the loose ends with it, each piece detaches, and a mined piece broken by a
-/// second full hit drops its ore as pick-ups. Start: applyDamage as a tool's hit calls it.</summary>
+/// second full hit drops its ore as pick-ups. The game saved and loaded, the rock is back as its pieces without the broken
+/// one. Start: applyDamage as a tool's hit calls it.</summary>
 public class J77_Rocks : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     [Fact]
     public void HitRockBreaksIntoPiecesAndOre()
     {
-        var scene = GameScene.Build();
-        var ore = scene.AddItem("Iron Ore", 41, 20);
+        new GameObject("MarsCoopManager").AddComponent<Evlemex.OccupyMars.MarsCoop.MarsCoopManager>(); // kept from the start scene
+        var scene = GameScene.NewFreePlay(false, Rock);
+        var rock = GameObject.Find("Rock").GetComponent<BaseRockDestroyer>();
+        GameObject spawned = null;
+        rock.OnRockSpawned += go => spawned = go;
+
+        rock.applyDamage(10, EntityEventHandler.DamageType.Normal, null);
+        Frames(2);
+        Assert.True(rock == null);
+        Assert.NotNull(spawned);
+        var controller = spawned.GetComponent<RockDestroyerController>();
+        Assert.Equal(3, controller.SmallRocks.Count);
+        Assert.All(controller.SmallRocks, p => Assert.Equal(RockResources.Iron, p.resources));
+
+        // A hit short of its HP does nothing; mining the middle piece mines the loose ends too.
+        var b = controller.SmallRocks[1];
+        b.applyDamage(50, EntityEventHandler.DamageType.Normal, null);
+        Assert.False(b.mined);
+        b.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        Assert.All(controller.SmallRocks, p => Assert.True(p.mined));
+        Assert.All(controller.SmallRocks, p => Assert.Empty(p.neighbors));
+        Assert.NotNull(b.GetComponent<Rigidbody>());
+
+        // A mined piece broken by a second full hit drops its ore and goes.
+        int before = Object.FindObjectsOfType<SimpleItemPickup>().Length;
+        b.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        var drops = Object.FindObjectsOfType<SimpleItemPickup>();
+        Assert.InRange(drops.Length - before, 1, 2);
+        Assert.All(drops, p => Assert.Equal(3, p.ItemToAdd.CurrentInStack));
+        Assert.False(b.gameObject.activeSelf);
+
+        // Saved and loaded: the rock comes back as its pieces, b broken and gone, a and c mined and loose.
+        scene.SaveAndLoad();
+        var again = Object.FindObjectOfType<RockDestroyerController>().SmallRocks;
+        Assert.True(again[1] == null);
+        Assert.All(new[] { again[0], again[2] }, p => Assert.True(p.mined && p.gameObject.activeSelf && p.resources == RockResources.Iron));
+    }
+
+    /// <summary>The scene's rock: Iron, its next stage (a prefab) a controller over three pieces linked a-b-c, each
+    /// breaking into Iron Ore pick-ups (a prefab).</summary>
+    static void Rock(GameScene g)
+    {
+        var ore = g.AddItem("Iron Ore", 41, 20);
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
         var pickup = new GameObject("IronOrePickup");
@@ -40,41 +84,11 @@ public class J77_Rocks : EngineTest
         Set(pieces[0], "neighbors", new List<RockDestroyerFinal> { pieces[1] });
         Set(pieces[1], "neighbors", new List<RockDestroyerFinal> { pieces[0], pieces[2] });
         Set(pieces[2], "neighbors", new List<RockDestroyerFinal> { pieces[1] });
-        GameScene.Deserialized(stage);
 
-        var rockGo = new GameObject("Rock");
-        rockGo.transform.position = new Vector3(50, 0, 80);
-        var rock = rockGo.AddComponent<BaseRockDestroyer>();
+        var rock = new GameObject("Rock").AddComponent<BaseRockDestroyer>();
+        rock.transform.position = new Vector3(50, 0, 80);
         rock.NextLevelRock = stage;
         rock.resources = RockResources.Iron;
         Set(rock, "definiteResources", true);
-        GameObject spawned = null;
-        rock.OnRockSpawned += go => spawned = go;
-        Frames(2);
-
-        rock.applyDamage(10, EntityEventHandler.DamageType.Normal, null);
-        Frames(2);
-        Assert.True(rock == null);
-        Assert.NotNull(spawned);
-        var controller = spawned.GetComponent<RockDestroyerController>();
-        Assert.Equal(3, controller.SmallRocks.Count);
-        Assert.All(controller.SmallRocks, p => Assert.Equal(RockResources.Iron, p.resources));
-
-        // A hit short of its HP does nothing; mining the middle piece mines the loose ends too.
-        var b = controller.SmallRocks[1];
-        b.applyDamage(50, EntityEventHandler.DamageType.Normal, null);
-        Assert.False(b.mined);
-        b.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
-        Assert.All(controller.SmallRocks, p => Assert.True(p.mined));
-        Assert.All(controller.SmallRocks, p => Assert.Empty(p.neighbors));
-        Assert.NotNull(b.GetComponent<Rigidbody>());
-
-        // A mined piece broken by a second full hit drops its ore and goes.
-        int before = Object.FindObjectsOfType<SimpleItemPickup>().Length;
-        b.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
-        var drops = Object.FindObjectsOfType<SimpleItemPickup>();
-        Assert.InRange(drops.Length - before, 1, 2);
-        Assert.All(drops, p => Assert.Equal(3, p.ItemToAdd.CurrentInStack));
-        Assert.False(b.gameObject.activeSelf);
     }
 }

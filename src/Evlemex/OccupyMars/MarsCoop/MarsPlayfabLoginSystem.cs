@@ -65,7 +65,7 @@ namespace Evlemex.OccupyMars.MarsCoop
 
         public void PlayFabLoginWithNewCustomID()
         {
-            PlayFabClientAPI.LoginWithCustomID(CreateCustomID(), OnLoginSuccess, OnLoginFailure);
+            PlayFabClientAPI.LoginWithCustomID(CreateCustomID(true), OnLoginSuccess, OnLoginFailure);
         }
 
         public void PlayFabLoginWithExistCustomID(string specificID)
@@ -83,13 +83,13 @@ namespace Evlemex.OccupyMars.MarsCoop
                 OnLoginFailure);
         }
 
-        private LoginWithCustomIDRequest CreateCustomID()
+        private LoginWithCustomIDRequest CreateCustomID(bool newID = false)
         {
             return new LoginWithCustomIDRequest
             {
                 TitleId = PlayFabSettings.TitleId,
                 CreateAccount = true,
-                CustomId = GetUniqueID(),
+                CustomId = GetUniqueID(newID),
             };
         }
 

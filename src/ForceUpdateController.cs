@@ -7,9 +7,10 @@ using UnityEngine;
 /// <summary>
 /// Fast-forwards game time while the player sleeps. Time is skipped in 10-minute steps up to a
 /// wake time; each step moves the clock and runs the same work the normal 10-minute tick does
-/// (power and water networks, greenhouses) plus MainTimeControler's force events. Normal ticking
-/// is paused while isForceStarted. Steps are spread over frames (stepDelay apart) unless the skip
-/// is made instant.
+/// (power and water networks, water and miner spots, greenhouses, hourly hacking cooldowns) plus
+/// MainTimeControler's force events; a new day moves the calendar as the clock does. Normal
+/// ticking is paused while isForceStarted. Steps are spread over frames (stepDelay apart) unless
+/// the skip is made instant.
 /// </summary>
 [Serializable]
 public class ForceUpdateController
@@ -94,7 +95,7 @@ public class ForceUpdateController
             hourCounter = (clock / 60) % 24;
             if (newDay)
             {
-                unistorm.Day++;
+                unistorm.NextDay();
             }
             unistorm.updateFromForce(hourCounter, clock % 60);
 
@@ -102,6 +103,8 @@ public class ForceUpdateController
             MainTimeControler.forceBefore10MinuteEvent?.Invoke();
 
             MainTimeControler.powerManager.HourUppdate(hourCounter);
+            MonoSingleton<GameControllerSecond>.Instance.WaterSpotController.AfterMinutes10Update();
+            MonoSingleton<GameControllerSecond>.Instance.MinerSpotController.AfterMinutes10Update();
             MainTimeControler.waterManager.HourUppdate(hourCounter);
             MainTimeControler.gHManager.hourUpdate();
             MainTimeControler.waterManager.doAfterUndergroundWaterManager();
@@ -110,6 +113,7 @@ public class ForceUpdateController
             if (newHour)
             {
                 MainTimeControler.forceHourEvent?.Invoke();
+                MonoSingleton<GameControllerSecond>.Instance.MinigameObjectController.AfterHourUpdate();
             }
             if (newDay)
             {

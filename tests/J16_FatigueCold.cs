@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Evlemex.OccupyMars.QuestEventSystem.Hacking;
 using Evlemex.OccupyMars.UI.ChangePanel;
 using UltimateSurvival.GUISystem;
 using UltimateSurvival;
@@ -11,7 +12,8 @@ using Xunit;
 /// tick awake and the tired warning fires once the player has been awake over 13.6 hours; a temperature under the
 /// cold limit hurts the player every second minute, and a mild one does not. Sleep: Bed.OnInteract opens the tablet's
 /// sleep page (TimerPanel), its dial picks the wake time (capped by the oxygen left), TimerPanel.FallASleep → ProceedSleep
-/// runs the clock to it and OnWakeUp reports the hours slept, hours awake reset and health full; on a tilted rover refused.</summary>
+/// runs the clock to it (the calendar's next day, the well's 10-minute work, the hacking cooldown's hours) and OnWakeUp
+/// reports the hours slept, hours awake reset and health full; on a tilted rover refused.</summary>
 public class J16_FatigueCold : EngineTest
 {
     [Fact]
@@ -60,7 +62,21 @@ public class J16_FatigueCold : EngineTest
         var bed = new GameObject("RoverBed").AddComponent<Bed>();
         bed.camPos = new GameObject("CamPos").transform;
         Set(bed, "animationStartTransform", new GameObject("LieDown").transform);
+        var well = J79_Well.Build(scene, out _, out var methanePower, out var oxygenPower); // the base's well with its tanks, powered
+        foreach (var device in new[] { well._singlePowerDevice, methanePower, oxygenPower }) J79_Well.Supply(device, true);
+        var hacking = ScriptableObject.CreateInstance<HackingScriptable>(); // a hacking terminal on the area's tile, 8 game hours' cooldown
+        hacking.minigameDelayInGameHours = 8f;
+        for (int i = 0; i < 3; i++) hacking.difficultyVersions.Add(new HackingDifficultyData { iconsNumber = 6, triesNumber = 2 });
+        var terminalGo = new GameObject("Terminal");
+        terminalGo.SetActive(false);
+        terminalGo.transform.SetParent(Object.FindObjectOfType<MapMagic.Terrains.TerrainTile>().transform, false);
+        var terminal = terminalGo.AddComponent<MinigameObject>();
+        Set(terminal, "hackingData", hacking);
+        terminalGo.SetActive(true);
         Frames(2);
+        scene.GameControllerSecond.MinigameObjectController.SetIDFOrNotAssigned(); // as the loading screen's start button does
+        var round = terminal.MinigameObjectNotMono;
+        round.LoseGame(); // its round lost before the night: no tries until the cooldown is out
 
         // 22:00, awake 15 h, hurt; in the rover (its interior trigger, the engine's call); oxygen: a bottle at 60 %.
         var inside = rover.RoverPanelController.inLightEnabler;
@@ -72,7 +88,9 @@ public class J16_FatigueCold : EngineTest
         scene.OxygenTank.ItemHolders[0].SetItem(bottle);
         scene.Player.IsGrounded.Set(true); // on the floor (the walking controller's ground check)
         scene.Clock.updateFromForce(22, 0);
-        int day = scene.Clock.Day;
+        scene.Clock.Month = 7; scene.Clock.Day = 30; // as a save loads it: 30 July
+        int dayChanges = 0;
+        scene.Clock.OnDayChangeEvent.AddListener(() => dayChanges++);
         scene.DayCycle.HoursAwake = 90;
         scene.Player.Health.Set(50f);
         int slept = -1;
@@ -87,9 +105,10 @@ public class J16_FatigueCold : EngineTest
             timer.SetHourFromSlider();
         }
 
-        // The rover parked on a 30° slope: sleeping is refused, the night goes on.
+        // The rover parked on a 30° slope: two hours picked (midnight), sleeping is refused, the night goes on.
         rover.vehicleController.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
-        OpenBedAndPick(8f);
+        OpenBedAndPick(2f);
+        Assert.Equal("00:00", Get<TMPro.TextMeshProUGUI>(timer, "chosenHour").text);
         timer.FallASleep();
         Frames(60);
         Assert.False(scene.Player.Lie.Active); // not lying down
@@ -103,11 +122,21 @@ public class J16_FatigueCold : EngineTest
         scene.Clock.updateFromForce(22, 0);
         OpenBedAndPick(10f);
         Assert.Equal("06:20", Get<TMPro.TextMeshProUGUI>(timer, "chosenHour").text);
+        float water = well._waterSectionManager.getActualStore(), methane = well._MethaneSectionManager.getActualStore(),
+            oxygen = well._OxygenSectionManager.getActualStore(), spot = well.SpotNotMono.CurrentWaterVolume;
         timer.FallASleep();
         for (int i = 0; i < 2000 && slept < 0; i++) EngineHost.Frame(0.1f);
         Assert.Equal(8, slept);
-        Assert.Equal((day + 1, 6), (scene.Clock.Day, scene.Clock.Hour)); // woken at 06:20 the next day, the clock running since
+        Assert.Equal((7, 31, 6), (scene.Clock.Month, scene.Clock.Day, scene.Clock.Hour)); // woken at 06:20 the next day, the clock running since
         Assert.InRange(scene.Clock.Minute, 20, 40);
+        Assert.Equal(1, dayChanges);
+        Assert.Equal(Language.Get(KeyTranslation.Sol) + " 41", Get<TMPro.TextMeshProUGUI>(scene.HelmetGUI, "sol").text); // 40 days after 21 June
+        // The well worked the 50 ten-minute steps at half rate: 25 water from the spot, methane a sixth of it, oxygen twice that.
+        Assert.Equal(water + 25f, well._waterSectionManager.getActualStore(), 3);
+        Assert.Equal(spot - 25f, well.SpotNotMono.CurrentWaterVolume, 2);
+        Assert.Equal(methane + 25f / 6, well._MethaneSectionManager.getActualStore(), 3);
+        Assert.Equal(oxygen + 50f / 6, well._OxygenSectionManager.getActualStore(), 3);
+        Assert.Equal(2, round.TriesRemaining); // the terminal's 8 hours' cooldown passed in the sleep: a new round
         Frames(400);
         Assert.InRange(scene.DayCycle.HoursAwake, 1, 5); // reset: under an hour awake (ticks of 10 minutes)
         Assert.Equal(100f, scene.Player.Health.Get());

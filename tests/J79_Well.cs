@@ -45,17 +45,17 @@ public class J79_Well : EngineTest
     }
 
     /// <summary>The power grid's share handed to a device for the next 10 minutes (all it needs, or nothing).</summary>
-    static void Supply(SinglePowerDevice device, bool powered)
+    internal static void Supply(SinglePowerDevice device, bool powered)
     {
         MainTimeControler.powerManager.calculating = true;
         try { device.setValueGained(powered ? device.GetValuePerHourNow() / 6 : 0f); }
         finally { MainTimeControler.powerManager.calculating = false; }
     }
 
-    [Fact]
-    public void TicksStoreWaterMethaneAndOxygenByEfficiency()
+    /// <summary>The well finished 6 from a spot of 1000 on the scene's terrain tile (efficiency 0.5), with its panel, and
+    /// methane and oxygen tanks built on its sockets; the tanks' power devices.</summary>
+    internal static Well Build(GameScene scene, out WellPanel panel, out SinglePowerDevice methanePower, out SinglePowerDevice oxygenPower)
     {
-        var scene = GameScene.Build();
         var tile = Object.FindObjectOfType<MapMagic.Terrains.TerrainTile>();
         Assert.NotNull(tile);
         var spotGo = Child(tile.gameObject, "WaterSpot");
@@ -93,7 +93,7 @@ public class J79_Well : EngineTest
         well._OxygenSectionManager = Section(go, "Oxygen", SubstanceType.Oxygen);
         well.waterCreatedItem = Holder(go, "WaterBottle");
         well.oxygenCreatedItem = Holder(go, "OxygenBottle");
-        var panel = Child(go, "Panel").AddComponent<WellPanel>();   // its panel: the fill button, bar and figures
+        panel = Child(go, "Panel").AddComponent<WellPanel>();   // its panel: the fill button, bar and figures
         Set(panel, "well", well);
         panel.progress = Child(panel.gameObject, "Progress").AddComponent<UnityEngine.UI.Image>();
         foreach (var text in new[] { "infoOnBarText", "storedWaterText", "storedOxygenText", "storedMethaneText", "producingWaterText", "producingOxygenText", "producingMethaneText",
@@ -105,11 +105,18 @@ public class J79_Well : EngineTest
         go.SetActive(true);
         Frames(1);
         steps.CheckIfFinished(false);
+        well.leftTankSocket.InvokeBuildingEvent(Tank("MethaneTankWell", out methanePower));
+        well.rightTankSocket.InvokeBuildingEvent(Tank("OxygenTankWell", out oxygenPower));
+        return well;
+    }
+
+    [Fact]
+    public void TicksStoreWaterMethaneAndOxygenByEfficiency()
+    {
+        var scene = GameScene.Build();
+        var well = Build(scene, out var panel, out var methanePower, out var oxygenPower);
         Assert.True(well.BuildedOnSpot);
         Assert.Equal(0.5f, well.efficiency, 3);
-
-        well.leftTankSocket.InvokeBuildingEvent(Tank("MethaneTankWell", out var methanePower));
-        well.rightTankSocket.InvokeBuildingEvent(Tank("OxygenTankWell", out var oxygenPower));
         Assert.True(well.hasMethaneTank && well.hasOxygenThank);
 
         // Powered well and methane tank, unpowered oxygen tank: water and methane at half rate, no oxygen.

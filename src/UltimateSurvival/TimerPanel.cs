@@ -402,8 +402,8 @@ namespace UltimateSurvival
                 chosenMinutesToWakeUp -= chosenMinutesToWakeUp % 10;
             }
 
-            // A sum past maxValue has crossed midnight and is wrapped back.
-            if ((timeSlider.value + SliderAdjustValue) > timeSlider.maxValue)
+            // A sum at or past maxValue has crossed midnight and is wrapped back.
+            if ((timeSlider.value + SliderAdjustValue) >= timeSlider.maxValue)
                 chosenHourToWakeUp = (int)(timeSlider.value + SliderAdjustValue - timeSlider.maxValue);
             else chosenHourToWakeUp = (int)(timeSlider.value + SliderAdjustValue);
             if (chosenMinutesToWakeUp == 60)

@@ -115,10 +115,11 @@ namespace UniStorm
 
         public int GetNextHourTemperature() => TemperatureByHour[(Hour + 1) % 24];
 
-        void NextDay()
+        /// <summary>Moves the calendar on a day (real month lengths) and raises OnDayChangeEvent.</summary>
+        public void NextDay()
         {
             Day++;
-            if (Day > 30) { Day = 1; Month++; }
+            if (Day > System.DateTime.DaysInMonth(Year, Month)) { Day = 1; Month++; }
             if (Month > 12) { Month = 1; Year++; }
             OnDayChangeEvent.Invoke();
         }

@@ -13,7 +13,8 @@ using static UltimateSurvival.ItemProperty;
 /// J48: plants. The seed tool, taken from the hotbar and aimed at a hydroponic shelf's place of a built base hub with
 /// interact held (SeedTool.Update), seats a seed from its magazine there; the hub's panel gives the shelf its water;
 /// GHManager.hourUpdate ticks grow the plant to ripe and raise the harvest alert (the room warms up first). When the
-/// hub's water tank runs dry, the ticks wither the plant; the panel refuses more water than it allows.
+/// hub's water tank runs dry, the ticks wither the plant; the panel refuses more water than it allows. A plant kept in the
+/// plant crate withers by the 10-minute steps it was away when the crate is taken out again, across a month's end too.
 /// </summary>
 public class J48_Plants : EngineTest
 {
@@ -45,6 +46,40 @@ public class J48_Plants : EngineTest
         return seedTool;
     }
 
+    /// <summary>The plant crate (an item keeping its plants in its "PlantsCrate" text, and its object in the player's hands, drawn by
+    /// FPManager, with the point in front of him that things are dropped at): its eight slots, each with its plot mark, and its
+    /// panel's texts; the crate in the hotbar's first slot.</summary>
+    static void Crate(GameScene scene)
+    {
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
+        GameScene.Crosshair();
+        var item = scene.AddItem("PlantsCrate", 41, 1, new Value("PlantsCrate", Type.String, ""));
+        var hands = new GameObject("FPManager");
+        hands.SetActive(false);
+        hands.transform.SetParent(scene.Player.transform, false);
+        hands.AddComponent<UltimateSurvival.FPManager>();
+        var dropPoint = Child(scene.Player.gameObject, "DropPoint").transform;
+        dropPoint.localPosition = new Vector3(0f, 0f, 1f);
+        hands.AddComponent<ChangeParentAfterStart>().where = dropPoint;
+        var go = Child(hands, "PlantsCrate");
+        var crate = go.AddComponent<PlantsCrate>();
+        Set(crate, "m_ObjectName", "PlantsCrate");
+        var slots = new CrateSlot[8];
+        for (int i = 0; i < slots.Length; i++)
+        {
+            slots[i] = Child(go, "Slot" + i).AddComponent<CrateSlot>();
+            slots[i].plotIndicator = Child(slots[i].gameObject, "Plot").AddComponent<PlotIndicator>();
+            slots[i].plotIndicator.gameObject.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+        }
+        Set(crate, "mySlots", slots);
+        GameScene.Parts(crate, "nameText", "durText", "grainText", "speedText", "seedText");
+        GameScene.Deserialized(hands);
+        hands.SetActive(true);
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+        Frames(1);
+        scene.HotbarContainer.TryAddItem(item, 1);
+    }
+
     /// <summary>The tomato's seed, its one-stage plant (a prefab under Resources/Plants) and its fruit.</summary>
     internal static void Tomato(GameScene scene)
     {
@@ -55,11 +90,13 @@ public class J48_Plants : EngineTest
         scene.AddItem("TomatoPlant", 71, 1, GameScene.Float("Durability", 100f), new Value("GHFruitCount", Type.Int, new Int(4)),
             new Value("GHNextStage", Type.String, "Null"), new Value("GHSpecies", Type.String, "Tomato"), new Value("PlantMaxStage", Type.Int, new Int(1)),
             GameScene.Float("GHTimeToGrow", 1f), new Value("GHGrowStatus", Type.FloatRange, new FloatRange(0f, 100f, 0f)),
-            GameScene.Float("GHWater", 6f), GameScene.Float("GHNitrogen", 0f), GameScene.Float("GHLight", 0f), new Value("GHFruitName", Type.String, "Tomato"));
+            GameScene.Float("GHWater", 6f), GameScene.Float("GHNitrogen", 0f), GameScene.Float("GHLight", 0f), new Value("GHFruitName", Type.String, "Tomato"),
+            GameScene.Float("GHSeedsBonus", 0f), GameScene.Float("GHSpeedBonus", 0f), GameScene.Float("GHGrainBonus", 0f), new Value("UpdateDate", Type.String, ""));
         var prefabs = new GameObject("Resources");
         prefabs.SetActive(false);
         var plant = Child(prefabs, "TomatoPlant").AddComponent<PlantLastStage>();
         Set(plant, "m_DefaultItem", "TomatoPlant");
+        plant.anim = plant.gameObject.AddComponent<Animator>(); // its grow animation
         Resources.Assets["Plants/TomatoPlant"] = plant.gameObject;
     }
 
@@ -196,5 +233,42 @@ public class J48_Plants : EngineTest
         Assert.Equal(0f, tomato.getDurability());
         Assert.Equal(new[] { "Tomato shelf" }, withered);
         Assert.True(Said(Withering));
+    }
+
+    [Fact]
+    public void PlantKeptInTheCrateOverAMonthEndWithersForTheTimeAway()
+    {
+        var scene = GameScene.Build();
+        Tomato(scene);
+        var shelf = Hub(100f, out _);
+        Crate(scene);
+        shelf.PlacesForPlants[0].Seat("TomatoSeeds", "Tomato", 0f, 0f, 1);
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        void Interact()
+        {
+            input.SetButtonState("Interact", true);
+            Frames(2);
+            input.SetButtonState("Interact", false);
+            Frames(2);
+        }
+
+        // At 23:50 on the last of January the crate, taken out, takes the plant from the place in front of the player, and is put away.
+        scene.Clock.Year = 2040; scene.Clock.Month = 1; scene.Clock.Day = 31; scene.Clock.Hour = 23; scene.Clock.Minute = 50;
+        Assert.True(scene.Hotbar.TrySelectSlot(0));
+        Frames(2);
+        Interact();
+        Assert.Null(shelf.PlacesForPlants[0].plant);
+        Assert.True(scene.Hotbar.TrySelectSlot(0));
+        EngineHost.Frame(1f);
+
+        // At 00:10 on the first of February it is taken out again, and the player, turned to the second place, sets the plant down there.
+        scene.Clock.Month = 2; scene.Clock.Day = 1; scene.Clock.Hour = 0; scene.Clock.Minute = 10;
+        Assert.True(scene.Hotbar.TrySelectSlot(0));
+        var look = scene.Player.GetComponent<RaycastManagerFromObj>();
+        look.m_WorldCamera.transform.rotation = Quaternion.LookRotation(shelf.PlacesForPlants[1].transform.position - look.fromObj.position);
+        Frames(2);
+        Interact();
+        Assert.Equal(80f, shelf.PlacesForPlants[1].plant.getDurability()); // two 10-minute steps away, 10 each
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 }

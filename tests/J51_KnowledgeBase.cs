@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>J51: the player examines a knowledge target (KnowledgeTargetNavigation.Interact): the tablet opens on the
 /// knowledge base at the target's section, and the section is saved in "GameData?tag=KnowledgeTargets"; a target of a
-/// saved section counts as shown once it wakes, one of another section does not.</summary>
+/// saved section counts as shown once it wakes, one of another section does not; examining a second target of the section
+/// leaves its category open.</summary>
 public class J51_KnowledgeBase : EngineTest
 {
     static KnowledgeTargetNavigation Target(string section)
@@ -53,9 +54,17 @@ public class J51_KnowledgeBase : EngineTest
         Assert.True(again.InformationWasShow());
         Assert.False(other.InformationWasShow());
 
-        PlayerAnimatorController.Instance.LookingPipboy(); // the look animation's event: the tablet is up
-        scene.Touchscreen.Hide(); // put away
-        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        void PutAway()
+        {
+            PlayerAnimatorController.Instance.LookingPipboy(); // the look animation's event: the tablet is up
+            scene.Touchscreen.Hide();
+            for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        }
+        PutAway();
+        Examine(again); // a second target of the open section: its category stays open on the page
+        Assert.True(knowledge.categoryButtons[0].IsCategoryButtonOpen);
+        Assert.Equal("Rovers explained", knowledge.pagesObjects[0].PageTextContent.text);
+        PutAway();
         Examine(other);
         Assert.Equal("vehicles_rovers,plants_tomato", ES2.Load<string>("GameData?tag=KnowledgeTargets"));
         Assert.Equal("Tomato explained", knowledge.pagesObjects[0].PageTextContent.text);

@@ -15,8 +15,9 @@ using Xunit;
 /// J53 (quest log): QuestLog.Enable lists the active campaign and side missions in their groups and the finished
 /// one under completed; the controller's selected mission is the tracked row. The player's track button
 /// (MissionButton.SetTrackingOnButton on the row the EventSystem has selected) moves tracking to another row, and
-/// closing the log (Disable) makes it the controller's selection; a completed row refuses tracking. The panel is
-/// still faded out (its CanvasGroup at 0) when it is enabled, so the description and tab focus are left alone.
+/// closing the log (Disable) makes it the controller's selection; a completed row refuses tracking; a tracked mission
+/// listed on a row another mission had shows it tracked. The panel is still faded out (its CanvasGroup at 0) when it
+/// is enabled, so the description and tab focus are left alone.
 /// </summary>
 public class J53_QuestLog : EngineTest
 {
@@ -38,7 +39,9 @@ public class J53_QuestLog : EngineTest
         row.transform.SetParent(go.transform, false);
         row.AddComponent<Button>();
         var button = row.AddComponent<MissionButton>();
-        Set(button, "trackingIcon", new GameObject("Tracking").AddComponent<Image>());
+        var icon = new GameObject("Tracking");
+        icon.transform.SetParent(row.transform, false);
+        Set(button, "trackingIcon", icon.AddComponent<Image>());
         var text = new GameObject("Text");
         text.AddComponent<TextMeshProUGUI>();
         text.AddComponent<Translate>();
@@ -81,10 +84,14 @@ public class J53_QuestLog : EngineTest
         controller.noneSelect = Mission("None", WayOfCompletion.Another, 0);
         var campaign = new QuestLineElement();
         var side = new QuestLineElement();
-        foreach (var (line, mission) in new[] { (campaign, Mission("Research", WayOfCompletion.Discover, 1)), (campaign, Mission("Land", WayOfCompletion.Another, 2)), (side, Mission("Scout", WayOfCompletion.Another, 3)) })
+        var mining = new QuestLineElement();
+        var scouting = Mission("Scout", WayOfCompletion.Discover, 3);
+        scouting.technologyName = "Drills";
+        foreach (var (line, mission) in new[] { (campaign, Mission("Research", WayOfCompletion.Discover, 1)), (campaign, Mission("Land", WayOfCompletion.Another, 2)), (side, scouting), (mining, Mission("Mine", WayOfCompletion.Another, 4)) })
             line.QuestLine.Add(new MissionElement { mission = mission, missionTarget = new List<Transform>() });
         controller.questLines.Add(campaign);
         controller.questLines.Add(side);
+        controller.questLines.Add(mining);
         go.SetActive(true);
         Frames(1);
         controller.StartFreeplay();
@@ -117,5 +124,18 @@ public class J53_QuestLog : EngineTest
         log.Disable();
         Assert.Same(controller.GetMission("Scout"), controller.currentSelected);
         Assert.Same(controller.GetMission("Scout"), controller.currentNavigation);
+
+        // A second side mission, listed below the first: the player tracks it and closes the log; the first one ends.
+        // Reopened, the log lists the tracked one on the first one's row, shown tracked.
+        controller.StartMission(controller.GetMission("Mine"));
+        log.Enable();
+        var mine = Row(other, "Mine");
+        EventSystem.current.SetSelectedGameObject(mine.gameObject);
+        mine.SetTrackingOnButton();
+        log.Disable();
+        scene.GameEvents.CallOnTechnologyResearched("Drills"); // Scout done
+        log.Enable();
+        Assert.Equal(new[] { "Mine" }, other.GetMissionList().ConvertAll(m => m.name));
+        Assert.Equal(1f, Alpha(Row(other, "Mine")));
     }
 }

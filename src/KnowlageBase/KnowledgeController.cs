@@ -349,8 +349,12 @@ namespace KnowlageBase
             if (section != null)
             {
                 // The category must be selected first, because OnSectionSelect reads
-                // currentCategoryIndex.
-                OnCategorySelect(currentSetting.categories.IndexOf(category));
+                // currentCategoryIndex. OnCategorySelect toggles, so it is called only when the
+                // category is closed; an open one is already the current category.
+                if (!categoryButtons[currentSetting.categories.IndexOf(category)].IsCategoryButtonOpen)
+                {
+                    OnCategorySelect(currentSetting.categories.IndexOf(category));
+                }
                 OnSectionSelect(category.sections.IndexOf(section));
           
                 

@@ -59,10 +59,11 @@ namespace Evlemex.QuestLog
             else
             {
                 // Active rows: the mission currently selected gets tracking started through the
-                // log, and the others show a half-transparent icon.
+                // log with an opaque icon, and the others show a half-transparent icon.
                 if (MonoSingleton<QuestController>.Instance.currentSelected == mission)
                 {
                     questLog.InitTracking(this);
+                    ChangeTrackingButtonAlpha(1f);
                 }
                 else
                 {

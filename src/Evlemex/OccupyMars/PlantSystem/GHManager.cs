@@ -251,7 +251,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 
 
 
-                days += atD - 1;
+                days += atD;
                 numupd = ((days * 24 + atHour - time[3]) * 6 + atTime - time[4]);
             }
             else if (time[1] != atM)
@@ -309,7 +309,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                             break;
                     }
                 }
-                days += atD - 1;
+                days += atD;
                 numupd = ((days * 24 + atHour - time[3]) * 6 + atTime - time[4]);
             }
             else if (time[2] != atD)

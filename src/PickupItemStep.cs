@@ -91,8 +91,8 @@ public class PickupItemStep : TutorialBaseStep
 
     public override bool CheckFinishCondition()
     {
-        // useOnlyHotbar wins when both flags are set; with neither set, either container can
-        // finish the step.
+        // useOnlyHotbar wins when both flags are set; with neither set, the hotbar is counted
+        // first, so the inventory check tests the sum of both fresh counts.
         if (useOnlyHotbar)
         {
             return IsItemInHotbar();
@@ -107,7 +107,8 @@ public class PickupItemStep : TutorialBaseStep
         }
         else
         {
-            if (IsItemInHotbar() || IsItemInInventory())
+            IsItemInHotbar();
+            if (IsItemInInventory())
             {
                 return true;
             }

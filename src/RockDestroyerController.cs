@@ -510,15 +510,16 @@ public class RockDestroyerController : BaseRockDestroyer
     }
 
     /// <summary>
-    /// Uses activeSelf, so a piece hidden only through a parent still counts as active. An empty
-    /// list destroys the rock at once. The event fires before Destroy.
+    /// Uses activeSelf, so a piece hidden only through a parent still counts as active. A destroyed
+    /// piece (one saved as broken, after a load) counts as gone. An empty list destroys the rock at
+    /// once. The event fires before Destroy.
     /// </summary>
     public void CheckSmallRocksActivity()
     {
         bool shouldBeDestroyed = true;
         for(int i = 0; i < smallRocks.Count; i++)
         {
-            if(smallRocks[i].gameObject.activeSelf)
+            if(smallRocks[i] != null && smallRocks[i].gameObject.activeSelf)
             {
                 shouldBeDestroyed = false;
                 break;

@@ -1,10 +1,12 @@
+using System.Collections.Generic;
+using Evlemex.OccupyMars.UI.ChangePanel;
 using KnowlageTarget;
 using UltimateSurvival;
 using UnityEngine;
 using Xunit;
 
 /// <summary>J51: the player examines a knowledge target (KnowledgeTargetNavigation.Interact): the tablet opens on the
-/// knowledge base at the target's section, and the section is saved in "GameData?tag=KnowledgeTargets"; a target of a
+/// knowledge page at the target's section, and the section is saved in "GameData?tag=KnowledgeTargets"; a target of a
 /// saved section counts as shown once it wakes, one of another section does not; examining a second target of the section
 /// leaves its category open.</summary>
 public class J51_KnowledgeBase : EngineTest
@@ -29,6 +31,10 @@ public class J51_KnowledgeBase : EngineTest
         crosshair.transform.SetParent(gui.transform);
         crosshair.listOfMessages.Add(new UltimateSurvival.GUISystem.MessageForPlayer());
         J16_FatigueCold.Tablet(scene);
+        var pages = scene.Touchscreen.PipboyChangePanelGroup; // the tablet's knowledge page, besides its Idle and Time pages
+        var knowledgePage = new ChangePanelGroup.GroupElement(Get<ChangePanel>(scene.Pipboy.knowledge, "changePanel"));
+        Set(knowledgePage, "name", "KnowLedge");
+        Get<List<ChangePanelGroup.GroupElement>>(pages, "groups").Add(knowledgePage);
         var rover = Target("vehicles_rovers");
         body.animator.Play("Locomotion"); // the engine's: the animator starts in its controller's entry state
         void Examine(KnowledgeTargetNavigation target)
@@ -40,7 +46,8 @@ public class J51_KnowledgeBase : EngineTest
             for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
         }
 
-        Examine(rover);
+        Examine(rover); // the tablet opens on its Idle page and turns to the knowledge page
+        Assert.Equal("KnowLedge", pages.GetLastGroup().Name);
         Assert.Equal("vehicles_rovers", ES2.Load<string>("GameData?tag=KnowledgeTargets"));
         Assert.True(rover.InformationWasShow());
         var knowledge = scene.Pipboy.knowledge;

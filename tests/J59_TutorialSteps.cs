@@ -4,13 +4,15 @@ using Rewired;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Localization.Settings;
 using Xunit;
 
 /// <summary>J59: a tutorial room's NewTutorialController.Init on the gameplay scene, with a press-button step and an
 /// information step (assets). The first step's mission shows in the tips panel; a key the step does not ask for leaves
 /// it, Cancel finishes it and the pickup step's mission shows; it waits while fewer Steel are held than it asks for
-/// (more than 2), and once 3 are held the information step's mission shows; when its time is up the tutorial ends: the
+/// (more than 3), in the backpack or with the stack dragged onto the hotbar, and once a fourth is held the information
+/// step's mission shows; when its time is up the tutorial ends: the
 /// controller stops and onTutorialEnd is raised once.</summary>
 public class J59_TutorialSteps : EngineTest
 {
@@ -50,13 +52,13 @@ public class J59_TutorialSteps : EngineTest
         Child(waiting, "Icon").AddComponent<LeTai.Asset.TranslucentImage.TranslucentImage>();
         Set(tips, "waitingTipsContent", waiting.transform);
 
-        // The room: a press-button step, a step to pick up more than 2 Steel, then an information step of 0.5 s.
+        // The room: a press-button step, a step to pick up more than 3 Steel, then an information step of 0.5 s.
         var press = ScriptableObject.CreateInstance<PressButtonStep>();
         Set(press, "missionMessage", KeyTranslation.SaveGame);
         var pickup = ScriptableObject.CreateInstance<PickupItemStep>();
         Set(pickup, "missionMessage", KeyTranslation.PickUp);
         Set(pickup, "itemName", "Steel");
-        Set(pickup, "amountToPick", 2);
+        Set(pickup, "amountToPick", 3);
         var info = ScriptableObject.CreateInstance<InformationStep>();
         Set(info, "missionMessage", KeyTranslation.PlayerStats);
         Set(info, "delay", 0.5f);
@@ -90,6 +92,20 @@ public class J59_TutorialSteps : EngineTest
         Assert.Equal("Pick up Steel", tipText.text);
 
         Assert.True(scene.Backpack.TryAddItem(steel, 2, out _));
+        Frames(15);   // 3 held in the backpack
+        Assert.IsType<PickupItemStep>(tutorial.currentStep);
+        var page = new GameObject("InventoryPage").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>(); // the tablet open
+        GameScene.Deserialized(page.gameObject);                                                               // on its inventory page
+        page.Enable(true);
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = scene.HotbarContainer.DragElements[0].gameObject } };
+        scene.Backpack.DragElements[0].OnBeginDrag(data); // the stack dragged onto the hotbar
+        scene.Backpack.DragElements[0].OnDrag(data);
+        scene.Backpack.DragElements[0].OnEndDrag(data);
+        Frames(15);
+        Assert.Equal(3, scene.HotbarContainer.GetItemCount("Steel"));
+        Assert.IsType<PickupItemStep>(tutorial.currentStep);
+
+        Assert.True(scene.Backpack.TryAddItem(steel, 1, out _));
         Frames(15);
         Assert.IsType<InformationStep>(tutorial.currentStep);
         Assert.Equal("Your vitals", tipText.text);

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>J77: a rock hit (BaseRockDestroyer.applyDamage) turns into its next stage, the pieces a-b-c linked in a
 /// chain; mining the middle piece b mines the loose ends with it, each piece detaches, and a mined piece broken by a
 /// second full hit drops its ore as pick-ups. The game saved and loaded, the rock is back as its pieces without the broken
-/// one. Start: applyDamage as a tool's hit calls it.</summary>
+/// one; once the other two are broken too, the rock is gone. Start: applyDamage as a tool's hit calls it.</summary>
 public class J77_Rocks : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -50,6 +50,13 @@ public class J77_Rocks : EngineTest
         var again = Object.FindObjectOfType<RockDestroyerController>().SmallRocks;
         Assert.True(again[1] == null);
         Assert.All(new[] { again[0], again[2] }, p => Assert.True(p.mined && p.gameObject.activeSelf && p.resources == RockResources.Iron));
+
+        // The two left broken too: the rock is gone.
+        var loaded = Object.FindObjectOfType<RockDestroyerController>();
+        again[0].applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        again[2].applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        Frames(2);
+        Assert.True(loaded == null);
     }
 
     /// <summary>The scene's rock: Iron, its next stage (a prefab) a controller over three pieces linked a-b-c, each

@@ -160,6 +160,7 @@ namespace KnowlageTarget
             canOpen = true;
 
             //Will activate window of information about given section
+            PlayerTouchscreen.Instance.PipboyChangePanelGroup.EnableGroup("KnowLedge");
             GameControllerSecond.KnowledgeController.ActivateGivenSection(knowledgeSection);
         }
         private void TrySave()

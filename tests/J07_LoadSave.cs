@@ -71,6 +71,7 @@ public class J07_LoadSave : EngineTest
         Assert.Equal(1, loaded.HotbarContainer.GetItemCount("Drill")); // the hotbar's tool
         Assert.Equal(GameMode.FreePlay, dm.GetMode());
         Assert.True(DataManager.isLoadData);
+        Assert.False(dm.DuringSceneUnloading); // the old scenes are gone: the game plays on as loaded
 
         // A slot with no save: nothing is loaded.
         dm.SaveFileManager.SetSaveData("", "Missing");

@@ -62,7 +62,7 @@ public class J83_VehicleRecovery : EngineTest
     /// VehiclesManager under their ids, the first one ridden (unlocked); the game saved and loaded (SaveFileManager.LoadGame),
     /// the manager spawns them again from the quad prefab under the same ids, where they were; the hangar's
     /// HangarVehiclesResetter lists the unlocked quad and ResetVehicle moves it to the bay (nothing picked: nothing moves;
-    /// the other quad parked in the bay: refused).</summary>
+    /// the other quad or the rover parked in the bay: refused).</summary>
     [Fact]
     public void TwoQuadsAreSavedAndReloadedUnderTheirIds()
     {
@@ -131,6 +131,11 @@ public class J83_VehicleRecovery : EngineTest
         resetter.ResetVehicle();
         Assert.Equal(new Vector3(10, 0, 5), quadA.transform.position);
         quadB.transform.position = new Vector3(-20, 0, 8);
+        var rover = J98_RemoteRover.Rover(loaded).transform.parent;   // the rover parked in the bay, met by its body's child collider: refused
+        rover.position = new Vector3(100, 0, 50);
+        resetter.ResetVehicle();
+        Assert.Equal(new Vector3(10, 0, 5), quadA.transform.position);
+        rover.position = new Vector3(-40, 0, 0);
         resetter.ResetVehicle();
         Assert.Equal(new Vector3(100, 0, 50), quadA.transform.position);
         Assert.Equal(new Vector3(-20, 0, 8), quadB.transform.position);

@@ -259,7 +259,7 @@ namespace UnityEngine
         public float distance { get; set; }
         public int triangleIndex { get; set; }
         public Collider collider { get => m_Collider; set => m_Collider = value; }
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public Transform transform => rigidbody != null ? rigidbody.transform : m_Collider != null ? m_Collider.transform : null;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
     }
 

@@ -163,14 +163,15 @@ namespace UnityEngine.SceneManagement
             var scene = new Scene(d.handle);
             foreach (var g in scene.GetRootGameObjects()) g.DestroyNow();
             d.loaded = false;
-            s_Scenes.Remove(d);
             if (d.name != "") EngineHost.LogSink?.Invoke("[scene] unloaded: " + d.name);
             if (s_Active == d)
             {
                 s_Active = s_Scenes.FirstOrDefault(s => s.loaded);
                 if (s_Active != null) activeSceneChanged?.Invoke(scene, new Scene(s_Active.handle));
             }
+            // The handler gets the scene with its name, as in the engine; it goes from the list after.
             if (d.name != "") sceneUnloaded?.Invoke(scene);
+            s_Scenes.Remove(d);
         }
         internal static void ResetScenes()
         {

@@ -909,7 +909,11 @@ public class PieceParameters : PieceVitals
 
         // Healing is capped at m_MaxHealth*healthFactor, so open hull damages limit how far the
         // piece can be repaired. Example: 10 damages with 3 open gives a factor of 0.7, and with
-        // max 200 health stops at 140.
+        // max 200 health stops at 140. The factor follows the hull damages open now.
+        if (damageController != null)
+        {
+            healthFactor = (float)(damageController.allDamages.Count - damageController.DamagedCount) / (float)damageController.allDamages.Count;
+        }
         if (Entity.Health.Get() + healthEventData.Delta > m_MaxHealth * healthFactor && healthEventData.Delta > 0)
         {
             healthEventData.Delta = m_MaxHealth * healthFactor - Entity.Health.Get();
@@ -1018,6 +1022,10 @@ public class PieceParameters : PieceVitals
         (buildStepByStepBase as BuildStepByStep).OnBuildComplete -= SetColors;
         (buildStepByStepBase as BuildStepByStep).OnBuildComplete -= onbuild;
         showDustParticle();
+        if (damageController != null)
+        {
+            damageController.PrepareForDestroy();
+        }
         if (Entity.damageType == EntityEventHandler.DamageType.Intentional)
         {
             doOnIntentionalDeath();
@@ -1082,10 +1090,9 @@ public class PieceParameters : PieceVitals
         if (damageController == null)
             return;
 
-        // healthFactor follows the hull damages each time damage particles are managed.
-        healthFactor = (float)(damageController.allDamages.Count - damageController.DamagedCount) / (float)damageController.allDamages.Count;
-
-        if (previousHealth < Entity.Health.Get() || damageController == null)
+        // A piece at 0 HP is being destroyed and opens no leaks, so the ones basicDeathMethod put
+        // back on it go with it.
+        if (previousHealth < Entity.Health.Get() || damageController == null || Entity.Health.Get() <= 0)
         {
             return;
         }

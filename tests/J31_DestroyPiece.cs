@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
@@ -6,7 +7,7 @@ using Xunit;
 
 /// <summary>J31: a piece destroyed by a fatal hit (its EntityEventHandler's ChangeHealth → Death) deletes its saved record
 /// (BuildingData.DeleteData) and announces the destruction; the other piece's record stays. A destroyed room between two
-/// others splits their building in two.</summary>
+/// others splits their building in two. A destroyed hull room takes its leaks, open or not, with it.</summary>
 public class J31_DestroyPiece : EngineTest
 {
     [Fact]
@@ -56,6 +57,20 @@ public class J31_DestroyPiece : EngineTest
         Assert.True(rooms[1] == null);
         Assert.NotNull(rooms[0].GetBuilding());
         Assert.NotSame(rooms[0].GetBuilding(), rooms[2].GetBuilding());
+    }
+
+    [Fact]
+    public void DestroyedHullRoomTakesItsLeaks()
+    {
+        var scene = GameScene.Build();
+        var room = J35_RepairHullAndSockets.HullRoom(scene, new Vector3(30f, 0f, 0f));
+        Hit(room.GetComponent<EntityEventHandler>(), -70f); // 70% of four leaks: two open
+        Assert.Equal(2, Object.FindObjectsOfType<Buildings.Damage.HullDamage>().Count(d => d.isBroken));
+
+        Hit(room.GetComponent<EntityEventHandler>(), -500f);
+        Frames(2);
+        Assert.True(room == null);
+        Assert.Empty(Object.FindObjectsOfType<Buildings.Damage.HullDamage>());
     }
 
     static void Hit(EntityEventHandler entity, float delta)

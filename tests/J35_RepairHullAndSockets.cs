@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Buildings.Damage;
 using Evlemex.OccupyMars.ElecSubsSystem;
 using UltimateSurvival;
+using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +10,7 @@ using Xunit;
 /// broken socket (BasePlugSocket.Repair) puts 25 HP in until it works again at 100; each hit on a hull leak
 /// (HullDamage.ProcessRepair) puts in 450 HP a second of the frame, until the leak is back in the hull's undamaged list.
 /// A room's hull opens leaks as a blast and a further hit take its health (PieceParameters.manageDamageParticle), by the share of health lost.
+/// A weld on the room's shell heals it only up to the share of its leaks shut at that weld (PieceParameters.Try_ChangeHealth).
 /// With empty hands the attack button repairs nothing.</summary>
 public class J35_RepairHullAndSockets : EngineTest
 {
@@ -43,30 +45,7 @@ public class J35_RepairHullAndSockets : EngineTest
         Assert.Equal(PlugSocketStatus.Work, Get<PlugSocketStatus>(socket, "socketStatus"));
         Assert.False(Get<GameObject>(socket, "BrokenFX").activeSelf);
 
-        // A room whose hull holds four leaks (their colliders, kept off the piece's, are off until they open) and ten slots
-        // for its damage effects, placed and built away from the player.
-        var steel = scene.AddItem("Steel", 10, 50);
-        Assert.True(scene.Backpack.TryAddItem(steel, 4, out _));
-        var prefab = BuildingPieces.Module("Hull", steel, 4, 2f);
-        var shell = BuildingPieces.Child(prefab.gameObject, "Shell");
-        shell.AddComponent<BoxCollider>();
-        var hull = shell.AddComponent<HullDamageController>();
-        for (int i = 0; i < 4; i++)
-        {
-            var leak = BuildingPieces.Child(shell, "Leak" + i);
-            leak.transform.localPosition = new Vector3(3f + 2f * i, 0f, 3f);
-            Get<List<Collider>>(prefab, "m_IgnoredColliders").Add(leak.AddComponent<BoxCollider>());
-            leak.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-            leak.AddComponent<HullDamage>().particles = leak.AddComponent<ParticleSystem>();
-        }
-        var fx = BuildingPieces.Child(prefab.gameObject, "DamageFX");
-        for (int i = 0; i < 10; i++) BuildingPieces.Child(fx, "Slot" + i);
-        var smoke = new GameObject("Smoke");
-        smoke.AddComponent<ParticleSystem>();
-        prefab.pieceParameters.damageController = hull;
-        prefab.pieceParameters.damgeParticle = new[] { new UnitVitals.DamageParticle { particleSubstance = SubstanceType.Oxygen, particlePrefab = smoke, particleParent = fx.transform } };
-        var room = BuildingPieces.Place(scene, prefab, new Vector3(30f, 0f, 0f));
-        for (int i = 0; i < 4; i++) { Assert.True(room.GetComponent<BuildStepByStep>().TryAddComponent(new[] { FPTool.ToolPurpose.BuildObjects }, 1f)); Frames(10); }
+        var room = HullRoom(scene, new Vector3(30f, 0f, 0f));
         scene.Player.transform.position = Vector3.zero;
         var controller = room.pieceParameters.damageController;
         var damages = controller.allDamages;
@@ -89,6 +68,11 @@ public class J35_RepairHullAndSockets : EngineTest
         var open = damages.FindAll(d => d.isBroken);
         Assert.Equal(3, open.Count);
 
+        // The player welds the shell first: it heals only up to the cap its open leaks leave, 100 x 1/4.
+        var health = room.GetComponent<EntityEventHandler>().Health;
+        scene.Player.transform.position = room.transform.position - new Vector3(0f, 0f, 1.5f);
+        Assert.Equal(new[] { 20f, 25f }, Held(() => Mathf.Round(health.Get()), 30));
+
         // The player walks up to each open leak and welds it.
         foreach (var damage in open)
         {
@@ -100,7 +84,41 @@ public class J35_RepairHullAndSockets : EngineTest
         }
         Assert.Empty(controller.currentDamaged);
         Assert.Equal(4, controller.unDamaged.Count);
+        // With every leak welded, the shell heals past that cap, 7 HP a weld.
+        scene.Player.transform.position = room.transform.position - new Vector3(0f, 0f, 1.5f);
+        Assert.Equal(new[] { 25f, 32f, 39f, 46f, 53f, 60f, 67f }, Held(() => Mathf.Round(health.Get()), 30));
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holder made its NPC controller: nothing threw
+    }
+
+    /// <summary>
+    /// A room whose hull holds four leaks (their colliders, kept off the piece's, are off until they open) and ten slots for
+    /// its damage effects, placed and built at <paramref name="at"/> from steel put in the backpack.
+    /// </summary>
+    internal static BuildingPiece HullRoom(GameScene scene, Vector3 at)
+    {
+        var steel = scene.AddItem("Steel", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(steel, 4, out _));
+        var prefab = BuildingPieces.Module("Hull", steel, 4, 2f);
+        var shell = BuildingPieces.Child(prefab.gameObject, "Shell");
+        shell.AddComponent<BoxCollider>();
+        var hull = shell.AddComponent<HullDamageController>();
+        for (int i = 0; i < 4; i++)
+        {
+            var leak = BuildingPieces.Child(shell, "Leak" + i);
+            leak.transform.localPosition = new Vector3(3f + 2f * i, 0f, 3f);
+            Get<List<Collider>>(prefab, "m_IgnoredColliders").Add(leak.AddComponent<BoxCollider>());
+            leak.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+            leak.AddComponent<HullDamage>().particles = leak.AddComponent<ParticleSystem>();
+        }
+        var fx = BuildingPieces.Child(prefab.gameObject, "DamageFX");
+        for (int i = 0; i < 10; i++) BuildingPieces.Child(fx, "Slot" + i);
+        var smoke = new GameObject("Smoke");
+        smoke.AddComponent<ParticleSystem>();
+        prefab.pieceParameters.damageController = hull;
+        prefab.pieceParameters.damgeParticle = new[] { new UnitVitals.DamageParticle { particleSubstance = SubstanceType.Oxygen, particlePrefab = smoke, particleParent = fx.transform } };
+        var room = BuildingPieces.Place(scene, prefab, at);
+        for (int i = 0; i < 4; i++) { Assert.True(room.GetComponent<BuildStepByStep>().TryAddComponent(new[] { FPTool.ToolPurpose.BuildObjects }, 1f)); Frames(10); }
+        return room;
     }
 
     /// <summary>The attack button held for frames of a tenth of a second: the values read after each frame, as they change.</summary>

@@ -13,7 +13,8 @@ using Xunit;
 /// backpack, deletes that save entry and removes the pickup from the world; a full backpack and hotbar take nothing.
 /// The game saved and loaded, the pickup left lying is back with its stack, the one taken is not. Items placed in the
 /// scene (saved by their ItemParentSaver): one taken stays gone after a load, one refused for a full inventory is
-/// still there; a stack partly taken comes back with its rest.</summary>
+/// still there; a stack partly taken comes back with its rest. A plain pickup clicked is taken up into the player's hold
+/// (DragableObject.OnInteract, once the animator holds it); interact pressed again stows its stack in the inventory.</summary>
 public class J18_PickupSaved : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -84,6 +85,36 @@ public class J18_PickupSaved : EngineTest
         Assert.Equal(1f, loaded.Single(p => p.ItemToAdd.CurrentInStack == 5).transform.position.x, 2);
     }
 
+    [Fact]
+    public void PickupTakenUpIsHeldAndInteractStowsIt()
+    {
+        var scene = Start(Carried, out _);
+        var steel = GameObject.Find("Steel").GetComponent<ItemPickup>();
+        var animator = scene.Body.GetComponent<Animator>();
+
+        // A click on the steel (the double click's wait out): the animator picks it up, then holds it; it is in his hands.
+        Interact();
+        Wait();
+        animator.Play("pickup_large", 4);
+        Wait();
+        animator.Play("pickup_large_idle", 4);
+        Wait();
+        Assert.Same(scene.Body.largeDragObjectParent, steel.transform.parent);
+
+        // Interact pressed again: the stack goes into the backpack and hotbar, the pickup leaves the world.
+        Interact();
+        Wait();
+        Assert.Equal(2, scene.Backpack.GetItemCount("Steel") + scene.HotbarContainer.GetItemCount("Steel"));
+        Assert.True(steel == null);
+    }
+
+    /// <summary>Real time passes (the double click's wait, the game's polled waits) and frames run.</summary>
+    static void Wait()
+    {
+        System.Threading.Thread.Sleep(300);
+        Frames(10);
+    }
+
     /// <summary>The free play game started (the loading screen's start button), the ground under the player, the
     /// tablet's inventory page opened.</summary>
     static GameScene Start(System.Action<GameScene> more, out Collider ground)
@@ -147,6 +178,25 @@ public class J18_PickupSaved : EngineTest
         dropPoint.localPosition = new Vector3(0f, 0f, 1f);
         hands.AddComponent<ChangeParentAfterStart>().where = dropPoint;
         GameScene.Crosshair();
+    }
+
+    /// <summary>The kinds, and steel: 2 lying in front of the player (a large pickup); the player's hold for large things, and
+    /// his animator's pickup layer.</summary>
+    static void Carried(GameScene scene)
+    {
+        Kinds(scene);
+        scene.AddItem("Steel", 11, 10);
+        var go = new GameObject("Steel");
+        go.transform.position = new Vector3(0f, 0f, 1f);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
+        var pickup = go.AddComponent<ItemPickup>();
+        pickup.m_DefaultItem = "Steel";
+        pickup.m_DefaultAmount = 2;
+        Set(pickup, "animationSupportType", DragableObject.AnimationSupport.Large);
+        scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
+        scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);
+        scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };
     }
 
     /// <summary>The kinds, and a place whose ItemParentSaver lists what lies there: ice ×3 in front of the player,

@@ -12,7 +12,8 @@ using static UltimateSurvival.ItemProperty;
 /// freed, and a second pick finds nothing. The food processor (FoodProcessingUnit, built: its build steps' completion sets up its
 /// slots) turns the produce the player puts in its slots into ProcessedFood on its shelf when started
 /// (startProcessing), the produce taken; the seed machine (SeedMachine.startCombine) turns two seed packs into seeds
-/// on its shelf. With nothing in the slots, both refuse.
+/// on its shelf. With nothing in the slots, both refuse. A click on a young plant (PlayerInputHandler → Plant.OnInteractEnd)
+/// puts the plant into the inventory and frees its place.
 /// </summary>
 public class J49_HarvestAndProcess : EngineTest
 {
@@ -56,6 +57,37 @@ public class J49_HarvestAndProcess : EngineTest
         Frames(1);
         build.CheckIfFinished();
         return device;
+    }
+
+    /// <summary>The player's input handler, and his hands (FPManager) with the point in front of him that things are dropped at;
+    /// the HUD's crosshair prompt; the loading screen's start button clicked.</summary>
+    internal static void Hands(GameScene scene)
+    {
+        GameScene.Crosshair();
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // Build leaves it out
+        var hands = new GameObject("FPManager");
+        hands.SetActive(false);
+        hands.transform.SetParent(scene.Player.transform, false);
+        hands.AddComponent<FPManager>();
+        var dropPoint = Child(scene.Player.gameObject, "DropPoint").transform;
+        dropPoint.localPosition = new Vector3(0f, 0f, 1f);
+        hands.AddComponent<ChangeParentAfterStart>().where = dropPoint;
+        GameScene.Deserialized(hands);
+        hands.SetActive(true);
+        scene.DataManager.ClickStartButton();
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+    }
+
+    /// <summary>The player clicks interact (pressed and let go), and the double click's wait runs out.</summary>
+    internal static void Click()
+    {
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState("Interact", true);
+        Frames(2);
+        input.SetButtonState("Interact", false);
+        Frames(2);
+        System.Threading.Thread.Sleep(300);
+        Frames(2);
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -133,5 +165,28 @@ public class J49_HarvestAndProcess : EngineTest
         place.OnInteract(m_Scene.Player); // nothing left to pick
         Assert.Equal(picked, m_Scene.Backpack.GetItemCount("Tomato"));
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the HUD's crosshair prompted at the plant without an exception
+    }
+
+    [Fact]
+    public void UnripePlantClickedGoesIntoTheBackpack()
+    {
+        m_Scene = GameScene.Build();
+        J48_Plants.Tomato(m_Scene);
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var prefab = Child(prefabs, "TomatoPlantItem"); // the plant item's object in the world
+        prefab.AddComponent<Rigidbody>();
+        prefab.AddComponent<BoxCollider>();
+        prefab.AddComponent<PlantItemPickup>().anim = prefab.AddComponent<Animator>();
+        m_Scene.Database.FindItemByName("TomatoPlant", out var plantItem);
+        plantItem.WorldObject = prefab;
+        var place = J48_Plants.Hub(100f, out _).PlacesForPlants[0];
+        place.Seat("TomatoSeeds", "Tomato", 0f, 0f, 1);
+        Hands(m_Scene);
+
+        Click(); // on the young plant in front of him
+        Assert.Equal(1, m_Scene.Backpack.GetItemCount("TomatoPlant") + m_Scene.HotbarContainer.GetItemCount("TomatoPlant"));
+        Assert.Null(place.plant);
+        Assert.Null(Object.FindObjectOfType<PlantItemPickup>()); // nothing left lying
     }
 }

@@ -11,7 +11,8 @@ using Xunit;
 /// with an efficiency from its distance; each 10-minute tick of the spots (WaterSpotController.AfterMinutes10Update, as
 /// the clock runs it) stores water, and methane and oxygen for its tanks, at that efficiency; a well short of power
 /// gives nothing; its panel's fill button (WellPanel.createWaterBottle) with no bottle refuses, with a part-empty bottle
-/// in the hotbar fills a full one from the stored water. Start: the build steps finishing (CheckIfFinished, nothing left
+/// in the hotbar fills a full one from the stored water, which a click on it (DeviceCreatedItem.OnInteractEnd) puts into the
+/// inventory. Start: the build steps finishing (CheckIfFinished, nothing left
 /// to add) on a terrain tile holding a spot linked as the loading screen's start button links spots; tanks built on its
 /// sockets.</summary>
 public class J79_Well : EngineTest
@@ -159,6 +160,20 @@ public class J79_Well : EngineTest
         Assert.Equal(100f, well.waterCreatedItem.ItemToAdd.GetPropertyValue("Durability").Float.Current);
         Frames(110);
         Assert.True(well.waterCreatedItem.GetComponent<Collider>().enabled);
+
+        // The player, in front of the full bottle (its object in the world a pickup), clicks it: it is in his inventory, none left lying.
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        bottle.ItemData.WorldObject = Child(prefabs, "WaterBottle");
+        bottle.ItemData.WorldObject.AddComponent<BoxCollider>();
+        bottle.ItemData.WorldObject.AddComponent<ItemPickup>().m_DefaultItem = "Water Bottle";
+        J49_HarvestAndProcess.Hands(scene);
+        scene.Player.transform.position = new Vector3(16, 0, 9);
+        J49_HarvestAndProcess.Click();
+        var taken = scene.HotbarContainer.GetItem("Water Bottle") ?? scene.Backpack.GetItem("Water Bottle");
+        Assert.NotNull(taken);
+        Assert.Equal(100f, taken.GetPropertyValue("Durability").Float.Current);
+        Assert.Null(Object.FindObjectOfType<ItemPickup>()); // nothing left lying
     }
 
     static DeviceCreatedItem Holder(GameObject parent, string name)

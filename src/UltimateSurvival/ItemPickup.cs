@@ -3,6 +3,7 @@ using Evlemex.OccupyMars.Explosions;
 using Evlemex.OccupyMars.SaveSystem;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival.GUISystem;
+using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -181,6 +182,63 @@ namespace UltimateSurvival
                 return;
             }
             base.Start();
+        }
+
+        /// <summary>Works out the hold parameters (size, hold parent) before the drag starts, as a fresh drop gets them.</summary>
+        public override void OnInteract(PlayerEventHandler player)
+        {
+            SetObjectSize();
+            base.OnInteract(player);
+        }
+
+        /// <summary>Takes the stack into the inventory; true when anything went in.</summary>
+        public override bool doOnTimeEnd(PlayerEventHandler player)
+        {
+            ItemParentSaverOnInteract();
+            return TakeToInventory();
+        }
+
+        /// <summary>
+        /// Returns false with nothing changed when in a vehicle or when nothing fit.
+        /// </summary>
+        private bool TakeToInventory()
+        {
+            if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle) return false;
+
+            bool added = AddToInventory(out int amountAdded);
+
+            if (added)
+            {
+                GameEvents.Instance.CallOnItemPick(m_DefaultItem);
+                GameEvents.Instance.CallOnCPickup(m_DefaultItem, (ulong)m_DefaultAmount);
+
+                if (m_OnDestroySound) GameController.Audio.Play2D(m_OnDestroySound, m_OnDestroyVolume);
+                else PlaySound();
+
+                NotificationController.Instance.PushConsoleMessage(new GroupMessageItemData(ItemToAdd.ItemData, amountAdded));
+
+                if (useItemPickupSave) PickableItemsManager.Remove(this);
+
+                DoAfterPickUp.Invoke();
+
+                // On a partial add the rest stays in the world with a smaller stack and the object is kept.
+                if (amountAdded < ItemToAdd.CurrentInStack)
+                {
+                    ShowFullInventoryMessage();
+                    ItemToAdd.CurrentInStack -= amountAdded;
+                    initSave();
+                    return added;
+                }
+
+                Destroy(destroingObjAfterPickUp ? destroingObjAfterPickUp : gameObject);
+                return added;
+            }
+
+            // When nothing fit, the full-inventory message shows at most once every 2 seconds.
+            if (NotificationController.Instance.LastFullInventoryMessageTime + 2f < Time.time)
+                ShowFullInventoryMessage();
+
+            return added;
         }
 
         /// <summary>Tells the player the inventory is full (alert voice and a red console line) and notes the time.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation module (UnityEngine.AnimationModule, UnityEngine.Animations): Animator keeps its parameters, layer weights and the state it was told to play, and tells the controller's StateMachineBehaviours; no pose is computed, IK calls do nothing.
+// Stand-in for Unity's animation module (UnityEngine.AnimationModule, UnityEngine.Animations): Animator keeps its parameters, layer weights and the state it was told to play (its full path under its layer's name), and tells the controller's StateMachineBehaviours; no pose is computed, IK calls do nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,12 +74,14 @@ namespace UnityEngine
         public bool isValid => true;
     }
 
-    /// <summary>The controller's clips, parameters, state tags and StateMachineBehaviours are set by the host that builds the object.</summary>
+    /// <summary>The controller's clips, parameters, layer names, state tags and StateMachineBehaviours are set by the host that builds the object.</summary>
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
         public List<AnimatorControllerParameter> declaredParameters { get; } = new List<AnimatorControllerParameter>();
         public List<StateMachineBehaviour> behaviours { get; } = new List<StateMachineBehaviour>();
+        /// <summary>The layers' names by index, which a state's full path starts with (unnamed: "Base Layer" for layer 0, else "Layer" and its index).</summary>
+        public Dictionary<int, string> layerNames { get; } = new Dictionary<int, string>();
         public Dictionary<string, string> stateTags { get; } = new Dictionary<string, string>();
     }
 
@@ -222,7 +224,7 @@ namespace UnityEngine
             return new AnimatorStateInfo
             {
                 m_ShortHash = StringToHash(s.name),
-                m_FullHash = StringToHash((layerIndex == 0 ? "Base Layer" : "Layer" + layerIndex) + "." + s.name),
+                m_FullHash = StringToHash((m_Controller != null && m_Controller.layerNames.TryGetValue(layerIndex, out var layer) ? layer : layerIndex == 0 ? "Base Layer" : "Layer" + layerIndex) + "." + s.name),
                 m_TagHash = tag != null ? StringToHash(tag) : 0,
                 m_Length = s.length, m_Speed = speed,
                 m_Normalized = enabled ? (Time.time - s.start) * speed / Mathf.Max(1e-6f, s.length) : 0f,

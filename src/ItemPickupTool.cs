@@ -57,12 +57,6 @@ public class ItemPickupTool : ItemPickup
         GameController.Crossair.listOfMessages[0].UpdateTextColor(allowInteraction);
     }
 
-    public override bool doOnTimeEnd(PlayerEventHandler player)
-    {
-        ItemParentSaverOnInteract();
-        return TakeToInventory();
-    }
-
     public override void OnInteract(PlayerEventHandler player)
     {
         if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle) return;
@@ -98,54 +92,6 @@ public class ItemPickupTool : ItemPickup
         {
             return PlayerAnimatorController.Instance.IsPickupAnimationActive;
         }, action, DragableObject.dragCancellationToken.Token);
-    }
-
-    /// <summary>
-    /// Returns false with nothing changed when in a vehicle or when nothing fit.
-    /// </summary>
-    private bool TakeToInventory()
-    {
-        if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle) return false;
-
-        int amountAdded;
-
-        bool added = AddToInventory(out amountAdded);
-
-        if (added)
-        {
-            GameEvents.Instance.CallOnItemPick(m_DefaultItem);
-            GameEvents.Instance.CallOnCPickup(m_DefaultItem, (ulong)m_DefaultAmount);
-
-            if (m_OnDestroySound) GameController.Audio.Play2D(m_OnDestroySound, m_OnDestroyVolume);
-            else PlaySound();
-
-            NotificationController.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(this.ItemToAdd.ItemData, amountAdded));
-
-            if (useItemPickupSave) PickableItemsManager.Remove(this);
-
-            DoAfterPickUp.Invoke();
-
-
-            // On a partial add the rest stays in the world with a smaller stack and the object is
-            // kept. For example, 5 on the ground with 3 added leaves 2.
-            if (amountAdded < ItemToAdd.CurrentInStack)
-            {
-                ShowFullInventoryMessage();
-                ItemToAdd.CurrentInStack -= amountAdded;
-                initSave();
-                return added;
-            }
-
-
-            Destroy(destroingObjAfterPickUp ? destroingObjAfterPickUp : gameObject);
-            return added;
-        }
-
-        // When nothing fit, the full-inventory message shows at most once every 2 seconds.
-        if (NotificationController.Instance.LastFullInventoryMessageTime + 2f < Time.time)
-            ShowFullInventoryMessage();
-
-        return added;
     }
 
     private void TakeToHands()

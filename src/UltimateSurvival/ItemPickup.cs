@@ -191,7 +191,6 @@ namespace UltimateSurvival
             base.OnInteract(player);
         }
 
-        /// <summary>Takes the stack into the inventory; true when anything went in.</summary>
         public override bool doOnTimeEnd(PlayerEventHandler player)
         {
             ItemParentSaverOnInteract();
@@ -205,7 +204,9 @@ namespace UltimateSurvival
         {
             if (GameControllerSecond.Instance.PlayerState1 == GameControllerSecond.PlayerState.Vehicle) return false;
 
-            bool added = AddToInventory(out int amountAdded);
+            int amountAdded;
+
+            bool added = AddToInventory(out amountAdded);
 
             if (added)
             {
@@ -215,13 +216,15 @@ namespace UltimateSurvival
                 if (m_OnDestroySound) GameController.Audio.Play2D(m_OnDestroySound, m_OnDestroyVolume);
                 else PlaySound();
 
-                NotificationController.Instance.PushConsoleMessage(new GroupMessageItemData(ItemToAdd.ItemData, amountAdded));
+                NotificationController.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(this.ItemToAdd.ItemData, amountAdded));
 
                 if (useItemPickupSave) PickableItemsManager.Remove(this);
 
                 DoAfterPickUp.Invoke();
 
-                // On a partial add the rest stays in the world with a smaller stack and the object is kept.
+
+                // On a partial add the rest stays in the world with a smaller stack and the object is
+                // kept. For example, 5 on the ground with 3 added leaves 2.
                 if (amountAdded < ItemToAdd.CurrentInStack)
                 {
                     ShowFullInventoryMessage();
@@ -229,6 +232,7 @@ namespace UltimateSurvival
                     initSave();
                     return added;
                 }
+
 
                 Destroy(destroingObjAfterPickUp ? destroingObjAfterPickUp : gameObject);
                 return added;

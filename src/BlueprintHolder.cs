@@ -28,7 +28,8 @@ public class BlueprintHolder : MonoSingleton<BlueprintHolder>
     /// <summary>
     /// Weighted pick. The roll is in [0, maxWeight), and the loop walks the cumulative weights.
     /// With usable weights 3, 5, 2, maxWeight is 10, and a roll of 6 stops at index 1 because 3+5
-    /// &gt; 6. The result is -1 when nothing matches, including on an empty list.
+    /// &gt; 6. Entries not usable add nothing to the walk. The result is -1 when nothing matches,
+    /// including on an empty list.
     /// </summary>
     public int GetRandomBlueprint()
     {
@@ -43,7 +44,7 @@ public class BlueprintHolder : MonoSingleton<BlueprintHolder>
                 // to the same blueprint.
                 return i;
             }
-            else
+            else if (currentBlueprints[i].usable)
             {
                 temporaryWeight += (int)currentBlueprints[i].techBoard.Weight;
             }

@@ -10,8 +10,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J84: a Blueprint used from the inventory (ItemContainer.UseElement) with the tablet open draws a weighted
-/// random tech board (BlueprintHolder.GetRandomBlueprint): the board is added to its category, the blueprint used up
-/// and "TechData?tag=BlueprintIDs&lt;n&gt;" saved; with the tablet closed nothing is used.</summary>
+/// random tech board (BlueprintHolder.GetRandomBlueprint; a board not usable weighs nothing in the draw): the board is
+/// added to its category, the blueprint used up and "TechData?tag=BlueprintIDs&lt;n&gt;" saved; with the tablet closed
+/// nothing is used.</summary>
 public class J84_Blueprints : EngineTest
 {
     [Fact]
@@ -50,12 +51,14 @@ public class J84_Blueprints : EngineTest
             return b;
         }
         var a = Board(TechBoard.BoardWeight.X);
-        var b = Board(TechBoard.BoardWeight.I);
+        var b = Board(TechBoard.BoardWeight.VIII);
+        var unusable = Board(TechBoard.BoardWeight.VIII); // listed first, never drawn: its weight shifts none of the others'
         var holderGo = new GameObject("Blueprints");
         holderGo.SetActive(false);
         var holder = holderGo.AddComponent<BlueprintHolder>();
         var entryType = typeof(BlueprintHolder).GetNestedType("UsableBlueprint", System.Reflection.BindingFlags.NonPublic);
         var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
+        list.Add(Activator.CreateInstance(entryType, unusable, false));
         list.Add(Activator.CreateInstance(entryType, a, true));
         list.Add(Activator.CreateInstance(entryType, b, true));
         Set(holder, "usableBlueprints", list);
@@ -73,13 +76,13 @@ public class J84_Blueprints : EngineTest
         touchscreen.opened = true;
         scene.Backpack.UseElement(slot);
         Assert.Equal(1, slot.CurrentItem.CurrentInStack);
-        var first = Assert.Single(category.TechBoards);
-        int n = first == a ? 0 : 1;
-        Assert.Equal(n, ES2.Load<int>("TechData?tag=BlueprintIDs" + n));
+        // b outweighs a 31870000 to 1: the draw is b's.
+        Assert.Same(b, Assert.Single(category.TechBoards));
+        Assert.Equal(2, ES2.Load<int>("TechData?tag=BlueprintIDs2"));
 
         scene.Backpack.UseElement(slot);
         Assert.False(slot.ItemHolder.HasItem);
         Assert.Equal(2, category.TechBoards.Count);
-        Assert.True(ES2.Exists("TechData?tag=BlueprintIDs" + (1 - n)));
+        Assert.True(ES2.Exists("TechData?tag=BlueprintIDs1"));
     }
 }

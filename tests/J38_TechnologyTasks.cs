@@ -10,7 +10,7 @@ using Xunit;
 /// J38: a technology's task counts what the player consumes. In free play (the statistics record consumption there),
 /// water drunk by a double click on its hotbar slot (the inventory's Consume action, the tablet's inventory page open) raises OnConsumed;
 /// the task's event reaches checkRecipe, and once the water drunk reaches the task's requirement the task is completed
-/// and the technology is ToClaim. A quest item is not drunk and counts nothing. The rover left (its cancel handler) reports
+/// and the technology is ToClaim; each task done marks its own requirement box. A quest item is not drunk and counts nothing. The rover left (its cancel handler) reports
 /// the distance it was driven: a task of driving it 50 m is done after a longer drive, not after a shorter one.
 /// </summary>
 public class J38_TechnologyTasks : EngineTest
@@ -32,12 +32,18 @@ public class J38_TechnologyTasks : EngineTest
         {
             var water = scene.AddItem("Water", 40, 5, GameScene.Float("Thirst Change", 10f), new ItemProperty.Value("Can Consume", ItemProperty.Type.Bool, true));
             var tree = new TechTreeScreen(scene);
-            var task = UnityEngine.ScriptableObject.CreateInstance<TreePlayerRecipe>();
-            GameScene.Set(task, "requirementType", TechTreeEnums.PlayerRequirementType.consume);
-            task.consumeName = "Water";
-            task.taskRequirement = 2f;
+            TreePlayerRecipe Drink(float amount)
+            {
+                var drink = UnityEngine.ScriptableObject.CreateInstance<TreePlayerRecipe>();
+                GameScene.Set(drink, "requirementType", TechTreeEnums.PlayerRequirementType.consume);
+                drink.consumeName = "Water";
+                drink.taskRequirement = amount;
+                return drink;
+            }
+            var task = Drink(2f);
+            var tasks = new List<TreeBaseReceipe> { Drink(1f), task, Drink(2f) }; // the first done alone, then two together
             var basics = tree.Add("Basics", TechTreeEnums.Category.Botany, 0);
-            var hydration = tree.Add("Hydration", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { task }, false, basics);
+            var hydration = tree.Add("Hydration", TechTreeEnums.Category.Botany, 1, tasks, false, basics);
             tree.AddStarters(TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
             tree.Start();
             Assert.Equal(TechTreeEnums.TechnologyState.Unlocked, hydration.techState);
@@ -66,6 +72,7 @@ public class J38_TechnologyTasks : EngineTest
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, hydration.techState);
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, tree.Controller.technologyStatus[hydration.TechnologyId]);
             Assert.Contains(hydration.completedReceipes, r => r == task);
+            Assert.All(Get<List<TechTreeRequirementElement>>(hydration, "reqList").GetRange(0, tasks.Count), box => Assert.Equal(TechTreeEnums.TechnologyState.Completed, box.reqState));
             // The inventory page and the HUD as the scene holds them: the slots' selection runs without an exception logged.
             Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
         }

@@ -7,14 +7,14 @@ using Xunit;
 /// J43: what the crusher takes in (ShredderBase.AddResources, called by its recycler for each rock or item crushed)
 /// goes into the crusher's inventory as the resource's item, the mass cut to whole units and spread over stacks, and the resource change is
 /// told to the game; a resource with no item in the database is dropped. The crusher is a small shredder with its
-/// panel, as its building prefab holds them.
+/// panel, as its building prefab holds them. In free play the game's statistics count the resources now held.
 /// </summary>
 public class J43_ShredderMagazine : EngineTest
 {
     [Fact]
     public void CrushedMassLandsInTheCrusherInventory()
     {
-        var scene = GameScene.Build();
+        var scene = GameScene.Build(mode: GameMode.FreePlay);
         scene.AddItem("Iron", 50, 40);
         scene.AddItem("Calcium", 51, 100);
 
@@ -48,5 +48,8 @@ public class J43_ShredderMagazine : EngineTest
         Assert.Equal(12, crusher.GetItemCount("Calcium"));
         Assert.Equal(0, crusher.GetItemCount("Uranium"));
         Assert.Equal(new List<(RockResources, int)> { (RockResources.Iron, 64), (RockResources.Calcium, 12), (RockResources.Iron, 5) }, changes);
+        var statistics = scene.Statistics.resourcesStatistics; // wired by the wrist device's start
+        Assert.Equal(69uL, statistics.currentResourcesCount.GetRecordValue("Iron").value);
+        Assert.Equal(12uL, statistics.currentResourcesCount.GetRecordValue("Calcium").value);
     }
 }

@@ -521,9 +521,8 @@ namespace Statistics
 
 			public void OnResourceChange(RockResources type, int value, bool removeFromTotal)
 			{
-				// value is subtracted from the current count, read as ulong and narrowed to int.
-				int num = (int)currentResourcesCount.GetRecordValue(type.ToString()).value - value;
-				currentResourcesCount.AddRecord(type.ToString(), new DictionaryListsUlong((ulong)num));
+				// AddRecord adds to the current count; a loss comes as a negative value and wraps it back down.
+				currentResourcesCount.AddRecord(type.ToString(), new DictionaryListsUlong((ulong)value));
 				// Totals grow with gains. A loss reaches the total only when the caller sets
 				// removeFromTotal.
 				if (value > 0 || removeFromTotal)

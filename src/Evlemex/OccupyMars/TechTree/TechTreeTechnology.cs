@@ -514,12 +514,13 @@ namespace Evlemex.OccupyMars.TechTree
 
 
                     // Maps the position in the uncompleted list back to the requirement box. Each
-                    // box already completed at or before that position shifts it right by one.
-                    // Example: with unlockedRecipesIndexes {0}, uncompleted index 1 is box 2.
+                    // box already completed, taken in ascending order, at or before the box reached
+                    // so far shifts it right by one. Example: with unlockedRecipesIndexes {0, 1},
+                    // uncompleted index 0 is box 2.
                     int index = indexuncompleted;
-                    foreach (int i in unlockedRecipesIndexes)
+                    foreach (int i in new SortedSet<int>(unlockedRecipesIndexes))
                     {
-                        if (indexuncompleted >= i)
+                        if (index >= i)
                         {
                             index++;
                         }

@@ -10,7 +10,8 @@ using Xunit;
 
 /// <summary>J16: PlayerDayCycle on the game clock (UniStorm's minutes → MainTimeControler): each 10-minute tick adds a
 /// tick awake and the tired warning fires once the player has been awake over 13.6 hours; a temperature under the
-/// cold limit hurts the player every second minute, and a mild one does not. Sleep: Bed.OnInteract opens the tablet's
+/// cold limit hurts the player every second minute and warns to find shelter while it lasts (no warning once it is mild
+/// again), and a mild one does not hurt. Sleep: Bed.OnInteract opens the tablet's
 /// sleep page (TimerPanel), its dial picks the wake time (capped by the oxygen left), TimerPanel.FallASleep → ProceedSleep
 /// runs the clock to it (the calendar's next day, the well's 10-minute work, the hacking cooldown's hours) and OnWakeUp
 /// reports the hours slept, hours awake reset and health full; on a tilted rover refused.</summary>
@@ -21,6 +22,7 @@ public class J16_FatigueCold : EngineTest
     {
         var scene = GameScene.Build(90);
         Set(scene.DayCycle, "overnightDamge", 40f); // the scene's setting: health a cold night takes
+        Set(scene.DayCycle, "timeBetweenWarnings", 30f); // the scene's setting: seconds between "find shelter" warnings
         scene.DayCycle.HoursAwake = 80; // as a save loads it: 13 h 20 min awake
         scene.Clock.updateFromForce(8, 10);
         Frames(10);
@@ -49,6 +51,19 @@ public class J16_FatigueCold : EngineTest
         Assert.Equal(afterSecond, scene.Player.Health.Get());
         scene.Clock.updateFromForce(9, 4);
         Assert.Equal(afterSecond - (health - afterSecond), scene.Player.Health.Get(), 3);
+
+        // Mild again at 10:00, before the first "find shelter" warning is due: none comes. Cold again at 11:00 and
+        // staying cold: one warning each 30 seconds.
+        int warnings = 0;
+        scene.GameEvents.OnConsoleNotification += (type, priority, log) => { if (type == InfoPanelManager.MType.Alert) warnings++; };
+        scene.Clock.TemperatureByHour[10] = -20;
+        scene.Clock.updateFromForce(10, 0);
+        for (int i = 0; i < 4; i++) EngineHost.Frame(10f);
+        Assert.Equal(0, warnings);
+        scene.Clock.TemperatureByHour[11] = -60;
+        scene.Clock.updateFromForce(11, 0);
+        for (int i = 0; i < 7; i++) EngineHost.Frame(10f);
+        Assert.Equal(2, warnings);
     }
 
     [Fact]

@@ -133,6 +133,7 @@ namespace UltimateSurvival
 
 		private TemperatureState currentTemperatureState = TemperatureState.Normal;
 		private bool WarningAlreadyShown;
+		private Coroutine sendWarningsCoroutine;
 		#endregion
 
 		#region NEW WEATHER
@@ -413,7 +414,7 @@ namespace UltimateSurvival
 		        {
 			        WarningAlreadyShown = false;
 			        currentTemperatureState = TemperatureState.Normal;
-			        GameController.Instance.StopCoroutine(SendWarnings());
+			        GameController.Instance.StopCoroutine(sendWarningsCoroutine);
 			        NotificationController.Instance.ChangeWarningIconState(WarningIconType.Night, false, false);	    
 		        }
 		        else if (GameControllerSecond.unistorm.GetNextHourTemperature() < lowTemperatureValue && !WarningAlreadyShown)
@@ -443,7 +444,7 @@ namespace UltimateSurvival
 		        if (currentTemperatureState != TemperatureState.Low)
 		        {
 			        currentTemperatureState = TemperatureState.Low;
-			        GameController.Instance.StartCoroutine(SendWarnings());
+			        sendWarningsCoroutine = GameController.Instance.StartCoroutine(SendWarnings());
 			        NotificationController.Instance.ChangeWarningIconState(WarningIconType.Night, true, false);
 		        }
 	        }
@@ -972,11 +973,11 @@ namespace UltimateSurvival
 						Color.red, 50, InfoPanelManager.MType.Alert);
 				}
 			}
-			// The warning chain restarts itself while the state stays Low and ends on the first
-			// pass after it changes. It runs on GameController, not on this object.
+			// The warning chain restarts itself while the state stays Low; a return to Normal
+			// stops it. It runs on GameController, not on this object.
 			if (currentTemperatureState == TemperatureState.Low)
 			{
-				GameController.Instance.StartCoroutine(SendWarnings());
+				sendWarningsCoroutine = GameController.Instance.StartCoroutine(SendWarnings());
 			}
 		}
 

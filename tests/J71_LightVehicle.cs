@@ -11,7 +11,8 @@ using UnityStandardAssets.Vehicles.Car;
 using Xunit;
 
 /// <summary>J71: the quad entered (LightVehicleEnabler.EnableVehicle, as its OnInteract calls it): with a good board the
-/// player is seated; driving draws the battery and an emptied battery lowers the engine power and speed limit; getting
+/// player is seated; driving draws the battery (with the large accumulator researched, its shown store grows by half and a drive
+/// draws no more of it) and an emptied battery lowers the engine power and speed limit; getting
 /// off is refused at speed, stopped the player is out and the ride is reported as the quad's with its distance; with the board broken or taken out the circuit check refuses
 /// entry; boost (the player's input, read by the quad's update) fires no jet until the rocket engine part is drag-built
 /// onto its mount, then the jet pushes the quad and heats. With the welder drawn the quad's interact refuses entry and leaves
@@ -153,6 +154,16 @@ public class J71_LightVehicle : EngineTest
         Assert.True(enabler.batteryController.GetBatteryLevel() < full);
         Assert.Equal(40f, limiter.speedLimit, 1);
 
+        // The large accumulator researched (150 %): the battery shows half as much again, and a drive draws what it drew before.
+        float drawn = full - enabler.batteryController.GetBatteryLevel();
+        var accumulator = scene.GameControllerSecond.PossibleFeatures.FindNecessaryFeature<LargeConvertibleAccumulatorFeature>();
+        Set(accumulator, "featureLevel", new Dictionary<int, float> { { 1, 150f } });
+        scene.GameControllerSecond.PossibleFeatures.UnlockLargeConvertibleAccumulator();
+        Assert.Equal(150f, enabler.batteryController.GetMaxStoreToShow());
+        float shown = enabler.batteryController.GetActualStoreToShow();
+        for (int i = 0; i < 10; i++) EngineHost.Frame(1f);
+        Assert.Equal(drawn, shown - enabler.batteryController.GetActualStoreToShow(), 3);
+
         // Boost held with no engine on the jet mount: no jet, no push, no jet gauge.
         var input = Rewired.ReInput.players.GetPlayer(0);
         var body = go.GetComponent<Rigidbody>();
@@ -176,8 +187,8 @@ public class J71_LightVehicle : EngineTest
         Frames(2);
         Assert.False(enabler.jetController.isJetInUse);
 
-        // A long drive empties the battery: the engine power and the speed limit drop.
-        for (int i = 0; i < 12; i++) EngineHost.Frame(100f);
+        // A long drive empties the battery (half as long again with the accumulator): the engine power and the speed limit drop.
+        for (int i = 0; i < 18; i++) EngineHost.Frame(100f);
         Assert.True(limiter.speedLimit < 40f);
 
         // The way driven, as the engine's physics moves the quad (the stand-in moves no body).

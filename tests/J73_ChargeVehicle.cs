@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UltimateSurvival;
 using UnityEngine;
@@ -8,7 +9,7 @@ using Xunit;
 /// <summary>J73: the quad's charging port (its SinglePowerDevice, which its BatteryController listens to) cabled to a generator,
 /// charged on the game clock's 10-minute tick (MainTimeControler → PowerManager.HourUppdate → the port's gain →
 /// BatteryController.OnEnergyGained): a drained battery draws its port's rate, 10 minutes' worth each tick, reported as
-/// vehicle power; reaching the maximum fires the recharge-completed event once and stops the port drawing.</summary>
+/// vehicle power under its vehicle type (as is a solar quad's own charge); reaching the maximum fires the recharge-completed event once and stops the port drawing.</summary>
 public class J73_ChargeVehicle : EngineTest
 {
     [Fact]
@@ -24,13 +25,15 @@ public class J73_ChargeVehicle : EngineTest
         quad.SetActive(true);
         Frames(3);
         var battery = enabler.batteryController;
+        Set(battery, "vehicleType", VehicleType.Quad);   // as the quad prefab's battery holds it
         Assert.True(battery.isCharged);
         GameScene.Cable(GameScene.Generator(120f), port);   // more than the port takes
         Frames(2);
 
         var gained = new List<float>();
+        var chargedTypes = new List<VehicleType>();
         var completed = new List<VehicleType>();
-        scene.GameEvents.OnVehicleGetPower += (t, p) => gained.Add(p);
+        scene.GameEvents.OnVehicleGetPower += (t, p) => { gained.Add(p); chargedTypes.Add(t); };
         scene.GameEvents.OnVehicleRechargeCompleted += t => completed.Add(t);
         battery.UnChargeBattery(25f);   // driven
         Assert.Equal(60f, port.valuePerHour);
@@ -49,6 +52,23 @@ public class J73_ChargeVehicle : EngineTest
         Assert.Equal(new[] { 10f, 10f, 5f }, gained);           // what the battery took
         Assert.True(battery.isCharged);
         Assert.Single(completed);
+        Assert.Equal(completed[0], Assert.Single(chargedTypes.Distinct()));   // the charge is the quad's, as its completion is, not the rover's
         Assert.Equal(0f, port.valuePerHour);
+
+        // A quad with solar panels charges itself on the same tick, reported as its own charge too.
+        var solar = J71_LightVehicle.Quad();
+        var panels = solar.GetComponent<QuadEnabler>().batteryController;
+        Set(panels, "vehicleType", VehicleType.Quad);
+        Set(panels, "isChargingWithSolar", true);
+        Set(panels, "valuePerHour", 60f);
+        solar.SetActive(true);
+        Frames(3);
+        panels.UnChargeBattery(25f);
+        chargedTypes.Clear();
+        scene.Clock.updateFromForce(12, 50);   // by day
+        MainTimeControler.MinuteUpdate(50, 12);
+        Frames(10);
+        Assert.Equal(85f, panels.GetBatteryLevel());
+        Assert.Equal(VehicleType.Quad, Assert.Single(chargedTypes.Distinct()));
     }
 }

@@ -147,7 +147,7 @@ namespace UnityStandardAssets.Vehicles.Car
                 if (MainTimeControler.powerManager.calculating)
                 {
                     SetBatteryLevel(currentEnergyInRover + currentEnergyInBatteries + (batteryUpgradeUnlocked ? powerDevice.getValueGained() / batteryUpgradeMultiplier : powerDevice.getValueGained()), true);
-                    MonoSingleton<GameEvents>.Instance.CallOnVehicleGetPower(VehicleType.Rover, batteryUpgradeUnlocked ? (GetBatteryLevel() - oldVal) * batteryUpgradeMultiplier : GetBatteryLevel() - oldVal);
+                    MonoSingleton<GameEvents>.Instance.CallOnVehicleGetPower(vehicleType, batteryUpgradeUnlocked ? (GetBatteryLevel() - oldVal) * batteryUpgradeMultiplier : GetBatteryLevel() - oldVal);
 
                 }
             }
@@ -285,8 +285,8 @@ namespace UnityStandardAssets.Vehicles.Car
             }
             if (batteryUpgradeUnlocked)
             {
-                // With the upgrade, the drain is scaled by the multiplier before it is applied.
-                value *= batteryUpgradeMultiplier;
+                // With the upgrade, the drain is divided into stored units, as a gain is.
+                value /= batteryUpgradeMultiplier;
             }
             if(powerDevice && value > 0)
                 powerDevice.OnBatteryControllerUnCharged();

@@ -49,7 +49,7 @@ namespace UnityStandardAssets.Vehicles.Car
                 // One sixth of the hourly rate per ten-minute tick. For example, valuePerHour 12
                 // adds 2, or 1 stored unit with multiplier 2.
                 SetBatteryLevel(currentEnergyInRover + currentEnergyInBatteries + (batteryUpgradeUnlocked ? (valuePerHour / 6) / batteryUpgradeMultiplier : valuePerHour / 6), true);
-                MonoSingleton<GameEvents>.Instance.CallOnVehicleGetPower(VehicleType.Rover, batteryUpgradeUnlocked ? (GetBatteryLevel() - oldVal) * batteryUpgradeMultiplier : GetBatteryLevel() - oldVal);
+                MonoSingleton<GameEvents>.Instance.CallOnVehicleGetPower(vehicleType, batteryUpgradeUnlocked ? (GetBatteryLevel() - oldVal) * batteryUpgradeMultiplier : GetBatteryLevel() - oldVal);
             }
         }
 

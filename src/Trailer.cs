@@ -39,8 +39,8 @@ public class Trailer : MonoBehaviour
     private bool isBackToUp;
 
     /// <summary>
-    /// Collider of ConnectedObject, cached on first use. Null while nothing is connected. The cache
-    /// is refilled only when it is null, not when ConnectedObject changes.
+    /// Collider of ConnectedObject, cached on first use and refilled when ConnectedObject changes.
+    /// Null while nothing is connected.
     /// </summary>
     private Collider ConnectedObjectCollider
     {
@@ -48,7 +48,7 @@ public class Trailer : MonoBehaviour
         {
             if (this.ConnectedObject == null)
                 return null;
-            if (this._connectedObjectCollider == null)
+            if (this._connectedObjectCollider == null || this._connectedObjectCollider.transform != this.ConnectedObject)
                 this._connectedObjectCollider = this.ConnectedObject.GetComponent<Collider>();
             return this._connectedObjectCollider;
         }
@@ -63,7 +63,7 @@ public class Trailer : MonoBehaviour
         {
             if (this.ConnectedObject == null)
                 return null;
-            if (this._connectedObjectRigidbody == null)
+            if (this._connectedObjectRigidbody == null || this._connectedObjectRigidbody.transform != this.ConnectedObject)
                 this._connectedObjectRigidbody = this.ConnectedObject.GetComponent<Rigidbody>();
             return this._connectedObjectRigidbody;
         }

@@ -44,6 +44,20 @@ public class J74_Trailers : EngineTest
         Assert.Null(tank.transform.parent);
         Assert.False(tank.GetComponent<SemiTrailerData>().attached);
         Assert.Equal(Trailer.SemiTruckType.None, hook.WhatIsConnected);
+
+        // A second tank picked up: it is the one taken off the ground (its physics and collider off), the first stays down.
+        var second = TankTrailer("SecondTank");
+        second.SetActive(true);
+        Frames(3);
+        hook.SendMessage("OnTriggerEnter", second.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
+        Assert.Same(hook.ParentPoint, second.transform.parent);
+        Assert.False(second.GetComponent<Collider>().enabled);
+        Assert.True(second.GetComponent<Rigidbody>().isKinematic);
+        Assert.False(second.GetComponent<Rigidbody>().useGravity);
+        Assert.True(tank.GetComponent<Collider>().enabled);
         // The rover's panel and hook as the scene holds them run without an exception logged.
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }

@@ -104,4 +104,24 @@ public class J52_CampaignMissions : EngineTest
         Assert.True(repair.MissionIsEnded);
         Assert.Equal(new[] { "Land" }, controller.activeMissions.ConvertAll(m => m.name));
     }
+
+    [Fact]
+    public void AGrowMissionEndsOnlyWhenTheListedPlantHasGrown()
+    {
+        var grow = Mission("Grow", WayOfCompletion.GrowPlant, QuestTranslation.IbqOpenTabletPrompt);
+        grow.buildName.Clear(); // a plant mission: no buildings, the plant to grow
+        grow.buildingValue.Clear();
+        grow.plantNames = new List<string> { "Potato" };
+        var scene = GameScene.NewFreePlay(true, _ => Campaign(grow, Mission("Land", WayOfCompletion.Another, (QuestTranslation)3)));
+        scene.DataManager.ClickStartButton();
+        var controller = Object.FindObjectOfType<QuestController>();
+        controller.StartAfterIntro();
+        Assert.Equal(new[] { grow }, controller.activeMissions);
+
+        scene.GameEvents.CallOnPlantGrowed("Tomato", "Field"); // a plant reports it has grown
+        Assert.False(grow.MissionIsEnded);
+        scene.GameEvents.CallOnPlantGrowed("Potato", "Field");
+        Assert.True(grow.MissionIsEnded);
+        Assert.Equal(new[] { "Land" }, controller.activeMissions.ConvertAll(m => m.name));
+    }
 }

@@ -1179,19 +1179,11 @@ namespace Evlemex.QuestSystem
             {
                 return true;
             }
-            for (int i = 0; i < this.buildName.Count; i++)
+            // Each listed plant must have grown at least once.
+            for (int i = 0; i < this.plantNames.Count; i++)
             {
-                if (wasBuilded.ContainsKey(this.buildName[i]))
-                {
-                    int progressObject;
-                    wasBuilded.TryGetValue(this.buildName[i], out progressObject);
-                    if (progressObject < buildingValue[i])
-                        return false;
-                }
-                else
-                {
+                if (!wasGrowed.ContainsKey(this.plantNames[i]))
                     return false;
-                }
             }
 
             return true;

@@ -10,7 +10,9 @@ using Xunit;
 /// J38: a technology's task counts what the player consumes. In free play (the statistics record consumption there),
 /// water drunk by a double click on its hotbar slot (the inventory's Consume action, the tablet's inventory page open) raises OnConsumed;
 /// the task's event reaches checkRecipe, and once the water drunk reaches the task's requirement the task is completed
-/// and the technology is ToClaim; each task done marks its own requirement box. A quest item is not drunk and counts nothing. The rover left (its cancel handler) reports
+/// and the technology is ToClaim; each task done marks its own requirement box. A technology still locked counts its
+/// pickup tasks (ice taken: SimpleItemPickup.OnInteract); once the one it needs is bought, it is rechecked as it unlocks
+/// and a task already met (water drunk before) marks its own box after the boxes already done. A quest item is not drunk and counts nothing. The rover left (its cancel handler) reports
 /// the distance it was driven: a task of driving it 50 m is done after a longer drive, not after a shorter one.
 /// </summary>
 public class J38_TechnologyTasks : EngineTest
@@ -44,9 +46,28 @@ public class J38_TechnologyTasks : EngineTest
             var tasks = new List<TreeBaseReceipe> { Drink(1f), task, Drink(2f) }; // the first done alone, then two together
             var basics = tree.Add("Basics", TechTreeEnums.Category.Botany, 0);
             var hydration = tree.Add("Hydration", TechTreeEnums.Category.Botany, 1, tasks, false, basics);
+            TreePickupReceipe Ice()
+            {
+                var pick = UnityEngine.ScriptableObject.CreateInstance<TreePickupReceipe>();
+                pick.itemname = "Ice";
+                pick.itemCount = 1;
+                return pick;
+            }
+            var wells = tree.Add("Wells", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { Ice(), Ice(), Drink(2f) }, false, hydration);
             tree.AddStarters(TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
             tree.Start();
             Assert.Equal(TechTreeEnums.TechnologyState.Unlocked, hydration.techState);
+
+            // Wells, still locked, counts its pickups: ice taken marks its first two boxes.
+            scene.AddItem("Ice", 41, 10);
+            var lying = new UnityEngine.GameObject("Ice");
+            lying.SetActive(false);
+            var ice = lying.AddComponent<SimpleItemPickup>();
+            ice.m_DefaultItem = "Ice";
+            GameScene.Deserialized(lying);
+            lying.SetActive(true);
+            ice.OnInteract(scene.Player);
+            Assert.Equal(TechTreeEnums.TechnologyState.Locked, wells.techState);
 
             scene.Player.Thirst.Set(50f);
             scene.HotbarContainer.TryAddItem(new SavableItem(water, true, 1));
@@ -73,6 +94,11 @@ public class J38_TechnologyTasks : EngineTest
             Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, tree.Controller.technologyStatus[hydration.TechnologyId]);
             Assert.Contains(hydration.completedReceipes, r => r == task);
             Assert.All(Get<List<TechTreeRequirementElement>>(hydration, "reqList").GetRange(0, tasks.Count), box => Assert.Equal(TechTreeEnums.TechnologyState.Completed, box.reqState));
+            // Hydration bought: Wells unlocks with the water already drunk, and the drinking task marks its own (third) box.
+            scene.GameControllerSecond.DevPointsManager.AddDevPointLevel(TechTreeEnums.Category.Botany);
+            hydration.OnTechnologyResearchedUsePoint();
+            Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, wells.techState);
+            Assert.All(Get<List<TechTreeRequirementElement>>(wells, "reqList").GetRange(0, 3), box => Assert.Equal(TechTreeEnums.TechnologyState.Completed, box.reqState));
             // The inventory page and the HUD as the scene holds them: the slots' selection runs without an exception logged.
             Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
         }

@@ -804,9 +804,9 @@ namespace Evlemex.OccupyMars.TechTree
                 if (UncompletedReceipes[i].CheckReceipeConditions())
                 {
                     int index = i;
-                    foreach (int k in unlockedRecipesIndexes)
+                    foreach (int k in new SortedSet<int>(unlockedRecipesIndexes))
                     {
-                        if (i >= k)
+                        if (index >= k)
                         {
                             index++;
                         }

@@ -337,7 +337,7 @@ public class RobotTaskPanel : MonoBehaviour
 
 
         // An empty list falls back to the no-robot template. Otherwise IDs are renumbered to list
-        // positions, e.g. removing index 1 of three turns the old 2 into 1.
+        // positions, e.g. removing index 1 of three turns the old 2 into 1, and the selection follows the shown robot.
         if (availableRobots.Count == 0)
         {
             ToggleContent(false);
@@ -347,6 +347,7 @@ public class RobotTaskPanel : MonoBehaviour
         {
             availableRobots[i].RobotID = i;
         }
+        currentSelected = availableRobots.IndexOf(currentRobot);
     }
 
     #endregion

@@ -13,7 +13,8 @@ using Xunit;
 /// J63 (robot tasks): a Spotty robot registers with the wrist's RobotTaskPanel when it starts (AddRobot makes its
 /// SpottyType row); the panel's task buttons (the player's clicks) move the robot's state machine: Stay, Follow,
 /// Recharge; with no charger around, Recharge falls back to the state before it (Follow). A dead battery sends the
-/// robot to Stay and refuses further tasks.
+/// robot to Stay and refuses further tasks. With three robots, the first taken away while the third is shown, one
+/// step left shows the second.
 /// </summary>
 public class J63_RobotTasks : EngineTest
 {
@@ -126,6 +127,19 @@ public class J63_RobotTasks : EngineTest
         Assert.IsType<FSM.Spotty.StayState>(spotty.FSM.CurrentState);
         Press(panel, 1);
         Assert.IsType<FSM.Spotty.StayState>(spotty.FSM.CurrentState);
+
+        // Two more robots; the third is shown when the first is taken away: one step left shows the second.
+        var second = Spotty(scene);
+        var third = Spotty(scene);
+        Frames(2);
+        panel.OnRobotChangeRight();
+        panel.OnRobotChangeRight();
+        Object.Destroy(spotty.gameObject);
+        Frames(2);
+        Assert.Equal(2, panel.availableRobots.Count);
+        Assert.Same(third, panel.currentRobot.RobotAI);
+        panel.OnRobotChangeLeft();
+        Assert.Same(second, panel.currentRobot.RobotAI);
         Assert.DoesNotContain(Log, l => l.Contains("Exception"));
     }
 }

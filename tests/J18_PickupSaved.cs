@@ -92,13 +92,15 @@ public class J18_PickupSaved : EngineTest
         var steel = GameObject.Find("Steel").GetComponent<ItemPickup>();
         var animator = scene.Body.GetComponent<Animator>();
 
-        // A click on the steel (the double click's wait out): the animator picks it up, then holds it; it is in his hands.
+        // A click on the steel (the double click's wait out): once the game set the large drag type, the animator's
+        // pickup layer picks it up, then holds it (its controller's transitions); it is in his hands.
         Interact();
         Wait();
-        animator.Play("pickup_large", 4);
-        Wait();
-        animator.Play("pickup_large_idle", 4);
-        Wait();
+        foreach (var state in new[] { "pickup_large", "pickup_large_idle" })
+        {
+            if (animator.GetInteger("pickupType") == 2) animator.Play(state, 4);
+            Wait();
+        }
         Assert.Same(scene.Body.largeDragObjectParent, steel.transform.parent);
 
         // Interact pressed again: the stack goes into the backpack and hotbar, the pickup leaves the world.
@@ -180,7 +182,7 @@ public class J18_PickupSaved : EngineTest
         GameScene.Crosshair();
     }
 
-    /// <summary>The kinds, and steel: 2 lying in front of the player (a large pickup); the player's hold for large things, and
+    /// <summary>The kinds, and steel: 2 lying in front of the player (a large box, its hold type left at the default); the player's hold for large things, and
     /// his animator's pickup layer.</summary>
     static void Carried(GameScene scene)
     {
@@ -193,7 +195,6 @@ public class J18_PickupSaved : EngineTest
         var pickup = go.AddComponent<ItemPickup>();
         pickup.m_DefaultItem = "Steel";
         pickup.m_DefaultAmount = 2;
-        Set(pickup, "animationSupportType", DragableObject.AnimationSupport.Large);
         scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
         scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);
         scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };

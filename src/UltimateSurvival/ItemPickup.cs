@@ -184,11 +184,11 @@ namespace UltimateSurvival
             base.Start();
         }
 
-        /// <summary>Works out the hold parameters (size, hold parent) before the drag starts, as a fresh drop gets them.</summary>
-        public override void OnInteract(PlayerEventHandler player)
+        /// <summary>Works out the hold parameters (size, hold parent) when first looked at, so the press already reads the hold type.</summary>
+        public override void OnRaycastStart(PlayerEventHandler player, bool allowInteraction)
         {
             SetObjectSize();
-            base.OnInteract(player);
+            base.OnRaycastStart(player, allowInteraction);
         }
 
         public override bool doOnTimeEnd(PlayerEventHandler player)

@@ -153,4 +153,41 @@ public class J68_CoopContainerSync : EngineTest
         Assert.Equal(NetworkClient.localPlayer.netId, NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(site).GetComponent<BuildStepByStepSynchronization>().CurrentBuilder); // the host's builders queue
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
     }
+
+    /// <summary>In a hosted game the host enters a network quad (its interact) and leaves it (the cancel key): leaving sets the
+    /// quad's used flag off on the server, and its hook, run on the host, ends the local use and gives the quad's authority back.</summary>
+    [Fact]
+    public void HostLeavingAQuadGivesItsAuthorityBack()
+    {
+        const string Gameplay = "MarsCoopGameplay";
+        var menu = CoopMenuScene.Register(Gameplay);
+        GameScene.Build();
+        var scene = GameScene.OnNextLoad();
+        EngineHost.SceneBuilders[Gameplay] = EngineHost.SceneBuilders[GameScene.SceneName];
+        menu.Host(4);
+        J71_LightVehicle.Rider(scene);
+        // The network quad's prefab: the quad with its network parts, spawned as the vehicles' network spawner does.
+        var quad = J71_LightVehicle.Quad();
+        var identity = quad.AddComponent<NetworkIdentity>();
+        quad.AddComponent<NetworkTransformUnreliable>();
+        quad.AddComponent<GameObjectSynchronizer>();
+        quad.AddComponent<VehicleControllerSync>();
+        var network = quad.AddComponent<NetworkVehicle3>();
+        quad.SetActive(true);
+        NetworkServer.Spawn(quad);
+        Frames(3);
+
+        var enabler = quad.GetComponent<QuadEnabler>();
+        enabler.OnInteract(scene.Player);
+        Frames(2);
+        Assert.True(enabler.isInside);
+        Assert.True(identity.isOwned);
+
+        J19_HotbarEquip.Hold("Cancel", 1);
+        Frames(2);
+        Assert.False(enabler.isInside);
+        Assert.False(Get<bool>(network, "isUsedLocally"));
+        Assert.False(identity.isOwned);
+        Assert.Null(identity.connectionToClient);
+    }
 }

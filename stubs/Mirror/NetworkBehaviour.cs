@@ -1,6 +1,8 @@
-// Stand-in for Mirror's NetworkIdentity, NetworkBehaviour and remote-call attributes: no weaver and no transport, so a [Command], [ClientRpc] or [TargetRpc] called directly runs here, and a [SyncVar] is a plain field.
+// Stand-in for Mirror's NetworkIdentity, NetworkBehaviour and remote-call attributes: no weaver and no transport, so a [Command], [ClientRpc] or [TargetRpc] called directly runs here, and a [SyncVar] is a plain field whose hook the host runs with the old and new value once a frame when the field has changed on a spawned object.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Mirror
@@ -88,7 +90,7 @@ namespace Mirror
         internal void StartServerSide()
         {
             isServer = true;
-            foreach (var b in NetworkBehaviours) b.OnStartServer();
+            foreach (var b in NetworkBehaviours) { b.CheckSyncVarHooks(false); b.OnStartServer(); }
         }
         internal void StartClientSide()
         {
@@ -153,6 +155,37 @@ namespace Mirror
         public virtual void OnStartAuthority() { }
         public virtual void OnStopAuthority() { }
         protected virtual void OnValidate() { }
+
+        // The hooked [SyncVar] fields of each script type with their hooks, and this script's values as last seen.
+        static readonly Dictionary<Type, (FieldInfo field, MethodInfo hook)[]> s_HookedSyncVars = new Dictionary<Type, (FieldInfo, MethodInfo)[]>();
+        object[] m_SyncVarsSeen;
+
+        /// <summary>Keeps the hooked fields' values; with <paramref name="callHooks"/>, a field changed since last seen has its hook called with the old and new value.</summary>
+        internal void CheckSyncVarHooks(bool callHooks)
+        {
+            var type = GetType();
+            if (!s_HookedSyncVars.TryGetValue(type, out var hooked))
+            {
+                var list = new List<(FieldInfo, MethodInfo)>();
+                for (var t = type; t != typeof(NetworkBehaviour); t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        string hook = f.GetCustomAttribute<SyncVarAttribute>()?.hook;
+                        if (!string.IsNullOrEmpty(hook))
+                            list.Add((f, t.GetMethod(hook, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { f.FieldType, f.FieldType }, null)));
+                    }
+                s_HookedSyncVars[type] = hooked = list.ToArray();
+            }
+            if (hooked.Length == 0) return;
+            callHooks &= m_SyncVarsSeen != null;
+            m_SyncVarsSeen ??= new object[hooked.Length];
+            for (int i = 0; i < hooked.Length; i++)
+            {
+                object old = m_SyncVarsSeen[i], now = hooked[i].field.GetValue(this);
+                m_SyncVarsSeen[i] = now;
+                if (callHooks && !Equals(old, now)) hooked[i].hook.Invoke(this, new[] { old, now });
+            }
+        }
     }
 }
 

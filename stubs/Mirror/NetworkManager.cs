@@ -42,7 +42,7 @@ namespace Mirror
         }
         public virtual void Start() { }
         public virtual void Update() { }
-        public virtual void LateUpdate() => UpdateScene();
+        public virtual void LateUpdate() { NetworkServer.CallSyncVarHooks(); UpdateScene(); }
         /// <summary>The manager's object holds the transport: the server and client that run on it end with it (a destroyed manager changes no scene).</summary>
         public virtual void OnDestroy()
         {
@@ -300,7 +300,7 @@ namespace Mirror
                 foreach (var rp in roomSlots)
                 {
                     if (rp == null) continue;
-                    rp.SetReady(false);
+                    rp.readyToBegin = false;
                     var id = rp.netIdentity;
                     if (id.connectionToClient != null && id.connectionToClient.identity != id) NetworkServer.ReplacePlayerForConnection(id.connectionToClient, rp.gameObject, true);
                 }
@@ -351,12 +351,7 @@ namespace Mirror
         }
         internal void RecalculateRoomPlayerIndices()
         {
-            for (int i = 0; i < roomSlots.Count; i++)
-            {
-                int old = roomSlots[i].index;
-                roomSlots[i].index = i;
-                if (old != i) roomSlots[i].IndexChanged(old, i);
-            }
+            for (int i = 0; i < roomSlots.Count; i++) roomSlots[i].index = i;
         }
 
         public virtual void OnRoomStartHost() { }
@@ -405,18 +400,12 @@ namespace Mirror
             }
         }
 
-        /// <summary>Sets the ready flag (its hook runs, as the SyncVar's would) and lets the room manager check whether all are ready.</summary>
+        /// <summary>Sets the ready flag and lets the room manager check whether all are ready.</summary>
         [Command]
         public void CmdChangeReadyState(bool readyState)
         {
-            SetReady(readyState);
-            if (NetworkManager.singleton is NetworkRoomManager room) room.ReadyStatusChanged();
-        }
-        internal void SetReady(bool readyState)
-        {
-            bool old = readyToBegin;
             readyToBegin = readyState;
-            if (old != readyState) ReadyStateChanged(old, readyState);
+            if (NetworkManager.singleton is NetworkRoomManager room) room.ReadyStatusChanged();
         }
 
         public virtual void IndexChanged(int oldIndex, int newIndex) { }

@@ -177,6 +177,14 @@ namespace Mirror
             UnityEngine.Object.Destroy(obj);
         }
 
+        /// <summary>Run once a frame on the host: a hooked [SyncVar] changed on a spawned object has its hook called.</summary>
+        internal static void CallSyncVarHooks()
+        {
+            if (!active || !NetworkClient.active) return;
+            foreach (var id in spawned.Values.ToArray())
+                if (id != null) foreach (var b in id.NetworkBehaviours) if (b != null) b.CheckSyncVarHooks(true);
+        }
+
         /// <summary>Makes the object the connection's player: it is spawned owned by the connection; on the host's connection it is the local player.</summary>
         public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
         {

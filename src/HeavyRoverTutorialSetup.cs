@@ -52,9 +52,9 @@ public class HeavyRoverTutorialSetup : TutorialSetup
         // continues. It sets rover before its first yield.
         StartCoroutine(SpawnRoverAndTrailer());
         rover = MonoSingleton<CrainManipulation>.Instance._roverEnabler;
-        // Drains the battery by its full working time so it starts empty, which matches the
-        // low-energy notice added below.
-        rover.batteryController.UnChargeBattery(rover.batteryController.MaxBatteryWorkingTime);
+        // Drains the battery by its full shown store (with the accumulator upgrade a drain is in
+        // shown units) so it starts empty, which matches the low-energy notice added below.
+        rover.batteryController.UnChargeBattery(rover.batteryController.GetMaxStoreToShow());
         var container = (ConteinerInventoryPanel)rover.transform.parent.GetComponentInChildren<Monitor2>().changePanelToEnable;
         container.ContainerConteiner.RemoveAllItems();
         // Fills the cleared container with 999 of the named item and ignores whether the add

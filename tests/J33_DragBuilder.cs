@@ -1,26 +1,31 @@
 using System.Collections.Generic;
 using Evlemex.OccupyMars.DragBuilder;
+using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J33: the drag builder. A carried part that touches a free socket of the frame (DragBuilderPart.OnTriggerEnterWrap,
-/// the trigger the engine reports) snaps in on the player's interact (onSnap, hooked on InteractOnce by the contact): progress 1/2, then 2/2, and the frame reports
-/// OnDragBuilderFinish. A part the socket has no offset for is refused.</summary>
+/// <summary>J33: the drag builder. A loose part the player looks at and takes by interact (DragBuilderPart.OnInteract, once the
+/// animator holds it) goes through the hotbar into his hands (Hotbar.TrySelectSlot → DragableObject.TakeObjectFromHotbar). Carried
+/// against a free socket of the frame (the trigger the engine reports), interact snaps it in (onSnap, hooked on InteractOnce by the
+/// contact): progress 1/2, then 2/2, and the frame reports OnDragBuilderFinish. A part the socket has no offset for is refused, and
+/// let go (cancel) it is back in the hotbar.</summary>
 public class J33_DragBuilder : EngineTest
 {
     [Fact]
     public void PartsSnappedIntoTheFrameAssembleIt()
     {
         var scene = GameScene.Build();
-        foreach (var item in new[] { "Frame", "Leg", "Wheel" }) scene.AddItem(item, 30 + item.Length);
-        var leg1 = Part("Leg", new Vector3(5, 0, 0));
-        var leg2 = Part("Leg", new Vector3(6, 0, 0));
-        var wheel = Part("Wheel", new Vector3(7, 0, 0));
+        Hands(scene);
+        scene.AddItem("Frame", 35);
+        var leg = Prefab(scene, "Leg", 33);
+        Prefab(scene, "Wheel", 35);
 
-        // The frame: two sockets that each take a leg, one unit to either side.
+        // The frame ahead of the player: two sockets that each take a leg, one unit to either side.
         var go = new GameObject("Frame");
+        go.transform.position = new Vector3(0, 0, 2);
         go.AddComponent<Rigidbody>();
+        go.AddComponent<BoxCollider>();
         var sockets = new List<DragBuilderSocket>();
         for (int i = 0; i < 2; i++)
         {
@@ -28,7 +33,7 @@ public class J33_DragBuilder : EngineTest
             s.transform.localPosition = new Vector3(i * 2 - 1, 0, 0);
             s.AddComponent<BoxCollider>().isTrigger = true;
             var socket = s.AddComponent<Socket>();
-            socket.PieceOffsets.Add(new Socket.PieceOffset(leg1.GetComponent<BuildingPiece>(), new Vector3(0, 0.5f, 0), Vector3.zero));
+            socket.PieceOffsets.Add(new Socket.PieceOffset(leg.GetComponent<BuildingPiece>(), new Vector3(0, 0.5f, 0), Vector3.zero));
             var entry = new DragBuilderSocket();
             Set(entry, "socket", socket);
             Set(entry, "enableOnPlace", new int[0]);
@@ -46,48 +51,110 @@ public class J33_DragBuilder : EngineTest
         scene.GameEvents.OnDragBuilderFinish += finished.Add;
         Frames(2);
 
-        // The wheel has no place on the frame: touching a socket and interacting does nothing.
-        Snap(scene, wheel, sockets[0].Socket);
-        Assert.Equal(0, frame.progress);
-        Assert.Null(wheel.socket);
+        // A leg lying in front of the player taken by interact: it is in his hands, not in the hotbar.
+        Part("Leg", new Vector3(0, 0, 1));
+        Press(scene, "Interact");
+        var held = Assert.IsType<DragBuilderPart>(scene.Player.SelectedDragableObject.Get());
+        Assert.Same(held, GameController.DragableController.CurrentDragBuilderPart);
+        Assert.Equal("Leg", held.ItemName);
+        Assert.Equal(0, scene.HotbarContainer.GetItemCount("Leg"));
 
-        Snap(scene, leg1, sockets[0].Socket);
+        // Carried against the first socket, interact mounts it there: 1 of 2, the hands and hotbar are empty.
+        Snap(scene, sockets[0].Socket);
         Assert.Equal(1, frame.progress);
-        Assert.Same(sockets[0].Socket, leg1.socket);
-        Assert.Same(go.transform, leg1.transform.parent);
-        Assert.Equal(sockets[0].Socket.transform.position + new Vector3(0, 0.5f, 0), leg1.transform.position);
+        Assert.Same(sockets[0].Socket, held.socket);
+        Assert.Same(go.transform, held.transform.parent);
+        Assert.Equal(sockets[0].Socket.transform.position + new Vector3(0, 0.5f, 0), held.transform.position);
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.Equal(0, scene.HotbarContainer.GetItemCount("Leg"));
         Assert.Empty(finished);
 
-        Snap(scene, leg2, sockets[0].Socket); // taken: the first socket refuses a second leg
+        // The wheel has no place on the frame: touching a socket and interacting does nothing; let go, it is back in the hotbar.
+        Part("Wheel", new Vector3(0, 0, 1));
+        Press(scene, "Interact");
+        var wheel = (DragBuilderPart)scene.Player.SelectedDragableObject.Get();
+        Snap(scene, sockets[1].Socket);
         Assert.Equal(1, frame.progress);
-        Snap(scene, leg2, sockets[1].Socket);
+        Assert.Null(wheel.socket);
+        Press(scene, "Cancel");
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.Equal(1, scene.HotbarContainer.GetItemCount("Wheel"));
+
+        // A second leg: the first socket, taken, refuses it; the second takes it and the frame is done.
+        Part("Leg", new Vector3(0, 0, 1));
+        Press(scene, "Interact");
+        var leg2 = (DragBuilderPart)scene.Player.SelectedDragableObject.Get();
+        Snap(scene, sockets[0].Socket);
+        Assert.Equal(1, frame.progress);
+        Snap(scene, sockets[1].Socket);
         Assert.Equal(2, frame.progress);
+        Assert.Same(sockets[1].Socket, leg2.socket);
         Assert.Equal(new[] { "Frame" }, finished);
     }
 
-    /// <summary>A loose part lying in the world.</summary>
-    internal static DragBuilderPart Part(string name, Vector3 at)
+    /// <summary>A loose part lying in the world, or under <paramref name="parent"/> (its hold a large one, as its prefab sets).</summary>
+    internal static DragBuilderPart Part(string name, Vector3 at, Transform parent = null)
     {
         var go = new GameObject(name);
         go.SetActive(false);
+        go.transform.SetParent(parent);
         go.transform.position = at;
         go.AddComponent<Rigidbody>();
-        go.AddComponent<BoxCollider>();
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
         go.AddComponent<BuildingPiece>().m_PieceName = name;
         var part = go.AddComponent<DragBuilderPart>();
         Set(part, "m_DefaultItem", name);
+        Set(part, "animationSupportType", DragableObject.AnimationSupport.Large);
         GameScene.Deserialized(go);
         go.SetActive(true);
         return part;
     }
 
-    /// <summary>The player carries the part against the socket (the trigger contact) and presses interact.</summary>
-    internal static void Snap(GameScene scene, DragBuilderPart part, Socket socket)
+    /// <summary>The item and its world object, the part's prefab (kept under an inactive root).</summary>
+    static DragBuilderPart Prefab(GameScene scene, string name, int id)
     {
-        scene.Player.SelectedDragableObject.Set(part);
-        part.OnTriggerEnterWrap(socket.GetComponent<Collider>());
-        part.onSnap(); // interact: the handler the contact hooked on InteractOnce (the look ray that lets it fire needs a physics hit)
-        Frames(1);
-        scene.Player.SelectedDragableObject.Set(null);
+        var prefabs = GameObject.Find("Prefabs") ?? new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var part = Part(name, Vector3.zero, prefabs.transform);
+        scene.AddItem(name, id).WorldObject = part.gameObject;
+        return part;
+    }
+
+    /// <summary>The game started (the loading screen's start button); the player's input handler and hands, his hold for large things and his animator's pickup layer.</summary>
+    static void Hands(GameScene scene)
+    {
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // Build leaves it out
+        GameScene.Crosshair();
+        new GameObject("FPManager").AddComponent<FPManager>().transform.SetParent(scene.Player.transform);
+        scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
+        scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);
+        scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };
+        scene.DataManager.ClickStartButton();
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+    }
+
+    /// <summary>The carried part touches the socket (the trigger contact the engine reports) and the player presses interact.</summary>
+    static void Snap(GameScene scene, Socket socket)
+    {
+        scene.Player.SelectedDragableObject.Get().SendMessage("OnTriggerEnter", socket.GetComponent<Collider>());
+        Press(scene, "Interact");
+    }
+
+    /// <summary>The player presses the button (a frame down, then up) and real time passes (the double click's wait, the game's
+    /// polled waits); the animator goes on as its transitions would: with a pickup type set (its pickup layer on), into the pick-up and on to the hold; with none, out of them.</summary>
+    static void Press(GameScene scene, string button)
+    {
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState(button, true);
+        Frames(2);
+        input.SetButtonState(button, false);
+        for (int i = 0; i < 3; i++)
+        {
+            System.Threading.Thread.Sleep(300);
+            Frames(10);
+            var animator = scene.Body.GetComponent<Animator>();
+            if (!scene.Body.IsPickupLayerActive) animator.Play("Empty", 4);
+            else if (!scene.Body.IsHoldAnimationActive) animator.Play(scene.Body.IsPickupAnimationActive ? "pickup_large_idle" : "pickup_large", 4);
+        }
     }
 }

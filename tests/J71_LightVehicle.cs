@@ -175,9 +175,14 @@ public class J71_LightVehicle : EngineTest
         Assert.Equal(before, Vector3.Dot(body.velocity, go.transform.forward), 3);
         Assert.False(screen.jetSliderGameObject.activeSelf);
 
-        // The rocket engine part carried to the mount and snapped in: boost now fires the jet, pushing the quad and heating it.
+        // The rocket engine part carried to the mount and snapped in (the seated player takes none: the carried part, its contact, and the
+        // handler the contact hooked on interact): boost now fires the jet, pushing the quad and heating it.
         scene.AddItem("QuadRocketEngine", 455);
-        J33_DragBuilder.Snap(scene, J33_DragBuilder.Part("QuadRocketEngine", go.transform.position), data.RocketEngineUpgrade.GetSockets()[0].Socket);
+        var engine = J33_DragBuilder.Part("QuadRocketEngine", go.transform.position);
+        scene.Player.SelectedDragableObject.Set(engine);
+        engine.SendMessage("OnTriggerEnter", data.RocketEngineUpgrade.GetSockets()[0].Socket.GetComponent<Collider>());
+        engine.onSnap();
+        scene.Player.SelectedDragableObject.Set(null);
         Frames(5);
         Assert.True(enabler.jetController.isJetInUse);
         Assert.True(Vector3.Dot(body.velocity, go.transform.forward) > before);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Evlemex.OccupyMars.DragBuilder;
 using UltimateSurvivalMod;
 using UnityEngine;
 
@@ -77,6 +78,21 @@ namespace UltimateSurvival.GUISystem
             }
 
             var slot = m_HotbarSlots[index];
+            // A drag-builder part is not drawn: it leaves the slot and is carried in the hands, its end-drag putting it back.
+            var part = slot.HasItem && slot.CurrentItem.ItemData.WorldObject != null ? slot.CurrentItem.ItemData.WorldObject.GetComponent<DragBuilderPart>() : null;
+            if (part != null && player != null)
+            {
+                var item = slot.CurrentItem;
+                m_HotbarContainer.TryRemoveItem(item);
+                part = Instantiate(part);
+                part.ItemToAdd = item;
+                part.SetObjectSize();
+                player.DragObject.RemoveStopTryerAll();
+                player.DragObject.AddStopTryer(() => { part.EndDragFunctionWrap(); return true; });
+                part.TakeObjectFromHotbar();
+                m_SelectedIndex = index;
+                return true;
+            }
             if (player != null && !player.ChangeEquippedItem.Try(slot.HasItem ? slot.CurrentItem : null, false))
                 return false;
             m_SelectedIndex = index;

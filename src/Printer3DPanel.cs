@@ -769,8 +769,7 @@ public class Printer3DPanel : MonoBehaviour
                 itemDataBase.FindItemById(fromES2.queueIds[i], out itemData);
                 craft.Result = itemData;
                 craft.Amount = fromES2.queueAmounts[i];
-                reqSmallItems.Clear();
-                reqResources.Clear();
+                reqSmallItems = new List<ReqSmallItem>();
                 foreach (var item in fromES2.queueElementsData[i].reqSmallItems)
                 {
                     var newReqSmallItem = new ReqSmallItem();

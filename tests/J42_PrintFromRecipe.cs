@@ -11,6 +11,7 @@ using Xunit;
 /// J42: printing from a recipe (RecipeInspectorCustomCanvas.Try_StartCrafting) on a 3D printer: with too few
 /// resources in the printer's input slots nothing is queued; with enough, the queue (CraftingQueueCustomDevice) takes
 /// the resources, the printer's save holds the queued item, and after the print time the item is in the output slots.
+/// A queue of two saved and loaded in a new run keeps each job's resources: the running one cancelled gives back its own.
 /// </summary>
 public class J42_PrintFromRecipe : EngineTest
 {
@@ -28,8 +29,10 @@ public class J42_PrintFromRecipe : EngineTest
         return texts;
     }
 
-    [Fact]
-    public void EnoughResourcesArePrintedIntoTheOutput()
+    /// <summary>The printer, as its building prefab holds it, in a room whose building id is <paramref name="id"/> (0: a new one);
+    /// its screen opened.</summary>
+    static (GameScene scene, ItemData iron, ItemData bolt, GameObject room, PrinterPanelInventoryDropDown slots, CraftingQueueCustomDevice queue,
+        RecipeInspectorCustomCanvas inspector, RecipeSlot recipeSlot) Printer(int id = 0)
     {
         var scene = GameScene.Build();
         GameScene.Crosshair(); // the HUD's GUI controller, with its item inspector
@@ -119,11 +122,18 @@ public class J42_PrintFromRecipe : EngineTest
         var recipeSlot = Child(list, "BoltRecipe").AddComponent<RecipeSlot>();
         recipeSlot.ShowRecipeForItem(bolt);
 
+        room.GetComponent<UltimateSurvival.Building.BuildingPiece>().ID = id;
         GameScene.Deserialized(room);
         room.SetActive(true);
         Frames(2);
         changePanel.Enable(true); // the printer's screen opened
+        return (scene, iron, bolt, room, slots, queue, inspector, recipeSlot);
+    }
 
+    [Fact]
+    public void EnoughResourcesArePrintedIntoTheOutput()
+    {
+        var (scene, iron, bolt, room, slots, queue, inspector, recipeSlot) = Printer();
         slots.ContainerToPrinter.ItemHolders[0].SetItem(new SavableItem(iron, 3));
         inspector.Open(recipeSlot);
         inspector.TryChangeAmount(2); // 4 iron needed, 3 in the printer
@@ -144,5 +154,23 @@ public class J42_PrintFromRecipe : EngineTest
         Frames(90); // the print time
         Assert.Equal(1, slots.ContainerFromPrinter.GetItemCount("Bolt"));
         Assert.True(queue.m_ActiveElement == null); // the printed element is gone
+
+        // Two jobs queued (2 and 4 iron) are saved; in a new run the printer loads them, and the running one cancelled
+        // gives back its own 2 iron.
+        slots.ContainerToPrinter.ItemHolders[1].SetItem(new SavableItem(iron, 6));
+        inspector.TryChangeAmount(1);
+        inspector.Try_StartCrafting();
+        inspector.TryChangeAmount(2);
+        inspector.Try_StartCrafting();
+        scene.DataManager.InvokeOnSaveData();
+        int id = room.GetComponent<PieceParameters>().BuildingPiece.ID;
+        EngineHost.Reset();
+        typeof(Language).GetProperty(nameof(Language.State)).SetValue(null, Language.InitializationState.NotInitialized);
+        (scene, _, _, _, slots, queue, _, _) = Printer(id);
+        scene.DataManager.ClickStartButton(); // the loading screen's start button: the saved queue comes back
+        Assert.Single(queue.m_Queue);
+        int held = slots.ContainerToPrinter.GetItemCount("Iron");
+        ((QueueElementCustomDevice)queue.m_ActiveElement).CancelCrafting();
+        Assert.Equal(held + 2, slots.ContainerToPrinter.GetItemCount("Iron"));
     }
 }

@@ -374,7 +374,7 @@ public class Jetpack : MonoBehaviour
             }
             else
             {
-                AddActualValueForChargingCoroutine(subsType, temporary * (actualCableValueToRemove / maxRequiredValue));
+                AddActualValueForChargingCoroutine(subsType, temporary * ((maxRequiredValue - actualCableValueToRemove) / maxRequiredValue));
             }
 
             //play supplying element sound 

@@ -64,17 +64,29 @@ public class J93_Jetpack : EngineTest
         Assert.Equal(jetpack.methane, item.GetPropertyValue("Methane").Float.Current);
         Assert.InRange(jetpack.methane, 29f, 31f);
 
-        // Put on again by an oxygen tank's socket: it fills from the tank.
+        // Put on again by a tank's socket: it fills from the tank.
         go.SetActive(true);
-        var tankGo = new GameObject("Oxygen tank");
-        tankGo.SetActive(false);
-        var tank = tankGo.AddComponent<SingleWaterDevice>();
-        tank.substanceType = SubstanceType.Oxygen;
-        tank.isStore = true;
-        tank.storeValue = new Value<float>(500f);
-        GameScene.Deserialized(tankGo);
-        tankGo.SetActive(true);
-        Frames(1);
+        SingleWaterDevice Tank(SubstanceType type, float store)
+        {
+            var tankGo = new GameObject(type + " tank");
+            tankGo.SetActive(false);
+            var t = tankGo.AddComponent<SingleWaterDevice>();
+            t.substanceType = type;
+            t.isStore = true;
+            t.storeValue = new Value<float>(store);
+            GameScene.Deserialized(tankGo);
+            tankGo.SetActive(true);
+            Frames(1);
+            return t;
+        }
+        // A methane tank nearly empty gives what it holds: 0.5, at 2 a hundred, is 25 more methane.
+        float methaneBefore = jetpack.methane;
+        var methaneTank = Tank(SubstanceType.Methane, 0.5f);
+        methaneTank.startChargingSuit();
+        for (int i = 0; i < 4; i++) EngineHost.Frame(0.5f);
+        Assert.Equal(0f, methaneTank.getActualStore());
+        Assert.Equal(methaneBefore + 25f, jetpack.methane, 2);
+        var tank = Tank(SubstanceType.Oxygen, 500f);
         tank.startChargingSuit();
         for (int i = 0; i < 4; i++) EngineHost.Frame(0.5f);
         Assert.Equal(100f, jetpack.oxygen);

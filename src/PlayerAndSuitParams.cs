@@ -1001,7 +1001,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				}
 				else
 				{
-					pVitals.Player.Thirst.Set(Mathf.Clamp(pVitals.Player.Thirst.Get() + waterNeeded * (storeToRemove / storeRequested), 0f, 100f));
+					pVitals.Player.Thirst.Set(Mathf.Clamp(pVitals.Player.Thirst.Get() + waterNeeded * ((storeRequested - storeToRemove) / storeRequested), 0f, 100f));
 				}
 				if (Mathf.Approximately(pVitals.Player.Thirst.Get(), 100f))
 				{

@@ -93,6 +93,14 @@ public class J90_Bathroom : EngineTest
         for (int i = 0; i < 10; i++) EngineHost.Frame(0.5f);
         Assert.True(scene.Player.Thirst.Get() >= 99f);
         Assert.True(parameters.WaterSection.getActualStore() + waterTank.getActualStore() < stored);
+
+        // The room's last 1.2 water (2 for 52.5 thirst): two full draws of 12, then the 0.286 left gives 7.5; 31.5 in all.
+        scene.Player.Thirst.Set(40f);
+        parameters.WaterSection.setActualStore(1.2f);
+        sink.startChargingSuit();
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.5f);
+        Assert.Equal(0f, parameters.WaterSection.getActualStore(), 3);
+        Assert.Equal(71.5f, scene.Player.Thirst.Get(), 1);
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holder made its NPC controller: nothing threw
     }
 }

@@ -2,7 +2,8 @@ using Evlemex.OccupyMars.GameSettings;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J09: the FOV and music volume set on the settings screens (Game.SetFov, Sounds.ChangeMusicVolume) are read back on the next start.</summary>
+/// <summary>J09: the FOV and music volume set on the settings screens (Game.SetFov, Sounds.ChangeMusicVolume) are read back on the next start;
+/// a resolution picked (Graphics.ChangedResolution) and then discarded (MainMenuOptions.SetPrevious) is not.</summary>
 public class J09_SettingsKept : EngineTest
 {
     [Fact]
@@ -11,6 +12,12 @@ public class J09_SettingsKept : EngineTest
         var scene = GameScene.Build();
         var game = scene.PauseMenu.GetComponentInChildren<Game>(true);
         var sounds = scene.PauseMenu.GetComponentInChildren<Sounds>(true);
+        var options = scene.PauseMenu.GetComponentInChildren<MainMenuOptions>(true);
+        var graphics = scene.PauseMenu.GetComponentInChildren<Graphics>(true);
+        options.gameObject.SetActive(true); // the options page opened: 1920 x 1080, the display's last mode
+        Get<TMPro.TMP_Dropdown>(graphics, "resolutionDropdown").value = 0; // 1280 x 720 picked
+        graphics.ChangedResolution();
+        options.SetPrevious(); // discarded
         Get<Slider>(game, "fovSlider").value = 80;
         game.SetFov();
         Get<Slider>(sounds, "musicSlider").value = 0.5f;
@@ -19,6 +26,8 @@ public class J09_SettingsKept : EngineTest
         NewRun();
         scene = GameScene.Build();
         Assert.Equal(80, Get<Slider>(scene.PauseMenu.GetComponentInChildren<Game>(true), "fovSlider").value);
+        Assert.Equal(2, Values.Graphics.RESOLUTION);
+        Assert.Equal(1920, UnityEngine.Screen.width);
         Assert.Equal(0.5f, scene.SoundManager.MusicVolume, 3);
         scene.SoundManager.musicMixer.GetFloat("Volume", out float volume);
         Assert.Equal(-20f, volume, 3);

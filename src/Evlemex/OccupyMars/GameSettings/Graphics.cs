@@ -204,7 +204,7 @@ namespace Evlemex.OccupyMars.GameSettings
             if (previousResolution != Values.Graphics.RESOLUTION)
             {
                 Values.Graphics.RESOLUTION = previousResolution;
-                SettingJsonLoader.Loader.SaveValue("Resolution", Values.Graphics.RESOLUTION.ToString());
+                SaveResolution();
             }
 
             if (previousTextureQuality != Values.Graphics.TEXTURE_QUALITY)

@@ -333,6 +333,7 @@ public class SaveFileManager
         CopyCurrentFileToSaveFolder("TechTreeData");
         CopyCurrentFileToSaveFolder("TechData");
         CopyCurrentFileToSaveFolder("TerrainObjectData");
+        CopyCurrentFileToSaveFolder("PlayerData");
 
         dataManager.PlayerPrefsManager.SetLastSaveTag(actualSaveNameInFolder);
         ES2.Save(actualSaveNameInFolder, "playerProfile?tag=lastSaveTag");
@@ -447,6 +448,7 @@ public class SaveFileManager
         CopySaveFolderFileToCurrent("TechTreeData");
         CopySaveFolderFileToCurrent("TechData");
         CopySaveFolderFileToCurrent("TerrainObjectData");
+        CopySaveFolderFileToCurrent("PlayerData");
     }
 
     public bool DeleteSave()

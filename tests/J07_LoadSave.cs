@@ -1,12 +1,13 @@
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J07: a free play game saved, the player's state changed, then the pause menu's load panel lists the save and
 /// LoadGamePausePanel.Load loads it: the free play scene set is loaded again, OnLoadData gives the new scene's player
-/// the saved health, the hotbar gets its tool back and the game is a loaded free play game. A slot with no save answers false and loads nothing.</summary>
+/// the saved health and drunk level (its effect shown again), the hotbar gets its tool back and the game is a loaded free play game. A slot with no save answers false and loads nothing.</summary>
 public class J07_LoadSave : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -43,10 +44,20 @@ public class J07_LoadSave : EngineTest
     [Fact]
     public void SavedGameIsLoadedBack()
     {
-        System.Action<GameScene> drill = g => g.AddItem("Drill", 30); // a hand tool's kind in the item database (an asset)
+        System.Action<GameScene> drill = g =>
+        {
+            g.AddItem("Drill", 30); // a hand tool's kind in the item database (an asset)
+            // The player's drunk effect: its post-processing volume with a chromatic aberration.
+            var profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+            profile.AddSettings<ChromaticAberration>();
+            var volume = g.Player.gameObject.AddComponent<PostProcessVolume>();
+            volume.sharedProfile = profile;
+            Set(g.Player.gameObject.AddComponent<Evlemex.OccupyMars.Player.PlayerDrunk>(), "drunkPostProcessing", volume);
+        };
         var game = GameScene.NewFreePlay(false, drill);
         var dm = DataManager.Instance;
         game.Player.Health.Set(40f);
+        game.Player.Drunk.Set(40f);
         Assert.True(game.HotbarContainer.TryAddItem("Drill"));
         dm.SaveFileManager.SetSaveData("Before the storm", "1 Before the storm");
         dm.SaveFileManager.SaveGame();
@@ -69,6 +80,9 @@ public class J07_LoadSave : EngineTest
         Assert.True(loaded.Player != null && game.Player == null);
         Assert.InRange(loaded.Player.Health.Get(), 40f, 45f); // the saved health (the player heals a little since)
         Assert.Equal(1, loaded.HotbarContainer.GetItemCount("Drill")); // the hotbar's tool
+        Assert.Equal(40f, loaded.Player.Drunk.Get());
+        var aberration = loaded.Player.GetComponent<PostProcessVolume>().profile.GetSetting<ChromaticAberration>();
+        Assert.Equal(0.6f, aberration.intensity.value, 3); // drunk 40 of 100, by the effect's intensity 1.5
         Assert.Equal(GameMode.FreePlay, dm.GetMode());
         Assert.True(DataManager.isLoadData);
         Assert.False(dm.DuringSceneUnloading); // the old scenes are gone: the game plays on as loaded

@@ -334,6 +334,7 @@ public class SaveFileManager
         CopyCurrentFileToSaveFolder("TechData");
         CopyCurrentFileToSaveFolder("TerrainObjectData");
         CopyCurrentFileToSaveFolder("PlayerData");
+        CopyCurrentFileToSaveFolder("NotificationData");
 
         dataManager.PlayerPrefsManager.SetLastSaveTag(actualSaveNameInFolder);
         ES2.Save(actualSaveNameInFolder, "playerProfile?tag=lastSaveTag");
@@ -449,6 +450,7 @@ public class SaveFileManager
         CopySaveFolderFileToCurrent("TechData");
         CopySaveFolderFileToCurrent("TerrainObjectData");
         CopySaveFolderFileToCurrent("PlayerData");
+        CopySaveFolderFileToCurrent("NotificationData");
     }
 
     public bool DeleteSave()

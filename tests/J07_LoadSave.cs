@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
@@ -7,7 +8,7 @@ using Xunit;
 
 /// <summary>J07: a free play game saved, the player's state changed, then the pause menu's load panel lists the save and
 /// LoadGamePausePanel.Load loads it: the free play scene set is loaded again, OnLoadData gives the new scene's player
-/// the saved health and drunk level (its effect shown again), the hotbar gets its tool back and the game is a loaded free play game. A slot with no save answers false and loads nothing.</summary>
+/// the saved health and drunk level (its effect shown again) and the message history as saved (not a later save's), the hotbar gets its tool back and the game is a loaded free play game. A slot with no save answers false and loads nothing.</summary>
 public class J07_LoadSave : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -59,21 +60,23 @@ public class J07_LoadSave : EngineTest
         game.Player.Health.Set(40f);
         game.Player.Drunk.Set(40f);
         Assert.True(game.HotbarContainer.TryAddItem("Drill"));
+        game.NotificationController.ShowMessage("Storm ahead", 10, false, InfoPanelManager.MType.Info, true);
         dm.SaveFileManager.SetSaveData("Before the storm", "1 Before the storm");
         dm.SaveFileManager.SaveGame();
         game.Player.Health.Set(90f);
+        game.NotificationController.ShowMessage("Storm over", 10, false, InfoPanelManager.MType.Info, true);
+        dm.SaveFileManager.SetSaveData("After the storm", "2 After the storm"); // a second save, in another slot
+        dm.SaveFileManager.SaveGame();
 
         var panel = LoadPanel(out var list);
         panel.Init();
         panel.OnCategoryChange((int)GameMode.FreePlay);
         Frames(2);
-        var buttons = list.GetComponentsInChildren<ButtonSave>();
-        Assert.Single(buttons);
-        Assert.Equal("Before the storm", buttons[0].name);
+        var button = list.GetComponentsInChildren<ButtonSave>().Single(b => b.name == "Before the storm");
 
         var loaded = GameScene.OnNextLoad(drill);
-        buttons[0].SelectButton();
-        panel.SetLastSelected(buttons[0]);
+        button.SelectButton();
+        panel.SetLastSelected(button);
         panel.Load();
         Frames(30);
 
@@ -83,6 +86,9 @@ public class J07_LoadSave : EngineTest
         Assert.Equal(40f, loaded.Player.Drunk.Get());
         var aberration = loaded.Player.GetComponent<PostProcessVolume>().profile.GetSetting<ChromaticAberration>();
         Assert.Equal(0.6f, aberration.intensity.value, 3); // drunk 40 of 100, by the effect's intensity 1.5
+        var history = loaded.NotificationController.NotificationCollection.Select(n => n.Message);
+        Assert.Contains("· Storm ahead", history); // the history as saved, not as the later save left it
+        Assert.DoesNotContain("· Storm over", history);
         Assert.Equal(GameMode.FreePlay, dm.GetMode());
         Assert.True(DataManager.isLoadData);
         Assert.False(dm.DuringSceneUnloading); // the old scenes are gone: the game plays on as loaded

@@ -333,6 +333,8 @@ public class SaveFileManager
         CopyCurrentFileToSaveFolder("TechTreeData");
         CopyCurrentFileToSaveFolder("TechData");
         CopyCurrentFileToSaveFolder("TerrainObjectData");
+        CopyCurrentFileToSaveFolder("PlayerData");
+        CopyCurrentFileToSaveFolder("NotificationData");
 
         dataManager.PlayerPrefsManager.SetLastSaveTag(actualSaveNameInFolder);
         ES2.Save(actualSaveNameInFolder, "playerProfile?tag=lastSaveTag");
@@ -447,6 +449,8 @@ public class SaveFileManager
         CopySaveFolderFileToCurrent("TechTreeData");
         CopySaveFolderFileToCurrent("TechData");
         CopySaveFolderFileToCurrent("TerrainObjectData");
+        CopySaveFolderFileToCurrent("PlayerData");
+        CopySaveFolderFileToCurrent("NotificationData");
     }
 
     public bool DeleteSave()

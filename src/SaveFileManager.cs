@@ -536,8 +536,7 @@ public class SaveFileManager
         GameControllerSecond.RewiredInput.setDefaultInput();
         dataManager.OnLoadGame();
         // The working files are emptied before copying, so a file missing from the save folder
-        // does not carry over from the current session. PlayerData is deleted here and never
-        // copied back.
+        // does not carry over from the current session.
         ClearDataFiles();
         LoadFilesFromFolderToCurrent();
         // This is written after the copy because the copy replaces GameData.

@@ -1050,7 +1050,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				}
 				else
 				{
-					pOxUsage.AddOxygetToItem(oxygenNeeded * (oxygenToRemove / oxygenRequested));
+					pOxUsage.AddOxygetToItem(oxygenNeeded * ((oxygenRequested - oxygenToRemove) / oxygenRequested));
 				}
 				UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[102], 0f);
 				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.OXYGEN_CHARGED_TO, KeyTranslation.OxygenChargedTo, pOxUsage.GetProcentageOxygen() * 100f), 10, false, default(Color), 16, InfoPanelManager.MType.Info);

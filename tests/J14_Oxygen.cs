@@ -1,3 +1,5 @@
+using Evlemex.OccupyMars.ElecSubsSystem;
+using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using UltimateSurvival;
 using UnityEngine;
 using Xunit;
@@ -5,7 +7,8 @@ using Xunit;
 /// <summary>J14: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → PlayerOxygenUsage.OxygenUpdate)
 /// draws the player's breathing from the backpack, whose fill the tank's bottle mirrors; a minute already ticked is
 /// not drawn twice; with no oxygen left, damage comes only once the grace time has run out; with auto-change on, a
-/// tank run dry takes the fullest spare bottle from the backpack or hotbar and the empty one goes to its slot.</summary>
+/// tank run dry takes the fullest spare bottle from the backpack or hotbar and the empty one goes to its slot; an oxygen
+/// tank's socket refills the suit by what the tank gives.</summary>
 public class J14_Oxygen : EngineTest
 {
     [Fact]
@@ -63,5 +66,21 @@ public class J14_Oxygen : EngineTest
         Assert.Equal(0f, empty.GetPropertyValue("Durability").Float.Current);
         Assert.InRange(scene.Oxygen.GetCurrentOxygenValue(), 80f, 89.99f); // the rest of the draw from the spare
         Assert.Equal(1, scene.Backpack.GetItemCount("Oxygen Bottle"));
+
+        // An oxygen tank's socket used (SingleWaterDevice.startChargingSuit) with 0.02 left gives what it holds: 3 more oxygen.
+        float before = scene.Oxygen.GetCurrentOxygenValue();
+        var tankGo = new GameObject("Oxygen tank");
+        tankGo.SetActive(false);
+        var tank = tankGo.AddComponent<SingleWaterDevice>();
+        tank.substanceType = SubstanceType.Oxygen;
+        tank.isStore = true;
+        tank.storeValue = new Value<float>(0.02f);
+        GameScene.Deserialized(tankGo);
+        tankGo.SetActive(true);
+        Frames(1);
+        tank.startChargingSuit();
+        for (int i = 0; i < 4; i++) EngineHost.Frame(0.5f);
+        Assert.Equal(0f, tank.getActualStore());
+        Assert.Equal(before + 3f, scene.Oxygen.GetCurrentOxygenValue(), 2);
     }
 }

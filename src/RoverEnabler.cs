@@ -574,7 +574,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 		trailerVitals.Entity.Health.SetAndDontUpdate(semiTrailerHp);
 		if (isDestroyed)
 		{
-			isDestroyed = true;
+			this.isDestroyed = true;
 
 			int i = 0;
 			for (; i < vehicleVitals.trashObjects.Length; i++)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Evlemex.OccupyMars.DragBuilder;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UltimateSurvival;
 using UnityEngine;
@@ -9,7 +10,9 @@ using Xunit;
 /// <summary>J73: the quad's charging port (its SinglePowerDevice, which its BatteryController listens to) cabled to a generator,
 /// charged on the game clock's 10-minute tick (MainTimeControler → PowerManager.HourUppdate → the port's gain →
 /// BatteryController.OnEnergyGained): a drained battery draws its port's rate, 10 minutes' worth each tick, reported as
-/// vehicle power under its vehicle type (as is a solar quad's own charge); reaching the maximum fires the recharge-completed event once and stops the port drawing.</summary>
+/// vehicle power under its vehicle type (as is a solar quad's own charge); reaching the maximum fires the recharge-completed event once and stops the port drawing.
+/// A rover destroyed (its vitals' death) leaves its wreck with the repairer to weld; saved and loaded, and saved and
+/// loaded again, the wreck is still there to repair.</summary>
 public class J73_ChargeVehicle : EngineTest
 {
     [Fact]
@@ -70,5 +73,46 @@ public class J73_ChargeVehicle : EngineTest
         Frames(10);
         Assert.Equal(85f, panels.GetBatteryLevel());
         Assert.Equal(VehicleType.Quad, Assert.Single(chargedTypes.Distinct()));
+    }
+
+    /// <summary>The rover (J98's) as its prefab holds it to be wrecked: its death (its vitals at 0) leaves its wreck with
+    /// the repairer, and its data saves it.</summary>
+    static void Wreckable(GameScene g)
+    {
+        var rover = J98_RemoteRover.Rover(g);
+        var data = rover.Crain.RPC.roverData;
+        rover.Crain.vehicleCont = rover.vehicleController;
+        rover.Crain.trailer = rover.trailer;
+        rover.trailer.gameObject.AddComponent<Trailer>();
+        data.RDC = data.gameObject.AddComponent<RoverDirtController>();
+        Set(data, "roverReset", rover.VehicleReset);
+        Set(data, "oxygenUpgrade", data.gameObject.AddComponent<DragBuilderStatic>());
+        Set(data, "powerUpgrade", data.gameObject.AddComponent<DragBuilderStatic>());
+        Set(data, "carryRigidbodies", Get<CarryRigidbodies>(rover, "carryRigidbodies"));
+        var wreck = new GameObject("Wreck");
+        wreck.SetActive(false);
+        wreck.AddComponent<RoverRepairer>().rovEnabler = rover;
+        foreach (var body in new[] { rover.gameObject, rover.trailer.gameObject })
+        {
+            body.AddComponent<EntityEventHandler>();
+            body.AddComponent<UnitVitals>().trashObjects = body == rover.gameObject ? new[] { wreck } : new GameObject[0];
+        }
+        rover.gameObject.AddComponent<EntityDeathHandler>().DoOnDeath.AddListener(rover.basicDeathMethod);
+    }
+
+    [Fact]
+    public void AWreckLoadedIsSavedAsAWreckAgain()
+    {
+        var scene = GameScene.NewFreePlay(false, Wreckable);
+        scene.DataManager.ClickStartButton();
+        var rover = Object.FindObjectOfType<RoverEnabler>();
+        rover.GetComponent<EntityEventHandler>().ChangeHealth.Try(new HealthEventData(-100000f), EntityEventHandler.DamageType.Default, true);
+        Assert.False(rover.vehicleController.gameObject.activeSelf);
+
+        scene.SaveAndLoad().SaveAndLoad();
+        var wreck = Object.FindObjectOfType<RoverEnabler>(true);
+        Assert.False(wreck.vehicleController.gameObject.activeSelf);   // not whole again
+        Assert.Single(wreck.trashAfterDestroy, t => t.GetComponent<RoverRepairer>());
+        Assert.True(wreck.isDestroyed);
     }
 }

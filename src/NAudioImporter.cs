@@ -44,6 +44,7 @@ public class NAudioImporter : AudioImporter
     /// </summary>
     private void OnNewGame()
     {
+        MonoSingleton<SoundManager>.Instance.PlaylistClips.Clear();
         finishedLoading = true;
     }
 

@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>J97: radio and playlists. Start: NAudioImporter reading the player's music folder (StreamingAssets/Music)
 /// when it starts, then the radio's RadioPanel: opened (SetContent), two tracks clicked into the playlist, named and
 /// saved (SavePlaylist), the game saved, the playlist deleted (DeletePlaylistButton), and the save loaded: the new
-/// scene's importer gives the playlist back after the buildings.</summary>
+/// scene's importer gives the playlist back after the buildings; a new game started afterwards holds none.</summary>
 public class J97_RadioPlaylists : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -91,6 +91,7 @@ public class J97_RadioPlaylists : EngineTest
         File.WriteAllText(Path.Combine(music, "notes.txt"), "not music");
         RadioPanel panel = null;
         var scene = GameScene.NewFreePlay(false, _ => panel = Radio());
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
         var importer = Get<NAudioImporter>(panel, "audioImport");
         Assert.True(importer.finished);
         Assert.Equal(new[] { ("dune.wav", 4000), ("storm.wav", 2500) }, importer.playerAudio.Select(c => (c.name, c.samples)).OrderBy(c => c.name));
@@ -118,5 +119,12 @@ public class J97_RadioPlaylists : EngineTest
         var playlist = Assert.Single(playlists); // the sound manager is kept across loads
         Assert.Equal("Evening", playlist.playlistName);
         Assert.Equal(new[] { importer.playerAudio.Single(c => c.name == "storm.wav"), importer.playerAudio.Single(c => c.name == "dune.wav") }, playlist.playlist);
+
+        // A new game started after this one: the sound manager, kept, holds none of this game's playlists.
+        GameScene.OnNextLoad(_ => panel = Radio());
+        DataManager.Instance.NewFreePlay(false);
+        Frames(10);
+        Assert.NotSame(importer, Get<NAudioImporter>(panel, "audioImport"));
+        Assert.Empty(playlists);
     }
 }

@@ -832,11 +832,11 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				break;
 			}
 			float maxBatteriesValue = this.GetMaxBatteriesValue();
-			if (device.getActualStoreBeforeUpdate() >= 0.25f)
+			if (device.getActualStore() >= 0.25f)
 			{
 				float newEnergy = Mathf.Clamp(this.energy.Get() + 1f, 0f, maxBatteriesValue);
 				this.energy.Set(newEnergy);
-				device.setActualStore(device.getActualStoreBeforeUpdate() - 0.25f);
+				device.setActualStore(device.getActualStore() - 0.25f);
 				int batteryIndex = this.CheckForBatteryChangeCharge();
 				this.SetBatteryDurability(newEnergy, false, batteryIndex);
 				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.SUIT_CHARGED_TO, KeyTranslation.SuitChargedTo, this.energy.Get() / this.maxEnergy * 100f), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
@@ -847,7 +847,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 			}
 			else
 			{
-				float newEnergy2 = Mathf.Clamp(this.energy.Get() + 1f * device.getActualStoreBeforeUpdate(), 0f, maxBatteriesValue);
+				float newEnergy2 = Mathf.Clamp(this.energy.Get() + 1f * device.getActualStore(), 0f, maxBatteriesValue);
 				this.energy.Set(newEnergy2);
 				device.setActualStore(0f);
 				int batteryIndex2 = this.CheckForBatteryChangeCharge();
@@ -868,7 +868,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				}
 				break;
 			}
-			if (Mathf.Approximately(device.getActualStoreBeforeUpdate(), 0f))
+			if (Mathf.Approximately(device.getActualStore(), 0f))
 			{
 				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
 				break;

@@ -78,7 +78,7 @@ public class J23_PowerTick : EngineTest
     }
 
     /// <summary>A battery as its prefab holds it: build steps, its panel, in and out hubs with their sockets.</summary>
-    static BatteryContainer Battery(float charge)
+    internal static BatteryContainer Battery(float charge)
     {
         var go = new GameObject("Battery");
         go.SetActive(false);

@@ -9,10 +9,11 @@ using Xunit;
 
 /// <summary>J34: the suit charged at a charging handler (SuitBatteryChargingHandler.OnInteract): from a running
 /// generator the suit gains energy while the player stays and the battery's charge follows it, until the player lets
-/// go; at a device that gets no power nothing is charged. The mini CO2 scrubber fills the emptiest bottle of backpack
-/// and hotbar from its store, and refuses when the store is too small. The battery rack (BatteryRack, once built)
-/// charges the battery put on its shelf on the 10-minute tick (MainTimeControler.MinuteUpdate) only while a generator
-/// cabled to its room powers it.</summary>
+/// go; at a battery it takes 0.25 of the store for each 1 of energy until the store is dry; at a device that gets no
+/// power nothing is charged. The mini CO2 scrubber fills the emptiest bottle of backpack and hotbar from its store, and
+/// refuses when the store is too small. The battery rack (BatteryRack, once built) charges the battery put on its shelf
+/// on the 10-minute tick (MainTimeControler.MinuteUpdate) only while a generator cabled to its room powers
+/// it.</summary>
 public class J34_RechargeGear : EngineTest
 {
     [Fact]
@@ -44,6 +45,24 @@ public class J34_RechargeGear : EngineTest
         EngineHost.Frame(2f);
         EngineHost.Frame(2f);
         Assert.Equal(charged, scene.Suit.energy.Get());
+
+        // At a battery (BatteryContainer) holding 1, its output set on its panel, each 0.25 it gives is 1 energy, until it is dry.
+        var container = J23_PowerTick.Battery(1f);
+        container.valuePowerOut = 6f;
+        container.valueInput.Add(0f); // its one input, as the prefab lists it
+        var panel = container.panelObj.GetComponent<PowerContainerPanel>();
+        GameScene.Parts(panel, "maxPowerText", "currentPowerText", "powerInText", "powerOutText");
+        panel.inputValueTMP.Add(new GameObject("In").AddComponent<TMPro.TextMeshProUGUI>());
+        panel.distributionTMPValue.Add(new GameObject("Out").AddComponent<TMPro.TextMeshProUGUI>());
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(2);
+        charged = scene.Suit.energy.Get();
+        var atBattery = new GameObject("BatteryHandler").AddComponent<SuitBatteryChargingHandler>(); // its power source: the container
+        Set(atBattery, "powerContainer", container);
+        atBattery.OnInteract(scene.Player);
+        for (int i = 0; i < 3; i++) EngineHost.Frame(2f);
+        Assert.Equal(0f, container.currentAcumulatedPower, 3);
+        Assert.Equal(charged + 4f, scene.Suit.energy.Get(), 3);
 
         // The mini CO2 scrubber (CreateOxygenBottle) fills the emptiest bottle of backpack and hotbar from its store
         // (2 units for an empty one); a store too small for the bottle refuses, and the bottle stays.

@@ -67,5 +67,21 @@ public class J64_WeatherSchedule : EngineTest
         Assert.Equal(WeatherType.NONE, scene.Weather.CurrentEvent);
         Assert.True(scene.DayCycle.CanSleep);
         Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+
+        // A thunderstorm from the console (StartWeather, StopWeather), stopped and started again within its 5 s burst
+        // interval: one burst of 3 bolts each interval, the stopped storm's bolts end with it.
+        var thunder = Get<System.Collections.Generic.List<WeatherSettings>>(scene.Weather, "weatherSettings").OfType<ThunderSettings>().First();
+        var bolt = new GameObject("Bolt");   // the bolt prefab (an asset); a bolt goes 1 s after it falls
+        bolt.AddComponent<Thunder2>().StartPoint = new GameObject("Start").transform;
+        bolt.SetActive(false);
+        Set(thunder, "thunderPrefab", bolt);
+        Set(thunder, "thunderCount", 3);
+        Set(thunder, "thunderInterval", 5f);
+        scene.Weather.StartWeather(WeatherType.THUNDER_STORM, 5);
+        EngineHost.Frame(0.1f);
+        scene.Weather.StopWeather();
+        scene.Weather.StartWeather(WeatherType.THUNDER_STORM, 5);
+        for (int i = 0; i < 55; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(3, Object.FindObjectsOfType<Thunder2>().Length);
     }
 }

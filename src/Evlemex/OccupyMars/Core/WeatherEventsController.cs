@@ -21,6 +21,7 @@ namespace Evlemex.OccupyMars.Core
         private readonly MonoBehaviour coroutineRunner;
 
         private WeatherType currentType;
+        private Coroutine thunderCoroutine;
         
         public IWeather CurrentWeather { get; private set; }
         public MeteoriteOperator MeteoriteOperator { get; private set; }
@@ -138,7 +139,6 @@ namespace Evlemex.OccupyMars.Core
                     break;
             }
 
-            // Setting NONE ends the SpawnBolts loop once its current interval wait finishes.
             currentType = WeatherType.NONE;
         }
 
@@ -173,7 +173,7 @@ namespace Evlemex.OccupyMars.Core
 
         public void CreateThunderstorm()
         {
-            coroutineRunner.StartCoroutine(SpawnBolts());
+            thunderCoroutine = coroutineRunner.StartCoroutine(SpawnBolts());
         }
 
         public void CreateMeteorStorm()
@@ -185,7 +185,7 @@ namespace Evlemex.OccupyMars.Core
         private void CreateSavedSandstorm() => SandStormAuraPart.ForceStart();
         private void CreateSavedSolarStorm() => SolarStorm.ForceSolarStorm();
 
-        private void StopThunderstorm() => coroutineRunner.StopCoroutine(SpawnBolts());
+        private void StopThunderstorm() => coroutineRunner.StopCoroutine(thunderCoroutine);
         private void StopSolarStorm() => SolarStorm.StopSolarStorm();
         private void StopDustDevil() => DustDevil.Disabler();
         private void StopTornado() => BigTornado.StopTornado();

@@ -9,7 +9,8 @@ using Xunit;
 /// animator holds it) goes through the hotbar into his hands (Hotbar.TrySelectSlot → DragableObject.TakeObjectFromHotbar). Carried
 /// against a free socket of the frame (the trigger the engine reports), interact snaps it in (onSnap, hooked on InteractOnce by the
 /// contact): progress 1/2, then 2/2, and the frame reports OnDragBuilderFinish. A part the socket has no offset for is refused, and
-/// let go (cancel) it is back in the hotbar.</summary>
+/// let go (cancel) it is back in the hotbar. A frame with a part mounted is saved with it and loaded back, also after a second
+/// save and load (PickableItemsManager).</summary>
 public class J33_DragBuilder : EngineTest
 {
     [Fact]
@@ -22,31 +23,9 @@ public class J33_DragBuilder : EngineTest
         Prefab(scene, "Wheel", 35);
 
         // The frame ahead of the player: two sockets that each take a leg, one unit to either side.
-        var go = new GameObject("Frame");
-        go.transform.position = new Vector3(0, 0, 2);
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<BoxCollider>();
-        var sockets = new List<DragBuilderSocket>();
-        for (int i = 0; i < 2; i++)
-        {
-            var s = BuildingPieces.Child(go, "Socket" + i);
-            s.transform.localPosition = new Vector3(i * 2 - 1, 0, 0);
-            s.AddComponent<BoxCollider>().isTrigger = true;
-            var socket = s.AddComponent<Socket>();
-            socket.PieceOffsets.Add(new Socket.PieceOffset(leg.GetComponent<BuildingPiece>(), new Vector3(0, 0.5f, 0), Vector3.zero));
-            var entry = new DragBuilderSocket();
-            Set(entry, "socket", socket);
-            Set(entry, "enableOnPlace", new int[0]);
-            Set(entry, "outlineColliderOnSnap", new GameObject[0]);
-            sockets.Add(entry);
-        }
-        go.SetActive(false);
-        var frame = go.AddComponent<DragBuilder>();
-        Set(frame, "m_DefaultItem", "Frame");
-        Set(frame, "sockets", sockets.ToArray());
-        frame.mainCollider = BuildingPieces.Child(go, "Collider");
-        GameScene.Deserialized(go);
-        go.SetActive(true);
+        var frame = Frame(leg, null, new Vector3(0, 0, 2));
+        var go = frame.gameObject;
+        var sockets = frame.GetSockets();
         var finished = new List<string>();
         scene.GameEvents.OnDragBuilderFinish += finished.Add;
         Frames(2);
@@ -92,6 +71,60 @@ public class J33_DragBuilder : EngineTest
         Assert.Equal(new[] { "Frame" }, finished);
     }
 
+    [Fact]
+    public void PartlyBuiltFrameIsKeptThroughTwoSavesAndLoads()
+    {
+        // Free play with the leg's and the frame's items and prefabs; a frame on the base's floor ahead of the player.
+        var scene = GameScene.NewFreePlay(false, s => { Body(s); var p = Prefab(s, "Leg", 33); s.AddItem("Frame", 36).WorldObject = Frame(p, p.transform.parent, Vector3.zero).gameObject; });
+        scene.DataManager.ClickStartButton();
+        EngineHost.Frame(1f);
+        scene.Database.FindItemByName("Leg", out var leg);
+        var frame = Frame(leg.WorldObject.GetComponent<DragBuilderPart>(), null, new Vector3(0, 0, 2));
+        Frames(2);
+
+        // A leg taken and mounted (1 of 2); saved and loaded, then saved and loaded again: the frame is there with its leg.
+        Part("Leg", new Vector3(0, 0, 1));
+        Press(scene, "Interact");
+        Snap(scene, frame.GetSockets()[0].Socket);
+        for (int i = 0; i < 2; i++)
+        {
+            scene = scene.SaveAndLoad();
+            Assert.Equal(1, Assert.Single(Object.FindObjectsOfType<DragBuilder>(), f => f.gameObject.activeInHierarchy).progress);
+        }
+    }
+
+    /// <summary>The frame (as its prefab holds it), under <paramref name="parent"/> at <paramref name="at"/>: two sockets that each take a leg, one unit to either side.</summary>
+    static DragBuilder Frame(DragBuilderPart leg, Transform parent, Vector3 at)
+    {
+        var go = new GameObject("Frame");
+        go.SetActive(false);
+        go.transform.SetParent(parent);
+        go.transform.position = at;
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<BoxCollider>();
+        var sockets = new List<DragBuilderSocket>();
+        for (int i = 0; i < 2; i++)
+        {
+            var s = BuildingPieces.Child(go, "Socket" + i);
+            s.transform.localPosition = new Vector3(i * 2 - 1, 0, 0);
+            s.AddComponent<BoxCollider>().isTrigger = true;
+            var socket = s.AddComponent<Socket>();
+            socket.PieceOffsets.Add(new Socket.PieceOffset(leg.GetComponent<BuildingPiece>(), new Vector3(0, 0.5f, 0), Vector3.zero));
+            var entry = new DragBuilderSocket();
+            Set(entry, "socket", socket);
+            Set(entry, "enableOnPlace", new int[0]);
+            Set(entry, "outlineColliderOnSnap", new GameObject[0]);
+            sockets.Add(entry);
+        }
+        var frame = go.AddComponent<DragBuilder>();
+        Set(frame, "m_DefaultItem", "Frame");
+        Set(frame, "sockets", sockets.ToArray());
+        frame.mainCollider = BuildingPieces.Child(go, "Collider");
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        return frame;
+    }
+
     /// <summary>A loose part lying in the world, or under <paramref name="parent"/> (its hold a large one, as its prefab sets).</summary>
     internal static DragBuilderPart Part(string name, Vector3 at, Transform parent = null)
     {
@@ -124,13 +157,19 @@ public class J33_DragBuilder : EngineTest
     static void Hands(GameScene scene)
     {
         scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // Build leaves it out
+        Body(scene);
+        scene.DataManager.ClickStartButton();
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+    }
+
+    /// <summary>The player's hands, his hold for large things and his animator's pickup layer.</summary>
+    static void Body(GameScene scene)
+    {
         GameScene.Crosshair();
         new GameObject("FPManager").AddComponent<FPManager>().transform.SetParent(scene.Player.transform);
         scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
         scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);
         scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };
-        scene.DataManager.ClickStartButton();
-        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
     }
 
     /// <summary>The carried part touches the socket (the trigger contact the engine reports) and the player presses interact.</summary>

@@ -653,6 +653,7 @@ public class PickableItemsManager : MonoBehaviour
         // The loader below already runs the pickup component's DoAfterDrop. This call runs the
         // DragBuilder's own DoAfterDrop.
         DragBuilder dragBuilder = LoadDragBuilderES2(database, dataLoaded);
+        ES2.Save(dataLoaded, "ItemsData" + "?tag=" + dragBuilder.gameObject.name.Replace("(Clone)", "") + dragBuilder.gameObject.GetInstanceID() + "DB");
         if (dragBuilder.DoAfterDrop != null)
         {
             dragBuilder.DoAfterDrop.Invoke();

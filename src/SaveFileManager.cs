@@ -641,6 +641,10 @@ public class SaveFileManager
         {
             ES2.Delete("TerrainObjectData");
         }
+        if (ES2.Exists("NotificationData"))
+        {
+            ES2.Delete("NotificationData");
+        }
         // The game mode flags are cleared too, and SaveGame writes from them.
         dataManager.ClearModeAdditional();
     }

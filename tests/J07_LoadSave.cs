@@ -93,6 +93,17 @@ public class J07_LoadSave : EngineTest
         Assert.True(DataManager.isLoadData);
         Assert.False(dm.DuringSceneUnloading); // the old scenes are gone: the game plays on as loaded
 
+        // A save whose folder has no history (as saves made before it was kept) loaded: no other save's history comes with it.
+        var older = loaded.SaveAndLoad(() =>
+        {
+            System.IO.File.Delete(Application.persistentDataPath + "/SaveData/1_Saved/NotificationData");
+            loaded.NotificationController.ShowMessage("Dust devil", 10, false, InfoPanelManager.MType.Info, true);
+            dm.SaveFileManager.SetSaveData("Later", "3 Later");
+            dm.SaveFileManager.SaveGame();
+            dm.SaveFileManager.SetSaveData("Saved", "1 Saved");
+        });
+        Assert.DoesNotContain("· Dust devil", older.NotificationController.NotificationCollection.Select(n => n.Message));
+
         // A slot with no save: nothing is loaded.
         dm.SaveFileManager.SetSaveData("", "Missing");
         Assert.False(dm.SaveFileManager.LoadGame());

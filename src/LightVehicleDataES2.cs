@@ -83,7 +83,7 @@ public class LightVehicleDataES2: SaveObject
         this.rotation = vehicle.rotation;
         this.driving = driving;
         this.lightsTurnedOn = enabler.lightsTurnedOn;
-        this.batteryLevel = batteryController.GetBatteryLevel();
+        this.batteryLevel = batteryController.GetCurrentEnergyInRover();
         this.dirtValue = unitVitals.DirtLevel;
         this.smogValue = unitVitals.smogLevel;
         this.iceValue = unitVitals.iceLevel;

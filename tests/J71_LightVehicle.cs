@@ -22,7 +22,7 @@ public class J71_LightVehicle : EngineTest
     /// <summary>A quad (inactive) made as its prefab holds it: body, wheels, board, battery, screen, reset.</summary>
     internal static GameObject Quad() => Quad<QuadEnabler>();
 
-    /// <summary>The same body with another light vehicle's enabler (the truck's prefab is a variant of it).</summary>
+    /// <summary>The same body with another light vehicle's enabler and data (the truck's prefab is a variant of it).</summary>
     internal static GameObject Quad<T>() where T : LightVehicleEnabler
     {
         var go = new GameObject("Quad");
@@ -44,7 +44,7 @@ public class J71_LightVehicle : EngineTest
         var holder = go.AddComponent<LightVehicleReferencesHolder>();
         var enabler = go.AddComponent<T>();
         Set(enabler, "vehicleType", enabler is QuadEnabler ? VehicleType.Quad : VehicleType.Truck);
-        var data = go.AddComponent<QuadData>();
+        var data = enabler is QuadEnabler ? (LightVehicleData)go.AddComponent<QuadData>() : go.AddComponent<MarsTruckData>();
         var vitals = go.GetComponent<VehicleUnitVitals>();
         var boardGo = new GameObject("Board");
         boardGo.transform.SetParent(go.transform);
@@ -76,23 +76,23 @@ public class J71_LightVehicle : EngineTest
         Set(enabler.batteryController, "maxBatteryWorkingTime", 100f);
         Set(enabler, "vehicleReset", go.AddComponent<VehicleReset>());
         Set(data, "vehicleReset", go.GetComponent<VehicleReset>());
-        GameScene.Parts(data, "rocketEngineUpgrade", "crateUpgrade");   // the jet and crate mounts
-        if (enabler is QuadEnabler quad)
+        if (data is QuadData quadData && enabler is QuadEnabler quad)
         {
+            GameScene.Parts(quadData, "rocketEngineUpgrade", "crateUpgrade");   // the jet and crate mounts
             quad.jetController = new QuadJetController { usageTime = 2f, minPossibleMaxSpeed = 40f, maxPossibleMaxSpeed = 60f, maxPossibleForce = 500f };
             GameScene.Parts(go, quad.jetController, "jetParticles");
             // The jet's mount: one socket that takes the rocket engine part; a part built there installs the jet.
-            var socket = BuildingPieces.Child(data.RocketEngineUpgrade.gameObject, "JetSocket").AddComponent<UltimateSurvival.Building.Socket>();
+            var socket = BuildingPieces.Child(quadData.RocketEngineUpgrade.gameObject, "JetSocket").AddComponent<UltimateSurvival.Building.Socket>();
             socket.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             var engine = new GameObject("RocketEnginePrefab");
             engine.SetActive(false);
             engine.AddComponent<UltimateSurvival.Building.BuildingPiece>().m_PieceName = "QuadRocketEngine";
             socket.PieceOffsets.Add(new UltimateSurvival.Building.Socket.PieceOffset(engine.GetComponent<UltimateSurvival.Building.BuildingPiece>(), Vector3.zero, Vector3.zero));
-            Set(data.RocketEngineUpgrade, "sockets", new[] { new DragBuilderSocket { Socket = socket, EnableOnPlace = new int[0], OutlineColliderOnSnap = new GameObject[0] } });
+            Set(quadData.RocketEngineUpgrade, "sockets", new[] { new DragBuilderSocket { Socket = socket, EnableOnPlace = new int[0], OutlineColliderOnSnap = new GameObject[0] } });
             var onAdd = new DragBuilderStatic.OnBSomethingDoOnSocket();
-            onAdd.AddListener(data.AddRocketEngine);
-            Set(data.RocketEngineUpgrade, "onAddPart", onAdd);
-            Set(quad.jetController, "quadJetDragBuilder", data.RocketEngineUpgrade);
+            onAdd.AddListener(quadData.AddRocketEngine);
+            Set(quadData.RocketEngineUpgrade, "onAddPart", onAdd);
+            Set(quad.jetController, "quadJetDragBuilder", quadData.RocketEngineUpgrade);
         }
         enabler.quadStatus = new GameObject("MapStatus");
         Set(enabler, "lights", new GameObject("Lights"));

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Reflection;
+using Evlemex.OccupyMars.DragBuilder;
 using Evlemex.OccupyMars.MinerSpotSytem;
 using Evlemex.OccupyMars.SemiTrailer;
 using UltimateSurvival;
+using UltimateSurvival.Building;
 using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
@@ -10,7 +12,8 @@ using Xunit;
 /// <summary>J72: the truck (MarsTruckEnabler): a pickup dropped into its bucket (ItemRecycler.OnTriggerEnter) loads
 /// resources and the idle truck holds them; entering drives it loaded; the unload button (MarsTruckPanelController)
 /// tips nothing outside a drop zone; in a station's drop zone (its main trigger's OnTriggerEnter) the load is tipped
-/// into the station and the truck drives on empty. Start: the recycler's trigger, EnableVehicle, the unload button.</summary>
+/// into the station and the truck drives on empty. A battery snapped into its power extension is saved and loaded with
+/// its charge counted once. Start: the recycler's trigger, EnableVehicle, the unload button, the battery's snap.</summary>
 public class J72_Truck : EngineTest
 {
     static T Child<T>(GameObject parent, string name) where T : Component
@@ -20,22 +23,18 @@ public class J72_Truck : EngineTest
         return go.AddComponent<T>();
     }
 
-    [Fact]
-    public void LoadedTruckTipsIntoAStationOnlyInItsDropZone()
+    /// <summary>The truck (inactive) as its prefab holds it: the quad's body with the truck's enabler and data, its hood, cabin,
+    /// tipper bucket with its recycler, and its panel.</summary>
+    internal static GameObject Truck(GameScene scene)
     {
-        var scene = GameScene.Build();
-        J71_LightVehicle.Rider(scene);
-        scene.AddItem("Iron", 80, 100).Category = "Resource";
-        scene.AddItem("SteelPlate", 81, 50).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Iron", 10) } };
-
         var go = J71_LightVehicle.Quad<MarsTruckEnabler>();
         var truck = go.GetComponent<MarsTruckEnabler>();
         var holder = go.GetComponent<LightVehicleReferencesHolder>();
         go.GetComponent<CarController>().enabled = false;   // the old quad drive the enabler requires; the truck drives on its VehicleController
-        var root = new GameObject("MarsTruck");
-        go.transform.SetParent(root.transform);
-        var attachments = Child<LightVehicleAttachmentHolder>(root, "Attachments");
-        attachments.LightVehicleReferenceHolder = holder;
+        var data = go.GetComponent<MarsTruckData>();
+        GameScene.Parts(data, "oxygenDevice", "powerUpgrade");
+        Set(data, "containerData", go.AddComponent<ContainerData>());   // the cargo
+        data.ContainerData._cointainer = scene.Container(go, "Cargo", 4);
         var hood = Child<QuadHood>(go, "Hood");
         Set(hood, "doorOpener", hood.gameObject.AddComponent<SimpleDoorOpener>());
         Set(hood, "boardController", go.GetComponentInChildren<QuadBoardController>(true));
@@ -46,7 +45,7 @@ public class J72_Truck : EngineTest
         // The tipper bucket (tagged as a feeder for drop zones), its recycler and the truck's panel.
         var bucket = Child<LightVehicleBucket>(go, "Bucket");
         bucket.gameObject.tag = "Feeder";
-        var bucketCollider = bucket.gameObject.AddComponent<BoxCollider>();
+        bucket.gameObject.AddComponent<BoxCollider>();
         Set(bucket, "_lightVehicleReferenceHolder", holder);
         Set(bucket, "m_AudioSource", bucket.gameObject.AddComponent<AudioSource>());
         Set(bucket, "maxRB", 1000);
@@ -79,8 +78,31 @@ public class J72_Truck : EngineTest
         Set(panel, "trailerUnloadProgressText", Child<TMPro.TextMeshProUGUI>(go, "UnloadProgress"));
         GameScene.Parts(panel, "vehicleImage", "trailerUnloadProgressBar", "unloadQuestionPanel",
             "unloadProgressPanel", "emergencyUnloadQuestionPanel");
-        holder.internalVehicleReferences.AddRange(new Component[] { bucket, panel, attachments });
+        holder.internalVehicleReferences.AddRange(new Component[] { bucket, panel });
         GameScene.Deserialized(go);
+        return go;
+    }
+
+    [Fact]
+    public void LoadedTruckTipsIntoAStationOnlyInItsDropZone()
+    {
+        var scene = GameScene.Build();
+        J71_LightVehicle.Rider(scene);
+        scene.AddItem("Iron", 80, 100).Category = "Resource";
+        scene.AddItem("SteelPlate", 81, 50).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Iron", 10) } };
+
+        var go = Truck(scene);
+        var truck = go.GetComponent<MarsTruckEnabler>();
+        var holder = go.GetComponent<LightVehicleReferencesHolder>();
+        var root = new GameObject("MarsTruck");
+        go.transform.SetParent(root.transform);
+        var attachments = Child<LightVehicleAttachmentHolder>(root, "Attachments");
+        attachments.LightVehicleReferenceHolder = holder;
+        holder.internalVehicleReferences.Add(attachments);
+        var bucket = go.GetComponentInChildren<LightVehicleBucket>(true);
+        var bucketCollider = bucket.GetComponent<BoxCollider>();
+        var recycler = go.GetComponentInChildren<ItemRecyclerRoverBucket>(true);
+        var panel = go.GetComponentInChildren<MarsTruckPanelController>(true);
         go.SetActive(true);
         Frames(3);
 
@@ -130,5 +152,46 @@ public class J72_Truck : EngineTest
         Assert.Same(truck._marsTruckState_Drivable_NothingAttached, truck.CurrentState);
         // The truck and the station as the scene holds them run without an exception logged.
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+    }
+
+    /// <summary>A truck (spawned from its prefab) driven down to 40 of its 100, a charged battery (50) snapped into its power
+    /// extension: 90; saved and loaded, the truck holds 90 again, the battery's charge counted once.</summary>
+    [Fact]
+    public void ATrucksChargeWithABatteryIsKeptThroughASaveAndLoad()
+    {
+        var prefabs = new GameObject("Prefabs");   // assets: kept out of the scenes
+        prefabs.SetActive(false);
+        Object.DontDestroyOnLoad(prefabs);
+        var battery = J33_DragBuilder.Part("TruckBattery", Vector3.zero, prefabs.transform);
+        var game = GameScene.NewFreePlay(false, s => s.AddItem("TruckBattery", 90, 1, GameScene.Float("Durability", 50f)));
+        game.DataManager.ClickStartButton();
+        var prefab = Truck(game);
+        prefab.transform.SetParent(prefabs.transform, false);
+        var data = prefab.GetComponent<MarsTruckData>();
+        var socket = BuildingPieces.Child(data.PowerUpgrade.gameObject, "BatterySocket").AddComponent<Socket>();
+        socket.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        socket.PieceOffsets.Add(new Socket.PieceOffset(battery.GetComponent<BuildingPiece>(), Vector3.zero, Vector3.zero));
+        Set(data.PowerUpgrade, "sockets", new[] { new DragBuilderSocket { Socket = socket, EnableOnPlace = new int[0], OutlineColliderOnSnap = new GameObject[0] } });
+        var onAdd = new DragBuilderStatic.OnBSomethingDoOnSocket();
+        onAdd.AddListener(data.AddPowerExtension);
+        Set(data.PowerUpgrade, "onAddPart", onAdd);
+        prefab.SetActive(true);
+        var freeplay = EngineHost.SceneBuilders["Freeplay"];   // the free play scene's spawner holds the truck prefab
+        EngineHost.SceneBuilders["Freeplay"] = s => { freeplay(s); Set(Object.FindObjectOfType<VehiclesSpawner>(), "truckPrefab", prefab); };
+        Set(MonoSingleton<VehiclesSpawner>.Instance, "truckPrefab", prefab);
+        var truck = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Truck, new Vector3(10, 0, 5), Quaternion.identity, false);
+        Frames(3);
+        truck.GetReference<LightVehicleEnabler>().batteryController.UnChargeBattery(60f);
+
+        var part = J33_DragBuilder.Part("TruckBattery", truck.transform.position);
+        game.Player.SelectedDragableObject.Set(part);
+        part.SendMessage("OnTriggerEnter", truck.GetReference<MarsTruckData>().PowerUpgrade.GetSockets()[0].Socket.GetComponent<Collider>());
+        part.onSnap();
+        game.Player.SelectedDragableObject.Set(null);
+        Assert.Equal(90f, truck.GetReference<LightVehicleEnabler>().batteryController.GetBatteryLevel());
+
+        var loaded = game.SaveAndLoad();
+        Assert.True(loaded.GameControllerSecond.VehiclesManager.TryGetLightVehicle(truck.GetReference<LightVehicleData>().VehicleId, out truck));
+        Assert.Equal(90f, truck.GetReference<LightVehicleEnabler>().batteryController.GetBatteryLevel());
     }
 }

@@ -743,12 +743,12 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 	}
 
 	/// <summary>
-	/// Replaces maxEnergy with howMuch rather than adding to it. Energy is then rescaled from a
-	/// battery's durability, so the percentage stays the same under the new maximum.
+	/// Adds howMuch to maxEnergy. Energy is then rescaled from a battery's durability, so the
+	/// percentage stays the same under the new maximum.
 	/// </summary>
 	public void IncreaseMaxEnergy(float howMuch)
 	{
-		this.maxEnergy = howMuch;
+		this.maxEnergy += howMuch;
 		if (this.batteryItemContainer.HasItem("SuitBattery"))
 		{
 			ItemProperty.Float durability = this.batteryItemContainer.GetItem("SuitBattery").GetPropertyValue("Durability").Float;

@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>J41: a technology bought (TechTreeTechnology.OnTechnologyResearchedUsePoint) runs its features' DoAfterResearch;
 /// the feature unlocks at the technology's level and FindNecessaryFeature answers with it learned: a growing plant then
-/// grows faster on the clock's ticks.</summary>
+/// grows faster on the clock's ticks, and the suit battery's upgrade adds to its maximum.</summary>
 public class J41_ResearchedFeatures : EngineTest
 {
     [Fact]
@@ -17,7 +17,7 @@ public class J41_ResearchedFeatures : EngineTest
         GameScene.Crosshair(); // the HUD's crosshair, prompting at the plant the player looks at
         var tree = new TechTreeScreen(scene);
         var farming = tree.Add("Farming", TechTreeEnums.Category.Botany, 1, null, false, tree.Add("Seeds", TechTreeEnums.Category.Botany, 0));
-        tree.Data.GetTechnology(farming.TechnologyId).featuresList.Add("FasterGrow2");
+        tree.Data.GetTechnology(farming.TechnologyId).featuresList.AddRange(new[] { "FasterGrow2", "MoreEffectiveSuitBattery1" });
         tree.AddStarters(TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
         tree.Start();
         var features = scene.GameControllerSecond.PossibleFeatures;
@@ -47,8 +47,10 @@ public class J41_ResearchedFeatures : EngineTest
         float normal = sprout.growStatusFloatRange.Current - before;
         Assert.True(normal > 0f);
 
+        float maxEnergy = scene.Suit.maxEnergy;
         scene.GameControllerSecond.DevPointsManager.AddDevPointLevel(TechTreeEnums.Category.Botany);
         farming.OnTechnologyResearchedUsePoint();
+        Assert.Equal(maxEnergy * 1.2f, scene.Suit.maxEnergy, 3);   // the suit battery's upgrade: 20 % more
         Assert.Equal(TechTreeEnums.TechnologyState.Completed, farming.techState);
         Assert.True(features.FindNecessaryFeature<FasterGrowFeature>().WasLearned);
         before = sprout.growStatusFloatRange.Current;

@@ -154,7 +154,9 @@ public class J68_CoopContainerSync : EngineTest
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
     }
 
-    /// <summary>In a hosted game the host enters a network quad (its interact) and leaves it (the cancel key): leaving sets the
+    /// <summary>In a hosted game the starting broken quad is spawned on the network (BrokenQuadSpawner.SpawnBrokenQuad, as free play's
+    /// start calls it, → NetworkVehiclesSpawner) at the nearest spawner's point and is still there after the spawner's 5 s check.
+    /// The host enters it (its interact) and leaves it (the cancel key): leaving sets the
     /// quad's used flag off on the server, and its hook, run on the host, ends the local use and gives the quad's authority back.</summary>
     [Fact]
     public void HostLeavingAQuadGivesItsAuthorityBack()
@@ -166,16 +168,30 @@ public class J68_CoopContainerSync : EngineTest
         EngineHost.SceneBuilders[Gameplay] = EngineHost.SceneBuilders[GameScene.SceneName];
         menu.Host(4);
         J71_LightVehicle.Rider(scene);
-        // The network quad's prefab: the quad with its network parts, spawned as the vehicles' network spawner does.
-        var quad = J71_LightVehicle.Quad();
-        var identity = quad.AddComponent<NetworkIdentity>();
-        quad.AddComponent<NetworkTransformUnreliable>();
-        quad.AddComponent<GameObjectSynchronizer>();
-        quad.AddComponent<VehicleControllerSync>();
-        var network = quad.AddComponent<NetworkVehicle3>();
-        quad.SetActive(true);
-        NetworkServer.Spawn(quad);
+        // The network quad's prefab (the quad with its network parts) as the free play scene's vehicles' network spawner holds it.
+        var prefab = J71_LightVehicle.Quad();
+        prefab.transform.SetParent(CoopMenuScene.Prefab("Quads").transform);
+        prefab.AddComponent<NetworkIdentity>();
+        prefab.AddComponent<NetworkTransformUnreliable>();
+        prefab.AddComponent<GameObjectSynchronizer>();
+        prefab.AddComponent<VehicleControllerSync>();
+        prefab.SetActive(true);
+        new GameObject("VehiclesSpawner").AddComponent<VehiclesSpawner>(); // the free play scene's vehicle spawner
+        var spawnerGo = new GameObject("NetworkVehiclesSpawner");
+        spawnerGo.AddComponent<NetworkIdentity>();
+        Set(spawnerGo.AddComponent<NetworkVehiclesSpawner>(), "brokenQuadPrefab", prefab.AddComponent<NetworkVehicle3>());
+        NetworkServer.Spawn(spawnerGo);
+        var point = new GameObject("BrokenQuadSpawner");
+        point.transform.position = new Vector3(30f, 0f, 20f);
+        point.AddComponent<BrokenQuadSpawner>();
+        Frames(2);
+        BrokenQuadSpawner.SpawnBrokenQuad(scene.Player.transform);
         Frames(3);
+        var network = Object.FindObjectsOfType<NetworkVehicle3>().Single(v => v.netId != 0);
+        var quad = network.gameObject;
+        var identity = quad.GetComponent<NetworkIdentity>();
+        for (int i = 0; i < 7; i++) EngineHost.Frame(1f); // the spawner's check 5 s on: the quad is at the point it was spawned at
+        Assert.Equal(new Vector3(30f, 0f, 20f), quad.transform.position);
 
         var enabler = quad.GetComponent<QuadEnabler>();
         enabler.OnInteract(scene.Player);

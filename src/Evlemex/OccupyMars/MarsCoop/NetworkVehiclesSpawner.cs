@@ -100,7 +100,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         private IEnumerator CheckQuadPosition(Transform quad, Vector3 pos)
         {
             yield return new WaitForSeconds(5f);
-            quad.position = this.transform.position;
+            quad.position = pos;
         }
 
         public event System.Action<LightVehicleReferencesHolder> OnVehicleSpawnedRpc;

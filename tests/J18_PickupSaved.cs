@@ -92,15 +92,7 @@ public class J18_PickupSaved : EngineTest
         var steel = GameObject.Find("Steel").GetComponent<ItemPickup>();
         var animator = scene.Body.GetComponent<Animator>();
 
-        // A click on the steel (the double click's wait out): once the game set the large drag type, the animator's
-        // pickup layer picks it up, then holds it (its controller's transitions); it is in his hands.
-        Interact();
-        Wait();
-        foreach (var state in new[] { "pickup_large", "pickup_large_idle" })
-        {
-            if (animator.GetInteger("pickupType") == 2) animator.Play(state, 4);
-            Wait();
-        }
+        TakeUp(animator);
         Assert.Same(scene.Body.largeDragObjectParent, steel.transform.parent);
 
         // Interact pressed again: the stack goes into the backpack and hotbar, the pickup leaves the world.
@@ -108,6 +100,19 @@ public class J18_PickupSaved : EngineTest
         Wait();
         Assert.Equal(2, scene.Backpack.GetItemCount("Steel") + scene.HotbarContainer.GetItemCount("Steel"));
         Assert.True(steel == null);
+    }
+
+    /// <summary>A click on what the player looks at (the double click's wait out): once the game set the large drag type, the
+    /// animator's pickup layer picks it up, then holds it (its controller's transitions); it is in his hands.</summary>
+    internal static void TakeUp(Animator animator)
+    {
+        Interact();
+        Wait();
+        foreach (var state in new[] { "pickup_large", "pickup_large_idle" })
+        {
+            if (animator.GetInteger("pickupType") == 2) animator.Play(state, 4);
+            Wait();
+        }
     }
 
     /// <summary>Real time passes (the double click's wait, the game's polled waits) and frames run.</summary>

@@ -72,7 +72,8 @@ public class J68_CoopContainerSync : EngineTest
     /// gameplay scene): the host's network player finds the local player and binds his hands' tools to its network tools
     /// (LocalPlayer.AttachNetworkPlayer); the site the player places is spawned on the network (NetworkBuildingsHelper →
     /// NetworkBuilding), the welder drawn from the hotbar builds it with the attack button held, and each hit reaches the
-    /// network welder (NetworkFPTool), which shows its trail where the welder hits.</summary>
+    /// network welder (NetworkFPTool), which shows its trail where the welder hits. A large pickup the player then takes up
+    /// (NetworkPickup → NetworkPlayerObjectsInHands, its held item's SyncVar hook run on the host) is shown in the avatar's big hold.</summary>
     [Fact]
     public void WelderBuildsASiteInAHostedFreePlayGame()
     {
@@ -98,11 +99,16 @@ public class J68_CoopContainerSync : EngineTest
         var networkTool = welderCopy.AddComponent<NetworkFPObject>();
         Set(networkTool, "objectName", "Welder");
         Set(root, "networkTools", new List<NetworkFPObject> { networkTool });
+        // The avatar's hands: what the player carries is shown at its small or big attach point.
+        var hands = avatar.AddComponent<NetworkPlayerObjectsInHands>();
+        Set(networkPlayer, "objectsInHands", hands);
+        foreach (var point in new[] { "objectAttachPointSmall", "objectAttachPointBig" }) Set(hands, point, BuildingPieces.Child(avatar, point).transform);
 
         var first = GameScene.Build();
         Object.Destroy(first.CoopManager.gameObject); // the start scene's co-op manager, set to start free play:
         Set(new GameObject("MarsCoopManager").AddComponent<MarsCoopManager>(), "startFreeplay", true);
         GameScene.FreePlayMenu(first.DataManager);
+        ItemPickup steel = null;
         var scene = GameScene.OnNextLoad(s =>
         {
             // The player's body and hands (their tools under the local root), bound to the network player by his LocalPlayer.
@@ -115,6 +121,16 @@ public class J68_CoopContainerSync : EngineTest
             Set(local, "animatorSync", model.AddComponent<AnimatorSync>());
             Set(local, "facePartChanger", model.GetComponent<FacePartsChanger>());
             Set(local, "actorProfileUpdater", model.GetComponent<ActorProfileUpdater>());
+            // Steel (a large box as its world object) and the body's hold for large things and pickup layer, as in J18.
+            var steelGo = CoopMenuScene.Prefab("Steel");
+            steelGo.AddComponent<Rigidbody>();
+            steelGo.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
+            (steel = steelGo.AddComponent<ItemPickup>()).m_DefaultItem = "Steel";
+            GameScene.Deserialized(steelGo);
+            s.AddItem("Steel", 11, 10).WorldObject = steelGo;
+            s.Body.largeDragObjectParent = BuildingPieces.Child(model, "LargeHold").transform;
+            model.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };
+            GameScene.Crosshair();
         });
         var building = CoopMenuScene.Prefab("NetworkBuilding"); // the buildings' network helper's prefab
         building.AddComponent<NetworkIdentity>();
@@ -152,6 +168,22 @@ public class J68_CoopContainerSync : EngineTest
         Assert.Same(sounds.StartWelder, networkWelder.GetComponentInParent<AudioSource>().clip);
         Assert.Equal(NetworkClient.localPlayer.netId, NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(site).GetComponent<BuildStepByStepSynchronization>().CurrentBuilder); // the host's builders queue
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
+
+        // The welder put away, the player takes up steel lying as a network pickup (the loot's, made where it is spawned): the
+        // avatar shows it at the big attach point, at the large hold's place.
+        J19_HotbarEquip.Hold("Hotbar1", 1);
+        var loot = CoopMenuScene.Prefab("LootPickup");
+        loot.AddComponent<NetworkIdentity>();
+        var lootPickup = loot.AddComponent<NetworkPickup>();
+        Set(lootPickup, "initializeOnStart", true);
+        lootPickup.PickupPrefab = steel;
+        scene.Player.transform.SetPositionAndRotation(new Vector3(5f, 0f, 0f), Quaternion.identity);
+        NetworkServer.Spawn(Object.Instantiate(loot, new Vector3(5f, 0f, 1f), Quaternion.identity));
+        Frames(2);
+        J18_PickupSaved.TakeUp(scene.Body.GetComponent<Animator>());
+        var shown = NetworkClient.localPlayer.GetComponent<NetworkPlayerObjectsInHands>();
+        var copy = Assert.Single(Get<Transform>(shown, "objectAttachPointBig").Cast<Transform>());
+        Assert.Equal(0.3f, copy.localPosition.z, 3);
     }
 
     /// <summary>In a hosted game the starting broken quad is spawned on the network (BrokenQuadSpawner.SpawnBrokenQuad, as free play's

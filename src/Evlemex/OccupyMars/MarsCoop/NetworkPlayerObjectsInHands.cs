@@ -111,6 +111,8 @@ public class NetworkPlayerObjectsInHands: NetworkBehaviour
             rigidbody.isKinematic = true;
             
             DragableObject dragableObject = currentlyHoldInstantiated.GetComponent<DragableObject>();
+            // The hold type and place are worked out from the copy's size, as the held object's are.
+            dragableObject.SetObjectSize();
             
             // The Large support type goes to the big attach point; every other type goes to the
             // small one.

@@ -327,8 +327,8 @@ public class UpgradableObject : InteractableObject
         {
             InventoryController.Instance.mainInventory.RemoveItems(name, 1);
             cur_ComponentAdded[ID].m_ComonentsAmmount++;
-            CheckIfFinished();
             Progres++;
+            CheckIfFinished();
             WaitToAddComopnent = true;
             // The delay shrinks with tool efficiency. Example: 0.3 s with efficiency 2 gives 0.15
             // s.

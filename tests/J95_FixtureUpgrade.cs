@@ -70,8 +70,8 @@ public class J95_FixtureUpgrade : EngineTest
         Assert.False(Upgrade(field).TryAddComponent(BuildTool, 1f)); // just built: the piece settles for two seconds
         EngineHost.Frame(2.5f);
 
-        // The field takes one glass a hit; the stage completes and its bonus rises.
-        for (int i = 0; i < 3; i++) { Assert.True(Upgrade(field).TryAddComponent(BuildTool, 1f)); EngineHost.Frame(0.5f); }
+        // The field takes one glass a hit; the hit that brings its last glass completes the stage, and its bonus rises.
+        for (int i = 0; i < 2; i++) { Assert.True(Upgrade(field).TryAddComponent(BuildTool, 1f)); EngineHost.Frame(0.5f); }
         Assert.Equal(1, Upgrade(field).actualUpgradeLvl);
         Assert.Equal(2, scene.Backpack.GetItemCount("Glass"));
         Assert.True(Bonus(field) > fieldBonus);

@@ -937,6 +937,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 #pragma warning disable CS0618
 		PlayerInputHandler.OnCancel += disableRover;
 #pragma warning restore CS0618
+		Start_SetVehicleSpeedBasedOnBatteryCharage_Coroutine();
 		GameController.LocalPlayer.GetComponent<ChangeWhenUsingVehicles>().disableThings(OccupyVelhicleType.Rover, this);
 		GameController.LocalPlayer.GetComponentInChildren<MouseLook>(true).limitX = true;
 		MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.PlayerState1 = UltimateSurvivalMod.GameControllerSecond.PlayerState.Vehicle;
@@ -1220,7 +1221,8 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 			return;
 		}
 
-		// The battery speed coroutine starts here and stops in disableRoverBase.
+		// The battery speed coroutine starts here (or in interactRoverFromLoad for a load into the
+		// seat) and stops in disableRoverBase.
 		Start_SetVehicleSpeedBasedOnBatteryCharage_Coroutine();
 		OnInteractWithoutCondition(player);
 	}

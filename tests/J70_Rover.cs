@@ -9,9 +9,12 @@ using Xunit;
 
 /// <summary>J70: the rover entered (RoverEnabler.OnInteract): from outside the rover refused, from inside the player is
 /// seated; driving drains the battery and an emptied battery caps the speed; leaving at speed is refused, stopped the
-/// player is out. Start: OnInteract on the scene's rover, its body, trailer hitch, panel and seat made as the rover holds them.</summary>
+/// player is out; saved seated with a low battery and loaded, the player is seated and the speed capped again. Start: OnInteract
+/// on the scene's rover, its body, trailer hitch, panel and seat made as the rover holds them.</summary>
 public class J70_Rover : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     /// <summary>A vehicle's body as the rover's prefab holds it: rigidbody, collider, speed limiter, four wheels.</summary>
     internal static VehicleController Body(GameObject go)
     {
@@ -144,5 +147,54 @@ public class J70_Rover : EngineTest
         Assert.Equal(enabler.playerGetOut.position, scene.Player.transform.position);
         // The rover as the scene holds it runs the whole ride without an exception logged.
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+    }
+
+    /// <summary>The rover (Rover) with what its save and load read: its data on its body, the crane-end posters, the panel's
+    /// screens, the bodies' vitals; and the player's controller, which the data finds in the seat.</summary>
+    static void Saved(GameScene s)
+    {
+        var rover = Rover(s);
+        s.Player.gameObject.AddComponent<UltimateSurvival.CCDrivenController>();
+        var panel = rover.Crain.RPC;
+        var oxygen = panel.roverData.OxygenDevice;
+        Object.DestroyImmediate(panel.roverData);
+        var data = panel.roverData = rover.Crain.gameObject.AddComponent<RoverData>();
+        J98_RemoteRover.AllParts(panel);
+        (data.CM, data.OxygenDevice, data.RDC) = (rover.Crain, oxygen, rover.Crain.gameObject.AddComponent<RoverDirtController>());
+        Set(data, "roverReset", rover.VehicleReset);
+        Set(data, "oxygenUpgrade", data.gameObject.AddComponent<Evlemex.OccupyMars.DragBuilder.DragBuilderStatic>());
+        Set(data, "powerUpgrade", data.gameObject.AddComponent<Evlemex.OccupyMars.DragBuilder.DragBuilderStatic>());
+        Set(data, "carryRigidbodies", Get<CarryRigidbodies>(rover, "carryRigidbodies"));
+        var bits = BuildingPieces.Child(panel.gameObject, "ChangeBit").AddComponent<RoverChangeBitController>();
+        J98_RemoteRover.AllParts(bits);
+        (bits.RPC, bits.CM, bits.endsInFrame) = (panel, rover.Crain, new[] { new GameObject("Grabber"), new GameObject("Welder"), new GameObject("Hammer") });
+        data._roverChangeBit = bits.gameObject.AddComponent<ChangeRoverBit>();
+        J98_RemoteRover.AllParts(data._roverChangeBit);
+        data._roverChangeBit.crainEnds = new[] { new GameObject("Grabber"), new GameObject("Welder"), new GameObject("Hammer") };
+        foreach (var body in new[] { rover.vehicleController.gameObject, rover.trailer.gameObject })
+        {
+            body.AddComponent<UltimateSurvival.EntityEventHandler>();
+            body.AddComponent<UnitVitals>();
+        }
+    }
+
+    [Fact]
+    public void SavedSeatedWithALowBatteryLoadsSeatedWithTheSpeedCapped()
+    {
+        var game = GameScene.NewFreePlay(false, Saved);
+        game.DataManager.ClickStartButton();
+        var rover = Object.FindObjectOfType<RoverEnabler>();
+        rover.Crain.RPC.inLightEnabler.SendMessage("OnTriggerEnter", game.Player.GetComponent<CharacterController>());
+        rover.OnInteract(game.Player);
+        for (int i = 0; i < 12; i++) { rover.vehicleController.input.Vertical = 1f; EngineHost.Frame(100f); }   // driven until the battery is low
+        float capped = rover.vehicleController.moduleManager.GetModule<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModule>().speedLimit;
+        Assert.True(capped < 40f);
+
+        var loaded = game.SaveAndLoad();
+        rover = Object.FindObjectOfType<RoverEnabler>();
+        for (int i = 0; i < 3; i++) EngineHost.Frame(1f);
+        Assert.True(rover.isInside);
+        Assert.Same(rover.placeForPlayer.transform, loaded.Player.transform.parent);
+        Assert.Equal(capped, rover.vehicleController.moduleManager.GetModule<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModule>().speedLimit);
     }
 }

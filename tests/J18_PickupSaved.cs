@@ -124,7 +124,7 @@ public class J18_PickupSaved : EngineTest
 
     /// <summary>The free play game started (the loading screen's start button), the ground under the player, the
     /// tablet's inventory page opened.</summary>
-    static GameScene Start(System.Action<GameScene> more, out Collider ground)
+    internal static GameScene Start(System.Action<GameScene> more, out Collider ground)
     {
         var scene = GameScene.NewFreePlay(false, more);
         scene.DataManager.ClickStartButton();
@@ -189,7 +189,7 @@ public class J18_PickupSaved : EngineTest
 
     /// <summary>The kinds, and steel: 2 lying in front of the player (a large box, its hold type left at the default); the player's hold for large things, and
     /// his animator's pickup layer.</summary>
-    static void Carried(GameScene scene)
+    internal static void Carried(GameScene scene)
     {
         Kinds(scene);
         scene.AddItem("Steel", 11, 10);

@@ -13,7 +13,7 @@ using Xunit;
 /// it, Cancel finishes it and the pickup step's mission shows; it waits while fewer Steel are held than it asks for
 /// (more than 3), in the backpack or with the stack dragged onto the hotbar, and once a fourth is held the information
 /// step's mission shows; when its time is up the tutorial ends: the
-/// controller stops and onTutorialEnd is raised once.</summary>
+/// controller stops and onTutorialEnd is raised once. A pick up and throw step ends when its pickup, carried, is let go.</summary>
 public class J59_TutorialSteps : EngineTest
 {
     public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
@@ -25,19 +25,10 @@ public class J59_TutorialSteps : EngineTest
         return go;
     }
 
-    [Fact]
-    public void StepsFollowTheirConditionsToTheEnd()
+    /// <summary>The HUD's tips panel (the quest display is the scene's); its text.</summary>
+    static TextMeshProUGUI TipsHud(out GameObject hud)
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the two steps' missions
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.SaveGame), "Save the game");
-        table.AddEntry(nameof(KeyTranslation.PlayerStats), "Your vitals");
-        table.AddEntry(nameof(KeyTranslation.PickUp), "Pick up Steel");
-        var scene = GameScene.Build();
-        var steel = scene.AddItem("Steel", 10, 50);
-        Assert.True(scene.Backpack.TryAddItem(steel, 1, out _));
-        // The HUD's tips panel (the quest display is the scene's).
-        var hud = new GameObject("TutorialHUD");
+        hud = new GameObject("TutorialHUD");
         hud.AddComponent<UltimateSurvival.GUISystem.GUIController>().spownParent = Child(hud, "Indicators").transform;
         var tips = Child(hud, "Tips").AddComponent<TipsController>();
         var tipPanel = Child(tips.gameObject, "TipPanel");
@@ -51,6 +42,21 @@ public class J59_TutorialSteps : EngineTest
         var waiting = Child(tipPanel, "Waiting");
         Child(waiting, "Icon").AddComponent<LeTai.Asset.TranslucentImage.TranslucentImage>();
         Set(tips, "waitingTipsContent", waiting.transform);
+        return tipText;
+    }
+
+    [Fact]
+    public void StepsFollowTheirConditionsToTheEnd()
+    {
+        LocalizationSettings.Instance = null; // the project's string table, with the two steps' missions
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.SaveGame), "Save the game");
+        table.AddEntry(nameof(KeyTranslation.PlayerStats), "Your vitals");
+        table.AddEntry(nameof(KeyTranslation.PickUp), "Pick up Steel");
+        var scene = GameScene.Build();
+        var steel = scene.AddItem("Steel", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(steel, 1, out _));
+        var tipText = TipsHud(out var hud);
 
         // The room: a press-button step, a step to pick up more than 3 Steel, then an information step of 0.5 s.
         var press = ScriptableObject.CreateInstance<PressButtonStep>();
@@ -115,5 +121,39 @@ public class J59_TutorialSteps : EngineTest
         Assert.False(tutorial.enabled);
         Frames(5);
         Assert.Equal(1, ended);
+    }
+
+    /// <summary>The basic building room's pick up and throw step, on J18's free play scene: the steel lying there taken
+    /// up (the step waits) and let go by Cancel ends the step and so the tutorial, its helper pointing at the steel.</summary>
+    [Fact]
+    public void ThrowStepEndsWhenTheCarriedPickupIsLetGo()
+    {
+        var scene = J18_PickupSaved.Start(J18_PickupSaved.Carried, out _);
+        var steel = GameObject.Find("Steel");
+        TipsHud(out var hud);
+        J92_Explosives.Markers(scene, UltimateSurvival.GUISystem.GUIController.Instance); // the step marks the steel
+        GameScene.Deserialized(hud);
+        var helper = new GameObject("WaterRefHelper").AddComponent<ReferenceObjHelper>();
+        var room = new GameObject("Room");
+        room.SetActive(false);
+        var tutorial = room.AddComponent<NewTutorialController>();
+        Set(tutorial, "tutorialSteps", new List<TutorialBaseStep> { ScriptableObject.CreateInstance<PickUpAndThrowStep>() });
+        Set(tutorial, "tutorialObjects", new List<GameObject> { steel });
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        Frames(1);
+        tutorial.Init();
+        J18_PickupSaved.TakeUp(scene.Body.GetComponent<Animator>());
+        Assert.IsType<PickUpAndThrowStep>(tutorial.currentStep);
+        Assert.True(tutorial.enabled);
+
+        var player = ReInput.players.GetPlayer(0);
+        player.SetButtonState("Cancel", true);
+        Frames(2);
+        player.SetButtonState("Cancel", false);
+        Frames(5);
+        Assert.Null(steel.transform.parent); // dropped
+        Assert.False(tutorial.enabled);
+        Assert.Same(steel, helper.TargetObj);
     }
 }

@@ -13,17 +13,9 @@ using Xunit;
 /// distance's delay.</summary>
 public class J92_Explosives : EngineTest
 {
-    [Fact]
-    public void FiredChargesBlastARockPiecesAndThePlayerByDistance()
+    /// <summary>The HUD's target marks: its point (a Resources prefab), the helmet's compass mark, the screen indicator.</summary>
+    internal static void Markers(GameScene scene, UltimateSurvival.GUISystem.GUIController gui)
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the end screen's words
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.YouDiedBy), "You died by");
-        table.AddEntry(nameof(KeyTranslation.DeadTypeExplosion), "a blast");
-        table.AddEntry(nameof(KeyTranslation.DeadTypeEnvironment), "the planet");
-        var scene = GameScene.Build();
-        var gui = GameScene.Crosshair().GetComponentInParent<UltimateSurvival.GUISystem.GUIController>();   // the HUD, its crosshair
-        // The HUD's danger marks on an armed charge: its point (a Resources prefab), the helmet's compass mark, the screen indicator.
         var point = new GameObject("CurrentMissionPrefab");
         new GameObject("Spike").AddComponent<SpriteRenderer>().transform.SetParent(point.transform, false);
         Resources.Assets["CurrentMissionPrefab"] = point;
@@ -43,6 +35,19 @@ public class J92_Explosives : EngineTest
         }
         gui.spownParent = new GameObject("Indicators").transform;
         gui.spownParent.SetParent(gui.transform, false);
+    }
+
+    [Fact]
+    public void FiredChargesBlastARockPiecesAndThePlayerByDistance()
+    {
+        LocalizationSettings.Instance = null; // the project's string table, with the end screen's words
+        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        table.AddEntry(nameof(KeyTranslation.YouDiedBy), "You died by");
+        table.AddEntry(nameof(KeyTranslation.DeadTypeExplosion), "a blast");
+        table.AddEntry(nameof(KeyTranslation.DeadTypeEnvironment), "the planet");
+        var scene = GameScene.Build();
+        var gui = GameScene.Crosshair().GetComponentInParent<UltimateSurvival.GUISystem.GUIController>();   // the HUD, its crosshair
+        Markers(scene, gui); // the HUD's danger marks on an armed charge
         scene.AddItem("Dynamite", 40, 10, new ItemProperty.Value("Activated", ItemProperty.Type.Bool, false));
         int alerts = 0;
         scene.GameEvents.OnConsoleNotification += (t, p, b) => alerts++;

@@ -268,6 +268,15 @@ namespace UltimateSurvival
             onItemThrow?.Invoke(this);
         }
 
+        /// <summary>The player lets go of the carried pickup (the drag's stop): it is dropped, and so thrown.</summary>
+        protected override bool endDragFunc()
+        {
+            bool dropped = base.endDragFunc();
+            if (dropped)
+                OnThrown();
+            return dropped;
+        }
+
         /// <summary>
         /// Turns this pickup into a drag builder: the builder (added if missing) takes the stack, and this component is switched off.
         /// </summary>

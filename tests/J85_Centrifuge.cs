@@ -115,6 +115,21 @@ public class J85_Centrifuge : EngineTest
         Assert.Equal(1, output.GetItemCount("RockRod"));
         Assert.Equal(new[] { "RockRod" }, printed);
         Assert.False(input.DragElements[0].BlockSlot); // the slot takes rock again
+
+        // Two slots started together with room for one more pipe: one finishes, the other waits for room.
+        output.ItemHolders[0].SetItem(new SavableItem(pipe, 4));
+        input.ItemHolders[0].SetItem(new SavableItem(rock, 4));
+        input.ItemHolders[1].SetItem(new SavableItem(rock, 4));
+        centrifuge.OnProduceButtonAtSlot(0);
+        centrifuge.OnProduceButtonAtSlot(1);
+        MainTimeControler.MinuteUpdate(4, 8);
+        MainTimeControler.MinuteUpdate(5, 8);
+        Assert.Equal(2, printed.Count);
+        Assert.Equal(5, output.GetItemCount("RockRod"));
+        output.ItemHolders[0].SetItem(null);
+        MainTimeControler.MinuteUpdate(6, 8);
+        Assert.Equal(3, printed.Count);
+        Assert.Equal(1, output.GetItemCount("RockRod"));
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the containers in their grids, the building holder's NPC controller: nothing threw
     }
 }

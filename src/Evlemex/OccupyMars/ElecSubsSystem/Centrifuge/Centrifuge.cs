@@ -507,7 +507,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Centrifuge
                     centrifugePanelValues.UpdateProgressBar(ps, progresses[ps], instant);
 
                     if (progresses[ps] >= 1 &&
-                        containerPipes.ItemHolders[0].CheckCanBeAdded(pipeItemData,1 + slotsToRemove.Count, out _))
+                        containerPipes.ItemHolders[0].CheckCanBeAdded(pipeItemData,1 + slotsToRemove.Count, out int room) && room > slotsToRemove.Count)
                     {
                         slotsToRemove.Add(ps);
                     }

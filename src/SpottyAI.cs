@@ -530,12 +530,12 @@ public class SpottyAI : RobotTask.RobotAI {
 	public bool IsItemCanBeAdded(ItemData itemData, int amount)
     {
 		ItemContainer container = inventoryPanel.ContainerConteiner;
-		bool answer = container.TryAddItem(itemData, amount);
+		bool answer = container.TryAddItem(itemData, amount, out int added);
 		if (answer)
 		{
-			container.RemoveItems(itemData.Name, amount);
+			container.RemoveItems(itemData.Name, added);
 		}
-		return answer;
+		return added == amount;
 	}
 
 	public IEnumerator OnAnimationPauseCode(float animationTime)

@@ -120,6 +120,15 @@ public class J63_RobotTasks : EngineTest
         Frames(2);
         Assert.IsType<FSM.Spotty.FollowPlayerState>(spotty.FSM.CurrentState);
 
+        // Told to bring 5 Steel with room for 2 (18 Steel and 7 rocks aboard): its own Steel stays, it counts itself full.
+        var steel = scene.AddItem("Steel", 95, 20);
+        var own = spotty.InventoryPanel.ContainerConteiner;
+        own.TryAddItem(steel, 18);
+        own.TryAddItem(scene.AddItem("Rock", 96), 7);
+        ((SpottyType)panel.currentRobot).OnItemAmountButtonClick(3, steel, 5); // the amount panel's action button
+        Assert.Equal(18, own.GetItemCount("Steel"));
+        Assert.True(spotty.IsInventoryFull);
+
         // The battery runs out: the robot stays and refuses tasks.
         spotty.CurrentBattery = 0f;
         Frames(2);

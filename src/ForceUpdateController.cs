@@ -83,7 +83,7 @@ public class ForceUpdateController
             if (i == steps - 1)
             {
                 // The last step lands exactly on the wake time.
-                int target = hour * 60 + minute;
+                int target = (hour * 60 + minute) % (24 * 60);
                 next = clock - clock % (24 * 60) + target;
                 if (next <= clock)
                     next += 24 * 60;

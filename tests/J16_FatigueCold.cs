@@ -14,7 +14,8 @@ using Xunit;
 /// again), and a mild one does not hurt. Sleep: Bed.OnInteract opens the tablet's
 /// sleep page (TimerPanel), its dial picks the wake time (capped by the oxygen left), TimerPanel.FallASleep → ProceedSleep
 /// runs the clock to it (the calendar's next day, the well's 10-minute work, the hacking cooldown's hours) and OnWakeUp
-/// reports the hours slept, hours awake reset and health full; on a tilted rover refused.</summary>
+/// reports the hours slept, hours awake reset and health full; on a tilted rover refused; a quest bed's 8 hours from 22:00 end
+/// on the next day.</summary>
 public class J16_FatigueCold : EngineTest
 {
     [Fact]
@@ -155,6 +156,21 @@ public class J16_FatigueCold : EngineTest
         Frames(400);
         Assert.InRange(scene.DayCycle.HoursAwake, 1, 5); // reset: under an hour awake (ticks of 10 minutes)
         Assert.Equal(100f, scene.Player.Health.Get());
+
+        // The capsule quest's bed (its quest sets questForceWakeUp): at 22:00 it sleeps its 8 hours, through one midnight.
+        bed.questForceWakeUp = true;
+        scene.Player.GetComponent<CCDrivenController>().enabled = false; // on the floor, as above
+        scene.Player.IsGrounded.Set(true);
+        inside.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>());
+        scene.Clock.updateFromForce(22, 0);
+        slept = -1; dayChanges = 0;
+        bed.OnInteract(scene.Player);
+        Frames(2);
+        PlayerAnimatorController.Instance.LookingPipboy(); // the tablet is up: the quest's wake time is taken
+        for (int i = 0; i < 2000 && slept < 0; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(8, slept);
+        Assert.Equal((8, 1, 6), (scene.Clock.Month, scene.Clock.Day, scene.Clock.Hour)); // the next day, 1 August
+        Assert.Equal(1, dayChanges);
     }
 
     /// <summary>The wrist tablet's parts (as the scene holds them): its transforms and view, its "Idle" and "Time" pages

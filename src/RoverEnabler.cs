@@ -384,8 +384,8 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 				Load();
 				var driving = fromES2.driving;
 				destroyed = fromES2.isDestroyed;
-				// A loaded save picks one start path: driving resumes in the seat, a wreck is
-				// rebuilt from trash, and otherwise health is restored after load.
+				// A loaded save picks one start path: driving resumes in the seat with its saved
+				// health, a wreck is rebuilt from trash, and otherwise health is restored after load.
 				if (!driving)
 				{
 					if (destroyed)
@@ -399,6 +399,8 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 				}
 				else
 				{
+					vehicleController.GetComponent<UnitVitals>().Entity.Health.SetAndDontUpdate(fromES2.hp);
+					trailer.GetComponent<UnitVitals>().Entity.Health.SetAndDontUpdate(fromES2.semiTrailerHp);
 					DataManager.OnStartButtonClick += afterLoadIsDriving;
 				}
 			}

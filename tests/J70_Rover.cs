@@ -9,7 +9,8 @@ using Xunit;
 
 /// <summary>J70: the rover entered (RoverEnabler.OnInteract): from outside the rover refused, from inside the player is
 /// seated; driving drains the battery and an emptied battery caps the speed; leaving at speed is refused, stopped the
-/// player is out; saved seated with a low battery and loaded, the player is seated and the speed capped again. Start: OnInteract
+/// player is out; saved seated, damaged, with a low battery and loaded, the player is seated, the speed capped again and
+/// the damage kept. Start: OnInteract
 /// on the scene's rover, its body, trailer hitch, panel and seat made as the rover holds them.</summary>
 public class J70_Rover : EngineTest
 {
@@ -97,6 +98,11 @@ public class J70_Rover : EngineTest
         carryTrigger.isTrigger = true;
         Set(carry, "trigger", carryTrigger);
         enabler.playerGetOut.localPosition = new Vector3(3f, 0f, 1f);   // the door's step
+        foreach (var body in new[] { rover, trailerGo })   // the bodies' vitals
+        {
+            body.AddComponent<UltimateSurvival.EntityEventHandler>();
+            body.AddComponent<UnitVitals>();
+        }
         GameScene.Deserialized(rover);
         GameScene.Deserialized(trailerGo);
         rover.SetActive(true);
@@ -150,7 +156,7 @@ public class J70_Rover : EngineTest
     }
 
     /// <summary>The rover (Rover) with what its save and load read: its data on its body, the crane-end posters, the panel's
-    /// screens, the bodies' vitals; and the player's controller, which the data finds in the seat.</summary>
+    /// screens; and the player's controller, which the data finds in the seat.</summary>
     static void Saved(GameScene s)
     {
         var rover = Rover(s);
@@ -171,11 +177,6 @@ public class J70_Rover : EngineTest
         data._roverChangeBit = bits.gameObject.AddComponent<ChangeRoverBit>();
         J98_RemoteRover.AllParts(data._roverChangeBit);
         data._roverChangeBit.crainEnds = new[] { new GameObject("Grabber"), new GameObject("Welder"), new GameObject("Hammer") };
-        foreach (var body in new[] { rover.vehicleController.gameObject, rover.trailer.gameObject })
-        {
-            body.AddComponent<UltimateSurvival.EntityEventHandler>();
-            body.AddComponent<UnitVitals>();
-        }
     }
 
     [Fact]
@@ -189,6 +190,10 @@ public class J70_Rover : EngineTest
         for (int i = 0; i < 12; i++) { rover.vehicleController.input.Vertical = 1f; EngineHost.Frame(100f); }   // driven until the battery is low
         float capped = rover.vehicleController.moduleManager.GetModule<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModule>().speedLimit;
         Assert.True(capped < 40f);
+        var health = rover.vehicleController.GetComponent<UltimateSurvival.EntityEventHandler>();
+        health.ChangeHealth.Try(new UltimateSurvival.HealthEventData(-60f), UltimateSurvival.EntityEventHandler.DamageType.Default, true);   // a crash
+        float hp = health.Health.Get();
+        Assert.True(hp < 100f);
 
         var loaded = game.SaveAndLoad();
         rover = Object.FindObjectOfType<RoverEnabler>();
@@ -196,5 +201,6 @@ public class J70_Rover : EngineTest
         Assert.True(rover.isInside);
         Assert.Same(rover.placeForPlayer.transform, loaded.Player.transform.parent);
         Assert.Equal(capped, rover.vehicleController.moduleManager.GetModule<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModule>().speedLimit);
+        Assert.Equal(hp, rover.vehicleController.GetComponent<UltimateSurvival.EntityEventHandler>().Health.Get());   // still damaged
     }
 }

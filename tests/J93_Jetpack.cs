@@ -25,8 +25,13 @@ public class J93_Jetpack : EngineTest
         // The player already looks from behind (third person), the view the jetpack asks for: the switch to it needs the
         // crane's and the third-person rig's objects, not in this scene.
         player.GetComponent<CameraTypeToggler>().cameraType = CameraTypeToggler.CameraType.TPP;
+        var hands = new GameObject("FPManager"); // the player's hands: the jetpack is the object drawn for its item
+        hands.transform.SetParent(player.transform, false);
         var go = new GameObject("Jetpack");
         go.SetActive(false);
+        go.transform.SetParent(hands.transform, false);
+        Set(go.AddComponent<FPObject>(), "m_ObjectName", "Jetpack");
+        hands.AddComponent<FPManager>();
         var audio = go.AddComponent<AudioSource>();
         var jetpack = go.AddComponent<Jetpack>();
         jetpack.leftJet = new GameObject("LeftJet").AddComponent<ParticleSystem>();
@@ -93,5 +98,16 @@ public class J93_Jetpack : EngineTest
         Assert.InRange(tank.getActualStore(), 490f, 499.9f);
         go.SetActive(false);
         Assert.Equal(100f, item.GetPropertyValue("Oxygen").Float.Current);
+
+        // Two jetpacks in the hotbar, drawn by their keys: one put away by its key again is off.
+        var other = new SavableItem(data, 1);
+        other.GetPropertyValue("Oxygen").SetValue(ItemProperty.Type.Float, 60f);
+        scene.HotbarContainer.ItemHolders[0].SetItem(item);
+        scene.HotbarContainer.ItemHolders[1].SetItem(other);
+        Assert.True(scene.Hotbar.TrySelectSlot(1));
+        Assert.Equal(60f, jetpack.oxygen);
+        Assert.True(scene.Hotbar.TrySelectSlot(1));
+        Assert.False(go.activeSelf);
+        Assert.Null(scene.Player.EquippedItem.Get());
     }
 }

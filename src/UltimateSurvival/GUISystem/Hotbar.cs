@@ -71,9 +71,14 @@ namespace UltimateSurvival.GUISystem
             var player = GameController.LocalPlayer;
             if (index == m_SelectedIndex && (player == null || player.EquippedItem.Get() != null))
             {
-                if (player != null && !player.ChangeEquippedItem.Try(null, false))
-                    return false;
+                // Deselected first: an item written to as it is put away (a jetpack's levels) updates its slot, and
+                // On_HolderUpdated would draw it again.
                 m_SelectedIndex = -1;
+                if (player != null && !player.ChangeEquippedItem.Try(null, false))
+                {
+                    m_SelectedIndex = index;
+                    return false;
+                }
                 return true;
             }
 
@@ -93,9 +98,13 @@ namespace UltimateSurvival.GUISystem
                 m_SelectedIndex = index;
                 return true;
             }
-            if (player != null && !player.ChangeEquippedItem.Try(slot.HasItem ? slot.CurrentItem : null, false))
-                return false;
+            int previous = m_SelectedIndex;
             m_SelectedIndex = index;
+            if (player != null && !player.ChangeEquippedItem.Try(slot.HasItem ? slot.CurrentItem : null, false))
+            {
+                m_SelectedIndex = previous;
+                return false;
+            }
             return true;
         }
 

@@ -99,7 +99,8 @@ public class J93_Jetpack : EngineTest
         go.SetActive(false);
         Assert.Equal(100f, item.GetPropertyValue("Oxygen").Float.Current);
 
-        // Two jetpacks in the hotbar, drawn by their keys: one put away by its key again is off.
+        // Two jetpacks in the hotbar, drawn by their keys: one put away by its key again is off; the other drawn straight
+        // after the first is worn with its own levels.
         var other = new SavableItem(data, 1);
         other.GetPropertyValue("Oxygen").SetValue(ItemProperty.Type.Float, 60f);
         scene.HotbarContainer.ItemHolders[0].SetItem(item);
@@ -109,5 +110,9 @@ public class J93_Jetpack : EngineTest
         Assert.True(scene.Hotbar.TrySelectSlot(1));
         Assert.False(go.activeSelf);
         Assert.Null(scene.Player.EquippedItem.Get());
+        Assert.True(scene.Hotbar.TrySelectSlot(1));
+        Assert.True(scene.Hotbar.TrySelectSlot(0));
+        Assert.Equal(100f, jetpack.oxygen);
+        Assert.Equal(60f, other.GetPropertyValue("Oxygen").Float.Current);
     }
 }

@@ -157,7 +157,7 @@ namespace UltimateSurvival
 
         private void Swap(FPObject previous, FPObject next, SavableItem item)
         {
-            if (previous != null && previous != next)
+            if (previous != null)
                 previous.gameObject.SetActive(false);
             m_CurrentObject = next;
             if (next != null)

@@ -217,6 +217,8 @@ public class J48_Plants : EngineTest
         panel.modifyToNeedValue();
         Assert.Equal(shelf.allWaterNeed, shelf.water);
         Assert.True(shelf.water > 0f);
+        var tank = shelf.plantController.waterDevice; // the water grid's night total follows the hub's night draw (11 = plant 5 + shelf 6)
+        Assert.Equal(tank.valuePerHourNight, MainTimeControler.waterManager.maxConsumeWaterNight, 3);
 
         // The ticks (the room warming up first) grow it to ripe, with the harvest alert.
         int ticks = 0;

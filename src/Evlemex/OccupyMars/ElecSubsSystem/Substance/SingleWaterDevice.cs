@@ -147,13 +147,11 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             if (isProduce && addedToMaxProduce)
             {
                 MainTimeControler.waterManager.AddProduceSubstanceDay(this.substanceType, value - valuePerHour);
-                MainTimeControler.waterManager.AddProduceSubstanceNight(this.substanceType, value - valuePerHour);
             }
 
             if (isConsume && addedToMaxConsume)
             {
                 MainTimeControler.waterManager.AddConsumeSubstanceDay(this.substanceType, value - valuePerHour);
-                MainTimeControler.waterManager.AddConsumeSubstanceNight(this.substanceType, value - valuePerHour);
             }
         }
 

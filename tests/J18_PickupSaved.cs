@@ -71,6 +71,7 @@ public class J18_PickupSaved : EngineTest
         scene.HotbarContainer.TryAddItem("Boulder", 30, out _);
         Interact();
         Assert.Equal(10, scene.Backpack.GetItemCount("Rock"));
+        Assert.Equal(4uL, scene.Statistics.itemsStatistics.item.GetRecordValue("Rock").value); // the statistics count what was taken
 
         // He turns to the placed rock at his side; the full inventory takes none of it.
         scene.Player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);

@@ -82,7 +82,7 @@ public class PickupItemOptionalStep : TutorialBaseStep
 			{
 				if (!item.HasItem)
 				{
-					return false;
+					continue;
 				}
 				if (item.CurrentItem.Name == itemName)
 				{

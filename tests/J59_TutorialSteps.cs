@@ -11,8 +11,8 @@ using Xunit;
 /// <summary>J59: a tutorial room's NewTutorialController.Init on the gameplay scene, with a press-button step and an
 /// information step (assets). The first step's mission shows in the tips panel; a key the step does not ask for leaves
 /// it, Cancel finishes it and the pickup step's mission shows; it waits while fewer Steel are held than it asks for
-/// (more than 3), in the backpack or with the stack dragged onto the hotbar, and once a fourth is held the information
-/// step's mission shows; when its time is up the tutorial ends: the
+/// (more than 3), in the backpack or with the stack dragged onto the hotbar's second slot, and once a fourth is held a step
+/// asking for Steel in any hotbar slot (the first one empty) finishes at once and the information step's mission shows; when its time is up the tutorial ends: the
 /// controller stops and onTutorialEnd is raised once. A pick up and throw step ends when its pickup, carried, is let go.</summary>
 public class J59_TutorialSteps : EngineTest
 {
@@ -65,14 +65,18 @@ public class J59_TutorialSteps : EngineTest
         Set(pickup, "missionMessage", KeyTranslation.PickUp);
         Set(pickup, "itemName", "Steel");
         Set(pickup, "amountToPick", 3);
+        var inHotbar = ScriptableObject.CreateInstance<PickupItemOptionalStep>(); // Steel in any one hotbar slot
+        Set(inHotbar, "itemName", "Steel");
+        Set(inHotbar, "useAnySlot", true);
+        Set(inHotbar, "itemsInSlots", 1);
         var info = ScriptableObject.CreateInstance<InformationStep>();
         Set(info, "missionMessage", KeyTranslation.PlayerStats);
         Set(info, "delay", 0.5f);
         var room = new GameObject("Room");
         room.SetActive(false);
         var tutorial = room.AddComponent<NewTutorialController>();
-        Set(tutorial, "tutorialSteps", new List<TutorialBaseStep> { press, pickup, info });
-        Set(tutorial, "tutorialObjects", new List<GameObject> { null, null, null });
+        Set(tutorial, "tutorialSteps", new List<TutorialBaseStep> { press, pickup, inHotbar, info });
+        Set(tutorial, "tutorialObjects", new List<GameObject> { null, null, Child(room, "Hotbar"), null });
         GameScene.Deserialized(hud);
         GameScene.Deserialized(room);
         int ended = 0;
@@ -103,8 +107,8 @@ public class J59_TutorialSteps : EngineTest
         var page = new GameObject("InventoryPage").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>(); // the tablet open
         GameScene.Deserialized(page.gameObject);                                                               // on its inventory page
         page.Enable(true);
-        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = scene.HotbarContainer.DragElements[0].gameObject } };
-        scene.Backpack.DragElements[0].OnBeginDrag(data); // the stack dragged onto the hotbar
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = scene.HotbarContainer.DragElements[1].gameObject } };
+        scene.Backpack.DragElements[0].OnBeginDrag(data); // the stack dragged onto the hotbar's second slot
         scene.Backpack.DragElements[0].OnDrag(data);
         scene.Backpack.DragElements[0].OnEndDrag(data);
         Frames(15);

@@ -401,7 +401,7 @@ public class CallExplorer : MonoBehaviour
                         inappropriateExtensionText.gameObject.SetActive(false);
                         foreach (FileInfo fileInFolder in importer.CheckFolderContent(directoryPath))
                         {
-                            if (Path.GetExtension(fileInFolder.Name) == extension && fileInFolder.Name.Contains("Normal.png") && fileInFolder.Name.ToString() == fileName.ToString())
+                            if (Path.GetExtension(fileInFolder.Name) == extension && fileInFolder.Name.Contains("Normal.png") && fileInFolder.Name.ToString() == withOut)
                             {
                                 foundSameFile = true;
                             }

@@ -115,6 +115,12 @@ public class J100_CustomObjects : EngineTest
             Frames(2);
             Assert.Equal(2, made.GetComponent<Renderer>().material.GetTexture("_MainTex").height);
 
+            // The same object imported again and cancelled: the files of the first import stay (the same-named normal map is not copied over it).
+            foreach (var (pick, import) in new (string, Action)[] { ("crate.obj", explorer.ImportMesh), ("crate.png", explorer.ImportTexture), ("crate.png", explorer.ImportNormalMap) })
+            { FileBrowser.NextPick = Path.Combine(picks, pick); import(); Frames(1); }
+            menu.Cancel();
+            Assert.True(File.Exists(Path.Combine(folder, "crateNormal.png")));
+
             // Relative indices: each face takes the three vertices read just before it (6 × 6 × 5 in all).
             File.WriteAllText(Path.Combine(picks, "pair.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf -3 -2 -1\nv 5 5 5\nv 6 5 5\nv 5 6 5\nf -3 -2 -1\n");
             FileBrowser.NextPick = Path.Combine(picks, "pair.obj");

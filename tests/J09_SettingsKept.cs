@@ -3,7 +3,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J09: the FOV and music volume set on the settings screens (Game.SetFov, Sounds.ChangeMusicVolume) are read back on the next start;
-/// a resolution picked (Graphics.ChangedResolution) and then discarded (MainMenuOptions.SetPrevious) is not.</summary>
+/// a resolution and a crane sensitivity picked (Graphics.ChangedResolution, Game.SetCraneSensitivity) and then discarded
+/// (MainMenuOptions.SetPrevious) are not: the crane slider is back where it was set before.</summary>
 public class J09_SettingsKept : EngineTest
 {
     [Fact]
@@ -14,9 +15,14 @@ public class J09_SettingsKept : EngineTest
         var sounds = scene.PauseMenu.GetComponentInChildren<Sounds>(true);
         var options = scene.PauseMenu.GetComponentInChildren<MainMenuOptions>(true);
         var graphics = scene.PauseMenu.GetComponentInChildren<Graphics>(true);
+        var crane = Get<Slider>(game, "craneSensitivitySlider");
+        crane.value = 0.3f; // kept on an earlier visit
+        game.SetCraneSensitivity();
         options.gameObject.SetActive(true); // the options page opened: 1920 x 1080, the display's last mode
         Get<TMPro.TMP_Dropdown>(graphics, "resolutionDropdown").value = 0; // 1280 x 720 picked
         graphics.ChangedResolution();
+        crane.value = 0.8f;
+        game.SetCraneSensitivity();
         options.SetPrevious(); // discarded
         Get<Slider>(game, "fovSlider").value = 80;
         game.SetFov();
@@ -26,6 +32,7 @@ public class J09_SettingsKept : EngineTest
         NewRun();
         scene = GameScene.Build();
         Assert.Equal(80, Get<Slider>(scene.PauseMenu.GetComponentInChildren<Game>(true), "fovSlider").value);
+        Assert.Equal(0.3f, Get<Slider>(scene.PauseMenu.GetComponentInChildren<Game>(true), "craneSensitivitySlider").value, 3);
         Assert.Equal(2, Values.Graphics.RESOLUTION);
         Assert.Equal(1920, UnityEngine.Screen.width);
         Assert.Equal(0.5f, scene.SoundManager.MusicVolume, 3);

@@ -512,7 +512,7 @@ namespace Evlemex.OccupyMars.GameSettings
 			{
 				return;
 			}
-			Values.Game.CRANE_SENSITIVITY = (previousCraneSensitivity + 0.02f) * Values.Game.CRANE_SENSITIVITY_MOD;
+			Values.Game.CRANE_SENSITIVITY = previousCraneSensitivity;
 			SettingJsonLoader.Loader.SaveValue("CraneSensitivity", Values.Game.CRANE_SENSITIVITY.ToString("R"));
 		}
 

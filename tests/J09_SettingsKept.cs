@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>J09: the FOV and music volume set on the settings screens (Game.SetFov, Sounds.ChangeMusicVolume) are read back on the next start;
 /// a resolution and a crane sensitivity picked (Graphics.ChangedResolution, Game.SetCraneSensitivity) and then discarded
-/// (MainMenuOptions.SetPrevious) are not: the crane slider is back where it was set before.</summary>
+/// (MainMenuOptions.SetPrevious) are not: the crane slider is back where it was set before. Shadows changed (a custom mix),
+/// discarded and then changed again are kept as the second change.</summary>
 public class J09_SettingsKept : EngineTest
 {
     [Fact]
@@ -23,7 +24,12 @@ public class J09_SettingsKept : EngineTest
         graphics.ChangedResolution();
         crane.value = 0.8f;
         game.SetCraneSensitivity();
+        var shadows = Get<TMPro.TMP_Dropdown>(graphics, "shadows");
+        shadows.value = 1; // hard shadows: the preset becomes a custom mix
+        graphics.ChangedShadows();
         options.SetPrevious(); // discarded
+        shadows.value = 2; // hard and soft shadows, kept
+        graphics.ChangedShadows();
         Get<Slider>(game, "fovSlider").value = 80;
         game.SetFov();
         Get<Slider>(sounds, "musicSlider").value = 0.5f;
@@ -34,6 +40,7 @@ public class J09_SettingsKept : EngineTest
         Assert.Equal(80, Get<Slider>(scene.PauseMenu.GetComponentInChildren<Game>(true), "fovSlider").value);
         Assert.Equal(0.3f, Get<Slider>(scene.PauseMenu.GetComponentInChildren<Game>(true), "craneSensitivitySlider").value, 3);
         Assert.Equal(2, Values.Graphics.RESOLUTION);
+        Assert.Equal(2, Values.Graphics.SHADOWS);
         Assert.Equal(1920, UnityEngine.Screen.width);
         Assert.Equal(0.5f, scene.SoundManager.MusicVolume, 3);
         scene.SoundManager.musicMixer.GetFloat("Volume", out float volume);

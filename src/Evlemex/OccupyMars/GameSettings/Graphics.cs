@@ -333,6 +333,7 @@ namespace Evlemex.OccupyMars.GameSettings
             if (previousQuality != Values.Graphics.QUALITY)
             {
                 Values.Graphics.QUALITY = previousQuality;
+                activeProfile = SavedProfileIsCustom() ? customProfile : qualityProfiles[Values.Graphics.QUALITY];
                 SettingJsonLoader.Loader.SaveValue("Quality", Values.Graphics.QUALITY.ToString());
             }
 
@@ -1113,7 +1114,8 @@ namespace Evlemex.OccupyMars.GameSettings
         private bool IsCustomProfile()
         {
           // A user edit switches to custom only once: after that, activeProfile is customProfile
-          // and this stays true. isFullQualityChange covers the control updates made by RefreshUI.
+          // and this stays true until a preset is chosen or restored by SetPreviousSettings.
+          // isFullQualityChange covers the control updates made by RefreshUI.
           return activeProfile == customProfile || isFullQualityChange;
         }
 

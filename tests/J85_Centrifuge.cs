@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Evlemex.OccupyMars.CircuitBoardController;
 using Evlemex.OccupyMars.ElecSubsSystem.Centrifuge;
@@ -12,7 +13,8 @@ using Xunit;
 /// <summary>J85: the centrifuge (Centrifuge.OnProduceButtonAtSlot) in a built room: a slot holding less than the pipe
 /// recipe's rock stays locked; a full slot unlocks, producing there uses its rock and locks it, and the pipe's progress
 /// runs on the minute ticks only while the room gets power (a generator cabled to it); the finished pipe is in the
-/// output, the print reported, and "GameData?tag=Centrifuge&lt;ID&gt;" holds the production in progress.</summary>
+/// output, the print reported, and "GameData?tag=Centrifuge&lt;ID&gt;" holds the production in progress, which the
+/// loaded game's panel shows.</summary>
 public class J85_Centrifuge : EngineTest
 {
     static GameObject Child(GameObject parent, string name)
@@ -32,18 +34,16 @@ public class J85_Centrifuge : EngineTest
         return data;
     }
 
-    [Fact]
-    public void PowerTurnsAFullSlotOfRockIntoAPipe()
+    /// <summary>The centrifuge room, built, in <paramref name="scene"/>.</summary>
+    static Centrifuge Make(GameScene scene, out ItemData rock, out ItemData pipe, int id = 0)
     {
-        var scene = GameScene.Build();
-        var rock = scene.AddItem("Rock", 90, 10);
-        var pipe = scene.AddItem("RockRod", 91, 5);
+        rock = scene.AddItem("Rock", 90, 10);
+        pipe = scene.AddItem("RockRod", 91, 5);
         pipe.Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Rock", 4) }, Duration = 2f };
-        var printed = new List<string>();
-        scene.GameEvents.OnPrint += (name, count) => printed.Add(name);
 
         // The centrifuge room as its prefab holds it: the room draws 6 kW an hour, its panel, containers and board.
         var room = GameScene.Room("Centrifuge");
+        room.GetComponent<UltimateSurvival.Building.BuildingPiece>().ID = id;
         var power = room.GetComponent<SinglePowerDevice>();
         power.isConsume = true;
         power.valuePerHour = 6f;
@@ -89,6 +89,25 @@ public class J85_Centrifuge : EngineTest
         Frames(1);
         room.GetComponent<BuildStepByStep>().CheckIfFinished();
         Frames(2);
+        return centrifuge;
+    }
+
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
+    [Fact]
+    public void PowerTurnsAFullSlotOfRockIntoAPipe()
+    {
+        var scene = GameScene.NewFreePlay(false);
+        scene.DataManager.ClickStartButton(); // the loading screen's start button
+        int logged = Log.Count;
+        var centrifuge = Make(scene, out var rock, out var pipe);
+        var values = Get<object>(centrifuge, "centrifugePanelValues");
+        var buttons = Get<List<Button>>(values, "produceButtons");
+        var input = Get<ItemContainer>(centrifuge, "containerCentrifuge");
+        var output = Get<ItemContainer>(centrifuge, "containerPipes");
+        var power = Get<SinglePowerDevice>(centrifuge, "singlePowerDevice");
+        var printed = new List<string>();
+        scene.GameEvents.OnPrint += (name, count) => printed.Add(name);
 
         input.ItemHolders[1].SetItem(new SavableItem(rock, 3)); // too little rock: locked
         Assert.False(buttons[1].interactable);
@@ -106,7 +125,7 @@ public class J85_Centrifuge : EngineTest
         MainTimeControler.MinuteUpdate(2, 8);
         Assert.Equal("50%", percent.text);
         scene.DataManager.InvokeOnSaveData();
-        var saved = ES2.Load<CentrifugeES2>("GameData?tag=Centrifuge" + room.GetComponent<PieceParameters>().BuildingPiece.ID);
+        var saved = ES2.Load<CentrifugeES2>("GameData?tag=Centrifuge" + power.GetComponent<PieceParameters>().BuildingPiece.ID);
         Assert.True(saved.isProducing);
         Assert.Equal(new[] { 0 }, saved.slotsProducing);
         Assert.Equal(0.5f, saved.progresses[0]);
@@ -130,6 +149,22 @@ public class J85_Centrifuge : EngineTest
         MainTimeControler.MinuteUpdate(6, 8);
         Assert.Equal(3, printed.Count);
         Assert.Equal(1, output.GetItemCount("RockRod"));
-        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the containers in their grids, the building holder's NPC controller: nothing threw
+        Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]")); // the containers in their grids, the building holder's NPC controller: nothing threw
+
+        // The third slot half done when the game is saved: the loaded centrifuge (made by the building load with its
+        // saved ID, before the centrifuges read their records) shows that slot's progress.
+        input.ItemHolders[2].SetItem(new SavableItem(rock, 4));
+        centrifuge.OnProduceButtonAtSlot(2);
+        MainTimeControler.MinuteUpdate(7, 8);
+        int id = power.GetComponent<PieceParameters>().BuildingPiece.ID;
+        DataManager.OnDataManagerEvent made = null;
+        scene.SaveAndLoad(more: s => DataManager.OnLoadDataAfterBuildings += made = () =>
+        {
+            DataManager.OnLoadDataAfterBuildings -= made;
+            centrifuge = Make(s, out _, out _, id);
+        });
+        values = Get<object>(centrifuge, "centrifugePanelValues");
+        Assert.Equal(0.5f, Get<List<Image>>(values, "progressBars")[2].fillAmount);
+        Assert.Equal("50%", Get<List<TextMeshProUGUI>>(values, "progressPercentagesTexts")[2].text);
     }
 }

@@ -589,9 +589,11 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Centrifuge
                     
                     slotsProducing.AddRange(data.slotsProducing);
                     BlockCentrifugeContainer();
-                    // Saved progress is restored instantly rather than tweened.
-                    centrifugePanelValues.UpdateProgressBars(slotsProducing, progresses, true);
                     centrifugePanelValues.ShowWorkingSlots(slotsProducing);
+                    // Saved progress is restored instantly rather than tweened, after ShowWorkingSlots
+                    // has emptied the bars.
+                    foreach (var ps in slotsProducing)
+                        centrifugePanelValues.UpdateProgressBar(ps, progresses[ps], true);
 
                     MainTimeControler.OneMinuteUpdateEvent += UnfocusedMinuteUpdate;
                     MainTimeControler.forceAfter10MinuteEvent += UpdateProgressBarsX10;

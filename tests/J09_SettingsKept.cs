@@ -46,4 +46,23 @@ public class J09_SettingsKept : EngineTest
         scene.SoundManager.musicMixer.GetFloat("Volume", out float volume);
         Assert.Equal(-20f, volume, 3);
     }
+
+    [Fact]
+    public void DefaultThenDiscardKeepsTheCraneSensitivity()
+    {
+        var scene = GameScene.Build();
+        var game = scene.PauseMenu.GetComponentInChildren<Game>(true);
+        var options = scene.PauseMenu.GetComponentInChildren<MainMenuOptions>(true);
+        Set(game, "defaultCraneSensitivity", 0.3f);
+        options.gameObject.SetActive(true); // the options page opened
+        var crane = Get<Slider>(game, "craneSensitivitySlider");
+        crane.value = 0.66f;
+        game.SetCraneSensitivity();
+        options.SetDefault(); // Default pressed
+        options.SetPrevious(); // discarded
+
+        NewRun();
+        scene = GameScene.Build();
+        Assert.Equal(0.66f, Get<Slider>(scene.PauseMenu.GetComponentInChildren<Game>(true), "craneSensitivitySlider").value, 3);
+    }
 }

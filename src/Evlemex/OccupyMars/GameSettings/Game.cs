@@ -314,10 +314,11 @@ namespace Evlemex.OccupyMars.GameSettings
 
 		/// <summary>
 		/// Uses the same slider-to-value mapping as SetMouseSensitivity. The previous field
-		/// receives the slider position, not the stored value.
+		/// receives the stored value that the default replaces.
 		/// </summary>
 		public void SetDefaultMouseSensitivity()
 		{
+			previousMouseSensitivity = Values.Game.MOUSE_SENSITIVITY_FPP;
 			if (defaultMouseSensitivity < 0.5f)
 			{
 				Values.Game.MOUSE_SENSITIVITY_FPP = (defaultMouseSensitivity + 0.02f) * Values.Game.MOUSE_SENSITIVITY_MOD;
@@ -326,7 +327,6 @@ namespace Evlemex.OccupyMars.GameSettings
 			{
 				Values.Game.MOUSE_SENSITIVITY_FPP = ComputeExponentialMouseValue(defaultMouseSensitivity + 0.02f) * Values.Game.MOUSE_SENSITIVITY_MOD;
 			}
-			previousMouseSensitivity = mouseSensitivitySlider.value;
 			mouseSensitivitySlider.value = defaultMouseSensitivity;
 			// "R" writes a round-trip string, so float.Parse in LoadSettings restores the same
 			// float on the same culture.
@@ -335,6 +335,7 @@ namespace Evlemex.OccupyMars.GameSettings
 
 		public void SetDefaultMouseSensitivityTPP()
 		{
+			previousMouseSensitivityTPP = Values.Game.MOUSE_SENSITIVITY_TPP;
 			if (defaultMouseSensitivityTPP < 0.5f)
 			{
 				Values.Game.MOUSE_SENSITIVITY_TPP = (defaultMouseSensitivityTPP + 0.02f) * Values.Game.MOUSE_SENSITIVITY_MOD;
@@ -343,15 +344,14 @@ namespace Evlemex.OccupyMars.GameSettings
 			{
 				Values.Game.MOUSE_SENSITIVITY_TPP = ComputeExponentialMouseValue(defaultMouseSensitivityTPP + 0.02f) * Values.Game.MOUSE_SENSITIVITY_MOD;
 			}
-			previousMouseSensitivityTPP = mouseSensitivityTPPSlider.value;
 			mouseSensitivityTPPSlider.value = defaultMouseSensitivityTPP;
 			SettingJsonLoader.Loader.SaveValue("MouseSensitivity_TPP", Values.Game.MOUSE_SENSITIVITY_TPP.ToString("R"));
 		}
 
 		public void SetDefaultCraneSensitivity()
 		{
+			previousCraneSensitivity = Values.Game.CRANE_SENSITIVITY;
 			Values.Game.CRANE_SENSITIVITY = (defaultCraneSensitivity + 0.02f) * Values.Game.CRANE_SENSITIVITY_MOD;
-			previousCraneSensitivity = craneSensitivitySlider.value;
 			craneSensitivitySlider.value = defaultCraneSensitivity;
 			SettingJsonLoader.Loader.SaveValue("CraneSensitivity", Values.Game.CRANE_SENSITIVITY.ToString("R"));
 		}

@@ -139,7 +139,7 @@ public class J18_PickupSaved : EngineTest
     }
 
     /// <summary>The player presses interact (a frame down, then up).</summary>
-    static void Interact()
+    internal static void Interact()
     {
         var input = Rewired.ReInput.players.GetPlayer(0);
         input.SetButtonState("Interact", true);
@@ -190,7 +190,10 @@ public class J18_PickupSaved : EngineTest
 
     /// <summary>The kinds, and steel: 2 lying in front of the player (a large box, its hold type left at the default); the player's hold for large things, and
     /// his animator's pickup layer.</summary>
-    internal static void Carried(GameScene scene)
+    internal static void Carried(GameScene scene) => Carried(scene, typeof(ItemPickup), 2);
+
+    /// <summary>The same with the steel's pickup of the given kind and amount.</summary>
+    internal static void Carried(GameScene scene, System.Type kind, int amount)
     {
         Kinds(scene);
         scene.AddItem("Steel", 11, 10);
@@ -198,9 +201,9 @@ public class J18_PickupSaved : EngineTest
         go.transform.position = new Vector3(0f, 0f, 1f);
         go.AddComponent<Rigidbody>();
         go.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
-        var pickup = go.AddComponent<ItemPickup>();
+        var pickup = (ItemPickup)go.AddComponent(kind);
         pickup.m_DefaultItem = "Steel";
-        pickup.m_DefaultAmount = 2;
+        pickup.m_DefaultAmount = amount;
         scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
         scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);
         scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };

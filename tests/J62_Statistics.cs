@@ -46,6 +46,24 @@ public class J62_Statistics : EngineTest
         Assert.Equal(2uL, RoverEntries(loaded.Statistics));
     }
 
+    /// <summary>Steel ×5 lying there (as J18's), with room for 2: a plain pickup is taken up and stowed by interact, a
+    /// pickup tool goes into the inventory once held; the statistics count the 2 taken.</summary>
+    [Theory]
+    [InlineData(typeof(UltimateSurvival.ItemPickup))]
+    [InlineData(typeof(ItemPickupTool))]
+    public void AStackTakenInPartRecordsWhatWasTaken(System.Type kind)
+    {
+        var scene = J18_PickupSaved.Start(s => J18_PickupSaved.Carried(s, kind, 5), out _);
+        Assert.True(scene.Backpack.TryAddItem("Steel", 8, out _)); // room left for 2 steel only
+        scene.Backpack.TryAddItem("Boulder", 30, out _);
+        scene.HotbarContainer.TryAddItem("Boulder", 30, out _);
+
+        J18_PickupSaved.TakeUp(scene.Body.GetComponent<Animator>());
+        J18_PickupSaved.Interact();
+        Assert.Equal(10, scene.Backpack.GetItemCount("Steel"));
+        Assert.Equal(2uL, scene.Statistics.itemsStatistics.item.GetRecordValue("Steel").value);
+    }
+
     [Fact]
     public void InTheCampaignNothingIsRecorded()
     {

@@ -211,7 +211,7 @@ namespace UltimateSurvival
             if (added)
             {
                 GameEvents.Instance.CallOnItemPick(m_DefaultItem);
-                GameEvents.Instance.CallOnCPickup(m_DefaultItem, (ulong)m_DefaultAmount);
+                GameEvents.Instance.CallOnCPickup(m_DefaultItem, (ulong)amountAdded);
 
                 if (m_OnDestroySound) GameController.Audio.Play2D(m_OnDestroySound, m_OnDestroyVolume);
                 else PlaySound();

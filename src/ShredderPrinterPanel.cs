@@ -455,13 +455,13 @@ public class ShredderPrinterPanel : Printer3DPanel
 				{
 					selectedSemiTrailerContentText[i].gameObject.SetActive(true);
 				}
-				// Needs at least five text entries. currAmmount is read in the order silicon,
-				// iron, uranium, aluminium, calcium.
+				// Needs at least five text entries. currAmmount is indexed by RockResources:
+				// silicon, iron, calcium, aluminium, uranium.
 				selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Silicon).ToUpper() + ": " + ((int)((ShredderSemiTipper)selectedSemiTrailer).currAmmount[0]).ToString();
 				selectedSemiTrailerContentText[1].text = "- " + Language.Get(KeyTranslation.Iron).ToUpper() + ": " + ((int)((ShredderSemiTipper)selectedSemiTrailer).currAmmount[1]).ToString();
-				selectedSemiTrailerContentText[2].text = "- " + Language.Get(KeyTranslation.Uranium).ToUpper() + ": " + ((int)((ShredderSemiTipper)selectedSemiTrailer).currAmmount[2]).ToString();
+				selectedSemiTrailerContentText[2].text = "- " + Language.Get(KeyTranslation.Calcium).ToUpper() + ": " + ((int)((ShredderSemiTipper)selectedSemiTrailer).currAmmount[2]).ToString();
 				selectedSemiTrailerContentText[3].text = "- " + Language.Get(KeyTranslation.Aluminium).ToUpper() + ": " + ((int)((ShredderSemiTipper)selectedSemiTrailer).currAmmount[3]).ToString();
-				selectedSemiTrailerContentText[4].text = "- " + Language.Get(KeyTranslation.Calcium).ToUpper() + ": " + ((int)((ShredderSemiTipper)selectedSemiTrailer).currAmmount[4]).ToString();
+				selectedSemiTrailerContentText[4].text = "- " + Language.Get(KeyTranslation.Uranium).ToUpper() + ": " + ((int)((ShredderSemiTipper)selectedSemiTrailer).currAmmount[4]).ToString();
 				break;
 			case Trailer.SemiTruckType.Tank3in1:
 				manageButtons.gameObject.SetActive(false);

@@ -2,6 +2,7 @@ using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using Evlemex.OccupyMars.UI.ChangePanel;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,7 +11,8 @@ using Xunit;
 /// with nothing in reach nothing happens. Start: TryChangeStatus on the rover's hook (the trailer's reach is the
 /// engine's trigger call, the hook's states the animator's). And the crusher-printer's trailer changer (TrailerChanger)
 /// swapping the rover's trailer for one from its magazine. Start: the screen's apply button (ShredderPrinterPanel.ApplyMove)
-/// after the player moved the trailers between its slots (the slots' submit, as a pad does).</summary>
+/// after the player moved the trailers between its slots (the slots' submit, as a pad does); a stored tipper picked in
+/// the magazine (its slot's select) lists each resource with its own amount.</summary>
 public class J74_Trailers : EngineTest
 {
     [Fact]
@@ -65,6 +67,10 @@ public class J74_Trailers : EngineTest
     [Fact]
     public void CrusherSwapsTheRoversTankForOneFromItsMagazine()
     {
+        LocalizationSettings.Instance = null;   // the project's string table, with the resources' names
+        var words = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
+        words.AddEntry(nameof(KeyTranslation.Calcium), "Calcium");
+        words.AddEntry(nameof(KeyTranslation.Uranium), "Uranium");
         var scene = GameScene.Build();
         var hook = RoverHook(out var panel);
         var tank = TankTrailer("TankTrailer");
@@ -121,6 +127,25 @@ public class J74_Trailers : EngineTest
         Assert.True(hook.ConnectedObject.GetComponent<SemiTrailerData>().attached);
         Assert.Equal(70f, hook.ConnectedObject.GetComponentInChildren<SingleWaterDevice>().getActualStore());
         Assert.Equal(70f, ((ShredderSemiTank)onRover.SemiTrailer).value);
+
+        // A tipper stored earlier, picked in the magazine's second slot: its details list each resource with its own amount.
+        GameScene.Parts(screen, "semiTrailerDetailname", "semiTrailerDetailImage", "semiTrailerDetailContent", "semiTrailerDetailContainerContent", "manageButtons");
+        screen.selectedSemiTrailerContentText = new TMPro.TextMeshProUGUI[5];
+        for (int i = 0; i < 5; i++) screen.selectedSemiTrailerContentText[i] = new GameObject("Line" + i).AddComponent<TMPro.TextMeshProUGUI>();
+        var tipper = new ShredderSemiTipper();
+        tipper.currAmmount[(int)RockResources.Calcium] = 7f;
+        tipper.currAmmount[(int)RockResources.Uranium] = 3f;
+        screen.semiTrailersInMagazine[1] = tipper;
+        var gui = GameScene.Crosshair().GetComponentInParent<UltimateSurvival.GUISystem.GUIController>();   // the HUD, with the slots' inspector
+        var inspector = new GameObject("SemiTrailerInspector").AddComponent<SemiTrailerInspectorWindow>();
+        GameScene.Parts(inspector, "window", "rectTransform", "itemName", "mainDescription", "icon");
+        Set(gui, "semiTrailerItemInspector", inspector);
+        scene.AddItem("SemiTTipper", 60, 1);
+        screen.RefreshSlots();
+        Get<SemiTrailerDragContainer>(screen, "semiTrailerContainerShredder").DragElements[1].OnSelect(new BaseEventData(EventSystem.current));
+        var lines = System.Array.ConvertAll(screen.selectedSemiTrailerContentText, t => t.text);
+        Assert.Contains("- CALCIUM: 7", lines);
+        Assert.Contains("- URANIUM: 3", lines);
     }
 
     /// <summary>The rover's hook, with the rover's body, its panel and its enabler (asleep: not driven here).</summary>
@@ -203,6 +228,8 @@ public class J74_Trailers : EngineTest
             var down = new UltimateSurvival.ReorderableSelectableList();
             down.List.Add(null);   // the way down from the slot row: the apply button while a move waits
             Set(container, "customDownNavigationObjects", down);
+            Set(container, "keepOnScreenInspectorsRect", slots.AddComponent<RectTransform>());   // where its slots' inspector opens
+            GameScene.Parts(container, "uIOnSelectInvoker");
             for (int i = 0; i < count; i++)
             {
                 var slot = new GameObject("Slot" + i);

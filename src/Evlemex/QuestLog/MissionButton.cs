@@ -82,7 +82,7 @@ namespace Evlemex.QuestLog
 
             if (mainIcon && OtherIcon)
             {
-                translation = mission.questLogText;
+                translation = mission.endText;
             }
             else
                 translation = mission.questLogText;

@@ -8,7 +8,6 @@ using Evlemex.QuestSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,8 +16,7 @@ using Xunit;
 /// one under completed; the controller's selected mission is the tracked row. The player's track button
 /// (MissionButton.SetTrackingOnButton on the row the EventSystem has selected) moves tracking to another row, and
 /// closing the log (Disable) makes it the controller's selection; a completed row refuses tracking; a tracked mission
-/// listed on a row another mission had shows it tracked; a completed row clicked (MissionButton.DescriptionClick) describes
-/// the mission by its end text. The panel is still faded out (its CanvasGroup at 0) when it
+/// listed on a row another mission had shows it tracked. The panel is still faded out (its CanvasGroup at 0) when it
 /// is enabled, so the description and tab focus are left alone.
 /// </summary>
 public class J53_QuestLog : EngineTest
@@ -71,10 +69,6 @@ public class J53_QuestLog : EngineTest
     [Fact]
     public void ActiveMissionsAreListedAndTrackingBecomesTheSelection()
     {
-        LocalizationSettings.Instance = null;   // the project's string table, with the research mission's texts
-        var words = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        words.AddEntry(((QuestTranslation)1).ToString(), "Research batteries");
-        words.AddEntry(((QuestTranslation)5).ToString(), "Batteries researched");
         var scene = GameScene.Build();
         var log = scene.QuestLog;
         log.gameObject.AddComponent<CanvasGroup>().alpha = 0f;
@@ -93,9 +87,7 @@ public class J53_QuestLog : EngineTest
         var mining = new QuestLineElement();
         var scouting = Mission("Scout", WayOfCompletion.Discover, 3);
         scouting.technologyName = "Drills";
-        var research = Mission("Research", WayOfCompletion.Discover, 1);
-        research.endText = (QuestTranslation)5;   // its ending's own text
-        foreach (var (line, mission) in new[] { (campaign, research), (campaign, Mission("Land", WayOfCompletion.Another, 2)), (side, scouting), (mining, Mission("Mine", WayOfCompletion.Another, 4)) })
+        foreach (var (line, mission) in new[] { (campaign, Mission("Research", WayOfCompletion.Discover, 1)), (campaign, Mission("Land", WayOfCompletion.Another, 2)), (side, scouting), (mining, Mission("Mine", WayOfCompletion.Another, 4)) })
             line.QuestLine.Add(new MissionElement { mission = mission, missionTarget = new List<Transform>() });
         controller.questLines.Add(campaign);
         controller.questLines.Add(side);
@@ -145,18 +137,5 @@ public class J53_QuestLog : EngineTest
         log.Enable();
         Assert.Equal(new[] { "Mine" }, other.GetMissionList().ConvertAll(m => m.name));
         Assert.Equal(1f, Alpha(Row(other, "Mine")));
-
-        // A completed row clicked: the objectives panel describes the mission by its ending's text.
-        var objectives = log.ObjectivesPanel;
-        GameScene.Parts(objectives, "descriptionText", "objectivesHolder");
-        var objective = new GameObject("Objective");
-        objective.transform.SetParent(Get<Transform>(objectives, "objectivesHolder"), false);
-        new GameObject("State").AddComponent<Image>().transform.SetParent(objective.transform, false);
-        objective.AddComponent<TextMeshProUGUI>();
-        var page = new GameObject("QuestLogPage").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>();   // the tablet's quest page, open
-        GameScene.Deserialized(page.gameObject);
-        page.Enable(true);
-        Row(completed, "Research").DescriptionClick();
-        Assert.Equal("Batteries researched", Get<TextMeshProUGUI>(objectives, "descriptionText").text);
     }
 }

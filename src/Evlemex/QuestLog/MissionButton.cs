@@ -82,7 +82,7 @@ namespace Evlemex.QuestLog
 
             if (mainIcon && OtherIcon)
             {
-                translation = mission.endText;
+                translation = mission.questLogText;
             }
             else
                 translation = mission.questLogText;

@@ -72,6 +72,52 @@ public class J33_DragBuilder : EngineTest
     }
 
     [Fact]
+    public void AnotherPartsKeyPutsTheCarriedPartBack()
+    {
+        var scene = GameScene.Build();
+        Hands(scene);
+        Prefab(scene, "Leg", 33);
+        Prefab(scene, "Wheel", 34);
+        scene.Database.FindItemByName("Wheel", out var wheel);
+        Assert.True(scene.HotbarContainer.TryAddItem(wheel, 1)); // the wheel in the first slot
+
+        // A leg taken by interact, then the wheel's key: the leg is back in the hotbar, the wheel in the hands (its emptied slot not selected).
+        Part("Leg", new Vector3(0, 0, 1));
+        Press(scene, "Interact");
+        Press(scene, "Hotbar1");
+        Assert.Equal("Wheel", Assert.IsType<DragBuilderPart>(scene.Player.SelectedDragableObject.Get()).ItemName);
+        Assert.Null(scene.Hotbar.GetSelectedSlot());
+        Assert.Equal(1, scene.HotbarContainer.GetItemCount("Leg"));
+        Assert.Equal(0, scene.HotbarContainer.GetItemCount("Wheel"));
+
+        // Let go: both are in the hotbar once, nothing held.
+        Press(scene, "Cancel");
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.Equal(1, scene.HotbarContainer.GetItemCount("Leg"));
+        Assert.Equal(1, scene.HotbarContainer.GetItemCount("Wheel"));
+    }
+
+    [Fact]
+    public void FrameIsCarriedUnderItsHold()
+    {
+        // A frame with its prefab's hold type (none set) ahead of the player, taken by interact: it is under the large hold.
+        var scene = GameScene.Build();
+        Hands(scene);
+        scene.AddItem("Frame", 35);
+        var frame = Frame(Prefab(scene, "Leg", 33), null, new Vector3(0, 0, 1));
+        Frames(2);
+        Press(scene, "Interact");
+        Assert.Same(frame, scene.Player.SelectedDragableObject.Get());
+        Assert.Same(scene.Body.largeDragObjectParent, frame.transform.parent);
+
+        // Cancel lets it go and the interact key is free again.
+        Press(scene, "Cancel");
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.Null(frame.transform.parent);
+        Assert.False(PlayerInputHandler.BlockInteraction);
+    }
+
+    [Fact]
     public void PartlyBuiltFrameIsKeptThroughTwoSavesAndLoads()
     {
         // Free play with the leg's and the frame's items and prefabs; a frame on the base's floor ahead of the player.

@@ -69,6 +69,9 @@ namespace UltimateSurvival.GUISystem
                 return false;
 
             var player = GameController.LocalPlayer;
+            // A carried drag-builder part is let go first (its end-drag puts it back in the hotbar); nothing is selected if it stays.
+            if (player != null && player.SelectedDragableObject.Get() is DragBuilderPart && !player.DragObject.TryStop())
+                return false;
             if (index == m_SelectedIndex && (player == null || player.EquippedItem.Get() != null))
             {
                 // Deselected first: an item written to as it is put away (a jetpack's levels) updates its slot, and
@@ -83,7 +86,7 @@ namespace UltimateSurvival.GUISystem
             }
 
             var slot = m_HotbarSlots[index];
-            // A drag-builder part is not drawn: it leaves the slot and is carried in the hands, its end-drag putting it back.
+            // A drag-builder part is not drawn: it leaves the slot (left unselected) and is carried in the hands, its end-drag putting it back.
             var part = slot.HasItem && slot.CurrentItem.ItemData.WorldObject != null ? slot.CurrentItem.ItemData.WorldObject.GetComponent<DragBuilderPart>() : null;
             if (part != null && player != null)
             {
@@ -95,7 +98,7 @@ namespace UltimateSurvival.GUISystem
                 player.DragObject.RemoveStopTryerAll();
                 player.DragObject.AddStopTryer(() => { part.EndDragFunctionWrap(); return true; });
                 part.TakeObjectFromHotbar();
-                m_SelectedIndex = index;
+                m_SelectedIndex = -1;
                 return true;
             }
             int previous = m_SelectedIndex;

@@ -796,6 +796,7 @@ namespace Evlemex.OccupyMars.DragBuilder
 
         public override void OnRaycastStart(PlayerEventHandler player, bool allowInteraction)
         {
+            SetObjectSize();
             if (IsPlayerInVehicle)
             {
                 return;

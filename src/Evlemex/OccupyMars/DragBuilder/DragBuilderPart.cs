@@ -93,7 +93,7 @@ namespace Evlemex.OccupyMars.DragBuilder
         /// </summary>
         public override void OnRaycastStart(UltimateSurvival.PlayerEventHandler player, bool allowInteraction)
         {
-
+            SetObjectSize();
             if (GameController.DragableController.CurrentDragBuilderPart != null || GameController.LocalPlayer.SelectedBuildable.Get() != null)
                 return;
             

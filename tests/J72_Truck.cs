@@ -194,4 +194,64 @@ public class J72_Truck : EngineTest
         Assert.True(loaded.GameControllerSecond.VehiclesManager.TryGetLightVehicle(truck.GetReference<LightVehicleData>().VehicleId, out truck));
         Assert.Equal(90f, truck.GetReference<LightVehicleEnabler>().batteryController.GetBatteryLevel());
     }
+
+    /// <summary>A quad and the truck spawned from their prefabs (each body under its vehicle's root), the quad left on the
+    /// truck's bed (attached, as its exit over the truck docks it): the truck is idle with a vehicle; saved and loaded, the
+    /// loaded quad is on the loaded truck again.</summary>
+    [Fact]
+    public void AQuadOnTheTruckIsOnItAgainAfterASaveAndLoad()
+    {
+        var prefabs = new GameObject("Prefabs");   // assets: kept out of the scenes
+        prefabs.SetActive(false);
+        Object.DontDestroyOnLoad(prefabs);
+        var game = GameScene.NewFreePlay(false);
+        game.DataManager.ClickStartButton();
+        J71_LightVehicle.Rider(game);
+        GameObject Rooted(GameObject body)
+        {
+            var root = new GameObject(body.name + "Root");
+            root.transform.SetParent(prefabs.transform, false);
+            body.transform.SetParent(root.transform, false);
+            root.AddComponent<LightVehicleReferencesHolder>().internalVehicleReferences =
+                new List<Component>(body.GetComponent<LightVehicleReferencesHolder>().internalVehicleReferences);
+            body.SetActive(true);
+            return root;
+        }
+        var truckBody = Truck(game);
+        var attachments = Child<LightVehicleAttachmentHolder>(truckBody, "Attachments");
+        attachments.LightVehicleReferenceHolder = truckBody.GetComponent<LightVehicleReferencesHolder>();
+        attachments.LightVehicleReferenceHolder.internalVehicleReferences.Add(attachments);
+        GameScene.Parts(attachments, "attachedVehiclePosition", "attachedVehicleSpawnPoint");
+        var quadBody = J71_LightVehicle.Quad();
+        var quadEnabler = quadBody.GetComponent<QuadEnabler>();
+        Set(quadEnabler, "canBeAttachedToVehicles", true);
+        GameScene.Parts(quadEnabler, "attachedVehicleVisualsObject", "cratesVisuals", "cratesParent", "onTruckCollider", "jetVisual");
+        var truckPrefab = Rooted(truckBody);
+        var quadPrefab = Rooted(quadBody);
+        var freeplay = EngineHost.SceneBuilders["Freeplay"];   // the free play scene's spawner holds the prefabs
+        EngineHost.SceneBuilders["Freeplay"] = s =>
+        {
+            freeplay(s);
+            Set(Object.FindObjectOfType<VehiclesSpawner>(), "truckPrefab", truckPrefab);
+            Set(Object.FindObjectOfType<VehiclesSpawner>(), "quadPrefab", quadPrefab);
+        };
+        Set(MonoSingleton<VehiclesSpawner>.Instance, "truckPrefab", truckPrefab);
+        Set(MonoSingleton<VehiclesSpawner>.Instance, "quadPrefab", quadPrefab);
+        var truck = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Truck, new Vector3(10, 0, 5), Quaternion.identity, false);
+        var quad = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Quad, new Vector3(10, 3, 5), Quaternion.identity, false);
+        Frames(3);
+        quad.GetReference<LightVehicleEnabler>().AttachToAnotherVehicle(truck.GetReference<LightVehicleEnabler>());
+        var truckEnabler = (MarsTruckEnabler)truck.GetReference<LightVehicleEnabler>();
+        Assert.Same(truckEnabler._marsTruckState_Idle_VehicleAttached, truckEnabler.CurrentState);
+
+        var loaded = game.SaveAndLoad();
+        var manager = loaded.GameControllerSecond.VehiclesManager;
+        Assert.True(manager.TryGetLightVehicle(truck.GetReference<LightVehicleData>().VehicleId, out truck));
+        Assert.True(manager.TryGetLightVehicle(quad.GetReference<LightVehicleData>().VehicleId, out quad));
+        truckEnabler = (MarsTruckEnabler)truck.GetReference<LightVehicleEnabler>();
+        Assert.Same(truckEnabler._marsTruckState_Idle_VehicleAttached, truckEnabler.CurrentState);
+        Assert.True(quad.GetReference<LightVehicleEnabler>().IsAttachedToAnotherVehicle);
+        Assert.Equal(new[] { quad.GetReference<LightVehicleEnabler>().LightVehicleReferenceHolder },
+            truckEnabler.ThisLightVehicleAttachmentHolder.AttachedVehiclesReferenesHolders);
+    }
 }

@@ -298,7 +298,7 @@ namespace UnityStandardAssets.Vehicles.Car
             if (!fromES2.IsAttachedToAnotherVehicle() || !int.TryParse(fromES2.attachedToAnotherVehicleId, out int vehicleId) || 
                 !MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.VehiclesManager.TryGetLightVehicle(vehicleId, out LightVehicleReferencesHolder referencesHolder))
                 return;
-            Enabler.AttachToAnotherVehicle(referencesHolder.GetReference<LightVehicleEnabler>());
+            Enabler.AttachToAnotherVehicle(referencesHolder.GetReference<LightVehicleEnabler>(), true);
         }
 
         private void LoadDataFromResetVehicle(LightVehicleDataES2_V18 fromES2)

@@ -408,12 +408,12 @@ public class ElevatorEnabler : PlayerTriggerArea
     }
 
     /// <summary>
-    /// Restores a saved floor without animating. The index is clamped to -1..numberOfFloors. The
+    /// Restores a saved floor without animating. The index is clamped to minusFloors..numberOfFloors. The
     /// parameter shadows the field, so this.floorIndex is the value just stored through FloorIndex.
     /// </summary>
     public void GoToFloorOnLoad(int floorIndex, bool isPlayerInside)
     {
-        floorIndex = Mathf.Clamp(floorIndex, -1, numberOfFloors);
+        floorIndex = Mathf.Clamp(floorIndex, minusFloors, numberOfFloors);
         lastFloorIndex = FloorIndex;
         FloorIndex = floorIndex;
         elevatorTransform.localPosition = GetFloorLocalPosition(this.floorIndex);

@@ -21,7 +21,7 @@ public class J96_Elevator : EngineTest
         return go;
     }
 
-    static (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) Lift(Vector3 at, bool boardInstalled)
+    static (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) Lift(Vector3 at, bool boardInstalled, int minusFloors = 0)
     {
         var go = new GameObject("Elevator");
         go.SetActive(false);
@@ -40,6 +40,7 @@ public class J96_Elevator : EngineTest
         Set(lift, "elevatorTransform", car.transform);
         Set(lift, "floors", new[] { Part(go, "Floor 0").transform, Part(go, "Floor 1", new Vector3(0f, 3f, 0f)).transform });
         Set(lift, "numberOfFloors", 3);
+        Set(lift, "minusFloors", minusFloors);
         Set(lift, "elevatorSpeed", 10f);
         Set(lift, "elevatorCollider", Part(car, "Car floor").AddComponent<BoxCollider>());
         go.AddComponent<ElevatorData>();
@@ -105,5 +106,27 @@ public class J96_Elevator : EngineTest
         });
         Assert.Equal(1, boarded.lift.FloorIndex);
         Assert.Equal(3f, boarded.car.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void ASecondBasementFloorIsSavedAndLoaded()
+    {
+        (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) deep = default;
+        var scene = GameScene.NewFreePlay(false, g =>
+        {
+            g.Player.gameObject.AddComponent<ElevatorModeHandler>();
+            deep = Lift(Vector3.zero, true, -2);
+        });
+        scene.DataManager.ClickStartButton();
+        var enter = typeof(Evlemex.OccupyMars.Core.PlayerTriggerArea).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic);
+        enter.Invoke(deep.lift, new object[] { scene.Player.GetComponent<CharacterController>() });
+        scene.Player.IsGrounded.Set(true);
+        for (int n = 0; n < 2; n++) { deep.down.OnInteract(scene.Player); for (int i = 0; i < 20; i++) EngineHost.Frame(0.1f); }
+        Assert.Equal(-2, deep.lift.FloorIndex);
+        Assert.Equal(-6f, deep.car.localPosition.y, 3);
+
+        scene.SaveAndLoad(); // the new scene's lift is back two floors down
+        Assert.Equal(-2, deep.lift.FloorIndex);
+        Assert.Equal(-6f, deep.car.localPosition.y, 3);
     }
 }

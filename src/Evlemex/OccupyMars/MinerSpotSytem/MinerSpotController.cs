@@ -104,7 +104,7 @@ namespace Evlemex.OccupyMars.MinerSpotSytem
         public MinerSpotDatabase.Element GetElement(string groupName, int id)
         {
             CheckGeneration();
-            var group = SearchGroup(groupName);
+            var group = minerSpotDatabase.SearchGroup(groupName);
             var element = group.Variations[id];
             return element;
         }

@@ -126,4 +126,29 @@ public class J17_InventoryStacks : EngineTest
         Assert.Equal(1, quick.CurrentItem?.CurrentInStack);
         Assert.Equal(70f, scene.Player.Hunger.Get());
     }
+    [Fact]
+    public void HalfTheKitsSplitOntoTheWornBrokenHelmetRepairItAndTheRestStay()
+    {
+        var scene = GameScene.Build();
+        GameScene.Crosshair();
+        var page = new GameObject("InventoryPage").AddComponent<ChangePanel>();
+        GameScene.Deserialized(page.gameObject);
+        page.Enable(true);
+        UltimateSurvivalMod.GameControllerSecond.RewiredInput.setTouchscreenInput();
+        var helmetProperty = new ItemProperty.Value("Helmet", ItemProperty.Type.Bool, true);
+        var broken = scene.AddItem("Broken Space Helmet", 13, 1, helmetProperty, new ItemProperty.Value("Can Repair", ItemProperty.Type.Bool, true));
+        scene.AddItem("Basic Space Helmet", 14, 1, helmetProperty);
+        var kit = scene.AddItem("HelmetRepairingKit", 15, 5);
+        var worn = scene.HelmetSlot.DragElements[0];
+        worn.RequiredProperties.List.Add("Helmet"); // the helmet slot takes helmets only: the kit is refused there
+        worn.ItemHolder.SetItem(new SavableItem(broken, false, 1));
+        var kits = scene.Backpack.DragElements[0];
+        kits.ItemHolder.SetItem(new SavableItem(kit, false, 4));
+
+        Rewired.ReInput.players.GetPlayer(0).SetButtonState("UISplitModifier", true);
+        Frames(2);
+        Drag(kits, worn); // 2 of the 4 kits lifted onto the worn broken helmet: repaired with one kit
+        Assert.Equal("Basic Space Helmet", worn.CurrentItem?.Name);
+        Assert.Equal(3, scene.Backpack.GetItemCount("HelmetRepairingKit"));
+    }
 }

@@ -260,7 +260,7 @@ namespace UltimateSurvival
             MonoSingleton<InventoryController>.Instance.HelmetItemContainer.RepairSpaceHelmet(slotUnderPointer);
 
             slotUnderPointer.ItemHolder.SetItem(slotUnderPointer.CurrentItem);
-            initialSlot.ItemHolder.SetItem(draggedItem);
+            PutItemBack(initialSlot);
 
             EventSystem.current.SetSelectedGameObject(slotUnderPointer.gameObject);
 

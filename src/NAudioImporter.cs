@@ -23,7 +23,7 @@ public class NAudioImporter : AudioImporter
 
     private void OnEnable()
     {
-        // Stays false until OnPlaylistLoad or WaitToUpdateSoundManager completes.
+        // Stays false until a new game starts or OnPlaylistLoad or WaitToUpdateSoundManager completes.
         MonoSingleton<SoundManager>.Instance.PlaylistInitialized = false;
         DataManager.OnSaveData += OnPlaylistSave;
         DataManager.OnLoadDataAfterBuildings += OnPlaylistLoad;
@@ -46,6 +46,7 @@ public class NAudioImporter : AudioImporter
     {
         MonoSingleton<SoundManager>.Instance.PlaylistClips.Clear();
         finishedLoading = true;
+        MonoSingleton<SoundManager>.Instance.PlaylistInitialized = true;
     }
 
     protected override bool Initialize(string path_)

@@ -127,4 +127,29 @@ public class J97_RadioPlaylists : EngineTest
         Assert.NotSame(importer, Get<NAudioImporter>(panel, "audioImport"));
         Assert.Empty(playlists);
     }
+    [Fact]
+    public void ARadioBuiltBesideThePlayerInANewGameFindsHimInRange()
+    {
+        RadioPanel panel = null;
+        var scene = GameScene.NewFreePlay(false, _ => panel = Radio());
+        scene.DataManager.ClickStartButton();
+        Set(Touchscreen.Instance, "radioPanel", panel);
+        GameScene.Crosshair(); // the HUD's prompts
+        J16_FatigueCold.Tablet(scene); // the wrist tablet the radio page opens on
+        // A radio built a step from the player, who stands still (no trigger entry): its range sphere as the prefab holds it.
+        var go = new GameObject("Radio");
+        go.SetActive(false);
+        go.transform.position = scene.Player.transform.position + Vector3.right;
+        var radio = go.AddComponent<RadioTrigger>();
+        var sphere = go.AddComponent<SphereCollider>();
+        sphere.radius = 4f;
+        Set(radio, "radioTrigger", sphere);
+        Set(radio, "radioSource", go.AddComponent<AudioSource>());
+        Set(radio, "playerTag", "Player");
+        go.SetActive(true);
+        Frames(2);
+        Assert.True(radio.IsPlayerInThisRadioRange);
+        radio.OnInteract(scene.Player); // the player uses it: the tablet's radio page opens on this radio
+        Assert.Same(radio, panel.radioPrefab);
+    }
 }

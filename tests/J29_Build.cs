@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>J29: build from the menu. BuildingButton.ClickButton → BuildingDetailsWindow.ClickBuild selects the piece;
 /// the Interact press places it (PlayerInputHandler → PlayerBuilder's PlaceObject) and drops the selection; the welder drawn
 /// from the hotbar, the attack button held (FPTool's hits on the site) takes the resources until the piece is finished.
-/// One item short, the site waits for it.</summary>
+/// One item short, the site waits for it. A generator's details (BuildingButton.ClickButton) list its output and no use.</summary>
 public class J29_Build : EngineTest
 {
     [Fact]
@@ -28,6 +28,15 @@ public class J29_Build : EngineTest
         Set(window, "buildingName", BuildingPieces.Child(ui, "Name").AddComponent<TextMeshProUGUI>());
         Set(window, "contentRequirements", BuildingPieces.Child(ui, "Content").transform);
         Set(window, "powerInfoPanel", BuildingPieces.Child(ui, "PowerInfo").AddComponent<RectTransform>());
+        foreach (var powerRow in new[] { "producedPowerRow", "requiredPowerRow" })
+        {
+            var rowGo = BuildingPieces.Child(ui, powerRow);
+            var powerInfo = System.Activator.CreateInstance(typeof(BuildingDetailsWindow).GetNestedType("PowerInfoRow", System.Reflection.BindingFlags.NonPublic));
+            Set(powerInfo, "Transform", rowGo.AddComponent<RectTransform>());
+            Set(powerInfo, "DayValueTxt", BuildingPieces.Child(rowGo, "Day").AddComponent<TextMeshProUGUI>());
+            Set(powerInfo, "NightValueTxt", BuildingPieces.Child(rowGo, "Night").AddComponent<TextMeshProUGUI>());
+            Set(window, powerRow, powerInfo);
+        }
         var templates = BuildingPieces.Child(ui, "Templates");
         templates.SetActive(false);
         var row = BuildingPieces.Child(templates, "Requirement").AddComponent<BuildingRequirement>();
@@ -90,6 +99,20 @@ public class J29_Build : EngineTest
         J19_HotbarEquip.Hold("Interact", 10); // finished: nothing more taken
         Assert.Equal(1, scene.Backpack.GetItemCount("Steel"));
         Assert.Equal(new[] { "Wall" }, finished);
+
+        // A wind generator's button (6 kW/h by day, 3 by night): its details list what it gives, and no use.
+        var turbine = BuildingPieces.StepByStep("WindTurbine", steel, 4);
+        var generator = turbine.gameObject.AddComponent<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice>();
+        generator.isUsingSolarEnergy = false;
+        generator.valuePerHour = 6f;
+        generator.valuePerHourNight = 3f;
+        Set(generator, "valuePerHourNightDefaultInit", false);
+        button.BuildUI(new SingleBuilding("WindTurbine", turbine, KeyTranslation.None, null));
+        button.ClickButton();
+        var produced = Get<object>(window, "producedPowerRow");
+        Assert.True(Get<RectTransform>(produced, "Transform").gameObject.activeSelf);
+        Assert.Equal("3", Get<TextMeshProUGUI>(produced, "NightValueTxt").text);
+        Assert.False(Get<RectTransform>(Get<object>(window, "requiredPowerRow"), "Transform").gameObject.activeSelf);
     }
 
     /// <summary>The player's tablet, open on the building menu, and the GUI parts closing it touches.</summary>

@@ -329,6 +329,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
         {
             get
             {
+                if (!canConsuming())
+                {
+                    return 0f;
+                }
                 // With default night init, the night draw mirrors the day draw.
                 if (valuePerHourNightDefaultInit)
                 {

@@ -245,6 +245,7 @@ public class RoverData : MonoBehaviour, IVehicleExtensions
         if (CM._roverEnabler.batteryController.GetBatteryLevel() == 0)
             CM._roverEnabler.batteryController.looseAllEnergy?.Invoke();
         OxygenDevice.setActualStore(fromES2.oxygenStoreValue);
+        RDC.dirtLevel = fromES2.dirtValue;
         // Called after all crane values are assigned, so the crane is placed from the complete
         // restored set.
         CM.forceSetCrain();

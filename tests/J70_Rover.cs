@@ -167,6 +167,9 @@ public class J70_Rover : EngineTest
         var data = panel.roverData = rover.Crain.gameObject.AddComponent<RoverData>();
         J98_RemoteRover.AllParts(panel);
         (data.CM, data.OxygenDevice, data.RDC) = (rover.Crain, oxygen, rover.Crain.gameObject.AddComponent<RoverDirtController>());
+        data.RDC.RPC = panel;   // the dirt on the rover's body, by the panel's drive
+        Set(data.RDC, "roverEnabler", rover);
+        Set(data.RDC, "roverUnitVitals", rover.vehicleController.GetComponent<UnitVitals>());
         Set(data, "roverReset", rover.VehicleReset);
         Set(data, "oxygenUpgrade", data.gameObject.AddComponent<Evlemex.OccupyMars.DragBuilder.DragBuilderStatic>());
         Set(data, "powerUpgrade", data.gameObject.AddComponent<Evlemex.OccupyMars.DragBuilder.DragBuilderStatic>());
@@ -202,5 +205,20 @@ public class J70_Rover : EngineTest
         Assert.Same(rover.placeForPlayer.transform, loaded.Player.transform.parent);
         Assert.Equal(capped, rover.vehicleController.moduleManager.GetModule<PELLANOR.VehiclePhysics2.Modules.SpeedLimiter.SpeedLimiterModule>().speedLimit);
         Assert.Equal(hp, rover.vehicleController.GetComponent<UltimateSurvival.EntityEventHandler>().Health.Get());   // still damaged
+    }
+
+    /// <summary>A rover dirtied by a sandstorm's 10-minute ticks (RoverDirtController), saved and loaded, is as dirty.</summary>
+    [Fact]
+    public void DirtFromASandstormIsKeptOverALoad()
+    {
+        var game = GameScene.NewFreePlay(false, Saved);
+        game.DataManager.ClickStartButton();
+        game.Weather.StartWeather(Evlemex.DevConsole.WeatherType.SAND_STORM, 600);
+        for (int minute = 10; minute <= 30; minute += 10) { MainTimeControler.MinuteUpdate(minute, 8); Frames(5); }
+        float dirt = Object.FindObjectOfType<RoverData>().RDC.dirtLevel;
+        Assert.True(dirt > 0f);
+
+        game.SaveAndLoad();
+        Assert.Equal(dirt, Object.FindObjectOfType<RoverData>().RDC.dirtLevel);
     }
 }

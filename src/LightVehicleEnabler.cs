@@ -1001,9 +1001,9 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
                 OnVehicleEnabled.Invoke();
             }
 
+            // Removed again by PlayRagdollCrush and DisableVehicle.
+            PlayerRagdollController.Instance.OnForceRagdollFall += OnForceRagdollFall;
         }
-        // Removed again by PlayRagdollCrush and DisableVehicle.
-        PlayerRagdollController.Instance.OnForceRagdollFall += OnForceRagdollFall;
 
     }
 

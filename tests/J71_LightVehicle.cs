@@ -19,6 +19,8 @@ using Xunit;
 /// the player on foot and able to save; with it put away the player is seated. Start: EnableVehicle/DisableVehicle on a quad made as its prefab holds it.</summary>
 public class J71_LightVehicle : EngineTest
 {
+    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+
     /// <summary>A quad (inactive) made as its prefab holds it: body, wheels, board, battery, screen, reset.</summary>
     internal static GameObject Quad() => Quad<QuadEnabler>();
 
@@ -247,5 +249,37 @@ public class J71_LightVehicle : EngineTest
         enabler.OnInteract(scene.Player);
         Assert.True(enabler.isInside);
         Assert.False(scene.DataManager.CanSave);
+    }
+
+    /// <summary>A quad whose broken board refused the player twice leaves nothing behind: when the player, on foot, is
+    /// later knocked down (PlayerRagdollController's ragdoll), no quad crash is played on him.</summary>
+    [Fact]
+    public void RefusedEntriesPlayNoCrashOnALaterFall()
+    {
+        var scene = GameScene.NewFreePlay(false, s =>
+        {
+            Rider(s);
+            s.Player.gameObject.AddComponent<CCDrivenController>();   // the player's movement, stopped while he lies
+            var music = ScriptableObject.CreateInstance<MusicPlayer>();
+            Set(music, "musicToPlay", new List<int> { 0 });
+            Set(s.Player.GetComponent<PlayerRagdollController>(), "musicPlayer", music);
+        });
+        scene.DataManager.ClickStartButton();
+        var go = Quad();
+        var enabler = go.GetComponent<QuadEnabler>();
+        go.SetActive(true);
+        Frames(3);
+        var fell = new List<VehicleType>();
+        scene.GameEvents.OnVehicleFellOff += type => fell.Add(type);
+        go.GetComponentInChildren<QuadBoardController>(true).BreakBoard();
+        enabler.EnableVehicle();
+        enabler.EnableVehicle();
+        Assert.False(enabler.isInside);
+        float health = scene.Player.Health.Get();
+
+        scene.Player.GetComponent<CameraTypeToggler>().cameraType = CameraTypeToggler.CameraType.TPP;
+        PlayerRagdollController.Instance.OnOnlyRagdoll(new Vector3(0f, 0f, 3f));
+        Assert.Empty(fell);
+        Assert.Equal(health, scene.Player.Health.Get());
     }
 }

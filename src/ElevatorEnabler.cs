@@ -311,6 +311,10 @@ public class ElevatorEnabler : PlayerTriggerArea
             ChangeDoorsBlock(false);
 
             updateCoroutine = null;
+            if (Touchscreen.Instance)
+            {
+                Touchscreen.Instance.IsBlocked = false;
+            }
             yield break;
         }
 

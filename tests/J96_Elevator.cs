@@ -21,7 +21,7 @@ public class J96_Elevator : EngineTest
         return go;
     }
 
-    static (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) Lift(Vector3 at, bool boardInstalled, int minusFloors = 0)
+    static (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) Lift(Vector3 at, bool boardInstalled, int minusFloors = 0, bool barriers = false)
     {
         var go = new GameObject("Elevator");
         go.SetActive(false);
@@ -44,6 +44,16 @@ public class J96_Elevator : EngineTest
         Set(lift, "elevatorSpeed", 10f);
         Set(lift, "elevatorCollider", Part(car, "Car floor").AddComponent<BoxCollider>());
         go.AddComponent<ElevatorData>();
+        if (barriers) // a gate per floor (floor n's is number n + 1), open at 20 degrees, closing at 35 degrees a second
+        {
+            var gates = go.AddComponent<BarriersOpening>();
+            Set(gates, "animationSpeed", -35f);
+            Set(gates, "haveBarriers", true);
+            for (int i = 0; i < 4; i++) Get<System.Collections.Generic.List<Transform>>(gates, "Barriers").Add(Part(go, "Gate" + i).transform);
+            Get<System.Collections.Generic.List<Transform>>(gates, "Barriers").ForEach(gate => gate.localRotation = Quaternion.Euler(0f, 20f, 0f));
+            Set(lift, "barriersOpening", gates);
+            Set(lift, "doorCheckingType", System.Enum.ToObject(typeof(ElevatorEnabler).GetNestedType("DoorCheckingTypes", BindingFlags.NonPublic), 2));
+        }
         var up = Part(car, "Up").AddComponent<TestElevatorButton>();
         Set(up, "elevatorEnabler", lift);
         var down = Part(car, "Down").AddComponent<TestElevatorButton>();
@@ -128,5 +138,28 @@ public class J96_Elevator : EngineTest
         scene.SaveAndLoad(); // the new scene's lift is back two floors down
         Assert.Equal(-2, deep.lift.FloorIndex);
         Assert.Equal(-6f, deep.car.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void SteppingOutBeforeTheGateHasClosedCallsTheRideOffAndFreesTheTablet()
+    {
+        (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) gated = default;
+        var scene = GameScene.NewFreePlay(false, g =>
+        {
+            g.Player.gameObject.AddComponent<ElevatorModeHandler>();
+            gated = Lift(Vector3.zero, true, barriers: true);
+        });
+        scene.DataManager.ClickStartButton();
+        var feet = new object[] { scene.Player.GetComponent<CharacterController>() };
+        var area = typeof(Evlemex.OccupyMars.Core.PlayerTriggerArea);
+        area.GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gated.lift, feet);
+        scene.Player.IsGrounded.Set(true);
+        gated.up.OnInteract(scene.Player); // the gate starts closing
+        EngineHost.Frame(0.5f);
+        area.GetMethod("OnTriggerExit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gated.lift, feet); // he steps out before it has closed
+        for (int i = 0; i < 40; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(0, gated.lift.FloorIndex);
+        Assert.Equal(0f, gated.car.localPosition.y, 3);
+        Assert.False(Object.FindObjectOfType<Touchscreen>().IsBlocked); // the tablet and the monitors open again
     }
 }

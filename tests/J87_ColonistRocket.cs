@@ -156,6 +156,15 @@ public class J87_ColonistRocket : EngineTest
         Assert.True(antenna.orderNew.interactable);
         Assert.False(scene.PauseMenu.Blocked);
 
+        // A third rocket's landing skipped (what holding the skip key runs): the cutscene ends there and frees the player.
+        antenna.OrderNewRocket();
+        Tick(); Tick(); Tick();
+        antenna.AcceptRocketLanding();
+        EngineHost.Frame(0.5f);
+        Get<SkipCutscene.skipDelegate>(skip, "doAfterSkip")();
+        Assert.True(controller.CheckIsEnd(antenna.MissionLanding));
+        Assert.True(scene.Player.GetComponent<PlayerInputHandler>().enabled);
+
         controller.StartMission(antenna.SendNotify);
         antenna.Interaction();
         Assert.True(controller.CheckIsEnd(antenna.SendNotify));

@@ -131,7 +131,7 @@ namespace Cinematics.Cutscene
 			// The camera runs 1.4 times the landing time, e.g. landingDuration 10 gives 14 s, so
 			// the touchdown stays in view.
 			SimpleCutscene.instance.Init(cam, landingPlace.transform, cameraPos.transform, this, landingDuration * 1.4f, cameraSpeed, 1f, 3f);
-			GameControllerSecond.CutscenesDirectors.skipCutscene.Init(OnCutsceneFinished);
+			GameControllerSecond.CutscenesDirectors.skipCutscene.Init(SimpleCutscene.instance.StopCutscene);
 		}
 
 		public void ProceedRocketLanding()

@@ -156,12 +156,14 @@ public class J87_ColonistRocket : EngineTest
         Assert.True(antenna.orderNew.interactable);
         Assert.False(scene.PauseMenu.Blocked);
 
-        // A third rocket's landing skipped (what holding the skip key runs): the cutscene ends there and frees the player.
+        // A third rocket's landing skipped by holding Escape: the cutscene ends there and frees the player.
         antenna.OrderNewRocket();
         Tick(); Tick(); Tick();
         antenna.AcceptRocketLanding();
         EngineHost.Frame(0.5f);
-        Get<SkipCutscene.skipDelegate>(skip, "doAfterSkip")();
+        Input.Held.Add(KeyCode.Escape);   // held for 0.6 s of the camera's 1.4 s
+        for (int i = 0; i < 30; i++) EngineHost.Frame(0.02f);
+        Input.Held.Clear();
         Assert.True(controller.CheckIsEnd(antenna.MissionLanding));
         Assert.True(scene.Player.GetComponent<PlayerInputHandler>().enabled);
 

@@ -116,7 +116,7 @@ namespace UnityEngine
             foreach (var o in Object.s_Live.ToArray()) o.DestroyNow();
             s_Behaviours.Clear(); s_Coroutines.Clear(); s_PendingDestroy.Clear(); s_MainThread.Clear();
             Tick = null; SceneBuilders.Clear();
-            QuitRequested = false; ExitCode = 0;
+            QuitRequested = false; ExitCode = 0; Input.Held.Clear();
             Time.ResetClock();
             SceneManager.ResetScenes();
             Application.ResetEvents();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's legacy input (UnityEngine.InputLegacyModule): no device is attached, so no key or button is pressed, every axis reads 0 and the mouse stays at the origin.
+// Stand-in for Unity's legacy input (UnityEngine.InputLegacyModule): no device is attached, so no button is pressed, every axis reads 0 and the mouse stays at the origin; a key is held only while it is in Held (what a player's finger does).
 using System;
 
 namespace UnityEngine
@@ -16,7 +16,8 @@ namespace UnityEngine
         public static Vector3 mousePosition => Vector3.zero;
         public static Touch[] touches => new Touch[0];
         public static Vector3 acceleration => Vector3.zero;
-        public static bool GetKey(KeyCode key) => false;
+        public static readonly System.Collections.Generic.HashSet<KeyCode> Held = new System.Collections.Generic.HashSet<KeyCode>();
+        public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKey(string name) => false;
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyDown(string name) => false;

@@ -524,11 +524,10 @@ public class CO2Scrubber : MonoBehaviour, IObjectInitializer, IPoweredDevice, IS
             questFixScrubberIntroIsActive = false;
         }
 
-        valvesAreBlocked = true;
-
         // Running also requires an installed, unbroken board and at least 75% health.
         if (boardController.isInstalled && boardController.isBroken == false && (thisPiece.Entity.Health.Get() >= (0.75 * thisPiece.m_MaxHealth)))
         {
+            valvesAreBlocked = true;
             scrubberIsActivated = true;
             screen.startButton.UpdateButton();
 

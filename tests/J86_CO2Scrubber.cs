@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>J86: the CO2 scrubber room (CO2Scrubber.onBuildComplete, then its start button) switched on adds oxygen to the
 /// room's oxygen section on the 10-minute ticks only while a generator cabled to the room powers it, the same amount each
-/// tick; its screen (ScrubberScreen.CreateOxygenBottle) with no bottle to fill refuses, with a half-empty oxygen bottle in
+/// tick (a start refused for a missing board leaves its cooler switch free); its screen (ScrubberScreen.CreateOxygenBottle) with no bottle to fill refuses, with a half-empty oxygen bottle in
 /// the backpack fills it from the section's oxygen into the scrubber's holder.</summary>
 public class J86_CO2Scrubber : EngineTest
 {
@@ -77,6 +77,15 @@ public class J86_CO2Scrubber : EngineTest
         room.GetComponent<BuildStepByStep>().CheckIfFinished();
         Frames(2);
         var section = parameters.OxygenSection;
+
+        // Its board taken out, the start is refused; the cooler switch still turns (it locks only while the scrubber runs).
+        scene.AddItem("BoardAntB", 96, 1, GameScene.Float("Durability", 64f));
+        board.OnInteract(scene.Player);
+        start.ScrubberControl();
+        Assert.False(scrubber.scrubberIsActivated);
+        scrubber.ManageCooler(); // the cooler switch's click
+        Assert.True(scrubber.cooler1IsOn);
+        board.OnInteract(scene.Player); // the board put back
 
         start.ScrubberControl(); // switched on, no power reaches the room
         Assert.True(scrubber.scrubberIsActivated);

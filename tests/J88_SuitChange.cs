@@ -72,7 +72,27 @@ public class J88_SuitChange : EngineTest
         Assert.False(MouseLook.Instance.locked);
         Assert.Equal(SuitProfile.Heavy, ChangeSuitSystem.Instance.SuitProfile);
         Assert.True(GameController.Instance.getHeavySuitWorn());
-        Assert.True(scene.Suit.energy.Get() > 0f);
+        float energy = scene.Suit.energy.Get();
+        Assert.True(energy > 0f);
+
+        // The tablet's suit page (SuitPanelManager, which moves the extra batteries out when the heavy suit is left), and
+        // the heavy suit taken a second time while worn: its battery stays in its slot.
+        var page = new GameObject("SuitPage");
+        page.SetActive(false);
+        var suitPage = page.AddComponent<Evlemex.OccupyMars.UI.SuitPanelManager>();
+        GameScene.Parts(suitPage, "thirstValueText", "pulseValueText", "hungerValueText", "characterNameText", "healthSlider", "staminaSlider",
+            "thirstSlider", "hungerSlider", "forcefulnessSlider", "avatarImage", "radiationValueText");
+        Set(suitPage, "oxygenContainer", scene.OxygenTank);
+        Set(suitPage, "waterContainer", scene.WaterSlot);
+        Set(suitPage, "batteriesSlotsList", scene.BatterySlots.DragElements);
+        Set(suitPage, "helmetSlot", scene.HelmetSlot.DragElements[0]);
+        GameScene.Deserialized(page);
+        page.SetActive(true);
+        Frames(1);
+        heavy.OnInteract(scene.Player);
+        for (int i = 0; i < 1000 && MouseLook.Instance.locked; i++) EngineHost.Frame();
+        Assert.True(scene.BatterySlots.DragElements[2].HasItem);
+        Assert.InRange(scene.Suit.energy.Get(), energy - 1f, energy);
 
         // The game saved, the normal suit put on, then the save loaded: the saved heavy suit is worn again.
         scene.SaveAndLoad(() =>

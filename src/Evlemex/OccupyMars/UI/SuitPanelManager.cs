@@ -86,8 +86,8 @@ namespace Evlemex.OccupyMars.UI
         private void OnSuitChanged(SuitProfile oldSuit, SuitProfile newSuit)
         {
             // Leaving the heavy suit empties every battery slot except the first, since the other
-            // suits use only one slot.
-            if (oldSuit == SuitProfile.Heavy)
+            // suits use only one slot. A refresh (heavy to heavy) keeps them.
+            if (oldSuit == SuitProfile.Heavy && newSuit != SuitProfile.Heavy)
             {
                 for (int i = 1; i < batteriesSlotsList.Count; i++)
                 {

@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>J13: a line typed in the console ends its edit (ConsoleViewInput.OnEndEdit) and the game's ConsoleViewController
 /// hands it to CommandsExecutor: the [Cheat] method of a [Cheatable] class runs with its parsed argument and a log line
-/// shows in the console's view; an unknown command is reported and the typed text stays.</summary>
+/// shows in the console's view; an unknown command is reported and the typed text stays; once the view is full, a new
+/// line still shows last.</summary>
 public class J13_DeveloperConsole : EngineTest
 {
     static readonly string[] Panels = { "AddingPanel", "RoomCheatPanel", "RoverParametersPanel", "QuestCheatPanel" };
@@ -69,5 +70,9 @@ public class J13_DeveloperConsole : EngineTest
         Assert.Equal("<color=#FF0000>ERROR</color>: Command warp is not defined! Type 'help' to see avaliable commands", Lines()[1]);
         Assert.Equal("warp 3", field.text);
         Assert.Equal(2f, Time.timeScale);
+
+        // The view full (51 lines): the oldest line is taken for the next log, which shows below the others.
+        for (int i = 3; i <= 52; i++) { field.text = "ChangeGameSpeed " + i; input.OnEndEdit(field.text); }
+        Assert.Equal("<color=#0000FF>DEBUG</color>: Invoked command: changegamespeed with args: 52, ", Lines()[^1]);
     }
 }

@@ -44,6 +44,7 @@ namespace Evlemex.DevConsole {
             }
 
             newLogView.gameObject.SetActive(true);
+            newLogView.transform.SetAsLastSibling();
             Reinitialize(message, newLogView);
 
             return newLogView;

@@ -125,6 +125,10 @@ public class Objectmaker : MonoBehaviour
                 error.SetActive(true);
                 Destroy(myMesh);
             }
+            else
+            {
+                error.SetActive(false);
+            }
         }
         else
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using SimpleFileBrowser;
 using TMPro;
 using UnityEngine;
@@ -10,7 +11,7 @@ using Xunit;
 /// <summary>J100: custom objects. Start: the import menu's buttons (CallExplorer.ImportMesh / ImportTexture, the
 /// user picking files in the load dialog) → files copied into StreamingAssets/&lt;name&gt;/ → preview → AddObject;
 /// the menu's list button clicked (ImportMenu.ClickHandler) builds the object from them; an object maker's list button
-/// (Objectmaker.Create_Object_viaButton, ApplyTextureButton) builds it too.</summary>
+/// (Objectmaker.Create_Object_viaButton, ApplyTextureButton) builds it too, after a model too heavy to show, whose warning it hides.</summary>
 public class J100_CustomObjects : EngineTest
 {
     static GameObject Ui(string name, Type t, Transform parent = null)
@@ -100,10 +101,20 @@ public class J100_CustomObjects : EngineTest
             // The object maker's list buttons read the same folder (the normal map goes to _BumpMap).
             var maker = Ui("list button", typeof(Objectmaker)).GetComponent<Objectmaker>();
             maker.error = new GameObject("error");
-            Ui("text", typeof(Text), maker.transform).GetComponent<Text>().text = "crate.obj";
+            maker.error.SetActive(false); // its "too many triangles" warning, hidden
+            var label = Ui("text", typeof(Text), maker.transform).GetComponent<Text>();
             Ui("text", typeof(Text), new GameObject("butt(Clone)").transform).GetComponent<Text>().text = "crate.obj";
             Ui("text", typeof(Text), new GameObject("Texture(Clone)").transform).GetComponent<Text>().text = "crateNormal.png";
+            // A model in its own folder with over 100000 triangle indices is refused with the warning; the crate then hides it.
+            Directory.CreateDirectory(Path.Combine(assets, "heavy"));
+            File.WriteAllText(Path.Combine(assets, "heavy", "heavy.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\n" + string.Concat(Enumerable.Repeat("f 1 2 3\n", 33334)));
+            label.text = "heavy.obj";
             maker.Create_Object_viaButton("");
+            Assert.True(maker.error.activeSelf);
+            Frames(1);
+            label.text = "crate.obj";
+            maker.Create_Object_viaButton("");
+            Assert.False(maker.error.activeSelf);
             var made = GameObject.FindGameObjectWithTag("Import");
             Assert.Equal(new Vector3(-48.92f, 201.16f, 2730.06f), made.transform.position);
             Assert.Equal(6, made.GetComponent<MeshFilter>().mesh.triangles.Length);
@@ -134,6 +145,7 @@ public class J100_CustomObjects : EngineTest
             FileBrowser.NextPick = null;
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
             if (Directory.Exists(Path.Combine(assets, "pair"))) Directory.Delete(Path.Combine(assets, "pair"), true);
+            if (Directory.Exists(Path.Combine(assets, "heavy"))) Directory.Delete(Path.Combine(assets, "heavy"), true);
         }
     }
 }

@@ -495,7 +495,7 @@ public class SaveFileManager
         name = Regex.Replace(name, @"\s", "_");
         for(int i = 0; i < saveFiles.Length; ++i)
         {
-            if( Path.GetFileNameWithoutExtension(saveFiles[saveFiles.Length - 1 - i]) == name)
+            if( Path.GetFileName(saveFiles[saveFiles.Length - 1 - i]) == name)
             {
                 return true;
             }

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J05: the pause menu's save panel, SaveGamePausePanel.NewSaveData, on the gameplay scene. The name typed
-/// goes into a folder under SaveData/ (with the same name twice, two folders: the second gets "(1)"), holding the
+/// goes into a folder under SaveData/ (with the same name twice, dot and all, two folders: the second gets "(1)"), holding the
 /// game's flags, the real name and what OnSaveData's subscribers wrote; the last-save tag points at it and the new
 /// save is listed. While saving is blocked (CanSave false), nothing is written and "can't save now" is shown. SaveGame on a
 /// save picked in the list writes over that save: no new one is made, and loading it gives the state saved last.</summary>
@@ -64,7 +64,7 @@ public class J05_SaveToSlot : EngineTest
         var scene = GameScene.Build();
 
         var panel = SavePanel(out var input, out var list);
-        input.text = "Base: day 1";
+        input.text = "Base: day 1.5";
         panel.NewSaveData();
         panel.NewSaveData(); // the same name again (in the same second the folder name gets " (1)")
         Frames(2);
@@ -74,8 +74,8 @@ public class J05_SaveToSlot : EngineTest
         Assert.Equal(2, folders.Length);
         foreach (var folder in folders)
         {
-            Assert.Matches(@"^\d+_Base\+_day_1(_\(1\))?$", folder);
-            Assert.Equal("Base: day 1", ES2.Load<string>("SaveData/" + folder + "/GameData?tag=RealSaveName"));
+            Assert.Matches(@"^\d+_Base\+_day_1\.5(_\(1\))?$", folder);
+            Assert.Equal("Base: day 1.5", ES2.Load<string>("SaveData/" + folder + "/GameData?tag=RealSaveName"));
             Assert.Equal(GameMode.Campaign, ES2.Load<GameMode>("SaveData/" + folder + "/GameData?tag=GameMode"));
             Assert.True(ES2.Exists("SaveData/" + folder + "/GameData?tag=PlayerAndSuitParams")); // written by the suit's OnSaveData
         }

@@ -57,10 +57,7 @@ public class J05_SaveToSlot : EngineTest
     [Fact]
     public void NewSaveGoesToItsOwnFolder()
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the save panel's words
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.SaveDone), "Game saved");
-        table.AddEntry(nameof(KeyTranslation.CantSaveRightNow), "Can't save right now");
+        GameScene.Words((nameof(KeyTranslation.SaveDone), "Game saved"), (nameof(KeyTranslation.CantSaveRightNow), "Can't save right now")); // the project's string table, with the save panel's words
         var scene = GameScene.Build();
 
         var panel = SavePanel(out var input, out var list);

@@ -38,8 +38,7 @@ public class J11_RemapControls : EngineTest
     [Fact]
     public void AssignedKeyIsShownSavedAndReadBack()
     {
-        LocalizationSettings.Instance = null;
-        LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]).AddEntry("Use", "Press #Interact;# to use");
+        GameScene.Words(("Use", "Press #Interact;# to use"));
         Language.Init(0);
         var inputManager = Rewired();
         new GameObject("PadDetector").AddComponent<PadDetector>();

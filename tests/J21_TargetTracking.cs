@@ -19,8 +19,7 @@ public class J21_TargetTracking : EngineTest
     [Fact]
     public void PinPlacedTrackedSavedAndLoaded()
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the solar panel's name
-        LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]).AddEntry(nameof(KeyTranslation.SolarPanel), "Solar panel");
+        GameScene.Words((nameof(KeyTranslation.SolarPanel), "Solar panel")); // the project's string table, with the solar panel's name
         var game = GameScene.NewFreePlay(false);
         SolarPanel(game.Player.transform.position); // at the player's place: the map's centre
         var page = game.Pipboy.BasePanel;

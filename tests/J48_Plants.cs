@@ -185,10 +185,7 @@ public class J48_Plants : EngineTest
     [Fact]
     public void SeededPlantRipensOnTheTicksAndWithersWhenTheWaterRunsOut()
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the two alerts' texts
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.PlantsReadyForHarvest), Ripe);
-        table.AddEntry(nameof(KeyTranslation.PlantsAreWithering), Withering);
+        GameScene.Words((nameof(KeyTranslation.PlantsReadyForHarvest), Ripe), (nameof(KeyTranslation.PlantsAreWithering), Withering)); // the project's string table, with the two alerts' texts
         var scene = GameScene.Build();
         Tomato(scene);
         var shelf = Hub(30f, out var panel);

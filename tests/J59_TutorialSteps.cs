@@ -48,11 +48,7 @@ public class J59_TutorialSteps : EngineTest
     [Fact]
     public void StepsFollowTheirConditionsToTheEnd()
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the two steps' missions
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.SaveGame), "Save the game");
-        table.AddEntry(nameof(KeyTranslation.PlayerStats), "Your vitals");
-        table.AddEntry(nameof(KeyTranslation.PickUp), "Pick up Steel");
+        GameScene.Words((nameof(KeyTranslation.SaveGame), "Save the game"), (nameof(KeyTranslation.PlayerStats), "Your vitals"), (nameof(KeyTranslation.PickUp), "Pick up Steel")); // the project's string table, with the two steps' missions
         var scene = GameScene.Build();
         var steel = scene.AddItem("Steel", 10, 50);
         Assert.True(scene.Backpack.TryAddItem(steel, 1, out _));

@@ -67,10 +67,7 @@ public class J74_Trailers : EngineTest
     [Fact]
     public void CrusherSwapsTheRoversTankForOneFromItsMagazine()
     {
-        LocalizationSettings.Instance = null;   // the project's string table, with the resources' names
-        var words = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        words.AddEntry(nameof(KeyTranslation.Calcium), "Calcium");
-        words.AddEntry(nameof(KeyTranslation.Uranium), "Uranium");
+        GameScene.Words((nameof(KeyTranslation.Calcium), "Calcium"), (nameof(KeyTranslation.Uranium), "Uranium")); // the project's string table, with the resources' names
         var scene = GameScene.Build();
         var hook = RoverHook(out var panel);
         var tank = TankTrailer("TankTrailer");

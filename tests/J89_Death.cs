@@ -20,12 +20,7 @@ public class J89_Death : EngineTest
 
     void Build()
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the end screen's words
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.YouDiedBy), "You died by");
-        table.AddEntry(nameof(KeyTranslation.DeadTypeEnvironment), "the planet");
-        table.AddEntry(nameof(KeyTranslation.DeadTypeSuffocation), "no air");
-        table.AddEntry(nameof(KeyTranslation.DeadTypeFire), "fire");
+        GameScene.Words((nameof(KeyTranslation.YouDiedBy), "You died by"), (nameof(KeyTranslation.DeadTypeEnvironment), "the planet"), (nameof(KeyTranslation.DeadTypeSuffocation), "no air"), (nameof(KeyTranslation.DeadTypeFire), "fire")); // the project's string table, with the end screen's words
         scene = GameScene.Build();
         scene.Player.gameObject.AddComponent<PlayerDeathHandler>();
         for (int i = 0; i < 6; i++) scene.DataManager.infoTextList.Add(KeyTranslation.SplashscreenTextBackToMenu);

@@ -40,11 +40,7 @@ public class J92_Explosives : EngineTest
     [Fact]
     public void FiredChargesBlastARockPiecesAndThePlayerByDistance()
     {
-        LocalizationSettings.Instance = null; // the project's string table, with the end screen's words
-        var table = LocalizationSettings.StringDatabase.GetTable("Game", LocalizationSettings.AvailableLocales.Locales[0]);
-        table.AddEntry(nameof(KeyTranslation.YouDiedBy), "You died by");
-        table.AddEntry(nameof(KeyTranslation.DeadTypeExplosion), "a blast");
-        table.AddEntry(nameof(KeyTranslation.DeadTypeEnvironment), "the planet");
+        GameScene.Words((nameof(KeyTranslation.YouDiedBy), "You died by"), (nameof(KeyTranslation.DeadTypeExplosion), "a blast"), (nameof(KeyTranslation.DeadTypeEnvironment), "the planet")); // the project's string table, with the end screen's words
         var scene = GameScene.Build();
         var gui = GameScene.Crosshair().GetComponentInParent<UltimateSurvival.GUISystem.GUIController>();   // the HUD, its crosshair
         Markers(scene, gui); // the HUD's danger marks on an armed charge

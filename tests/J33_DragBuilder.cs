@@ -10,7 +10,7 @@ using Xunit;
 /// against a free socket of the frame (the trigger the engine reports), interact snaps it in (onSnap, hooked on InteractOnce by the
 /// contact): progress 1/2, then 2/2, and the frame reports OnDragBuilderFinish. A part the socket has no offset for is refused, and
 /// let go (cancel) it is back in the hotbar. A frame with a part mounted is saved with it and loaded back, also after a second
-/// save and load (PickableItemsManager).</summary>
+/// save and load (PickableItemsManager); a part carried is saved as one lying in the world, a part put back is not.</summary>
 public class J33_DragBuilder : EngineTest
 {
     [Fact]
@@ -75,16 +75,23 @@ public class J33_DragBuilder : EngineTest
     public void AnotherPartsKeyPutsTheCarriedPartBack()
     {
         var scene = GameScene.Build();
-        Hands(scene);
+        Body(scene, false);
         Prefab(scene, "Leg", 33);
         Prefab(scene, "Wheel", 34);
+        J19_HotbarEquip.Draw(scene, scene.AddItem("Drill", 30), PlayerTools.HandDrill); // the drill in the first slot, drawn by its key
         scene.Database.FindItemByName("Wheel", out var wheel);
-        Assert.True(scene.HotbarContainer.TryAddItem(wheel, 1)); // the wheel in the first slot
+        Assert.True(scene.HotbarContainer.TryAddItem(wheel, 1)); // the wheel in the second slot
+
+        // The wheel's key with the drill drawn: the wheel is held and the drill put away; let go, the wheel is back.
+        Press(scene, "Hotbar2");
+        Assert.Equal("Wheel", Assert.IsType<DragBuilderPart>(scene.Player.SelectedDragableObject.Get()).ItemName);
+        Assert.Null(scene.Player.EquippedItem.Get());
+        Press(scene, "Cancel");
 
         // A leg taken by interact, then the wheel's key: the leg is back in the hotbar, the wheel in the hands (its emptied slot not selected).
         Part("Leg", new Vector3(0, 0, 1));
         Press(scene, "Interact");
-        Press(scene, "Hotbar1");
+        Press(scene, "Hotbar2");
         Assert.Equal("Wheel", Assert.IsType<DragBuilderPart>(scene.Player.SelectedDragableObject.Get()).ItemName);
         Assert.Null(scene.Hotbar.GetSelectedSlot());
         Assert.Equal(1, scene.HotbarContainer.GetItemCount("Leg"));
@@ -137,6 +144,33 @@ public class J33_DragBuilder : EngineTest
             scene = scene.SaveAndLoad();
             Assert.Equal(1, Assert.Single(Object.FindObjectsOfType<DragBuilder>(), f => f.gameObject.activeInHierarchy).progress);
         }
+    }
+
+    [Fact]
+    public void CarriedPartIsSavedOnce()
+    {
+        // Free play with the leg's item and prefab; a leg in the hotbar.
+        var scene = GameScene.NewFreePlay(false, s => { Body(s); Prefab(s, "Leg", 33); });
+        scene.DataManager.ClickStartButton();
+        EngineHost.Frame(1f);
+        scene.Database.FindItemByName("Leg", out var leg);
+        Assert.True(scene.HotbarContainer.TryAddItem(leg, 1));
+
+        // Taken by its key and carried, saved and loaded: it lies in the world once, not in the hotbar.
+        Press(scene, "Hotbar1");
+        scene = scene.SaveAndLoad();
+        var part = Assert.Single(Object.FindObjectsOfType<DragBuilderPart>(), p => p.gameObject.activeInHierarchy);
+        Assert.Equal(0, scene.HotbarContainer.GetItemCount("Leg"));
+
+        // Rolled ahead of the player, taken by interact and let go (cancel), then taken by its key and let go, saved and loaded: it is in the hotbar only.
+        part.transform.position = new Vector3(0, 0, 1);
+        Press(scene, "Interact");
+        Press(scene, "Cancel");
+        Press(scene, "Hotbar1");
+        Press(scene, "Cancel");
+        scene = scene.SaveAndLoad();
+        Assert.DoesNotContain(Object.FindObjectsOfType<DragBuilderPart>(), p => p.gameObject.activeInHierarchy);
+        Assert.Equal(1, scene.HotbarContainer.GetItemCount("Leg"));
     }
 
     /// <summary>The frame (as its prefab holds it), under <paramref name="parent"/> at <paramref name="at"/>: two sockets that each take a leg, one unit to either side.</summary>
@@ -208,11 +242,11 @@ public class J33_DragBuilder : EngineTest
         EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
     }
 
-    /// <summary>The player's hands, his hold for large things and his animator's pickup layer.</summary>
-    static void Body(GameScene scene)
+    /// <summary>The player's hands (unless <paramref name="hands"/> is false: a test gives him his own), his hold for large things and his animator's pickup layer.</summary>
+    static void Body(GameScene scene, bool hands = true)
     {
         GameScene.Crosshair();
-        new GameObject("FPManager").AddComponent<FPManager>().transform.SetParent(scene.Player.transform);
+        if (hands) new GameObject("FPManager").AddComponent<FPManager>().transform.SetParent(scene.Player.transform);
         scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
         scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);
         scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };

@@ -88,8 +88,16 @@ namespace UltimateSurvival.GUISystem
             var slot = m_HotbarSlots[index];
             // A drag-builder part is not drawn: it leaves the slot (left unselected) and is carried in the hands, its end-drag putting it back.
             var part = slot.HasItem && slot.CurrentItem.ItemData.WorldObject != null ? slot.CurrentItem.ItemData.WorldObject.GetComponent<DragBuilderPart>() : null;
+            int previous = m_SelectedIndex;
             if (part != null && player != null)
             {
+                // Deselected first (as above), the drawn item is put away; refused, the part stays in its slot.
+                m_SelectedIndex = -1;
+                if (player.EquippedItem.Get() != null && !player.ChangeEquippedItem.Try(null, false))
+                {
+                    m_SelectedIndex = previous;
+                    return false;
+                }
                 var item = slot.CurrentItem;
                 m_HotbarContainer.TryRemoveItem(item);
                 part = Instantiate(part);
@@ -98,10 +106,10 @@ namespace UltimateSurvival.GUISystem
                 player.DragObject.RemoveStopTryerAll();
                 player.DragObject.AddStopTryer(() => { part.EndDragFunctionWrap(); return true; });
                 part.TakeObjectFromHotbar();
-                m_SelectedIndex = -1;
+                // Saved as a part in the world while carried (as one taken from the ground); its end-drag removes the record.
+                part.initSave();
                 return true;
             }
-            int previous = m_SelectedIndex;
             m_SelectedIndex = index;
             if (player != null && !player.ChangeEquippedItem.Try(slot.HasItem ? slot.CurrentItem : null, false))
             {

@@ -270,6 +270,7 @@ namespace Evlemex.OccupyMars.DragBuilder
             if (added)
             {
                 // destroingObjAfterPickUp, when assigned, is destroyed instead of this GameObject.
+                deinitSave();
                 Destroy (destroingObjAfterPickUp ? destroingObjAfterPickUp : this.gameObject);
             }
         }
@@ -561,7 +562,7 @@ namespace Evlemex.OccupyMars.DragBuilder
             ItemParentSaverOnInteract();
             if (socket == null)
             {
-                
+                deinitSave();
                 MonoSingleton<InventoryController>.Instance.hotbar.m_HotbarContainer.TryAddItem(ItemToAdd);
                 Destroy (destroingObjAfterPickUp ? destroingObjAfterPickUp : this.gameObject);       
             }

@@ -246,6 +246,7 @@ public class RoverData : MonoBehaviour, IVehicleExtensions
             CM._roverEnabler.batteryController.looseAllEnergy?.Invoke();
         OxygenDevice.setActualStore(fromES2.oxygenStoreValue);
         RDC.dirtLevel = fromES2.dirtValue;
+        RDC.changeMaterialParams();
         // Called after all crane values are assigned, so the crane is placed from the complete
         // restored set.
         CM.forceSetCrain();

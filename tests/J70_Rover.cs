@@ -103,6 +103,9 @@ public class J70_Rover : EngineTest
             body.AddComponent<UltimateSurvival.EntityEventHandler>();
             body.AddComponent<UnitVitals>();
         }
+        var shell = BuildingPieces.Child(rover, "Shell");   // the rover's painted shell: its "_sics" paint shows the dirt
+        shell.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Paint_sics" };
+        shell.AddComponent<CracksShaderDetector>();
         GameScene.Deserialized(rover);
         GameScene.Deserialized(trailerGo);
         rover.SetActive(true);
@@ -207,7 +210,7 @@ public class J70_Rover : EngineTest
         Assert.Equal(hp, rover.vehicleController.GetComponent<UltimateSurvival.EntityEventHandler>().Health.Get());   // still damaged
     }
 
-    /// <summary>A rover dirtied by a sandstorm's 10-minute ticks (RoverDirtController), saved and loaded, is as dirty.</summary>
+    /// <summary>A rover dirtied by a sandstorm's 10-minute ticks (RoverDirtController), saved and loaded, is as dirty, and its paint shows it at once.</summary>
     [Fact]
     public void DirtFromASandstormIsKeptOverALoad()
     {
@@ -220,5 +223,6 @@ public class J70_Rover : EngineTest
 
         game.SaveAndLoad();
         Assert.Equal(dirt, Object.FindObjectOfType<RoverData>().RDC.dirtLevel);
+        Assert.Equal(dirt, Object.FindObjectOfType<RoverEnabler>().vehicleController.transform.Find("Shell").GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_DirtMultipler"));   // the body's paint shows it
     }
 }

@@ -488,11 +488,13 @@ public class SaveFileManager
 
     /// <summary>
     /// This compares against the cached saveFiles, which Init, saving, DeleteSave and HasAnySave
-    /// refresh. It does not re-read the disk. Folder names have whitespace replaced.
+    /// refresh. It does not re-read the disk. Folder names have whitespace replaced, and the dots of a
+    /// name ending in one replaced as FixFileEndSymbol does.
     /// </summary>
     public bool CheckSaveName(string name)
     {
         name = Regex.Replace(name, @"\s", "_");
+        if (name.EndsWith(".")) { name = name.Replace('.', '_'); }
         for(int i = 0; i < saveFiles.Length; ++i)
         {
             if( Path.GetFileName(saveFiles[saveFiles.Length - 1 - i]) == name)

@@ -79,11 +79,21 @@ public class J05_SaveToSlot : EngineTest
         Assert.Contains(DataManager.Instance.PlayerPrefsManager.GetLastSaveTag(), folders);
         Assert.Equal(2, list.GetComponentsInChildren<ButtonSave>().Length);
 
+        // A name ending in a dot (its folder "..._Rest_stop_"), twice: the first save is kept, the second gets "(1)".
+        scene.Player.Health.Set(40f);
+        input.text = "Rest stop.";
+        panel.NewSaveData();
+        scene.Player.Health.Set(70f);
+        panel.NewSaveData();
+        var first = Path.GetFileName(Assert.Single(Directory.GetDirectories(Path.Combine(DataPath, "SaveData"), "*_Rest_stop_")));
+        Assert.Equal(40f, ES2.Load<PlayerAndSuitParamsES2>("SaveData/" + first + "/GameData?tag=PlayerAndSuitParams").hp);
+        Assert.Equal(4, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
+
         // Saving blocked (a cutscene, a load under way): nothing written, the player is told.
         DataManager.Instance.BlockCanSaveLoad();
         panel.NewSaveData();
         Frames(2);
-        Assert.Equal(2, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
+        Assert.Equal(4, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
         Assert.Equal("Game saved", Get<string>(scene.InfoPanel, "messageToDisplay")); // the save's message still on the panel,
         Assert.Equal("Can't save right now", scene.InfoPanel.messageQueue[^1].message); // the refusal shown after it
     }

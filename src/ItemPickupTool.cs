@@ -140,7 +140,7 @@ public class ItemPickupTool : ItemPickup
                     //rempve item in equipement slot (item that we throw)
                     hotbar.TryRemoveItem(itemInEquipmentSlot);
                     //add item to equipement slot
-                    hotbar.TryAddItem(ItemToAdd.ItemData, 1);
+                    hotbar.TryAddItem(ItemToAdd);
                     //equipment selectslot
                     Action action = () => GameControllerSecond.hotbar.TrySelectSlot(5);
                     ExecuteAfter.HoldObjectState(action);

@@ -103,6 +103,27 @@ public class J18_PickupSaved : EngineTest
         Assert.True(steel == null);
     }
 
+    [Fact]
+    public void ToolPickedUpWithAFullHotbarKeepsItsWearInSlot5()
+    {
+        var scene = Start(s =>
+        {
+            var kind = s.AddItem("Drill", 30, 1, GameScene.Float("Durability", 100f));
+            kind.Category = "Tool"; // a hand tool's kind (an asset)
+            Carried(s, typeof(ItemPickupTool), 1, kind);
+        }, out _);
+        var drill = Object.FindObjectOfType<ItemPickupTool>().ItemToAdd; // lying there worn to 35 %
+        drill.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, new ItemProperty.Float(100f) { Current = 35f });
+        scene.HotbarContainer.TryAddItem("Boulder", 30, out _);
+
+        // Taken up with the hotbar full: slot 5's boulder goes to the backpack, the drill takes its place with its wear.
+        TakeUp(scene.Body.GetComponent<Animator>());
+        Assert.Equal(1, scene.Backpack.GetItemCount("Boulder"));
+        var slot5 = scene.HotbarContainer.DragElements[5].CurrentItem;
+        Assert.Equal("Drill", slot5.Name);
+        Assert.Equal(35f, slot5.GetPropertyValue("Durability").Float.Current);
+    }
+
     /// <summary>A click on what the player looks at (the double click's wait out): once the game set the large drag type, the
     /// animator's pickup layer picks it up, then holds it (its controller's transitions); it is in his hands.</summary>
     internal static void TakeUp(Animator animator)
@@ -192,17 +213,17 @@ public class J18_PickupSaved : EngineTest
     /// his animator's pickup layer.</summary>
     internal static void Carried(GameScene scene) => Carried(scene, typeof(ItemPickup), 2);
 
-    /// <summary>The same with the steel's pickup of the given kind and amount.</summary>
-    internal static void Carried(GameScene scene, System.Type kind, int amount)
+    /// <summary>The same with the steel's (or the given item's) pickup of the given kind and amount.</summary>
+    internal static void Carried(GameScene scene, System.Type kind, int amount, ItemData item = null)
     {
         Kinds(scene);
-        scene.AddItem("Steel", 11, 10);
+        item ??= scene.AddItem("Steel", 11, 10);
         var go = new GameObject("Steel");
         go.transform.position = new Vector3(0f, 0f, 1f);
         go.AddComponent<Rigidbody>();
         go.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
         var pickup = (ItemPickup)go.AddComponent(kind);
-        pickup.m_DefaultItem = "Steel";
+        pickup.m_DefaultItem = item.Name;
         pickup.m_DefaultAmount = amount;
         scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
         scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);

@@ -108,4 +108,17 @@ public class J07_LoadSave : EngineTest
         dm.SaveFileManager.SetSaveData("", "Missing");
         Assert.False(dm.SaveFileManager.LoadGame());
     }
+
+    /// <summary>A free play save from before the difficulty was kept (seven start conditions: landing site, wealth 0 (the easy choice),
+    /// weather, equipment, technologies, consumption, seed) loaded in a game started with medium wealth: the difficulty is
+    /// worked out from the save's conditions (easy, so no achievements) and stored with them.</summary>
+    [Fact]
+    public void OldFreePlaySaveGetsItsDifficultyFromItsOwnConditions()
+    {
+        Freeplay.Data.FreeplayStartConditions.WEALTH_RESOURCES = 1; // chosen in the menu for this game
+        var game = GameScene.NewFreePlay(false);
+        game.SaveAndLoad(() => ES2.Save(new System.Collections.Generic.List<int> { 0, 0, 1, 1, 2, 1, 42 }, "SaveData/1_Saved/GameData?tag=FreeplayStartConditions"));
+        Assert.Equal(0, Freeplay.Data.FreeplayStartConditions.DIFFICULTY_LEVEL);
+        Assert.Equal(new[] { 0, 0, 1, 1, 2, 1, 42, 0, 0 }, ES2.LoadList<int>("GameData?tag=FreeplayStartConditions"));
+    }
 }

@@ -191,7 +191,7 @@ namespace Freeplay
         {
             var freeplayStartConditions = new List<int>(
                 ES2.LoadList<int>("GameData?tag=FreeplayStartConditions"));
-            FreeplayStartConditions.TERRAIN_TYPES = freeplayStartConditions[1];
+            FreeplayStartConditions.WEALTH_RESOURCES = freeplayStartConditions[1];
             FreeplayStartConditions.INTENSIFICATION_WEATHER = freeplayStartConditions[2];
             FreeplayStartConditions.STARTING_EQUIPMENT = freeplayStartConditions[3];
             FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = freeplayStartConditions[4];

@@ -1091,9 +1091,10 @@ public class PieceParameters : PieceVitals
             return;
 
         // A piece at 0 HP is being destroyed and opens no leaks, so the ones basicDeathMethod put
-        // back on it go with it.
+        // back on it go with it. A heal opens none either, and the next hit is measured from it.
         if (previousHealth < Entity.Health.Get() || damageController == null || Entity.Health.Get() <= 0)
         {
+            previousHealth = Entity.Health.Get();
             return;
         }
 

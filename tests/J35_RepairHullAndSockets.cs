@@ -87,6 +87,10 @@ public class J35_RepairHullAndSockets : EngineTest
         // With every leak welded, the shell heals past that cap, 7 HP a weld.
         scene.Player.transform.position = room.transform.position - new Vector3(0f, 0f, 1.5f);
         Assert.Equal(new[] { 25f, 32f, 39f, 46f, 53f, 60f, 67f }, Held(() => Mathf.Round(health.Get()), 30));
+        // A second round: hits after the repairs take the room to 47 HP, then 42: half of the four leaks open again.
+        room.GetComponent<EntityEventHandler>().ChangeHealth.Try(new HealthEventData(-20f), EntityEventHandler.DamageType.Default, true);
+        room.GetComponent<EntityEventHandler>().ChangeHealth.Try(new HealthEventData(-5f), EntityEventHandler.DamageType.Default, true);
+        Assert.Equal(2, damages.FindAll(d => d.isBroken).Count);
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the building holder made its NPC controller: nothing threw
     }
 

@@ -274,7 +274,8 @@ public class BaseRockDestroyer : InteractableObject, IExplosionEffect, IIdentify
 
                 if (MonoSingleton<GameControllerSecond>.Instance != null)
                 { 
-                    // This fact makes Start restore the next stage on the next load.
+                    // This fact makes Start restore the next stage on the next load, with the ore saved here.
+                    SaveResourcesIfNotSaved();
                     MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper.SaveFact(this, ChangeIntoNextLevelRockSaveIdentifier);
                 }
 

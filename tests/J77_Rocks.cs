@@ -59,6 +59,24 @@ public class J77_Rocks : EngineTest
         Assert.True(loaded == null);
     }
 
+    /// <summary>A rock whose ore is rolled (not set), broken with no piece mined yet: each load brings its pieces back with the
+    /// ore it rolled.</summary>
+    [Fact]
+    public void ABrokenRocksRolledOreIsKeptOverLoads()
+    {
+        new GameObject("MarsCoopManager").AddComponent<Evlemex.OccupyMars.MarsCoop.MarsCoopManager>(); // kept from the start scene
+        var scene = GameScene.NewFreePlay(false, g => { Rock(g); Set(GameObject.Find("Rock").GetComponent<BaseRockDestroyer>(), "definiteResources", false); });
+        var rock = GameObject.Find("Rock").GetComponent<BaseRockDestroyer>();
+        var ore = rock.resources;
+        rock.applyDamage(10, EntityEventHandler.DamageType.Normal, null);
+        Frames(2);
+        for (int i = 0; i < 3; i++)
+        {
+            scene = scene.SaveAndLoad();
+            Assert.All(Object.FindObjectOfType<RockDestroyerController>().SmallRocks, p => Assert.Equal(ore, p.resources));
+        }
+    }
+
     /// <summary>The scene's rock: Iron, its next stage (a prefab) a controller over three pieces linked a-b-c, each
     /// breaking into Iron Ore pick-ups (a prefab).</summary>
     static void Rock(GameScene g)

@@ -111,7 +111,7 @@ public class BaseRockDestroyer : InteractableObject, IExplosionEffect, IIdentify
             SetupTranslation();
 
             // The saved fact means this stage was broken in an earlier session. The next stage is
-            // spawned at once with the same ore and scan state, and this one is removed.
+            // spawned at once with the same ore, scan state and pickable rule, and this one is removed.
             // WasDamagedBefore = true marks it as a restore rather than a new hit.
             if (MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper.Exists(this, ChangeIntoNextLevelRockSaveIdentifier) && useSave)
             {
@@ -120,6 +120,10 @@ public class BaseRockDestroyer : InteractableObject, IExplosionEffect, IIdentify
                 var contr = newRock.GetComponent<RockDestroyerController>();
                 ChildSpawnedRock = contr;
                 contr.resources = resources;
+                if (!useSelectedResources)
+                {
+                    contr.notDestroyToPickables = notDestroyToPickables;
+                }
                 contr.WasScanned = this.WasScanned;
                 contr.limitedRbVelocity = this.limitedRbVelocity;
                 contr.Init(GetSaveIdentifier());

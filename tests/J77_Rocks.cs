@@ -77,6 +77,22 @@ public class J77_Rocks : EngineTest
         }
     }
 
+    /// <summary>A rock kept from breaking into pick-ups (a mission's), broken, saved and loaded: its mined piece still does not break.</summary>
+    [Fact]
+    public void ARockKeptFromPickupsKeepsItOverALoad()
+    {
+        new GameObject("MarsCoopManager").AddComponent<Evlemex.OccupyMars.MarsCoop.MarsCoopManager>(); // kept from the start scene
+        var scene = GameScene.NewFreePlay(false, g => { Rock(g); GameObject.Find("Rock").GetComponent<BaseRockDestroyer>().NotDestroyToPickables = true; });
+        GameObject.Find("Rock").GetComponent<BaseRockDestroyer>().applyDamage(10, EntityEventHandler.DamageType.Normal, null);
+        Frames(2);
+        scene.SaveAndLoad();
+        var a = Object.FindObjectOfType<RockDestroyerController>().SmallRocks[0];
+        a.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        a.applyDamage(100, EntityEventHandler.DamageType.Normal, null);
+        Assert.True(a.mined && a.gameObject.activeSelf);
+        Assert.Empty(Object.FindObjectsOfType<SimpleItemPickup>());
+    }
+
     /// <summary>The scene's rock: Iron, its next stage (a prefab) a controller over three pieces linked a-b-c, each
     /// breaking into Iron Ore pick-ups (a prefab).</summary>
     static void Rock(GameScene g)

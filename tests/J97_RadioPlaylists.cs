@@ -136,10 +136,10 @@ public class J97_RadioPlaylists : EngineTest
         Set(Touchscreen.Instance, "radioPanel", panel);
         GameScene.Crosshair(); // the HUD's prompts
         J16_FatigueCold.Tablet(scene); // the wrist tablet the radio page opens on
-        // A radio built a step from the player, who stands still (no trigger entry): its range sphere as the prefab holds it.
+        // A radio built three steps from the player, who stands still (no trigger entry): its range sphere as the prefab holds it.
         var go = new GameObject("Radio");
         go.SetActive(false);
-        go.transform.position = scene.Player.transform.position + Vector3.right;
+        go.transform.position = scene.Player.transform.position + Vector3.right * 3f; // inside its 4 m sphere, not within 2 m
         var radio = go.AddComponent<RadioTrigger>();
         var sphere = go.AddComponent<SphereCollider>();
         sphere.radius = 4f;

@@ -260,7 +260,7 @@ namespace Evlemex.OccupyMars.Sounds
 		/// </summary>
 		private void Update()
 		{
-			if ((GameController.LocalPlayer.transform.position - transform.position).sqrMagnitude < SphereRadius)
+			if ((GameController.LocalPlayer.transform.position - transform.position).sqrMagnitude < SphereRadius * SphereRadius)
 			{
 				if (!MonoSingleton<SoundManager>.Instance.PlaylistInitialized)
 				{

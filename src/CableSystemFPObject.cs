@@ -87,16 +87,15 @@ public class CableSystemFPObject : FPObject, IFpObjectStateEvents
                     var itemHolders = GameControllerSecond.hotbar.m_HotbarContainer.GetItemHolderList();
                     int selectedIndex = GameControllerSecond.hotbar.getIndexOfSelected(); 
 
-                    // Hotbar slots give at most one item each. Slots left of the selected one are
-                    // checked first, then slots to its right; e.g. a shortfall of 3 needs 3
-                    // matching slots.
+                    // Each hotbar slot gives what is still missing, as far as it holds. Slots left of
+                    // the selected one are checked first, then slots to its right.
                     var i = 0;
                     //search left
                     for (; i < selectedIndex; i++)
                     {
                         if(itemHolders[i].HasItem && itemHolders[i].CurrentItem.Name == correspondingItem.Name)
                         {
-                            itemHolders[i].RemoveFromStack(1, out howManyCutted);
+                            itemHolders[i].RemoveFromStack(15 - cableCount, out howManyCutted);
                             cableCount += howManyCutted;
                             if (cableCount == 15)
                             {
@@ -113,7 +112,7 @@ public class CableSystemFPObject : FPObject, IFpObjectStateEvents
                     {
                         if(itemHolders[i].HasItem && itemHolders[i].CurrentItem.Name == correspondingItem.Name)
                         {
-                            itemHolders[i].RemoveFromStack(1, out howManyCutted);
+                            itemHolders[i].RemoveFromStack(15 - cableCount, out howManyCutted);
                             cableCount += howManyCutted;
                             if (cableCount == 15)
                             {

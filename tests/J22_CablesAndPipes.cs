@@ -101,6 +101,15 @@ public class J22_CablesAndPipes : EngineTest
         var held = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
         Assert.NotNull(held.GetComponentInParent<BuildingCable>());
         Assert.True(held.isEnd);
+
+        // 5 in hand, none in the backpack, 20 in the next hotbar slot: the 10 missing come from that slot.
+        scene.Player.SelectedDragableObject.Set(null);
+        scene.Backpack.RemoveItems(kind.Name, 7, out _);
+        scene.HotbarContainer.ItemHolders[0].SetItem(new SavableItem(kind, 5));
+        scene.HotbarContainer.ItemHolders[1].SetItem(new SavableItem(kind, 20));
+        Assert.True(scene.Hotbar.TrySelectSlot(0));
+        Frames(2);
+        Assert.Equal(10, scene.HotbarContainer.GetItemCount(kind.Name));
     }
 
     [Fact]

@@ -13,7 +13,8 @@ using Xunit;
 /// and the technology is ToClaim; each task done marks its own requirement box. A technology still locked counts its
 /// pickup tasks (ice taken: SimpleItemPickup.OnInteract); once the one it needs is bought, it is rechecked as it unlocks
 /// and a task already met (water drunk before) marks its own box after the boxes already done. A quest item is not drunk and counts nothing. The rover left (its cancel handler) reports
-/// the distance it was driven: a task of driving it 50 m is done after a longer drive, not after a shorter one.
+/// the distance it was driven: a task of driving it 50 m is done after a longer drive, not after a shorter one. Tasks met
+/// before a save mark their own boxes in the loaded game.
 /// </summary>
 public class J38_TechnologyTasks : EngineTest
 {
@@ -22,6 +23,26 @@ public class J38_TechnologyTasks : EngineTest
         var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = slot.gameObject } };
         slot.OnPointerDown(click);
         slot.OnPointerDown(click);
+    }
+
+    static TreePickupReceipe Ice(int count)
+    {
+        var pick = UnityEngine.ScriptableObject.CreateInstance<TreePickupReceipe>();
+        pick.itemname = "Ice";
+        pick.itemCount = count;
+        return pick;
+    }
+
+    /// <summary>The player takes up ice lying in front of him (SimpleItemPickup.OnInteract).</summary>
+    static void TakeIce(GameScene scene)
+    {
+        var lying = new UnityEngine.GameObject("Ice");
+        lying.SetActive(false);
+        var ice = lying.AddComponent<SimpleItemPickup>();
+        ice.m_DefaultItem = "Ice";
+        GameScene.Deserialized(lying);
+        lying.SetActive(true);
+        ice.OnInteract(scene.Player);
     }
 
     [Fact]
@@ -46,27 +67,14 @@ public class J38_TechnologyTasks : EngineTest
             var tasks = new List<TreeBaseReceipe> { Drink(1f), task, Drink(2f) }; // the first done alone, then two together
             var basics = tree.Add("Basics", TechTreeEnums.Category.Botany, 0);
             var hydration = tree.Add("Hydration", TechTreeEnums.Category.Botany, 1, tasks, false, basics);
-            TreePickupReceipe Ice()
-            {
-                var pick = UnityEngine.ScriptableObject.CreateInstance<TreePickupReceipe>();
-                pick.itemname = "Ice";
-                pick.itemCount = 1;
-                return pick;
-            }
-            var wells = tree.Add("Wells", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { Ice(), Ice(), Drink(2f) }, false, hydration);
+            var wells = tree.Add("Wells", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { Ice(1), Ice(1), Drink(2f) }, false, hydration);
             tree.AddStarters(TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
             tree.Start();
             Assert.Equal(TechTreeEnums.TechnologyState.Unlocked, hydration.techState);
 
             // Wells, still locked, counts its pickups: ice taken marks its first two boxes.
             scene.AddItem("Ice", 41, 10);
-            var lying = new UnityEngine.GameObject("Ice");
-            lying.SetActive(false);
-            var ice = lying.AddComponent<SimpleItemPickup>();
-            ice.m_DefaultItem = "Ice";
-            GameScene.Deserialized(lying);
-            lying.SetActive(true);
-            ice.OnInteract(scene.Player);
+            TakeIce(scene);
             Assert.Equal(TechTreeEnums.TechnologyState.Locked, wells.techState);
 
             scene.Player.Thirst.Set(50f);
@@ -101,6 +109,33 @@ public class J38_TechnologyTasks : EngineTest
             Assert.All(Get<List<TechTreeRequirementElement>>(wells, "reqList").GetRange(0, 3), box => Assert.Equal(TechTreeEnums.TechnologyState.Completed, box.reqState));
             // The inventory page and the HUD as the scene holds them: the slots' selection runs without an exception logged.
             Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+        }
+        finally { FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
+    }
+
+    /// <summary>Ice taken (1 of its tasks needs 1, the next 2, the last 5) and the game saved and loaded: the loaded tree's
+    /// start (TreeController.Init, the statistics read back) marks the two tasks met in their own boxes, not the third.</summary>
+    [Fact]
+    public void TasksMetBeforeASaveMarkTheirOwnBoxesInTheLoadedGame()
+    {
+        int knowledge = FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE;
+        FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = 2;
+        try
+        {
+            var scene = GameScene.Build(mode: GameMode.FreePlay);
+            scene.AddItem("Ice", 41, 10);
+            TakeIce(scene);
+            TakeIce(scene);
+            TechTreeTechnology wells = null;
+            scene.SaveAndLoad(more: g => // the loaded scene's wrist device holds the tree
+            {
+                var tree = new TechTreeScreen(g);
+                wells = tree.Add("Wells", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { Ice(1), Ice(2), Ice(5) }, false,
+                    tree.Add("Basics", TechTreeEnums.Category.Botany, 0));
+                tree.AddStarters(TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
+            });
+            var boxes = Get<List<TechTreeRequirementElement>>(wells, "reqList").ConvertAll(box => box.reqState == TechTreeEnums.TechnologyState.Completed);
+            Assert.Equal(new[] { true, true, false }, boxes.GetRange(0, 3));
         }
         finally { FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
     }

@@ -761,8 +761,9 @@ namespace Evlemex.OccupyMars.TechTree
         }
 
         /// <summary>
-        /// Starts fresh recipe lists, but unlockedRecipesIndexes is not reset. Entries from earlier
-        /// calls still shift the box index.
+        /// Starts fresh recipe lists, but unlockedRecipesIndexes is not reset. As in checkRecipe, a
+        /// met recipe's place among the open ones is shifted past each box already done, which
+        /// gives its own box.
         /// </summary>
         public void ManageReceipes()
         {
@@ -775,7 +776,7 @@ namespace Evlemex.OccupyMars.TechTree
             {
                 if (receipie.CheckReceipeConditions())
                 {
-                    int index = i;
+                    int index = UncompletedReceipes.Count;
                     foreach (int k in unlockedRecipesIndexes)
                     {
                         if (i >= k)

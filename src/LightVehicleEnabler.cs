@@ -676,7 +676,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
 
     public virtual void DetachFromAnotherVehicle()
     {
-        if (otheLightVehicleAttachmentHolder == null) return;
+        if (!isAttachedToAnotherVehicle) return;
 
         //to spawn vehicle on the corresponding "spawnPoint" instead of another position)
         VehicleReset.ForceSetResetPosition(otheLightVehicleAttachmentHolder.attachedVehicleSpawnPoint.position,

@@ -241,7 +241,7 @@ public class QuadEnabler : LightVehicleEnabler {
     /// </summary>
     public override void DetachFromAnotherVehicle()
     {
-        if (otheLightVehicleAttachmentHolder == null)
+        if (!IsAttachedToAnotherVehicle)
         {
             return;
         }

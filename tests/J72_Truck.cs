@@ -195,17 +195,13 @@ public class J72_Truck : EngineTest
         Assert.Equal(90f, truck.GetReference<LightVehicleEnabler>().batteryController.GetBatteryLevel());
     }
 
-    /// <summary>A quad and the truck spawned from their prefabs (each body under its vehicle's root), the quad left on the
-    /// truck's bed (attached, as its exit over the truck docks it): the truck is idle with a vehicle; saved and loaded, the
-    /// loaded quad is on the loaded truck again.</summary>
-    [Fact]
-    public void AQuadOnTheTruckIsOnItAgainAfterASaveAndLoad()
+    /// <summary>The truck and the given number of quads spawned from their prefabs (each body under its vehicle's root) in a
+    /// started free play game.</summary>
+    static (LightVehicleReferencesHolder truck, LightVehicleReferencesHolder[] quads) TruckAndQuads(GameScene game, int quads)
     {
         var prefabs = new GameObject("Prefabs");   // assets: kept out of the scenes
         prefabs.SetActive(false);
         Object.DontDestroyOnLoad(prefabs);
-        var game = GameScene.NewFreePlay(false);
-        game.DataManager.ClickStartButton();
         J71_LightVehicle.Rider(game);
         GameObject Rooted(GameObject body)
         {
@@ -238,8 +234,22 @@ public class J72_Truck : EngineTest
         Set(MonoSingleton<VehiclesSpawner>.Instance, "truckPrefab", truckPrefab);
         Set(MonoSingleton<VehiclesSpawner>.Instance, "quadPrefab", quadPrefab);
         var truck = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Truck, new Vector3(10, 0, 5), Quaternion.identity, false);
-        var quad = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Quad, new Vector3(10, 3, 5), Quaternion.identity, false);
+        var spawned = new LightVehicleReferencesHolder[quads];
+        for (int i = 0; i < quads; i++)
+            spawned[i] = MonoSingleton<VehiclesSpawner>.Instance.SpawnLightVehicle(VehicleType.Quad, new Vector3(10 + 5 * i, 3, 5), Quaternion.identity, false);
         Frames(3);
+        return (truck, spawned);
+    }
+
+    /// <summary>A quad and the truck spawned from their prefabs, the quad left on the truck's bed (attached, as its exit over
+    /// the truck docks it): the truck is idle with a vehicle; saved and loaded, the loaded quad is on the loaded truck again.</summary>
+    [Fact]
+    public void AQuadOnTheTruckIsOnItAgainAfterASaveAndLoad()
+    {
+        var game = GameScene.NewFreePlay(false);
+        game.DataManager.ClickStartButton();
+        var (truck, quads) = TruckAndQuads(game, 1);
+        var quad = quads[0];
         quad.GetReference<LightVehicleEnabler>().AttachToAnotherVehicle(truck.GetReference<LightVehicleEnabler>());
         var truckEnabler = (MarsTruckEnabler)truck.GetReference<LightVehicleEnabler>();
         Assert.Same(truckEnabler._marsTruckState_Idle_VehicleAttached, truckEnabler.CurrentState);
@@ -253,5 +263,27 @@ public class J72_Truck : EngineTest
         Assert.True(quad.GetReference<LightVehicleEnabler>().IsAttachedToAnotherVehicle);
         Assert.Equal(new[] { quad.GetReference<LightVehicleEnabler>().LightVehicleReferenceHolder },
             truckEnabler.ThisLightVehicleAttachmentHolder.AttachedVehiclesReferenesHolders);
+    }
+
+    /// <summary>A second quad left over the truck that already carries one is refused (it stays where it is); entered again,
+    /// the player is seated on it and the truck still carries the first quad, idle.</summary>
+    [Fact]
+    public void ASecondQuadRefusedByTheTruckIsEnteredWhereItStands()
+    {
+        var game = GameScene.NewFreePlay(false);
+        game.DataManager.ClickStartButton();
+        var (truck, quads) = TruckAndQuads(game, 2);
+        var truckEnabler = (MarsTruckEnabler)truck.GetReference<LightVehicleEnabler>();
+        var first = quads[0].GetReference<LightVehicleEnabler>();
+        var second = quads[1].GetReference<LightVehicleEnabler>();
+        first.AttachToAnotherVehicle(truckEnabler);
+        second.AttachToAnotherVehicle(truckEnabler);
+        Assert.False(second.IsAttachedToAnotherVehicle);
+
+        second.EnableVehicle();
+        Assert.True(second.isInside);
+        Assert.True(first.IsAttachedToAnotherVehicle);
+        Assert.Same(truckEnabler._marsTruckState_Idle_VehicleAttached, truckEnabler.CurrentState);
+        Assert.Equal(new[] { first.LightVehicleReferenceHolder }, truckEnabler.ThisLightVehicleAttachmentHolder.AttachedVehiclesReferenesHolders);
     }
 }

@@ -521,6 +521,7 @@ public class SemiTrailerData : MonoBehaviour
 
         trailer.isUp = false;
         trailer.isPicking = false;
+        trailer.AfterDropManageSemiTrailerType();
         trailer.ConnectedObject = null;
         trailer.WhatIsConnected = Trailer.SemiTruckType.None;
 
@@ -552,7 +553,6 @@ public class SemiTrailerData : MonoBehaviour
 
         CrainManipulation.Instance.RPC.changeSemiTruck(Trailer.SemiTruckType.None);
 
-        trailer.AfterDropManageSemiTrailerType();
         trailer.inventory = null;
 
         RoverChangeBitController.Instance.toogleWelderPoster(false);

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J58: a tutorial chosen on the intro base's monitor (TutorialSelectPanelButton.PrepareTutorial): after the
-/// blend the tutorial scene loads, the game is in tutorial mode with the player's things put away; the tutorial's end
-/// (TutorialEnding.Return) restores them, saves the completion, and the save that follows writes its folder.
+/// blend the tutorial scene loads, the game is in tutorial mode with the player's things put away (a tank semi-trailer on the
+/// rover's hook set down, disconnected from the rover); the tutorial's end (TutorialEnding.Return) restores them, saves the completion, and the save that follows writes its folder.
 /// Start: PrepareTutorial, as the monitor's button calls it, in the intro base with the rover.</summary>
 public class J58_TutorialReturn : EngineTest
 {
@@ -67,8 +67,31 @@ public class J58_TutorialReturn : EngineTest
         scene.GameControllerSecond.PlayerState1 = GameControllerSecond.PlayerState.Inside;   // at the monitor, in the base
         Freeplay.Data.FreeplayStartConditions.AVAILABLE_ACHIEVEMENTS = 3;
 
+        // A tank semi-trailer on the rover's hook (its parts as J74's hook holds them).
+        var roverPanel = Object.FindObjectOfType<CrainManipulation>().RPC;
+        GameScene.Parts(roverPanel, "progressTitle");
+        roverPanel.semiTruckImage.material = roverPanel.semiTruckImageFill.material = new Material((Shader)null);
+        Object.FindObjectOfType<RoverChangeBitController>().RPC = roverPanel;
+        var hook = Object.FindObjectOfType<CrainManipulation>()._roverEnabler.tyl.GetComponent<Trailer>();
+        hook.m_Animator = hook.gameObject.AddComponent<Animator>();
+        GameScene.Parts(hook, "ParentPoint", "checkPlace", "_as");
+        GameScene.Deserialized(hook.gameObject);
+        var tank = J74_Trailers.TankTrailer("TankTrailer");
+        tank.SetActive(true);
+        Frames(2);
+        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
+        var tanks = tank.GetComponentInChildren<TanksPanel>();
+        Assert.Same(roverPanel, tanks.connectedRover);
+
         select.PrepareTutorial();
         for (int i = 0; i < 30; i++) EngineHost.Frame(0.1f);   // the 2 s blend to dark, the load, the blend back
+        // The tank is set down off the hook for the tutorial: disconnected from the rover's panel, its body collider back on.
+        Assert.Null(tank.transform.parent);
+        Assert.Null(tanks.connectedRover);
+        Assert.True(tanks.GetComponent<BoxCollider>().enabled);
         Assert.NotNull(ending);                                // the tutorial's scene is loaded
         Assert.True(GameControllerSecond.isTutorial);
         Assert.Equal(0, scene.Backpack.GetItemCount("Steel"));  // the player's things put away
@@ -85,6 +108,8 @@ public class J58_TutorialReturn : EngineTest
         Assert.True(LoadTutorials.Instance.TutorialsData[TutorialSelectPanelButtonAction.BasicBuilding]);
         Assert.True(ES2.Load<bool>("playerProfile?tag=tutorialFinished"));
         Assert.True(initializer.CompletedSecondTutorial);
+        Assert.Same(hook.ParentPoint, tank.transform.parent);   // the tank back on the hook
+        Assert.Same(roverPanel, tanks.connectedRover);
         Assert.True(System.IO.Directory.Exists(System.IO.Path.Combine(DataPath, "SaveData", "000_AutoSave_Campaign")));   // the save that follows
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
     }

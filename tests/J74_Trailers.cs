@@ -179,7 +179,7 @@ public class J74_Trailers : EngineTest
     }
 
     /// <summary>A tank semi-trailer (asleep): its body (tank, panel) and the points a crane takes it by.</summary>
-    static GameObject TankTrailer(string name)
+    internal static GameObject TankTrailer(string name)
     {
         var tank = new GameObject(name) { tag = "RoverPickupElement" };
         tank.SetActive(false);

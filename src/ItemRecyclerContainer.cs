@@ -7,7 +7,7 @@ using Random = UnityEngine.Random;
 
 /// <summary>
 /// Recycles container items into the container's semi-trailer. Stack size is applied once, at the
-/// leaf resource, and nested recipe amounts are not multiplied together. Example: 3 iron per
+/// leaf resource, and nested recipe amounts multiply on the way down. Example: 3 iron per
 /// recipe, stack 5, roll 0.5 gives 3*5*0.5 = 7.5.
 /// </summary>
 public class ItemRecyclerContainer : MonoBehaviour
@@ -57,7 +57,7 @@ public class ItemRecyclerContainer : MonoBehaviour
         {
             foreach (var item in getedItem.Recipe.RequiredItems)
             {
-                GetResourceFromItem(item.Name, item.Amount);
+                GetResourceFromItem(item.Name, item.Amount * amount);
             }
         }
         else

@@ -16,14 +16,9 @@ public class J76_StationResources : EngineTest
         return go;
     }
 
-    [Fact]
-    public void ATipperUnloadedAtTheStationAddsItsRock()
+    /// <summary>The rover's hook (the rover, its panel's progress notice).</summary>
+    static Trailer Hook(GameScene scene)
     {
-        var scene = GameScene.Build();
-        var changes = new List<(RockResources, int)>();
-        scene.GameEvents.OnResourceChange += (r, v, total) => changes.Add((r, v));
-        float unloaded = 0;
-        scene.GameEvents.OnSemiTrailerUnload += amount => unloaded = amount;
         var rover = J98_RemoteRover.Rover(scene);
         GameScene.Parts(rover.RoverPanelController, "progressTitle");   // the panel's progress notice
         var hook = rover.tyl.GetComponent<Trailer>();   // the rover's hook
@@ -31,8 +26,12 @@ public class J76_StationResources : EngineTest
         hook.gameObject.AddComponent<BoxCollider>();
         GameScene.Parts(hook, "ParentPoint", "checkPlace", "_as");
         GameScene.Deserialized(hook.gameObject);
+        return hook;
+    }
 
-        // The station: the miner, its drop zone.
+    /// <summary>The station: the miner on an iron deposit, its drop zone.</summary>
+    static Miner Station(out GameObject zone)
+    {
         var station = new GameObject("Miner");
         station.SetActive(false);
         var miner = station.AddComponent<Miner>();
@@ -44,10 +43,23 @@ public class J76_StationResources : EngineTest
         var variation = new MinerSpotDatabase.Element();
         Set(variation, "resourceType", RockResources.Iron);
         Set(miner, "spotNotMono", new MinerSpotNotMono { MinerSpotVariation = variation });
-        var zone = Child(station, "DropZone");
+        zone = Child(station, "DropZone");
         Set(zone.AddComponent<SemiTrailerCheck>(), "semiTrailerHandler", station);
         GameScene.Deserialized(station);
         station.SetActive(true);
+        return miner;
+    }
+
+    [Fact]
+    public void ATipperUnloadedAtTheStationAddsItsRock()
+    {
+        var scene = GameScene.Build();
+        var changes = new List<(RockResources, int)>();
+        scene.GameEvents.OnResourceChange += (r, v, total) => changes.Add((r, v));
+        float unloaded = 0;
+        scene.GameEvents.OnSemiTrailerUnload += amount => unloaded = amount;
+        var hook = Hook(scene);
+        var miner = Station(out var zone);
 
         // The tipper (its bucket three levels under its body) on the rover's hook, its bucket full of iron as a save left it.
         var tipper = new GameObject("Tipper") { tag = "RoverPickupElement" };
@@ -82,5 +94,64 @@ public class J76_StationResources : EngineTest
         Assert.True(bucket.IsEmpty());
         Assert.Equal(250f, miner.MinedResources);
         Assert.Equal(new[] { (RockResources.Iron, 100), (RockResources.Iron, 100), (RockResources.Iron, 50) }, changes);
+    }
+
+    /// <summary>A container trailer unloaded at the station: its items are broken down to their ore by their recipes
+    /// (ItemRecyclerContainer), each level's amount counting, and the ore is added to the station.</summary>
+    [Fact]
+    public void AContainerUnloadedAtTheStationAddsTheOreOfItsItems()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("Iron", 80, 100).Category = "Resource";
+        scene.AddItem("SteelPlate", 81, 50).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Iron", 10) } };
+        scene.AddItem("Frame", 82, 10).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("SteelPlate", 2) } };
+        var hook = Hook(scene);
+        RoverChangeBitController.Instance.RPC = CrainManipulation.Instance.RPC;   // the rack's panel (the rover's welder bit)
+        var miner = Station(out var zone);
+
+        // The container trailer (the box three levels under its body) holding three frames, on the rover's hook.
+        var trailer = new GameObject("ContainerTrailer") { tag = "RoverPickupElement" };
+        trailer.SetActive(false);
+        trailer.AddComponent<Rigidbody>();
+        trailer.AddComponent<BoxCollider>();
+        trailer.AddComponent<EntityEventHandler>();
+        trailer.AddComponent<UnitVitals>();
+        trailer.AddComponent<SemiTrailerData>().semiTrailerType = Trailer.SemiTruckType.Container;
+        trailer.AddComponent<Animator>();
+        var panel = Child(trailer, "InventoryPanel").AddComponent<ConteinerInventoryPanel>();
+        trailer.AddComponent<ConteinerDataHolder>().conInvPanel = panel;
+        panel.conDataHolder = trailer.GetComponent<ConteinerDataHolder>();
+        var keeper = Child(trailer, "Keeper");
+        keeper.tag = "Feeder";
+        keeper.AddComponent<BoxCollider>();
+        var box = Child(Child(keeper, "Frame"), "Box");
+        var container = box.AddComponent<Container>();
+        var items = panel.ContainerConteiner = scene.Container(box, "Items", 4);
+        panel.ContainerPlayer = scene.Container(panel.gameObject, "Player", 4);
+        panel.SlotsFoContainer = 4;
+        Set(container, "itemContener", items);
+        var recycler = Child(box, "Recycler").AddComponent<ItemRecyclerContainer>();
+        Set(recycler, "itemDatabase", scene.Database);
+        Set(recycler, "container", container);
+        Set(recycler, "minPercentage", 0.3f);   // the share of the ore given back, 30 %
+        Set(recycler, "maxPercentage", 0.3f);
+        Set(container, "itemRecycler", recycler);
+        GameScene.Parts(container, "m_AudioSource", "rocksParticle");
+        GameScene.Parts(recycler, "m_AudioSource", "dropParticle");
+        GameScene.Deserialized(trailer);
+        trailer.SetActive(true);
+        EngineHost.Frame(0.2f);   // the panel's slots set up
+        items.TryAddItem("Frame", 3);
+        hook.SendMessage("OnTriggerEnter", trailer.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
+
+        zone.SendMessage("OnTriggerEnter", keeper.GetComponent<Collider>());
+        Assert.True(hook.DropRocksFromKeeper());
+        for (int i = 0; i < 100 && !container.isContainerEmpty(); i++) EngineHost.Frame(0.1f);
+
+        Assert.True(container.isContainerEmpty());
+        Assert.Equal(18f, miner.MinedResources, 3);   // 30 % of 3 frames × 2 plates × 10 iron
     }
 }

@@ -421,7 +421,7 @@ public class Trailer : MonoBehaviour
             this._container = this.ConnectedObject.GetComponentInChildren<Container>();
             if (this._container != null)
             {
-                if (!this._container.IsContainerNotFull())
+                if (this._container.IsContainerNotFull())
                     return true;
                 return false;
             }

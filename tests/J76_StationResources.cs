@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Evlemex.OccupyMars.MinerSpotSytem;
 using UltimateSurvival;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J76: a station (a miner built on an iron deposit) takes a tipper's load: the rover carrying a full tipper
@@ -96,20 +97,9 @@ public class J76_StationResources : EngineTest
         Assert.Equal(new[] { (RockResources.Iron, 100), (RockResources.Iron, 100), (RockResources.Iron, 50) }, changes);
     }
 
-    /// <summary>A container trailer unloaded at the station: its items are broken down to their ore by their recipes
-    /// (ItemRecyclerContainer), each level's amount counting, and the ore is added to the station.</summary>
-    [Fact]
-    public void AContainerUnloadedAtTheStationAddsTheOreOfItsItems()
+    /// <summary>The container trailer (the box three levels under its body, four slots) as a save left it, woken.</summary>
+    static GameObject ContainerTrailer(GameScene scene, out GameObject keeper, out Container container, out UltimateSurvival.GUISystem.ItemContainer items)
     {
-        var scene = GameScene.Build();
-        scene.AddItem("Iron", 80, 100).Category = "Resource";
-        scene.AddItem("SteelPlate", 81, 50).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Iron", 10) } };
-        scene.AddItem("Frame", 82, 10).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("SteelPlate", 2) } };
-        var hook = Hook(scene);
-        RoverChangeBitController.Instance.RPC = CrainManipulation.Instance.RPC;   // the rack's panel (the rover's welder bit)
-        var miner = Station(out var zone);
-
-        // The container trailer (the box three levels under its body) holding three frames, on the rover's hook.
         var trailer = new GameObject("ContainerTrailer") { tag = "RoverPickupElement" };
         trailer.SetActive(false);
         trailer.AddComponent<Rigidbody>();
@@ -121,12 +111,12 @@ public class J76_StationResources : EngineTest
         var panel = Child(trailer, "InventoryPanel").AddComponent<ConteinerInventoryPanel>();
         trailer.AddComponent<ConteinerDataHolder>().conInvPanel = panel;
         panel.conDataHolder = trailer.GetComponent<ConteinerDataHolder>();
-        var keeper = Child(trailer, "Keeper");
+        keeper = Child(trailer, "Keeper");
         keeper.tag = "Feeder";
         keeper.AddComponent<BoxCollider>();
         var box = Child(Child(keeper, "Frame"), "Box");
-        var container = box.AddComponent<Container>();
-        var items = panel.ContainerConteiner = scene.Container(box, "Items", 4);
+        container = box.AddComponent<Container>();
+        items = panel.ContainerConteiner = scene.Container(box, "Items", 4);
         panel.ContainerPlayer = scene.Container(panel.gameObject, "Player", 4);
         panel.SlotsFoContainer = 4;
         Set(container, "itemContener", items);
@@ -141,6 +131,22 @@ public class J76_StationResources : EngineTest
         GameScene.Deserialized(trailer);
         trailer.SetActive(true);
         EngineHost.Frame(0.2f);   // the panel's slots set up
+        return trailer;
+    }
+
+    /// <summary>A container trailer unloaded at the station: its items are broken down to their ore by their recipes
+    /// (ItemRecyclerContainer), each level's amount counting, and the ore is added to the station.</summary>
+    [Fact]
+    public void AContainerUnloadedAtTheStationAddsTheOreOfItsItems()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("Iron", 80, 100).Category = "Resource";
+        scene.AddItem("SteelPlate", 81, 50).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("Iron", 10) } };
+        scene.AddItem("Frame", 82, 10).Recipe = new InventoryRecipe { RequiredItems = new[] { new RequiredItem("SteelPlate", 2) } };
+        var hook = Hook(scene);
+        RoverChangeBitController.Instance.RPC = CrainManipulation.Instance.RPC;   // the rack's panel (the rover's welder bit)
+        var miner = Station(out var zone);
+        var trailer = ContainerTrailer(scene, out var keeper, out var container, out var items);
         items.TryAddItem("Frame", 3);
         hook.SendMessage("OnTriggerEnter", trailer.GetComponent<Collider>());
         hook.TryChangeStatus();
@@ -153,5 +159,38 @@ public class J76_StationResources : EngineTest
 
         Assert.True(container.isContainerEmpty());
         Assert.Equal(18f, miner.MinedResources, 3);   // 30 % of 3 frames × 2 plates × 10 iron
+    }
+
+    /// <summary>At a station's load zone the rover's panel shows the Load button (ShowUnloadPanel LOAD, as the miner's poll
+    /// calls it) for the container trailer on the hook: usable while the container has room, not once it is full.</summary>
+    [Fact]
+    public void TheLoadButtonIsUsableWhileTheContainerHasRoom()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("Iron", 80, 10).Category = "Resource";
+        var hook = Hook(scene);
+        var panel = RoverChangeBitController.Instance.RPC = CrainManipulation.Instance.RPC;   // the rover's panel, the rack's too
+        Image Button(string name)
+        {
+            var frame = Child(panel.gameObject, name);   // the button's frame, its collider the click
+            frame.AddComponent<BoxCollider>();
+            return Child(frame, "Image").AddComponent<Image>();
+        }
+        Set(panel, "buttonUnload", Button("UnloadButton"));
+        var load = Button("LoadButton");
+        Set(panel, "buttonLoad", load);
+        var trailer = ContainerTrailer(scene, out _, out _, out var items);
+        items.TryAddItem("Iron", 25);   // three of four slots taken, one of them half full
+        hook.SendMessage("OnTriggerEnter", trailer.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        for (int i = 0; i < 130; i++) EngineHost.Frame(0.1f);   // the 12 s of connecting
+
+        panel.ShowUnloadPanel(true, RoverPanelController.UnloadRoverNotification.UnloadType.LOAD, hook);
+        Assert.True(load.enabled);
+
+        items.TryAddItem("Iron", 15);   // all four slots full
+        panel.ShowUnloadPanel(true, RoverPanelController.UnloadRoverNotification.UnloadType.LOAD, hook);
+        Assert.False(load.enabled);
     }
 }

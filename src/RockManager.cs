@@ -74,7 +74,7 @@ public class RockManager : MonoBehaviour
                 {
                     loot[j] = new LootItem();
                     loot[j].ItemName = loader.resourcesname[j];
-                    loot[j].m_MaxAmount = loader.resourcesmin[j];
+                    loot[j].m_MaxAmount = loader.resourcesmax[j];
                     loot[j].m_MinAmount = loader.resourcesmin[j];
                     loot[j].SpawnChance = 1;
                 }

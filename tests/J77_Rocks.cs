@@ -93,6 +93,54 @@ public class J77_Rocks : EngineTest
         Assert.Empty(Object.FindObjectsOfType<SimpleItemPickup>());
     }
 
+    /// <summary>A cuttable rock of the older kind (RockDestroyer3, its pieces from RockHolder) broken by a hit: its piece, hit
+    /// too, is saved and loaded back with the rock's ore range (2 to 5), not its least amount twice.</summary>
+    [Fact]
+    public void ABrokenCuttableRocksPieceKeepsItsOreRangeOverALoad()
+    {
+        var scene = GameScene.NewFreePlay(false, CuttableRock);
+        scene.DataManager.ClickStartButton();
+        var rock = GameObject.Find("Kutable Basalt").GetComponent<RockDestroyer3>();
+        rock.applyDamage(1, EntityEventHandler.DamageType.Normal); // the first hit sets the rock up
+        Frames(5);
+        rock.applyDamage(rock.maxHP + 1000, EntityEventHandler.DamageType.Normal); // broken: the piece gets the rest of the hit
+        Frames(20);
+        Assert.NotNull(Object.FindObjectOfType<RockDestroyer3>());
+        scene.SaveAndLoad();
+        var loot = Assert.Single(Object.FindObjectsOfType<RockDestroyer3>()).m_Loot;
+        Assert.Equal((2, 5), (loot[0].m_MinAmount, loot[0].m_MaxAmount));
+    }
+
+    /// <summary>The scene's RockHolder with a Basalt rock's two parts (prefabs): "00", the whole rock with its piece's place
+    /// "01", and the piece "01"; and a cuttable Basalt rock holding Iron Ore (2 to 5).</summary>
+    static void CuttableRock(GameScene g)
+    {
+        var prefabs = new GameObject("RockPrefabs");
+        prefabs.SetActive(false);
+        var whole = new GameObject("00");
+        whole.transform.SetParent(prefabs.transform);
+        new GameObject("01").transform.SetParent(whole.transform);
+        var piece = new GameObject("01");
+        piece.transform.SetParent(prefabs.transform);
+        piece.AddComponent<Rigidbody>();
+        new GameObject("Mesh").transform.SetParent(piece.transform);
+        var holder = new GameObject("RockHolder").AddComponent<RockHolder>();
+        holder.rockToSpown.Add(new RockToSpown { RockName = "Basalt", MainRock = whole, spawnElement = new List<Transform> { whole.transform, piece.transform } });
+
+        var rock = new GameObject("Kutable Basalt");
+        rock.transform.position = new Vector3(40, 0, 60);
+        var inner = new GameObject("00");
+        inner.transform.SetParent(rock.transform, false);
+        var place = new GameObject("01");
+        place.transform.SetParent(inner.transform, false);
+        place.transform.localPosition = new Vector3(2, 0, 0);
+        new GameObject("MapIcon").AddComponent<ShowInMap>().transform.SetParent(rock.transform, false);
+        var destroyer = rock.AddComponent<RockDestroyer3>();
+        destroyer.rockName = "Basalt";
+        destroyer.resources = RockResources.Iron;
+        destroyer.m_Loot = new[] { new LootItem { ItemName = "Iron Ore", m_MinAmount = 2, m_MaxAmount = 5 } };
+    }
+
     /// <summary>The scene's rock: Iron, its next stage (a prefab) a controller over three pieces linked a-b-c, each
     /// breaking into Iron Ore pick-ups (a prefab).</summary>
     static void Rock(GameScene g)

@@ -44,13 +44,13 @@ public class J96_Elevator : EngineTest
         Set(lift, "elevatorSpeed", 10f);
         Set(lift, "elevatorCollider", Part(car, "Car floor").AddComponent<BoxCollider>());
         go.AddComponent<ElevatorData>();
-        if (barriers) // a gate per floor (floor n's is number n + 1), open at 20 degrees, closing at 35 degrees a second
+        if (barriers) // a gate per floor (floor n's is number n + 1): the car's (floor 0's) open at 20 degrees, the others closed at 90; 35 degrees a second
         {
             var gates = go.AddComponent<BarriersOpening>();
             Set(gates, "animationSpeed", -35f);
             Set(gates, "haveBarriers", true);
             for (int i = 0; i < 4; i++) Get<System.Collections.Generic.List<Transform>>(gates, "Barriers").Add(Part(go, "Gate" + i).transform);
-            Get<System.Collections.Generic.List<Transform>>(gates, "Barriers").ForEach(gate => gate.localRotation = Quaternion.Euler(0f, 20f, 0f));
+            Get<System.Collections.Generic.List<Transform>>(gates, "Barriers").ForEach(gate => gate.localRotation = Quaternion.Euler(0f, gate.name == "Gate1" ? 20f : 90f, 0f));
             Set(lift, "barriersOpening", gates);
             Set(lift, "doorCheckingType", System.Enum.ToObject(typeof(ElevatorEnabler).GetNestedType("DoorCheckingTypes", BindingFlags.NonPublic), 2));
         }
@@ -161,5 +161,26 @@ public class J96_Elevator : EngineTest
         Assert.Equal(0, gated.lift.FloorIndex);
         Assert.Equal(0f, gated.car.localPosition.y, 3);
         Assert.False(Object.FindObjectOfType<Touchscreen>().IsBlocked); // the tablet and the monitors open again
+    }
+
+    [Fact]
+    public void AfterALoadOnTheGroundFloorTheGateOpensWhereTheCarArrives()
+    {
+        (ElevatorEnabler lift, TestElevatorButton up, TestElevatorButton down, Transform car) gated = default;
+        var scene = GameScene.NewFreePlay(false, g =>
+        {
+            g.Player.gameObject.AddComponent<ElevatorModeHandler>();
+            gated = Lift(Vector3.zero, true, barriers: true);
+        });
+        scene.DataManager.ClickStartButton();
+        scene = scene.SaveAndLoad(); // the new scene's lift is back at floor 0 and opens its (already open) gate there
+        typeof(Evlemex.OccupyMars.Core.PlayerTriggerArea).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(gated.lift, new object[] { scene.Player.GetComponent<CharacterController>() });
+        scene.Player.IsGrounded.Set(true);
+        gated.up.OnInteract(scene.Player);
+        for (int i = 0; i < 60; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(1, gated.lift.FloorIndex);
+        Assert.Equal(90f, gated.lift.transform.Find("Gate1").eulerAngles.y, 1); // floor 0's gate closed behind the car
+        Assert.Equal(20f, gated.lift.transform.Find("Gate2").eulerAngles.y, 1); // floor 1's gate open where it arrived
     }
 }

@@ -171,4 +171,32 @@ public class J98_RemoteRover : EngineTest
         Assert.True(usable.InUse);
         Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
     }
+
+    [Fact]
+    public void ARoverGoneOutOfRangeBeforeTheListsCheckIsRefusedAndTheRemoteStaysUsable()
+    {
+        var scene = GameScene.Build();
+        var player = scene.Player.gameObject;
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>();
+        int logged = Log.Count;
+        var user = Remote(scene);
+        var enabler = Rover(scene);
+        var usable = enabler.UsableRover;
+        usable.gameObject.AddComponent<ControllerDevice>();
+        enabler.transform.position = player.transform.position + new Vector3(5, 0, 0);
+        EngineHost.Frame(2.5f);   // listed by the remote
+        var buttons = Rewired.ReInput.players.GetPlayer(0);
+        void Interact() { buttons.SetButtonState("Interact", true); Frames(1); buttons.SetButtonState("Interact", false); Frames(1); }
+
+        // Beyond the free-use range when the interact comes, before the list's next check: the use ends at once.
+        enabler.transform.position = player.transform.position + new Vector3(40, 0, 0);
+        Interact();
+        Assert.False(usable.InUse);
+        // Back in range, the remote connects it again.
+        enabler.transform.position = player.transform.position + new Vector3(5, 0, 0);
+        EngineHost.Frame(2.5f);
+        Interact();
+        Assert.True(usable.InUse);
+        Assert.DoesNotContain(Log.Skip(logged), l => l.Contains("Exception"));
+    }
 }

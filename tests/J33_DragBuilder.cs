@@ -10,7 +10,8 @@ using Xunit;
 /// against a free socket of the frame (the trigger the engine reports), interact snaps it in (onSnap, hooked on InteractOnce by the
 /// contact): progress 1/2, then 2/2, and the frame reports OnDragBuilderFinish. A part the socket has no offset for is refused, and
 /// let go (cancel) it is back in the hotbar. A frame with a part mounted is saved with it and loaded back, also after a second
-/// save and load (PickableItemsManager); a part carried is saved as one lying in the world, a part put back is not.</summary>
+/// save and load (PickableItemsManager); a part carried is saved as one lying in the world, a part put back is not. A leg taken
+/// off the finished frame is in the hands with its socket free, and mounted again finishes the frame again.</summary>
 public class J33_DragBuilder : EngineTest
 {
     [Fact]
@@ -69,6 +70,34 @@ public class J33_DragBuilder : EngineTest
         Assert.Equal(2, frame.progress);
         Assert.Same(sockets[1].Socket, leg2.socket);
         Assert.Equal(new[] { "Frame" }, finished);
+    }
+
+    [Fact]
+    public void PartTakenOffTheFinishedFrameCanBeMountedAgain()
+    {
+        var scene = GameScene.Build();
+        Hands(scene);
+        scene.AddItem("Frame", 35);
+        var frame = Frame(Prefab(scene, "Leg", 33), null, new Vector3(1, 0, 2)); // its first socket straight ahead
+        var sockets = frame.GetSockets();
+        var finished = new List<string>();
+        scene.GameEvents.OnDragBuilderFinish += finished.Add;
+        Frames(2);
+        for (int i = 0; i < 2; i++) { Part("Leg", new Vector3(0, 0, 1)); Press(scene, "Interact"); Snap(scene, sockets[i].Socket); }
+        Assert.Equal(new[] { "Frame" }, finished);
+
+        // The player looks at the first leg (above its socket's trigger) and takes it: it is in his hands, its socket free.
+        scene.Player.transform.position = new Vector3(0, 0.65f, 0);
+        Press(scene, "Interact");
+        Assert.Equal("Leg", Assert.IsType<DragBuilderPart>(scene.Player.SelectedDragableObject.Get()).ItemName);
+        Assert.Equal(1, frame.progress);
+        Assert.False(sockets[0].Socket.notSnap);
+
+        // Back where he stood, he mounts it again: the frame is finished again.
+        scene.Player.transform.position = Vector3.zero;
+        Snap(scene, sockets[0].Socket);
+        Assert.Equal(2, frame.progress);
+        Assert.Equal(new[] { "Frame", "Frame" }, finished);
     }
 
     [Fact]

@@ -452,7 +452,7 @@ namespace Evlemex.OccupyMars.DragBuilder
                 // Blocks the dependent sockets listed in EnableOnPlace again, then reopens this
                 // socket.
                 DBS.SetDBSNotSnap(builder.GetSockets(), true);
-                socket.notSnap = false;
+                DBS.Socket.notSnap = false;
                 socket = null;
                 
                 OnPartRemoved?.Invoke(builder, DBS.Socket, this);

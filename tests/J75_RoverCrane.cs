@@ -65,3 +65,50 @@ public class J75_RoverCrane : EngineTest
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 }
+
+public class J75_RoverWelder : EngineTest
+{
+    [Fact]
+    public void WelderTipTurnsToASecondContactAfterOneAtRest()
+    {
+        var scene = GameScene.Build();
+        var crane = Object.FindObjectOfType<CrainManipulation>();
+        var welder = crane.GetComponentInChildren<RoverWelderHandler>(true);
+        welder.transform.parent.gameObject.SetActive(true);
+        GameScene.Parts(welder, "sparks");
+        // The trailer behind the rover: a container trailer, lifted, with its container's inventory.
+        var trailerGo = new GameObject("ContainerTrailer");
+        var hook = trailerGo.AddComponent<Trailer>();
+        hook.inventory = new GameObject("Container");
+        hook.inventory.AddComponent<ConteinerDataHolder>();
+        hook.WhatIsConnected = Trailer.SemiTruckType.Container;
+        hook.isUp = true;
+        GameScene.Set(welder, "trailer", J70_Rover.Body(trailerGo));
+        var room = GameScene.Room("Room");
+        room.AddComponent<BoxCollider>();
+        room.SetActive(true);
+        Frames(2);
+
+        var trigger0 = Trigger(welder, 0);
+        var trigger3 = Trigger(welder, 3);
+        trigger0.SendMessage("OnTriggerEnter", room.GetComponent<Collider>());   // touched by the tip's trigger 0, the tip at 0
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.5f);
+        trigger0.SendMessage("OnTriggerExit", room.GetComponent<Collider>());
+        Frames(3);
+        trigger3.SendMessage("OnTriggerEnter", room.GetComponent<Collider>());   // then by trigger 3: the tip turns to 90
+        for (int i = 0; i < 100; i++) EngineHost.Frame(0.02f);
+
+        Assert.Equal(90f, welder.transform.localEulerAngles.z, 1);
+    }
+
+    static GameObject Trigger(RoverWelderHandler welder, int id)
+    {
+        var go = new GameObject("WelderTrigger" + id);
+        go.SetActive(false);
+        var t = go.AddComponent<RoverWelderHandlerTrigger>();
+        GameScene.Set(t, "welder", welder);
+        GameScene.Set(t, "id", id);
+        go.SetActive(true);
+        return go;
+    }
+}

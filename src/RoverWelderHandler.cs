@@ -350,10 +350,10 @@ public class RoverWelderHandler : RoverTipHandler
 
     IEnumerator MoveToPos()
     {
+        yield return null;
         // Turns 2 degrees per step, one step per 0.01 s or per frame if longer. localEulerAngles.z
         // reads 0 to 360, so targets must stay in that range (trigger ids 0 to 11) or the loop
         // never ends.
-        yield return null;
         while (!Mathf.Approximately(this.transform.localEulerAngles.z, targetRotation))
         {
             // More than 180 degrees apart it turns the other way across the 0/360 wrap: from 350

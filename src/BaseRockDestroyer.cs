@@ -111,7 +111,8 @@ public class BaseRockDestroyer : InteractableObject, IExplosionEffect, IIdentify
             SetupTranslation();
 
             // The saved fact means this stage was broken in an earlier session. The next stage is
-            // spawned at once with the same ore, scan state and pickable rule, and this one is removed.
+            // spawned at once with the same scan state (and, unless useSelectedResources, the same ore
+            // and pickable rule), and this one is removed.
             // WasDamagedBefore = true marks it as a restore rather than a new hit.
             if (MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper.Exists(this, ChangeIntoNextLevelRockSaveIdentifier) && useSave)
             {
@@ -119,10 +120,10 @@ public class BaseRockDestroyer : InteractableObject, IExplosionEffect, IIdentify
                 newRock.transform.localScale = transform.localScale;
                 var contr = newRock.GetComponent<RockDestroyerController>();
                 ChildSpawnedRock = contr;
-                contr.resources = resources;
                 if (!useSelectedResources)
                 {
                     contr.notDestroyToPickables = notDestroyToPickables;
+                    contr.resources = resources;
                 }
                 contr.WasScanned = this.WasScanned;
                 contr.limitedRbVelocity = this.limitedRbVelocity;

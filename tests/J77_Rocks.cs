@@ -77,6 +77,27 @@ public class J77_Rocks : EngineTest
         }
     }
 
+    /// <summary>A rock whose next stage keeps its own ore (useSelectedResources), broken, saved and loaded: the pieces hold
+    /// the next stage's ore, not the rock's.</summary>
+    [Fact]
+    public void ANextStageKeepingItsOwnOreKeepsItOverALoad()
+    {
+        new GameObject("MarsCoopManager").AddComponent<Evlemex.OccupyMars.MarsCoop.MarsCoopManager>(); // kept from the start scene
+        var scene = GameScene.NewFreePlay(false, g =>
+        {
+            Rock(g);
+            var r = GameObject.Find("Rock").GetComponent<BaseRockDestroyer>();
+            r.resources = RockResources.Aluminium;
+            Set(r, "useSelectedResources", true);
+            r.NextLevelRock.GetComponent<RockDestroyerController>().resources = RockResources.Calcium;
+        });
+        GameObject.Find("Rock").GetComponent<BaseRockDestroyer>().applyDamage(10, EntityEventHandler.DamageType.Normal, null);
+        Frames(2);
+        Assert.All(Object.FindObjectOfType<RockDestroyerController>().SmallRocks, p => Assert.Equal(RockResources.Calcium, p.resources));
+        scene.SaveAndLoad();
+        Assert.All(Object.FindObjectOfType<RockDestroyerController>().SmallRocks, p => Assert.Equal(RockResources.Calcium, p.resources));
+    }
+
     /// <summary>A rock kept from breaking into pick-ups (a mission's), broken, saved and loaded: its mined piece still does not break.</summary>
     [Fact]
     public void ARockKeptFromPickupsKeepsItOverALoad()

@@ -79,13 +79,14 @@ public class J05_SaveToSlot : EngineTest
         Assert.Contains(DataManager.Instance.PlayerPrefsManager.GetLastSaveTag(), folders);
         Assert.Equal(2, list.GetComponentsInChildren<ButtonSave>().Length);
 
-        // A name ending in a dot (its folder "..._Rest_stop_"), twice: the first save is kept, the second gets "(1)".
+        // A name ending in a dot (its folder "..._Rest_stop_"), twice: the first save is kept, the second goes to a folder of
+        // its own (in the same second the name gets "(1)").
         scene.Player.Health.Set(40f);
         input.text = "Rest stop.";
         panel.NewSaveData();
+        var first = Path.GetFileName(Assert.Single(Directory.GetDirectories(Path.Combine(DataPath, "SaveData"), "*_Rest_stop_")));
         scene.Player.Health.Set(70f);
         panel.NewSaveData();
-        var first = Path.GetFileName(Assert.Single(Directory.GetDirectories(Path.Combine(DataPath, "SaveData"), "*_Rest_stop_")));
         Assert.Equal(40f, ES2.Load<PlayerAndSuitParamsES2>("SaveData/" + first + "/GameData?tag=PlayerAndSuitParams").hp);
         Assert.Equal(4, Directory.GetDirectories(Path.Combine(DataPath, "SaveData")).Length);
 

@@ -10,8 +10,8 @@ using Xunit;
 /// against a free socket of the frame (the trigger the engine reports), interact snaps it in (onSnap, hooked on InteractOnce by the
 /// contact): progress 1/2, then 2/2, and the frame reports OnDragBuilderFinish. A part the socket has no offset for is refused, and
 /// let go (cancel) it is back in the hotbar. A frame with a part mounted is saved with it and loaded back, also after a second
-/// save and load (PickableItemsManager); a part carried is saved as one lying in the world, a part put back is not. A leg taken
-/// off the finished frame is in the hands with its socket free, and mounted again finishes the frame again.</summary>
+/// save and load (PickableItemsManager), and without it once taken off; a part carried is saved as one lying in the world, a part
+/// put back is not. A leg taken off the finished frame is in the hands with its socket free, and mounted again finishes it again.</summary>
 public class J33_DragBuilder : EngineTest
 {
     [Fact]
@@ -173,6 +173,15 @@ public class J33_DragBuilder : EngineTest
             scene = scene.SaveAndLoad();
             Assert.Equal(1, Assert.Single(Object.FindObjectsOfType<DragBuilder>(), f => f.gameObject.activeInHierarchy).progress);
         }
+
+        // Looking at the leg, the player takes it off by interact and lets it go into the hotbar; saved and loaded: the frame holds no leg, the leg is in the hotbar only.
+        scene.Player.transform.position = new Vector3(-1, 0.65f, 0);
+        Press(scene, "Interact");
+        Press(scene, "Cancel");
+        scene = scene.SaveAndLoad();
+        Assert.Equal(0, Assert.Single(Object.FindObjectsOfType<DragBuilder>(), f => f.gameObject.activeInHierarchy).progress);
+        Assert.DoesNotContain(Object.FindObjectsOfType<DragBuilderPart>(), p => p.gameObject.activeInHierarchy);
+        Assert.Equal(1, scene.HotbarContainer.GetItemCount("Leg"));
     }
 
     [Fact]

@@ -454,6 +454,8 @@ namespace Evlemex.OccupyMars.DragBuilder
                 DBS.SetDBSNotSnap(builder.GetSockets(), true);
                 DBS.Socket.notSnap = false;
                 socket = null;
+                // The frame's save entry is rewritten now that the socket reads empty.
+                (builder as DragBuilder)?.initSave();
                 
                 OnPartRemoved?.Invoke(builder, DBS.Socket, this);
             }

@@ -639,13 +639,13 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
 
                     buttonUnload.transform.parent.gameObject.SetActive(false);
                     buttonLoad.transform.parent.gameObject.SetActive(true);
-                    if (buttonUnload.enabled && !mTrailer.KeeperHasCargoNotFull())
+                    if (buttonLoad.enabled && !mTrailer.KeeperHasCargoNotFull())
                     {
                         buttonUnload.enabled = false;
                         buttonLoad.enabled = false;
                         buttonUnload.transform.parent.GetComponent<BoxCollider>().enabled = false;
                     }
-                    else if (!buttonUnload.enabled && mTrailer.KeeperHasCargoNotFull())
+                    else if (!buttonLoad.enabled && mTrailer.KeeperHasCargoNotFull())
                     {
                         buttonUnload.enabled = false;
                         buttonLoad.enabled = true;

@@ -51,6 +51,35 @@ public class J76_StationResources : EngineTest
         return miner;
     }
 
+    /// <summary>The tipper (its bucket three levels under its body) holding <paramref name="iron"/> iron as a save left it,
+    /// taken onto the rover's hook.</summary>
+    static RoverBucket Tipper(Trailer hook, int iron, out GameObject keeper)
+    {
+        var tipper = new GameObject("Tipper") { tag = "RoverPickupElement" };
+        tipper.SetActive(false);
+        tipper.AddComponent<Rigidbody>();
+        tipper.AddComponent<BoxCollider>();
+        tipper.AddComponent<EntityEventHandler>();
+        tipper.AddComponent<UnitVitals>();
+        tipper.AddComponent<SemiTrailerData>().semiTrailerType = Trailer.SemiTruckType.Tipper;
+        keeper = Child(tipper, "Keeper");
+        keeper.tag = "Feeder";   // the load's collider, which the drop zone answers
+        keeper.AddComponent<BoxCollider>();
+        var bucketGo = Child(Child(keeper, "Frame"), "Bucket");
+        bucketGo.AddComponent<AudioSource>();
+        var bucket = bucketGo.AddComponent<RoverBucket>();
+        GameScene.Parts(bucket, "bucket", "Doors", "rocksParticle", "tipperTrigger", "centralPoint");
+        bucket.Bucket.material = new Material((Shader)null);
+        GameScene.Deserialized(tipper);
+        tipper.SetActive(true);
+        Frames(1);
+        bucket.FromLoad(new RoverBucketES2_V15 { actualRb = iron, mass = new[] { 0, iron, 0, 0, 0 } });
+        hook.SendMessage("OnTriggerEnter", tipper.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        return bucket;
+    }
+
     [Fact]
     public void ATipperUnloadedAtTheStationAddsItsRock()
     {
@@ -61,30 +90,7 @@ public class J76_StationResources : EngineTest
         scene.GameEvents.OnSemiTrailerUnload += amount => unloaded = amount;
         var hook = Hook(scene);
         var miner = Station(out var zone);
-
-        // The tipper (its bucket three levels under its body) on the rover's hook, its bucket full of iron as a save left it.
-        var tipper = new GameObject("Tipper") { tag = "RoverPickupElement" };
-        tipper.SetActive(false);
-        tipper.AddComponent<Rigidbody>();
-        tipper.AddComponent<BoxCollider>();
-        tipper.AddComponent<EntityEventHandler>();
-        tipper.AddComponent<UnitVitals>();
-        tipper.AddComponent<SemiTrailerData>().semiTrailerType = Trailer.SemiTruckType.Tipper;
-        var keeper = Child(tipper, "Keeper");
-        keeper.tag = "Feeder";   // the load's collider, which the drop zone answers
-        keeper.AddComponent<BoxCollider>();
-        var bucketGo = Child(Child(keeper, "Frame"), "Bucket");
-        bucketGo.AddComponent<AudioSource>();
-        var bucket = bucketGo.AddComponent<RoverBucket>();
-        GameScene.Parts(bucket, "bucket", "Doors", "rocksParticle", "tipperTrigger");
-        bucket.Bucket.material = new Material((Shader)null);
-        GameScene.Deserialized(tipper);
-        tipper.SetActive(true);
-        Frames(1);
-        bucket.FromLoad(new RoverBucketES2_V15 { actualRb = 250, mass = new[] { 0, 250, 0, 0, 0 } });
-        hook.SendMessage("OnTriggerEnter", tipper.GetComponent<Collider>());
-        hook.TryChangeStatus();
-        hook.m_Animator.Play("PickUpHook");
+        var bucket = Tipper(hook, 250, out var keeper);
         Frames(2);
 
         zone.SendMessage("OnTriggerEnter", keeper.GetComponent<Collider>());
@@ -161,6 +167,16 @@ public class J76_StationResources : EngineTest
         Assert.Equal(18f, miner.MinedResources, 3);   // 30 % of 3 frames × 2 plates × 10 iron
     }
 
+    /// <summary>A button of the rover's panel: its image on a frame, the frame's collider the click.</summary>
+    static Image Button(RoverPanelController panel, string field)
+    {
+        var frame = Child(panel.gameObject, field);
+        frame.AddComponent<BoxCollider>();
+        var image = Child(frame, "Image").AddComponent<Image>();
+        Set(panel, field, image);
+        return image;
+    }
+
     /// <summary>At a station's load zone the rover's panel shows the Load button (ShowUnloadPanel LOAD, as the miner's poll
     /// calls it) for the container trailer on the hook: usable while the container has room, not once it is full.</summary>
     [Fact]
@@ -170,15 +186,8 @@ public class J76_StationResources : EngineTest
         scene.AddItem("Iron", 80, 10).Category = "Resource";
         var hook = Hook(scene);
         var panel = RoverChangeBitController.Instance.RPC = CrainManipulation.Instance.RPC;   // the rover's panel, the rack's too
-        Image Button(string name)
-        {
-            var frame = Child(panel.gameObject, name);   // the button's frame, its collider the click
-            frame.AddComponent<BoxCollider>();
-            return Child(frame, "Image").AddComponent<Image>();
-        }
-        Set(panel, "buttonUnload", Button("UnloadButton"));
-        var load = Button("LoadButton");
-        Set(panel, "buttonLoad", load);
+        Button(panel, "buttonUnload");
+        var load = Button(panel, "buttonLoad");
         var trailer = ContainerTrailer(scene, out _, out _, out var items);
         items.TryAddItem("Iron", 25);   // three of four slots taken, one of them half full
         hook.SendMessage("OnTriggerEnter", trailer.GetComponent<Collider>());
@@ -192,5 +201,66 @@ public class J76_StationResources : EngineTest
         items.TryAddItem("Iron", 15);   // all four slots full
         panel.ShowUnloadPanel(true, RoverPanelController.UnloadRoverNotification.UnloadType.LOAD, hook);
         Assert.False(load.enabled);
+    }
+
+    /// <summary>A station's enter trigger, which hands the station the rover's panel as it wakes.</summary>
+    static void EnterTrigger(GameObject station)
+    {
+        var trigger = Child(station, "EnterTrigger");
+        trigger.SetActive(false);
+        Set(trigger.AddComponent<Evlemex.OccupyMars.SemiTrailer.SemiTrailerHandlerEnterExitTrigger>(), "semiTrailerHandler", station);
+        trigger.SetActive(true);
+    }
+
+    /// <summary>A tipper with room, offered Unload at a crusher (its own check, the rover on its place and the tipper in its
+    /// drop zone) and driven off, then parked at a miner with ore: the miner's poll offers Load and the Load button is usable.</summary>
+    [Fact]
+    public void AfterAnUnloadOfferTheLoadButtonIsUsableAtAMiner()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("Iron", 80, 100).Category = "Resource";
+        var hook = Hook(scene);
+        var panel = RoverChangeBitController.Instance.RPC = CrainManipulation.Instance.RPC;
+        Button(panel, "buttonUnload").enabled = false;   // as an Unload offer for an empty trailer leaves it
+        var load = Button(panel, "buttonLoad");
+
+        // The crusher (a small one with its panel and power device) and its drop zone; its enter trigger hands it the rover's panel.
+        var building = new GameObject("SmallShredder");
+        building.SetActive(false);
+        var crusher = building.AddComponent<SmallShredder>();
+        var crusherPanel = Child(building, "Panel").AddComponent<SmallShredderPanel>();
+        Set(crusherPanel, "playerInventory", scene.Container(crusherPanel.gameObject, "PlayerInventory", 24));
+        Set(crusherPanel, "crusherInventory", scene.Container(crusherPanel.gameObject, "CrusherInventory", 6));
+        Set(crusherPanel, "changePanel", crusherPanel.gameObject.AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>());
+        Set(crusherPanel, "smallShredder", crusher);
+        Set(crusher, "smallShredderPanel", crusherPanel);
+        GameScene.Parts(crusher, "deadSmokes", "powerDevice");
+        var crusherZone = Child(building, "DropZone");
+        Set(crusherZone.AddComponent<SemiTrailerCheck>(), "semiTrailerHandler", building);
+        GameScene.Deserialized(building);
+        building.SetActive(true);
+        EnterTrigger(building);
+        GameScene.Cable(GameScene.Generator(12f), crusher.GetPowerDevice());
+
+        // The miner holding 500 iron, its panel and crane, its enter trigger.
+        var miner = Station(out var minerZone);
+        miner.MinedResources = 500;
+        EnterTrigger(miner.gameObject);
+        GameScene.Parts(miner, "minerPanel", "craneA", "craneARotationHelperPoint");
+        GameScene.Parts(Get<MinerPanel>(miner, "minerPanel"), "loadTipper", "loadContainer");
+        var bucket = Tipper(hook, 120, out var keeper);
+        for (int i = 0; i < 130; i++) EngineHost.Frame(0.1f);   // the 12 s of connecting; the stations find the rover's hook
+        miner.transform.position = bucket.CentralPoint.position + new Vector3(5f, 0f, 0f);   // the tipper parked 5 m from its crane
+
+        crusher.SetPlayerPlace(true);
+        crusherZone.SendMessage("OnTriggerEnter", keeper.GetComponent<Collider>());
+        Assert.True(Get<Image>(panel, "buttonUnload").enabled);   // Unload offered for the tipper's iron
+        crusherZone.SendMessage("OnTriggerExit", keeper.GetComponent<Collider>());
+        crusher.SetPlayerPlace(false);   // driven off, nothing unloaded
+
+        miner.SetPlayerPlace(true);
+        minerZone.SendMessage("OnTriggerEnter", keeper.GetComponent<Collider>());
+        EngineHost.Frame(0.3f);
+        Assert.True(load.enabled);
     }
 }

@@ -110,7 +110,6 @@ public class BarriersOpening : MonoBehaviour
 
             Barriers[lastFloor].transform.rotation = Quaternion.Euler(Barriers[lastFloor].rotation.eulerAngles.x, finalOpenRotation, Barriers[lastFloor].rotation.eulerAngles.z);
             Opening = false;
-            yield return null;
             openRotation = null;
         }
         else

@@ -350,7 +350,6 @@ public class RoverWelderHandler : RoverTipHandler
 
     IEnumerator MoveToPos()
     {
-        yield return null;
         // Turns 2 degrees per step, one step per 0.01 s or per frame if longer. localEulerAngles.z
         // reads 0 to 360, so targets must stay in that range (trigger ids 0 to 11) or the loop
         // never ends.

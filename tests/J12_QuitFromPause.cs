@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>J12: the game paused (PlayerTouchscreen.ShowPausePanel: time stops, the pause menu opens), "back to menu"
 /// (PauseMenuManager.BackToMainManu) clears the working save files, keeps the saved slot and swaps the gameplay scene
-/// for the menu's scenes; "exit to Windows" asks the program to quit.</summary>
+/// for the menu's scenes; "exit to Windows" asks the program to quit. After the pause menu is closed the tablet still opens and closes.</summary>
 public class J12_QuitFromPause : EngineTest
 {
     [Fact]
@@ -31,6 +31,47 @@ public class J12_QuitFromPause : EngineTest
         Assert.False(SceneManager.GetSceneByName(GameScene.SceneName).isLoaded);
         Assert.False(ES2.Exists("GameData")); // the working files cleared
         Assert.Equal("Base", ES2.Load<string>("SaveData/1_Base/GameData?tag=RealSaveName")); // the slot kept
+    }
+
+    [Fact]
+    public void TheTabletClosesAfterThePauseMenu()
+    {
+        var scene = GameScene.Build();
+        scene.Player.gameObject.AddComponent<UltimateSurvival.PlayerInputHandler>(); // the player's input handler (Build leaves it out)
+        GameScene.Crosshair();
+        J16_FatigueCold.Tablet(scene);
+        scene.PauseMenu.GetComponentInChildren<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>(true).OnCancelEvents.AddListener(scene.PauseMenu.BackToGame); // the main page's cancel
+        scene.Body.animator.Play("Locomotion");
+        var walk = scene.Player.GetComponent<UltimateSurvival.CCDrivenController>();
+        foreach (var w in scene.Player.GetComponents<UltimateSurvival.CCDrivenController>()) w.enabled = false; // on the floor: the stand-in has no ground
+        scene.Player.IsGrounded.Set(true);
+        var view = Camera.main.transform.parent;
+        for (int i = 0; i < 12; i++) EngineHost.Frame(0.1f); // the input handler's Init (at 1 s): the walking map, the pause key free
+
+        Press("PauseMenu");
+        Assert.True(scene.PauseMenu.IsActive);
+        Press("UICancel"); // back to the game
+        Assert.False(scene.PauseMenu.IsActive);
+        Press("Tablet");
+        PlayerAnimatorController.Instance.LookingPipboy(); // the look animation's event: the tablet is up
+        Assert.True(scene.Touchscreen.opened);
+        Assert.NotSame(view, Camera.main.transform.parent);
+        Press("TabletTouchScreen"); // the tablet key, as the tablet's input map names it
+
+        Assert.False(scene.Touchscreen.opened);
+        Assert.Same(view, Camera.main.transform.parent); // the camera back on the player (before: on the tablet)
+        Assert.True(walk.enabled); // (before: off)
+        Press("PauseMenu");
+        Assert.True(scene.PauseMenu.IsActive); // (before: refused)
+    }
+
+    static void Press(string button)
+    {
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState(button, true);
+        Frames(2);
+        input.SetButtonState(button, false);
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
     }
 
     [Fact]

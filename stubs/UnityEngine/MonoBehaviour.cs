@@ -71,7 +71,7 @@ namespace UnityEngine
             var c = new Coroutine(this, routine);
             EngineHost.s_Coroutines.Add(c);
             c.Step();
-            return c;
+            return c.m_Done ? null : c; // null for a routine that ended in its first step, as in the engine
         }
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)

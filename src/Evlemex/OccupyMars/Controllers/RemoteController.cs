@@ -334,10 +334,6 @@ namespace Evlemex.OccupyMars.Controllers
         {
             YieldInstruction viewPeriod = new WaitForSeconds(CONNECTEDNESS_PERIOD);
 
-            // The first check waits a frame, so a device out of range at once does not end this
-            // before StartCoroutine has returned its handle.
-            yield return null;
-
             while (!activeDevice.ShouldEndUse())
             {
                 yield return viewPeriod;

@@ -47,6 +47,25 @@ public class J22_CablesAndPipes : EngineTest
         Assert.Null(end2.connectedHub);
     }
 
+    [Fact]
+    public void PowerCableEndIsRefusedAtAWaterSocket()
+    {
+        var scene = GameScene.Build();
+        Frames(2);
+        var pump = Water("Pump", d => { d.isProduce = true; d.valuePerHour = 5f; });
+        var (start, end) = Cable();
+        Plug(scene, GameScene.PowerSocket(GameScene.Generator(12f), false), start);
+        end.OnInteract(scene.Player);
+        var water = pump.outHub.GetComponentInChildren<WaterPlugSocket>();
+        water.OnInteract(scene.Player);
+        Frames(2);
+        Assert.False(water.Connected);
+        Assert.Null(end.Socket);
+        var other = GameScene.Generator(5f);
+        Assert.True(Plug(scene, GameScene.PowerSocket(other, true), end).Connected);
+        Assert.Same(other.inHub, end.connectedHub);
+    }
+
     /// <summary>The player opens the socket, picks up the cable end and plugs it in.</summary>
     static PowerPlugSocket Plug(GameScene scene, Socket socket, PowerDragCable carried)
     {

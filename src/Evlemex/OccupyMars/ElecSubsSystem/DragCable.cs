@@ -251,11 +251,11 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 
         /// <summary>
         /// Seats this end in socket (subclasses then tell the hub). Refused when the end is already
-        /// plugged or the socket is taken.
+        /// plugged, the socket is taken or the socket is not on a hub of this end's kind.
         /// </summary>
         public virtual bool FoundPlugWithoutPlayerDragCondition(Socket socket, bool addNode = true, bool setDevicesConnection = true)
         {
-            if (socket == null || this.socket != null)
+            if (socket == null || this.socket != null || socket.GetComponentInParent<HubType>() == null)
                 return false;
             if (secondDragCable != null && secondDragCable.socket == socket)
                 return false;

@@ -80,9 +80,9 @@ public class J42_PrintFromRecipe : EngineTest
         Set(queue, "activeElemTemplate", Template("Active"));
         Set(queue, "m_QueueElementTemplate", Template("Waiting"));
         var grid = Child(queueObject, "Grid");
-        Set(queue, "m_QueueParent", grid.transform);
         Set(queue, "elementsGridLayoutGroup", grid.AddComponent<GridLayoutGroup>());
         Set(queue, "elementsGridLayoutGroupRectTransform", grid.AddComponent<RectTransform>());
+        Set(queue, "m_QueueParent", grid.transform); // the RectTransform above replaced its Transform
         Set(queue, "m_Inventory", slots.ContainerToPrinter);        // what it prints from
         Set(queue, "m_FromInventory", slots.ContainerFromPrinter);  // what comes from the printer
         var list = Child(ui, "Recipes");

@@ -77,6 +77,27 @@ public class J19_HotbarEquip : EngineTest
         Assert.Equal(99.5f, scene.Player.EquippedItem.Get().GetPropertyValue("Durability").Float.Current); // two hits, 0.25 each
     }
 
+    [Fact]
+    public void TabletOpensAfterAPartFromTheHotbarIsPutBack()
+    {
+        var scene = GameScene.Build();
+        J33_DragBuilder.Hands(scene);
+        J33_DragBuilder.Prefab(scene, "Leg", 33);
+        J16_FatigueCold.Tablet(scene);
+        scene.Body.animator.Play("Locomotion");
+        foreach (var w in scene.Player.GetComponents<CCDrivenController>()) w.enabled = false; // on the floor: the stand-in has no ground
+        scene.Player.IsGrounded.Set(true);
+        scene.Database.FindItemByName("Leg", out var leg);
+        Assert.True(scene.HotbarContainer.TryAddItem(leg, 1));
+
+        // The leg taken by its key and put back (cancel), then the tablet key: the tablet opens (before: refused).
+        Hold("Hotbar1", 1);
+        Assert.NotNull(scene.Player.SelectedDragableObject.Get());
+        Hold("Cancel", 1);
+        Hold("Tablet", 10);
+        Assert.True(scene.Touchscreen.opened);
+    }
+
     /// <summary>The game started (the loading screen's start button), the player on the ground with his input handler and his
     /// hands holding the tool for <paramref name="item"/>; the item put in the hotbar's first slot and drawn by its key.</summary>
     internal static void Draw(GameScene scene, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes) => Draw(scene, false, item, kind, purposes);

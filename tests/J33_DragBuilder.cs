@@ -262,7 +262,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>The item and its world object, the part's prefab (kept under an inactive root).</summary>
-    static DragBuilderPart Prefab(GameScene scene, string name, int id)
+    internal static DragBuilderPart Prefab(GameScene scene, string name, int id)
     {
         var prefabs = GameObject.Find("Prefabs") ?? new GameObject("Prefabs");
         prefabs.SetActive(false);
@@ -272,7 +272,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>The game started (the loading screen's start button); the player's input handler and hands, his hold for large things and his animator's pickup layer.</summary>
-    static void Hands(GameScene scene)
+    internal static void Hands(GameScene scene)
     {
         scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // Build leaves it out
         Body(scene);
@@ -280,14 +280,14 @@ public class J33_DragBuilder : EngineTest
         EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
     }
 
-    /// <summary>The player's hands (unless <paramref name="hands"/> is false: a test gives him his own), his hold for large things and his animator's pickup layer.</summary>
+    /// <summary>The player's hands (unless <paramref name="hands"/> is false: a test gives him his own), his hold for large things and his animator's pickup layer with its hold states.</summary>
     static void Body(GameScene scene, bool hands = true)
     {
         GameScene.Crosshair();
         if (hands) new GameObject("FPManager").AddComponent<FPManager>().transform.SetParent(scene.Player.transform);
         scene.Body.largeDragObjectParent = new GameObject("LargeHold").transform;
         scene.Body.largeDragObjectParent.SetParent(scene.Body.transform, false);
-        scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" } };
+        scene.Body.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerNames = { [4] = "Pickup" }, stateLayers = { ["pickup_item_holding"] = 4, ["pickup_large_idle"] = 4 } };
     }
 
     /// <summary>The carried part touches the socket (the trigger contact the engine reports) and the player presses interact.</summary>

@@ -74,7 +74,7 @@ namespace UnityEngine
         public bool isValid => true;
     }
 
-    /// <summary>The controller's clips, parameters, layer names, state tags and StateMachineBehaviours are set by the host that builds the object.</summary>
+    /// <summary>The controller's clips, parameters, layer names, states' layers, state tags and StateMachineBehaviours are set by the host that builds the object.</summary>
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
@@ -83,6 +83,8 @@ namespace UnityEngine
         /// <summary>The layers' names by index, which a state's full path starts with (unnamed: "Base Layer" for layer 0, else "Layer" and its index).</summary>
         public Dictionary<int, string> layerNames { get; } = new Dictionary<int, string>();
         public Dictionary<string, string> stateTags { get; } = new Dictionary<string, string>();
+        /// <summary>The layer that holds each state, by its name (a state not listed is on layer 0).</summary>
+        public Dictionary<string, int> stateLayers { get; } = new Dictionary<string, int>();
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -196,15 +198,16 @@ namespace UnityEngine
         public void SetLayerWeight(int layerIndex, float weight) => m_LayerWeights[layerIndex] = weight;
         public float GetLayerWeight(int layerIndex) => m_LayerWeights.TryGetValue(layerIndex, out var w) ? w : 0f;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateName, layer < 0 ? 0 : layer, normalizedTime);
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateName, layer, normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
-            => Enter(s_HashNames.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer < 0 ? 0 : layer, normalizedTime);
+            => Enter(s_HashNames.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer, normalizedTime);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateName, layer, normalizedTimeOffset);
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateHashName, layer, normalizedTimeOffset);
 
         void Enter(string stateName, int layer, float normalizedTime)
         {
             string shortName = stateName.Contains('.') ? stateName.Substring(stateName.LastIndexOf('.') + 1) : stateName;
+            if (layer < 0) layer = m_Controller != null && m_Controller.stateLayers.TryGetValue(shortName, out var l) ? l : 0; // no layer: the one that holds the state
             AnimationClip clip = m_Controller?.animationClips.FirstOrDefault(c => c != null && c.name == shortName);
             float length = clip != null ? clip.length : 1f;
             bool had = m_States.ContainsKey(layer);

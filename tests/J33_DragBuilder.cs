@@ -11,7 +11,9 @@ using Xunit;
 /// contact): progress 1/2, then 2/2, and the frame reports OnDragBuilderFinish. A part the socket has no offset for is refused, and
 /// let go (cancel) it is back in the hotbar. A frame with a part mounted is saved with it and loaded back, also after a second
 /// save and load (PickableItemsManager), and without it once taken off; a part carried is saved as one lying in the world, a part
-/// put back is not. A leg taken off the finished frame is in the hands with its socket free, and mounted again finishes it again.</summary>
+/// put back is not. A leg taken off the finished frame is in the hands with its socket free, and mounted again finishes it again. A
+/// mounted leg quick-picked (PlayerInputHandler → doOnTimeEnd) leaves the frame for the backpack; one taken off and refused for a
+/// full inventory is saved as lying loose.</summary>
 public class J33_DragBuilder : EngineTest
 {
     [Fact]
@@ -156,13 +158,7 @@ public class J33_DragBuilder : EngineTest
     [Fact]
     public void PartlyBuiltFrameIsKeptThroughTwoSavesAndLoads()
     {
-        // Free play with the leg's and the frame's items and prefabs; a frame on the base's floor ahead of the player.
-        var scene = GameScene.NewFreePlay(false, s => { Body(s); var p = Prefab(s, "Leg", 33); s.AddItem("Frame", 36).WorldObject = Frame(p, p.transform.parent, Vector3.zero).gameObject; });
-        scene.DataManager.ClickStartButton();
-        EngineHost.Frame(1f);
-        scene.Database.FindItemByName("Leg", out var leg);
-        var frame = Frame(leg.WorldObject.GetComponent<DragBuilderPart>(), null, new Vector3(0, 0, 2));
-        Frames(2);
+        var scene = FreePlay(out var frame);
 
         // A leg taken and mounted (1 of 2); saved and loaded, then saved and loaded again: the frame is there with its leg.
         Part("Leg", new Vector3(0, 0, 1));
@@ -182,6 +178,42 @@ public class J33_DragBuilder : EngineTest
         Assert.Equal(0, Assert.Single(Object.FindObjectsOfType<DragBuilder>(), f => f.gameObject.activeInHierarchy).progress);
         Assert.DoesNotContain(Object.FindObjectsOfType<DragBuilderPart>(), p => p.gameObject.activeInHierarchy);
         Assert.Equal(1, scene.HotbarContainer.GetItemCount("Leg"));
+    }
+
+    [Fact]
+    public void PartQuickPickedOrRefusedLeavesTheFrameAndIsSavedOnce()
+    {
+        var scene = FreePlay(out var frame);
+        var socket = frame.GetSockets()[0].Socket;
+        Part("Leg", new Vector3(0, 0, 1));
+        Press(scene, "Interact");
+        Snap(scene, socket);
+
+        // Looking at the leg, the quick-pickup key held with interact: the leg is in the backpack, the frame at 0 of 2, its socket free.
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        scene.Player.transform.position = new Vector3(-1, 0.65f, 0);
+        input.SetButtonState("QuickPickup", true);
+        Press(scene, "Interact");
+        input.SetButtonState("QuickPickup", false);
+        Assert.Equal(1, scene.Backpack.GetItemCount("Leg"));
+        Assert.Equal(0, frame.progress);
+        Assert.False(socket.notSnap);
+
+        // A second leg mounted there; backpack and hotbar full, it is taken off by interact and refused.
+        scene.Player.transform.position = Vector3.zero;
+        Part("Leg", new Vector3(0, 0, 1));
+        Press(scene, "Interact");
+        Snap(scene, socket);
+        scene.Backpack.TryAddItem("Boulder", 99, out _);
+        scene.HotbarContainer.TryAddItem("Boulder", 99, out _);
+        scene.Player.transform.position = new Vector3(-1, 0.65f, 0);
+        Press(scene, "Interact");
+
+        // Saved and loaded: the frame holds no leg, the second lies in the world once, the first is in the backpack.
+        scene = scene.SaveAndLoad();
+        Assert.Equal(0, Assert.Single(Object.FindObjectsOfType<DragBuilder>(), f => f.gameObject.activeInHierarchy).progress);
+        Assert.Single(Object.FindObjectsOfType<DragBuilderPart>(), p => p.gameObject.activeInHierarchy);
+        Assert.Equal(1, scene.Backpack.GetItemCount("Leg"));
     }
 
     [Fact]
@@ -209,6 +241,18 @@ public class J33_DragBuilder : EngineTest
         scene = scene.SaveAndLoad();
         Assert.DoesNotContain(Object.FindObjectsOfType<DragBuilderPart>(), p => p.gameObject.activeInHierarchy);
         Assert.Equal(1, scene.HotbarContainer.GetItemCount("Leg"));
+    }
+
+    /// <summary>Free play with the leg's, the frame's and a boulder's items and the prefabs; a frame on the base's floor ahead of the player.</summary>
+    static GameScene FreePlay(out DragBuilder frame)
+    {
+        var scene = GameScene.NewFreePlay(false, s => { Body(s); s.AddItem("Boulder", 37); var p = Prefab(s, "Leg", 33); s.AddItem("Frame", 36).WorldObject = Frame(p, p.transform.parent, Vector3.zero).gameObject; });
+        scene.DataManager.ClickStartButton();
+        EngineHost.Frame(1f);
+        scene.Database.FindItemByName("Leg", out var leg);
+        frame = Frame(leg.WorldObject.GetComponent<DragBuilderPart>(), null, new Vector3(0, 0, 2));
+        Frames(2);
+        return scene;
     }
 
     /// <summary>The frame (as its prefab holds it), under <paramref name="parent"/> at <paramref name="at"/>: two sockets that each take a leg, one unit to either side.</summary>

@@ -199,6 +199,15 @@ namespace Evlemex.OccupyMars.DragBuilder
         }
 
         /// <summary>
+        /// Quick pick-up: the part leaves its builder first, as in OnInteract.
+        /// </summary>
+        public override bool doOnTimeEnd(UltimateSurvival.PlayerEventHandler player)
+        {
+            onInteractEndMain();
+            return base.doOnTimeEnd(player);
+        }
+
+        /// <summary>
         /// Puts the item in the hotbar and selects it, then destroys the world object. If the item
         /// cannot go into the hotbar, hotbar slot 5 is emptied into the main inventory and reused.
         /// If that fails too, the object stays in the scene.
@@ -454,8 +463,10 @@ namespace Evlemex.OccupyMars.DragBuilder
                 DBS.SetDBSNotSnap(builder.GetSockets(), true);
                 DBS.Socket.notSnap = false;
                 socket = null;
-                // The frame's save entry is rewritten now that the socket reads empty.
+                // The frame's save entry is rewritten now that the socket reads empty, and the
+                // part is saved as a loose one again (the reverse of OnSocketBuild's deinitSave).
                 (builder as DragBuilder)?.initSave();
+                initSave();
                 
                 OnPartRemoved?.Invoke(builder, DBS.Socket, this);
             }

@@ -244,7 +244,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>Free play with the leg's, the frame's and a boulder's items and the prefabs; a frame on the base's floor ahead of the player.</summary>
-    static GameScene FreePlay(out DragBuilder frame)
+    internal static GameScene FreePlay(out DragBuilder frame)
     {
         var scene = GameScene.NewFreePlay(false, s => { Body(s); s.AddItem("Boulder", 37); var p = Prefab(s, "Leg", 33); s.AddItem("Frame", 36).WorldObject = Frame(p, p.transform.parent, Vector3.zero).gameObject; });
         scene.DataManager.ClickStartButton();
@@ -335,7 +335,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>The carried part touches the socket (the trigger contact the engine reports) and the player presses interact.</summary>
-    static void Snap(GameScene scene, Socket socket)
+    internal static void Snap(GameScene scene, Socket socket)
     {
         scene.Player.SelectedDragableObject.Get().SendMessage("OnTriggerEnter", socket.GetComponent<Collider>());
         Press(scene, "Interact");
@@ -343,7 +343,7 @@ public class J33_DragBuilder : EngineTest
 
     /// <summary>The player presses the button (a frame down, then up) and real time passes (the double click's wait, the game's
     /// polled waits); the animator goes on as its transitions would: with a pickup type set (its pickup layer on), into the pick-up and on to the hold; with none, out of them.</summary>
-    static void Press(GameScene scene, string button)
+    internal static void Press(GameScene scene, string button)
     {
         var input = Rewired.ReInput.players.GetPlayer(0);
         input.SetButtonState(button, true);

@@ -1,3 +1,4 @@
+using Evlemex.OccupyMars.DragBuilder;
 using Evlemex.OccupyMars.MarsCoop;
 using Evlemex.OccupyMars.MarsCoop.Synchronization;
 using Evlemex.OpenCoop.MirrorAsset;
@@ -23,15 +24,7 @@ public class J68_CoopContainerSync : EngineTest
     {
         var scene = GameScene.Build();
         var ore = scene.AddItem("Iron Ore", 40, 20);
-
-        var manager = new GameObject("NetworkManager").AddComponent<NetworkManager>();
-        var playerPrefab = new GameObject("NetworkPlayer");
-        playerPrefab.SetActive(false);
-        playerPrefab.AddComponent<NetworkIdentity>();
-        manager.playerPrefab = playerPrefab;
-        manager.StartHost();
-        Frames(2);
-        Assert.NotNull(NetworkClient.localPlayer);
+        Host();
 
         var net = new GameObject("NetworkBuilding");
         net.AddComponent<NetworkIdentity>();
@@ -66,6 +59,45 @@ public class J68_CoopContainerSync : EngineTest
         Assert.Equal("Iron Ore", slots.ItemHolders[0].CurrentItem.Name);
         Assert.Equal(7, slots.ItemHolders[0].CurrentItem.CurrentInStack);
         Assert.False(slots.ItemHolders[1].HasItem);
+    }
+
+    /// <summary>A frame on the host with a leg the host mounted; another player (netId 77) takes it off: his removal reaches the
+    /// host's server (CmdRemoveDragBuilderPart → RpcRemoveDragBuilderPart), the host's frame loses it, and after the host's save
+    /// and load no leg lies in the world.</summary>
+    [Fact]
+    public void PartTakenOffByAnotherPlayerIsNotSavedOnTheHost()
+    {
+        var scene = J33_DragBuilder.FreePlay(out var frame);
+        Host();
+        var helper = new GameObject("NetworkBuildingsHelper");
+        helper.AddComponent<NetworkIdentity>();
+        var buildings = helper.AddComponent<NetworkBuildingsHelper>();
+        NetworkServer.Spawn(helper);
+        var frameNet = frame.gameObject.AddComponent<NetworkIdentity>();
+        NetworkServer.Spawn(frame.gameObject);
+
+        J33_DragBuilder.Part("Leg", new Vector3(0, 0, 1));
+        J33_DragBuilder.Press(scene, "Interact");
+        J33_DragBuilder.Snap(scene, frame.GetSockets()[0].Socket);
+        Assert.Equal(1, frame.progress);
+
+        NetworkServer.ReceiveCommand(buildings, "CmdRemoveDragBuilderPart", frameNet, 0, 0, "Leg", 77u);
+        Assert.Equal(0, frame.progress);
+        scene.SaveAndLoad();
+        Assert.DoesNotContain(Object.FindObjectsOfType<DragBuilderPart>(), p => p.gameObject.activeInHierarchy);
+    }
+
+    /// <summary>The host started (NetworkManager.StartHost), its player spawned.</summary>
+    static void Host()
+    {
+        var manager = new GameObject("NetworkManager").AddComponent<NetworkManager>();
+        var playerPrefab = new GameObject("NetworkPlayer");
+        playerPrefab.SetActive(false);
+        playerPrefab.AddComponent<NetworkIdentity>();
+        manager.playerPrefab = playerPrefab;
+        manager.StartHost();
+        Frames(2);
+        Assert.NotNull(NetworkClient.localPlayer);
     }
 
     /// <summary>In a hosted free play game (Start in the co-op menu hosts it, the free play scenes load beside the co-op

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Mirror
@@ -104,6 +105,13 @@ namespace Mirror
         {
             if (s_Handlers.TryGetValue(message.GetType(), out var h)) h(from, message);
             else Debug.LogWarning("Unknown message id: " + message.GetType().Name + " for connection: " + from);
+        }
+        /// <summary>Another client's call of a [Command] (there is no transport here) reaches the server: the script's command of that name runs with the arguments the client sent, as Mirror's generated invoker runs it.</summary>
+        public static void ReceiveCommand(NetworkBehaviour target, string command, params object[] args)
+        {
+            var method = target.GetType().GetMethod(command, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (method?.GetCustomAttribute<CommandAttribute>() == null) { Debug.LogError("Command " + command + " not found on " + target); return; }
+            method.Invoke(target, args);
         }
         public static void SendToAll<T>(T message, int channelId = 0, bool sendToReadyOnly = false) where T : struct, NetworkMessage
         {

@@ -324,6 +324,7 @@ namespace Evlemex.OccupyMars.MarsCoop
             dragBuilderPartsDict.Remove(dSocket);
 
             part.RemovePartFromBuilder();
+            part.deinitSave();
 
             Destroy(part.gameObject);
         }

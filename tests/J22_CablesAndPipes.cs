@@ -158,7 +158,7 @@ public class J22_CablesAndPipes : EngineTest
     }
 
     /// <summary>The player's hands (FPManager) holding the cable tool, which lays <paramref name="prefab"/>.</summary>
-    static void Hands(GameScene scene, string item, BuildingCable prefab)
+    internal static void Hands(GameScene scene, string item, BuildingCable prefab)
     {
         var hands = BuildingPieces.Child(scene.Player.gameObject, "FPManager");
         var tool = BuildingPieces.Child(hands, item).AddComponent<CableSystemFPObject>();
@@ -171,7 +171,7 @@ public class J22_CablesAndPipes : EngineTest
     }
 
     /// <summary>A laid cable's prefab (under an inactive holder, as assets stay out of the scene): a tube of nodes with a plug at each end.</summary>
-    static BuildingCable CablePrefab<T>(string name) where T : MonoBehaviour, IDragCable
+    internal static BuildingCable CablePrefab<T>(string name) where T : MonoBehaviour, IDragCable
     {
         var holder = new GameObject("Prefabs");
         holder.SetActive(false);
@@ -201,12 +201,22 @@ public class J22_CablesAndPipes : EngineTest
     }
 
     /// <summary>A water device as its prefab holds it: an in and an out hub, each with a water plug and its socket.</summary>
-    static SingleWaterDevice Water(string name, System.Action<SingleWaterDevice> settings)
+    internal static SingleWaterDevice Water(string name, System.Action<SingleWaterDevice> settings)
     {
         var go = new GameObject(name);
         go.SetActive(false);
         var device = go.AddComponent<SingleWaterDevice>();
         settings(device);
+        Hubs(device);
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        return device;
+    }
+
+    /// <summary>A water device's in and out hubs, each with a water plug and its socket.</summary>
+    internal static void Hubs(SingleWaterDevice device)
+    {
+        var go = device.gameObject;
         foreach (var side in new[] { "inHub", "outHub" })
         {
             var hub = BuildingPieces.Child(go, side).AddComponent<WaterHubManager>();
@@ -218,8 +228,5 @@ public class J22_CablesAndPipes : EngineTest
             Set(plugSocket, "substanceType", SubstanceType.Water);
             Set(device, side, hub);
         }
-        GameScene.Deserialized(go);
-        go.SetActive(true);
-        return device;
     }
 }

@@ -1,5 +1,6 @@
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using Evlemex.OccupyMars.UI.ChangePanel;
+using UltimateSurvival.Building;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization.Settings;
@@ -8,7 +9,8 @@ using Xunit;
 
 /// <summary>J74: a semi-trailer picked up and dropped by the rover's hook (Trailer.TryChangeStatus): a tank trailer in
 /// reach is lifted onto the hook and the panel shows its fill; dropped, it is on the ground again and the hook is free;
-/// with nothing in reach nothing happens. Start: TryChangeStatus on the rover's hook (the trailer's reach is the
+/// with nothing in reach nothing happens; one with a hose the player drew and plugged in is set down with the hose snapped
+/// to its socket and can be lifted again. Start: TryChangeStatus on the rover's hook (the trailer's reach is the
 /// engine's trigger call, the hook's states the animator's). And the crusher-printer's trailer changer (TrailerChanger)
 /// swapping the rover's trailer for one from its magazine. Start: the screen's apply button (ShredderPrinterPanel.ApplyMove)
 /// after the player moved the trailers between its slots (the slots' submit, as a pad does); a stored tipper picked in
@@ -62,6 +64,61 @@ public class J74_Trailers : EngineTest
         Assert.True(tank.GetComponent<Collider>().enabled);
         // The rover's panel and hook as the scene holds them run without an exception logged.
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+    }
+
+    [Fact]
+    public void TankTrailerWithThePlayersHoseSetDownAndLiftedAgain()
+    {
+        var scene = GameScene.Build();
+        var pipe = scene.AddItem("Pipe", 201, 50);
+        var hosePiece = J22_CablesAndPipes.CablePrefab<WaterDragCable>("Pipe");
+        J22_CablesAndPipes.Hands(scene, pipe.Name, hosePiece);
+        scene.HotbarContainer.TryAddItem(pipe, 15);
+        var pump = J22_CablesAndPipes.Water("Pump", d => { d.isProduce = true; d.valuePerHour = 5f; });
+        var hook = RoverHook(out _);
+        var tank = TankTrailer("TankTrailer");
+        tank.transform.position = new Vector3(4f, 0f, 0f);
+        tank.SetActive(true);
+        Frames(3);
+        var device = tank.GetComponentInChildren<SingleWaterDevice>();
+        device.inHub.GetComponentInChildren<Socket>().PieceOffsets.Add(new Socket.PieceOffset(hosePiece, Vector3.zero, Vector3.zero));   // where the in plug seats a hose
+
+        // The player draws a hose from the hotbar, plugs one end into the pump and the other into the trailer's in plug.
+        scene.Player.ChangeEquippedItem.Try(scene.HotbarContainer.ItemHolders[0].CurrentItem, false);
+        Frames(2);
+        var hose = scene.Player.SelectedDragableObject.Get().GetComponent<WaterDragCable>();
+        pump.outHub.GetComponentInChildren<WaterPlugSocket>().OnInteract(scene.Player);
+        Frames(30);
+        hose = hose.secondDragCable;
+        hose.OnInteract(scene.Player);
+        device.inHub.GetComponentInChildren<WaterPlugSocket>().OnInteract(scene.Player);
+        Frames(30);
+        Assert.Same(device.inHub, hose.connectedHub);
+
+        // The trailer key lifts the trailer, then sets it down (DroopHook -> snapToTerrain -> the hose snapped to its socket).
+        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("Drooped");
+        Frames(2);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+        Assert.False(hook.isUp);
+        Assert.False(hook.isPicking);
+        Assert.Null(tank.transform.parent);
+        Assert.Equal(Trailer.SemiTruckType.None, hook.WhatIsConnected);
+        Assert.Same(device.inHub, hose.connectedHub);
+        var node = hose.isEnd ? hose.Cable.GetEndNode() : hose.Cable.GetStartNode();
+        Assert.Equal(hose.Socket.transform.position, node.transform.position);   // the tube's end moved with the trailer
+
+        // The trailer key lifts it again.
+        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
+        Assert.True(hook.isUp);
+        Assert.Same(hook.ParentPoint, tank.transform.parent);
     }
 
     [Fact]
@@ -193,12 +250,14 @@ public class J74_Trailers : EngineTest
         body.AddComponent<BoxCollider>();
         var device = body.AddComponent<SingleWaterDevice>();
         device.maxStoreValue = 100f;
+        J22_CablesAndPipes.Hubs(device);   // its in and out plugs
         var tanks = body.AddComponent<TanksPanel>();
         tanks.tankType = Trailer.SemiTruckType.Tank;
         tanks.waterDevices.Add(device);
         Set(tanks, "currentWaterDevivesVolume", new System.Collections.Generic.List<TMPro.TextMeshProUGUI> { new GameObject("Volume").AddComponent<TMPro.TextMeshProUGUI>() });
         new GameObject("Hitch").transform.SetParent(tank.transform);
         new GameObject("GrabPoint").transform.SetParent(tank.transform);
+        tank.GetComponent<SemiTrailerData>().waterDevices = new System.Collections.Generic.List<SingleWaterDevice> { device };
         GameScene.Deserialized(tank);
         return tank;
     }

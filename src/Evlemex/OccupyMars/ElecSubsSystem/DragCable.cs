@@ -287,10 +287,11 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             if (cable != null && cable.CableNodes != null && cable.CableNodes.Count > 0)
             {
                 CableSystemNode node = isEnd ? cable.GetEndNode() : cable.GetStartNode();
+                plug = node;
                 node.transform.position = position;
                 node.transform.rotation = rotation;
 
-                Quaternion plugRotation = plug != null ? plug.transform.rotation : rotation;
+                Quaternion plugRotation = plug.transform.rotation;
                 if (isEnd)
                 {
                     cable.freezeRotationEnd = true;

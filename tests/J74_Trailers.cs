@@ -31,10 +31,7 @@ public class J74_Trailers : EngineTest
         hook.TryChangeStatus();   // nothing in reach
         Assert.False(hook.isPicking);
 
-        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
-        hook.TryChangeStatus();
-        hook.m_Animator.Play("PickUpHook");
-        Frames(2);
+        Lift(hook, tank);
         Assert.True(hook.isUp);
         Assert.Same(hook.ParentPoint, tank.transform.parent);
         Assert.Equal(Vector3.zero, tank.transform.localPosition);
@@ -96,10 +93,7 @@ public class J74_Trailers : EngineTest
         Assert.Same(device.inHub, hose.connectedHub);
 
         // The trailer key lifts the trailer, then sets it down (DroopHook -> snapToTerrain -> the hose snapped to its socket).
-        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
-        hook.TryChangeStatus();
-        hook.m_Animator.Play("PickUpHook");
-        Frames(2);
+        Lift(hook, tank);
         hook.TryChangeStatus();
         hook.m_Animator.Play("Drooped");
         Frames(2);
@@ -113,10 +107,7 @@ public class J74_Trailers : EngineTest
         Assert.Equal(hose.Socket.transform.position, node.transform.position);   // the tube's end moved with the trailer
 
         // The trailer key lifts it again.
-        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
-        hook.TryChangeStatus();
-        hook.m_Animator.Play("PickUpHook");
-        Frames(2);
+        Lift(hook, tank);
         Assert.True(hook.isUp);
         Assert.Same(hook.ParentPoint, tank.transform.parent);
     }
@@ -131,10 +122,7 @@ public class J74_Trailers : EngineTest
         tank.SetActive(true);
         Frames(3);
         tank.GetComponentInChildren<SingleWaterDevice>().setActualStore(40f);
-        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
-        hook.TryChangeStatus();
-        hook.m_Animator.Play("PickUpHook");
-        Frames(2);
+        Lift(hook, tank);
 
         // The crusher-printer: its gantry crane, the tank prefab it makes a stored tank from, its screen and drop zone.
         var room = GameScene.Room("CrusherPrinter");
@@ -203,6 +191,15 @@ public class J74_Trailers : EngineTest
     }
 
     /// <summary>The rover's hook, with the rover's body, its panel and its enabler (asleep: not driven here).</summary>
+    /// <summary>The trailer in the hook's reach, the trailer key, the hook's pick-up animation played.</summary>
+    static void Lift(Trailer hook, GameObject tank)
+    {
+        hook.SendMessage("OnTriggerEnter", tank.GetComponent<Collider>());
+        hook.TryChangeStatus();
+        hook.m_Animator.Play("PickUpHook");
+        Frames(2);
+    }
+
     internal static Trailer RoverHook(out RoverPanelController panel)
     {
         var crane = Object.FindObjectOfType<CrainManipulation>();

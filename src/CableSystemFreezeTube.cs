@@ -161,10 +161,12 @@ public class CableSystemFreezeTube : CableSystemFreeze
 
         }
 
-        // Plugs save their own data before the cable data is written.
-        foreach (var dragCable in GetComponentsInChildren<IDragCable>())
+        // Plugs save their own data before the cable data is written. Each end's plug is found
+        // through ObjectInsideStart/End, as init finds it: a plug once let go is no longer under
+        // the cable.
+        foreach (var objectInside in new[] { ObjectInsideStart, ObjectInsideEnd })
         {
-            dragCable.OnSave();
+            objectInside.GetComponentInChildren<IDragCable>().OnSave();
         }
 
 

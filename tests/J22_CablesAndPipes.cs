@@ -67,7 +67,7 @@ public class J22_CablesAndPipes : EngineTest
     }
 
     /// <summary>The player opens the socket, picks up the cable end and plugs it in.</summary>
-    static PowerPlugSocket Plug(GameScene scene, Socket socket, PowerDragCable carried)
+    internal static PowerPlugSocket Plug(GameScene scene, Socket socket, PowerDragCable carried)
     {
         var plug = socket.GetComponentInParent<PowerPlugSocket>();
         plug.OnInteract(scene.Player);

@@ -66,7 +66,7 @@ public class J23_PowerTick : EngineTest
 
     static Socket Socket(PowerHubManager hub) => hub.GetComponentInChildren<Socket>();
 
-    static SinglePowerDevice LampPost()
+    internal static SinglePowerDevice LampPost()
     {
         var go = new GameObject("LampPost");
         go.SetActive(false);

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
@@ -7,7 +9,8 @@ using Xunit;
 /// <summary>J30: buildings saved and loaded. Two room pieces placed by the player, the second on the first one's socket, the
 /// first built (it gets its building and room) and the second partly built, are saved (BuildingData.save with the save
 /// event: records, progress, socket links, rooms) and restored in a new run (BuildingData.Load) with their ids, positions,
-/// state, building, progress and links.</summary>
+/// state, building, progress and links. A power cable end the player pulled out, let go and plugged in elsewhere is in its
+/// new socket after the game's save and load.</summary>
 public class J30_SaveLoadBuildings : EngineTest
 {
     [Fact]
@@ -60,6 +63,69 @@ public class J30_SaveLoadBuildings : EngineTest
         var loadedSteps = loadedSecond.GetComponent<BuildStepByStep>();
         Assert.Equal(2, loadedSteps.Progres);
         Assert.Equal(4, loadedSteps.CompletMax);
+    }
+
+    [Fact]
+    public void CableEndLetGoAndPluggedElsewhereIsInItsNewSocketAfterALoad()
+    {
+        // Free play with a generator, a heater ahead of the player and a lamp (devices on the map, saved under their own keys), the
+        // laid power cable's prefab and the player's hands with the cable tool.
+        Socket generatorOut = null, heaterIn = null, lampIn = null;
+        SinglePowerDevice lamp = null;
+        var scene = GameScene.NewFreePlay(false, s =>
+        {
+            J33_DragBuilder.Body(s, false);
+            var piece = J22_CablesAndPipes.CablePrefab<PowerDragCable>("PowerCable");
+            piece.gameObject.AddComponent<EntityEventHandler>(); // what a building's load reads: its vitals, its tube's material
+            piece.gameObject.AddComponent<UnitVitals>();
+            piece.GetComponent<CableSystemFreezeTube>().tubeRenderer.GetComponent<MeshRenderer>().material = new Material((Shader)null);
+            foreach (var plug in piece.GetComponentsInChildren<PowerDragCable>(true)) // a plug is looked at, carried in the small hold and sparks
+            {
+                plug.gameObject.AddComponent<BoxCollider>();
+                Set(plug, "animationSupportType", DragableObject.AnimationSupport.Small);
+                plug.sparkParticle = BuildingPieces.Child(plug.gameObject, "Spark").AddComponent<ParticleSystem>();
+            }
+            Resources.Assets["Buildings/PowerCable"] = piece.gameObject;
+            J22_CablesAndPipes.Hands(s, "Power Cable", piece);
+            generatorOut = Device(GameScene.Generator(12f), 1, false, new Vector3(2, 0, 1));
+            heaterIn = Device(J23_PowerTick.LampPost(), 2, true, new Vector3(0, 0, 1));
+            lampIn = Device(lamp = J23_PowerTick.LampPost(), 3, true, new Vector3(-2, 0, 1));
+        });
+        scene.DataManager.ClickStartButton();
+        var kind = scene.AddItem("Power Cable", 200, 50);
+        scene.HotbarContainer.TryAddItem(kind, 15);
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+
+        // Drawn from the hotbar and plugged from the generator to the heater; saved and loaded.
+        J19_HotbarEquip.Hold("Hotbar1", 1);
+        var end = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
+        J22_CablesAndPipes.Plug(scene, generatorOut, end);
+        J22_CablesAndPipes.Plug(scene, heaterIn, end.secondDragCable);
+        scene = scene.SaveAndLoad();
+        var start = Assert.Single(Object.FindObjectsOfType<PowerDragCable>(), p => !p.isEnd && p.gameObject.activeInHierarchy);
+        Assert.Same(heaterIn, start.Socket);
+
+        // Its heater end pulled out (interact), let go (cancel), picked up and plugged into the lamp; saved and loaded.
+        J33_DragBuilder.Press(scene, "Interact");
+        J33_DragBuilder.Press(scene, "Cancel");
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.Null(start.Socket);
+        J22_CablesAndPipes.Plug(scene, lampIn, start);
+        scene.SaveAndLoad();
+        var loaded = Object.FindObjectsOfType<PowerDragCable>().Where(p => p.gameObject.activeInHierarchy).ToArray();
+        Assert.Same(lampIn, Assert.Single(loaded, p => !p.isEnd).Socket);
+        Assert.Same(generatorOut, Assert.Single(loaded, p => p.isEnd).Socket);
+        Assert.True(lamp.isEnoughValue());
+        Assert.False(heaterIn.GetComponentInParent<PowerPlugSocket>().Connected);
+    }
+
+    /// <summary>A device on the map at <paramref name="at"/>, saved under its own key (<paramref name="id"/>), with its in or out power socket.</summary>
+    static Socket Device(SinglePowerDevice device, int id, bool input, Vector3 at)
+    {
+        device.transform.position = at;
+        device.useDefaultSave = false;
+        device.notDefualtSaveId = id;
+        return GameScene.PowerSocket(device, input);
     }
 
     static void Hits(BuildingPiece piece, int count)

@@ -325,7 +325,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>The player's hands (unless <paramref name="hands"/> is false: a test gives him his own), his hold for large things and his animator's pickup layer with its hold states.</summary>
-    static void Body(GameScene scene, bool hands = true)
+    internal static void Body(GameScene scene, bool hands = true)
     {
         GameScene.Crosshair();
         if (hands) new GameObject("FPManager").AddComponent<FPManager>().transform.SetParent(scene.Player.transform);

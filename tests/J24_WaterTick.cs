@@ -46,6 +46,26 @@ public class J24_WaterTick : EngineTest
         Assert.Equal(0f, water.maxProduceMethaneDay);
     }
 
+    [Fact]
+    public void DestroyedPlacedTankNoLongerCounts()
+    {
+        var scene = GameScene.Build();
+        var prefab = BuildingPieces.Plain("WaterTank"); // a storage tank with an in and an out hub
+        var device = prefab.gameObject.AddComponent<SingleWaterDevice>();
+        device.isStore = true;
+        J22_CablesAndPipes.Hubs(device);
+        GameScene.Deserialized(prefab.gameObject);
+        var first = BuildingPieces.Place(scene, prefab, Vector3.zero).GetComponent<SingleWaterDevice>();
+        var second = BuildingPieces.Place(scene, prefab, new Vector3(10, 0, 0)).GetComponent<SingleWaterDevice>();
+        first.storeValue.Set(40f);
+        second.storeValue.Set(15f);
+        Object.Destroy(first.gameObject);
+        Frames(2);
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(10);
+        Assert.Equal(15f, MainTimeControler.waterManager.allMagazineWater);
+    }
+
     /// <summary>A storage tank as its prefab holds it, filled with <paramref name="amount"/>.</summary>
     static SingleWaterDevice Tank(SubstanceType substance, float amount)
     {

@@ -440,10 +440,10 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (m_Destroyed) return;
-            foreach (var child in transform.m_Children.ToArray()) child.gameObject.DestroyNow();
             bool wasActive = activeInHierarchy;
             foreach (var c in m_Components.ToArray())
                 if (c is MonoBehaviour mb) mb.DestroyBehaviour(wasActive);
+            foreach (var child in transform.m_Children.ToArray()) child.gameObject.DestroyNow();
             foreach (var c in m_Components.ToArray()) { c.m_Destroyed = true; s_Live.Remove(c); }
             transform.m_Parent?.m_Children.Remove(transform);
             base.DestroyNow();

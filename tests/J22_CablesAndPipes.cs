@@ -12,7 +12,8 @@ using Xunit;
 /// in socket links them and the room gets the generator's power; a cable from one generator's out socket to another's
 /// out socket is refused. CableSystemFPObject.On_Draw (the player equips cable, FPManager draws the cable tool): a cable
 /// takes 15 from hand and inventory, too little is refused; the player holds the laid cable's end. WaterPlugSocket.OnInteract:
-/// a drawn pipe's ends plugged in at a pump's out socket and a tank's in socket link pump and tank.
+/// a drawn pipe's ends plugged in at a pump's out socket and a tank's in socket link pump and tank. An end the player plugged in,
+/// pulled out by the interact key and let go by the cancel key is free and nothing is carried.
 /// </summary>
 public class J22_CablesAndPipes : EngineTest
 {
@@ -64,6 +65,42 @@ public class J22_CablesAndPipes : EngineTest
         var other = GameScene.Generator(5f);
         Assert.True(Plug(scene, GameScene.PowerSocket(other, true), end).Connected);
         Assert.Same(other.inHub, end.connectedHub);
+    }
+
+    [Fact]
+    public void EndPluggedByThePlayerIsLetGoByCancelOnceTakenOut()
+    {
+        // Free play with a lamp ahead of the player, the laid power cable's prefab and the player's hands with the cable tool.
+        Socket lampIn = null;
+        var scene = GameScene.NewFreePlay(false, s =>
+        {
+            J33_DragBuilder.Body(s, false);
+            var piece = CablePrefab<PowerDragCable>("PowerCable");
+            foreach (var plug in piece.GetComponentsInChildren<PowerDragCable>(true)) // a plug is looked at, carried in the small hold and sparks
+            {
+                plug.gameObject.AddComponent<BoxCollider>();
+                Set(plug, "animationSupportType", DragableObject.AnimationSupport.Small);
+                plug.sparkParticle = BuildingPieces.Child(plug.gameObject, "Spark").AddComponent<ParticleSystem>();
+            }
+            Hands(s, "Power Cable", piece);
+            var lamp = J23_PowerTick.LampPost();
+            lamp.transform.position = new Vector3(0, 0, 1);
+            lampIn = GameScene.PowerSocket(lamp, true);
+        });
+        scene.DataManager.ClickStartButton();
+        scene.HotbarContainer.TryAddItem(scene.AddItem("Power Cable", 200, 50), 15);
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+
+        J19_HotbarEquip.Hold("Hotbar1", 1); // drawn, its end carried
+        var end = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
+        Plug(scene, lampIn, end);
+        Assert.Same(lampIn, end.Socket);
+        J33_DragBuilder.Press(scene, "Interact"); // pulled out
+        J33_DragBuilder.Press(scene, "Cancel"); // let go
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.Null(end.Socket);
+        Assert.False(lampIn.GetComponentInParent<PowerPlugSocket>().Connected);
+        Assert.Null(end.connectedHub);
     }
 
     /// <summary>The player opens the socket, picks up the cable end and plugs it in.</summary>

@@ -245,13 +245,14 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             if (IsConnectedToPlayer)
             {
                 EndDragFunctionWrapWithoutDrop();
+                dragAnimationActive = false;
             }
             return FoundPlugWithoutPlayerDragCondition(socket, addNode, setDevicesConnection);
         }
 
         /// <summary>
         /// Seats this end in socket (subclasses then tell the hub). Refused when the end is already
-        /// plugged, the socket is taken or the socket is not on a hub of this end's kind.
+        /// plugged, the socket holds this cable's other end or the socket is not on a hub of this end's kind.
         /// </summary>
         public virtual bool FoundPlugWithoutPlayerDragCondition(Socket socket, bool addNode = true, bool setDevicesConnection = true)
         {

@@ -74,19 +74,7 @@ public class J30_SaveLoadBuildings : EngineTest
         SinglePowerDevice lamp = null;
         var scene = GameScene.NewFreePlay(false, s =>
         {
-            J33_DragBuilder.Body(s, false);
-            var piece = J22_CablesAndPipes.CablePrefab<PowerDragCable>("PowerCable");
-            piece.gameObject.AddComponent<EntityEventHandler>(); // what a building's load reads: its vitals, its tube's material
-            piece.gameObject.AddComponent<UnitVitals>();
-            piece.GetComponent<CableSystemFreezeTube>().tubeRenderer.GetComponent<MeshRenderer>().material = new Material((Shader)null);
-            foreach (var plug in piece.GetComponentsInChildren<PowerDragCable>(true)) // a plug is looked at, carried in the small hold and sparks
-            {
-                plug.gameObject.AddComponent<BoxCollider>();
-                Set(plug, "animationSupportType", DragableObject.AnimationSupport.Small);
-                plug.sparkParticle = BuildingPieces.Child(plug.gameObject, "Spark").AddComponent<ParticleSystem>();
-            }
-            Resources.Assets["Buildings/PowerCable"] = piece.gameObject;
-            J22_CablesAndPipes.Hands(s, "Power Cable", piece);
+            PowerCable(s);
             generatorOut = Device(GameScene.Generator(12f), 1, false, new Vector3(2, 0, 1));
             heaterIn = Device(J23_PowerTick.LampPost(), 2, true, new Vector3(0, 0, 1));
             lampIn = Device(lamp = J23_PowerTick.LampPost(), 3, true, new Vector3(-2, 0, 1));
@@ -119,8 +107,28 @@ public class J30_SaveLoadBuildings : EngineTest
         Assert.False(heaterIn.GetComponentInParent<PowerPlugSocket>().Connected);
     }
 
+    /// <summary>The player's body and hands with the cable tool, and the laid power cable's prefab (with what a building's load
+    /// reads: EntityEventHandler, UnitVitals, a material on its tube; plugs with a collider, the small hold and a spark).</summary>
+    internal static BuildingCable PowerCable(GameScene s)
+    {
+        J33_DragBuilder.Body(s, false);
+        var piece = J22_CablesAndPipes.CablePrefab<PowerDragCable>("PowerCable");
+        piece.gameObject.AddComponent<EntityEventHandler>(); // what a building's load reads: its vitals, its tube's material
+        piece.gameObject.AddComponent<UnitVitals>();
+        piece.GetComponent<CableSystemFreezeTube>().tubeRenderer.GetComponent<MeshRenderer>().material = new Material((Shader)null);
+        foreach (var plug in piece.GetComponentsInChildren<PowerDragCable>(true)) // a plug is looked at, carried in the small hold and sparks
+        {
+            plug.gameObject.AddComponent<BoxCollider>();
+            Set(plug, "animationSupportType", DragableObject.AnimationSupport.Small);
+            plug.sparkParticle = BuildingPieces.Child(plug.gameObject, "Spark").AddComponent<ParticleSystem>();
+        }
+        Resources.Assets["Buildings/PowerCable"] = piece.gameObject;
+        J22_CablesAndPipes.Hands(s, "Power Cable", piece);
+        return piece;
+    }
+
     /// <summary>A device on the map at <paramref name="at"/>, saved under its own key (<paramref name="id"/>), with its in or out power socket.</summary>
-    static Socket Device(SinglePowerDevice device, int id, bool input, Vector3 at)
+    internal static Socket Device(SinglePowerDevice device, int id, bool input, Vector3 at)
     {
         device.transform.position = at;
         device.useDefaultSave = false;

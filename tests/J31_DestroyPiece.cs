@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
@@ -7,7 +8,9 @@ using Xunit;
 
 /// <summary>J31: a piece destroyed by a fatal hit (its EntityEventHandler's ChangeHealth → Death) deletes its saved record
 /// (BuildingData.DeleteData) and announces the destruction; the other piece's record stays. A destroyed room between two
-/// others splits their building in two. A destroyed hull room takes its leaks, open or not, with it.</summary>
+/// others splits their building in two. A destroyed hull room takes its leaks, open or not, with it. A device destroyed by a
+/// fatal hit (UnitVitals.basicDeathMethod) rolls up its cable: the cable's items lie as a pickup and no plug of it is left,
+/// not even an end let go at the scene root.</summary>
 public class J31_DestroyPiece : EngineTest
 {
     [Fact]
@@ -71,6 +74,51 @@ public class J31_DestroyPiece : EngineTest
         Frames(2);
         Assert.True(room == null);
         Assert.Empty(Object.FindObjectsOfType<Buildings.Damage.HullDamage>());
+    }
+
+    [Fact]
+    public void DestroyedDeviceRollsUpItsCableWithTheEndLetGo()
+    {
+        // Free play with a generator that dies by a fatal hit (its vitals' death) and a heater ahead of the player, the laid power
+        // cable's prefab (its item lies as a pickup) and the player's hands with the cable tool.
+        Socket generatorOut = null, heaterIn = null;
+        EntityEventHandler generator = null;
+        ItemData kind = null;
+        var scene = GameScene.NewFreePlay(false, s =>
+        {
+            var piece = J30_SaveLoadBuildings.PowerCable(s);
+            piece.itemName = "Power Cable";
+            kind = s.AddItem(piece.itemName, 200, 50);
+            kind.WorldObject = BuildingPieces.Child(piece.transform.parent.gameObject, "CablePickup");
+            kind.WorldObject.AddComponent<SimpleItemPickup>().m_DefaultItem = kind.Name;
+            var device = GameScene.Generator(12f);
+            generator = device.gameObject.AddComponent<EntityEventHandler>();
+            device.gameObject.AddComponent<EntityDeathHandler>().DoOnDeath.AddListener(device.gameObject.AddComponent<UnitVitals>().basicDeathMethod);
+            generatorOut = J30_SaveLoadBuildings.Device(device, 1, false, new Vector3(2, 0, 1));
+            heaterIn = J30_SaveLoadBuildings.Device(J23_PowerTick.LampPost(), 2, true, new Vector3(0, 0, 1));
+        });
+        scene.DataManager.ClickStartButton();
+        scene.HotbarContainer.TryAddItem(kind, 15);
+        EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
+
+        // Drawn from the hotbar, plugged from the generator to the heater, saved and loaded (the load gives fresh plugs: an end once
+        // plugged could not be let go again, issue 78's item 1); the heater end pulled out (interact) and let go (cancel).
+        J19_HotbarEquip.Hold("Hotbar1", 1);
+        var end = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
+        J22_CablesAndPipes.Plug(scene, generatorOut, end);
+        J22_CablesAndPipes.Plug(scene, heaterIn, end.secondDragCable);
+        scene = scene.SaveAndLoad();
+        var start = Assert.Single(Object.FindObjectsOfType<PowerDragCable>(), p => !p.isEnd && p.gameObject.activeInHierarchy);
+        end = start.secondDragCable;
+        J33_DragBuilder.Press(scene, "Interact");
+        J33_DragBuilder.Press(scene, "Cancel");
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.Null(start.transform.parent);
+
+        Hit(generator, -500f);
+        Frames(2);
+        Assert.Equal(15, Assert.Single(Object.FindObjectsOfType<SimpleItemPickup>()).ItemToAdd.CurrentInStack);
+        Assert.True(end == null && start == null, "a plug of the rolled-up cable is left");
     }
 
     static void Hit(EntityEventHandler entity, float delta)

@@ -357,8 +357,9 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         }
 
         /// <summary>
-        /// Both ends are pulled out, the cable building is removed and its cable items are dropped
-        /// where this end lies. Done once per cable.
+        /// Both ends are pulled out, the cable building and both ends (wherever they lie, a let-go
+        /// end is not under the cable) are removed and its cable items are dropped where this end
+        /// lies. Done once per cable.
         /// </summary>
         public void rollCableAndCreatePickup()
         {
@@ -385,6 +386,9 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
                 cableBuildingPiece.DelData();
                 Destroy(cableBuildingPiece.gameObject);
             }
+            if (secondDragCable != null)
+                Destroy(secondDragCable.gameObject);
+            Destroy(gameObject);
         }
 
         public abstract void AfterConnect(int id);

@@ -74,15 +74,7 @@ public class J22_CablesAndPipes : EngineTest
         Socket lampIn = null;
         var scene = GameScene.NewFreePlay(false, s =>
         {
-            J33_DragBuilder.Body(s, false);
-            var piece = CablePrefab<PowerDragCable>("PowerCable");
-            foreach (var plug in piece.GetComponentsInChildren<PowerDragCable>(true)) // a plug is looked at, carried in the small hold and sparks
-            {
-                plug.gameObject.AddComponent<BoxCollider>();
-                Set(plug, "animationSupportType", DragableObject.AnimationSupport.Small);
-                plug.sparkParticle = BuildingPieces.Child(plug.gameObject, "Spark").AddComponent<ParticleSystem>();
-            }
-            Hands(s, "Power Cable", piece);
+            J30_SaveLoadBuildings.PowerCable(s);
             var lamp = J23_PowerTick.LampPost();
             lamp.transform.position = new Vector3(0, 0, 1);
             lampIn = GameScene.PowerSocket(lamp, true);

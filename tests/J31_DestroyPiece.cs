@@ -101,19 +101,16 @@ public class J31_DestroyPiece : EngineTest
         scene.HotbarContainer.TryAddItem(kind, 15);
         EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
 
-        // Drawn from the hotbar, plugged from the generator to the heater, saved and loaded (the load gives fresh plugs: an end once
-        // plugged could not be let go again, issue 78's item 1); the heater end pulled out (interact) and let go (cancel).
+        // Drawn from the hotbar, plugged from the generator to the heater; the heater end pulled out (interact) and let go (cancel).
         J19_HotbarEquip.Hold("Hotbar1", 1);
-        var end = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
-        J22_CablesAndPipes.Plug(scene, generatorOut, end);
-        J22_CablesAndPipes.Plug(scene, heaterIn, end.secondDragCable);
-        scene = scene.SaveAndLoad();
-        var start = Assert.Single(Object.FindObjectsOfType<PowerDragCable>(), p => !p.isEnd && p.gameObject.activeInHierarchy);
-        end = start.secondDragCable;
+        var start = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
+        var end = start.secondDragCable;
+        J22_CablesAndPipes.Plug(scene, generatorOut, start);
+        J22_CablesAndPipes.Plug(scene, heaterIn, end);
         J33_DragBuilder.Press(scene, "Interact");
         J33_DragBuilder.Press(scene, "Cancel");
         Assert.Null(scene.Player.SelectedDragableObject.Get());
-        Assert.Null(start.transform.parent);
+        Assert.Null(end.transform.parent);
 
         Hit(generator, -500f);
         Frames(2);

@@ -233,7 +233,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 
         /// <summary>
         /// The player plugs the held end into socket: the end is let go first, then it is plugged.
-        /// A socket already in use or the socket the other end sits in is refused.
+        /// Refused when the end is already plugged or the socket holds this cable's other end.
         /// </summary>
         public bool FoundPowerPlug(Socket socket, bool addNode = true, bool setDevicesConnection = true)
         {

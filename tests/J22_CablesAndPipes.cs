@@ -12,8 +12,10 @@ using Xunit;
 /// in socket links them and the room gets the generator's power; a cable from one generator's out socket to another's
 /// out socket is refused. CableSystemFPObject.On_Draw (the player equips cable, FPManager draws the cable tool): a cable
 /// takes 15 from hand and inventory, too little is refused; the player holds the laid cable's end. WaterPlugSocket.OnInteract:
-/// a drawn pipe's ends plugged in at a pump's out socket and a tank's in socket link pump and tank. An end the player plugged in,
-/// pulled out by the interact key and let go by the cancel key is free and nothing is carried.
+/// a drawn pipe's ends plugged in at a pump's out socket and a tank's in socket link pump and tank. By the player's keys alone
+/// (the hotbar key draws the cable, interact looking at a socket opens it and plugs the carried end, interact looking at a
+/// plugged end pulls it out, cancel lets it go): an end plugged into a lamp, pulled out, plugged into another lamp and pulled
+/// out there, then let go, is free and nothing is carried.
 /// </summary>
 public class J22_CablesAndPipes : EngineTest
 {
@@ -70,14 +72,18 @@ public class J22_CablesAndPipes : EngineTest
     [Fact]
     public void EndPluggedByThePlayerIsLetGoByCancelOnceTakenOut()
     {
-        // Free play with a lamp ahead of the player, the laid power cable's prefab and the player's hands with the cable tool.
-        Socket lampIn = null;
+        // Free play with a lamp ahead of the player and another 3 m to his right, the laid power cable's prefab and the
+        // player's hands with the cable tool.
+        Socket lampIn = null, otherIn = null;
         var scene = GameScene.NewFreePlay(false, s =>
         {
             J30_SaveLoadBuildings.PowerCable(s);
             var lamp = J23_PowerTick.LampPost();
             lamp.transform.position = new Vector3(0, 0, 1);
             lampIn = GameScene.PowerSocket(lamp, true);
+            var other = J23_PowerTick.LampPost();
+            other.transform.position = new Vector3(3, 0, 1);
+            otherIn = GameScene.PowerSocket(other, true);
         });
         scene.DataManager.ClickStartButton();
         scene.HotbarContainer.TryAddItem(scene.AddItem("Power Cable", 200, 50), 15);
@@ -85,14 +91,28 @@ public class J22_CablesAndPipes : EngineTest
 
         J19_HotbarEquip.Hold("Hotbar1", 1); // drawn, its end carried
         var end = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
-        Plug(scene, lampIn, end);
+        J33_DragBuilder.Press(scene, "Interact"); // the hold plays
+        PlugByKeys(scene);
         Assert.Same(lampIn, end.Socket);
+        J33_DragBuilder.Press(scene, "Interact"); // pulled out
+        scene.Player.transform.position = new Vector3(3, 0, 0); // looking at the other lamp
+        PlugByKeys(scene);
+        Assert.Same(otherIn, end.Socket);
         J33_DragBuilder.Press(scene, "Interact"); // pulled out
         J33_DragBuilder.Press(scene, "Cancel"); // let go
         Assert.Null(scene.Player.SelectedDragableObject.Get());
         Assert.Null(end.Socket);
+        Assert.False(otherIn.GetComponentInParent<PowerPlugSocket>().Connected);
         Assert.False(lampIn.GetComponentInParent<PowerPlugSocket>().Connected);
         Assert.Null(end.connectedHub);
+    }
+
+    /// <summary>Interact looking at a closed socket opens it; once open, Interact plugs the carried end in.</summary>
+    static void PlugByKeys(GameScene scene)
+    {
+        J33_DragBuilder.Press(scene, "Interact");
+        Frames(120);
+        J33_DragBuilder.Press(scene, "Interact");
     }
 
     /// <summary>The player opens the socket, picks up the cable end and plugs it in.</summary>

@@ -210,6 +210,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         /// <summary>Hands this end to the player to drag (a freshly laid cable).</summary>
         public void OnInteractEndIDragCable(PlayerEventHandler player)
         {
+            player.ChangeEquippedItem.Try(null, true);
+            PlayerAnimatorController.Instance.SetDragType(GetDragId());
             OnInteract(player);
         }
 
@@ -246,6 +248,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             {
                 EndDragFunctionWrapWithoutDrop();
                 dragAnimationActive = false;
+                PlayerAnimatorController.Instance.SetDragType(-1);
             }
             return FoundPlugWithoutPlayerDragCondition(socket, addNode, setDevicesConnection);
         }
@@ -291,6 +294,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
                 plug = node;
                 node.transform.position = position;
                 node.transform.rotation = rotation;
+                transform.SetParent(node.transform);
+                transform.localPosition = Vector3.zero;
 
                 Quaternion plugRotation = plug.transform.rotation;
                 if (isEnd)

@@ -10,7 +10,7 @@ using Xunit;
 /// (BuildingData.DeleteData) and announces the destruction; the other piece's record stays. A destroyed room between two
 /// others splits their building in two. A destroyed hull room takes its leaks, open or not, with it. A device destroyed by a
 /// fatal hit (UnitVitals.basicDeathMethod) rolls up its cable: the cable's items lie as a pickup and no plug of it is left,
-/// not even an end let go at the scene root.</summary>
+/// not even an end let go at the scene root, and an end the player carries is let go.</summary>
 public class J31_DestroyPiece : EngineTest
 {
     [Fact]
@@ -96,6 +96,7 @@ public class J31_DestroyPiece : EngineTest
             device.gameObject.AddComponent<EntityDeathHandler>().DoOnDeath.AddListener(device.gameObject.AddComponent<UnitVitals>().basicDeathMethod);
             generatorOut = J30_SaveLoadBuildings.Device(device, 1, false, new Vector3(2, 0, 1));
             heaterIn = J30_SaveLoadBuildings.Device(J23_PowerTick.LampPost(), 2, true, new Vector3(0, 0, 1));
+            heaterIn.PieceOffsets.Add(new Socket.PieceOffset(piece, new Vector3(0, 0, -0.3f), Vector3.zero)); // its plug seats before it, so a let-go end is looked at first
         });
         scene.DataManager.ClickStartButton();
         scene.HotbarContainer.TryAddItem(kind, 15);
@@ -111,11 +112,16 @@ public class J31_DestroyPiece : EngineTest
         J33_DragBuilder.Press(scene, "Cancel");
         Assert.Null(scene.Player.SelectedDragableObject.Get());
         Assert.Null(end.transform.parent);
+        J33_DragBuilder.Press(scene, "Interact"); // the let-go end taken again: carried when the generator dies
+        Assert.Same(end, scene.Player.SelectedDragableObject.Get());
 
         Hit(generator, -500f);
         Frames(2);
         Assert.Equal(15, Assert.Single(Object.FindObjectsOfType<SimpleItemPickup>()).ItemToAdd.CurrentInStack);
         Assert.True(end == null && start == null, "a plug of the rolled-up cable is left");
+        Assert.Null(scene.Player.SelectedDragableObject.Get());
+        Assert.False(scene.Player.DragObject.Active, "the drag of the destroyed end goes on");
+        Assert.True(scene.Body.NoPickupTypeChosen, "the hold's pickup type is kept");
     }
 
     static void Hit(EntityEventHandler entity, float delta)

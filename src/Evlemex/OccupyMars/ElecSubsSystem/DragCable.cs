@@ -358,15 +358,17 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         }
 
         /// <summary>
-        /// Both ends are pulled out, the cable building and both ends (wherever they lie, a let-go
-        /// end is not under the cable) are removed and its cable items are dropped where this end
-        /// lies. Done once per cable.
+        /// Both ends are pulled out, an end the player carries is let go as the cancel key does, the
+        /// cable building and both ends (wherever they lie, a let-go end is not under the cable) are
+        /// removed and its cable items are dropped where this end lies. Done once per cable.
         /// </summary>
         public void rollCableAndCreatePickup()
         {
             if (rolledUp)
                 return;
             rolledUp = true;
+            if (IsConnectedToPlayer || (secondDragCable != null && secondDragCable.IsConnectedToPlayer))
+                GameController.LocalPlayer.DragObject.TryStop();
             if (secondDragCable != null)
             {
                 secondDragCable.rolledUp = true;

@@ -86,7 +86,7 @@ public class J22_CablesAndPipes : EngineTest
             otherIn = GameScene.PowerSocket(other, true);
         });
         scene.DataManager.ClickStartButton();
-        scene.HotbarContainer.TryAddItem(scene.AddItem("Power Cable", 200, 50), 15);
+        scene.HotbarContainer.TryAddItem(scene.AddItem("Power Cable", 200, 50), 30);
         EngineHost.Frame(1f); // the player's input handler picks the walking controls a second in
 
         J19_HotbarEquip.Hold("Hotbar1", 1); // drawn, its end carried
@@ -94,11 +94,20 @@ public class J22_CablesAndPipes : EngineTest
         J33_DragBuilder.Press(scene, "Interact"); // the hold plays
         PlugByKeys(scene);
         Assert.Same(lampIn, end.Socket);
+        J33_DragBuilder.Press(scene, "Interact"); // pulled out, in the player's hold
+        Assert.Same(scene.Body.largeDragObjectParent, end.transform.parent);
+        J33_DragBuilder.Press(scene, "Interact"); // the socket left open takes it back
+        Assert.Same(lampIn, end.Socket);
         J33_DragBuilder.Press(scene, "Interact"); // pulled out
         scene.Player.transform.position = new Vector3(3, 0, 0); // looking at the other lamp
         PlugByKeys(scene);
         Assert.Same(otherIn, end.Socket);
         J33_DragBuilder.Press(scene, "Interact"); // pulled out
+        J33_DragBuilder.Press(scene, "Hotbar1"); // a second cable drawn, its end taken instead
+        Assert.NotSame(end, scene.Player.SelectedDragableObject.Get());
+        Assert.True(scene.Player.DragObject.Active);
+        Assert.False(PlayerInputHandler.BlockInteraction);
+        Assert.NotSame(scene.Body.largeDragObjectParent, end.transform.parent); // the first one let go
         J33_DragBuilder.Press(scene, "Cancel"); // let go
         Assert.Null(scene.Player.SelectedDragableObject.Get());
         Assert.Null(end.Socket);
@@ -160,9 +169,13 @@ public class J22_CablesAndPipes : EngineTest
         Assert.Equal(4, scene.Backpack.GetItemCount(kind.Name));
         Assert.Null(scene.Player.EquippedItem.Get()); // put away
         Assert.Null(scene.Player.SelectedDragableObject.Get());
+        scene.HotbarContainer.TryAddItem(kind, 1); // 15, landing in the selected slot as a pickup does with the backpack full
+        Frames(2);
+        Assert.Null(scene.Player.SelectedDragableObject.Get()); // nothing drawn without the key
+        Assert.Equal(11, scene.HotbarContainer.GetItemCount(kind.Name));
 
-        scene.Backpack.TryAddItem(kind, 8);
-        Assert.True(scene.Hotbar.TrySelectSlot(0)); // 18: the same slot again draws it
+        scene.Backpack.TryAddItem(kind, 7);
+        Assert.True(scene.Hotbar.TrySelectSlot(0)); // 22: the same slot again draws it
         Frames(2);
         Assert.Equal(0, scene.HotbarContainer.GetItemCount(kind.Name));
         Assert.Equal(7, scene.Backpack.GetItemCount(kind.Name));

@@ -96,7 +96,6 @@ public class J31_DestroyPiece : EngineTest
             device.gameObject.AddComponent<EntityDeathHandler>().DoOnDeath.AddListener(device.gameObject.AddComponent<UnitVitals>().basicDeathMethod);
             generatorOut = J30_SaveLoadBuildings.Device(device, 1, false, new Vector3(2, 0, 1));
             heaterIn = J30_SaveLoadBuildings.Device(J23_PowerTick.LampPost(), 2, true, new Vector3(0, 0, 1));
-            heaterIn.PieceOffsets.Add(new Socket.PieceOffset(piece, new Vector3(0, 0, -0.3f), Vector3.zero)); // its plug seats before it, so a let-go end is looked at first
         });
         scene.DataManager.ClickStartButton();
         scene.HotbarContainer.TryAddItem(kind, 15);
@@ -112,6 +111,7 @@ public class J31_DestroyPiece : EngineTest
         J33_DragBuilder.Press(scene, "Cancel");
         Assert.Null(scene.Player.SelectedDragableObject.Get());
         Assert.Null(end.transform.parent);
+        scene.Player.transform.position = new Vector3(0, 0, -1); // a step back, looking at it where the hold let it go
         J33_DragBuilder.Press(scene, "Interact"); // the let-go end taken again: carried when the generator dies
         Assert.Same(end, scene.Player.SelectedDragableObject.Get());
 

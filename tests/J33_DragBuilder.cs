@@ -342,7 +342,7 @@ public class J33_DragBuilder : EngineTest
     }
 
     /// <summary>The player presses the button (a frame down, then up) and real time passes (the double click's wait, the game's
-    /// polled waits); the animator goes on as its transitions would: with a pickup type set (its pickup layer on), into the pick-up and on to the hold; with none, out of them.</summary>
+    /// polled waits); the animator goes on as its transitions would: at a repick, into the pick-up again; with a pickup type set (its pickup layer on), into the pick-up and on to the hold; with none, out of them.</summary>
     internal static void Press(GameScene scene, string button)
     {
         var input = Rewired.ReInput.players.GetPlayer(0);
@@ -354,7 +354,8 @@ public class J33_DragBuilder : EngineTest
             System.Threading.Thread.Sleep(300);
             Frames(10);
             var animator = scene.Body.GetComponent<Animator>();
-            if (!scene.Body.IsPickupLayerActive) animator.Play("Empty", 4);
+            if (animator.GetBool("Repick")) { animator.ResetTrigger("Repick"); animator.Play("pickup_large", 4); }
+            else if (!scene.Body.IsPickupLayerActive) animator.Play("Empty", 4);
             else if (!scene.Body.IsHoldAnimationActive) animator.Play(scene.Body.IsPickupAnimationActive ? "pickup_large_idle" : "pickup_large", 4);
         }
     }

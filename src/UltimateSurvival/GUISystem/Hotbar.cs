@@ -155,7 +155,7 @@ namespace UltimateSurvival.GUISystem
             if (selected == null || selected.ItemHolder != holder)
                 return;
             var player = GameController.LocalPlayer;
-            if (player == null)
+            if (player == null || player.EquippedItem.Get() == null)
                 return;
             var item = holder.CurrentItem;
             if (player.EquippedItem.Get() != item)

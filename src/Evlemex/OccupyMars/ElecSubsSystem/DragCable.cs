@@ -204,6 +204,9 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             {
                 ForceDisconnect();
             }
+            if (player.SelectedDragableObject.Get() != null && !IsConnectedToPlayer)
+                PlayerAnimatorController.Instance.IsRepicking = true;
+            SetObjectSize();
             base.OnInteract(player);
         }
 

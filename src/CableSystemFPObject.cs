@@ -26,8 +26,8 @@ public class CableSystemFPObject : FPObject, IFpObjectStateEvents
 
     public override void On_Draw(SavableItem correspondingItem)
     {
-        // Visibility is reported as true before any check. Only a successful spawn reports false
-        // again.
+        // Visibility is reported as true before any check, and false again once a cable is laid or
+        // the tool is holstered.
         OnVisibilityStateChanged?.Invoke(this.ObjectName, true);
         if (!CheckDrawCondition(correspondingItem))
         {
@@ -146,6 +146,7 @@ public class CableSystemFPObject : FPObject, IFpObjectStateEvents
     {
         IsEnabled = false;
         CorrespondingItem = null;
+        OnVisibilityStateChanged?.Invoke(this.ObjectName, false);
     }
 
     /// <summary>

@@ -14,8 +14,8 @@ using Xunit;
 /// takes 15 from hand and inventory, too little is refused; the player holds the laid cable's end. WaterPlugSocket.OnInteract:
 /// a drawn pipe's ends plugged in at a pump's out socket and a tank's in socket link pump and tank. By the player's keys alone
 /// (the hotbar key draws the cable, interact looking at a socket opens it and plugs the carried end, interact looking at a
-/// plugged end pulls it out, cancel lets it go): an end plugged into a lamp, pulled out, plugged into another lamp and pulled
-/// out there, then let go, is free and nothing is carried.
+/// plugged end pulls it out, cancel lets it go): an end refused at a pump's water socket stays carried; plugged into a lamp,
+/// pulled out, plugged into another lamp and pulled out there, then let go, it is free and nothing is carried.
 /// </summary>
 public class J22_CablesAndPipes : EngineTest
 {
@@ -72,8 +72,8 @@ public class J22_CablesAndPipes : EngineTest
     [Fact]
     public void EndPluggedByThePlayerIsLetGoByCancelOnceTakenOut()
     {
-        // Free play with a lamp ahead of the player and another 3 m to his right, the laid power cable's prefab and the
-        // player's hands with the cable tool.
+        // Free play with a lamp ahead of the player, another 3 m to his right, a pump 3 m to his left, the laid power
+        // cable's prefab and the player's hands with the cable tool.
         Socket lampIn = null, otherIn = null;
         var scene = GameScene.NewFreePlay(false, s =>
         {
@@ -84,6 +84,7 @@ public class J22_CablesAndPipes : EngineTest
             var other = J23_PowerTick.LampPost();
             other.transform.position = new Vector3(3, 0, 1);
             otherIn = GameScene.PowerSocket(other, true);
+            Water("Pump", d => d.isProduce = true).transform.position = new Vector3(-3, 0, 1);
         });
         scene.DataManager.ClickStartButton();
         scene.HotbarContainer.TryAddItem(scene.AddItem("Power Cable", 200, 50), 30);
@@ -91,9 +92,19 @@ public class J22_CablesAndPipes : EngineTest
 
         J19_HotbarEquip.Hold("Hotbar1", 1); // drawn, its end carried
         var end = scene.Player.SelectedDragableObject.Get().GetComponent<PowerDragCable>();
+        var start = end.secondDragCable;
+        var animator = scene.Body.GetComponent<Animator>();
+        Assert.Equal(end.GetDragId(), animator.GetInteger("pickupType")); // the hold it is carried in
         J33_DragBuilder.Press(scene, "Interact"); // the hold plays
+        scene.Player.transform.position = new Vector3(-3, 0, 0); // looking at the pump's water socket
+        J33_DragBuilder.Press(scene, "Interact"); // refused, still carried
+        Assert.Same(end, scene.Player.SelectedDragableObject.Get());
+        Assert.True(scene.Player.DragObject.Active);
+        Assert.Same(scene.Body.largeDragObjectParent, end.transform.parent);
+        scene.Player.transform.position = Vector3.zero;
         PlugByKeys(scene);
         Assert.Same(lampIn, end.Socket);
+        Assert.All(end.GetComponentsInChildren<Transform>(true), t => Assert.Equal(0, t.gameObject.layer)); // off the hands' layer
         J33_DragBuilder.Press(scene, "Interact"); // pulled out, in the player's hold
         Assert.Same(scene.Body.largeDragObjectParent, end.transform.parent);
         J33_DragBuilder.Press(scene, "Interact"); // the socket left open takes it back
@@ -114,6 +125,11 @@ public class J22_CablesAndPipes : EngineTest
         Assert.False(otherIn.GetComponentInParent<PowerPlugSocket>().Connected);
         Assert.False(lampIn.GetComponentInParent<PowerPlugSocket>().Connected);
         Assert.Null(end.connectedHub);
+        scene.Player.transform.position = new Vector3(0, 0, -2); // looking at the first cable's other end
+        J33_DragBuilder.Press(scene, "Interact");
+        Assert.Same(start, scene.Player.SelectedDragableObject.Get());
+        Assert.Same(scene.Body.largeDragObjectParent, start.transform.parent);
+        Assert.Equal(start.GetDragId(), animator.GetInteger("pickupType"));
     }
 
     /// <summary>Interact looking at a closed socket opens it; once open, Interact plugs the carried end in.</summary>
@@ -227,7 +243,13 @@ public class J22_CablesAndPipes : EngineTest
         Set(tool, "m_ObjectName", item);
         tool.cablePrefab = prefab.gameObject;
         hands.AddComponent<FPManager>();
-        var rover = new GameObject("Driving"); // the rover's panel, whose light trigger tells whether the player is in the rover
+        RoverPanel();
+    }
+
+    /// <summary>The rover's panel, whose light trigger tells the cable tool whether the player is in the rover.</summary>
+    internal static void RoverPanel()
+    {
+        var rover = new GameObject("Driving");
         rover.SetActive(false);
         GameScene.RoverPanel(CrainManipulation.Instance, rover.AddComponent<RoverEnabler>());
     }

@@ -116,7 +116,7 @@ public class J30_SaveLoadBuildings : EngineTest
         piece.gameObject.AddComponent<EntityEventHandler>(); // what a building's load reads: its vitals, its tube's material
         piece.gameObject.AddComponent<UnitVitals>();
         piece.GetComponent<CableSystemFreezeTube>().tubeRenderer.GetComponent<MeshRenderer>().material = new Material((Shader)null);
-        foreach (var plug in piece.GetComponentsInChildren<PowerDragCable>(true)) // a plug is looked at, carried in the small hold and sparks
+        foreach (var plug in piece.GetComponentsInChildren<PowerDragCable>(true)) // a plug is looked at, serialized for the small hold (its box gives the large one) and sparks
         {
             plug.gameObject.AddComponent<BoxCollider>();
             Set(plug, "animationSupportType", DragableObject.AnimationSupport.Small);

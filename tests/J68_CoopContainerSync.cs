@@ -104,7 +104,8 @@ public class J68_CoopContainerSync : EngineTest
     /// gameplay scene): the host's network player finds the local player and binds his hands' tools to its network tools
     /// (LocalPlayer.AttachNetworkPlayer); the site the player places is spawned on the network (NetworkBuildingsHelper →
     /// NetworkBuilding), the welder drawn from the hotbar builds it with the attack button held, and each hit reaches the
-    /// network welder (NetworkFPTool), which shows its trail where the welder hits. A large pickup the player then takes up
+    /// network welder (NetworkFPTool), which shows its trail where the welder hits. A cable draw refused for too little cable
+    /// leaves the avatar's cable coil hidden (CableSystemFPObject's visibility → NetworkFPRoot). A large pickup the player then takes up
     /// (NetworkPickup → NetworkPlayerObjectsInHands, its held item's SyncVar hook run on the host) is shown in the avatar's big hold.</summary>
     [Fact]
     public void WelderBuildsASiteInAHostedFreePlayGame()
@@ -130,7 +131,11 @@ public class J68_CoopContainerSync : EngineTest
         Set(welderCopy.AddComponent<NetworkFPTool>(), "toolType", PlayerTools.Welder);
         var networkTool = welderCopy.AddComponent<NetworkFPObject>();
         Set(networkTool, "objectName", "Welder");
-        Set(root, "networkTools", new List<NetworkFPObject> { networkTool });
+        var cableCopy = BuildingPieces.Child(tools, "Power Cable"); // the cable coil shown to the others, off until drawn
+        cableCopy.SetActive(false);
+        var networkCable = cableCopy.AddComponent<NetworkFPObject>();
+        Set(networkCable, "objectName", "Power Cable");
+        Set(root, "networkTools", new List<NetworkFPObject> { networkTool, networkCable });
         // The avatar's hands: what the player carries is shown at its small or big attach point.
         var hands = avatar.AddComponent<NetworkPlayerObjectsInHands>();
         Set(networkPlayer, "objectsInHands", hands);
@@ -145,9 +150,14 @@ public class J68_CoopContainerSync : EngineTest
         {
             // The player's body and hands (their tools under the local root), bound to the network player by his LocalPlayer.
             var model = s.Body.gameObject;
+            var handsGo = BuildingPieces.Child(s.Player.gameObject, "FPManager");
+            handsGo.SetActive(false);
+            var cable = BuildingPieces.Child(handsGo, "Power Cable").AddComponent<CableSystemFPObject>();
+            Set(cable, "m_ObjectName", "Power Cable");
             var welder = s.Hands("Welder", PlayerTools.Welder, FPTool.ToolPurpose.BuildObjects);
+            J22_CablesAndPipes.RoverPanel();
             var localRoot = welder.transform.parent.gameObject.AddComponent<LocalFPRoot>();
-            Set(localRoot, "fpObjects", new List<FPObject> { welder });
+            Set(localRoot, "fpObjects", new List<FPObject> { welder, cable });
             var local = s.Player.gameObject.AddComponent<LocalPlayer>();
             Set(local, "localFpRoot", localRoot);
             Set(local, "animatorSync", model.AddComponent<AnimatorSync>());
@@ -210,6 +220,12 @@ public class J68_CoopContainerSync : EngineTest
         Set(lootPickup, "initializeOnStart", true);
         lootPickup.PickupPrefab = steel;
         scene.Player.transform.SetPositionAndRotation(new Vector3(5f, 0f, 0f), Quaternion.identity);
+        // Away from the site, too little cable drawn from the hotbar: refused, and the avatar's coil is hidden again.
+        scene.HotbarContainer.TryAddItem(scene.AddItem("Power Cable", 200, 50), 14);
+        EngineHost.Frame(1f); // the welder put away
+        J19_HotbarEquip.Hold("Hotbar2", 1);
+        Assert.Null(scene.Player.EquippedItem.Get());
+        Assert.False(NetworkClient.localPlayer.GetComponentInChildren<NetworkFPRoot>().transform.Find("Power Cable").gameObject.activeSelf);
         NetworkServer.Spawn(Object.Instantiate(loot, new Vector3(5f, 0f, 1f), Quaternion.identity));
         Frames(2);
         J18_PickupSaved.TakeUp(scene.Body.GetComponent<Animator>());

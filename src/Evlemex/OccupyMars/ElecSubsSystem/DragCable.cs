@@ -210,10 +210,18 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             base.OnInteract(player);
         }
 
+        /// <summary>The hold type is worked out when the end is first looked at, so the press already reads it.</summary>
+        public override void OnRaycastStart(PlayerEventHandler player, bool allowInteraction)
+        {
+            SetObjectSize();
+            base.OnRaycastStart(player, allowInteraction);
+        }
+
         /// <summary>Hands this end to the player to drag (a freshly laid cable).</summary>
         public void OnInteractEndIDragCable(PlayerEventHandler player)
         {
             player.ChangeEquippedItem.Try(null, true);
+            SetObjectSize();
             PlayerAnimatorController.Instance.SetDragType(GetDragId());
             OnInteract(player);
         }
@@ -237,8 +245,9 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
         #region Plugging
 
         /// <summary>
-        /// The player plugs the held end into socket: the end is let go first, then it is plugged.
-        /// Refused when the end is already plugged or the socket holds this cable's other end.
+        /// The player plugs the held end into socket: the end is plugged first, then let go, back on its
+        /// own layers. Refused, the end stays carried, when the end is already plugged, the socket holds
+        /// this cable's other end or the socket doesn't take it.
         /// </summary>
         public bool FoundPowerPlug(Socket socket, bool addNode = true, bool setDevicesConnection = true)
         {
@@ -247,13 +256,16 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
             if (secondDragCable != null && secondDragCable.socket == socket)
                 return false;
 
+            if (!FoundPlugWithoutPlayerDragCondition(socket, addNode, setDevicesConnection))
+                return false;
             if (IsConnectedToPlayer)
             {
                 EndDragFunctionWrapWithoutDrop();
                 dragAnimationActive = false;
                 PlayerAnimatorController.Instance.SetDragType(-1);
+                gameObject.LoadCacheLayers(cachedLayers, children);
             }
-            return FoundPlugWithoutPlayerDragCondition(socket, addNode, setDevicesConnection);
+            return true;
         }
 
         /// <summary>

@@ -25,11 +25,13 @@ public class AchievementsUI : MonoBehaviour
         max = _max;
         if (max > content.transform.childCount)
         {
+            Color lockedColor = content.transform.GetChild(0).GetComponent<Image>().color;
             for (int i = 0; i < max; i++)
             {
                 if (i >= content.transform.childCount)
                 {
                     Instantiate(content.transform.GetChild(0), content.transform);
+                    content.transform.GetChild(i).GetComponent<Image>().color = lockedColor;
                 }
                 if(i< current)
                 {

@@ -325,7 +325,7 @@ public class AirCompressorTool : FPTool
 		// `_moveClicked` stays true while the axis is held, so one press moves the selection one
 		// step. A positive axis steps down.
 		bool flag = false;
-		if (UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarPlayerMovement.plantsCrateVertical != 0f)
+		if (UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarPlayerMovement.plantsCrateVertical != 0f && _savableItemsList.Count > 0)
 		{
 			flag = true;
 			if (!_moveClicked)

@@ -110,7 +110,11 @@ public class AirlockBase : InteractableObject
     {
         // Needs at least two rooms. With fewer, nothing starts.
         if (pieceParameters.RoomHandler.Rooms.Count > 1)
+        {
+            if (swappingCoroutine != null)
+                StopCoroutine(swappingCoroutine);
             swappingCoroutine = StartCoroutine(swapping());
+        }
 
     }
 

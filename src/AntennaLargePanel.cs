@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening.Plugins.Core.PathCore;
 using Evlemex.OccupyMars.FuseManagement;
 using UltimateSurvival;
@@ -43,7 +44,7 @@ public class AntennaLargePanel : MonoBehaviour
     public GameObject rangeSticksParent;
     private Image[] rangeSticks;
 
-    private String typingText;
+    private String typingText = "";
 
     public GameObject secondaryLineRenderer;
 
@@ -95,8 +96,8 @@ public class AntennaLargePanel : MonoBehaviour
             if (powerOn)
             {
                 changePowerOn();
-                cantBePowerOn = true;
             }
+            cantBePowerOn = true;
         }
         else if (index == 2)
         {
@@ -164,9 +165,9 @@ public class AntennaLargePanel : MonoBehaviour
         setRangePower(rangePower);
         setPrimaryFrequency(primaryFrequency);
         setSecondaryFrequency(secondaryFrequency);
-        // This runs after setPrimaryFrequency, so it overwrites the typed buffer that call may
-        // have set.
-        primaryFrequencyText.text = typingText = "Freq: " +
+        // This runs after setPrimaryFrequency and only rewrites the label, keeping the typed buffer
+        // that call may have set.
+        primaryFrequencyText.text = "Freq: " +
                                                  string.Format("{0:0.00}",
                                                      Math.Round(primaryFrequency, 2).ToString("F2"));
         primaryPotentiometer.volume = primaryFrequency;
@@ -471,11 +472,11 @@ public class AntennaLargePanel : MonoBehaviour
         primaryFrequencyText.text = "Freq: " +
                                     string.Format("{0:0.00}",
                                         Math.Round(primaryFrequency, 2).ToString("F2"));
-        // A nonzero value replaces the buffer with its rounded form, so a typed "12.0" becomes
-        // "12". Zero keeps the buffer, so the clear key leaves it empty.
+        // A nonzero value replaces the buffer with its rounded form; the string overload then puts
+        // the typed text back. Zero keeps the buffer, so the clear key leaves it empty.
         if (primaryFrequency != 0)
         {
-            typingText = Math.Round(primaryFrequency, 2).ToString();
+            typingText = Math.Round(primaryFrequency, 2).ToString(CultureInfo.InvariantCulture);
         }
 
         drawPrimarySineWave();
@@ -483,13 +484,15 @@ public class AntennaLargePanel : MonoBehaviour
 
     public void setPrimaryFrequency(string howMany)
     {
+        string typed = howMany;
         // An empty buffer counts as 0, which lets the clear key reset the frequency.
         if (howMany.Length == 0)
         {
             howMany = "0";
         }
 
-        setPrimaryFrequency(float.Parse(howMany));
+        setPrimaryFrequency(float.Parse(howMany, CultureInfo.InvariantCulture));
+        typingText = typed;
     }
 
     public void setSecondaryFrequency(float howMany)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using DG.Tweening.Plugins.Core.PathCore;
 using Evlemex.OccupyMars.FuseManagement;
 using UltimateSurvival;
@@ -36,7 +37,7 @@ public class AntennaPanel : MonoBehaviour
     public InteractableButton powerButton;
     public InteractableButton stdbyButton;
 
-    private String typingText;
+    private String typingText = "";
 
     public Potentiometer primaryPotentiometer;
     public Potentiometer secondaryPotentiometer;
@@ -56,7 +57,7 @@ public class AntennaPanel : MonoBehaviour
         setPrimaryFrequency(primaryFrequency);
         setSecondaryFrequency(secondaryFrequency);
 
-        primaryFrequencyText.text = typingText = "Freq: " +
+        primaryFrequencyText.text = "Freq: " +
                                                  string.Format("{0:0.00}",
                                                      Math.Round(primaryFrequency, 2).ToString("F2"));
 
@@ -164,7 +165,7 @@ public class AntennaPanel : MonoBehaviour
                                         Math.Round(primaryFrequency, 2).ToString("F2"));
         if (primaryFrequency != 0)
         {
-            typingText = Math.Round(primaryFrequency, 2).ToString();
+            typingText = Math.Round(primaryFrequency, 2).ToString(CultureInfo.InvariantCulture);
         }
 
         drawPrimarySineWave();
@@ -172,12 +173,14 @@ public class AntennaPanel : MonoBehaviour
 
     public void setPrimaryFrequency(string howMany)
     {
+        string typed = howMany;
         if (howMany.Length == 0)
         {
             howMany = "0";
         }
 
-        setPrimaryFrequency(float.Parse(howMany));
+        setPrimaryFrequency(float.Parse(howMany, CultureInfo.InvariantCulture));
+        typingText = typed;
     }
 
     public void setSecondaryFrequency(float howMany)
@@ -237,9 +240,9 @@ public class AntennaPanel : MonoBehaviour
     /// </summary>
     public void fuseDisabled(Fuse fuse, int index)
     {
+        cantBePowerOn = true;
         if(powerOn){
             changePowerOn();
-            cantBePowerOn = true;
         }
 
     }

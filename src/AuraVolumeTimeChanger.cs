@@ -234,8 +234,15 @@ public class AuraVolumeTimeChanger : MonoBehaviour
                 }
                 else
                 {
-                    aura.densityInjection.strength = minValues.densityStrength;
-                    aura.lightInjection.injectionParameters.strength = minValues.lightStrength;
+                    if (!olympusManipulator)
+                    {
+                        aura.densityInjection.strength = minValues.densityStrength;
+                        aura.lightInjection.injectionParameters.strength = minValues.lightStrength;
+                    }
+                    else
+                    {
+                        densityInjection = minValues.densityStrength;
+                    }
                 }
 
             }

@@ -32,13 +32,13 @@ namespace AutomaticRobot
         {
             if (range <= 0.5f)
             {
-                var first_half = Vector3.Slerp(first.position, midPosition, range * 2f);
+                var first_half = Vector3.Lerp(first.position, midPosition, range * 2f);
 
                 return Mathfx.Sinerp(first.position, first_half + Vector3.up * DistanceValue(), range * 2f);
             }
             else
             {
-                var second_half = Vector3.Slerp(midPosition, second.position, (range - 0.5f) * 2f);
+                var second_half = Vector3.Lerp(midPosition, second.position, (range - 0.5f) * 2f);
 
                 return Mathfx.Coserp(second_half + Vector3.up * DistanceValue(), second.position, (range - 0.5f) * 2f);
             }

@@ -57,7 +57,7 @@ namespace AutomaticRobot
                 rot.y *= yAxisMultiplier;
                 rot.z *= zAxisMultiplier;
 
-                Quaternion prevRot = transform.localRotation;
+                Quaternion prevRot = transform.rotation;
 
                 // A blend speed of zero snaps straight to the target rotation.
                 if (blendSpeed == 0)

@@ -33,6 +33,7 @@ public class BigSnowman : GrabbableObject {
     {
         
             _rb.isKinematic = true;
+        CancelInvoke("DisablePhysics");
         // While held, every collider in _collidersToIgnore ignores every collider in the crane's
         // Point0 list. ReleaseObject restores the same pairs, so neither list should change
         // between grab and release.
@@ -85,7 +86,7 @@ public class BigSnowman : GrabbableObject {
         else if (collision.collider.name.Contains("Terrain"))
         {
             // Freezes all axes 2 seconds after touching a collider whose name contains "Terrain".
-            // Leaving such a trigger cancels the pending call.
+            // Grabbing it or leaving such a trigger cancels the pending call.
             Invoke("DisablePhysics", 2);
         }
     }
@@ -109,8 +110,8 @@ public class BigSnowman : GrabbableObject {
                     socket.GetPieceOffsetByName(this.gameObject.GetComponent<BuildingPiece>().Name, out pieceOffsetByName);
                     // The offset is turned from socket space into a world-space vector and added
                     // to the socket's world position.
-                    transform.localPosition = socket.transform.TransformVector(pieceOffsetByName.PositionOffset) + socket.transform.position;
-                    transform.rotation = pieceOffsetByName.RotationOffset;
+                    transform.position = socket.transform.TransformVector(pieceOffsetByName.PositionOffset) + socket.transform.position;
+                    transform.rotation = socket.transform.rotation * pieceOffsetByName.RotationOffset;
                     _rb.isKinematic = true;
                     // The socket's parent must have a Rigidbody. It stays kinematic until the
                     // snowman leaves the socket trigger.

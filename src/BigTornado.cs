@@ -314,6 +314,7 @@ public class BigTornado : MonoBehaviour, IWeather
         }
         SetQuality((QualityController.WeatherQualityLevel)Values.Graphics.WEATHER_QUALITY);
         visibility = 1;
+        enablingCounter = enablingTime * 0.0011f;
         createTornado = true;
         StartPosition();
         Moving();

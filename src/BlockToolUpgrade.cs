@@ -8,7 +8,7 @@ public class BlockToolUpgrade : MonoBehaviour
     public List<string> CanUpgradeList;
     void Start()
     {
-        if(instance != null) Destroy(this);
+        if(instance != null) { Destroy(this); return; }
         instance = this;
     }
 

@@ -68,10 +68,11 @@ public class BrokenQuadSpawner : MonoBehaviour
 
     private void SpawnQuad()
     {
-        // In co-op, quad is set only when the RPC callback fires. This path neither sets
-        // brokenQuadSpawned nor saves.
+        // In co-op, quad is set only when the RPC callback fires. This path sets
+        // brokenQuadSpawned but does not save.
         if (MarsCoopManager.CoopActive)
         {
+            brokenQuadSpawned = true;
             UltimateSurvival.MonoSingleton<VehiclesSpawner>.Instance.NetworkVehiclesSpawner.OnVehicleSpawnedRpc += OnCoopVehicleSpawned;
             UltimateSurvival.MonoSingleton<VehiclesSpawner>.Instance.NetworkVehiclesSpawner.CmdSpawnStartingDestroyedQuad(transform.position, transform.rotation);
         }

@@ -778,6 +778,8 @@ public class BuildStepByStep : BuildStepByStepBase
                             {
                                 StartCoroutine(MaterialflashesReverse(CurrVisableObject.transform));
                             }
+                            else
+                                Destroy(CurrVisableObject);
                         }
                         else
                             Destroy(CurrVisableObject);
@@ -793,6 +795,8 @@ public class BuildStepByStep : BuildStepByStepBase
                             {
                                 StartCoroutine(MaterialflashesReverse(CurrVisableObject.transform));
                             }
+                            else
+                                Destroy(CurrVisableObject);
                         }
                         else
                             Destroy(CurrVisableObject);

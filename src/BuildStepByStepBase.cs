@@ -103,7 +103,7 @@ public class BuildStepByStepBase : MonoBehaviour
     public void TryAddCircuitBoard(ItemData itemData, int amount, out int overallamount)
     {
         // Durability is read once, so every copy handed back in this call gets the same value.
-        float Durability = boardController.GetBoardDurability(itemData);
+        float Durability = GetBoardDurabilityOrDefault(itemData);
 
         int tempAmount = 0;
         int tempAmountSecond = 0;
@@ -161,6 +161,16 @@ public class BuildStepByStepBase : MonoBehaviour
     }
 
     /// <summary>
+    /// Durability from the board controller, or the item's own default when no controller is assigned.
+    /// </summary>
+    private float GetBoardDurabilityOrDefault(ItemData itemData)
+    {
+        if (boardController != null)
+            return boardController.GetBoardDurability(itemData);
+        return new SavableItem(itemData, 1, null).GetPropertyValue("Durability").Float.Current;
+    }
+
+    /// <summary>
     /// Method to add a standard item to the player's inventory.
     /// </summary>
     /// <param name="itemData">The item to add.</param>
@@ -215,7 +225,7 @@ public class BuildStepByStepBase : MonoBehaviour
             // boards are not dropped at all.
             if((boardController==null) || (boardController.isInstalled))
             {
-                float Durability = boardController.GetBoardDurability(itemData);
+                float Durability = GetBoardDurabilityOrDefault(itemData);
                 for (int j = 0; j < amount; j++)
                 {
                     SavableItem item = CreateSavableBoard(itemData, Durability);
@@ -305,10 +315,6 @@ public class BuildStepByStepBase : MonoBehaviour
             {
                 int val;
                 AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value, out val);
-                if (val < value)
-                {
-                    AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value - val, out valueNext);
-                }
                 itemData.Add(m_BuildStage.m_RequiredComponents[i].m_Components);
                 amount.Add(val + valueNext);
             }
@@ -340,10 +346,6 @@ public class BuildStepByStepBase : MonoBehaviour
             {
                 int val;
                 AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value, out val);
-                if (val < value)
-                {
-                    AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value - val, out valueNext);
-                }
                 itemData.Add(m_BuildStage.m_RequiredComponents[i].m_Components);
                 amount.Add(val + valueNext);
             }

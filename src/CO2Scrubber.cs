@@ -306,7 +306,7 @@ public class CO2Scrubber : MonoBehaviour, IObjectInitializer, IPoweredDevice, IS
 
     public void ManageCooler()
     {
-        if (valvesAreBlocked)
+        if (valvesAreBlocked || switchCor != null)
         {
             return;
         }
@@ -325,7 +325,7 @@ public class CO2Scrubber : MonoBehaviour, IObjectInitializer, IPoweredDevice, IS
 
     public void ManageCooler2()
     {
-        if (valvesAreBlocked)
+        if (valvesAreBlocked || switchCor != null)
         {
             return;
         }
@@ -445,6 +445,12 @@ public class CO2Scrubber : MonoBehaviour, IObjectInitializer, IPoweredDevice, IS
 
         CheckCounters();
         valveCor = null;
+        // A start made while the valve turned checked the old heat.
+        if (scrubberIsActivated && temperatureCounter >= 100)
+        {
+            StopScrubber();
+            explode();
+        }
         SendSynchronizeScrubberParametersRequest();
     }
     #endregion
@@ -507,6 +513,13 @@ public class CO2Scrubber : MonoBehaviour, IObjectInitializer, IPoweredDevice, IS
         if (!hasPower)
         {
             return false;
+        }
+
+        // A cooler switch still turning has already set its flag, so the heat is brought up to
+        // date before the check. A valve still turning is checked when it stops.
+        if (switchCor != null)
+        {
+            CheckCounters();
         }
 
         // Heat of 100 or more explodes the scrubber instead of starting it. For example, koef2 0.9

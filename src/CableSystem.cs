@@ -393,6 +393,10 @@ public class CableSystem : MonoBehaviour
                     CableNodes[i].name = nodeToDelete.name;
                     CableNodes[i].transform.position = nodeToDelete.transform.position;
                     CableNodes[i].IsFree = nodeToDelete.IsFree;
+#if UNITY_EDITOR
+                    GameObject oldNode = nodeToDelete.gameObject;
+                    UnityEditor.EditorApplication.delayCall += () => { if (oldNode != null) DestroyImmediate(oldNode); };
+#endif
                     CableNodes[i].transform.hideFlags = HideFlags.HideInHierarchy;
                     if (CableNodes[i].GetComponent<Collider>() != null)
                     {
@@ -542,7 +546,7 @@ public class CableSystem : MonoBehaviour
         float error = currentLength - SegmentLength;
         // Corrections smaller than SegmentLengthError are skipped. With ErrorParam 2 and
         // SegmentLength 1, gaps within 0.02 of the rest length are left as they are.
-        if (Mathf.Abs(error)<SegmentLengthError)
+        if (Mathf.Abs(error)<SegmentLengthError || currentLength <= 0f)
         {
             return;
         }

@@ -369,7 +369,8 @@ public class CallExplorer : MonoBehaviour
                         }
                     
                     
-                        var www = new WWW(fileDestinationPath);
+                        var www = new WWW("file://" + fileDestinationPath);
+                        yield return www;
                         Texture2D newTexture = www.texture;
                         // The texture is applied to the material created during the mesh stage, so
                         // objectToImport must already exist.
@@ -416,7 +417,8 @@ public class CallExplorer : MonoBehaviour
                         }
                    
                     
-                        var www = new WWW(fileDestinationPath);
+                        var www = new WWW("file://" + fileDestinationPath);
+                        yield return www;
                         Texture2D newTexture = www.texture;
                         // The Standard shader only samples _BumpMap when _NORMALMAP is enabled.
                         // Assigning the array replaces any other keywords on this material.
@@ -474,9 +476,9 @@ public class CallExplorer : MonoBehaviour
                     else
                     {
                         inappropriateExtensionText.gameObject.SetActive(true);
+                        yield break;
                     }
-                    // The flag is set after any confirmed dialog, including one whose extension
-                    // was rejected.
+                    // The flag is set after any confirmed dialog whose extension was accepted.
                     meshEdited = true;
                     wasEdited = true;
                     break;
@@ -492,13 +494,15 @@ public class CallExplorer : MonoBehaviour
 
                         // The texture is read straight from the picked location, because nothing
                         // is copied until ApplyChanges.
-                        var www = new WWW(FileBrowser.Result);
+                        var www = new WWW("file://" + FileBrowser.Result);
+                        yield return www;
                         newTexture = www.texture;
                         objectToEdit.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", newTexture);
                     }
                     else
                     {
                         inappropriateExtensionText.gameObject.SetActive(true);
+                        yield break;
                     }
 
                     textureEdited = true;
@@ -519,7 +523,8 @@ public class CallExplorer : MonoBehaviour
                     if (Path.GetExtension(FileBrowser.Result) == extension)
                     {
                         inappropriateExtensionText.gameObject.SetActive(false);
-                        var www = new WWW(FileBrowser.Result);
+                        var www = new WWW("file://" + FileBrowser.Result);
+                        yield return www;
                         newNormalMap = www.texture;
                         // As in the import path, the keyword makes the Standard shader use
                         // _BumpMap and replaces the material's other keywords.
@@ -529,6 +534,7 @@ public class CallExplorer : MonoBehaviour
                     else
                     {
                         inappropriateExtensionText.gameObject.SetActive(true);
+                        yield break;
                     }
 
                     normalMapEdited = true;

@@ -109,12 +109,16 @@ public class Importer : MonoBehaviour
 
     public Texture2D GetTexture(FileInfo pngFile)
     {
-        return new WWW(pngFile.FullName).texture;
+        Texture2D texture = new Texture2D(2, 2);
+        texture.LoadImage(File.ReadAllBytes(pngFile.FullName));
+        return texture;
     }
 
     public Texture2D GetNormalMap(FileInfo normalPngFile)
     {
-        return new WWW(normalPngFile.FullName).texture;
+        Texture2D texture = new Texture2D(2, 2);
+        texture.LoadImage(File.ReadAllBytes(normalPngFile.FullName));
+        return texture;
     }
 
     public GameObject CreateObjectFromComponents(Mesh meshComponent, Texture2D textureComponent, Texture2D normalMapComponent, int index, Vector3 spawnPosition)

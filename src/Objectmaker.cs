@@ -204,8 +204,8 @@ public class Objectmaker : MonoBehaviour
         // StreamingAssets through texturepath1.
         string folderpath = Path.Combine(Application.streamingAssetsPath, objectnameReduced);
 
-        string texturepath = Path.Combine(folderpath, textureRef);
-        string texturepath1 = Path.Combine(Application.streamingAssetsPath, textureRef);
+        string texturepath = "file://" + Path.Combine(folderpath, textureRef);
+        string texturepath1 = "file://" + Path.Combine(Application.streamingAssetsPath, textureRef);
         print(texturepath1);
 
         GameObject myMesh = GameObject.FindGameObjectWithTag("Import");

@@ -325,9 +325,8 @@ public class CameraTypeToggler : MonoBehaviour
             playerMaleMesh.transform.gameObject.layer = 10;
             playerFemaleMesh.transform.gameObject.layer = 10;
             toolCamera.enabled = true;
-            // XOR flips the TPPAdditionalLayers bits instead of clearing them, so they end up
-            // removed only if they were set beforehand.
-            worldCamera.cullingMask ^= TPPAdditionalLayers;
+            // Clears the TPPAdditionalLayers bits whether or not they were set beforehand.
+            worldCamera.cullingMask &= ~TPPAdditionalLayers.value;
         }
         else
         {

@@ -31,6 +31,7 @@ public class CanvasFade : MonoBehaviour
     }
 
     public virtual void ChangeFade(bool _on) {
+        CancelInvoke();
         if (_on) {
             // With the HUD disabled, turning on hides at once, unless this panel ignores HUD
             // settings.

@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>J12: the game paused (PlayerTouchscreen.ShowPausePanel: time stops, the pause menu opens), "back to menu"
 /// (PauseMenuManager.BackToMainManu) clears the working save files, keeps the saved slot and swaps the gameplay scene
-/// for the menu's scenes; "exit to Windows" asks the program to quit. After the pause menu is closed the tablet still opens and closes.</summary>
+/// for the menu's scenes; "exit to Windows" asks the program to quit. After the pause menu is closed the tablet still opens and closes;
+/// put away and taken out again at once, the helmet's clock is shown in full again.</summary>
 public class J12_QuitFromPause : EngineTest
 {
     [Fact]
@@ -63,6 +64,41 @@ public class J12_QuitFromPause : EngineTest
         Assert.True(walk.enabled); // (before: off)
         Press("PauseMenu");
         Assert.True(scene.PauseMenu.IsActive); // (before: refused)
+    }
+
+    /// <summary>The tablet put away and taken out again as soon as it can be: the helmet's clock, fading out since it was
+    /// put away, fades back in and is fully shown.</summary>
+    [Fact]
+    public void TheClockIsShownWhenTheTabletIsTakenOutAgainAtOnce()
+    {
+        var scene = GameScene.Build();
+        scene.Player.gameObject.AddComponent<UltimateSurvival.PlayerInputHandler>(); // the player's input handler (Build leaves it out)
+        GameScene.Crosshair();
+        J16_FatigueCold.Tablet(scene);
+        scene.Body.animator.Play("Locomotion");
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>(); // the floor under the player
+        ground.size = new Vector3(20f, 1f, 20f);
+        ground.transform.position = new Vector3(0f, -0.5f, 0f);
+        for (int i = 0; i < 12; i++) EngineHost.Frame(0.1f); // the input handler's Init (at 1 s): the walking map
+        var clock = scene.HelmetGUI.UIClock.GetComponent<CanvasGroup>();
+
+        Press("Tablet");
+        PlayerAnimatorController.Instance.LookingPipboy(); // the look animation's event: the tablet is up
+        Assert.True(scene.Touchscreen.opened);
+        Assert.Equal(1f, clock.alpha);
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState("TabletTouchScreen", true); // put away
+        Frames(2);
+        input.SetButtonState("TabletTouchScreen", false);
+        for (int i = 0; i < 40 && !scene.Touchscreen.canChange; i++) EngineHost.Frame(0.05f); // until it can be taken out again
+        Assert.False(scene.Touchscreen.opened);
+        Assert.True(clock.alpha < 1f); // fading out
+
+        Press("Tablet"); // taken out again
+        PlayerAnimatorController.Instance.LookingPipboy();
+        Assert.True(scene.Touchscreen.opened);
+        for (int i = 0; i < 30; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(1f, clock.alpha);
     }
 
     static void Press(string button)

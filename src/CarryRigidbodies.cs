@@ -216,7 +216,10 @@ public class CarryRigidbodies : MonoBehaviour, ILightVehicleReference
 
             //если в обертке не null, дергаем метод
             if (configuration.Rb != null)
+            {
                 configuration.OnStartMove();
+                oldIsKinematicState = false;
+            }
         }
 
     }

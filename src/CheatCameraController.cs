@@ -37,9 +37,9 @@ public class CheatCameraController : MonoBehaviour
 
 			// Yaw turns the whole rig and pitch turns only the child camera, so W/A/S/D below
 			// follow yaw and ignore pitch.
-			transform.rotation = Quaternion.Euler(0, transform.eulerAngles.y + GameControllerSecond.RewiredInput.inputVarDefault.lookHorizontal * xLookSpeed * devLook*Time.unscaledTime, 0);
+			transform.rotation = Quaternion.Euler(0, transform.eulerAngles.y + GameControllerSecond.RewiredInput.inputVarDefault.lookHorizontal * xLookSpeed * devLook*Time.unscaledDeltaTime, 0);
 
-			cheatCamera.transform.localRotation = Quaternion.Euler(cheatCamera.transform.localEulerAngles.x - GameControllerSecond.RewiredInput.inputVarDefault.lookVertical * yLookSpeed * devLook*Time.unscaledTime, 0, 0);
+			cheatCamera.transform.localRotation = Quaternion.Euler(cheatCamera.transform.localEulerAngles.x - GameControllerSecond.RewiredInput.inputVarDefault.lookVertical * yLookSpeed * devLook*Time.unscaledDeltaTime, 0, 0);
 			
 			if (Input.GetKey(KeyCode.Minus) || Input.GetKey(KeyCode.KeypadMinus))
 			{
@@ -109,7 +109,7 @@ public class CheatCameraController : MonoBehaviour
         }
 
 		// Moving the MainCamera tag makes Camera.main resolve to the cheat camera.
-		prevMainCamera.tag = null;
+		prevMainCamera.tag = "Untagged";
 		cheatCamera.tag = "MainCamera";
 
 		transform.position = prevMainCamera.transform.position;
@@ -129,7 +129,7 @@ public class CheatCameraController : MonoBehaviour
 		isActive = false;
 		cheatCamera.gameObject.SetActive(false);
 		prevMainCamera.tag = "MainCamera";
-		cheatCamera.tag = null;
+		cheatCamera.tag = "Untagged";
 	}
 
 	[Cheat("Change the speed at which everything happens", "Debug", "the new speed of the game, 1 is normal")]

@@ -53,7 +53,8 @@ public class CollectRocksStep : TutorialBaseStep
     public override void OnStepFinished()
     {
         base.OnStepFinished();
-        TargetManager.RemoveTransformTarget(rock.transform);
+        if (rock != null)
+            TargetManager.RemoveTransformTarget(rock.transform);
     }
 
 

@@ -142,7 +142,7 @@ public class ConteinerInventoryPanel : ChangePanel
 
 	/// <summary>
 	/// A newly filled slot adds only its own share. An emptied slot or a different item id triggers
-	/// a full recount. A count change with the same id leaves `storage` as it is.
+	/// a full recount, as does a count change with the same id.
 	/// </summary>
 	public void slotUpdated(ItemHolder holder)
 	{
@@ -162,7 +162,7 @@ public class ConteinerInventoryPanel : ChangePanel
 			storage += tmpStorage;
 			lastItemsInHolder[num] = holder.CurrentItem.Id;
 		}
-		else if (lastItemsInHolder[num] != holder.CurrentItem.Id)
+		else
 		{
 			calculateRecive();
 			lastItemsInHolder[num] = holder.CurrentItem.Id;

@@ -62,8 +62,8 @@ public class ControlsData
     /// action name character for character.
     /// </summary>
     public static string MOUSE_HORIZONTAL_CRANE = "#NoKeybardMove Horizontal Crain#";
-    public static string MOUSE_VERTICAL_CRANE = "#NoKeybardMove Vertical Crain Arm2#";
-    public static string MOUSE_VERTICAL_ARM2_CRANE = "#NoKeybardMove Vertical Crain#";
+    public static string MOUSE_VERTICAL_CRANE = "#NoKeybardMove Vertical Crain#";
+    public static string MOUSE_VERTICAL_ARM2_CRANE = "#NoKeybardMove Vertical Crain Arm2#";
     public static string MOUSE_SIZE_CRANE = "#NoKeybardCrainSize#";
     public static string BUTTON_ZOOM_CRANE = "#ZoomCameraCrain#";
 

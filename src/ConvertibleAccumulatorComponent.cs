@@ -100,7 +100,7 @@ public class ConvertibleAccumulatorComponent : MonoBehaviour
             }
         }
         
-        if (convertibleAccumulatorFeature.WasLearned)
+        if (convertibleAccumulatorFeature.WasLearned && !alreadyUnlocked)
         {
             baseVehicleEnabler.GetBatteryController().AccumulatorUpgradeUnlocked(convertibleAccumulatorFeature.CalculateMultiplayer());
             // Setting the flag makes a later Start or unlock event skip a second application.

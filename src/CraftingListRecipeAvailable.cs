@@ -369,9 +369,14 @@ public class CraftingListRecipeAvailable : CraftingList
                 if (i >= recipeSlots.Count)
                     break;
 
-                if (actualCat.HasCategory(recipeSlots[i].Result.Category))
+                if ((actualCat.HasCategory(recipeSlots[i].Result.Category) && !recipeSlots[i].Result.ShowInBluePrintCategory)
+                    || (recipeSlots[i].Result.ShowInBluePrintCategory && actualCat.IsBlueprintCategory()))
                 {
                     recipeSlots[i].gameObject.gameObject.SetActive(true);
+                }
+                else
+                {
+                    recipeSlots[i].gameObject.gameObject.SetActive(false);
                 }
             }
         }

@@ -1088,7 +1088,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		float num;
 		if (this.vehicleCont.transform.localEulerAngles.y > 270f && this._roverEnabler.tyl.transform.localEulerAngles.y < 90f)
 		{
-			num = -(this.vehicleCont.transform.localEulerAngles.y + this._roverEnabler.tyl.transform.localEulerAngles.y);
+			num = -(this.vehicleCont.transform.localEulerAngles.y - this._roverEnabler.tyl.transform.localEulerAngles.y - 360f);
 		}
 		else if (this.vehicleCont.transform.localEulerAngles.y < 90f && this._roverEnabler.tyl.transform.localEulerAngles.y > 270f)
 		{

@@ -23,6 +23,8 @@ public class CrainManipulationColider : MonoBehaviour
         helper.onColidEnter(moveType);
     }
     protected virtual void OnTriggerExit(Collider other) {
+        if(other.isTrigger)return;
+        if(other.gameObject.layer == 21 && other.GetComponent<RockStats>())return;
         helper.onColidExit(moveType);
     }
 }

@@ -29,7 +29,7 @@ public class CreditsMainMenu : MonoBehaviour
 
             if(crawlingTextSequence != null)
             {
-                crawlingTextSequence.Kill(true);
+                crawlingTextSequence.Kill(false);
             }
 
             // Cleared so the next CrawlingText call builds a fresh sequence.
@@ -172,7 +172,7 @@ public class CreditsMainMenu : MonoBehaviour
 
             actualCrawlingObjectIndex++;
             actualLineIndex += linesPerCrawlingObject;
-            yield return new WaitForSeconds(spawnTimeInterval);
+            yield return new WaitForSecondsRealtime(spawnTimeInterval);
         }
 
         // Null marks the spawner as finished, so OnStart and OnEnd skip StopCoroutine.

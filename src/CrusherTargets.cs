@@ -86,6 +86,10 @@ public class CrusherTargets : MultiTarget
 	{
 		// IDs 1 and 2 complete the shredder link and IDs 3 and 4 the solar link. The flags are
 		// never cleared, and the step needs both.
+		if (this.connectionWithCrusher && this.connectionWithSolars)
+		{
+			return;
+		}
 		if (this.IDHolder.Exists((int s) => s == 1) && this.IDHolder.Exists((int s) => s == 2))
 		{
 			this.connectionWithCrusher = true;

@@ -1314,7 +1314,7 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator WaitForEverythingReady()
     {
-        while (sceneLoadingQueueManager.CurrentLoadQueue != null && (dataLoaded || !isLoadData) && !MapMagicOutpost.IsGenerating)
+        while (sceneLoadingQueueManager.CurrentLoadQueue != null || (!dataLoaded && isLoadData) || MapMagicOutpost.IsGenerating)
         {
             yield return new WaitForSecondsRealtime(0.1f);
         }

@@ -41,8 +41,8 @@ public class DeformableTerrain : MonoBehaviour
             int sizeZ = radius;
             // The offset as a fraction of terrain size, times heightmap resolution, gives the
             // sample index; offset 50 on size 100 at resolution 513 gives 256.
-            x = (int)(((localPos.x -transform.position.x) / terrainData.size.x) * terrainData.heightmapResolution);
-            z = (int)(((localPos.z - transform.position.z) / terrainData.size.z) * terrainData.heightmapResolution);
+            x = (int)((localPos.x / terrainData.size.x) * terrainData.heightmapResolution);
+            z = (int)((localPos.z / terrainData.size.z) * terrainData.heightmapResolution);
             float[,] heights = terrainData.GetHeights(x, z, sizeX, sizeZ);
             for (int j = 0; j < sizeZ; j++)
             {
@@ -52,7 +52,6 @@ public class DeformableTerrain : MonoBehaviour
                     // stops at 6, after which hits there change nothing.
                     if (orygheights[x, z] < MaxDepression * 4)
                     {
-                        orygheights[x, z] += 1;
                         // Heights are normalized 0–1, so with DepressionStreng 1 each pass lowers
                         // by 0.0001 of terrain height.
                         heights[i, j] -= DepressionStreng * 1f / 10000;
@@ -64,6 +63,7 @@ public class DeformableTerrain : MonoBehaviour
             if (isDeformable == true)
             {
                 isDeformable = false;
+                orygheights[x, z] += 1;
                 terrainData.SetHeights(x, z, heights);
             }
         }

@@ -23,7 +23,10 @@ public class DestroyedBaseQuestItemRestart : MonoBehaviour
         // templates in pickables are never destroyed; only their clones are.
         for (int i = spawnedItems.Count - 1; i >= 0; i--)
         {
-            Destroy(spawnedItems[i]);
+            if (spawnedItems[i] != null)
+            {
+                Destroy(spawnedItems[i].destroingObjAfterPickUp ? spawnedItems[i].destroingObjAfterPickUp : spawnedItems[i].gameObject);
+            }
         }
         spawnedItems.Clear();
         for (int i = pickablesSaved.Count - 1; i >= 0; i--)

@@ -128,7 +128,7 @@ public class DeviceCreatedItem : InteractableObject, ISynchronizedComponent
 				MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.RaycastManager.ForceSetLastInteractableObject(component);
 				if (component is IPickable)
 				{
-					GameController.LocalPlayer.SelectedPickable.Set(this as IPickable);
+					GameController.LocalPlayer.SelectedPickable.Set(component as IPickable);
 				}
 				component.OnInteract(player);
 			}

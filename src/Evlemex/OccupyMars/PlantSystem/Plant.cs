@@ -301,7 +301,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                     dragable.SetObjectSize();
                     PlayerAnimatorController.Instance.SetDragType(dragable.GetDragId());
                     UltimateSurvival.MonoSingleton<GameControllerSecond>.Instance.RaycastManager.ForceSetLastInteractableObject(dragable);
-                    if (dragable is IPickable) UltimateSurvival.GameController.LocalPlayer.SelectedPickable.Set(this as IPickable);
+                    if (dragable is IPickable) UltimateSurvival.GameController.LocalPlayer.SelectedPickable.Set(dragable as IPickable);
 
                     dragable.OnInteract(player);
                 }

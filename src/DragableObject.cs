@@ -293,7 +293,7 @@ public class DragableObject : InteractableObject, IObjectInterior
             yOffset++;
             zOffset += 0.5f;
         }
-        else if ((this as ItemPickup).ItemName.Contains("Board"))
+        else if (this is ItemPickup itemPickup && itemPickup.ItemName.Contains("Board"))
         {
             // Boards are lifted 0.01 above the hit point.
             heightOffset = 0.01f;
@@ -310,9 +310,9 @@ public class DragableObject : InteractableObject, IObjectInterior
         layerMask |= 1 << 25;
         layerMask |= 1 << 22;
         layerMask |= 1 << 26;
-        Vector3 rayOrigin = transform.position + new Vector3 (xOffset, yOffset + 1, zOffset);
         if (newPosition != null)
             transform.position = newPosition.Value;
+        Vector3 rayOrigin = transform.position + new Vector3 (xOffset, yOffset + 1, zOffset);
         if (Physics.Raycast (rayOrigin, Vector3.down, out RaycastHit hit, 100, layerMask)) {
             Vector3 newSetPosition = hit.point;
             if (hit.collider.gameObject.TryGetComponent(out IgnoreSnapping _) || Math.Abs(newSetPosition.y - player.position.y) > 0.3f)
@@ -926,7 +926,8 @@ public class DragableObject : InteractableObject, IObjectInterior
             else
                 EnableGravity();
             
-            disableRigid();
+            if (dragAnimationActive)
+                disableRigid();
             WaitForCheckingOfMovement();
             if (rigid != null)
             {

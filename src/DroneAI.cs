@@ -73,11 +73,12 @@ public class DroneAI : MonoBehaviour
     {
         var dist = Vector3.Distance(Player.transform.position, transform.position);
         // The drone falls back to simulated trips once every scanned spot has been used.
-        if (Spots.Count == 0)
+        // The mode is chosen only when a cycle starts, so it holds for the whole trip.
+        if (state == DroneState.waiting && Spots.Count == 0)
         {
             simulating = true;
         }
-        else
+        else if (state == DroneState.waiting)
         {
             simulating = false;
         }

@@ -160,7 +160,7 @@ public class DustDevilsOperator : MonoBehaviour, IWeather
 
     /// <summary>
     /// The first call arms a random 0.1 to 0.5 s delay. Each later stop re-arms a new delay through
-    /// the recursive call. Children are stopped in order from index 0 up to and including
+    /// the recursive call. Children are stopped in order from index 0 up to but not including
     /// _randomDustToActivate.
     /// </summary>
     public void Disabler()
@@ -182,7 +182,7 @@ public class DustDevilsOperator : MonoBehaviour, IWeather
 
                     index++;
 
-                    if (index > _randomDustToActivate)
+                    if (index >= _randomDustToActivate)
                     {
                         index = 0;
                         _disablerActivator = false;

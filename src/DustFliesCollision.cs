@@ -33,7 +33,7 @@ public class DustFliesCollision : MonoBehaviour
         }
         if (partWaitToDisable)
         {
-            // A dust child stays active for 5 seconds after it was placed.
+            // A dust child stays active for 5 seconds after it was placed, or until the next one is placed.
             if (Time.time - partStart >= 5)
             {
                 partObj.SetActive(false);
@@ -144,6 +144,8 @@ public class DustFliesCollision : MonoBehaviour
             {
                 if (partRoot.transform.GetChild(i).gameObject.activeInHierarchy == false)
                 {
+                    if (partWaitToDisable && partObj != null)
+                        partObj.SetActive(false);
                     partObj = partRoot.transform.GetChild(i).gameObject;
                     partStart = Time.time;
                     partWaitToDisable = true;

@@ -365,7 +365,7 @@ namespace EOSSDK
                 this.unlockAchievementsOptions = new UnlockAchievementsOptions
                 {
                     UserId = localProductUserId,
-                    AchievementIds = new Utf8String[] { "sth" }
+                    AchievementIds = new Utf8String[] { ID.ToString() }
                 };
                 this.ingestStatOptions = new IngestStatOptions()
                 {

@@ -1,3 +1,4 @@
+using System.Collections;
 using Evlemex.DevConsole;
 using Evlemex.OccupyMars.Core;
 using UltimateSurvival;
@@ -19,6 +20,13 @@ public class EscapeCutsceneTrigger : MonoBehaviour
     {
         // The activator's object is enabled before PlayEscapeCutscene is called on it.
         escapeCutsceneActivator.gameObject.SetActive(true);
+        escapeCutsceneActivator.StartCoroutine(PlayEscapeCutsceneNextFrame());
+    }
+
+    private IEnumerator PlayEscapeCutsceneNextFrame()
+    {
+        // Wait one frame so the activator's Start has run.
+        yield return null;
         escapeCutsceneActivator.PlayEscapeCutscene(false);
     }
 

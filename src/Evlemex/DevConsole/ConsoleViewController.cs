@@ -261,8 +261,8 @@ namespace Evlemex.DevConsole {
             if (snowLake && spawnSnowLake == null)
             {
                 spawnSnowLake = UnityEngine.Object.Instantiate(snowLake);
-                snowLake.transform.position = lakePosition.position;
-                snowLake.transform.localScale = new Vector3(25, 25, 25);
+                spawnSnowLake.transform.position = lakePosition.position;
+                spawnSnowLake.transform.localScale = new Vector3(25, 25, 25);
 
                 GameObject LastRover = CrainManipulation.Instance._roverEnabler.transform.parent.gameObject;
                 GameObject LastTyl = CrainManipulation.Instance._roverEnabler.tyl;

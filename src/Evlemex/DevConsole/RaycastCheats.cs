@@ -138,7 +138,7 @@ namespace Evlemex.DevConsole
             }
             // A press spawns an inactive explosion with radius 10. Each frame F9 stays held, the
             // newest one grows by 0.167, so 60 frames add about 10.
-            if (Input.GetKey(KeyCode.F9) && startCreatingExplosion)
+            if (Input.GetKey(KeyCode.F9) && !Input.GetKeyDown(KeyCode.F9) && startCreatingExplosion)
             {
                 explosionsPower += 0.167f;
                 // If F10 emptied the queue while F9 is held, growing stops.

@@ -29,11 +29,12 @@ namespace Evlemex.OccupyMars.AntiMeteorite.Launcher.Rockets
         {
             if (!Active)
                 return;
-            distance = Vector3.Distance(gameObject.transform.position, Target.position);
+            if (Target != null)
+                distance = Vector3.Distance(gameObject.transform.position, Target.position);
             // Happens once per rocket, on the first frame within 200 units. For example, a
             // RotationScale of 5 becomes 0.05, which shortens the SmoothDamp time so the nose
             // turns faster near the target.
-            if (distance<200 && !isMadeOnce)
+            if (Target != null && distance<200 && !isMadeOnce)
             {
                 isMadeOnce = true;
                 RotationScale = RotationScale / 100;

@@ -77,7 +77,7 @@ public class BuildingRoomConnectingHandler
                     break;
             }
 
-            if (moveToRoom != currentBuildingPiece.pieceParameters.RoomHandler.Rooms[indexOfRoom])
+            if (moveToRoom != null && moveToRoom != currentBuildingPiece.pieceParameters.RoomHandler.Rooms[indexOfRoom])
             {
                 currentBuildingPiece.pieceParameters.RoomHandler.Rooms[indexOfRoom].MergeRoom(moveToRoom);
                 GameObject.Destroy(moveToRoom.gameObject);

@@ -8,7 +8,8 @@ using Xunit;
 
 /// <summary>J31: a piece destroyed by a fatal hit (its EntityEventHandler's ChangeHealth → Death) deletes its saved record
 /// (BuildingData.DeleteData) and announces the destruction; the other piece's record stays. A destroyed room between two
-/// others splits their building in two. A destroyed hull room takes its leaks, open or not, with it. A device destroyed by a
+/// others splits their building in two; a destroyed corner of a square of four rooms leaves the other three one room with one
+/// water and one oxygen section. A destroyed hull room takes its leaks, open or not, with it. A device destroyed by a
 /// fatal hit (UnitVitals.basicDeathMethod) rolls up its cable: the cable's items lie as a pickup and no plug of it is left,
 /// not even an end let go at the scene root, and an end the player carries is let go.</summary>
 public class J31_DestroyPiece : EngineTest
@@ -60,6 +61,58 @@ public class J31_DestroyPiece : EngineTest
         Assert.True(rooms[1] == null);
         Assert.NotNull(rooms[0].GetBuilding());
         Assert.NotSame(rooms[0].GetBuilding(), rooms[2].GetBuilding());
+    }
+
+    [Fact]
+    public void DestroyedCornerOfARingLeavesOneWaterAndOneOxygenSection()
+    {
+        // Four room pieces in a square, each joined to two others: the one destroyed leaves its two neighbours in one room.
+        var scene = GameScene.Build();
+        var steel = scene.AddItem("Steel", 10, 50);
+        Assert.True(scene.Backpack.TryAddItem(steel, 16, out _));
+        var prefab = Hub(BuildingPieces.Module("Hub", steel, 4, 2f), 2f);
+        var corner = BuildingPieces.Place(scene, prefab, Vector3.zero);
+        BuildingPiece On(BuildingPiece piece, string socket) // the player six steps behind the socket, looking at it
+            => BuildingPieces.Place(scene, prefab, piece.GetComponentsInChildren<Socket>().First(s => s.name == socket).transform.position - new Vector3(0, 0, 6));
+        var east = On(corner, "Right");
+        var north = On(corner, "Front");
+        var far = On(east, "Front");
+        var rooms = new List<BuildingPiece> { corner, east, north, far };
+        Frames(1);
+        foreach (var room in rooms)
+            for (int i = 0; i < 4; i++) { Assert.True(room.GetComponent<BuildStepByStep>().TryAddComponent(new[] { FPTool.ToolPurpose.BuildObjects }, 1f)); Frames(10); }
+        Assert.Contains(far.GetComponentsInChildren<Socket>().First(s => s.name == "Left").attachedSocked, s => s.Piece == north); // the square closed
+        Assert.All(rooms, r => Assert.Same(corner.GetBuilding(), r.GetBuilding()));
+
+        Hit(corner.GetComponent<EntityEventHandler>(), -5000f);
+        Frames(2);
+        Assert.True(corner == null);
+        var building = east.GetBuilding();
+        Assert.Same(building, north.GetBuilding());
+        Assert.Same(building, far.GetBuilding());
+        Assert.Single(building.Rooms);
+        Assert.Single(building.WaterSections);
+        Assert.Single(building.OxygenSections);
+        Assert.All(rooms.Skip(1), r => Assert.Same(building.WaterSections[0], r.pieceParameters.WaterSection));
+    }
+
+    /// <summary>The room piece with a socket on each side too (left and right, taking the piece by the opposite one), and its floor
+    /// on the building pieces' layer, as the square piece's prefab holds them.</summary>
+    static BuildingPiece Hub(BuildingPiece piece, float half)
+    {
+        foreach (var (side, x, other) in new[] { ("Right", half, "Left"), ("Left", -half, "Right") })
+        {
+            var s = BuildingPieces.Child(piece.gameObject, side);
+            s.transform.localPosition = new Vector3(x, 0, 0);
+            var offset = new Socket.PieceOffset(piece, new Vector3(x, 0, 0), Vector3.zero);
+            GameScene.Set(offset, "m_ConnectedSocketName", other);
+            s.AddComponent<Socket>().PieceOffsets.Add(offset);
+        }
+        var floor = piece.gameObject.AddComponent<BoxCollider>();
+        floor.center = new Vector3(0, -0.5f, 0);
+        floor.size = new Vector3(2 * half, 0.1f, 2 * half);
+        piece.gameObject.layer = 8;
+        return piece;
     }
 
     [Fact]

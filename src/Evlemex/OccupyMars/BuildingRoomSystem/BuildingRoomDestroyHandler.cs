@@ -271,14 +271,16 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
 
         /// <summary>
         /// Seed i is the piece behind attached socket i. A piece attached on two sockets is seeded
-        /// twice, and the traversal merges the copies.
+        /// once, and its later seed lists start empty.
         /// </summary>
         protected void PrepereRoomsStructureAfterPieceRemove()
         {
             for (int actualRoom = 0; actualRoom < attachedToPieceSocketBeforeRemove.Count; actualRoom++)
             {
+                bool alreadySeeded = roomsStructureAfterRemoveCache.Exists(roomList => roomList.list.Contains(attachedToPieceSocketBeforeRemove[actualRoom].Piece));
                 roomsStructureAfterRemoveCache.Add(new BuildingRoomSelector.RoomList<BuildingPiece>());
-                roomsStructureAfterRemoveCache[actualRoom].list.Add(attachedToPieceSocketBeforeRemove[actualRoom].Piece);
+                if (!alreadySeeded)
+                    roomsStructureAfterRemoveCache[actualRoom].list.Add(attachedToPieceSocketBeforeRemove[actualRoom].Piece);
             }
 
             for (int roomNumber = 0; roomNumber < roomsStructureAfterRemoveCache.Count; roomNumber++)
@@ -334,6 +336,8 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                                 {
                                     if (roomsStructureAfterRemoveCache[roomNumber].list.Contains(piece.pieceParameters.RoomHandler.Sockets[0].attachedSocked[0].Piece))
                                         roomIndex = 0;
+                                    else
+                                        roomIndex = 1;
                                 }
                                 else if (piece.pieceParameters.RoomHandler.Sockets[1].attachedSocked.Count > 0)
                                 {
@@ -475,8 +479,11 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
         {
             for (int actualBuilding = 0; actualBuilding < attachedToPieceSocketBeforeRemove.Count; actualBuilding++)
             {
+                BuildingRoom seedRoom = attachedToPieceSocketBeforeRemove[actualBuilding].Piece.pieceParameters.RoomHandler.Rooms[0];
+                bool alreadySeeded = roomsInBuildingAfterRemoveCache.Exists(roomList => roomList.list.Contains(seedRoom));
                 roomsInBuildingAfterRemoveCache.Add(new BuildingRoomSelector.RoomList<BuildingRoom>());
-                roomsInBuildingAfterRemoveCache[actualBuilding].list.Add(attachedToPieceSocketBeforeRemove[actualBuilding].Piece.pieceParameters.RoomHandler.Rooms[0]);
+                if (!alreadySeeded)
+                    roomsInBuildingAfterRemoveCache[actualBuilding].list.Add(seedRoom);
             }
 
             for (int buildingNumber = 0; buildingNumber < roomsInBuildingAfterRemoveCache.Count; buildingNumber++)
@@ -718,8 +725,10 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
         {
             for (int actualSection = 0; actualSection < attachedToPieceSocketBeforeRemove.Count; actualSection++)
             {
+                bool alreadySeeded = powerSectionsStructureAfterRemoveCache.Exists(sectionList => sectionList.list.Contains(attachedToPieceSocketBeforeRemove[actualSection].Piece));
                 powerSectionsStructureAfterRemoveCache.Add(new BuildingRoomSelector.RoomList<BuildingPiece>());
-                powerSectionsStructureAfterRemoveCache[actualSection].list.Add(attachedToPieceSocketBeforeRemove[actualSection].Piece);
+                if (!alreadySeeded)
+                    powerSectionsStructureAfterRemoveCache[actualSection].list.Add(attachedToPieceSocketBeforeRemove[actualSection].Piece);
             }
 
             for (int sectionNumber = 0; sectionNumber < powerSectionsStructureAfterRemoveCache.Count; sectionNumber++)

@@ -94,7 +94,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
 					{
 						foreach (Socket.PieceOffset pieceOffset in piecesWithSockets[i].socketWthConnection[j].socket.PieceOffsets)
 						{
-							if (pieceOffset.Piece.Name != piece.piece.piece.BuildingPiece.Name || pieceOffset.ConnectedSocketName != socket.socket.name)
+							if (pieceOffset.Piece == null || pieceOffset.Piece.Name != piece.piece.piece.BuildingPiece.Name || pieceOffset.ConnectedSocketName != socket.socket.name)
 							{
 								continue;
 							}

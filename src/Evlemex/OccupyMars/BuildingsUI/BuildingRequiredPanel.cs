@@ -231,11 +231,13 @@ namespace Evlemex.OccupyMars.BuildingsUI {
 
 		[SerializeField]
 		private GameObject tutorialRow;
+		private GameObject tutorialRowInstance;
 
 		public void CreateTutorialRow() {
 			OrdinaryScrollView.SetActive (true);
 			ProgresSlider.gameObject.SetActive (false);
 			GameObject row = Instantiate (tutorialRow, OrdinaryParentPlace, true);
+			tutorialRowInstance = row;
 			row.transform.localScale = Vector3.one;
 			row.transform.localRotation = tutorialRow.transform.localRotation;
 			row.transform.localPosition = tutorialRow.transform.localPosition;
@@ -243,8 +245,8 @@ namespace Evlemex.OccupyMars.BuildingsUI {
 
 		public void DestroyTutorialRow() {
 			OrdinaryScrollView.SetActive(false);
-			// Assumes the tutorial row is the first child of OrdinaryParentPlace.
-			Destroy (OrdinaryParentPlace.GetChild (0).gameObject);
+			// Destroys the tutorial row created by CreateTutorialRow.
+			Destroy (tutorialRowInstance);
 		}
 
 		public void SetInfo(List<BuildingPiece> panelsInfo) {
@@ -266,9 +268,9 @@ namespace Evlemex.OccupyMars.BuildingsUI {
 					ordinaryRows.Add (row.GetComponent<OrdinaryRequiredPanelRow> ());
 				}
 			}
-			// Surplus rows are trimmed down to maxMagazineAmount, not down to panelsInfo.Count.
+			// Surplus rows are trimmed down to the larger of maxMagazineAmount and panelsInfo.Count.
 			if (ordinaryRows.Count > panelsInfo.Count) {
-				for (int i = ordinaryRows.Count - 1; i >= maxMagazineAmount; i--) {
+				for (int i = ordinaryRows.Count - 1; i >= Math.Max (maxMagazineAmount, panelsInfo.Count); i--) {
 					Destroy (ordinaryRows [i].gameObject);
 					ordinaryRows.RemoveAt (i);
 				}

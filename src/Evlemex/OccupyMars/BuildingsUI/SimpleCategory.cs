@@ -241,7 +241,7 @@ namespace Evlemex.OccupyMars.BuildingsUI
                 }
                 if (!nextCategory) // if these is last category
                 {
-                    if (buildingSection.IsVisibleAll)
+                    if (buildingSection.IsVisibleAll || buildings[0].GetIsAvailable())
                     {
                         categoryButton.SetNavigationDown(buildings[0].GetComponent<Button>());
                     }

@@ -11,7 +11,8 @@ namespace Evlemex.OccupyMars.CircuitBoardController
 
         /// <summary>
         /// A working, installed board restores the output saved earlier. A removed or broken board
-        /// saves the current output as the single entry and drops the battery output to zero.
+        /// saves the current output as the single entry, unless one is saved already, and drops the
+        /// battery output to zero.
         /// </summary>
         protected override void SetBoardState()
         {
@@ -30,17 +31,21 @@ namespace Evlemex.OccupyMars.CircuitBoardController
                 }
                 else
                 {
-                    // Clearing first keeps at most one saved value.
-                    realValueDistribution.Clear();
-                    realValueDistribution.Add(batteryContainer.valuePowerOut);
+                    // Only the first stop saves the output, so a second one does not save the zero.
+                    if (realValueDistribution.Count == 0)
+                    {
+                        realValueDistribution.Add(batteryContainer.valuePowerOut);
+                    }
                     batteryContainer.valuePowerOut = 0;
                     batteryContainer.panelSwitch.updateInValue();
                 }
             }
             else
             {
-                realValueDistribution.Clear();
-                realValueDistribution.Add(batteryContainer.valuePowerOut);
+                if (realValueDistribution.Count == 0)
+                {
+                    realValueDistribution.Add(batteryContainer.valuePowerOut);
+                }
                 batteryContainer.valuePowerOut = 0;
                 batteryContainer.panelSwitch.updateInValue();
             }

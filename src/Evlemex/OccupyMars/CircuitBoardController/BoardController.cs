@@ -396,11 +396,11 @@ namespace Evlemex.OccupyMars.CircuitBoardController
             // The winner is removed only after the scan. If it came from a box, that box is loaded
             // into the panel again before removal and saved after, because lastItemContainer is
             // then the panel's container.
-            if (hotbarBoxes.Count > 0 || (boxes.Count > 0 && slotWithBoardBox)) GUIController.Instance.CircuitBoardsContainerPanel.LoadItems(slotWithBoardBox);
+            if (slotWithBoardBox) GUIController.Instance.CircuitBoardsContainerPanel.LoadItems(slotWithBoardBox);
             if (lastItemContainer != null)
                 lastItemContainer.TryRemoveItemWithSameProperties(receivedItem, 1);
 
-            if (hotbarBoxes.Count > 0 || (boxes.Count > 0 && slotWithBoardBox)) GUIController.Instance.CircuitBoardsContainerPanel.SaveItems();
+            if (slotWithBoardBox) GUIController.Instance.CircuitBoardsContainerPanel.SaveItems();
 
             return receivedItem;
         }

@@ -10,7 +10,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
         [SerializeField] protected WaterContainer WaterContainer = null;
 
         /// <summary>
-        /// When the board stops working, the current water distribution is stored and every channel
+        /// When the board stops working, the current water distribution is stored (if nothing is stored yet) and every channel
         /// is set to 0. On a working install the stored values are reapplied and the store is
         /// cleared. With nothing stored, no channel changes.
         /// </summary>
@@ -29,8 +29,10 @@ namespace Evlemex.OccupyMars.CircuitBoardController
                 }
                 else
                 {
-                    realValueDistribution.Clear();
-                    realValueDistribution.AddRange(WaterContainer.valueDistribution);
+                    if (realValueDistribution.Count == 0)
+                    {
+                        realValueDistribution.AddRange(WaterContainer.valueDistribution);
+                    }
                     for (int i = 0; i < realValueDistribution.Count; i++)
                     {
                         WaterContainer.distributionChanged(i, 0);
@@ -39,8 +41,10 @@ namespace Evlemex.OccupyMars.CircuitBoardController
             }
             else
             {
-                realValueDistribution.Clear();
-                realValueDistribution.AddRange(WaterContainer.valueDistribution);
+                if (realValueDistribution.Count == 0)
+                {
+                    realValueDistribution.AddRange(WaterContainer.valueDistribution);
+                }
                 for (int i = 0; i < realValueDistribution.Count; i++)
                 {
                     WaterContainer.distributionChanged(i, 0);

@@ -10,7 +10,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
         [SerializeField] protected PowerContainer powerContainer = null;
 
         /// <summary>
-        /// When the board stops working, the current power distribution is stored and every channel
+        /// When the board stops working, the current power distribution is stored (if nothing is stored yet) and every channel
         /// is set to 0. On a working install the stored values are reapplied and the store is
         /// cleared. With nothing stored, no channel changes.
         /// </summary>
@@ -29,8 +29,8 @@ namespace Evlemex.OccupyMars.CircuitBoardController
                 }
                 else
                 {
-                    realValueDistribution.Clear();
-                    realValueDistribution.AddRange(powerContainer.valueDistribution);
+                    if (realValueDistribution.Count == 0)
+                        realValueDistribution.AddRange(powerContainer.valueDistribution);
                     for (int i = 0; i < realValueDistribution.Count; i++)
                     {
                         powerContainer.distributionChanged(i, 0);
@@ -40,8 +40,8 @@ namespace Evlemex.OccupyMars.CircuitBoardController
             }
             else
             {
-                realValueDistribution.Clear();
-                realValueDistribution.AddRange(powerContainer.valueDistribution);
+                if (realValueDistribution.Count == 0)
+                    realValueDistribution.AddRange(powerContainer.valueDistribution);
                 for (int i = 0; i < realValueDistribution.Count; i++)
                 {
                     powerContainer.distributionChanged(i, 0);

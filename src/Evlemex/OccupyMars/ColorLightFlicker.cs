@@ -27,6 +27,7 @@ namespace  Evlemex.OccupyMars
         /// </summary>
         private static bool stopLight;
         private Coroutine flickCoroutine;
+        private bool joinQueued;
 
         public bool IsFlickering => isFlicering;
         public bool TurnedOn => turnedOn;
@@ -45,6 +46,15 @@ namespace  Evlemex.OccupyMars
 
         void OnDisable()
         {
+            if (joinQueued)
+            {
+                joinQueued = false;
+                BaseDangerEffects.EnablingLights.Dequeue();
+                if (BaseDangerEffects.EnablingLights.Count == 0)
+                {
+                    stopLight = false;
+                }
+            }
             stopFlickering();
         }
 
@@ -55,6 +65,7 @@ namespace  Evlemex.OccupyMars
         public void StartFlickering(ColorLightFlicker mainFlicker)
         {
             isFlicering = true;
+            joinQueued = true;
             StartCoroutine(WaitToFlick(mainFlicker));
         }
 
@@ -109,6 +120,7 @@ namespace  Evlemex.OccupyMars
                 flickCoroutine = StartCoroutine(ConstantFlickering());
                 // Each join removes one queue entry, and the last one releases stopLight. On a
                 // successful join, the release waits one fixed update.
+                joinQueued = false;
                 BaseDangerEffects.EnablingLights.Dequeue();
                 if (BaseDangerEffects.EnablingLights.Count == 0)
                 {
@@ -118,6 +130,7 @@ namespace  Evlemex.OccupyMars
             }
             else
             {
+                joinQueued = false;
                 BaseDangerEffects.EnablingLights.Dequeue();
                 if (BaseDangerEffects.EnablingLights.Count == 0)
                 {

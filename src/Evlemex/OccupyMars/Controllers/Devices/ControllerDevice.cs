@@ -144,6 +144,10 @@ namespace Evlemex.OccupyMars.Controllers.Devices
             // Invoke any device disconnect events (see ONDisable and ONDestroy events)
             onDisable?.Invoke(this);
 
+            // Unity stops this object's coroutines on disable; clear their handles so the next
+            // IsBelonging starts generation again.
+            ResetGeneratedRemoteRangeConnection();
+
             // Listeners run while Assigned still holds its old value. Detach afterwards leaves the
             // device unassigned for every handler.
             Detach();

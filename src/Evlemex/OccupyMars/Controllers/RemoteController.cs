@@ -258,7 +258,10 @@ namespace Evlemex.OccupyMars.Controllers
                 if (FPObject != null)
                 {
                     FPManager.timeToDisable = FPObject.disableTime;
-                    PlayerAnimatorController.Instance.animator.SetInteger(RemoteControllerKeys.TOOL, 0);
+                    if (PlayerAnimatorController.Instance != null)
+                    {
+                        PlayerAnimatorController.Instance.animator.SetInteger(RemoteControllerKeys.TOOL, 0);
+                    }
                 }
             }
         }

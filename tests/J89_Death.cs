@@ -10,7 +10,8 @@ using Xunit;
 /// <summary>J89: a KILL trigger (PlayerDeadTrigger.OnTriggerEnter, as the engine calls it) takes the player's health to 0
 /// and the player's death handler shows the end screen (EndGameView.ShowView) with the cause the damage tells; the end
 /// screen's Respawn restores health; QuickLoad with no last save does nothing, with one loads it; BackToMenu loads the
-/// menu scenes.</summary>
+/// menu scenes. A DAMAGE trigger hurts the player at once and each second while he is in it (another body leaving it
+/// changes nothing), and stops when he leaves.</summary>
 public class J89_Death : EngineTest
 {
     GameScene scene;
@@ -84,6 +85,28 @@ public class J89_Death : EngineTest
         view.QuickLoad();
         Assert.True(DataManager.isLoadData);
         Assert.Equal(3, ES2.Load<int>("GameData?tag=MissionComplete"));
+    }
+
+    [Fact]
+    public void DamageZoneHurtsThePlayerEachSecondUntilHeLeavesIt()
+    {
+        Build();
+        var trigger = new GameObject("Acid").AddComponent<PlayerDeadTrigger>();
+        Set(trigger, "mode", PlayerDeadTrigger.Mode.DAMAGE);
+        Set(trigger, "damage", 10f);
+        var body = new GameObject("Body").AddComponent<CharacterController>();
+        var rock = new GameObject("Rock").AddComponent<BoxCollider>();
+        float full = scene.Player.Health.Get();
+        trigger.gameObject.SendMessage("OnTriggerEnter", body);
+        Assert.Equal(full - 10f, scene.Player.Health.Get());
+
+        trigger.gameObject.SendMessage("OnTriggerExit", rock); // a rock rolls out; the player stays in
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.25f); // 2.5 s
+        Assert.Equal(full - 30f, scene.Player.Health.Get());
+
+        trigger.gameObject.SendMessage("OnTriggerExit", body); // the player walks out
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.25f); // 2.5 s
+        Assert.Equal(full - 30f, scene.Player.Health.Get());
     }
 
     [Fact]

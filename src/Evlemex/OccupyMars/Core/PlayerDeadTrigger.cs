@@ -42,7 +42,7 @@ namespace Evlemex.OccupyMars.Core
 
         private void OnTriggerExit(Collider other)
         {
-            if (mode == Mode.DAMAGE && damageCor != null)
+            if (mode == Mode.DAMAGE && damageCor != null && other.GetComponent<CharacterController>())
             {
                 Debug.LogError("Stop");
                 StopCoroutine(damageCor);

@@ -86,6 +86,7 @@ namespace Evlemex.OccupyMars.Core
         protected virtual void OnPLayerTriggerExit()
         {
             // Only the step from 1 to 0 exits the area.
+            if (counter <= 0) return;
             counter--;
             if (counter == 0)
             {

@@ -375,15 +375,16 @@ namespace Evlemex.OccupyMars.Core
 
         public void SimpleMeteor()
         {
-            // Sets the type only for the spawn and then clears it to NONE, firing
+            // Sets the type only for the spawn and then restores the previous type, firing
             // OnWeatherEventStarted twice.
+            var previousType = currentType;
             SetEvent(WeatherType.METEOR_STORM);
             // Moves the spawn area to 950 units above the player's x/z before picking a point.
             spawnPoint.gameObject.transform.position =
                 new Vector3(player.position.x, 950, player.position.z);
             Instantiate(meteoriteSinglePrefab, spawnPoint.RandomPosition(), Quaternion.identity)
                 .GetComponent<Meteor>().StartMeteor(this);
-            SetEvent(WeatherType.NONE);
+            SetEvent(previousType);
         }
 
         [Cheat("targets meteor at player position", "Weather")]
@@ -391,6 +392,7 @@ namespace Evlemex.OccupyMars.Core
         {
             var target = GameController.LocalPlayer.transform.position;
 
+            var previousType = currentType;
             SetEvent(WeatherType.METEOR_STORM);
             // Free-fall time from a height of 700, multiplied by 40 horizontal units per second.
             // With target y 0 and g 9.81, that is about 11.95 s, or 478 units. A target at or
@@ -403,7 +405,7 @@ namespace Evlemex.OccupyMars.Core
                     target.z - circleDistace.y), Quaternion.identity).GetComponent<Meteor>()
                 .StartMeteorTarget(this, target);
 
-            SetEvent(WeatherType.NONE);
+            SetEvent(previousType);
         }
 
         public Meteor EventMeteor(Vector3 target, Vector3? meteoritePosition = null)

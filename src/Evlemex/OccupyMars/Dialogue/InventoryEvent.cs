@@ -45,10 +45,12 @@ namespace Evlemex.OccupyMars.Dialogue {
             ItemDatabase database = MonoSingleton<InventoryController>.Instance.Database;
             ItemContainer container = MonoSingleton<InventoryController>.Instance.mainInventory;
 
-            // The item is added and announced only when the database exists and knows the name.
+            // The item is added only when the database exists and knows the name, and announced only when the add succeeds.
             // Otherwise the event does nothing.
             if (database && database.FindItemByName(itemName, out var itemData)) {
-                container.TryAddItem(itemData, itemAmount, questItem);
+                if (!container.TryAddItem(itemData, itemAmount, questItem)) {
+                    return;
+                }
                 UI.Notification.GroupMessageItemData groupMessageItemData = new UI.Notification.GroupMessageItemData(itemData, itemAmount);
                 // Queued instead of shown at once.
                 MonoSingleton<UI.Notification.NotificationController>.Instance

@@ -115,7 +115,10 @@ namespace Evlemex.OccupyMars.DragBuilder
             base.endDragFunc();
             foreach (Collider item in collidersToDisableOnDrag)
             {
-                item.enabled = true;
+                if (item != null)
+                {
+                    item.enabled = true;
+                }
             }
             mainCollider.layer = 11;
             foreach (DragBuilderPart dbp in GetComponentsInChildren<DragBuilderPart>())
@@ -392,6 +395,7 @@ namespace Evlemex.OccupyMars.DragBuilder
                 }
             }
 
+            deinitSave();
             Destroy(gameObject);
         }
 
@@ -566,7 +570,7 @@ namespace Evlemex.OccupyMars.DragBuilder
 
         public void TryToRemovePart()
         {
-            if (progress == GetSockets().Length && standardBuildComplete == true)
+            if (progress == GetSocketsLength(GetSockets()) && standardBuildComplete == true)
             {
                 standardBuildCompleteReverseMethod();
             }

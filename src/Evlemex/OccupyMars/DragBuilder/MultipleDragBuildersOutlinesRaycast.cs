@@ -54,7 +54,7 @@ namespace Evlemex.OccupyMars.DragBuilder
                 if (DBP == null)
                     continue;
                 
-                if (!dragBuildersDictionary.TryGetValue(item.Piece.m_PieceName, out var builders))
+                if (!dragBuildersDictionary.TryGetValue(DBP.ItemName, out var builders))
                 {
                     dragBuildersDictionary.Add(DBP.ItemName, new List<DragBuilderStatic>() {dragBuilderStatic});
                     continue;
@@ -62,11 +62,11 @@ namespace Evlemex.OccupyMars.DragBuilder
 
                 if (builders.Contains(dragBuilderStatic))
                 {
-                    return;
+                    continue;
                 }
                 
                 builders.Add(dragBuilderStatic);
-                return;
+                continue;
             }
         }
         public override void OnRaycastStart (PlayerEventHandler player, bool allowInteraction)

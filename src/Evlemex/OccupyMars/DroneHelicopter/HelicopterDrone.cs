@@ -184,6 +184,10 @@ namespace Evlemex.OccupyMars.DroneHelicopter
                 landCoroutine = StartCoroutine(LandRoutine());
             }
 
+        }
+
+        private void OnEnable()
+        {
             // Both time events charge the same battery. Each subscription here is matched by a
             // removal in OnDisable.
             MainTimeControler.after10MinuteUpdateEvent += battery.ChargeFromSolar;

@@ -10,7 +10,7 @@ using Xunit;
 /// J23: the game clock's 10-minute tick (MainTimeControler.MinuteUpdate → PowerManager.HourUppdate) supplies the cabled
 /// units: a battery cabled to a generator is charged by the generator's tenth-hour output, a battery feeding a lamp is
 /// drawn by what the lamp takes; the tick ends by totalling the batteries' charge and broadcasting it (a battery taken
-/// away no longer counts). A lamp fed on a tick gets nothing once the player pulls the generator's end of its cable.
+/// away no longer counts); a battery feeding a base room that needs more than it gives is drawn by all it gives. A lamp fed on a tick gets nothing once the player pulls the generator's end of its cable.
 /// </summary>
 public class J23_PowerTick : EngineTest
 {
@@ -62,6 +62,29 @@ public class J23_PowerTick : EngineTest
         Frames(10);
         Assert.Equal(0f, lamp.getValueGained());
         Assert.False(lamp.haveSupply());
+    }
+
+    [Fact]
+    public void ABatteryFeedingARoomThatNeedsMoreIsDrawnByWhatItGives()
+    {
+        var scene = GameScene.Build(3);
+        var room = GameScene.Room("Lab"); // a base room drawing 12 an hour: 2 a tick
+        var parameters = room.GetComponent<PieceParameters>();
+        room.GetComponent<SinglePowerDevice>().isConsume = true;
+        room.GetComponent<SinglePowerDevice>().valuePerHour = 12f;
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        Frames(1);
+        room.GetComponent<BuildStepByStep>().CheckIfFinished();
+        Frames(2);
+        var battery = Battery(80f);
+        battery.valuePowerOut = 6f; // 1 a tick, less than the room needs
+        GameScene.Cable(Socket(battery.outHub), GameScene.PowerSocket(parameters.powerDevice, true));
+        Frames(2);
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(10);
+        Assert.Equal(1f, parameters.powerDevice.getValueGained(), 3); // all the battery gives
+        Assert.Equal(79f, battery.currentAcumulatedPower, 3);         // and the battery is drawn by it
     }
 
     static Socket Socket(PowerHubManager hub) => hub.GetComponentInChildren<Socket>();

@@ -276,7 +276,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 				float wynik_ = Mathf.Clamp(gainedValue, 0f, GetValuePer10MinNow());
 				valueGained.Set(wynik_);
 				valueMoreNeedPer10Min.Set(GetValuePer10MinNow() - wynik_);
-				float gainedValueFinal = gainedValue - (wynik_ < GetValuePer10MinNow() ? 0f : wynik_);
+				float gainedValueFinal = gainedValue - wynik_;
 				if (!onlyCalculate)
 				{
 					float sum = 0;

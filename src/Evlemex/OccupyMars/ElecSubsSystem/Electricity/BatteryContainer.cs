@@ -147,7 +147,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
             temporaryUpgradeBuildingPiece.GetComponent<BuildStepByStep>().OnBuildComplete -= onBuildComplete;
 
             upgradesCount++;
-            upgradeBuildingPieceVitals.Add(temporaryUpgradeBuildingPiece, temporaryUpgradeBuildingPiece.GetComponent<UnitVitals>());
+            upgradeBuildingPieceVitals[temporaryUpgradeBuildingPiece] = temporaryUpgradeBuildingPiece.GetComponent<UnitVitals>();
             SetParentContainerToUpgrades();
         }
 

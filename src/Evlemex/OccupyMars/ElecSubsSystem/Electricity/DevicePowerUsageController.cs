@@ -349,7 +349,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
 
             currentState.StateExit();
             currentState = activatedState;
-            currentState.onDeviceActivated();
+            currentState.StateEnter(true);
             OnStateChanged?.Invoke(this, currentState.StateName);
         }
 
@@ -362,7 +362,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
 
             currentState.StateExit();
             currentState = deactivatedState;
-            currentState.onDeviceDeactivated();
+            currentState.StateEnter(true);
             OnStateChanged?.Invoke(this, currentState.StateName);
         }
 

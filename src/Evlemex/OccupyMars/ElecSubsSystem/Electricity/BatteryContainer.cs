@@ -324,10 +324,11 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
             }
 
             BoxCollider bc = GetComponent<BoxCollider>();
-            // Undoes 2 units of size and 1 unit of centre shift per removed segment, the reverse
+            // Undoes 2 units of size and 1 unit of centre shift per removed built segment, the reverse
             // of the growth on build.
-            bc.center = new Vector3(bc.center.x, bc.center.y, bc.center.z + powerContainerSize);
-            bc.size = new Vector3(bc.size.x, bc.size.y, bc.size.z - 2 * powerContainerSize);
+            int grownSize = powerContainerSize - (allBP[allBP.Count - 1].State != PieceState.Builded ? 1 : 0);
+            bc.center = new Vector3(bc.center.x, bc.center.y, bc.center.z + grownSize);
+            bc.size = new Vector3(bc.size.x, bc.size.y, bc.size.z - 2 * grownSize);
             panelSwitch.setTextOnPanel();
         }
 

@@ -152,7 +152,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
       }
       _as.outputAudioMixerGroup = MonoSingleton<SoundManager>.Instance.buildingsMixer.FindMatchingGroups("Master")[0];
       // Registers the upgrade that onLoad stored as still under construction.
-      upgradeBuildingPieceVitals.Add(temporaryUpgradeBuildingPiece, temporaryUpgradeBuildingPiece.GetComponent<UnitVitals>());
+      upgradeBuildingPieceVitals[temporaryUpgradeBuildingPiece] = temporaryUpgradeBuildingPiece.GetComponent<UnitVitals>();
       SetParentContainerToUpgrades();
     }
      
@@ -467,11 +467,12 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
 
       }
 
-      // Reverses the growth of 2 per upgrade. For example, 2 destroyed gives size.z -4 and centre
+      // Reverses the growth of 2 per built upgrade. For example, 2 destroyed gives size.z -4 and centre
       // +2.
       BoxCollider co = GetComponent<BoxCollider>();
-      co.center = new Vector3(co.center.x, co.center.y, co.center.z + howManiDestryoed);
-      co.size = new Vector3(co.size.x, co.size.y, co.size.z - (2 * howManiDestryoed));
+      int howManiGrown = howManiDestryoed - (lastBuildingBreaking ? 1 : 0);
+      co.center = new Vector3(co.center.x, co.center.y, co.center.z + howManiGrown);
+      co.size = new Vector3(co.size.x, co.size.y, co.size.z - (2 * howManiGrown));
 
       // Keeps the page index within the remaining upgrades.
       if (getPanel().inPageManager.actualPage > upgradesCount)

@@ -190,7 +190,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
 
                         if (direction == ElecSubsUnitInOut.InOrOut.Out)
                         {
-                            AddOrRemoveConnectingDeviceToCalculate(currentDevice, unitsConn[j].unit.unit,
+                            AddOrRemoveConnectingSectionToCalculate(currentDevice, unitsConn[j].unit.unit,
                                 unitsConn[j].unit.distribution, unitsConn[j].fromSocketId, pluged);
                         }
                     }

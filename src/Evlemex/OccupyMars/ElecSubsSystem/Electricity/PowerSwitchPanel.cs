@@ -207,7 +207,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
                 thisIsTheOne = distributionTMP[actualPage * 14 + 6].transform.parent.Find("1").GetComponent<Button>(); 
                 if (distributionTMP.Count % 14 == 13)
                 {
-                    thisIsTheOneToo = distributionTMP[actualPage * 14 + 13].transform.parent.Find("1").GetComponent<Button>(); 
+                    thisIsTheOneToo = distributionTMP[distributionTMP.Count - 1].transform.parent.Find("1").GetComponent<Button>(); 
                 }
                 else
                 {

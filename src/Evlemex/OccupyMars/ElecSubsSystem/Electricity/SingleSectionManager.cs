@@ -23,11 +23,12 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
         #region Overrides of BaseSectionManager<SingleSectionManager,SinglePowerDevice,PowerDragCable,PowerHubManager,PowerContainer>
 
         /// <summary>
-        /// The list accepts duplicates, so a device already in the section must not be added again,
-        /// or its rates are summed twice.
+        /// A device already in the section is not added again, since the list accepts duplicates
+        /// and its rates would be summed twice.
         /// </summary>
         public override void AddToSection(SinglePowerDevice device)
         {
+            if (deviceInSection.Contains(device)) return;
             deviceInSection.Add(device);
             device.setSection(this);
             AddToValuePerHourDay(device.GetValuePerHourDay());

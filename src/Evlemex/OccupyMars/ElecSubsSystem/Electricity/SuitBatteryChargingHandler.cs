@@ -63,9 +63,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
             
             // When the check is on, charging starts only if the door panel has more than zero
             // output set for this socket. Otherwise the player gets the no-power console message.
+            // A null socket (E pressed on the handler) has no socket to check, as for the container.
             if(checkIfHangarSocketHasOutputSet == true)
             {
-                if (hangarDoorOpenerPanel.TargetDistribution[socketId.Value] > 0)
+                if (!socketId.HasValue || hangarDoorOpenerPanel.TargetDistribution[socketId.Value] > 0)
                     singlePowerDevice.startChargingSuit();
                 else
                     MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower));

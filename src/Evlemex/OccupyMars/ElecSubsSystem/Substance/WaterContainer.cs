@@ -568,8 +568,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             // Unsubscribing makes this run once per segment.
             temporaryUpgradeBuildingPiece.GetComponent<BuildStepByStep>().OnBuildComplete -= onBuildComplete;
             upgradesCount++;
-    		// Dictionary.Add throws if this piece is already a key.
-    		upgradeBuildingPieceVitals.Add(temporaryUpgradeBuildingPiece, temporaryUpgradeBuildingPiece.GetComponent<UnitVitals>());
+    		// The entry is replaced if this piece is already a key.
+    		upgradeBuildingPieceVitals[temporaryUpgradeBuildingPiece] = temporaryUpgradeBuildingPiece.GetComponent<UnitVitals>();
     		SetParentContainerToUpgrades();
 		}
 		/// <summary>
@@ -685,10 +685,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 }
             }
             BoxCollider bC = GetComponent<BoxCollider>();
-            // This undoes the growth added per segment. With howMany2 = 2, the centre moves +2 and
-            // the size shrinks by 4 along z.
-            bC.center = new Vector3(bC.center.x, bC.center.y, bC.center.z + howMany2);
-            bC.size = new Vector3(bC.size.x, bC.size.y, bC.size.z - 2 * howMany2);
+            // This undoes the growth added per built segment; an unbuilt last segment added none.
+            // With howMany2 = 2, all built, the centre moves +2 and the size shrinks by 4 along z.
+            bC.center = new Vector3(bC.center.x, bC.center.y, bC.center.z + (howMany2 - (lastOne ? 1 : 0)));
+            bC.size = new Vector3(bC.size.x, bC.size.y, bC.size.z - 2 * (howMany2 - (lastOne ? 1 : 0)));
             // Keeps the panel pages within the remaining upgrade count.
             if (getPanel().inPageManager.actualPage > upgradesCount) {
 				getPanel().inPageManager.actualPage = upgradesCount;

@@ -582,7 +582,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             if (device.isSwitch())
             {
                 int tempPlugsCount = 0;
-                int tempId = getIdInPlugs(ref tempPlugsCount);
+                int tempId = (this.connectedHub != null && this.connectedHub == device.outHub) ? getIdInPlugs(ref tempPlugsCount) : secondDragCable.getIdInPlugs(ref tempPlugsCount);
                 if ((device as WaterContainer).getDistrubution(tempId) > 0 && (device as WaterContainer).haveSupplySubstance(this.substanceType))
                 {
                     (this.Cable as CableSystemFreezeTube).showOnMiniMap(whichColor);

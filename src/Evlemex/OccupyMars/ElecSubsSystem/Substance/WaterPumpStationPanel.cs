@@ -225,9 +225,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
         /// </summary>
         public override void forceChangeSubstanceButtonOut(int id, SubstanceType newSubstance, bool withRecalculate = true){
             outButtons[id % elementsInOneScreen].changeColor(this, newSubstance);
-            int s = outPageManager.actualPage * elementsInOneScreen;
             if (withRecalculate) 
-                recalculateDistrubutionOut(id + s); 
+                recalculateDistrubutionOut(id); 
         }
 
         public override void forceChangeSubstanceButtonIn(int id, SubstanceType newSubstance){

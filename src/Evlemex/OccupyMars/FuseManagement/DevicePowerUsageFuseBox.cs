@@ -212,7 +212,7 @@ namespace Evlemex.OccupyMars.FuseManagement
                 }
             }
 
-            if (socketIndex == -1)
+            if (socketIndex == -1 || socketIndex >= fusePanel.FuseBox.fuses.Length)
                 return;
 
             Fuse fuse = fusePanel.FuseBox.fuses[socketIndex];

@@ -225,8 +225,8 @@ namespace Evlemex.OccupyMars.FuseManagement
         {
             // The box light follows whether the power device has enough power. A led is invalid
             // when its fuse is damaged, out of its slot or has no device. Otherwise it shows the
-            // off colour when the switch is off or power is short. Only the invalid case sets the
-            // sprite.
+            // off colour when the switch is off or power is short. The invalid case sets the
+            // invalid sprite; the other cases restore the normal led sprite.
             bool hasEnoughValue = singlePowerDevice.isEnoughValue();
 
             foreach (AssignedFuseBox fuseBox in fuseBoxes)
@@ -246,6 +246,7 @@ namespace Evlemex.OccupyMars.FuseManagement
                     }
                     else
                     {
+                        leds[i].sprite = ledsSettings.LedIcon;
                         if (!fuseBox.FuseBox.fuses[i].fuseSwitch.IsOn || !hasEnoughValue)
                         {
                             leds[i].color = ledsSettings.OffColor;

@@ -389,7 +389,7 @@ namespace Evlemex.OccupyMars.FuseManagement
                                 }
                             }
                         }
-                        if (fuses[index].fuseSwitch.IsOn == false) SendInformation(fuses[index], false);
+                        else if (fuses[index].fuseSwitch.IsOn == true) SendInformation(fuses[index], false);
                     }
                 }
                 else if (fuses[0].IsInSlot() && fuses[0].fuseSwitch.IsOn == false)

@@ -104,8 +104,8 @@ namespace Evlemex.OccupyMars.GameSettings
         private bool[] GetValueList(PostProcessingProfile _postprocesing)
         {
             bool[] list = new bool[] {          _postprocesing.antialiasing.enabled,        _postprocesing.ambientOcclusion.enabled,        _postprocesing.screenSpaceReflection.enabled,
-                                                _postprocesing.depthOfField.enabled,        _postprocesing.motionBlur.enabled,              _postprocesing.eyeAdaptation.enabled,
-                                                _postprocesing.bloom.enabled,               _postprocesing.colorGrading.enabled,            _postprocesing.userLut.enabled,
+                                                _postprocesing.depthOfField.enabled,        _postprocesing.motionBlur.enabled,              _postprocesing.colorGrading.enabled,
+                                                _postprocesing.eyeAdaptation.enabled,       _postprocesing.bloom.enabled,                   _postprocesing.userLut.enabled,
                                                 _postprocesing.chromaticAberration.enabled, _postprocesing.grain.enabled,                   _postprocesing.vignette.enabled, _postprocesing.dithering.enabled };
 
             return list;

@@ -1101,6 +1101,7 @@ namespace Evlemex.OccupyMars.GameSettings
 
             OnAntialiasingChanged?.Invoke(database.AntialiasingProfileSettingsFile.GetAntialiasingSetterModeByProfileId(Values.Graphics.ANTYALIASING_PROFILE));
             OnLightProfileChanged?.Invoke(Values.Graphics.LIGHT_PROFILE);
+            OnLODProfileChanged?.Invoke(Values.Graphics.LOD_PROFILE);
             OnAlwaysRenderEnviromentChanged?.Invoke(Values.Graphics.ALWAYS_RENDER_ENVIROMENT);
             OnWeatherQualityLevelChanged?.Invoke((QualityController.WeatherQualityLevel)Values.Graphics.WEATHER_QUALITY);
 

@@ -513,6 +513,7 @@ namespace Evlemex.OccupyMars.GameSettings
                 Values.Graphics.ANTYALIASING_PROFILE
             ));
             OnLightProfileChanged?.Invoke(Values.Graphics.LIGHT_PROFILE);
+            OnLODProfileChanged?.Invoke(Values.Graphics.LOD_PROFILE);
             OnAlwaysRenderEnviromentChanged?.Invoke(Values.Graphics.ALWAYS_RENDER_ENVIROMENT);
             OnWeatherQualityLevelChanged?.Invoke((QualityController.WeatherQualityLevel)Values.Graphics.WEATHER_QUALITY);
             // Unity's bool check skips the call when no GameEvents instance exists or it has been

@@ -84,9 +84,18 @@ namespace Evlemex.OccupyMars.GameSettings
                 {
                     Debug.LogWarning("Settings file is corrupted. Default settings will be loaded.");
                     DataManager.Instance.SaveFileManager.SetCulture(CultureInfo.InvariantCulture);
-                    // The retry parses under the invariant culture. It sits outside the try, so a
-                    // second failure propagates to the caller.
-                    LoadSettings();
+                    SetDefault();
+                    // The retry parses under the invariant culture. If it fails too, the defaults
+                    // are kept.
+                    try
+                    {
+                        LoadSettings();
+                    }
+                    catch (System.Exception)
+                    {
+                        Debug.LogWarning("Settings file is corrupted. Default settings will be loaded.");
+                        SetDefault();
+                    }
                 }
             }
 

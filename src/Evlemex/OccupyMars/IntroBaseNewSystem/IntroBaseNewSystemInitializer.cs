@@ -254,11 +254,13 @@ namespace Evlemex.OccupyMars.IntroBaseNewSystem
 			SoundManager.Instance.musicAudio.Play();
 			foreach (var item in introObjectsToEnable)
 			{
-				item.SetActive(true);
+				if (item != null)
+					item.SetActive(true);
 			}
 			foreach (var item in introObjectsToDisable)
 			{
-				item.SetActive(false);
+				if (item != null)
+					item.SetActive(false);
 			}
 			if (tvAudioSource)
 				tvAudioSource.mute = false;

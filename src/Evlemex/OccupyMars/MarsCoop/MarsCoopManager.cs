@@ -77,7 +77,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         {
             get
             {
-                if (localPlayer == null || localPlayer.NetworkPlayer == null)
+                if (LocalPlayer == null || LocalPlayer.NetworkPlayer == null)
                 {
                     return null;
                 }

@@ -126,6 +126,12 @@ namespace Evlemex.OccupyMars.MarsCoop
                 return;
             }
 
+            if (piece.RequiresSockets && NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(socket.Piece) == null)
+            {
+                MarsCoopLog.LogError(this, $"Can't find network building for piece {piece.Name}");
+                return;
+            }
+
             buildingsToInitialize.Enqueue(piece);
 
             if (piece.RequiresSockets)

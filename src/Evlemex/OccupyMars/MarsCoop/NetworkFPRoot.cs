@@ -90,12 +90,22 @@ namespace Evlemex.OccupyMars.MarsCoop
         [ClientRpc]
         private void RpcPlayParticles(bool isPlaying)
         {
+            if (currentlyUsedTool == null)
+            {
+                return;
+            }
+
             currentlyUsedTool.PlayParticles(isPlaying);
         }
 
         [ClientRpc]
         public void RpcPlaySound(bool play, string clipName, bool loop)
         {
+            if (currentlyUsedTool == null)
+            {
+                return;
+            }
+
             currentlyUsedTool.PlaySound(play, clipName, loop);
         }
     }

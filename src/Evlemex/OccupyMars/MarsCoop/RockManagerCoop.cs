@@ -292,8 +292,12 @@ namespace Evlemex.OccupyMars.MarsCoop
         }
 
         [Command(requiresAuthority = false)]
-        public void GiveAuthorityToPlayer(NetworkIdentity player, NetworkIdentity rock)
+        public void GiveAuthorityToPlayer(NetworkIdentity player, NetworkIdentity rock, NetworkConnectionToClient sender = null)
         {
+            if (player.connectionToClient != sender || rock.GetComponent<BaseRockDestroyer>() == null)
+            {
+                return;
+            }
             rock.RemoveClientAuthority();
             rock.AssignClientAuthority(player.connectionToClient);
         }

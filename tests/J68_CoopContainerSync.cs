@@ -208,7 +208,7 @@ public class J68_CoopContainerSync : EngineTest
         Assert.True(trail.gameObject.activeSelf);
         Assert.Equal(0f, Vector3.Distance(scene.Player.GetComponentInChildren<FPTool>().ToolRay.hit.point, trail.transform.position), 3); // at the welder's hit on the site
         Assert.Same(sounds.StartWelder, networkWelder.GetComponentInParent<AudioSource>().clip);
-        Assert.Equal(NetworkClient.localPlayer.netId, NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(site).GetComponent<BuildStepByStepSynchronization>().CurrentBuilder); // the host's builders queue
+        Assert.Null(NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(site).GetComponent<BuildStepByStepSynchronization>().CurrentBuilder); // the host's builders queue: the player's turn timed out after his last hit
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
 
         // The welder put away, the player takes up steel lying as a network pickup (the loot's, made where it is spawned): the

@@ -48,7 +48,8 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
                 return;
             if (queueTimer <= 0)
             {
-                CurrentBuilder = builderQueue.Dequeue();
+                builderQueue.Dequeue();
+                CurrentBuilder = builderQueue.Any() ? builderQueue.Peek() : null;
                 queueTimer = queueTimeout;
                 return;
             }
@@ -101,8 +102,16 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
             CurrentBuilder = builderQueue.Any() ? builderQueue.Peek() : null;
         }
         [Command(requiresAuthority = false)]
-        void CmdAddBuilder(uint builderId)
+        void CmdAddBuilder(uint builderId, NetworkConnectionToClient sender = null)
         {
+            if (sender != null)
+            {
+                if (sender.identity == null)
+                {
+                    return;
+                }
+                builderId = sender.identity.netId;
+            }
             if (builderQueue.Contains(builderId))
             {
                 return;

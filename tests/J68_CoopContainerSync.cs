@@ -59,6 +59,17 @@ public class J68_CoopContainerSync : EngineTest
         Assert.Equal("Iron Ore", slots.ItemHolders[0].CurrentItem.Name);
         Assert.Equal(7, slots.ItemHolders[0].CurrentItem.CurrentInStack);
         Assert.False(slots.ItemHolders[1].HasItem);
+
+        // A sprout grown to 40 % (its growth a range property) put in and the monitor closed: opening restores it grown.
+        var sproutData = scene.AddItem("Tomato Sprout", 41, 1, new ItemProperty.Value("GHGrowStatus", ItemProperty.Type.FloatRange, new ItemProperty.FloatRange(0f, 100f, 0f)));
+        var sprout = new SavableItem(sproutData);
+        sprout.GetPropertyValue("GHGrowStatus").SetValue(ItemProperty.Type.FloatRange, 40f);
+        Assert.True(slots.TryAddItem(sprout));
+        monitor.DoOnExit.Invoke();
+        slots.ItemHolders[1].SetItem(null);
+        monitor.DoOnInteract.Invoke();
+        Assert.Equal("Tomato Sprout", slots.ItemHolders[1].CurrentItem.Name);
+        Assert.Equal(40f, slots.ItemHolders[1].CurrentItem.GetPropertyValue("GHGrowStatus").FloatRange.Current);
     }
 
     /// <summary>A frame on the host with a leg the host mounted; another player (netId 77) takes it off: his removal reaches the

@@ -118,7 +118,7 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
 
         /// <summary>
         /// Carries over the property's name plus the one field for its type. Types without a case
-        /// here, such as IntRange and FloatRange, are logged as errors and become Undefined.
+        /// here are logged as errors and become Undefined.
         /// </summary>
         public NetworkValue(UltimateSurvival.ItemProperty.Value property)
         {
@@ -164,6 +164,14 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
                 case ItemProperty.Type.String:
                     StringVal = property.String;
                     Type = NetworkValueType.String;
+                    break;
+                case ItemProperty.Type.IntRange:
+                    IntVal = property.IntRange.Current;
+                    Type = NetworkValueType.Int;
+                    break;
+                case ItemProperty.Type.FloatRange:
+                    FloatVal = property.FloatRange.Current;
+                    Type = NetworkValueType.Float;
                     break;
                 case ItemProperty.Type.None:
                     Type = NetworkValueType.Undefined;
@@ -269,7 +277,7 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
         }
 
         /// <summary>
-        /// Dispatches on other.Type. Bool and Undefined fall through to false, so two Undefined
+        /// Dispatches on other.Type. Undefined falls through to false, so two Undefined
         /// values never compare equal.
         /// </summary>
         public bool Equals(NetworkValue other)
@@ -286,6 +294,8 @@ namespace Evlemex.OccupyMars.MarsCoop.Synchronization
                     return Math.Abs(other.FloatVal.Value - FloatVal.Value) < 0.0001f;
                 case NetworkValueType.Vector3:
                     return other.Vector3Val == Vector3Val;
+                case NetworkValueType.Bool:
+                    return other.BoolVal == BoolVal;
                 case NetworkValueType.RandomFloat:
                     // The static object.Equals treats two nulls as equal and compares boxed floats
                     // and ints by value.

@@ -141,7 +141,7 @@ namespace Evlemex.OccupyMars.Minimap
             }
             else if (MonoSingleton<GameControllerSecond>.Instance.PlayerRemoteRangeObjectsIdCheckIsNeedRegenerate)
             {
-                if (!MonoSingleton<GameControllerSecond>.Instance.RemoteRangeController.CheckRemoteRangeObjectsIdNotNeedsRegenerate(MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeConnectionObjects, MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeConnectionObjects))
+                if (!MonoSingleton<GameControllerSecond>.Instance.RemoteRangeController.CheckRemoteRangeObjectsIdNotNeedsRegenerate(MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeConnectionObjects, MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeConnectionObjectsConditionNotPassed))
                 {
                     MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeObjectsId.Clear();
                     MonoSingleton<GameControllerSecond>.Instance.RemoteRangeController.GetRemoteRangeObjectConnectionList(GameController.LocalPlayer.transform.position, ref MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeConnectionObjects, ref MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeConnectionObjectsConditionNotPassed, ref MonoSingleton<GameControllerSecond>.Instance.playerRemoteRangeObjectsId, true);

@@ -211,6 +211,11 @@ namespace Evlemex.OccupyMars.Minimap
                 elements[index].Button.SetNavigationUp(elements[index - 1].Button);
                 elements[index - 1].Button.SetNavigationDown(elements[index].Button);
             }
+            else if (index == 0 && elements.Count > 0)
+            {
+                elements[0].Button.SetNavigationUp(autoAddToggle);
+                autoAddToggle.SetNavigationDown(elements[0].Button);
+            }
             for (int i = index; i < elements.Count; i++)
             {
                 elements[i].SetPositionInList(i);

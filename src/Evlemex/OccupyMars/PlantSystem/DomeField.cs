@@ -313,7 +313,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 
             plantController.waterDevice.getSection().Recalculate();
 
-            plantController.powerDevice.AddPowerUsedByDevice(water, water, true);
+            plantController.powerDevice.AddPowerUsedByDevice(power, power, true);
 
             // Runs after all soil has been added, so the plane height reflects the total.
             UpdateSoilLvl();

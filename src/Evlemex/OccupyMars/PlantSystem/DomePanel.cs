@@ -91,7 +91,13 @@ namespace Evlemex.OccupyMars.PlantSystem
 
             if (selectedParam == SelectedParam.Soil)
             {
-                int val = int.Parse(value);
+                float parsed;
+                if (!float.TryParse(value.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+                {
+                    UpdateTextByContainer(activeSegmentIndex, hubBuilding.incubatorsAndShelfs[activeSegmentIndex], selectedParam);
+                    return;
+                }
+                int val = (int)parsed;
 
                 // Clamped in order: at least one unit per plant, at most the bed maximum, then at
                 // most the current level plus what the building store holds. With a level of 5 and

@@ -62,7 +62,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 
         public int howManyFruitsEnable(int actualFruitCount, int maxFruitCount)
         {
-            return (actualFruitCount / maxFruitCount) * fruits.Count;
+            return (int)((float)actualFruitCount / (float)maxFruitCount * (float)fruits.Count);
         }
 
         public override void OnInteract(PlayerEventHandler player)

@@ -80,10 +80,19 @@ namespace Evlemex.OccupyMars.PlantSystem
                 return;
             }
 
+            // A comma or a point is read as the decimal separator. Other text that is not a number
+            // redraws the row.
+            float parsed;
+            if (!float.TryParse(value.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+            {
+                UpdateTextByContainer(activeSegmentIndex, GH.fields[activeSegmentIndex], selectedParam);
+                return;
+            }
+
             int tmp;
             if (selectedParam == SelectedParam.Soil)
             {
-                tmp = int.Parse(value);
+                tmp = (int)parsed;
                 // Clamp order matters. The floor is the plant count, the cap is the field maximum,
                 // and the pool limit comes last. Example: actual 4, pool 3, max 12, typed 10 gives
                 // 4+3 = 7.
@@ -106,7 +115,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 
             // Rounds to two decimals, so 3.456 becomes 3.46. Negatives become 0 and each parameter
             // is capped at 1000.
-            float tmpFloat = Mathf.Round(float.Parse(value) * 100f) / 100f;
+            float tmpFloat = Mathf.Round(parsed * 100f) / 100f;
             if (tmpFloat < 0f)
             {
                 tmpFloat = 0f;

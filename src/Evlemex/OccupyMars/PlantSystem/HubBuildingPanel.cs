@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -46,10 +47,18 @@ namespace Evlemex.OccupyMars.PlantSystem
 				return;
 			}
 
-			// Parsing follows the current culture, and other non-numeric text makes float.Parse
-			// throw. The value is rounded to two decimals, e.g. 12.346 becomes 12.35, then clamped
-			// to 0 to 1000.
-			float parseValue = Mathf.Round(float.Parse(value) * 100.0f) /
+			// A comma or a point is read as the decimal separator, and other non-numeric text
+			// redraws the segment's text. The value is rounded to two decimals, e.g. 12.346
+			// becomes 12.35, then clamped to 0 to 1000.
+			float parsed;
+			if (!float.TryParse(value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+			{
+				UpdateTextByContainer(activeSegmentIndex, hubBuilding.incubatorsAndShelfs[activeSegmentIndex],
+					selectedParam);
+				return;
+			}
+
+			float parseValue = Mathf.Round(parsed * 100.0f) /
 			                   100.0f;
 			if (parseValue < 0.0f)
 			{

@@ -45,9 +45,16 @@ namespace Evlemex.OccupyMars.PlantSystem
                 return;
             }
             
-            // Rounds to two decimals (2.345 becomes 2.35), floors at 0 and caps each parameter at
-            // 1000.
-            float tmpFloat = Mathf.Round(float.Parse(value) * 100f) / 100f;
+            // A comma or a point is read as the decimal separator, and other text that is not a
+            // number shows the stored value again. Rounds to two decimals (2.345 becomes 2.35),
+            // floors at 0 and caps each parameter at 1000.
+            float parsed;
+            if (!float.TryParse(value.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+            {
+                UpdateTextByContainer(activeSegmentIndex, GH.incubators[activeSegmentIndex], selectedParam);
+                return;
+            }
+            float tmpFloat = Mathf.Round(parsed * 100f) / 100f;
             if(tmpFloat < 0f)
             {
                 tmpFloat = 0f;

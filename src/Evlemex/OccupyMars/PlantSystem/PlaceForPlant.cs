@@ -130,7 +130,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 
         public override void OnRaycastEnd(PlayerEventHandler player)
         {
-            base.OnRaycastStart(player, true);
+            base.OnRaycastEnd(player);
 
             MonoSingleton<ProgressPanel>.Instance.hide();
 

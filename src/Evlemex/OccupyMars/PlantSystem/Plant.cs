@@ -256,7 +256,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 
         public override void OnRaycastEnd(PlayerEventHandler player)
         {
-            base.OnRaycastStart(player, true);
+            base.OnRaycastEnd(player);
 
             MonoSingleton<ProgressPanel>.Instance.hide();
 

@@ -274,7 +274,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                 UltimateSurvival.GameController.LocalPlayer.DragObjectAnimation.Active) return;
 
             // parentPlace must be set below this point, because removal dereferences it.
-            if (player.EquippedItem.Get() != null || UltimateSurvival.GameController.LocalPlayer.SelectedDragableObject.Get() != null) return;
+            if (player.EquippedItem.Get() != null || UltimateSurvival.GameController.LocalPlayer.SelectedDragableObject.Get() != null || !parentPlace) return;
 
             UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayClip(UltimateSurvival.MonoSingleton<SoundManager>.Instance.interfaceSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.interfaceClips, 5);
 

@@ -377,6 +377,15 @@ namespace Evlemex.OccupyMars.PlantSystem
 
 				lastPlantPlace = currentPlantPlace;
 			}
+			else
+			{
+				currentPlantPlace = null;
+				if (lastPlantPlace != null)
+				{
+					lastPlantPlace.SwitchVisibility(false);
+					lastPlantPlace = null;
+				}
+			}
 		} //mainly visual managment of highlights of plotindicator // logic && savable is in update
         #region TryPlacingPlant
 		void tryPlantPlant()

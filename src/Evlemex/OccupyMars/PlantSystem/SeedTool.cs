@@ -161,7 +161,10 @@ namespace Evlemex.OccupyMars.PlantSystem
 									if (currentPlantMaxStage < 4
 										|| currentPlantPlace.CanHaveIVStage())
 									{
-										toolDurability.ManageToolDurability(1);
+										if (toolDurability)
+										{
+											toolDurability.ManageToolDurability(1);
+										}
 										currentPlantPlace.Seat(currentSeedName, currentSpeciesName, currentSpeedBonus, currentSeedBonus, currentPlantMaxStage);
 										this.PlaySeatEffects(currentPlantPlace.transform.position);
 										this.UpdateAchievement();

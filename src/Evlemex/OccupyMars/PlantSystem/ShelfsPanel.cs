@@ -38,9 +38,16 @@ namespace Evlemex.OccupyMars.PlantSystem
                 return;
             }
 
-            // Two-decimal rounding (1.005f may give 1.0 or 1.01 from float error), floored at 0
-            // and capped at 1000.
-            float tmpFloat = Mathf.Round(float.Parse(value) * 100f) / 100f;
+            // A comma or a point is read as the decimal separator, and other text that is not a
+            // number shows the stored value again. Two-decimal rounding (1.005f may give 1.0 or
+            // 1.01 from float error), floored at 0 and capped at 1000.
+            float parsed;
+            if (!float.TryParse(value.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+            {
+                UpdateTextByContainer(activeSegmentIndex, GH.shelfs[activeSegmentIndex], selectedParam);
+                return;
+            }
+            float tmpFloat = Mathf.Round(parsed * 100f) / 100f;
             if(tmpFloat < 0f)
             {
                 tmpFloat = 0f;

@@ -32,8 +32,9 @@ public class J54_WorldEvents : EngineTest
 
     static void SetAuto(object target, string property, object value) => Set(target, "<" + property + ">k__BackingField", value);
 
-    [Fact]
-    public void MeteorEventsSpawnOnFreeSpotsAreTrackedHitAndSaved()
+    /// <summary>The gameplay scene with the wrist's quest log tabs, the meteor event kind's assets (due 5 after its
+    /// timer starts, close by) and a terrain tile with two event spots, 200 apart.</summary>
+    static (GameScene scene, TabGroupQuestPanel tabs, EventData data, TerrainTile tile, List<EventMapObject> spots) MeteorScene()
     {
         var scene = GameScene.Build();
         new GameObject("RocketTargets").AddComponent<RocketTargetController>();
@@ -86,6 +87,13 @@ public class J54_WorldEvents : EngineTest
             spot.transform.position = new Vector3(200 * i, 0, 300);
             spots.Add(spot.AddComponent<EventMapObject>());
         }
+        return (scene, tabs, data, tile, spots);
+    }
+
+    [Fact]
+    public void MeteorEventsSpawnOnFreeSpotsAreTrackedHitAndSaved()
+    {
+        var (scene, tabs, data, tile, spots) = MeteorScene();
         Frames(1);
 
         var spawner = GameControllerSecond.Instance.EventSpawnerManager;
@@ -126,5 +134,32 @@ public class J54_WorldEvents : EngineTest
         Assert.All(saved, s => Assert.Equal(1, s.eventType)); // the meteor kind
         Assert.Equal(2, ES2.Load<EventSpawnerManagerES2>("GameData?tag=EventSpawnerManager").trackedEventData.Length);
         Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+    }
+
+    /// <summary>A building stands under one of the two spots: the meteor event is spawned on the free spot, and when
+    /// the meteor's timer runs out again no spot is left for it (EventMapObject.CheckIsOccupy tells the blocked one).</summary>
+    [Fact]
+    public void MeteorEventsSkipASpotWithABuildingUnderIt()
+    {
+        var (scene, _, _, tile, spots) = MeteorScene();
+        var building = new GameObject("Habitat");
+        building.transform.position = spots[1].transform.position + Vector3.down * 3f;
+        building.AddComponent<BoxCollider>();
+        Frames(1);
+
+        var spawner = GameControllerSecond.Instance.EventSpawnerManager;
+        spawner.SetIDFOrNotAssigned();
+        GameControllerSecond.Instance.MeteoriteEventSystemObjectController.SetIDFOrNotAssigned();
+        scene.Clock.TimeFlow = UniStormSystem.EnableFeature.Enabled;
+        Assert.Equal(2, spawner.MapEvents.Count);
+
+        spawner.SetupFreeplayEventTimers();
+        spawner.PossibleEvents[1].currentTimer = 5;
+        Seconds(24); // the meteor's timer runs out twice
+        Assert.Single(tile.GetComponentsInChildren<MeteoriteObject>());
+        Assert.Single(spots[0].GetComponentsInChildren<MeteoriteObject>());
+        Assert.Empty(spots[1].GetComponentsInChildren<MeteoriteObject>());
+        Assert.Equal(-1, spots[1].EventMapObjectNotMono.EventID);
+        Assert.Single(spawner.TrackedEvents);
     }
 }

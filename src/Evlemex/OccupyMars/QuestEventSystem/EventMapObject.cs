@@ -116,7 +116,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
 			EventMapObjectNotMono.OnConnectWithTerrainSpawnedObjec(this);
         }
 		/// <summary>
-		/// A positive cast returns false and leaves isOccupy as it was. Otherwise the spot is
+		/// A positive cast returns true and leaves isOccupy as it was. Otherwise the spot is
 		/// marked free and flagged for saving. A raycastType other than Sphere or Box counts as a
 		/// clear cast.
 		/// </summary>
@@ -136,7 +136,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
             
             if (raycastFinishedPositive)
             {
-                return false;
+                return true;
             }
 
             isOccupy = false;

@@ -189,8 +189,26 @@ namespace Evlemex.OccupyMars.QuestEventSystem
                             if (toDelete.IdInDataToSave != -1)
                             {
                                 dataToSave.RemoveAt(toDelete.IdInDataToSave);
+                                ShiftSavedIndicesAfter(toDelete.IdInDataToSave);
                             }
                             return;
+                        }
+                    }
+                }
+            }
+        }
+
+        private void ShiftSavedIndicesAfter(int removedIndex)
+        {
+            foreach (var yIndexValue in terrainSpawnedObjectList.Values)
+            {
+                foreach (var indexedList in yIndexValue.Values)
+                {
+                    foreach (var item in indexedList)
+                    {
+                        if (item.IdInDataToSave > removedIndex)
+                        {
+                            item.IdInDataToSave--;
                         }
                     }
                 }
@@ -216,6 +234,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
                             if (toDelete.IdInDataToSave != -1)
                             {
                                 dataToSave.RemoveAt(toDelete.IdInDataToSave);
+                                ShiftSavedIndicesAfter(toDelete.IdInDataToSave);
                             }
                             return;
                         }

@@ -57,7 +57,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
         /// <summary>
         /// The scene object is connected only after the record is registered with SaveIDManager.
         /// </summary>
-        public TerrainSpawnedObjectNotMono Init(TerrainSpawnedObject terrainSpawnedObject, StandardCords.Cords cords, int customID = 1)
+        public TerrainSpawnedObjectNotMono Init(TerrainSpawnedObject terrainSpawnedObject, StandardCords.Cords cords, int customID = -1)
         {
             this.cords = cords;
             if (customID != -1)

@@ -76,7 +76,8 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Hacking{
         /// <summary>
         /// Only the first connection binds. Later calls keep the existing object. A freshly spawned
         /// game builds icon indices 0..iconsNumber-1 and starts a round. A game created by load
-        /// keeps the state restored in SetParametersFromLoad.
+        /// keeps the state restored in SetParametersFromLoad, unless its cooldown ran out with no
+        /// tries left, in which case it starts a new round.
         /// </summary>
         public override void OnConnectWithTerrainSpawnedObjec(TerrainSpawnedObject terrainSpawnedObject)
         {
@@ -96,6 +97,10 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Hacking{
 
                 ResetGame();
             }
+            else if (triesRemaining <= 0 && delay <= 0)
+            {
+                ResetGame();
+            }
         }
 
         public override bool HasTerrainSpawnedObjectRefference()
@@ -106,14 +111,14 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Hacking{
 
         /// <summary>
         /// Each call removes one unit of cooldown and starts a new round once it reaches zero or
-        /// below. A cooldown of 3 resets on the third call. A call made while the cooldown is
-        /// already 0 resets at once.
+        /// below and the game object is bound. A cooldown of 3 resets on the third call. A call
+        /// made while the cooldown is already 0 resets at once.
         /// </summary>
         public void CheckDelay()
         {
             delay --;
             needUpdate = true;
-            if (delay <= 0)
+            if (delay <= 0 && minigameObject != null)
             {
                 ResetGame();
             }

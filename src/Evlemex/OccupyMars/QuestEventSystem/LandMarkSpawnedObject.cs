@@ -509,7 +509,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
                     landmarkSpawnedObject.LootTableList.Elements[i].ItemCountTaken = Mathf.Clamp(current.lootItemTaken[i], 0, landmarkSpawnedObject.LootTableList.Elements[i].ItemCount);
                 }
                 // Any partly looted element hides the question-mark marker.
-                if (hasTaken)
+                if (hasTaken && landmarkSpawnedObject.QmarkAutorotate)
                 {
                     landmarkSpawnedObject.QmarkAutorotate.DisableSpawned();
                 }

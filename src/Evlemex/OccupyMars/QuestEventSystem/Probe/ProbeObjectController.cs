@@ -63,6 +63,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Probe
                         translated.Add(new ProbeObjectNotMonoES2_V42(taken[i]));
                     }
                     ES2.Save(translated, saveID);
+                    saveIDForLoad = saveID;
                 }
             }
             base.Load();

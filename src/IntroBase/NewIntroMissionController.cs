@@ -171,6 +171,7 @@ namespace IntroBase{
 		}
 		
 		public void AfterFirstTalkToGovernor() {
+			governorChangeDialogueEvent.OnConversationIndexChange -= AfterFirstTalkToGovernor;
 			door1.SetActive(true);
 			QuestController.Instance.QuestEnd(talkToGovernorMission);
 		}
@@ -182,6 +183,7 @@ namespace IntroBase{
 		}
 
 		public void AfterFirstTalkToDoctor() {
+			doctorChangeDialogueEvent.OnConversationIndexChange -= AfterFirstTalkToDoctor;
 			door2.SetActive(true);
 			QuestController.Instance.QuestEnd(talkToDoctorMission);
 		}
@@ -255,6 +257,7 @@ namespace IntroBase{
 		}
 
 		public void AfterSecondTalkToGovernor() {
+			governorChangeDialogueSecondEvent.OnConversationIndexChange -= AfterSecondTalkToGovernor;
 			QuestController.Instance.QuestEnd(talkToGovernorSecondMission);
 		}
 
@@ -264,6 +267,7 @@ namespace IntroBase{
 		}
 
 		public void AfterSecondTalkToDoctor() {
+			doctorChangeDialogueSecondEvent.OnConversationIndexChange -= AfterSecondTalkToDoctor;
 			QuestController.Instance.QuestEnd(talkToDoctorSecondMission);
 		}
 

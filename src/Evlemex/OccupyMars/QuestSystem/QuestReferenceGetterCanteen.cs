@@ -66,6 +66,7 @@ public class QuestReferenceGetterCanteen : QuestReferenceGetter
 
     public void AfterTalkToMaximilianBotanicBingoQuest()
     {
+        maximiliantChangeDialogueEvent.OnConversationIndexChange -= AfterTalkToMaximilianBotanicBingoQuest;
         QuestController.Instance.QuestEnd(talkToMaximilianQuestBotanicBingo);
     }
 }

@@ -44,6 +44,7 @@ namespace Evlemex.OccupyMars.QuestSystem
 
         public void AfterFirstTalkToGovernor()
         {
+            governorChangeDialogueEvent.OnConversationIndexChange -= AfterFirstTalkToGovernor;
             QuestController.Instance.QuestEnd(talkToGovernorMission);
         }
 
@@ -56,6 +57,7 @@ namespace Evlemex.OccupyMars.QuestSystem
 
         public void AfterFirstTalkToDoctor()
         {
+            doctorChangeDialogueEvent.OnConversationIndexChange -= AfterFirstTalkToDoctor;
             QuestController.Instance.QuestEnd(talkToDoctorMission);
         }
     }

@@ -77,6 +77,32 @@ public class J81_RemoteRange : EngineTest
     }
 
     [Fact]
+    public void TheCheckedWalkFromAPointReachesBuildingsBeyondThePointsReach()
+    {
+        var scene = GameScene.Build();
+        var c = scene.GameControllerSecond.RemoteRangeController;
+        var a = Build(1, 0, 10);
+        var b = Build(2, 15, 10);     // 13 from the point: out of its reach, linked to a
+        var e = Build(5, 35, 5);
+        var cc = Build(3, 28, 5);     // links b to e
+        // Each powered by a generator of its own, on the clock's 10-minute tick.
+        foreach (var building in new[] { a, b, e, cc })
+            GameScene.Cable(GameScene.Generator(12f), building.GetComponent<SinglePowerDevice>());
+        MainTimeControler.MinuteUpdate(10, 8);
+        Frames(10);
+
+        // The walk the map panel and the remote controller run from the player: the chain is reached through b,
+        // and nothing is held as failing its conditions, so the cached walk stays valid.
+        var found = new List<IRemoteRange>();
+        var failing = new List<IRemoteRange>();
+        var ids = new List<int>();
+        c.GetRemoteRangeObjectConnectionList(new Vector3(2, 0, 0), ref found, ref failing, ref ids, true);
+        Assert.Equal(new[] { 1, 2, 3, 5 }, ids);
+        Assert.Empty(failing);
+        Assert.True(c.CheckRemoteRangeObjectsIdNotNeedsRegenerate(found, failing));
+    }
+
+    [Fact]
     public void ADestroyedBuildingNoLongerLinksItsNeighbours()
     {
         var scene = GameScene.Build();

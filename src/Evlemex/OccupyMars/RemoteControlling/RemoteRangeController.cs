@@ -269,7 +269,7 @@ namespace Evlemex.OccupyMars.RemoteControlling
                     {
                         if (conditionDelegateAnotherObject(otherRemoteRangeObjects, anotherObjectPosition))
                             neighbors.Add(otherRemoteRangeObjects);
-                        else
+                        else if (IsInRange(otherRemoteRangeObjects, anotherObjectPosition))
                             neighborsConditionNotPassed.Add(otherRemoteRangeObjects);
                     }
                 }

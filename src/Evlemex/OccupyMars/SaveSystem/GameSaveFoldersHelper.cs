@@ -59,6 +59,8 @@ namespace Evlemex.OccupyMars.SaveSystem {
 
         private Coroutine screenshotsLoadingCoroutine;
 
+        private MonoBehaviour screenshotsLoadingInvoker;
+
         private Queue<(string saveFolder, ApplyLoadedScreenshotDelegate applyMethod)>
             screenshotsToLoad = new Queue<(string, ApplyLoadedScreenshotDelegate)>();
 
@@ -166,7 +168,9 @@ namespace Evlemex.OccupyMars.SaveSystem {
             (MonoBehaviour invoker, string saveFolder, ApplyLoadedScreenshotDelegate applyMethod) {
             screenshotsToLoad.Enqueue((saveFolder, applyMethod));
 
-            if (screenshotsLoadingCoroutine == null) {
+            if (screenshotsLoadingCoroutine == null || screenshotsLoadingInvoker == null ||
+                !screenshotsLoadingInvoker.gameObject.activeInHierarchy) {
+                screenshotsLoadingInvoker = invoker;
                 screenshotsLoadingCoroutine = invoker.StartCoroutine(ScreenshotsLoadingCoroutine());
 
                 return true;
@@ -176,6 +180,7 @@ namespace Evlemex.OccupyMars.SaveSystem {
         }
 
         private IEnumerator ScreenshotsLoadingCoroutine() {
+            try {
             while (screenshotsToLoad.Count > 0) {
                 // Yields before each load, so loads are spread one per frame and requests made in
                 // the same frame still get picked up.
@@ -188,9 +193,10 @@ namespace Evlemex.OccupyMars.SaveSystem {
                                         "?tag=SaveScreen");
                 applyMethod(texture);
             }
-
-            // Cleared once the queue is empty, so the next request starts a new coroutine.
-            screenshotsLoadingCoroutine = null;
+            } finally {
+                // Cleared when the loop ends, so the next request starts a new coroutine.
+                screenshotsLoadingCoroutine = null;
+            }
         }
     }
 }

@@ -39,14 +39,20 @@ namespace Evlemex.OccupyMars.Scripts.Car
                 // own.
                 if (unitFound || unitIsThis) continue;
                     
-                // result becomes true as soon as any attached reference differs from the hit
+                // result becomes true when no attached reference matches the hit
                 // vehicle. With no attachments, any other vehicle counts.
+                var isAttached = false;
                 foreach (var attachedVehicle in attachmentHolder.AttachedVehiclesReferenesHolders)
                 {
-                    if (attachedVehicle.GetReference<LightVehicleEnabler>() != enabler)
+                    if (attachedVehicle.GetReference<LightVehicleEnabler>() == enabler)
                     {
-                        result = true;
+                        isAttached = true;
                     }
+                }
+
+                if (!isAttached)
+                {
+                    result = true;
                 }
 
                 if (attachmentHolder.AttachedVehiclesReferenesHolders.Count == 0)

@@ -113,7 +113,7 @@ namespace Evlemex.OccupyMars.SemiTrailer
 						}
 						else if (transform.eulerAngles.y > 260)
 						{
-							if (angle > 620 - transform.eulerAngles.y || angle < 100 - (360 - transform.eulerAngles.y))
+							if (angle > transform.eulerAngles.y - 100 || angle < 100 - (360 - transform.eulerAngles.y))
 							{
 								SemiTrailerHandler.RoverPanel.ShowErrorPanel(RoverPanelController.ErrorRoverNotification.RoverErrorMsg.wrongWay);
 								return;

@@ -45,8 +45,14 @@ namespace Evlemex.OccupyMars.TechTree
 
         public void SetFeatures()
         {
-            // If there are more feature entries than slots, it logs and leaves every slot hidden.
-            if (currentTechnology.FeaturesToUnlock.Count > FeaturesToUnlockElements.Count)
+            // With no feature entries there is nothing to show, so every slot stays hidden.
+            if (currentTechnology.FeaturesToUnlock.Count == 0)
+            {
+                return;
+            }
+
+            // If the first entry has more icons than slots, it logs and leaves every slot hidden.
+            if (currentTechnology.FeaturesToUnlock[0].icons.Count > FeaturesToUnlockElements.Count)
             {
                 Debug.LogError("TechTreeInfoPane :: Technology contains more features to unlock than view is capable showing, fix that");
                 return;
@@ -76,7 +82,7 @@ namespace Evlemex.OccupyMars.TechTree
                 }
                 // Unity's object truth test: if the section is missing, the tooltip's section is
                 // left as it was.
-                if (features[0].knowledgeSections[i])
+                if (features[0].knowledgeSections.Count > i && features[0].knowledgeSections[i])
                 {
                     FeaturesToUnlockElements[i].ToolTipTriggerTechTreeFeature.SectionToFind = features[0].knowledgeSections[i];
                 }

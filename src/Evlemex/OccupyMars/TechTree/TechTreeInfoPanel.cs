@@ -121,9 +121,9 @@ namespace Evlemex.OccupyMars.TechTree
 
         public void SetRequirements()
         {
-            // Only the recipe count is compared to the slots; each required technology that is
-            // shown takes one more slot after the recipes.
-            if (currentTechnology.AllReceipes.Count > requirementsList.Count)
+            // The recipes and the shown required technologies are compared to the slots together;
+            // each required technology that is shown takes one more slot after the recipes.
+            if (currentTechnology.AllReceipes.Count + CountShownRequiredTechnologies() > requirementsList.Count)
             {
                 Debug.LogError("TechTreeInfoPane :: Technology contains more than 4 receipes. Modify panel to let it use more receipes");
             }
@@ -171,9 +171,20 @@ namespace Evlemex.OccupyMars.TechTree
             }
         }
 
+        private int CountShownRequiredTechnologies()
+        {
+            int count = 0;
+            for (int i = 0; i < currentTechnology.TechnologiesRequired.Count; i++)
+            {
+                if (currentTechnology.GetCategory() != currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.GetCategory() || currentTechnology.TechnologiesRequired[i].ForceShowOnInfoPanel)
+                    count++;
+            }
+            return count;
+        }
+
         public void SetFeatures()
         {
-            if(currentTechnology.FeaturesToUnlock.Count > featuresToUnlockImages.Count)
+            if(currentTechnology.FeaturesToUnlock.Count > 0 && currentTechnology.FeaturesToUnlock[0].icons.Count > featuresToUnlockImages.Count)
             {
                 Debug.LogError("TechTreeInfoPane :: Technology contains more features to unlock than view is capable showing, fix that");
             }
@@ -188,11 +199,10 @@ namespace Evlemex.OccupyMars.TechTree
                     text.gameObject.SetActive(false);
                 }
 
-                // Only the first feature entry is shown, so the list needs at least one entry or
-                // features[0] throws.
+                // Only the first feature entry is shown; with no entry every image stays hidden.
                 List<global::TechTree.SimpleFeatures> features = currentTechnology.FeaturesToUnlock;
 
-                for (int i = 0; i < features[0].icons.Count; i++)
+                for (int i = 0; features.Count > 0 && i < features[0].icons.Count; i++)
                 {
                     featuresToUnlockImages[i].gameObject.SetActive(true);
                     featuresToUnlockImages[i].sprite = features[0].icons[i];

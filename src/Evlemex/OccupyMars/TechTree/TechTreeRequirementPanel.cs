@@ -101,6 +101,11 @@ namespace Evlemex.OccupyMars.TechTree
                 // get a slot.
                 if (currentTechnology.GetCategory() != currentTechnology.TechnologiesRequired[i].TechnologiesRequiredToUnlock.GetCategory() || currentTechnology.TechnologiesRequired[i].ForceShowOnInfoPanel)
                 {
+                    if (requirementsIndex >= requirementsList.Count)
+                    {
+                        Debug.LogError("TechTreeInfoPane :: Technology requirements exceed available requirement slots. Modify panel to let it use more requirements");
+                        break;
+                    }
                     requirementsList[requirementsIndex].gameObject.SetActive(true);
 
                     string requirementName = "";

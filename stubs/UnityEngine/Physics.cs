@@ -230,6 +230,8 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
+        public Collider thisCollider { get; set; }
+        public Collider otherCollider { get; set; }
     }
 
     /// <summary>What OnCollisionEnter/Stay/Exit receive; a host or test makes one to send with PhysicsMessages.</summary>
@@ -249,6 +251,7 @@ namespace UnityEngine
         public Transform transform => collider != null ? collider.transform : null;
         public ContactPoint[] contacts => (ContactPoint[])m_Contacts.Clone();
         public int contactCount => m_Contacts.Length;
+        public ContactPoint GetContact(int index) => m_Contacts[index];
     }
 
     public struct RaycastHit
@@ -434,7 +437,9 @@ namespace UnityEngine
         }
         public static void TriggerEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnTriggerEnter", b); Send(b, "OnTriggerEnter", a); }
         public static void TriggerExit(Collider a, Collider b) { Send(a, "OnTriggerExit", b); Send(b, "OnTriggerExit", a); }
-        public static void CollisionEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnCollisionEnter", new Collision(b)); Send(b, "OnCollisionEnter", new Collision(a)); }
+        public static void CollisionEnter(Collider a, Collider b) { if (Physics.GetIgnoreCollision(a, b)) return; Send(a, "OnCollisionEnter", new Collision(b, contacts: Contact(a, b))); Send(b, "OnCollisionEnter", new Collision(a, contacts: Contact(b, a))); }
+        // One contact where the two touch, seen from the receiver's side.
+        static ContactPoint Contact(Collider self, Collider other) => new ContactPoint { point = other.ClosestPoint(self.transform.position), thisCollider = self, otherCollider = other };
     }
 
     public class Collider2D : Behaviour

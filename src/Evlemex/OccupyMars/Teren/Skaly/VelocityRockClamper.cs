@@ -34,7 +34,7 @@ namespace Evlemex.OccupyMars.Teren.Skaly
         {
             if (collision.collider.TryGetComponent(out CharacterController characterController))
             {
-                Physics.IgnoreCollision(characterController, collision.collider);
+                Physics.IgnoreCollision(characterController, collision.GetContact(0).thisCollider);
                 rigidbody.velocity = Vector3.zero;
             }
 

@@ -48,6 +48,12 @@ namespace Evlemex.OccupyMars.Terrain.Caves
         {
             gameController = GameControllerSecond.Instance;
 
+            if (gameController && gameController.PipboyGUI)
+            {
+                gameController.PipboyGUI.BasePanel.OnMapLoaded += EnableMinimap;
+                gameController.PipboyGUI.BasePanel.OnMapUnloaded += DisableMinimap;
+            }
+
             try
             {
                 var referenceHolder = GameController.WorldCamera.GetComponent<ReferenceHolder>();
@@ -101,7 +107,7 @@ namespace Evlemex.OccupyMars.Terrain.Caves
             DataManager.OnLoadFinish += Load;
             
             // On the first enable this runs before Start, so gameController is still null and the
-            // map events are hooked only on later re-enables.
+            // map events are hooked by Start; later re-enables hook them here.
             if (gameController && gameController.PipboyGUI)
             {
                 gameController.PipboyGUI.BasePanel.OnMapLoaded += EnableMinimap;

@@ -168,6 +168,11 @@ namespace Evlemex.OccupyMars.Tools
                 }
             }
 
+            if (availableBuildables == null)
+            {
+                availableBuildables = new List<SavableItem>();
+            }
+
             availableBuildables.Sort(
                 (first, second) => first.TranslationName.CompareTo(second.TranslationName));
         }

@@ -58,7 +58,8 @@ namespace Evlemex.OccupyMars.Tools.Detonating
 					DetonatingItems.RemoveAt(0);
 				if (DetonatingItems.Count != 0) {
 					// Durability is spent only when a charge actually fires.
-					toolDurability.ManageToolDurability();
+					if (toolDurability)
+						toolDurability.ManageToolDurability();
 
 					IDetonatingItem item = DetonatingItems[0];
 					item.Use();
@@ -138,7 +139,8 @@ namespace Evlemex.OccupyMars.Tools.Detonating
 				{
 					lastAlertTime = Time.time;
 					NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.StackedDynamiteNotification), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
-					toolDurability.ManageToolDurability();
+					if (toolDurability)
+						toolDurability.ManageToolDurability();
 				}
 				return;
 			}

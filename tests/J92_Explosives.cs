@@ -179,4 +179,70 @@ public class J92_Explosives : EngineTest
         Assert.Equal("YOU DIED BY A BLAST", endScreen.headerGameOver.text);
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
+
+    [Fact]
+    public void AFiredRocketThatFallsShortLandsAndCanBePickedUpAgain()
+    {
+        var scene = GameScene.Build();
+        var gui = GameScene.Crosshair().GetComponentInParent<UltimateSurvival.GUISystem.GUIController>();
+        Markers(scene, gui);
+        scene.AddItem("Rocket", 271, 3, new ItemProperty.Value("Activated", ItemProperty.Type.Bool, false));
+        var detonatorGo = scene.Hands("Detonator", PlayerTools.Detonator).gameObject;   // held in the player's hands
+        detonatorGo.SetActive(false);
+        detonatorGo.AddComponent<Detonator>();
+        // A rocket on the ground in front of him, as its prefab holds it: body, flame, blast; its engine burns half a
+        // second, short of the 100 m a launch needs.
+        var go = new GameObject("Rocket");
+        go.SetActive(false);
+        go.transform.position = new Vector3(1.5f, 0f, 0f);
+        var collider = go.AddComponent<CapsuleCollider>();
+        var pickup = go.AddComponent<ItemPickup>();
+        pickup.m_DefaultItem = "Rocket";
+        var rocket = go.AddComponent<Rocket>();
+        Set(rocket, "rocketObject", go);
+        Set(rocket, "pickup", pickup);
+        Set(rocket, "body", go.AddComponent<Rigidbody>());
+        Set(rocket, "particleObject", BuildingPieces.Child(go, "Flame"));
+        Set(rocket, "groundTransform", go.transform);
+        var blast = BuildingPieces.Child(go, "Explosion");
+        blast.SetActive(false);
+        Set(rocket, "expEff", blast.AddComponent<ExplosionEffect>());
+        foreach (var (field, value) in new[] { ("speedStart", 20f), ("speedEnd", 100f), ("accelerationTime", 1f), ("powerTime", 0.5f), ("maxDistance", 100f) })
+            Set(rocket, field, value);
+        GameScene.Deserialized(go);
+        go.SetActive(true);
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+        ground.center = new Vector3(0f, -0.5f, 0f);
+        ground.size = new Vector3(200f, 1f, 200f);
+        var eyes = scene.Player.GetComponent<RaycastManagerFromObj>().fromObj;
+        eyes.localPosition = new Vector3(0f, 1.6f, 0f);
+        scene.Player.GetComponent<RaycastManagerFromObj>().m_WorldCamera.transform.rotation = Quaternion.LookRotation(go.transform.position - eyes.position);
+        detonatorGo.SetActive(true);
+        Frames(1);
+        UltimateSurvivalMod.GameControllerSecond.RewiredInput.setPlayerMovementInput();
+        var input = ReInput.players.GetPlayer(0);
+        void Press(string button)
+        {
+            input.SetButtonState(button, true);
+            Frames(2);
+            input.SetButtonState(button, false);
+            Frames(1);
+        }
+
+        // Marked and fired: in flight it can't be picked up.
+        Press("AlternativeInteract");
+        Assert.Equal(new IDetonatingItem[] { rocket }, Detonator.DetonatingItems);
+        Press("Interact");
+        Assert.False(pickup.enabled);
+        Assert.False(rocket.Interactable);
+        // The engine burns out short of the distance; the rocket falls back and meets the ground.
+        for (int i = 0; i < 60; i++) EngineHost.Frame(0.1f);
+        Assert.True(go != null, "the rocket was taken as a launch");
+        PhysicsMessages.CollisionEnter(collider, ground);
+        Frames(1);
+        // Landed: it can be picked up and marked again.
+        Assert.True(pickup.enabled);
+        Assert.True(rocket.Interactable);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+    }
 }

@@ -345,21 +345,21 @@ namespace Evlemex.OccupyMars.Tools.Detonating
 		private void OnCollisionEnter(Collision collision)
 		{
 			// Collisions count only while the engine flag is set, which includes flight
-			// interrupted by a disable.
-			if (!flyingEngineEnabled)
+			// interrupted by a disable, or while waiting for impact after a short flight.
+			if (!flyingEngineEnabled && !waitingForCollision)
 				return;
 			BetterDebug.Log("Rocket", Picked + collision.gameObject.name + " " + flyingEngineEnabled + gameObject.transform.position.y);
 			ProcessCollision(collision);
 		}
 		private void OnCollisionStay(Collision collision)
 		{
-			if (!flyingEngineEnabled)
+			if (!flyingEngineEnabled && !waitingForCollision)
 				return;
 			ProcessCollision(collision);
 		}
 		private void OnCollisionExit(Collision collision)
 		{
-			if (!flyingEngineEnabled)
+			if (!flyingEngineEnabled && !waitingForCollision)
 				return;
 			// Leaving contact restores the normal steering speed.
 			collisionState = CollisionState.No;
@@ -453,8 +453,9 @@ namespace Evlemex.OccupyMars.Tools.Detonating
 			// False so flight does not resume on re-enable after an impact.
 			StopFlyingRoutine(false);
 
-			if (sqrMagnitude > collisionSpeedParameterSquared.LowSpeed && sqrMagnitude <= collisionSpeedParameterSquared.MediumSpeed) // quite safe
+			if (sqrMagnitude <= collisionSpeedParameterSquared.MediumSpeed) // quite safe
 			{
+				waitingForCollision = false;
 				pickup.enabled = true;
 				interactable = true;
 				StartLandingRoutines();

@@ -27,6 +27,7 @@ namespace Evlemex.OccupyMars.Tutorial.PlantsGrowing.PlantsGrowingSteps
         {
             greenHouse = tutorialObject.GetComponent<TutorialPlantsReferenceHelper>().GreenHouse;
             allShelvesEmpty = true;
+            shelfTarget = null;
             foreach (Shelf shelf in greenHouse.shelfs)
             {
                 BasePlantsContainer component;
@@ -59,11 +60,11 @@ namespace Evlemex.OccupyMars.Tutorial.PlantsGrowing.PlantsGrowingSteps
         }
 
         /// <summary>
-        /// Done once the matched shelf holds no plants.
+        /// Done once the matched shelf holds no plants, or at once when no shelf matched.
         /// </summary>
         public override bool CheckFinishCondition()
         {
-            return shelfTarget.plantsCount == 0;
+            return shelfTarget == null || shelfTarget.plantsCount == 0;
         }
     }
 }

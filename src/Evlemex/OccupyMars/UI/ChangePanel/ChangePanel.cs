@@ -89,7 +89,8 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
                 if (selectableQueue[i].Level >= level)
                 {
                     selectableQueue[i].OnCancelForce();
-                    selectableQueue.RemoveAt(i);
+                    if (selectableQueue.Count > i)
+                        selectableQueue.RemoveAt(i);
                 }
 
             selectableQueue.Add(new SelectableQueueElement(selectable, level));

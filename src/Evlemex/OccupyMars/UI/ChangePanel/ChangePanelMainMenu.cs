@@ -81,7 +81,8 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
                 for (int i = selectableQueue.Count - 1; i >= 0; i--)
                 {
                     selectableQueue[i].OnCancelForce();
-                    selectableQueue.RemoveAt(i);
+                    if (selectableQueue.Count > i)
+                        selectableQueue.RemoveAt(i);
                 }
                 selectableQueue.Clear();
 

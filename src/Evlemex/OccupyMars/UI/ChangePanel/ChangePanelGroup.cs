@@ -68,7 +68,7 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
         /// </summary>
         public void DisableLastGroupCheckIsRemote()
         {
-            if (!groups.Contains(lastGroup))
+            if (lastGroup != null && !groups.Contains(lastGroup))
                 lastGroup.BackFromRemote();
 
             DisableLastGroup();

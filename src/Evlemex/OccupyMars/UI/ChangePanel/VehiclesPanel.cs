@@ -277,6 +277,12 @@ namespace Evlemex.OccupyMars.UI.ChangePanel
                     }
                 }
             }
+
+            // A rover built after the order was saved has no null entry, so it is appended.
+            if (!vehiclesPanelOrder.Contains(null) && VehiclesSpawner.Instance.RoverBuilded && rover.gameObject.activeSelf)
+            {
+                InitRoverButton();
+            }
         }
 
         public bool isOnVehicleList(LightVehicleReferencesHolder vehicle)

@@ -90,7 +90,6 @@ namespace Evlemex.OccupyMars.UI.HackingMinigame
             for(int i = indexFromChange + 1; i < CurrentIDs.Count; i++)
             {
                 currentIDs[i - 1] = currentIDs[i];
-                currentIDs.RemoveAt(i);
                 guessesImages[i - 1].sprite = guessesImages[i].sprite;
                 guessesImages[i].sprite = emptySprite;
                 if (i == 0)
@@ -98,6 +97,7 @@ namespace Evlemex.OccupyMars.UI.HackingMinigame
                 else
                     SetCurrentSprites();
             }
+            currentIDs.RemoveAt(currentIDs.Count - 1);
         }
         public void SetNumberOfCorrectElments(int howManyCorrect)
         {

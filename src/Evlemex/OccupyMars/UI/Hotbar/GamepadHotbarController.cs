@@ -139,7 +139,7 @@ namespace Evlemex.OccupyMars.UI.Hotbar
                 return;
 
             var showHotbar = UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarPlayerMovement.gamepadHotbar;
-            if (showHotbar && Hidden)
+            if (showHotbar && Hidden && !interactionBlocked)
             {
                 Show();
             }

@@ -24,13 +24,17 @@ namespace Evlemex.OccupyMars.UI.Infoscreen
 
         public void Show()
         {
+            // Show is called every frame while an examinable object is looked at, so the fade-in
+            // starts from 0 only when the panel was hidden and otherwise goes on from its alpha.
+            if (!gameObject.activeSelf)
+                canvasGroup.alpha = 0;
             gameObject.SetActive(true);
+            StopAllCoroutines();
             StartCoroutine(EnableAlpha());
         }
 
         IEnumerator EnableAlpha()
         {
-            canvasGroup.alpha = 0;
             // Alpha rises 0.1 per frame, so the fade-in takes about 10 frames whatever the frame
             // time.
             while (canvasGroup.alpha < 1)
@@ -45,6 +49,7 @@ namespace Evlemex.OccupyMars.UI.Infoscreen
             // Starting a coroutine on an inactive object fails, hence the check.
             if (gameObject.activeSelf)
             {
+                StopAllCoroutines();
                 StartCoroutine(HideAlpha());
             }
         }

@@ -106,11 +106,15 @@ public class QuestLogObjectives : MonoBehaviour, IUICancelElement
                     missionToShow.startAllMission || missionToShow.missionsToComplete[i].MissionIsEnded)
                 {
                     Transform objectiveText;
-                    // Row i belongs to sub-mission i, so skipped entries leave hidden rows. A new
-                    // row is cloned from child 0 only when the index reaches the current child
-                    // count.
-                    if (i == objectivesHolder.childCount)
+                    // Row i belongs to sub-mission i, so skipped entries leave hidden rows. Rows
+                    // missing up to index i are cloned from child 0, those of skipped entries
+                    // hidden.
+                    if (i >= objectivesHolder.childCount)
                     {
+                        while (objectivesHolder.childCount < i)
+                        {
+                            Instantiate(objectivesHolder.GetChild(0), objectivesHolder).gameObject.SetActive(false);
+                        }
                         objectiveText = Instantiate(objectivesHolder.GetChild(0), objectivesHolder);
                     }
                     else

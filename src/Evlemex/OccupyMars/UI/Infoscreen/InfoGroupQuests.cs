@@ -71,8 +71,12 @@ namespace Evlemex.OccupyMars.UI.Infoscreen
                     {
                         // A missing row is cloned from row 0, so the holder must always keep at
                         // least one child.
-                        if (i == objectivesHolder.childCount)
+                        if (i >= objectivesHolder.childCount)
                         {
+                            while (objectivesHolder.childCount < i)
+                            {
+                                Instantiate(objectivesHolder.GetChild(0), objectivesHolder).gameObject.SetActive(false);
+                            }
                             t = Instantiate(objectivesHolder.GetChild(0), objectivesHolder);
                         }
                         else

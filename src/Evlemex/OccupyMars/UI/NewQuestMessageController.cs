@@ -29,6 +29,7 @@ namespace Evlemex.OccupyMars.UI
         [SerializeField] UnityEvent hidePanel;
 
         float currentShowTime = 0;
+        Coroutine disableRoutine;
 
         [HideInInspector]
         public bool isMessageActive = false;
@@ -120,12 +121,18 @@ namespace Evlemex.OccupyMars.UI
             isEvenEndedMessageActive = false;
             // hidePanel runs immediately, and the panel is deactivated disableOffset seconds
             // later.
-            StartCoroutine(DisableMessage(disableOffset));
+            if (disableRoutine != null)
+                StopCoroutine(disableRoutine);
+            disableRoutine = StartCoroutine(DisableMessage(disableOffset));
         }
 
         IEnumerator DisableMessage(float offset)
         {
             yield return new WaitForSeconds(offset);
+            disableRoutine = null;
+            // A message initialised during the delay keeps the panel and timer running.
+            if (isMessageActive)
+                yield break;
             messagePanel.SetActive(false);
             // Disabling stops the timer until the next Init call.
             enabled = false;

@@ -340,6 +340,10 @@ namespace Evlemex.OccupyMars.UI.Notification
                 {
                     newMessage.StopFading();
                     newMessage.Merge(message);
+                    if (listener != null)
+                    {
+                        listener.OnMessageDisplayed(NotificationType.Message);
+                    }
                 }
 
                 newMessage.transform.SetAsLastSibling();

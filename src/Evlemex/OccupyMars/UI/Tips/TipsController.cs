@@ -251,7 +251,7 @@ namespace Evlemex.OccupyMars.UI.Tips
         {
             if (!GameSettings.Values.Interface.ENABLE_HUD) { return; }
 
-            if (!tipPanel.gameObject.activeSelf)
+            if (!tipPanel.gameObject.activeSelf || hidingCoroutine != null)
             {
                 ShowPanel();
             }
@@ -416,6 +416,7 @@ namespace Evlemex.OccupyMars.UI.Tips
             if (currentMission != null && isNewMissionSet)
             {
                 PreparePanel(currentMission);
+                isNewMissionSet = false;
             }
             else
             {
@@ -479,7 +480,7 @@ namespace Evlemex.OccupyMars.UI.Tips
                 yield return new WaitForSeconds(defaultSecondOfTip);
             }
 
-            if (currentMission != null && isNewMissionSet)
+            if (currentMission != null)
             {
                 SwapToMission();
             }

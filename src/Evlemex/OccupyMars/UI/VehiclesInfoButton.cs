@@ -248,6 +248,7 @@ namespace Evlemex.OccupyMars.UI
 			{
 				rect.width = 155f;
 			}
+			additionalInfoParent.transform.GetChild(0).GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rect.width);
 		}
 
 		/// <summary>

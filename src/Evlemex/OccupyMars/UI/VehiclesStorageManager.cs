@@ -193,8 +193,9 @@ namespace Evlemex.OccupyMars.UI
                 ChangeItemListToGrid();
                 SetVehicleStorageItemsNavigation(button);
                 vehiclesPanel.UpdateVehiclesInfoButtonsNavigation();
-                // This assumes at least one slot. With an empty grid the index throws.
-                vehiclesPanel.ChangePanel.setSelected(itemsInVehicleContainerButtons[0].gameObject);
+                // The first slot is selected only when the grid has at least one slot.
+                if (itemsInVehicleContainerButtons.Count > 0)
+                    vehiclesPanel.ChangePanel.setSelected(itemsInVehicleContainerButtons[0].gameObject);
             }
             else
             {

@@ -34,11 +34,17 @@ namespace Evlemex.OccupyMars.UI
             if (initialized) return;
             UltimateSurvival.MonoSingleton<GameEvents>.Instance.OnVoiceNotification += AddToMessages;
             initialized = true;
+            if (queueOfMesages.Count > 0)
+            {
+                EnableScreen();
+                ChangeToText(queueOfMesages.Peek());
+            }
         }
         private void OnDisable()
         {
             if (!initialized) return;
             UltimateSurvival.MonoSingleton<GameEvents>.Instance.OnVoiceNotification -= AddToMessages;
+            foreach (TextPrinter printer in GetComponents<TextPrinter>()) Destroy(printer);
             initialized = false;
         }
 

@@ -66,7 +66,10 @@ namespace Evlemex.OccupyMars.Utils
                 // Registered on each first-phase interaction. It is removed after one cancel and
                 // on destroy.
                 if (OnCancel != null)
+                {
+                    PlayerInputHandler.OnCancel -= OnCancelUsing;
                     PlayerInputHandler.OnCancel += OnCancelUsing;
+                }
             }
         }
         public override void OnInteractHold(PlayerEventHandler player)

@@ -160,7 +160,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
 
                 foreach (Well w in WellsWaitingForChunkAfterBrokenSaveSevrsion42)
                 {
-                    w.After10MinutesUpdate(w.GetProduction(), false);
+                    w.After10MinutesUpdate(w.GetProduction(), true);
                 }
             }
             catch (System.Exception ex)

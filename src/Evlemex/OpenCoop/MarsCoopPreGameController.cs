@@ -536,7 +536,8 @@ namespace Evlemex.OpenCoop
         }
         private void CheckSeed()
         {
-            if(playFabLobbySystemFacade.GetCurrentLobby().GetLobbyProperties().ContainsKey(CoopKeys.SEED))
+            var currentLobby = playFabLobbySystemFacade.GetCurrentLobby();
+            if(currentLobby == null || currentLobby.GetLobbyProperties().ContainsKey(CoopKeys.SEED))
             {
                 return;
             }
@@ -557,6 +558,10 @@ namespace Evlemex.OpenCoop
             // int.Parse throws on text outside the int range, for example "9999999999".
             FreeplayStartConditions.SEED_NUMBER = int.Parse(seed);
             var lobby = playFabLobbySystemFacade.GetCurrentLobby();
+            if (lobby == null)
+            {
+                return;
+            }
             var lobbyPropertys = lobby.GetLobbyProperties();
             if (lobbyPropertys.ContainsKey(CoopKeys.SEED))
             {

@@ -57,8 +57,15 @@ namespace Evlemex.OpenCoop
             if (!inputNumberSeed.text.Equals(""))
             {
                 // Abs drops a sign and the text is rewritten, for example "-42" becomes "42".
-                int value = Mathf.Abs(int.Parse(inputNumberSeed.text));
-                inputNumberSeed.text = value.ToString();
+                int value;
+                if (int.TryParse(inputNumberSeed.text, out value))
+                {
+                    inputNumberSeed.text = Mathf.Abs(value).ToString();
+                }
+                else
+                {
+                    inputNumberSeed.text = "";
+                }
             }
 
             return inputNumberSeed.text;

@@ -267,6 +267,7 @@ namespace Evlemex.QuestLog
                     specialEventMissionButtons[i].gameObject.SetActive(true);
                 }
             }
+            int missionButtonIndex = 0;
             for (int i = 0; i < missions.Count; i++)
             {
                 // The noneSelect placeholder gets no button and does not count as an entry for the
@@ -274,15 +275,16 @@ namespace Evlemex.QuestLog
                 if(missions[i] != QuestController.Instance.noneSelect)
                 {
                     missionisActive = true;
-                    if (i == singleButtonsList.Count)
+                    if (missionButtonIndex == singleButtonsList.Count)
                     {
                         InitializeMissionButton(missions[i]);
                     }
                     else
                     {
-                        singleButtonsList[i].Init(missions[i], questLog);
-                        singleButtonsList[i].gameObject.SetActive(true);
+                        singleButtonsList[missionButtonIndex].Init(missions[i], questLog);
+                        singleButtonsList[missionButtonIndex].gameObject.SetActive(true);
                     }
+                    missionButtonIndex++;
                 }
             }
 

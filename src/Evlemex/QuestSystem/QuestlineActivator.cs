@@ -33,7 +33,7 @@ namespace Evlemex.QuestSystem
         void OnTriggerEnter(Collider other)
         {
             // Both branches start the line, so any object tagged Player triggers it, in a vehicle
-            // or not. Each entry adds the first mission to activeMissions again.
+            // or not. The first mission is added to activeMissions only if it is not already there.
             if (other.transform.tag == "Player")
             {
                 if (other.transform.GetComponent<PlayerEventHandler>() && UltimateSurvivalMod.GameControllerSecond.Instance.PlayerState1
@@ -50,7 +50,8 @@ namespace Evlemex.QuestSystem
 
         void StartQuestLine()
         {
-            questSystem.activeMissions.Add(firstMissionFromLine);
+            if (!questSystem.activeMissions.Contains(firstMissionFromLine))
+                questSystem.activeMissions.Add(firstMissionFromLine);
         }
     }
 }

@@ -240,9 +240,9 @@ namespace Evlemex.UI.InfoDisplayer
                         value2.ToString("F2") + "/" + unitVitals.powerDevice.GetValuePerHourNow().ToString("F2") +
                         " <sprite=0>");
 
-                    // For PieceParameters, row 3 also shows the whole section's available amount
-                    // against its demand.
-                    if (unitVitals is PieceParameters)
+                    // For PieceParameters in a section, row 3 also shows the section's available
+                    // amount against its demand.
+                    if (unitVitals is PieceParameters && unitVitals.powerDevice.getSection())
                         SetInfoText(3,
                             Language.Get(KeyTranslation.StructureColon) + " " + value1.ToString("F2") + "/" +
                             unitVitals.powerDevice.getSection().GetValuePerHourNow().ToString("F2") + " <sprite=0>");

@@ -83,6 +83,8 @@ namespace Evlemex.UI.InfoDisplayer
             if (player != null)
             {
                 player.Health.RemoveChangeListener(Refresh);
+                player.Crouch.RemoveStartListener(CrouchStart);
+                player.Crouch.RemoveStopListener(CrouchEnd);
             }
         }
     }

@@ -63,7 +63,7 @@ public class Extinguisher : MonoBehaviour
                 fpTool.InvokeSoundPlayStateChangedEvent(true, MonoSingleton<SoundManager>.Instance.toolsClips[40].name, _as.loop);
             }
         }
-        else if(UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarDefault.interactUp)
+        else
         {
             if (particlePlay == true)
             {

@@ -98,6 +98,38 @@ public class J19_HotbarEquip : EngineTest
         Assert.True(scene.Touchscreen.opened);
     }
 
+    /// <summary>The extinguisher drawn by its key sprays while the attack button is held and wears 1 each half second; let go in
+    /// a frame with no physics step after it (frames of 1/200 s, physics steps of 1/50 s), the spray, its sound and the wear stop.</summary>
+    [Fact]
+    public void ExtinguisherStopsWhenLetGoBetweenPhysicsSteps()
+    {
+        var scene = GameScene.Build();
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>();
+        var tool = scene.Hands("Extinguisher", PlayerTools.Extinguisher).gameObject; // the extinguisher in the player's hands, with its spray and sound
+        tool.SetActive(false);
+        tool.AddComponent<AudioSource>();
+        var spray = new GameObject("Spray");
+        spray.transform.SetParent(tool.transform, false);
+        var extinguisher = tool.AddComponent<Extinguisher>();
+        extinguisher.ps = spray.AddComponent<ParticleSystem>();
+        GameScene.Deserialized(tool);
+        Draw(scene, true, scene.AddItem("Extinguisher", 32, 1, GameScene.Float("Durability", 100f)), PlayerTools.Extinguisher);
+
+        var input = Rewired.ReInput.players.GetPlayer(0);
+        input.SetButtonState("Interact", true);
+        for (int i = 0; i < 220; i++) EngineHost.Frame(0.005f); // 1.1 s
+        Assert.True(extinguisher.ps.isPlaying);
+        Assert.Equal(98f, scene.Player.EquippedItem.Get().GetPropertyValue("Durability").Float.Current);
+
+        // Let go in the frame after a physics step: the next one comes three or four frames later.
+        for (float step = Time.fixedTime; Time.fixedTime == step;) EngineHost.Frame(0.005f);
+        input.SetButtonState("Interact", false);
+        for (int i = 0; i < 400; i++) EngineHost.Frame(0.005f); // 2 s
+        Assert.False(extinguisher.ps.isPlaying);
+        Assert.False(tool.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(98f, scene.Player.EquippedItem.Get().GetPropertyValue("Durability").Float.Current);
+    }
+
     /// <summary>The game started (the loading screen's start button), the player on the ground with his input handler and his
     /// hands holding the tool for <paramref name="item"/>; the item put in the hotbar's first slot and drawn by its key.</summary>
     internal static void Draw(GameScene scene, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes) => Draw(scene, false, item, kind, purposes);

@@ -37,10 +37,7 @@ public class J12_QuitFromPause : EngineTest
     [Fact]
     public void TheTabletClosesAfterThePauseMenu()
     {
-        var scene = GameScene.Build();
-        scene.Player.gameObject.AddComponent<UltimateSurvival.PlayerInputHandler>(); // the player's input handler (Build leaves it out)
-        GameScene.Crosshair();
-        J16_FatigueCold.Tablet(scene);
+        var scene = TabletScene();
         scene.PauseMenu.GetComponentInChildren<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>(true).OnCancelEvents.AddListener(scene.PauseMenu.BackToGame); // the main page's cancel
         scene.Body.animator.Play("Locomotion");
         var walk = scene.Player.GetComponent<UltimateSurvival.CCDrivenController>();
@@ -71,10 +68,7 @@ public class J12_QuitFromPause : EngineTest
     [Fact]
     public void TheClockIsShownWhenTheTabletIsTakenOutAgainAtOnce()
     {
-        var scene = GameScene.Build();
-        scene.Player.gameObject.AddComponent<UltimateSurvival.PlayerInputHandler>(); // the player's input handler (Build leaves it out)
-        GameScene.Crosshair();
-        J16_FatigueCold.Tablet(scene);
+        var scene = TabletScene();
         scene.Body.animator.Play("Locomotion");
         var ground = new GameObject("Ground").AddComponent<BoxCollider>(); // the floor under the player
         ground.size = new Vector3(20f, 1f, 20f);
@@ -99,6 +93,16 @@ public class J12_QuitFromPause : EngineTest
         Assert.True(scene.Touchscreen.opened);
         for (int i = 0; i < 30; i++) EngineHost.Frame(0.1f);
         Assert.Equal(1f, clock.alpha);
+    }
+
+    /// <summary>The game scene with the player's input handler (Build leaves it out), the crosshair and the tablet.</summary>
+    static GameScene TabletScene()
+    {
+        var scene = GameScene.Build();
+        scene.Player.gameObject.AddComponent<UltimateSurvival.PlayerInputHandler>(); // the player's input handler (Build leaves it out)
+        GameScene.Crosshair();
+        J16_FatigueCold.Tablet(scene);
+        return scene;
     }
 
     static void Press(string button)

@@ -90,20 +90,26 @@ public class J54_WorldEvents : EngineTest
         return (scene, tabs, data, tile, spots);
     }
 
+    /// <summary>The world's ids given out and the clock running; the timers EventSpawnerManager.Init started when
+    /// GameControllerSecond woke: the free-play countdowns, the meteor due.</summary>
+    static EventSpawnerManager Started(GameScene scene)
+    {
+        var spawner = GameControllerSecond.Instance.EventSpawnerManager;
+        spawner.SetIDFOrNotAssigned();
+        GameControllerSecond.Instance.MeteoriteEventSystemObjectController.SetIDFOrNotAssigned();
+        scene.Clock.TimeFlow = UniStormSystem.EnableFeature.Enabled;
+        Assert.Equal(2, spawner.MapEvents.Count);
+        spawner.SetupFreeplayEventTimers();
+        return spawner;
+    }
+
     [Fact]
     public void MeteorEventsSpawnOnFreeSpotsAreTrackedHitAndSaved()
     {
         var (scene, tabs, data, tile, spots) = MeteorScene();
         Frames(1);
 
-        var spawner = GameControllerSecond.Instance.EventSpawnerManager;
-        spawner.SetIDFOrNotAssigned();
-        GameControllerSecond.Instance.MeteoriteEventSystemObjectController.SetIDFOrNotAssigned();
-        scene.Clock.TimeFlow = UniStormSystem.EnableFeature.Enabled;
-        Assert.Equal(2, spawner.MapEvents.Count);
-
-        // The timers EventSpawnerManager.Init started when GameControllerSecond woke: the free-play countdowns, the meteor due.
-        spawner.SetupFreeplayEventTimers();
+        var spawner = Started(scene);
         data.currentTimer = 5;
         Seconds(12);
         var first = tile.GetComponentsInChildren<MeteoriteObject>();
@@ -147,13 +153,7 @@ public class J54_WorldEvents : EngineTest
         building.AddComponent<BoxCollider>();
         Frames(1);
 
-        var spawner = GameControllerSecond.Instance.EventSpawnerManager;
-        spawner.SetIDFOrNotAssigned();
-        GameControllerSecond.Instance.MeteoriteEventSystemObjectController.SetIDFOrNotAssigned();
-        scene.Clock.TimeFlow = UniStormSystem.EnableFeature.Enabled;
-        Assert.Equal(2, spawner.MapEvents.Count);
-
-        spawner.SetupFreeplayEventTimers();
+        var spawner = Started(scene);
         spawner.PossibleEvents[1].currentTimer = 5;
         Seconds(24); // the meteor's timer runs out twice
         Assert.Single(tile.GetComponentsInChildren<MeteoriteObject>());

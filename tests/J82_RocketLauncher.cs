@@ -128,28 +128,35 @@ public class J82_RocketLauncher : EngineTest
         Set(launcher, "launchTime", 0.5f);
         Set(launcher, "suppliedRocketModels", new[] { BuildingPieces.Child(go, "Rocket0"), BuildingPieces.Child(go, "Rocket1"), BuildingPieces.Child(go, "Rocket2") });
         // Its rocket: body, flame, blast; up to 100 m/s in a second, its engine burning 30 s.
-        var rocketGo = BuildingPieces.Child(go.transform.parent.gameObject, "LauncherRocket");
-        rocketGo.AddComponent<CapsuleCollider>();
-        var pickup = rocketGo.AddComponent<ItemPickup>();
-        pickup.m_DefaultItem = "Rocket";
-        var rocket = rocketGo.AddComponent<Rocket>();
-        Set(rocket, "rocketObject", rocketGo);
-        Set(rocket, "pickup", pickup);
-        Set(rocket, "body", rocketGo.AddComponent<Rigidbody>());
-        Set(rocket, "particleObject", BuildingPieces.Child(rocketGo, "Flame"));
-        Set(rocket, "groundTransform", rocketGo.transform);
-        var blast = BuildingPieces.Child(rocketGo, "Explosion");
-        blast.SetActive(false);
-        Set(rocket, "expEff", blast.AddComponent<ExplosionEffect>());
-        foreach (var (field, value) in new[] { ("speedStart", 20f), ("speedEnd", 100f), ("accelerationTime", 1f), ("powerTime", 30f), ("rotationAlignmentSpeed", 20f) })
-            Set(rocket, field, value);
-        GameScene.Deserialized(rocketGo);
+        var rocket = RocketOn(BuildingPieces.Child(go.transform.parent.gameObject, "LauncherRocket"), ("powerTime", 30f), ("rotationAlignmentSpeed", 20f));
         Set(launcher, "rocketPrefab", rocket);
         GameScene.Deserialized(go);
         return piece;
     }
 
     /// <summary>The player places the launcher (looking 6 m ahead) and builds it with the building tool.</summary>
+    /// <summary>A rocket as its prefab holds it on <paramref name="go"/>: body, pickup, flame, blast; up to 100 m/s in a
+    /// second, with the given engine fields.</summary>
+    internal static Rocket RocketOn(GameObject go, params (string, float)[] fields)
+    {
+        go.AddComponent<CapsuleCollider>();
+        var pickup = go.AddComponent<ItemPickup>();
+        pickup.m_DefaultItem = "Rocket";
+        var rocket = go.AddComponent<Rocket>();
+        Set(rocket, "rocketObject", go);
+        Set(rocket, "pickup", pickup);
+        Set(rocket, "body", go.AddComponent<Rigidbody>());
+        Set(rocket, "particleObject", BuildingPieces.Child(go, "Flame"));
+        Set(rocket, "groundTransform", go.transform);
+        var blast = BuildingPieces.Child(go, "Explosion");
+        blast.SetActive(false);
+        Set(rocket, "expEff", blast.AddComponent<ExplosionEffect>());
+        foreach (var (field, value) in new[] { ("speedStart", 20f), ("speedEnd", 100f), ("accelerationTime", 1f) }.Concat(fields))
+            Set(rocket, field, value);
+        GameScene.Deserialized(go);
+        return rocket;
+    }
+
     static RocketLauncher Built(GameScene scene, BuildingPiece prefab, Vector3 at)
     {
         var piece = BuildingPieces.Place(scene, prefab, at - new Vector3(0, 0, 6));

@@ -195,21 +195,9 @@ public class J92_Explosives : EngineTest
         var go = new GameObject("Rocket");
         go.SetActive(false);
         go.transform.position = new Vector3(1.5f, 0f, 0f);
-        var collider = go.AddComponent<CapsuleCollider>();
-        var pickup = go.AddComponent<ItemPickup>();
-        pickup.m_DefaultItem = "Rocket";
-        var rocket = go.AddComponent<Rocket>();
-        Set(rocket, "rocketObject", go);
-        Set(rocket, "pickup", pickup);
-        Set(rocket, "body", go.AddComponent<Rigidbody>());
-        Set(rocket, "particleObject", BuildingPieces.Child(go, "Flame"));
-        Set(rocket, "groundTransform", go.transform);
-        var blast = BuildingPieces.Child(go, "Explosion");
-        blast.SetActive(false);
-        Set(rocket, "expEff", blast.AddComponent<ExplosionEffect>());
-        foreach (var (field, value) in new[] { ("speedStart", 20f), ("speedEnd", 100f), ("accelerationTime", 1f), ("powerTime", 0.5f), ("maxDistance", 100f) })
-            Set(rocket, field, value);
-        GameScene.Deserialized(go);
+        var rocket = J82_RocketLauncher.RocketOn(go, ("powerTime", 0.5f), ("maxDistance", 100f));
+        var pickup = go.GetComponent<ItemPickup>();
+        var collider = go.GetComponent<CapsuleCollider>();
         go.SetActive(true);
         var ground = new GameObject("Ground").AddComponent<BoxCollider>();
         ground.center = new Vector3(0f, -0.5f, 0f);

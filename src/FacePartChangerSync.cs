@@ -99,9 +99,9 @@ public class FacePartChangerSync: NetworkBehaviour
     [ClientRpc]
     void TurnOffOldHeadRPC()
     {
-        // A null slot means no head is known for the stored index. In that case the parts data
+        // An out-of-range index or a null slot means no head is known for the stored index. In that case the parts data
         // looks up the active head and passes its index to the callback.
-        if (CurrentHead == null)
+        if (!IsIndexInRange(avatarHeads.GetHead(playerAvatarSex), currentHeadIndex) || CurrentHead == null)
         {
             avatarHeads.GetCurrentlyActiveHeadByIndex(TryFindAndDeactivateOldFace);
             return;
@@ -118,7 +118,7 @@ public class FacePartChangerSync: NetworkBehaviour
             return;
 
         CmdFindAndDeactivateOldFace(startingHeadIndex);
-        CurrentHead.SetActive(false);
+        avatarHeads.GetHead(playerAvatarSex)[startingHeadIndex].SetActive(false);
     }
 
     [Command]
@@ -298,7 +298,7 @@ public class FacePartChangerSync: NetworkBehaviour
     [ClientRpc]
     void TurnOffOldHairRPC()
     {
-        if (CurrentHair == null)
+        if (!IsIndexInRange(avatarHairs.GetHair(playerAvatarSex), currentHairIndex) || CurrentHair == null)
         {
             avatarHairs.GetCurrentlyActiveHairByIndex(TryFindAndDeactivateOldHair);
             return;
@@ -313,7 +313,7 @@ public class FacePartChangerSync: NetworkBehaviour
             return;
 
         CmdFindAndDeactivateOldHair(startingHairIndex);
-        CurrentHair.SetActive(false);
+        avatarHairs.GetHair(playerAvatarSex)[startingHairIndex].SetActive(false);
     }
 
     void ChangeSexIfNeeded(PlayerAvatarSex playerSex)
@@ -353,7 +353,7 @@ public class FacePartChangerSync: NetworkBehaviour
 
     [ClientRpc]
     void ActivateHairRPC(int index, PlayerAvatarSex playerSex, bool shouldBeShown)
-    => CurrentHair.SetActive(shouldBeShown); 
+    => avatarHairs.GetHair(playerSex)[index].SetActive(shouldBeShown); 
 
     [Command]
     public void CmdAdjustHairInHelmet(int index, int value)
@@ -448,7 +448,7 @@ public class FacePartChangerSync: NetworkBehaviour
     [ClientRpc]
     void TurnOffOldBeardRPC()
     {
-        if (CurrentBeard == null)
+        if (!IsIndexInRange(avatarBeards.GetBeard(playerAvatarSex), currentBeardIndex) || CurrentBeard == null)
         {
             avatarBeards.GetCurrentlyActiveBeardByIndex(TryFindAndDeactivateOldBeard);
             return;
@@ -463,7 +463,7 @@ public class FacePartChangerSync: NetworkBehaviour
             return;
 
         CmdFindAndDeactivateOldBeard(startingBeardIndex);
-        CurrentBeard.SetActive(false);
+        avatarBeards.GetBeard(playerAvatarSex)[startingBeardIndex].SetActive(false);
     }
 
     [Command]
@@ -489,7 +489,7 @@ public class FacePartChangerSync: NetworkBehaviour
 
     [ClientRpc]
     void ActivateBeardRPC(int index, PlayerAvatarSex playerSex, bool shouldBeShown)
-    => CurrentBeard.SetActive(shouldBeShown); 
+    => avatarBeards.GetBeard(playerSex)[index].SetActive(shouldBeShown); 
 
     [Command]
     public void CmdAdjustBeard(int i, float value)

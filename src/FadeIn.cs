@@ -9,6 +9,7 @@ public class FadeIn : MonoBehaviour
     void Start() => this.m_Mat = this.GetComponent<Renderer>().material;
     IEnumerator ChangeAlpha()
     {
+        alpha = m_Mat.GetFloat("_Cutoff");
         for(int i =1 ; i>0;i++)
         {
             // Lowers _Cutoff by 0.05 every 0.05 seconds, about 1 per second.

@@ -20,7 +20,7 @@ public class FeatureElectricity : SerializedMonoBehaviour {
         // Stored values are percentages, so 150 gives a multiplier of 1.5. A null dictionary skips
         // the lookup and leaves 100, which gives 1.0.
         float result = 100;
-        industrialEnergyStorageLevels?.TryGetValue(level, out result);
+        if (industrialEnergyStorageLevels != null && industrialEnergyStorageLevels.TryGetValue(level, out float stored)) result = stored;
         batteryStorageMultiplayer = result/100;
         // Raised after the multiplier is set, so listeners read the new value.
         OnBatteryBonusUnlock?.Invoke();

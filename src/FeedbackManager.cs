@@ -260,7 +260,7 @@ public class FeedbackManager: MonoBehaviour {
             postData.AddField("SubmittedFeedbackForm[cpu]", SystemInfo.processorType + " (" + SystemInfo.processorCount.ToString() + " logical processors) " + SystemInfo.processorFrequency.ToString() + "Mhz");
             // Sends the display name of the active quality level.
             postData.AddField("SubmittedFeedbackForm[graphicsPreset]", QualitySettings.names[QualitySettings.GetQualityLevel()]);
-            postData.AddField("SubmittedFeedbackForm[otherData]", "game");
+            postData.AddField("SubmittedFeedbackForm[otherData]", String.IsNullOrEmpty(this.otherData) ? "game" : this.otherData);
 
             // Check for output log.
             // If it is bug submit.

@@ -191,7 +191,7 @@ public class FeedbackUIManager : MonoBehaviour {
         }
         // PlayerTouchscreen can be null here.
         if (Touchscreen.Instance || PlayerTouchscreen.Instance) {
-            if (Touchscreen.Instance.lastTouchscreen == null) {
+            if (!Touchscreen.Instance || Touchscreen.Instance.lastTouchscreen == null) {
                 //Restores the timescale
                 Time.timeScale = 1f;
             }
@@ -220,12 +220,12 @@ public class FeedbackUIManager : MonoBehaviour {
         }
         // PlayerTouchscreen can be null here.
         if (Touchscreen.Instance || PlayerTouchscreen.Instance) {
-            if (Touchscreen.Instance.lastTouchscreen == null) {
+            if (!Touchscreen.Instance || Touchscreen.Instance.lastTouchscreen == null) {
                 // Stops the time
                 Time.timeScale = 0f;
             }
             // If normal player interface is NOT OPENED and Touchscreen Instance is NOT OPENED
-            if (!PlayerTouchscreen.Instance.opened && Touchscreen.Instance.lastTouchscreen == null) {
+            if ((!PlayerTouchscreen.Instance || !PlayerTouchscreen.Instance.opened) && (!Touchscreen.Instance || Touchscreen.Instance.lastTouchscreen == null)) {
                 Cursor.visible = true;
                 Cursor.lockState = CursorLockMode.None;
             }

@@ -119,7 +119,7 @@ public class Fire : MonoBehaviour, IObjectInterior
     public void HideFire()
     {
         CancelInvoke(nameof(SpawnOthers));
-        for (int i = 0; i < FireToDisable.Count; i++)
+        for (int i = FireToDisable.Count - 1; i >= 0; i--)
         {
             FireToDisable[i].Stop();
             FireToDisable.Remove(FireToDisable[i]);

@@ -159,13 +159,14 @@ public class FollowPosition : MonoBehaviour
         running = true;
 
         // Eases to lerpSpeedFast over 3 seconds instead of jumping.
-        DOTween.To(() => lerpSpeed, x => lerpSpeed = x, lerpSpeedFast, 3);
+        DOTween.To(() => lerpSpeed, x => lerpSpeed = x, lerpSpeedFast, 3).SetTarget(this);
         followed.transform.localPosition = crouchingRunningCameraPos;
     }
     public void UpdateCameraNeutral()
     {
         running = false;
 
+        DOTween.Kill(this);
         lerpSpeed = LerpSpeedSlow;
         followed.transform.localPosition = neutralCameraPos;
     }

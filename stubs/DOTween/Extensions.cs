@@ -19,6 +19,8 @@ namespace DG.Tweening
         /// <summary>true: the tween runs on unscaled time (Time.timeScale is ignored).</summary>
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (t != null) t.m_Independent = isIndependentUpdate; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.m_OnComplete = action; return t; }
+        /// <summary>Ties the tween to <paramref name="target"/>, so DOTween.Kill(target) stops it.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
 
         public static Sequence Append(this Sequence s, Tween t) { s?.Add(s.m_Duration, t); return s; }
         /// <summary>Starts the tween together with the tween appended last.</summary>

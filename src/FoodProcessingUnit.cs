@@ -362,8 +362,9 @@ public class FoodProcessingUnit : ChangePanel, IPoweredDevice
             }
             else if (foodProductStacks != 0)
             {
-                // With a remainder and at least one full package, the left item gets a stack of
-                // 400 and the right item gets the remainder. For example, 450 gives 400 and 50.
+                // With a remainder and at least one full package, the left item gets the full
+                // packages as its stack and the right item gets the remainder. For example, 450
+                // gives 400 and 50, and 850 gives 800 and 50.
                 SavableItem savItem1 = new SavableItem(foodData, foodProductStacks);
                 ItemData foodData1 = new ItemData();
                 InventoryController.Instance.Database.FindItemByName(foodProduct, out foodData1);
@@ -372,7 +373,7 @@ public class FoodProcessingUnit : ChangePanel, IPoweredDevice
                 leftCreatedItem.gameObject.SetActive(true);
 
                 leftCreatedItem.SetBonus(hungerChangeMin, hungerChangeMax);
-                leftCreatedItem.ItemToAdd.CurrentInStack = 400;
+                leftCreatedItem.ItemToAdd.CurrentInStack = foodProductStacks * 400;
                 rightCreatedItem.ItemToAdd = savItem2;
                 rightCreatedItem.gameObject.SetActive(true);
 

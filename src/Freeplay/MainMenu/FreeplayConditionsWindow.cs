@@ -230,6 +230,7 @@ namespace Freeplay.MainMenu
                     TextMeshProUGUI newTextObject = Instantiate(singleEquipmentTemplate, equipmentsHolder);
                     string equipmentNameTwo = Language.Get(equipments[i].translation);
                     newTextObject.text = equipmentNameTwo + " x " + equipments[i].stack.ToString();
+                    newTextObject.gameObject.SetActive(true);
                 }
             }
         }

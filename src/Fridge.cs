@@ -53,6 +53,9 @@ public class Fridge : ChangePanel, IPoweredDevice
         {
             parentPiece = GetComponentInParent<PieceParameters>();
         }
+        MainTimeControler.after10MinuteUpdateEvent -= TimeUpdate;
+        DataManager.OnLoadDataAfter2xBuildings -= OnLoad;
+        DataManager.OnSaveData -= OnSave;
         MainTimeControler.after10MinuteUpdateEvent += TimeUpdate;
         DataManager.OnLoadDataAfter2xBuildings += OnLoad;
         DataManager.OnSaveData += OnSave;
@@ -195,7 +198,7 @@ public class Fridge : ChangePanel, IPoweredDevice
         }
     }
 
-    public DevicePowerUsageController PowerUsageController { get; }
+    public DevicePowerUsageController PowerUsageController => powerUsageController;
 
     public bool IsActivated => isActivated;
 

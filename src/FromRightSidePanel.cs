@@ -21,7 +21,7 @@ public class FromRightSidePanel : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        transform.position = new Vector3(offScreenX, transform.position.y, transform.position.z);
+        transform.localPosition = new Vector3(offScreenX, transform.localPosition.y, transform.localPosition.z);
 
         transform.DOLocalMoveX(onScreenX, durationOnScreen).SetEase(easingType);
     }

@@ -80,7 +80,7 @@ public class GUILookAtCurrentTarget : MonoBehaviour
         // each other's direction.
         TargetManager.Helper.LookAt(targetPrefab);
 
-        float newZ = TargetManager.Helper.parent.rotation.y
+        float newZ = TargetManager.Helper.parent.rotation.eulerAngles.y
                 - TargetManager.Helper.rotation.eulerAngles.y;
 
         newZ += 90;

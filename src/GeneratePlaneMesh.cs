@@ -20,6 +20,7 @@ public class GeneratePlaneMesh : MonoBehaviour
     void Start()
     {
         filter = GetComponent<MeshFilter>();
+        filter.mesh = GenerateMesh();
         // Notifies other components on this object through the MeshRegenerated message.
         SendMessage("MeshRegenerated");
     }

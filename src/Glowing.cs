@@ -11,9 +11,18 @@ public class Glowing : MonoBehaviour
     [SerializeField]
     private float animationDuration;
 
+    private Tween colorTween;
+
     private void OnEnable()
     {
        DoGlow();
+    }
+
+    private void OnDisable()
+    {
+        colorTween?.Rewind();
+        colorTween?.Kill();
+        colorTween = null;
     }
 
     private void DoGlow()
@@ -23,7 +32,7 @@ public class Glowing : MonoBehaviour
         newColor.a = targetAlpha;
 
         // Loops forever (-1), yoyoing alpha to targetAlpha and back each animationDuration.
-        var colorTween = frame.DOColor(newColor, animationDuration).SetLoops(-1, LoopType.Yoyo);
+        colorTween = frame.DOColor(newColor, animationDuration).SetLoops(-1, LoopType.Yoyo);
         // A new tween is created on every enable.
         colorTween.Restart();
     }

@@ -48,6 +48,16 @@ namespace DG.Tweening
             t.m_Playing = true;
         }
 
+        /// <summary>Sends the tween back to its start (its start value rendered) and pauses it.</summary>
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (t == null || !t.active) return;
+            t.m_Elapsed = includeDelay ? 0f : t.m_Delay;
+            if (t.m_Started) t.GoTo(t.m_Elapsed);
+            t.m_Complete = false;
+            t.m_Playing = false;
+        }
+
         /// <summary>A yield instruction that waits until the tween completes or is killed.</summary>
         public static YieldInstruction WaitForCompletion(this Tween t)
         {

@@ -41,6 +41,7 @@ public class HangarVehiclesResetter : MonoBehaviour
     private bool roverWasAdded;
     
     private Coroutine enablePhysics;
+    private LightVehicleReferencesHolder physicsEnabledVehicle;
     public List<SelectVehicleToResetButton> SelectVehicleToResetButtons => selectVehicleToResetButtons;
     
     #region MonoBehaviour callbacks
@@ -265,6 +266,11 @@ public class HangarVehiclesResetter : MonoBehaviour
             {
                 StopCoroutine(enablePhysics);
                 enablePhysics = null;
+                if (physicsEnabledVehicle != selectedVehicleToReset)
+                {
+                    SetVehiclePhysics(physicsEnabledVehicle, false);
+                }
+                physicsEnabledVehicle = null;
             }
 
             enablePhysics = StartCoroutine(EnableVehiclePhysics());
@@ -284,13 +290,21 @@ public class HangarVehiclesResetter : MonoBehaviour
     /// </summary>
     private IEnumerator EnableVehiclePhysics()
     {
-        selectedVehicleToReset.GetReference<LightVehicleEnabler>().vehicleController.vehicleNRigidbody.enabled = true;
-        selectedVehicleToReset.GetReference<LightVehicleEnabler>().vehicleController.vehicleRigidbody.isKinematic = false;
+        LightVehicleReferencesHolder vehicle = selectedVehicleToReset;
+        physicsEnabledVehicle = vehicle;
+        SetVehiclePhysics(vehicle, true);
 
         yield return new WaitForSeconds(2f);
         
-        selectedVehicleToReset.GetReference<LightVehicleEnabler>().vehicleController.vehicleNRigidbody.enabled = false;
-        selectedVehicleToReset.GetReference<LightVehicleEnabler>().vehicleController.vehicleRigidbody.isKinematic = true;
+        SetVehiclePhysics(vehicle, false);
+        physicsEnabledVehicle = null;
+        enablePhysics = null;
+    }
+    
+    private void SetVehiclePhysics(LightVehicleReferencesHolder vehicle, bool enabled)
+    {
+        vehicle.GetReference<LightVehicleEnabler>().vehicleController.vehicleNRigidbody.enabled = enabled;
+        vehicle.GetReference<LightVehicleEnabler>().vehicleController.vehicleRigidbody.isKinematic = !enabled;
     }
     
     private bool IsSpaceForVehicle()

@@ -84,8 +84,11 @@ public class ImprovedProfileColorPicker :
         UpdatePalletePosAndSize();
         // Maps the cursor to 0..1 from the bottom-left corner. With the corner at x 100 and a
         // width of 400, x 300 gives 0.5.
-        float relativeX = (overColorsCursor.transform.position.x - imageCorners[0].x) / paletteWidth;
-        float relativeY = (overColorsCursor.transform.position.y - imageCorners[0].y) / paletteHeight;
+        Vector3 cursorPos = useLocalCorners
+            ? rectPallete.InverseTransformPoint(overColorsCursor.transform.position)
+            : overColorsCursor.transform.position;
+        float relativeX = (cursorPos.x - imageCorners[0].x) / paletteWidth;
+        float relativeY = (cursorPos.y - imageCorners[0].y) / paletteHeight;
 
         return new Vector2(relativeX, relativeY); 
     }

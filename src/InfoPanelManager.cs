@@ -48,7 +48,7 @@ public class InfoPanelManager : MonoBehaviour, Utils.IPrinter {
     /// <param name="Msg">Message text</param>
     public void ShowMessage(string Msg, int priority, bool showOnBackpack, MType type = MType.Info) {
         if (!canShow) {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(textMessage.text, priority, showOnBackpack, textMessage.color, type: actualMessageType);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Msg, priority, showOnBackpack, DefaultFontColor, type: type);
             return;
         }
         // Queued here with the default border colour. The replay goes through the coloured
@@ -92,7 +92,7 @@ public class InfoPanelManager : MonoBehaviour, Utils.IPrinter {
     }
     public void ShowMessage(string Msg, int priority, bool showOnBackpack, Color BorderColor, MType type = MType.Info) {
         if (!canShow) {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(textMessage.text, priority, showOnBackpack, textMessage.color, type: actualMessageType);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Msg, priority, showOnBackpack, BorderColor, type: type);
             return;
         }
         if (duringDisplay) {

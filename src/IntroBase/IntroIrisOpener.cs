@@ -121,7 +121,7 @@ namespace IntroBase {
 				linkedAirlock.animator.SetBool("Open", false);
 			}
 			
-			if (lastIris && lastIris.neiberIndex > 0 && lastIris.animator) {
+			if (lastIris && lastIris != this && lastIris.neiberIndex > 0 && lastIris.animator) {
 				lastIris.animator.SetBool("Open", !lastIris.animator.GetBool("Open"));
 			}
 			StartCoroutine(WaitForCloseIris());

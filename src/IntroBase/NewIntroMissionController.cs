@@ -244,7 +244,7 @@ namespace IntroBase{
 		}
 
 		public void AfterProcessFertilizer() {
-			fertelizer.processQuestIsActive = true;
+			fertelizer.processQuestIsActive = false;
 			fertelizer.OnWasteTankProcess -= AfterProcessFertilizer;
 			QuestController.Instance.QuestEnd(processFertilizer);
 		}

@@ -54,7 +54,7 @@ public class IrisOpener : AirlockBase, IIrisOpener
 
         if (!IsPlayerInRadius(GameController.LocalPlayer))
         {
-            GameController.PlayerForceMover.ForceMoveTo(lHand.position, () =>
+            GameController.PlayerForceMover.ForceMoveTo((lHand != null ? lHand : (lHandAim != null ? lHandAim : transform)).position, () =>
             {
                 this.Open(lHand);
             }, 0.8f);
@@ -79,10 +79,12 @@ public class IrisOpener : AirlockBase, IIrisOpener
     public void forceOpenEnumerator()
     {
         // The loop body always returns, so it runs at most once. If the tracked door is still
-        // open, it is closed and this call ends without starting the lever animation.
+        // open, it is closed and this call ends without starting the lever animation, freeing the
+        // force-open slot.
         while (MonoSingleton<GameController>.Instance.doorAnimation != null && (MonoSingleton<GameController>.Instance.doorAnimation.AirlockAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash != closeHash && MonoSingleton<GameController>.Instance.doorAnimation.AirlockAnimator.GetBool("Open")))
         {
             closeAnother();
+            MonoSingleton<GameController>.Instance.doorForceOpen = null;
             return;
         }
 

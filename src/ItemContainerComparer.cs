@@ -10,7 +10,11 @@ public class ItemContainerComparer : IComparer<SavableItem>
 	{
         if (item1.Id == item2.Id)
         {
-            if (item1.CurrentInStack <= item2.CurrentInStack)
+            if (item1.CurrentInStack == item2.CurrentInStack)
+            {
+                return 0;
+            }
+            if (item1.CurrentInStack < item2.CurrentInStack)
             {
                 return 1;
             }

@@ -70,7 +70,10 @@ namespace KnowlageBase
             // Section buttons must sit two levels below their category button (category, then
             // sectionButtonsParent, then the button), because the category is looked up through
             // the grandparent.
-            sectionButtons[index].transform.parent.parent.GetComponent<KnowledgeCategoryButton>().button.onClick.Invoke();
+            if (!sectionButtons[index].transform.parent.parent.GetComponent<KnowledgeCategoryButton>().IsCategoryButtonOpen)
+            {
+                sectionButtons[index].transform.parent.parent.GetComponent<KnowledgeCategoryButton>().button.onClick.Invoke();
+            }
             sectionButtons[index].GetComponent<Button>().onClick.Invoke();
         }
 
@@ -397,7 +400,7 @@ namespace KnowlageBase
                 {
                     if (a == 0)
                     {
-                        categoryButtons[a].button.SetNavigationDown(categoryButtons[a + 1].button);
+                        categoryButtons[a].button.SetNavigationDown(a + 1 < categoryButtons.Count ? categoryButtons[a + 1].button : null);
                         categoryButtons[a].button.SetNavigationUp(null);
                     }
                     else if (categoryButtons[a - 1].IsCategoryButtonOpen && categoryButtons[a - 1].SectionButtons.Count != 0)

@@ -9,6 +9,17 @@ public class LayerSetter : MonoBehaviour
 {
     public LayerMask changeToLayer;
     public GameObject[] objectsToChangeLayerOn;
+    private static int MaskToLayer(int mask)
+    {
+        uint m = (uint)mask;
+        int layer = 0;
+        while (m > 1)
+        {
+            m >>= 1;
+            layer++;
+        }
+        return layer;
+    }
     void Start()
     {
         StartCoroutine(SetLayers());
@@ -19,7 +30,7 @@ public class LayerSetter : MonoBehaviour
         yield return new WaitForEndOfFrame();
         foreach (GameObject obj in objectsToChangeLayerOn)
         {
-            obj.layer = changeToLayer.value - 1;
+            obj.layer = MaskToLayer(changeToLayer.value);
         }      
     Debug.Log("=== Debug - object layers were set on start.");
 }

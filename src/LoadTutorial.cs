@@ -148,6 +148,8 @@ public class LoadTutorials : MonoSingleton<LoadTutorials>, ICameraBlend
         FreeplayStartConditions.AVAILABLE_ACHIEVEMENTS = 0;
 
 
+        currentTerrainScene = null;
+
         // A null or empty name means there is no second scene.
         if (additionalSceneName != null && !additionalSceneName.Equals(string.Empty))
         {
@@ -281,6 +283,7 @@ public class LoadTutorials : MonoSingleton<LoadTutorials>, ICameraBlend
 
             MonoSingleton<CrainManipulation>.Instance._roverEnabler.transform.parent.transform.position = roverPosition;
             MonoSingleton<CrainManipulation>.Instance._roverEnabler.tyl.transform.position = trailerPosition;
+            GameController.LocalPlayer.transform.position = playerPosition;
 
             RoverEnabler roverEnabler = MonoSingleton<CrainManipulation>.Instance._roverEnabler;
 

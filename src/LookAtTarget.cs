@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Start also runs in the editor, so the object subscribes and rotates outside play mode.
+/// OnEnable also runs in the editor, so the object subscribes and rotates outside play mode.
 /// </summary>
 [ExecuteInEditMode]
 public class LookAtTarget : MonoBehaviour
@@ -13,7 +13,7 @@ public class LookAtTarget : MonoBehaviour
     Vector3 calculateRotation;
     public Transform Target;
 
-    void Start()
+    void OnEnable()
     {
         m_Transform = transform;
         // Rotation happens only when LookAtTargetUpdater raises LookEvent, not every frame.

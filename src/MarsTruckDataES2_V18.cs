@@ -23,6 +23,7 @@ public class MarsTruckDataES2_V18 : LightVehicleDataES2_V18
     public MarsTruckDataES2_V18(Transform marsTruck, bool driving, LightVehicleBatteryController QBC, UnitVitals UVitals, MarsTruckEnabler enabler, QuadBoardController boardController, DragBuilderStatic oxygenUpgrade, DragBuilderStatic powerUpgrade, SingleWaterDevice oxygenDevice, RoverBucketES2_V15 marsTruckBucket, VehicleReset vehicleReset, int id, bool isUnlocked)
         : base(marsTruck, driving, QBC, UVitals, enabler, boardController, vehicleReset, id, isUnlocked)
     {
+        this.oxygenUpgrade = oxygenUpgrade.OnSave();
         this.powerUpgrade = powerUpgrade.OnSave();
 
         // The state is stored as an int, so the order of the state values must not change once

@@ -74,6 +74,11 @@ public class MeteorStorm : MonoBehaviour
                 wait = true;
             }
         }
+        else if (wait)
+        {
+            wait = false;
+            WaitToDisableEffects();
+        }
     }
 
 

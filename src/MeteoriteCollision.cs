@@ -108,7 +108,7 @@ public class MeteoriteCollision : MonoBehaviour , IRocketAimTarget
             {
                 // This unlocks once per player collider found inside radiusToGetAchievement.
                 GameControllerSecond.Achievements.UnlockAchievement( Achievement.NEW_ACHIEVEMENT_BULLS_EYE );
-                StartCoroutine(CheckPlayerHP(characterC.transform.root.GetComponent<PlayerEventHandler>()));
+                spawner.GetComponent<MeteorStorm>().StartCoroutine(CheckPlayerHP(characterC.transform.root.GetComponent<PlayerEventHandler>()));
             }
         }
     }

@@ -115,7 +115,7 @@ public class MeteoriteOperator : MonoBehaviour
                 directionToPlayer = directionToPlayer.normalized;
 
                 float xPos = Random.Range(-200f, 200f);
-                meteorParent.transform.localPosition = new Vector3(xPos, GameController.LocalPlayer.transform.position.y + 150, zPos);
+                meteorParent.transform.localPosition = new Vector3(xPos, 150, zPos);
 
                 startStorm = true;
                 

@@ -34,11 +34,12 @@ public class MmCastShadowRefresh : MonoBehaviour
     IEnumerator RefreshShadow()
     {
         mm.terrainSettings.shadowCastingMode = ShadowCastingMode.Off;
+        mm.ApplyTerrainSettings();
 
         yield return new WaitForSeconds(delay);
 
         mm.terrainSettings.shadowCastingMode = ShadowCastingMode.On;
-        // Only the final On setting is pushed to the terrains here.
+        // The final On setting is pushed to the terrains here.
         mm.ApplyTerrainSettings();
     }
 }

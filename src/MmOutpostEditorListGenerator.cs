@@ -38,7 +38,7 @@ public class MmOutpostEditorListGenerator : MonoBehaviour
     private void GenerateHierarchyObjects(GameObject go)
     {
         Debug.Log("GenerateHierarchyObjects");
-        GameObject basicSpawned = Instantiate(new GameObject());
+        GameObject basicSpawned = new GameObject();
         basicSpawned.name = go.name;
         basicSpawned.transform.position = go.transform.position;
         basicSpawned.transform.rotation = go.transform.rotation;

@@ -191,8 +191,9 @@ public class MotocrossEnabler : LightVehicleEnabler {
 
     protected override IEnumerator WaitUntilVehicleIsGrounded(float maxWaitTime)
     {
-        // Polls once per physics step until the raycast or the wheels report ground.
-        while (IsVehicleGroundedOnActivateCarryRigidbodies() == false)
+        // Polls once per physics step until the raycast or the wheels report ground, or maxWaitTime passes.
+        float endTime = Time.time + maxWaitTime;
+        while (IsVehicleGroundedOnActivateCarryRigidbodies() == false && Time.time < endTime)
         {
             yield return new WaitForFixedUpdate();
         }

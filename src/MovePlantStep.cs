@@ -188,10 +188,11 @@ public class MovePlantStep : TutorialBaseStep
                 isTransporting = true;
                 // Removes the origin's marker: from the object for a non-shelf origin, or from the
                 // plane otherwise.
-                if (shelfPlane && originType != ControlPanelStep.PanelType.SHELFS)
+                GameObject originPlane = originType == ControlPanelStep.PanelType.SHELFS ? FindShelfPlane(originContainer.transform) : null;
+                if (!originPlane)
                     TargetManager.RemoveTransformTarget(tutorialObject.transform);
                 else
-                    TargetManager.RemoveTransformTarget(shelfPlane.transform);
+                    TargetManager.RemoveTransformTarget(originPlane.transform);
             }
         }
         if (CheckFinishCondition())
@@ -235,12 +236,13 @@ public class MovePlantStep : TutorialBaseStep
     public override void OnStepFinished()
     {
         // Target markers are cleared before base.OnStepFinished runs.
-        if (shelfPlane && targetType != ControlPanelStep.PanelType.SHELFS)
+        GameObject targetPlane = targetType == ControlPanelStep.PanelType.SHELFS ? FindShelfPlane(targetContainer.transform) : null;
+        if (!targetPlane)
         {
             TargetManager.RemoveTransformTarget(targetContainer.transform);
         }
         else
-            TargetManager.RemoveTransformTarget(shelfPlane.transform);
+            TargetManager.RemoveTransformTarget(targetPlane.transform);
 
         base.OnStepFinished();
     }

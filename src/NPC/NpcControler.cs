@@ -135,6 +135,10 @@ namespace NPC
                     {
                         CapsuleRoomCount++;
                     }
+                    if (item.transform.Find("BuildTarget/npcTarget") != null || item.transform.Find("Target/npcTarget") != null)
+                    {
+                        npcTargets++;
+                    }
                 }
             }
 

@@ -10,11 +10,11 @@ public class NewSaveCustomValidator : TMP_InputValidator
     private readonly char[] FORBIDDEN_CHARS = new char[] {'\\', '/', ':', '*', '?', '"', '<', '>', '|'};
     public override char Validate(ref string text, ref int pos, char ch)
     {
-        // An allowed character is appended at the end of the text and the caret moves one on; a
+        // An allowed character is inserted at the caret and the caret moves one on; a
         // forbidden one returns '\0' and leaves both unchanged.
         if(!System.Array.Exists<char>(FORBIDDEN_CHARS, element => element == ch)){
+            text = text.Insert(pos, ch.ToString());
             pos += 1;
-            text += ch;
             return ch;
         }
 

@@ -29,7 +29,7 @@ public class NotificationSystemManager
 
     public void CreateNotification(GameObject baseElement, Vector2 size, Sprite image, NotificationPositionType posType, Vector2 posOffside)
     {
-        // Requires baseElement to have at least one child, because GetChild(0) throws otherwise.
+        // An element with no children has no badge yet.
         if (isThereAlreadyNotification(baseElement))
         {
             return;
@@ -59,6 +59,11 @@ public class NotificationSystemManager
 
     public bool isThereAlreadyNotification(GameObject baseElement)
     {
+        if (baseElement.transform.childCount == 0)
+        {
+            return false;
+        }
+
         if (baseElement.transform.GetChild(0).GetComponent<NotificationElement>() != null)
         {
             return true;

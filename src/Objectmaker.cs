@@ -211,16 +211,15 @@ public class Objectmaker : MonoBehaviour
         GameObject myMesh = GameObject.FindGameObjectWithTag("Import");
         Renderer m_Renderer = myMesh.GetComponent<Renderer>();
         // The Standard shader samples normal and metallic maps only when these keywords are on.
-        // They are enabled for every slot, before any file is loaded.
+        // The normal map keyword is enabled for every slot, before any file is loaded; the
+        // metallic one only once a metallic map is set.
         m_Renderer.material.EnableKeyword("_NORMALMAP");
-        m_Renderer.material.EnableKeyword("_METALLICGLOSSMAP");
 
         if (Directory.Exists(folderpath))
         {
             // Both branches test texturepath, the whole path including the model folder name, so
-            // folder names also count as matches. The "bump" tests read the name of the object
-            // this script sits on, not the texture name.
-            if (texturepath.Contains("normal") || texturepath.Contains("Normal") || texturepath.Contains("nrm") || texturepath.Contains("NRM") || texturepath.Contains("NM") || texturepath.Contains("nm") || this.name.Contains("bump") || this.name.Contains("Bump"))
+            // folder names also count as matches.
+            if (texturepath.Contains("normal") || texturepath.Contains("Normal") || texturepath.Contains("nrm") || texturepath.Contains("NRM") || texturepath.Contains("NM") || texturepath.Contains("nm") || texturepath.Contains("bump") || texturepath.Contains("Bump"))
             {
                 // 4x4 is a placeholder size; LoadImageIntoTexture replaces it with the image's own
                 // size.
@@ -256,6 +255,7 @@ public class Objectmaker : MonoBehaviour
                     yield return www;
                     www.LoadImageIntoTexture(tex);
                     m_Renderer.material.SetTexture("_MetallicGlossMap", tex);
+                    m_Renderer.material.EnableKeyword("_METALLICGLOSSMAP");
                 }
             }
             else if (texturepath.Contains("height") || texturepath.Contains("Height"))
@@ -312,7 +312,7 @@ public class Objectmaker : MonoBehaviour
         {
             // Same slot rules as above; only the file read differs, and it comes from the data
             // root.
-            if (texturepath.Contains("normal") || texturepath.Contains("Normal") || texturepath.Contains("nrm") || texturepath.Contains("NRM") || texturepath.Contains("NM") || texturepath.Contains("nm") || this.name.Contains("bump") || this.name.Contains("Bump"))
+            if (texturepath.Contains("normal") || texturepath.Contains("Normal") || texturepath.Contains("nrm") || texturepath.Contains("NRM") || texturepath.Contains("NM") || texturepath.Contains("nm") || texturepath.Contains("bump") || texturepath.Contains("Bump"))
             {
                 Texture2D tex = new Texture2D(4, 4, TextureFormat.DXT1, false);
 
@@ -343,6 +343,7 @@ public class Objectmaker : MonoBehaviour
                     yield return www;
                     www.LoadImageIntoTexture(tex);
                     m_Renderer.material.SetTexture("_MetallicGlossMap", tex);
+                    m_Renderer.material.EnableKeyword("_METALLICGLOSSMAP");
                 }
             }
             else if (texturepath.Contains("height") || texturepath.Contains("Height"))

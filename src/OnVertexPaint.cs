@@ -268,12 +268,12 @@ public class OnVertexPaint : MonoBehaviour
                         // triangle indices point into a different vertex array.
                         if (meshColliderd == null || meshColliderd.sharedMesh == null || meshColliderd.sharedMesh != mesh)
                         {
-                            triangleArray.RemoveAt(iii);
+                            triangleArray.RemoveAt(iii--);
                             continue;
                         }
                         else if (tris[hit.triangleIndex * 3 + 0] == tris[triangleArray[iii].triangleIndex * 3 + 0] && tris[hit.triangleIndex * 3 + 1] == tris[triangleArray[iii].triangleIndex * 3 + 1] && tris[hit.triangleIndex * 3 + 2] == tris[triangleArray[iii].triangleIndex * 3 + 2])
                         {
-                            triangleArray.RemoveAt(iii);
+                            triangleArray.RemoveAt(iii--);
                             continue;
                         }
 
@@ -341,12 +341,12 @@ public class OnVertexPaint : MonoBehaviour
                             MeshCollider meshColliderd = triangleArray[iii].collider as MeshCollider;
                             if (meshColliderd == null || meshColliderd.sharedMesh == null || meshColliderd.sharedMesh != mesh)
                             {
-                                triangleArray.RemoveAt(iii);
+                                triangleArray.RemoveAt(iii--);
                                 continue;
                             }
                             else if (tris[hit.triangleIndex * 3 + 0] == tris[triangleArray[iii].triangleIndex * 3 + 0] && tris[hit.triangleIndex * 3 + 1] == tris[triangleArray[iii].triangleIndex * 3 + 1] && tris[hit.triangleIndex * 3 + 2] == tris[triangleArray[iii].triangleIndex * 3 + 2])
                             {
-                                triangleArray.RemoveAt(iii);
+                                triangleArray.RemoveAt(iii--);
                                 continue;
                             }
 

@@ -12,7 +12,7 @@ using UnityEngine.Playables;
 
 /// <summary>
 /// Probe launcher the player operates. Interact takes over the camera and player controls,
-/// FixedUpdate aims and fires, and Escape hands control back. count is the probes in stock.
+/// FixedUpdate aims, Update fires, and Escape hands control back. count is the probes in stock.
 /// </summary>
 public class OrbitalProbe : MonoBehaviour
 {
@@ -43,6 +43,8 @@ public class OrbitalProbe : MonoBehaviour
     private CinemachineBrain brain;
     private Rigidbody _rb;
     public bool back1 = false, back2 = false, back3 = false;
+    private Coroutine openShuterRoutine, closeShuterRoutine;
+    private int interactFrame = -1;
     
     private void Start()
     {
@@ -62,9 +64,13 @@ public class OrbitalProbe : MonoBehaviour
         if (aim)
             return;
 
-        // A new CinemachineBrain is added for each session. It is destroyed when the reversed
-        // timeline reaches 0.
-        brain = mainCamera.AddComponent<CinemachineBrain>();
+        // A new CinemachineBrain is added for each session, or the previous one is reused while it
+        // is still reversing. It is destroyed when the reversed timeline reaches 0.
+        if (camReverse)
+            camReverse = false;
+        else
+            brain = mainCamera.AddComponent<CinemachineBrain>();
+        interactFrame = Time.frameCount;
         
          foreach (var i in _playableDirector.playableAsset.outputs)
          {
@@ -102,13 +108,15 @@ public class OrbitalProbe : MonoBehaviour
         viewfinder.range = 300;
         viewfinder.enabled = true;
         _rb.isKinematic = true;
-        StartCoroutine(OpenShuter());
+        if (closeShuterRoutine != null)
+            StopCoroutine(closeShuterRoutine);
+        back3 = false;
+        openShuterRoutine = StartCoroutine(OpenShuter());
     }
-    private void FixedUpdate()
+    private void Update()
     {
-        if (aim)
+        if (aim && Time.frameCount != interactFrame)
         {
-            SetDirection();
             if (Input.GetButtonDown("Interact"))
             {
                 SendProbe();
@@ -117,6 +125,13 @@ public class OrbitalProbe : MonoBehaviour
             {
                 Escape();
             }
+        }
+    }
+    private void FixedUpdate()
+    {
+        if (aim)
+        {
+            SetDirection();
 
             // Light range grows 50 per second from the 300 set in Interact, stopping at about 500.
             // That takes roughly 4 s.
@@ -229,9 +244,11 @@ public class OrbitalProbe : MonoBehaviour
     {
         // back1..back3 stay true while the cannon, base and shutter rotate home. The button hides
         // its prompt meanwhile.
+        if (openShuterRoutine != null)
+            StopCoroutine(openShuterRoutine);
         StartCoroutine(BackToIdle());
         StartCoroutine(BackToIdle2());
-        StartCoroutine(CloseShuter());
+        closeShuterRoutine = StartCoroutine(CloseShuter());
         probeCount.transform.parent.gameObject.SetActive(false);
         aim = false;
         camReverse = true;
@@ -258,7 +275,7 @@ public class OrbitalProbe : MonoBehaviour
     IEnumerator BackToIdle2()
     {
         back2 = true;
-        if (transform.localEulerAngles.y > 0 && transform.localEulerAngles.y < 180f)
+        if (root360.transform.localEulerAngles.y > 0 && root360.transform.localEulerAngles.y < 180f)
         {
             while (root360.transform.localEulerAngles.y > 1f)
             {

@@ -35,7 +35,7 @@ public class OrbitalProbeButton : InteractableObject
             GameController.Crossair.listOfMessages[0].Toggle(true, allowInteraction);
 
         // The text follows aim. Interact returns early while aiming, so the actual send is read
-        // from input in OrbitalProbe.FixedUpdate.
+        // from input in OrbitalProbe.Update.
         if (!_OrbitalProbe.aim)
             GameController.Crossair.listOfMessages[0].SetText("Rozpocznij wyznaczanie kierunku");
         else

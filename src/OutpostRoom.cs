@@ -74,7 +74,7 @@ public class OutpostRoom : MonoBehaviour
         {
             adjacentRooms.Remove(adjacentRoomToRemove);
 
-            adjacentRoomToRemove.GetComponent<OutpostRoom>().RemoveAdjacentRoom(adjacentRoomToRemove);
+            adjacentRoomToRemove.GetComponent<OutpostRoom>().RemoveAdjacentRoom(gameObject);
             CheckIfLastDoor();
 
             adjacentRoomToRemove.GetComponent<OutpostRoom>().CheckIfLastDoor();

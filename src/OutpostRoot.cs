@@ -427,6 +427,9 @@ public class OutpostRoot : MonoBehaviour
     }
 
     float GetDistanceToClosestChild() {
+        if (closestChild == null) {
+            return Mathf.Infinity;
+        }
         float distanceClosest = Vector3.Distance(UltimateSurvival.GameController.LocalPlayer.transform.position, closestChild.position);
 
         if (closestChild != null && closestChild != GetClosestChild()) {

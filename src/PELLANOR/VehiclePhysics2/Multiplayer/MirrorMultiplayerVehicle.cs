@@ -37,7 +37,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcSteeringInput(float value)
     {
-        if (isClientOnly)
+        if (isClientOnly && !hasAuthority)
         {
             _vehicleController.input.Steering = value;
         }
@@ -54,7 +54,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcBrakesInput(float value)
     {
-        if (isClientOnly)
+        if (isClientOnly && !hasAuthority)
         {
             _vehicleController.input.Brakes = value;
         }
@@ -71,7 +71,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcThrottleInput(float value)
     {
-        if (isClientOnly)
+        if (isClientOnly && !hasAuthority)
         {
             _vehicleController.input.Throttle = value;
         }
@@ -88,7 +88,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcLightsState(int value)
     {
-        if (isClientOnly)
+        if (isClientOnly && !hasAuthority)
         {
             _vehicleController.effectsManager.lightsManager.SetStateFromInt(value);
         }
@@ -105,7 +105,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcVelocity(Vector3 value)
     {
-        if (isClientOnly)
+        if (isClientOnly && !hasAuthority)
         {
             _vehicleController.vehicleRigidbody.velocity = value;
         }
@@ -121,7 +121,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcAngVel(Vector3 value)
     {
-        if (isClientOnly != true)
+        if (isClientOnly != true || hasAuthority)
         {
             return;
         }
@@ -150,7 +150,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcVolumes(List<float> values)
     {
-        if (isClientOnly != true)
+        if (isClientOnly != true || hasAuthority)
         {
             return;
         }
@@ -193,7 +193,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcPitch(List<float> values)
     {
-        if (isClientOnly != true)
+        if (isClientOnly != true || hasAuthority)
         {
             return;
         }
@@ -247,7 +247,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
     [ClientRpc]
     private void RpcIsPlaying(List<bool> values)
     {
-        if (isClientOnly != true)
+        if (isClientOnly != true || hasAuthority)
         {
             return;
         }
@@ -311,7 +311,7 @@ public class MirrorMultiplayerVehicle : NetworkBehaviour
             return;
         }
 
-        if (hasAuthority != true)
+        if (hasAuthority != true && isServer != true)
         {
             return;
         }

@@ -30,6 +30,8 @@ public class PanelGroupButton : MonoBehaviour
     /// </summary>
     [SerializeField] private Navigation originalNavigation;
 
+    private float? unlockedBorderHeight;
+
     public void ToggleButtonLock(Color color, Color textColor, bool isLock)
     {
         var flag = !isLock;
@@ -69,7 +71,17 @@ public class PanelGroupButton : MonoBehaviour
                 // to 0.
                 backgroundBorder.color = new Color(color.r, color.g, color.b, 0.02f);
                 var border = backgroundBorder.GetComponent<RectTransform>();
+                if (unlockedBorderHeight == null)
+                {
+                    unlockedBorderHeight = border.sizeDelta.y;
+                }
                 border.sizeDelta = new Vector2(border.sizeDelta.x, 0);
+            }
+            else if (unlockedBorderHeight != null)
+            {
+                var border = backgroundBorder.GetComponent<RectTransform>();
+                border.sizeDelta = new Vector2(border.sizeDelta.x, unlockedBorderHeight.Value);
+                unlockedBorderHeight = null;
             }
         }
 

@@ -60,8 +60,8 @@ public class PickableRock : ItemPickup
 		ToggleColliders(true);
 		PlayerAnimatorController.Instance.LoadAndUnlockCamera();
 		// Puts back the scale saved in Rescale; zero marks that no scale is held.
-		if (cachedScale != Vector3.zero || base.transform.localScale.x >= 1f ||
-		    base.transform.localScale.y >= 1f || base.transform.localScale.z >= 1f)
+		if (cachedScale != Vector3.zero && (base.transform.localScale.x >= 1f ||
+		    base.transform.localScale.y >= 1f || base.transform.localScale.z >= 1f))
 		{
 			base.transform.localScale = cachedScale;
 			cachedScale = Vector3.zero;

@@ -40,11 +40,13 @@ public class PickupDropsLoot : MonoBehaviour
     IEnumerator DropItems()
     {
         yield return new WaitForSeconds(3f);
-        // The first fill scatters items over a square of side 2×DropRadius around the player, all
-        // within one frame.
+        // The first fill scatters items over a square of side 2×DropRadius around the player, within
+        // one frame while snapping succeeds.
         while (DropedItems.Count < ItemCount)
         {
+            int countBefore = DropedItems.Count;
             SpawnItem(true);
+            if (DropedItems.Count == countBefore) yield return null;
         }
 
         yield return new WaitForSeconds(5f);
@@ -69,7 +71,9 @@ public class PickupDropsLoot : MonoBehaviour
 
             while (DropedItems.Count < ItemCount)
             {
+                int countBefore = DropedItems.Count;
                 SpawnItem(false);
+                if (DropedItems.Count == countBefore) yield return null;
             }
 
             yield return new WaitForSeconds(1f);

@@ -265,7 +265,10 @@ public class PieceParameters : PieceVitals
         }
         infoPanel.SetValuePressureText(true, pressString + " " + Language.Get(KeyTranslation.hPa));
         infoPanel.SetValueRadiationText(true, ((int)radiation).ToString() + " / 130");
-        infoPanel.SetValuePowerAllBuildingText(true, (powerDevice.getSection().getValueGained() * 6).ToString("F2") + " / " + powerDevice.getSection().GetValuePerHourNow().ToString("F2"));
+        if (powerDevice)
+            infoPanel.SetValuePowerAllBuildingText(true, (powerDevice.getSection().getValueGained() * 6).ToString("F2") + " / " + powerDevice.getSection().GetValuePerHourNow().ToString("F2"));
+        else
+            infoPanel.SetValuePowerAllBuildingText(false, "");
         if (waterDevice && waterDevice.GetValuePerHourNow() != 0)
             infoPanel.SetValueWaterText(true, (waterDevice.getValueGained() * 6).ToString("F2") + " / " + waterDevice.GetValuePerHourNow().ToString("F2"));
         else

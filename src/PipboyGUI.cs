@@ -165,7 +165,10 @@ public class PipboyGUI : MonoBehaviour
     {
         // Removes exactly the handlers added in Awake. The events are static and would otherwise
         // keep calling panels of a destroyed object.
-        techTree.deInit();
+        if (techTree)
+        {
+            techTree.deInit();
+        }
         DataManager.OnLoadDataAfterBuildings -= basePanel.OnLoad;
         DataManager.OnSaveData -= basePanel.OnSave;
         DataManager.OnLoadDataAfterBuildings -= hackingPanel.OnLoad;
@@ -243,7 +246,10 @@ public class PipboyGUI : MonoBehaviour
 
     public void Back()
     {
-        UltimateSurvivalMod.GameControllerSecond.MasterChangePanel.OnCancel();
+        if (UltimateSurvivalMod.GameControllerSecond.MasterChangePanel)
+        {
+            UltimateSurvivalMod.GameControllerSecond.MasterChangePanel.OnCancel();
+        }
         if (UltimateSurvivalMod.GameControllerSecond.MasterChangePanel)
         {
             UltimateSurvivalMod.GameControllerSecond.MasterChangePanel.SelectLastSelected();

@@ -22,7 +22,6 @@ public class PlantToSeedsStep : TutorialBaseStep
         isSeedGenerated = false;
         isTipDisplayed = false;
         seedMagazine = null;
-        throw new Exception("=== PlantToSeedsStep.Init()");
     }
 
     public override void UpdateStep()

@@ -22,6 +22,7 @@ public class PlayerAntiStuck : MonoBehaviour
 
     private Vector3 capsuleColliderBottom = new Vector3();
     private Vector3 capsuleColliderTop = new Vector3();
+    private Vector3 probeOrigin = new Vector3();
 
     private bool playerIsInsideBuilding;
 
@@ -64,6 +65,7 @@ public class PlayerAntiStuck : MonoBehaviour
         // height 2 put bottom at y+0.45 and top at y+(2-0.05-0.45)=y+1.5.
         capsuleColliderBottom = characterControllerPosition + Vector3.up * (characterController.radius - radiusEpsilon);
         capsuleColliderTop = characterControllerPosition + Vector3.up * (characterController.height - radiusEpsilon - (characterController.radius - radiusEpsilon));
+        probeOrigin = capsuleColliderBottom;
 
         if (!CheckIfStuck())
         {
@@ -124,12 +126,12 @@ public class PlayerAntiStuck : MonoBehaviour
     }
 
     /// <summary>
-    /// The probe point is the shared capsuleColliderBottom field, moved in place. Each call starts
-    /// from where the previous call left it, not from the player.
+    /// The probe point is the shared capsuleColliderBottom field. Each call places it relative to
+    /// the player's capsule bottom recorded when the stuck check ran.
     /// </summary>
     private bool CheckPosition(Vector3 direction, float distance, out Vector3 position)
     {
-        capsuleColliderBottom += direction * (distance);
+        capsuleColliderBottom = probeOrigin + direction * (distance);
 
         // A probe with no ground found under it counts as unusable.
         if (!Extensions.SnapToTerrain(capsuleColliderBottom, 100f, 100f, out var surfaceHit, out capsuleColliderBottom))

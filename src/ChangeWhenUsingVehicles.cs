@@ -159,17 +159,19 @@ public class ChangeWhenUsingVehicles : MonoBehaviour
 		// Casts 30 units straight up. Mask 256 selects only layer 8, and triggers are ignored. The
 		// hit count is capped by the shared buffer's length.
 		int num = Physics.RaycastNonAlloc(GameController.LocalPlayer.transform.position, Vector3.up, GameControllerSecond.MemoryBuffer.RaycastHit, 30f, 256, QueryTriggerInteraction.Ignore);
+		PieceParameters nearest = null;
+		float nearestDistance = float.MaxValue;
 		for (int i = 0; i < num; i++)
 		{
 			newPieceParameters = GameControllerSecond.MemoryBuffer.RaycastHit[i].collider.GetComponentInParent<PieceParameters>();
-			// RaycastNonAlloc hits are unordered, so any qualifying piece may win, not the
-			// nearest.
-			if (newPieceParameters != null && newPieceParameters.RoomHandler.Rooms.Count > 0 && newPieceParameters.RoomHandler.Rooms[0] != null && newPieceParameters.RoomHandler.Rooms[0].HasInsideState)
+			// RaycastNonAlloc hits are unordered, so the nearest qualifying piece is kept.
+			if (newPieceParameters != null && newPieceParameters.RoomHandler.Rooms.Count > 0 && newPieceParameters.RoomHandler.Rooms[0] != null && newPieceParameters.RoomHandler.Rooms[0].HasInsideState && GameControllerSecond.MemoryBuffer.RaycastHit[i].distance < nearestDistance)
 			{
-				return true;
+				nearest = newPieceParameters;
+				nearestDistance = GameControllerSecond.MemoryBuffer.RaycastHit[i].distance;
 			}
 		}
-		newPieceParameters = null;
-		return false;
+		newPieceParameters = nearest;
+		return nearest != null;
 	}
 }

@@ -993,16 +993,18 @@ public class PieceParameters : PieceVitals
 
         base.doOnIntentionalDeath();
         PieceParameters piece = null;
+        float pieceDistance = float.MaxValue;
         int count = Physics.RaycastNonAlloc(GameController.LocalPlayer.transform.position, Vector3.up, GameControllerSecond.MemoryBuffer.RaycastHit, 30,
             256, QueryTriggerInteraction.Ignore);
         
+        // The hits are unordered, so the nearest piece overhead is taken.
         for (int i = 0; i < count; i++)
         {
             PieceParameters tempParams = GameControllerSecond.MemoryBuffer.RaycastHit[i].collider.GetComponentInParent<PieceParameters>();
-            if (tempParams != null)
+            if (tempParams != null && GameControllerSecond.MemoryBuffer.RaycastHit[i].distance < pieceDistance)
             {
                 piece = tempParams;
-                break;
+                pieceDistance = GameControllerSecond.MemoryBuffer.RaycastHit[i].distance;
             }
         }
 

@@ -63,21 +63,25 @@ public class PlayerBuildingLightEnabler : MonoSingleton<PlayerBuildingLightEnabl
 
     public PieceParameters GetRaycastedPiece()
     {
-        // Casts 50 units straight up against layer 8 only. The first hit with a PieceParameters in
+        // Casts 50 units straight up against layer 8 only. The nearest hit with a PieceParameters in
         // its parents is returned.
         int hitCount = Physics.RaycastNonAlloc(GameController.LocalPlayer.transform.position, Vector3.up, GameControllerSecond.MemoryBuffer.RaycastHit, 50f, 1 << 8, QueryTriggerInteraction.Ignore);
 
+        PieceParameters nearest = null;
+        float nearestDistance = float.MaxValue;
         for (int i = 0; i < hitCount; i++)
         {
-            PieceParameters p = GameControllerSecond.MemoryBuffer.RaycastHit[i].collider.GetComponentInParent<PieceParameters>();
+            RaycastHit hit = GameControllerSecond.MemoryBuffer.RaycastHit[i];
+            PieceParameters p = hit.collider.GetComponentInParent<PieceParameters>();
 
-            if (p != null)
+            if (p != null && hit.distance < nearestDistance)
             {
-                return p;
+                nearest = p;
+                nearestDistance = hit.distance;
             }
         }
 
-        return null;
+        return nearest;
     }
 
     IEnumerator CheckLight()
@@ -96,7 +100,7 @@ public class PlayerBuildingLightEnabler : MonoSingleton<PlayerBuildingLightEnabl
         {
             if (actualPieceParams != null)
             {
-                MonoSingleton<GameEvents>.Instance.CallOnBuldinStayTime(actualPieceParams.BuildingPiece.Name, 1f);
+                MonoSingleton<GameEvents>.Instance.CallOnBuldinStayTime(actualPieceParams.BuildingPiece.Name, 0.1f);
             }
 
             if (MonoSingleton<GameControllerSecond>.Instance.PlayerState1 == GameControllerSecond.PlayerState.Inside)
@@ -204,9 +208,12 @@ public class PlayerBuildingLightEnabler : MonoSingleton<PlayerBuildingLightEnabl
                     }
                 }
 
-                // p can be null when no piece is above the player; the next pass then takes the
-                // first-entry branch.
-                actualPieceParams = p;
+                // p can be null when no piece is above the player; the current piece is then
+                // kept.
+                if (p != null)
+                {
+                    actualPieceParams = p;
+                }
 
                 yield return new WaitForSeconds(0.1f);
             }

@@ -97,9 +97,11 @@ public class PlayerData : MonoBehaviour
         int detectionLayer = (1 << 22);
         Vector3 playerPosition = transform.position;
 
-        // Ground below the player means they are above the terrain, so nothing changes.
-        if (Physics.Raycast(playerPosition, Vector3.down, Mathf.Infinity, detectionLayer))
+        // Ground below the player means they are above the terrain, so the hit is kept and no
+        // teleport happens.
+        if (Physics.Raycast(playerPosition, Vector3.down, out hit, Mathf.Infinity, detectionLayer))
         {
+            isPlayerHigherThanGround = true;
             return;
         }
         // Casts down from y 1000 at the player's x and z to find the surface. The result is stored

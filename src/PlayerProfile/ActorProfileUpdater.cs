@@ -77,6 +77,7 @@ namespace PlayerProfile
 
         protected PlayerProfileData avatarData;
         private bool sourceDataCreated;
+        private PlayerAvatarSex? copiedBonesSex;
         private MarsCoopActorProfileUpdater marsCoopActorProfileUpdater;
         [SerializeField] private HeadShadowUpdater headShadowUpdater;
 
@@ -167,11 +168,12 @@ namespace PlayerProfile
         protected void CopyBoneListIfNeeded()
         {
             SuitProfile profile = (SuitProfile)avatarData.playerSuit;
-            // Rebuilds only when there is no helper yet or the saved suit differs from the current
-            // one.
-            if (currentSuitProfileHelper == null || currentSuitProfileHelper.SuitProfile != profile)
+            // Rebuilds only when there is no helper yet, or the saved suit or sex differs from the
+            // current one.
+            if (currentSuitProfileHelper == null || currentSuitProfileHelper.SuitProfile != profile || copiedBonesSex != avatarData.playerAvatarSex)
             {
                 CopyBoneList(profile);
+                copiedBonesSex = avatarData.playerAvatarSex;
 
                 if (marsCoopActorProfileUpdater != null)
                     marsCoopActorProfileUpdater.CmdCopyBoneList(profile, avaiableSuits.IndexOf(avaiableSuits.Where(s => s.SuitProfile == profile).Single()), avatarData.playerAvatarSex);
@@ -649,7 +651,7 @@ namespace PlayerProfile
             skinnedMeshRendererSource.sharedMesh = skinnedMeshRendererSourceCopy.sharedMesh;
             skinnedMeshRendererSource.sharedMaterials = skinnedMeshRendererSourceCopy.sharedMaterials;
             // This is where currentSuitProfileHelper gets set. That makes CopyBoneListIfNeeded
-            // skip the rebuild until the saved suit changes.
+            // skip the rebuild until the saved suit or sex changes.
             currentSuitProfileHelper = GetProperHelper(profile);
 
             if (currentSuitProfileHelper == null)

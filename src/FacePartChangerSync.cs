@@ -404,11 +404,11 @@ public class FacePartChangerSync: NetworkBehaviour
         SkinnedMeshRenderer skinnedMeshRenderer = CurrentHead.transform.GetChild(0).GetComponent<SkinnedMeshRenderer>();
 
         // The balaclava is found only by its name on child 0. Showing it hides the current hair,
-        // and hiding it shows the hair again.
+        // and hiding it shows the hair again if the head is shown.
         if (skinnedMeshRenderer.gameObject.name.Contains("Balaclava"))
         {
             skinnedMeshRenderer.gameObject.SetActive(setBalaclavaActive);
-            CurrentHair.SetActive(!setBalaclavaActive);
+            CurrentHair.SetActive(!setBalaclavaActive && CurrentHead.activeSelf);
         }
 
 

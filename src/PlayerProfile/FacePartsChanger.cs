@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace PlayerProfile
 {
@@ -305,17 +306,15 @@ namespace PlayerProfile
                 {
                     // With no sync component yet, the mirror call waits on the player-reference
                     // event so peers get it once that reference is set.
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    void DeferredDisplayHead()
                     {
+                        onPlayerRefferenceSet.OnEventRaised -= DeferredDisplayHead;
                         CoopDisplayHead(isOn);
-                    };
+                    }
+                    onPlayerRefferenceSet.OnEventRaised += DeferredDisplayHead;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopDisplayHead(isOn);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= DeferredDisplayHead;
                     });
                 }
 
@@ -332,17 +331,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopDisplayHead(isOn);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopDisplayHead(isOn);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
             }
@@ -372,17 +368,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopToggleHeadTransform(newHeadTransformState);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopToggleHeadTransform(newHeadTransformState);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
             }
@@ -507,17 +500,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopUpdateHairColor(hairColorToChange);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopUpdateHairColor(hairColorToChange);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
         }
@@ -540,17 +530,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopUpdateBeardColor(hairColorToChange);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopUpdateBeardColor(hairColorToChange);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
         }
@@ -588,17 +575,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopUpdateEyesColor(eyesColorToChange, playerSex);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopUpdateEyesColor(eyesColorToChange, playerSex);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
         }
@@ -618,7 +602,11 @@ namespace PlayerProfile
 
             // Skin is child 1 on male heads and child 0 on female heads. UpdateAge and
             // GetCurrentSkin rely on the same layout.
-            if (playerSex == PlayerAvatarSex.Male)
+            if (kickstarterHeadActive)
+            {
+                currentSkinRenderer = kickstarterHeadElement.Face;
+            }
+            else if (playerSex == PlayerAvatarSex.Male)
             {
                 currentSkinRenderer = currentHead.transform.GetChild(1).GetComponent<SkinnedMeshRenderer>();
             }
@@ -634,17 +622,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopUpdateSkinColor(skinColorToChange, playerSex);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopUpdateSkinColor(skinColorToChange, playerSex);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
         }
@@ -685,17 +670,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopUpdateAge(ageToChange, playerSex);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopUpdateAge(ageToChange, playerSex);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
         }
@@ -727,17 +709,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopActivateHead(index, playerSex, shouldBeShowed);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopActivateHead(index, playerSex, shouldBeShowed);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
         }
@@ -804,17 +783,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopToggleDisplayHair(isOn);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopToggleDisplayHair(isOn);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
                 return;
@@ -829,17 +805,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopToggleDisplayHair(isOn);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopToggleDisplayHair(isOn);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
             }
@@ -865,17 +838,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopToggleHairTransform(newHairTransformState);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopToggleHairTransform(newHairTransformState);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
             }
@@ -965,17 +935,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopActivateHair(index, playerSex, shouldBeShowed);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopActivateHair(index, playerSex, shouldBeShowed);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
 
@@ -1013,6 +980,7 @@ namespace PlayerProfile
 
             for (int i = 0; i < blendShapeCount; i++)
             {
+                int shapeIndex = i;
                 // Hair blend shape i is fitted to head i, so only the shape at headIndex gets 100.
                 // Example: headIndex 2 on a mesh with 4 shapes gives weights 0, 0, 100, 0. A
                 // headIndex at or beyond the shape count leaves every shape at 0.
@@ -1025,17 +993,14 @@ namespace PlayerProfile
                     }
                     else if (onPlayerRefferenceSet != null)
                     {
-                        onPlayerRefferenceSet.OnEventRaised += () =>
+                        UnityAction deferred = () =>
                         {
-                            CoopAdjustHair(i, 100);
+                            CoopAdjustHair(shapeIndex, 100);
                         };
+                        onPlayerRefferenceSet.OnEventRaised += deferred;
                         ExecuteAfter.Delay(10f, () =>
                         {
-                            onPlayerRefferenceSet.OnEventRaised -= () =>
-                            {
-                                CoopAdjustHair(i, 100);
-                            };
-
+                            onPlayerRefferenceSet.OnEventRaised -= deferred;
                         });
                     }
                 }
@@ -1048,17 +1013,14 @@ namespace PlayerProfile
                     }
                     else if (onPlayerRefferenceSet != null)
                     {
-                        onPlayerRefferenceSet.OnEventRaised += () =>
+                        UnityAction deferred = () =>
                         {
-                            CoopAdjustHair(i, 0);
+                            CoopAdjustHair(shapeIndex, 0);
                         };
+                        onPlayerRefferenceSet.OnEventRaised += deferred;
                         ExecuteAfter.Delay(10f, () =>
                         {
-                            onPlayerRefferenceSet.OnEventRaised -= () =>
-                            {
-                                CoopAdjustHair(i, 0);
-                            };
-
+                            onPlayerRefferenceSet.OnEventRaised -= deferred;
                         });
                     }
                 }
@@ -1115,6 +1077,7 @@ namespace PlayerProfile
 
             for (int i = 0; i < blendShapeCount; i++)
             {
+                int shapeIndex = i;
                 // Under a helmet, every shape whose name contains "In_Helmet" goes to full weight,
                 // and so does the shape matching the current head. All others go to zero.
                 if (currentHairRenderer.sharedMesh.GetBlendShapeName(i).Contains("In_Helmet") || i == headIndex)
@@ -1126,17 +1089,14 @@ namespace PlayerProfile
                     }
                     else if (onPlayerRefferenceSet != null)
                     {
-                        onPlayerRefferenceSet.OnEventRaised += () =>
+                        UnityAction deferred = () =>
                         {
-                            CoopAdjustHairInHelmet(i, 100);
+                            CoopAdjustHairInHelmet(shapeIndex, 100);
                         };
+                        onPlayerRefferenceSet.OnEventRaised += deferred;
                         ExecuteAfter.Delay(10f, () =>
                         {
-                            onPlayerRefferenceSet.OnEventRaised -= () =>
-                            {
-                                CoopAdjustHairInHelmet(i, 100);
-                            };
-
+                            onPlayerRefferenceSet.OnEventRaised -= deferred;
                         });
                     }
                 }
@@ -1149,17 +1109,14 @@ namespace PlayerProfile
                     }
                     else if (onPlayerRefferenceSet != null)
                     {
-                        onPlayerRefferenceSet.OnEventRaised += () =>
+                        UnityAction deferred = () =>
                         {
-                            CoopAdjustHairInHelmet(i, 0);
+                            CoopAdjustHairInHelmet(shapeIndex, 0);
                         };
+                        onPlayerRefferenceSet.OnEventRaised += deferred;
                         ExecuteAfter.Delay(10f, () =>
                         {
-                            onPlayerRefferenceSet.OnEventRaised -= () =>
-                            {
-                                CoopAdjustHairInHelmet(i, 0);
-                            };
-
+                            onPlayerRefferenceSet.OnEventRaised -= deferred;
                         });
                     }
                 }
@@ -1226,17 +1183,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         ChangeBalaclavaStateIfExists(setBalaclavaActive);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            ChangeBalaclavaStateIfExists(setBalaclavaActive);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
                 return;
@@ -1244,12 +1198,12 @@ namespace PlayerProfile
             if (currentHead == null) return;
 
             // Child 0 of a head counts as a balaclava only if its name contains "Balaclava". While
-            // it is shown the hair is hidden, and the other way round.
+            // it is shown the hair is hidden, and while it is off the hair follows shouldBeShowed.
             SkinnedMeshRenderer maleBalaclava = currentHead.transform.GetChild(0).GetComponent<SkinnedMeshRenderer>();
             if (maleBalaclava.gameObject.name.Contains("Balaclava"))
             {
                 maleBalaclava.gameObject.SetActive(setBalaclavaActive);
-                currentHair.SetActive(!setBalaclavaActive);
+                currentHair.SetActive(!setBalaclavaActive && shouldBeShowed);
             }
             if (headScaleObject != null)
             {
@@ -1264,17 +1218,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     ChangeBalaclavaStateIfExists(setBalaclavaActive);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        ChangeBalaclavaStateIfExists(setBalaclavaActive);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
 
@@ -1302,6 +1253,12 @@ namespace PlayerProfile
         private IEnumerator adjustingHairSmoothCoroutine(float startValue, float endValue, int blendShapeIndex, AnimationCurve normalizedValuesCurve)
         {
             float actualTime = 0;
+            float latestValue = startValue;
+            void DeferredLatestWeight()
+            {
+                onPlayerRefferenceSet.OnEventRaised -= DeferredLatestWeight;
+                CoopAdjustHairOnHelmetRemoveSmooth(blendShapeIndex, latestValue);
+            }
             while (actualTime < adjustingHairTime)
             {
                 // normalizedTime is read before deltaTime is added, so the first frame samples the
@@ -1318,17 +1275,12 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
-                    {
-                        CoopAdjustHairOnHelmetRemoveSmooth(blendShapeIndex, currentValue);
-                    };
+                    latestValue = currentValue;
+                    onPlayerRefferenceSet.OnEventRaised -= DeferredLatestWeight;
+                    onPlayerRefferenceSet.OnEventRaised += DeferredLatestWeight;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopAdjustHairOnHelmetRemoveSmooth(blendShapeIndex, currentValue);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= DeferredLatestWeight;
                     });
                 }
 
@@ -1341,17 +1293,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopAdjustHairOnHelmetRemoveSmooth(blendShapeIndex, endValue);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopAdjustHairOnHelmetRemoveSmooth(blendShapeIndex, endValue);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
             // Position in adjustingHairCoroutine equals the blend-shape index, because the
@@ -1435,17 +1384,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopToggleDisplayBeard(isOn);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopToggleDisplayBeard(isOn);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
                 return;
@@ -1460,17 +1406,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopToggleDisplayBeard(isOn);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopToggleDisplayBeard(isOn);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
             }
@@ -1500,17 +1443,14 @@ namespace PlayerProfile
                 }
                 else if (onPlayerRefferenceSet != null)
                 {
-                    onPlayerRefferenceSet.OnEventRaised += () =>
+                    UnityAction deferred = () =>
                     {
                         CoopToggleBeardTransform(newBeardTransformState);
                     };
+                    onPlayerRefferenceSet.OnEventRaised += deferred;
                     ExecuteAfter.Delay(10f, () =>
                     {
-                        onPlayerRefferenceSet.OnEventRaised -= () =>
-                        {
-                            CoopToggleBeardTransform(newBeardTransformState);
-                        };
-
+                        onPlayerRefferenceSet.OnEventRaised -= deferred;
                     });
                 }
             }
@@ -1601,17 +1541,14 @@ namespace PlayerProfile
             }
             else if (onPlayerRefferenceSet != null)
             {
-                onPlayerRefferenceSet.OnEventRaised += () =>
+                UnityAction deferred = () =>
                 {
                     CoopActivateBeard(index, playerSex, shouldBeShowed);
                 };
+                onPlayerRefferenceSet.OnEventRaised += deferred;
                 ExecuteAfter.Delay(10f, () =>
                 {
-                    onPlayerRefferenceSet.OnEventRaised -= () =>
-                    {
-                        CoopActivateBeard(index, playerSex, shouldBeShowed);
-                    };
-
+                    onPlayerRefferenceSet.OnEventRaised -= deferred;
                 });
             }
 
@@ -1640,6 +1577,7 @@ namespace PlayerProfile
             // Shape i matches head i, as with hair.
             for (int i = 0; i < GetMaleBeardsCount + 1; i++)
             {
+                int shapeIndex = i;
                 if (i == headIndex)
                 {
                     currentBeardRenderer.SetBlendShapeWeight(i, 100);
@@ -1649,17 +1587,14 @@ namespace PlayerProfile
                     }
                     else if (onPlayerRefferenceSet != null)
                     {
-                        onPlayerRefferenceSet.OnEventRaised += () =>
+                        UnityAction deferred = () =>
                         {
-                            CoopAdjustBeard(i, 100);
+                            CoopAdjustBeard(shapeIndex, 100);
                         };
+                        onPlayerRefferenceSet.OnEventRaised += deferred;
                         ExecuteAfter.Delay(10f, () =>
                         {
-                            onPlayerRefferenceSet.OnEventRaised -= () =>
-                            {
-                                CoopAdjustBeard(i, 100);
-                            };
-
+                            onPlayerRefferenceSet.OnEventRaised -= deferred;
                         });
                     }
                 }
@@ -1672,17 +1607,14 @@ namespace PlayerProfile
                     }
                     else if (onPlayerRefferenceSet != null)
                     {
-                        onPlayerRefferenceSet.OnEventRaised += () =>
+                        UnityAction deferred = () =>
                         {
-                            CoopAdjustBeard(i, 0);
+                            CoopAdjustBeard(shapeIndex, 0);
                         };
+                        onPlayerRefferenceSet.OnEventRaised += deferred;
                         ExecuteAfter.Delay(10f, () =>
                         {
-                            onPlayerRefferenceSet.OnEventRaised -= () =>
-                            {
-                                CoopAdjustBeard(i, 0);
-                            };
-
+                            onPlayerRefferenceSet.OnEventRaised -= deferred;
                         });
                     }
                 }

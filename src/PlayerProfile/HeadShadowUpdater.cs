@@ -14,8 +14,11 @@ namespace PlayerProfile
 
         public void Init(ActorProfileUpdater actorProfileUpdater)
         {
-            // Only the list is emptied; copies made by an earlier Init stay as children of this
-            // transform.
+            // Copies made by an earlier Init are destroyed before the list is emptied.
+            foreach (SkinnedMeshRenderer oldShadowRenderer in shadowElements)
+            {
+                if (oldShadowRenderer != null) Destroy(oldShadowRenderer.gameObject);
+            }
             shadowElements.Clear();
             this.actorProfileUpdater = actorProfileUpdater;
             

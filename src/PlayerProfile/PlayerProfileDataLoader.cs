@@ -137,7 +137,7 @@ namespace PlayerProfile
             // Older saves were written under the user's culture, so they are read with it. That
             // keeps culture-dependent values such as colour components parsing the way they were
             // written.
-            DataManager.Instance.SaveFileManager.SetCulture(cultureInvariant? CultureInfo.InvariantCulture : CultureInfo.CurrentUICulture);
+            DataManager.Instance.SaveFileManager.SetCulture(cultureInvariant? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture);
             PlayerProfileData loadedData = ScriptableObject.CreateInstance<PlayerProfileData>();
             
             if (ES2.Exists(PROFILE_SAVE_TAG))

@@ -646,7 +646,7 @@ namespace PlayerProfile
                 
                 avatarEditor.ChangePreviewSex(newSex, lastFemaleHeadIndex);
                 avatarEditor.ChangePreviewHair(lastFemaleHairIndex);
-                avatarEditor.ChangePreviewBeard((lastBeardIndex));
+                avatarEditor.ChangePreviewBeard((lastFemaleBeardIndex));
                 avatarEditor.ChangePreviewHairColor(lastFemaleHairColorIndex);
                 avatarEditor.ChangePreviewEyesColor(lastFemaleEyesColorIndex);
                 avatarEditor.ChangePreviewSkinColor(lastFemaleSkinColorIndex);

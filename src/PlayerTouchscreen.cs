@@ -242,10 +242,9 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     GameControllerSecond.RewiredInput.setPlayerMovementInput();
     GameControllerSecond.TargetManager.ShowAllTargets();
     if ((UnityEngine.Object) this.camerToggler == (UnityEngine.Object) null)
-    {
       this.camerToggler = GameController.LocalPlayer.GetComponent<CameraTypeToggler>();
+    if ((bool) (UnityEngine.Object) this.camerToggler)
       this.camerToggler.RefreshMouseLook();
-    }
     GameController.LocalPlayer.GetComponent<PlayerInputHandler>().IsDuringTutorialMenu = false;
   }
 

@@ -13,38 +13,38 @@ public class PotentiometerCustomValue : Potentiometer
     private float rotation;
 
     /// <summary>
-    /// Turns by (volume - oldRotation)*1000*speed degrees added to the current angle. Example:
-    /// volume 0.52, oldRotation 0.5 and speed 1 give 20 degrees. At Start oldRotation is 0, so the
-    /// first call turns by volume*1000*speed.
+    /// Turns by (rotation - oldRotation)*1000*speed degrees added to the current angle. Example:
+    /// rotation 0.52, oldRotation 0.5 and speed 1 give 20 degrees. At Start oldRotation is 0, so the
+    /// first call turns by rotation*1000*speed.
     /// </summary>
     public override void convertVolumeToRotation()
     {
         if (axis == Axis.X)
         {
-            transform.localEulerAngles = new Vector3(transform.localEulerAngles.x + ((volume - oldRotation) * 1000) * speed,
+            transform.localEulerAngles = new Vector3(transform.localEulerAngles.x + ((rotation - oldRotation) * 1000) * speed,
                                                      transform.localEulerAngles.y,
                                                      transform.localEulerAngles.z);
         }
         else if (axis == Axis.Y)
         {
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x,
-                                                     transform.localEulerAngles.y + ((volume - oldRotation) * 1000) * speed,
+                                                     transform.localEulerAngles.y + ((rotation - oldRotation) * 1000) * speed,
                                                      transform.localEulerAngles.z);
         }
         else if (axis == Axis.Z)
         {
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x,
                                                      transform.localEulerAngles.y,
-                                                     transform.localEulerAngles.z + ((volume - oldRotation) * 1000) * speed);
+                                                     transform.localEulerAngles.z + ((rotation - oldRotation) * 1000) * speed);
         }
     }
 
     public override void Start()
     {
-        base.Start();
-
         // rotation tracks volume so later steps start from the stored value.
         rotation = volume;
+
+        base.Start();
     }
 
     public override void OnInteract(PlayerEventHandler player)

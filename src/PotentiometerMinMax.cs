@@ -52,10 +52,12 @@ public class PotentiometerMinMax : Potentiometer
         if (Input.GetAxis("RJoyX") != 0)
         {
             // Stick and keyboard are applied one after the other in the same call, so both can
-            // change volume in one frame; each is capped at 1.
+            // change volume in one frame; each is kept between 0 and 1.
             volume += Input.GetAxis("RJoyX") * speed;
             if (volume > 1)
                 volume = 1;
+            else if (volume < 0)
+                volume = 0;
             convertVolumeToRotation();
             ToDoAfterChangeVolume.Invoke(volume);
         }
@@ -64,6 +66,8 @@ public class PotentiometerMinMax : Potentiometer
             volume += Input.GetAxis("Horizontal") * speed;
             if (volume > 1)
                 volume = 1;
+            else if (volume < 0)
+                volume = 0;
 
             convertVolumeToRotation();
             ToDoAfterChangeVolume.Invoke(volume);

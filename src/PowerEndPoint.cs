@@ -14,12 +14,22 @@ public class PowerEndPoint : PowerHubManager
 
     protected override void Start()
     {
-        // The hub is looked up once by scene object name; the base Start is not called.
+        // The hub is looked up by scene object name, and again while it is missing; the base Start is not called.
         mainHub = GameObject.Find("MainHub_buildable");
     }
 
     private void FixedUpdate()
     {
+        if (mainHub == null)
+        {
+            mainHub = GameObject.Find("MainHub_buildable");
+            if (mainHub == null)
+            {
+                connected = false;
+                return;
+            }
+        }
+
         Debug.Log(mainHub.transform.root);
         // Rechecked every physics step, so moving the endpoint to another root disconnects it at
         // once.

@@ -41,7 +41,7 @@ public class PullOutItemStep : TutorialBaseStep
     protected virtual bool IsItemInHotbar()
     {
         // The && stops at a null slot, so CurrentItem is never read from a missing slot.
-        return MonoSingleton<InventoryController>.Instance.hotbar.GetSelectedSlot() && MonoSingleton<InventoryController>.Instance.hotbar.GetSelectedSlot().ItemHolder.CurrentItem.Name == itemName;
+        return MonoSingleton<InventoryController>.Instance.hotbar.GetSelectedSlot() && MonoSingleton<InventoryController>.Instance.hotbar.GetSelectedSlot().ItemHolder.CurrentItem != null && MonoSingleton<InventoryController>.Instance.hotbar.GetSelectedSlot().ItemHolder.CurrentItem.Name == itemName;
     }
     public override bool CheckFinishCondition()
     {

@@ -101,11 +101,11 @@ public class QuadPlayerIK : MonoBehaviour
     /// </summary>
     void OnAnimatorIK()
     {
-        // Arguments are weight, body, head, eyes, clamp: the first call drives only the body
-        // toward LookAtPos, the second only the head toward LookHeadPos.
+        // Arguments are weight, body, head, eyes, clamp. Only the last weight and position set
+        // here take effect, so the final call drives both body and head toward LookHeadPos.
         animator.SetLookAtWeight(1, 0.5f, 0, 0, 1);
         animator.SetLookAtPosition(LookAtPos.position);
-        animator.SetLookAtWeight(1, 0f, 1, 0, 1);
+        animator.SetLookAtWeight(1, 0.5f, 1, 0, 1);
         animator.SetLookAtPosition(LookHeadPos.position);
 
         animator.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);

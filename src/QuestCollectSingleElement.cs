@@ -6,6 +6,12 @@ public class QuestCollectSingleElement : MonoBehaviour {
 
 	QuestCollect mQuestCollect;
 	int elementID;
+	bool quitting;
+
+	private void OnApplicationQuit()
+	{
+		quitting = true;
+	}
 
 	public void Init(QuestCollect _QC,int id)
 	{
@@ -15,6 +21,8 @@ public class QuestCollectSingleElement : MonoBehaviour {
 	private void OnDestroy()
 	{
 		
+		if (quitting || !gameObject.scene.isLoaded || mQuestCollect == null)
+			return;
 		mQuestCollect.CollectEllement(elementID);
 	}
 }

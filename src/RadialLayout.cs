@@ -18,11 +18,18 @@ public class RadialLayout : LayoutGroup
 
     [SerializeField] private bool isClockwise;
 
+    private static bool IsSlot(Transform t)
+    {
+        return t.gameObject.activeInHierarchy && t.GetComponentInChildren<Button>() != null;
+    }
+
     void CalculateRadial()
     {
         // Only Button components set the slot count. So 0 to 180 degrees with 4 buttons places
         // them 45 degrees apart.
-        int childCount = GetComponentsInChildren<Button>().GetLength(0);
+        int childCount = 0;
+        for (int i = 0; i < transform.childCount; i++)
+            if (IsSlot(transform.GetChild(i))) childCount++;
         // Releases driven properties before each pass, so children no longer placed become
         // editable again.
         m_Tracker.Clear();
@@ -37,9 +44,9 @@ public class RadialLayout : LayoutGroup
         else
             angleStep = StartAngle + 90;
 
-        for (int i = 0; i < childCount; i++)
+        for (int i = 0; i < transform.childCount; i++)
         {
-            RectTransform child = (RectTransform)transform.GetChild(i);
+            RectTransform child = IsSlot(transform.GetChild(i)) ? transform.GetChild(i) as RectTransform : null;
             if (child != null)
             {
                 m_Tracker.Add(this, child, DrivenTransformProperties.Anchors | DrivenTransformProperties.AnchoredPosition | DrivenTransformProperties.Pivot);

@@ -93,6 +93,7 @@ public class RequiredItemRowShredderPrinter : RequiredItemRow
                         else
                         {
                             // setting up addition have after craft
+                            int freeHave = have - tempReqSmall.amount;
                             if (have - tempReqSmall.amount > 0)
                             {
                                 // Reserve whatever stock is left so later rows get none of it. The
@@ -104,23 +105,23 @@ public class RequiredItemRowShredderPrinter : RequiredItemRow
                                 int canCraftSub = 0;
                                 if (subItem.Name == "Silicon")
                                 {
-                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 0, have - tempReqSmall.amount);
+                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 0, freeHave);
                                 }
                                 else if (subItem.Name == "Aluminium")
                                 {
-                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 1, have - tempReqSmall.amount);
+                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 1, freeHave);
                                 }
                                 else if (subItem.Name == "Iron")
                                 {
-                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 2, have - tempReqSmall.amount);
+                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 2, freeHave);
                                 }
                                 else if (subItem.Name == "Calcium")
                                 {
-                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 3, have - tempReqSmall.amount);
+                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 3, freeHave);
                                 }
                                 else if (subItem.Name == "Uranium")
                                 {
-                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 4, have - tempReqSmall.amount);
+                                    setSub(ref canCraftSub, printerPanel, total * item.Amount, ref have, tempReqSmall, subItem, 4, freeHave);
                                 }
                                 // A sub-ingredient that is not one of the five raw names leaves
                                 // canCraftSub at 0, which pins canCraft to 0.
@@ -133,7 +134,7 @@ public class RequiredItemRowShredderPrinter : RequiredItemRow
                             // Parts on hand plus parts craftable from raw stock, capped at the
                             // need and then turned into whole final items. Example: Amount 2,
                             // total 3, tempHave 5 gives 5 / 2 = 2.
-                            int tempHave = have - tempReqSmall.amount;
+                            int tempHave = freeHave;
                             if (canCraft > 0)
                             {
                                 tempHave += canCraft;
@@ -245,6 +246,7 @@ public class RequiredItemRowShredderPrinter : RequiredItemRow
                     else
                     {
                         // setting up addition have after craft
+                        int freeHave = have - tempReqSmall.amount;
                         if (have - tempReqSmall.amount > 0)
                         {
                             tempReqSmall.amount += have - tempReqSmall.amount;
@@ -254,23 +256,23 @@ public class RequiredItemRowShredderPrinter : RequiredItemRow
                             int canCraftSub = 0;
                             if (subItem.Name == "Silicon")
                             {
-                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 0, have - tempReqSmall.amount);
+                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 0, freeHave);
                             }
                             else if (subItem.Name == "Aluminium")
                             {
-                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 1, have - tempReqSmall.amount);
+                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 1, freeHave);
                             }
                             else if (subItem.Name == "Iron")
                             {
-                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 2, have - tempReqSmall.amount);
+                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 2, freeHave);
                             }
                             else if (subItem.Name == "Calcium")
                             {
-                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 3, have - tempReqSmall.amount);
+                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 3, freeHave);
                             }
                             else if (subItem.Name == "Uranium")
                             {
-                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 4, have - tempReqSmall.amount);
+                                setSub(ref canCraftSub, printerPanel, total, ref have, tempReqSmall, subItem, 4, freeHave);
                             }
                             if (canCraftSub < canCraft)
                             {
@@ -278,7 +280,7 @@ public class RequiredItemRowShredderPrinter : RequiredItemRow
                             }
                         }
 
-                        int tempHave = have - tempReqSmall.amount;
+                        int tempHave = freeHave;
                         if (canCraft > 0)
                         {
                             tempHave += canCraft;

@@ -216,6 +216,7 @@ namespace Rewired.UI.ControlMapper {
 
             // Get the element
             var element = controller.GetElementById(elementIdentifierId);
+            if(element == null) return string.Empty;
 
             // Get the name
             switch(element.type) {

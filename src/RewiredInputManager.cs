@@ -96,7 +96,7 @@ public class RewiredInputManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Default has no case, so passing it leaves the current maps untouched.
+    /// Re-enables the maps for the given input map, Default included.
     /// </summary>
     public void setLastInputMap(InputMap inputMap)
     {
@@ -128,6 +128,10 @@ public class RewiredInputManager : MonoBehaviour
 
             case InputMap.HelicopterDrone:
                 setHelicopterDroneInput();
+                break;
+
+            case InputMap.Default:
+                setDefaultInput();
                 break;
         }
     }
@@ -253,7 +257,7 @@ public class RewiredInputManager : MonoBehaviour
 
                     // With several maps, later ones overwrite this, so LayoutId reflects the last
                     // name in mapsToEnable.
-                    LayoutId = playerInput.controllers.maps.GetMap(ReInput.controllers.GetLastActiveController(),mapsToEnable[i], LayoutName).layoutId;
+                    LayoutId = playerInput.controllers.maps.GetMap(ReInput.controllers.GetLastActiveController() ?? ReInput.controllers.Keyboard, mapsToEnable[i], LayoutName).layoutId;
                 }
                 catch (System.Exception ex)
                 {

@@ -242,7 +242,7 @@ namespace RobotTask
 
 		public void OnItemButtonClick(int index, ItemData itemData)
 		{
-			(robotTasksOrder.ElementAt(index).Key as RobotItemTaskDelegate)(itemData);
+			(robotTasksOrder.ElementAt(index).Key as RobotItemTaskDelegate)?.Invoke(itemData);
 		}
 		
 		public void OnItemAmountButtonClick(int index, ItemData itemData, int amount)

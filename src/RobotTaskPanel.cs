@@ -162,7 +162,7 @@ public class RobotTaskPanel : MonoBehaviour
             }
             else if (i == count - 1)
             {
-                UltimateSurvival.Extensions.SetNavigationUp(buttonTexts[i].transform.parent.GetComponent<Button>(), buttonTexts[i - 1].transform.parent.GetComponent<Button>());
+                UltimateSurvival.Extensions.SetNavigationUp(buttonTexts[i].transform.parent.GetComponent<Button>(), buttonTexts[(i + count - 1) % count].transform.parent.GetComponent<Button>());
                 UltimateSurvival.Extensions.SetNavigationDown(buttonTexts[i].transform.parent.GetComponent<Button>(), buttonTexts[0].transform.parent.GetComponent<Button>());
             }
             else

@@ -427,7 +427,7 @@ public class RockDestroyer3 : InteractableObject, IExplosionEffect
 
                 // Saved after 2 s of physics, so the position-based key reflects where the
                 // fragment ended up.
-                StartCoroutine(SaveRock(rd3));
+                rd3.StartCoroutine(rd3.SaveRock(rd3));
             }
             else
             {

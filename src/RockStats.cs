@@ -567,8 +567,11 @@ public class RockStats : InteractableObject, IExplosionEffect, IIdentifyable
             
             // Without an explosion the piece stays kinematic with its collider off until the
             // delayed EnablePhisics after 0.75 s.
-            rockElement.GetComponent<Rigidbody>().isKinematic = true;
-            rockElement.GetComponent<MeshCollider>().enabled = false;
+            if (damageType != DamageType.Explosion)
+            {
+                rockElement.GetComponent<Rigidbody>().isKinematic = true;
+                rockElement.GetComponent<MeshCollider>().enabled = false;
+            }
 
             // Unparenting keeps the piece alive when this rock is deactivated.
             rockElement.transform.parent = null;

@@ -23,8 +23,8 @@ public class RotateCompasByCamera : MonoBehaviour
         }
 
         transform.eulerAngles = new Vector3(
-            Mathf.LerpAngle(-90, 90, transform.localEulerAngles.x), 0, 
-            Mathf.LerpAngle(-360, 360, cameraObj.transform.eulerAngles.y));
+            transform.localEulerAngles.x, 0, 
+            cameraObj.transform.eulerAngles.y);
         
         // Applied last so the final tilt stays between 65 and 89.9 degrees.
         transform.localEulerAngles = new Vector3(Mathf.Clamp(transform.localEulerAngles.x, 65, 89.9f), transform.localEulerAngles.y, transform.localEulerAngles.z);

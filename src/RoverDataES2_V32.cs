@@ -40,6 +40,7 @@ public class RoverDataES2_V32 : RoverDataES2_V20
 
         dirtValue = oldData.dirtValue;
         hp = oldData.hp;
+        repairHp = oldData.repairHp;
         semiTrailerHp = oldData.semiTrailerHp;
         isDestroyed = oldData.isDestroyed;
         trashPositions = oldData.trashPositions;

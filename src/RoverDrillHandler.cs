@@ -173,22 +173,25 @@ public class RoverDrillHandler : RoverTipHandler
             int index = MiningObject<MineableObject>.IndexOfRock(MiningMineable, rock);
             if(index!=-1)
             {
-                // Removes the whole entry on the first exiting collider, whatever its contact
-                // count.
-                MiningMineable.RemoveAt(index);
+                // Removes the entry once the last of its counted colliders has left.
+                MiningMineable[index].contactCount--;
+                if (MiningMineable[index].contactCount <= 0)
+                {
+                    MiningMineable.RemoveAt(index);
+                }
             }
         }
         else
         {
-            playerEH = other.GetComponent<PlayerEventHandler>();
-            if (playerEH)
+            PlayerEventHandler exitingEH = other.GetComponent<PlayerEventHandler>();
+            if (exitingEH && exitingEH == playerEH)
             {
                 // Ends the loop after its current wait; the loop's own cleanup then runs.
                 canDestroy = false;
+                // Sound stops at once when the target player exits, without waiting for the loop.
+                _as.Stop();
+                _as2.Stop();
             }
-            // Sound stops at once for any non-rock exit, without waiting for the loop.
-            _as.Stop();
-            _as2.Stop();
         }
     }
 

@@ -70,7 +70,7 @@ public class RoverDrivingCollider : MonoBehaviour
 		{
 			return;
 		}
-		float magnitude = rigidbody.GetRelativePointVelocity(collider.transform.TransformPoint(collider.transform.position)).magnitude;
+		float magnitude = rigidbody.GetPointVelocity(collider.transform.position).magnitude;
 		bool flag = magnitude == 0f;
 		if (flag)
 		{

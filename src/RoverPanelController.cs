@@ -469,6 +469,7 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
 
     public void removeAllErrorNotification()
     {
+        bool topRemoved = notificationQueue.Count >= 1 && notificationQueue[notificationQueue.Count - 1] is ErrorRoverNotification;
         // Iterates backwards so RemoveAt does not shift entries that are still to be visited.
         for (int i = notificationQueue.Count - 1; i >= 0; i--)
         {
@@ -477,6 +478,10 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
                 hideNotification(i);
                 notificationQueue.RemoveAt(i);
             }
+        }
+        if (topRemoved && notificationQueue.Count >= 1)
+        {
+            showNotification(notificationQueue.Count - 1);
         }
     }
 

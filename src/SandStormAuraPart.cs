@@ -384,7 +384,7 @@ public class SandStormAuraPart : MonoBehaviour, IWeather
 
                     // Cleanup waits until the flies holder is empty. Until then, dustStormStopping
                     // stays true and this check repeats every frame.
-                    if (fliesWorldHolder.transform.childCount == 0)
+                    if (fliesWorldHolder == null || fliesWorldHolder.transform.childCount == 0)
                     {
                         if(partHolder.transform.childCount != 0)
                         {

@@ -99,6 +99,7 @@ public class SaveLoadMainMenuPanel : MonoBehaviour
                 saveCategoryButton.buttonsCreated = false;
             }
             else { saveCategoryButton.buttonsCreated = true; }
+            freeSaveCategoryButtons.AddRange(saveCategoryButton.buttons);
             saveCategoryButton.buttons.Clear();
 
         }
@@ -270,9 +271,7 @@ public class SaveLoadMainMenuPanel : MonoBehaviour
             Destroy(lastSelected.gameObject);
             
             
-            freeSaveCategoryButtons.Add(actualSaveButtons[memberOfList]);
             actualSaveButtons.RemoveAt(memberOfList);
-            freeSaveCategoryButtons.RemoveAt(0);
             SetSaveButtonNav();
 
 

@@ -7,7 +7,7 @@ public class SelfRotate : MonoBehaviour
 {
     public Vector3 rotate;
 
-    private void fixedUpdate()
+    private void FixedUpdate()
     {
         transform.Rotate(rotate, Space.Self);
     }

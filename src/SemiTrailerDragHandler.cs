@@ -237,7 +237,7 @@ public class SemiTrailerDragHandler : UIDragHandler<SemiTrailerDragContainer, Se
 
 		lastDragElement.Refresh();
 
-		GameControllerSecond.MasterChangePanel.RemoveFromSelectableQueue(dragElement.Parent.SelectableQueueLevel);
+		GameControllerSecond.MasterChangePanel.RemoveFromSelectableQueue(lastDragElement.Parent.SelectableQueueLevel);
 	}
 
 	/// <summary>

@@ -137,7 +137,6 @@ public class SetSaveDataInPipboy : ChangePanel
                 setSaveDataInPipboy.NewSave.SetNavigationRight(null);
             }
             setSaveDataInPipboy.buttonKeepSelectedStatus.DeselectAll();
-            setSaveDataInPipboy.isSave = false;
         }
 
         public bool OnScrollHorizontal(float value)

@@ -206,6 +206,7 @@ public class SetupDestroyedBase : MonoBehaviour
         CreateCheckpointData();
         // From here on, a death restores the checkpoint instead of the start.
         GameController.LocalPlayer.Respawn.RemoveListener(RestartPlayerAfterDeath);
+        GameController.LocalPlayer.Respawn.RemoveListener(RestartToCheckPoint);
         GameController.LocalPlayer.Respawn.AddListener(RestartToCheckPoint);
     }
 

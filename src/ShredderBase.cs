@@ -405,7 +405,7 @@ public class ShredderBase : MonoBehaviour, ISemiTrailerHandler
 				Roller2.enableRotation = true;
 				// Only if a no-energy prompt was actually removed is the position rechecked, 0.3 s
 				// later, so the unload prompt can replace it.
-				if (roverPanel.removeNotification(new RoverPanelController.ErrorRoverNotification(RoverPanelController.ErrorRoverNotification.RoverErrorMsg.CrusherNoEnergy)))
+				if (roverPanel != null && roverPanel.removeNotification(new RoverPanelController.ErrorRoverNotification(RoverPanelController.ErrorRoverNotification.RoverErrorMsg.CrusherNoEnergy)))
 				{
 					Invoke("CheckPosition", 0.3f);
 				}

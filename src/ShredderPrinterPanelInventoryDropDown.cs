@@ -66,6 +66,7 @@ public class ShredderPrinterPanelInventoryDropDown : PrinterPanelInventoryDropDo
         // Set before the dropdown handlers run so the left OnStart hook skips its write-back once.
         // selectedLeftOption already names the new trailer, so a write-back would copy the old
         // panel holders into it.
+        SetDataToContainers();
         clickedManageButton = true;
         selectedLeftOption = 3 + selected;
         selectedRightOption = 2;

@@ -24,7 +24,9 @@ public class SimpleEmiss : MonoBehaviour
     {
         if (meshRendererFlikering)
         {
-            GetComponent<MeshRenderer>().materials[matIndex] = mat;
+            Material[] mats = GetComponent<MeshRenderer>().materials;
+            mats[matIndex] = mat;
+            GetComponent<MeshRenderer>().materials = mats;
             // Renderer.materials returns instanced copies, so mat ends up as this renderer's own
             // instance. Colour changes then affect only this object.
             mat = GetComponent<MeshRenderer>().materials[matIndex];
@@ -34,7 +36,9 @@ public class SimpleEmiss : MonoBehaviour
         }
         else
         {
-            GetComponent<MeshRenderer>().materials[matIndex] = mat;
+            Material[] mats = GetComponent<MeshRenderer>().materials;
+            mats[matIndex] = mat;
+            GetComponent<MeshRenderer>().materials = mats;
             mat = GetComponent<MeshRenderer>().materials[matIndex];
             StartCoroutine(FlikeringLight());
         }

@@ -55,7 +55,10 @@ public class Sink : MonoBehaviour, ISynchronizedComponent
             waterCherger.SetActive(true);
             // Safe to index device 0 here because checkWater has just required a non-empty
             // section.
-            startChargingSuitWithoutCondition();
+            if (!isSynchronizing)
+            {
+                startChargingSuitWithoutCondition();
+            }
             MainTimeControler.after10MinuteUpdateEvent += checkWaterOnEvent;
             MainTimeControler.forceOnEndEvent += checkWaterOnEvent;
             waterSound.Play();

@@ -56,8 +56,8 @@ public class SkipCutscene : MonoBehaviour
         {
             circleImage.transform.parent.gameObject.SetActive(true);
             circleImage.fillAmount = Mathf.Lerp(0, 1, currentTime / skipTime);
-            // Advances by the fixed step each frame, e.g. at 0.02 a hold needs 26 frames.
-            currentTime += Time.fixedDeltaTime;
+            // Advances by the frame's elapsed time, so a hold lasts skipTime seconds.
+            currentTime += Time.deltaTime;
             if(currentTime > skipTime)
             {
                 circleImage.transform.parent.gameObject.SetActive(false);

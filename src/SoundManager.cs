@@ -407,7 +407,7 @@ public class SoundManager : MonoSingleton<SoundManager>
         _as.clip = clip;
         _as.Play();
         if (turnOffAudioCoroutine != null) StopCoroutine(turnOffAudioCoroutine);
-        turnOffAudioCoroutine = StartCoroutine(TurnOffAudioSource(_as, clip.length));
+        turnOffAudioCoroutine = _as.loop ? null : StartCoroutine(TurnOffAudioSource(_as, clip.length));
     }
 
     public void PlayClip(AudioSource _as, List<AudioClip> list, int clipID, int nextClipID, float time = 0.0f)
@@ -416,6 +416,7 @@ public class SoundManager : MonoSingleton<SoundManager>
         // Stops every coroutine on this component, including fades, alert queue playback and music
         // queue timers, not only the previous schedule for this source.
         StopAllCoroutines();
+        aiAudioClips.Clear();
         PlayClipWithFade(_as, list, clipID);
         // With no explicit time, the switch is scheduled at length-2, and ChangeClipAfter
         // subtracts another 2 s. A 60 s clip therefore hands over at 56 s.
@@ -449,7 +450,7 @@ public class SoundManager : MonoSingleton<SoundManager>
     {
         PlayClipWithFade(_as, list, clipID, 0.5f);
         background = false;
-        StartCoroutine(ChangeClipAfter(_as, list, 0, 0, loop, true));
+        StartCoroutine(ChangeClipAfter(_as, nextListToPlay, 0, list[clipID].length, loop, true));
     }
 
     public void PlayClip(AudioSource _as, List<AudioClip> list, int clipID, float time)
@@ -676,8 +677,7 @@ public class SoundManager : MonoSingleton<SoundManager>
 
         currentMusicQueuePusher = null;
         playBaseLoop = StartCoroutine(PlayBaseLoop(time));
-        StartCoroutine(PlayBaseLoop(time));
-        if (clipID + 1 <= list.Capacity)
+        if (clipID + 1 < list.Count)
             PlayClip(_as, list, clipID, clipID + 1, false, true);
         else
             PlayClip(_as, list, clipID, 0, false, true);
@@ -723,7 +723,9 @@ public class SoundManager : MonoSingleton<SoundManager>
     public void MuteWithout(AudioMixer mixer)
     {
         mixer.GetFloat("Volume", out var maxOutPutVOlume);
-        Mute();
+        foreach (var other in new[] { buildingsMixer, envMixer, toolsMixer, alertsMixer, interfaceMixer, weatherMixer, vehicleMixer, playerMixer })
+            if (other != mixer)
+                Mute(other);
     }
 
     public void UnMute(bool unmute = false)

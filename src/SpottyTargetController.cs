@@ -761,12 +761,17 @@ public class SpottyTargetController : MonoBehaviour
             {
                 if (layersNames != null)
                 {
+                    bool isLayerListed = layersNames.Length == 0;
                     foreach (var layerName in layersNames)
                     {
                         if (hitInfo.transform.gameObject.layer == LayerMask.NameToLayer(layerName))
                         {
+                            isLayerListed = true;
                             break;
                         }
+                    }
+                    if (!isLayerListed)
+                    {
                         Debug.DrawRay(emmiterPoint, rayDestination * 2.5f, Color.red, 5f);
                         return false;
                     }

@@ -69,7 +69,7 @@ public class StartFreePlayQuest : MonoBehaviour
                     {
                         // Every entry whose pickup carries this name receives the full amount;
                         // matching entries don't share it.
-                        List<SpawnItemDataElement> itemsFromList = itemsDataList.Where(x => requiredItem.m_Components.Name == x.Item.ItemName).ToList();
+                        List<SpawnItemDataElement> itemsFromList = itemsDataList.Where(x => x.Item && requiredItem.m_Components.Name == x.Item.ItemName).ToList();
 
                         for (int j = 0; j < itemsFromList.Count; j++)
                         {

@@ -159,6 +159,7 @@ namespace Steamworks.NET
 
 			if (!m_bStatsValid)
 			{
+				SteamAPI.RunCallbacks();
 				return;
 			}
 

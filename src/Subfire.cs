@@ -29,9 +29,9 @@ public class Subfire : MonoBehaviour, IObjectInterior
         // Relies on the parent having been set by Fire.SpawnOthers before this call.
         transform.localPosition = transform.parent.transform.localPosition;
         rb = GetComponent<Rigidbody>();
-        // Acceleration mode ignores mass and applies the push once. The integer Range(-1, 1) gives
+        // VelocityChange mode ignores mass and sets the launch speed at once. The integer Range(-1, 1) gives
         // only -1 or 0 per axis.
-        rb.AddForce(new Vector3(Random.Range(-1, 1), 1.2f, Random.Range(-1, 1)), ForceMode.Acceleration);
+        rb.AddForce(new Vector3(Random.Range(-1, 1), 1.2f, Random.Range(-1, 1)), ForceMode.VelocityChange);
         // The collider starts disabled and turns on 0.05 s after launch, or earlier on a
         // collision.
         Invoke(nameof(EnableCollider), 0.05f);
@@ -50,7 +50,7 @@ public class Subfire : MonoBehaviour, IObjectInterior
     public void HideFire()
     {
         
-        for (int i = 0; i < FireToDisable.Count; i++)
+        for (int i = FireToDisable.Count - 1; i >= 0; i--)
         {
             FireToDisable[i].Stop();
             FireToDisable.Remove(FireToDisable[i]);

@@ -255,7 +255,7 @@ public class SwapFaces : MonoBehaviour
             if (!boneMap.TryGetValue(bone.name, out _newBone[i]))
             {
                 Debug.Log("Unable to map bone \"" + bone.name + "\" to target skeleton.");
-                break;
+                continue;
             }
         }
         _renderer.bones = _newBone;

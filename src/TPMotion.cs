@@ -89,9 +89,6 @@ public class TPMotion : MonoBehaviour
 
         mFPMotion = GetComponent<FPMotion>();
 
-        UltimateSurvival.GameController.LocalPlayer.Crouch.AddStartListener(StartCrouch);
-        UltimateSurvival.GameController.LocalPlayer.Crouch.AddStopListener(StopCrouch);
-
         // This must be read before CameraChange first runs, or a third-person pose would be saved
         // as the start pose.
         ToolStartPos = transform.localPosition;
@@ -132,6 +129,8 @@ public class TPMotion : MonoBehaviour
         // The event is static, so the handler is removed in OnDisable to keep a disabled or
         // destroyed component from receiving it.
         CameraTypeToggler.OnCameraChange += CameraChange;
+        UltimateSurvival.GameController.LocalPlayer.Crouch.AddStartListener(StartCrouch);
+        UltimateSurvival.GameController.LocalPlayer.Crouch.AddStopListener(StopCrouch);
         // Applies the current view at once, since a change made while disabled was not received.
         CameraChange(m_CameraTypeToggler.cameraType);
     }
@@ -139,6 +138,8 @@ public class TPMotion : MonoBehaviour
     private void OnDisable()
     {
         CameraTypeToggler.OnCameraChange -= CameraChange;
+        UltimateSurvival.GameController.LocalPlayer.Crouch.RemoveStartListener(StartCrouch);
+        UltimateSurvival.GameController.LocalPlayer.Crouch.RemoveStopListener(StopCrouch);
     }
 
     void CameraChange(CameraTypeToggler.CameraType type)

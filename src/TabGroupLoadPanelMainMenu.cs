@@ -133,14 +133,13 @@ public class TabGroupLoadPanelMainMenu : MonoBehaviour
 
     /// <summary>
     /// Scans the direct children of savesPanel in order and returns the first active one, or null.
-    /// The loop bound is the number of Buttons anywhere under savesPanel, so each index checked
-    /// must also exist as a direct child.
+    /// The loop bound is the number of direct children of savesPanel.
     /// </summary>
     public virtual GameObject GetFirstActiveObject()
     {
         GameObject resultObject = null;
 
-        for (int i = 0, length = savesPanel.GetComponentsInChildren<Button>().GetLength(0); i < length; i++)
+        for (int i = 0, length = savesPanel.childCount; i < length; i++)
         {
             if (savesPanel.transform.GetChild(i).gameObject.activeSelf)
             {

@@ -198,7 +198,7 @@ namespace Evlemex.OccupyMars.UI
 	    public virtual GameObject GetFirstActiveObject()
 	    {
 		    GameObject firstActiveObject = null;
-		    for (int i = 0, count = content.GetComponentsInChildren<FAQNode>().GetLength(0); i < count; i ++)
+		    for (int i = 0, count = content.childCount; i < count; i ++)
 		    {
 			    if (content.transform.GetChild(i).gameObject.activeSelf)
 			    {

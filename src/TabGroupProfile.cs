@@ -21,7 +21,8 @@ public class TabGroupProfile : MonoBehaviour, ITabGroup
     public void OnTabSelected(Button button)
     {
         // All sprites are reset first, then the chosen one is set, so the order matters.
-        // selectedTab is not updated here.
+        // selectedTab is updated here, before the reset.
+        selectedTab = button;
         ResetTabs();
         int parameter = tabButtons.IndexOf(button);
         // SelectedSprites and DeselectedSprites are indexed like tabButtons.

@@ -162,7 +162,7 @@ public class TabGroupQuestPanel : TabGroupTemplate
         GameObject panel = panelsToSwap[index];
         GameObject resultObject = null;
 
-        for (int i = 0, length = panel.GetComponentsInChildren<Transform>().GetLength(0); i < length; i++)
+        for (int i = 0, length = panel.transform.childCount; i < length; i++)
         {
             if (panel.transform.GetChild(i).gameObject.activeSelf)
             {
@@ -181,6 +181,7 @@ public class TabGroupQuestPanel : TabGroupTemplate
         foreach (var obj in objectsForNotifications)
         {
             GameControllerSecond.Instance.NotificationSystemManager.CreateNotification(objectsForNotifications[tabIndex], notifSize, notifImage, posType, posOffside);
+            break;
         }
     }
 }

@@ -130,8 +130,8 @@ public class TabGroupStartPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the first direct child that is active and has an interactable Button. Each child
-    /// checked must carry a Button.
+    /// Returns the first direct child that is active and has an interactable Button. Children
+    /// without a Button are skipped.
     /// </summary>
     public GameObject GetFirstActiveObject(int index)
     {
@@ -139,9 +139,9 @@ public class TabGroupStartPanel : MonoBehaviour
 
         GameObject resultObject = null;
 
-        for (int i = 0, length = panel.GetComponentsInChildren<Button>().GetLength(0); i < length; i++)
+        for (int i = 0, length = panel.transform.childCount; i < length; i++)
         {
-            if (panel.transform.GetChild(i).gameObject.activeSelf && panel.transform.GetChild(i).GetComponent<Button>().interactable)
+            if (panel.transform.GetChild(i).gameObject.activeSelf && panel.transform.GetChild(i).GetComponent<Button>() != null && panel.transform.GetChild(i).GetComponent<Button>().interactable)
             {
                 resultObject = panel.transform.GetChild(i).gameObject;
                 return resultObject;

@@ -173,7 +173,8 @@ public class TargetManager : MonoSingleton<TargetManager>
         {
             if (TargetList[i].GetTargetPoint() == _target)
             {
-                TargetList[i].GetGUILookAt().RemoveTarget();
+                if (TargetList[i].GetGUILookAt())
+                    TargetList[i].GetGUILookAt().RemoveTarget();
                 TargetList.Remove(TargetList[i]);
                 break;
             }

@@ -70,6 +70,8 @@ namespace TaskPanel
         {
             // A single item points both up and down to backBtn. In this case backBtn's own
             // navigation is left as it was.
+            if (generatedItems.Count == 0)
+                return;
             if (generatedItems.Count == 1)
             {
                 generatedItems[0].GetComponent<Button>().SetNavigationUp(backBtn);

@@ -47,7 +47,7 @@ public class TerrainDent : MonoBehaviour
                 }
             }
             // Runs on every frame the button is held, so the dent keeps deepening.
-            StartCoroutine(MakeHole(hit.point, hit.collider.transform.position));
+            if (hit.collider.GetComponent<Terrain>()) StartCoroutine(MakeHole(hit.point, hit.collider.transform.position));
         }
     }
 
@@ -55,25 +55,25 @@ public class TerrainDent : MonoBehaviour
     {
         // World point to heightmap sample: 25 m into a 100 m terrain at resolution 513 gives index
         // 128.
-        int xPos = (int)(((point.x-terainadjustment.x) / terrainData.size.x) * heightmapWidth);
-        int yPos = (int)(((point.z-terainadjustment.z) / terrainData.size.z) * heightmapHeight);
+        int xPos = (int)(((point.x-terainadjustment.x) / terrainData.size.x) * (heightmapWidth - 1));
+        int yPos = (int)(((point.z-terainadjustment.z) / terrainData.size.z) * (heightmapHeight - 1));
 
 
         float[,] heightMap2 = new float[1, 1];
-        float newHeight = heights[xPos, yPos];
+        float newHeight = heights[yPos, xPos];
         // Heights are 0 to 1 fractions of terrain height, so 0.01 on a 600 m terrain is about 6 m.
         newHeight -= strenght;
-        float temp = heights[xPos, yPos] - newHeight;
+        float temp = heights[yPos, xPos] - newHeight;
 
         if (Box)
         {
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < 2 && xPos + i < heightmapWidth; i++)
             {
-                for (int j = 0; j < 2; j++)
+                for (int j = 0; j < 2 && yPos + j < heightmapHeight; j++)
                 {
                     float height = newHeight;
                     heightMap2[0, 0] = height;
-                    heights[xPos + i, yPos + j] = height;
+                    heights[yPos + j, xPos + i] = height;
                     // Each sample is written with its own one-sample SetHeights call.
                     terrainData.SetHeights(xPos + i, yPos + j, heightMap2);
                 }
@@ -96,7 +96,7 @@ public class TerrainDent : MonoBehaviour
                     {
                         temp2 += temp / radius;
                     }
-                   if((new Vector2(xPos, yPos)- new Vector2(j, k)).sqrMagnitude < radius*radius)
+                   if(j >= 0 && j < heightmapWidth && k >= 0 && k < heightmapHeight && (new Vector2(xPos, yPos)- new Vector2(j, k)).sqrMagnitude < radius*radius)
                     {
                         Debug.Log(temp2);
                                                  heights[k, j] = newHeight + (temp2);

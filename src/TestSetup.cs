@@ -102,10 +102,9 @@ public class TestSetup : MonoBehaviour
 	private IEnumerator DelayedAddItems(float delay)
 	{
 		yield return new WaitForSeconds(delay);
-		for (int i = 0; i < itemsForShredders.Count; i++)
+		for (int i = 0; i < shredders.Count; i++)
 		{
-			// The shredder index comes from the item count. Shredders at or beyond
-			// itemsForShredders.Count never receive items.
+			// Every shredder index is visited and receives the items whose ShredderID matches it.
 			if (i >= shredders.Count)
 			{
 				break;

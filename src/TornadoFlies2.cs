@@ -123,6 +123,11 @@ public class TornadoFlies2 : MonoBehaviour
     {
         if (pending)
         {
+            if (partWaitToDisable)
+            {
+                partObj.SetActive(false);
+                partWaitToDisable = false;
+            }
             for (int i = 0; i < partRoot.transform.childCount; i++)
             {
                 if (!partRoot.transform.GetChild(i).gameObject.activeInHierarchy)

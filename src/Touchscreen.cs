@@ -98,7 +98,7 @@ public class Touchscreen : MonoSingleton<Touchscreen>
     {
         Touchscreen.Instance.IsAdjusting = true;
         yield return null;
-        lastParent = m_Camera.transform.parent;
+        if (lastTouchscreen == null) lastParent = m_Camera.transform.parent;
         oldFov = Values.Game.FOV;
         GameController.Instance.touchscreenStarted = true;
         m_Camera.nearClipPlane = 0.039f;

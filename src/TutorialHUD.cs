@@ -63,6 +63,11 @@ public class TutorialHUD : MonoBehaviour
     /// </summary>
     bool hudEnabled;
 
+    /// <summary>
+    /// True while ForceShowHUD's change is in effect and hudEnabled holds the saved setting.
+    /// </summary>
+    bool hudForced;
+
     public event Action OnHudFinished;
     #endregion
 
@@ -89,6 +94,7 @@ public class TutorialHUD : MonoBehaviour
     {
         // The setting must be saved before it is overwritten with true.
         hudEnabled = GameSettings.Values.Interface.ENABLE_HUD;
+        hudForced = true;
         GameSettings.Values.Interface.ENABLE_HUD = true;
         FindObjectOfType<GameOptions>().Interface.SetHUDVisible();
         GameControllerSecond.helmetGUI.CanvasGroupFPP.alpha = 1;
@@ -326,14 +332,15 @@ public class TutorialHUD : MonoBehaviour
 
     private void TryEnableHud()
     {
-        // Only turns the HUD back off if it was off before the tutorial. If it was on, it stays
-        // on.
-        if (!hudEnabled)
+        // Only turns the HUD back off if the tutorial forced it on and it was off before. If it
+        // was on, it stays on.
+        if (hudForced && !hudEnabled)
         {
             GameControllerSecond.helmetGUI.CanvasGroupFPP.alpha = 0;
             GameSettings.Values.Interface.ENABLE_HUD = hudEnabled;
             FindObjectOfType<GameOptions>().Interface.SetHUDVisible();
         }
+        hudForced = false;
     }
     
     private void DisableUIObjects()
@@ -485,6 +492,17 @@ public class TutorialHUD : MonoBehaviour
         onBlinkingFinished.RemoveAllListeners();
         TutorialPanels.OnClosePanel -= ProcessReferences;
         TutorialPanels.OnClosePanel -= ResetAiSound;
+        TutorialPanels.OnClosePanel -= FinishTutorial_TutorialHUD;
+        TutorialPanels.OnClosePanel -= FinishTutorial_TutorialPipboy;
+        TryEnableHud();
+        if (tutorialHUDType == TutorialHUDType.tutorialPipboy)
+        {
+            RemoveBlockedKeys();
+        }
+        else if (tutorialHUDType == TutorialHUDType.tutorialHUD)
+        {
+            MonoSingleton<IntroBaseNewSystemInitializer>.Instance.monitor2.canvasToSwitchDisable.GetComponent<SpriteRenderer>().enabled = true;
+        }
         MonoSingleton<GameControllerSecond>.Instance.TutorialMenuManager.DisablePauseMenuPanel();
         MonoSingleton<GameControllerSecond>.Instance.TutorialMenuManager.TutorialPanels.ClosePanel();
         MonoSingleton<PlayerTouchscreen>.Instance.HideTutorialPanel();

@@ -80,6 +80,7 @@ public class TutorialMenuManager : UIMenuManager
             continueTutorialButton.SetActive(false);
             return;
         }
+        RemoveListeners();
         skipButton.GetComponent<Button>().onClick.AddListener(() =>
         {
             EnableSkipPanel();
@@ -119,6 +120,7 @@ public class TutorialMenuManager : UIMenuManager
 
     private void RemoveListeners()
     {
+        skipButton.GetComponent<Button>().onClick.RemoveAllListeners();
         continueTutorialButton.GetComponent<Button>().onClick.RemoveAllListeners();
         skipTutorialButton.GetComponent<Button>().onClick.RemoveAllListeners();
     }

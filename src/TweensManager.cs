@@ -204,7 +204,7 @@ public class TweensManager : MonoBehaviour
 
     public void PulsingAlphaText()
     {
-        pressKeyText.transform.DOKill();
+        pressKeyText.DOKill();
        // Loops forever, swinging between the current alpha and minAlpha, on unscaled time so it
        // keeps pulsing while the game is paused.
        pressKeyText.DOFade(minAlpha, alphaDuration).SetUpdate(true).SetLoops(-1, LoopType.Yoyo);

@@ -191,6 +191,7 @@ public abstract class UIDragHandler<TContainer, TDragElement> : MonoBehaviour, I
         }
 
         lastDragElement = dragElement;
+        splitValue = value;
         isSpliting = true;
 
         dragElement.Parent.SetElementHoverColorAsNormal(dragElement);

@@ -52,7 +52,9 @@ public class UIElementInspectorWindow<TContainer, TDragElement> : MonoBehaviour,
         }
         // SetInfo must have been called first, because the inspected element's container is read
         // here and below.
-        GameControllerSecond.MasterChangePanel.AddSelectableQueueElementIfNoExist(this, inspectedDragElement.Parent.SelectableQueueLevel);
+        if (GameControllerSecond.MasterChangePanel != null) {
+            GameControllerSecond.MasterChangePanel.AddSelectableQueueElementIfNoExist(this, inspectedDragElement.Parent.SelectableQueueLevel);
+        }
 
        
        

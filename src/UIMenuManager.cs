@@ -158,7 +158,10 @@ public class UIMenuManager : MonoBehaviour
     {
         // The old panel is hidden only once the new one is fully on screen. The new one is then
         // recorded as previous, so the next transition slides it out.
-        mainPanels[previousSelectedIndex].SetActive(false);
+        if (previousSelectedIndex != selectedIndex)
+        {
+            mainPanels[previousSelectedIndex].SetActive(false);
+        }
         previousSelectedIndex = selectedIndex;
 
         // Input comes back interval + 0.1 s after the tween ends, e.g. 0.4 s for an interval of

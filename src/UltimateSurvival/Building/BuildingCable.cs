@@ -46,7 +46,7 @@ namespace UltimateSurvival.Building
 
                 foreach (Collider col in m_Colliders)
                 {
-                    col.enabled = true;
+                    if (col) col.enabled = true;
                 }
                 foreach (Socket sock in m_Sockets)
                 {

@@ -552,7 +552,8 @@ namespace UltimateSurvival.Building
 
                 foreach (Collider col in m_Colliders)
                 {
-                    col.enabled = true;
+                    if (col)
+                        col.enabled = true;
                 }
 
                 foreach (Socket socket in m_Sockets)

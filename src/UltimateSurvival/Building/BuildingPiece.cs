@@ -794,7 +794,7 @@ namespace UltimateSurvival.Building
         {
             for (int i = 0; i < m_IgnoredCollidersWithChildrens.Count; i++)
             {
-                if (m_IgnoredCollidersWithChildrens[i] == col)
+                if (col != null && col.transform.IsChildOf(m_IgnoredCollidersWithChildrens[i].transform))
                     return true;
             }
             return false;
@@ -1033,7 +1033,7 @@ namespace UltimateSurvival.Building
                         {
                             continue;
                         }
-                        var dist = Vector3.Distance(buildingPiece.m_MainMesh.mesh.bounds.center, socket.transform.position);
+                        var dist = Vector3.Distance(buildingPiece.m_MainMesh.transform.TransformPoint(buildingPiece.m_MainMesh.sharedMesh.bounds.center), socket.transform.position);
                         if (dist < minDistance && socket.SupportsPiece(buildingPiece))
                         {
                             closestSocketToAdd = socket;

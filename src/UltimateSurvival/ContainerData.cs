@@ -788,6 +788,7 @@ namespace UltimateSurvival
                 Debug.Log($"{gameObject.name} container data doesnt exists");
 
                 isLoaded = true;
+                if (isinactive) { gameObject.SetActive(false); isinactive = false; }
                 yield break;
             }
 
@@ -810,6 +811,7 @@ namespace UltimateSurvival
                 Debug.Log($"{gameObject.name} itemsHolder list null");
 
                 isLoaded = true;
+                if (isinactive) { gameObject.SetActive(false); isinactive = false; }
                 yield break;
             }
 

@@ -893,7 +893,7 @@ namespace UltimateSurvival
 			if (mineableObject)
 			{
 				mineableObject.OnToolHit(m_ToolPurposes, DamagePerHit, m_Efficiency * 1f);
-				toolDurability.ManageToolDurability(0.25f);
+				if (toolDurability) toolDurability.ManageToolDurability(0.25f);
 				return;
 			}
 			
@@ -901,7 +901,7 @@ namespace UltimateSurvival
             {
                 gqh.hit.collider.GetComponent<RockDestroyer2>()
                     .applyDamage(DamagePerHit, gqh.hit.point, Quaternion.LookRotation(gqh.collisionNormal));
-                toolDurability.ManageToolDurability(0.25f);
+                if (toolDurability) toolDurability.ManageToolDurability(0.25f);
                 return;
             }
 
@@ -922,7 +922,7 @@ namespace UltimateSurvival
 
                         var r = genericVitals.Try_ChangeHealth(healthEvent,
                             EntityEventHandler.DamageType.Intentional, true);
-                        if (r)
+                        if (r && toolDurability)
                         {
                             toolDurability.ManageToolDurability(0.25f);
                         }
@@ -988,14 +988,14 @@ namespace UltimateSurvival
             {
                 plant.Grind();
                 // Grinding a plant costs 0.125 durability per hit.
-                toolDurability.ManageToolDurability(0.125f);
+                if (toolDurability) toolDurability.ManageToolDurability(0.125f);
             }
             else if (resourcesSourcue)
             {
                 // With efficiency 0.5 this passes 0.5 * 2.3 * 1.5 = 1.725 to the source.
                 // Durability use stays fixed at 0.5 per hit.
                 var spentDurability = m_Efficiency * 2.3f * 1.5f;
-                toolDurability.ManageToolDurability(0.5f);
+                if (toolDurability) toolDurability.ManageToolDurability(0.5f);
                 resourcesSourcue.RemoveComponent(_FPManager, spentDurability, grindingSpeed, true);
                 return;
             }
@@ -1051,7 +1051,7 @@ namespace UltimateSurvival
 
                             var r = genericVitals.Try_ChangeHealth(healthEvent,
                                 EntityEventHandler.DamageType.Intentional, true);
-                            if (r)
+                            if (r && toolDurability)
                             {
                                 toolDurability.ManageToolDurability(0.5f);
                             }
@@ -1093,7 +1093,7 @@ namespace UltimateSurvival
 
                         var r = genericVitals.Try_ChangeHealth(healthEvent,
                             EntityEventHandler.DamageType.Intentional, true);
-                        if (r)
+                        if (r && toolDurability)
                         {
                             toolDurability.ManageToolDurability(0.5f);
                         }

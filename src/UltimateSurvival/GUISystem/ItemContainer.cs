@@ -544,8 +544,8 @@ namespace UltimateSurvival.GUISystem {
         }
         
         /// <summary>
-        /// The clear-or-decrement choice uses the passed item's stack count, not that of the slot
-        /// found.
+        /// The clear-or-decrement choice uses the stack count of the slot found, not that of the
+        /// passed item.
         /// </summary>
         public bool TryRemoveItemWithSameProperties(SavableItem item, int amount) {
             var dragElement = dragElements.Find((slot => 
@@ -553,7 +553,7 @@ namespace UltimateSurvival.GUISystem {
                 slot.CurrentItem.ItemData.Id == item.ItemData.Id && 
                 slot.CurrentItem.checkIfHaveSamePropertyValue(item, null)));
             if (dragElement) {
-                if (item.CurrentInStack <= amount) {
+                if (dragElement.CurrentItem.CurrentInStack <= amount) {
                     dragElement.ItemHolder.SetItem(null);
                     return true;
                 }
@@ -582,13 +582,18 @@ namespace UltimateSurvival.GUISystem {
         }
 
         /// <summary>
-        /// A source slot is cleared whenever TryAddItem reports success.
+        /// A source slot is cleared when its whole stack is added; otherwise the added units are
+        /// subtracted from it.
         /// </summary>
         public void AddAllFrom(ItemContainer container) {
             for (int i = 0; i < container.dragElements.Count; i++) {
                 if (container.dragElements[i].HasItem) {
-                    if (TryAddItem(container.dragElements[i].CurrentItem)) {
-                        container.dragElements[i].ItemHolder.SetItem(null);
+                    if (TryAddItem(container.dragElements[i].CurrentItem, out var added)) {
+                        if (added == container.dragElements[i].CurrentItem.CurrentInStack) {
+                            container.dragElements[i].ItemHolder.SetItem(null);
+                        } else {
+                            container.dragElements[i].CurrentItem.CurrentInStack -= added;
+                        }
                     }
                 }
             }
@@ -1235,8 +1240,8 @@ namespace UltimateSurvival.GUISystem {
 
             for (int j = 1; j < itemHolders.Count; j++) {
                 if (itemHolders[j].HasItem) {
-                    // Re-read from the item on each pass, so the source holder is cleared only
-                    // when a single target absorbs the whole stack in one add.
+                    // Re-read from the item on each pass, so the source holder is cleared once
+                    // the targets have absorbed the whole stack.
                     var availableItemStack = item.CurrentInStack;
                     if (itemHolders[j].CurrentItem == item) {
                         continue;
@@ -1249,6 +1254,7 @@ namespace UltimateSurvival.GUISystem {
                         item.checkIfHaveSamePropertyValue(itemHolders[j].CurrentItem.CurrentPropertyValues)) {
                         if (TryAddItemTargetSlot(item, j, out var added)) {
                             availableItemStack -= added;
+                            item.CurrentInStack -= added;
                             if (availableItemStack == 0) {
                                 itemHolders[i].SetItem(null);
                                 break;

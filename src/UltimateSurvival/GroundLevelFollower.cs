@@ -25,14 +25,18 @@ namespace UltimateSurvival
             transform.position = berth;
 
             RaycastHit hitInfo;
-            Physics.Raycast(transform.position,
+            if (Physics.Raycast(transform.position,
                 transform.TransformDirection(Vector3.down), out hitInfo, 1000,
-                LayerMask.GetMask("MapMagic"));
-            if (!hitInfo.Equals(null) || hitInfo.point.y != 0)
+                LayerMask.GetMask("MapMagic")))
             {
                 var newPos = transform.position;
                 newPos.y = hitInfo.point.y;
                 transform.position = newPos;
+            }
+            else
+            {
+                berth.y -= 250;
+                transform.position = berth;
             }
         }
     }

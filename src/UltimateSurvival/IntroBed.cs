@@ -83,8 +83,8 @@ namespace UltimateSurvival
 
 
 
-            // Only WaitForActivity sets this back to true. After a full sequence it stays false,
-            // so the bed is used once.
+            // WaitForActivity sets this back to true. After a full sequence it stays false only
+            // when a mission controller is set, so that bed is used once.
             interactable = false;
 
             PlayerAnimatorController.Instance.SetLie(true);
@@ -116,6 +116,11 @@ namespace UltimateSurvival
             if (missionController != null) {
                 missionController.AfterSleep();
                 firstSleep = true;
+            } else {
+                while (MonoSingleton<UltimateSurvival.PlayerDayCycle>.Instance.underSleep) {
+                    yield return null;
+                }
+                interactable = true;
             }
         }
 

@@ -362,7 +362,7 @@ namespace UltimateSurvival
                 }
 
                 if (Mathf.Approximately(GameControllerSecond.RewiredInput.inputVarPlayerMovement.moveHorizontal, 0f) &&
-                    !Mathf.Approximately(GameControllerSecond.RewiredInput.inputVarPlayerMovement.moveVertical, 0f))
+                    Mathf.Approximately(GameControllerSecond.RewiredInput.inputVarPlayerMovement.moveVertical, 0f))
                 {
                     Player.Run.ForceStop();
                 }
@@ -926,7 +926,7 @@ namespace UltimateSurvival
                 if (usingJetpack == false)
                     return;
 
-                if (!Jetpack.Instance.IsInteractionWhileHavingEquippedJetpackPossible(data.InteractableObject))
+                if (data == null || !Jetpack.Instance.IsInteractionWhileHavingEquippedJetpackPossible(data.InteractableObject))
                 {
                     return;
                 }

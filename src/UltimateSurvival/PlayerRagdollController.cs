@@ -61,6 +61,8 @@ namespace UltimateSurvival
 
         private bool mustDie;
 
+        private Coroutine activateControllsRoutine;
+
         private AirlockBase pressureExplosionAirlock;
         public AirlockBase PressureExplosionAirlock { get => pressureExplosionAirlock; set => pressureExplosionAirlock = value; }
 
@@ -157,20 +159,20 @@ namespace UltimateSurvival
         public void OnCrashRagdoll()
         {
             Debug.Log($"Ragdolled with vel: {movement.m_CurrentVelocity}");
-            mustDie = false;
+            mustDie = mustDie && duringProcess && !wakenUp;
             ActivateRagdoll(movement.m_CurrentVelocity);
         }
 
         public void OnCrashRagdoll(Vector3 vel)
         {
             Debug.Log($"Ragdolled with vel: {vel}");
-            mustDie = false;
+            mustDie = mustDie && duringProcess && !wakenUp;
             ActivateRagdoll(vel);
         }
 
         public void OnOnlyRagdoll(Vector3 vel)
         {  
-            mustDie = false;
+            mustDie = mustDie && duringProcess && !wakenUp;
             ActivateRagdoll(vel, false);
         }
 
@@ -314,6 +316,11 @@ namespace UltimateSurvival
             {
                 // Controls are restored and duringProcess is cleared so the nested ActivateRagdoll
                 // runs the full path from the get-up state.
+                if (activateControllsRoutine != null)
+                {
+                    StopCoroutine(activateControllsRoutine);
+                    activateControllsRoutine = null;
+                }
                 SetControlls(true);
                 ragdollCam.enabled = false;
                 duringProcess = false;
@@ -375,7 +382,7 @@ namespace UltimateSurvival
             ragdoll.downPoseFollower.transform.localPosition = new Vector3(0, 0, 0);
             wakenUp = true;
             player.gameObject.layer = LayerMask.NameToLayer("PlayerLayer");
-            StartCoroutine(ActivateControlls());
+            activateControllsRoutine = StartCoroutine(ActivateControlls());
 
 
         }

@@ -472,7 +472,7 @@ namespace UltimateSurvival
             float addTime = chosenMinutesToWakeUp / 60f;
             float newTime = chosenHourToWakeUp + addTime - SliderAdjustValue;
 
-            if (newTime > (timeSlider.maxValue - SliderAdjustValue))
+            if (newTime >= (timeSlider.maxValue - SliderAdjustValue))
             {
                 if (SliderAdjustValue == 0)
                 {
@@ -553,7 +553,10 @@ namespace UltimateSurvival
         public void AddTimeHourButton()
         {
             int oldHour = chosenHourToWakeUp;
-            float newTime = chosenHourToWakeUp + chosenMinutesToWakeUp;
+            chosenHourToWakeUp = (oldHour + 1) % (int)timeSlider.maxValue;
+            float newTime = chosenHourToWakeUp + chosenMinutesToWakeUp / 60f - SliderAdjustValue;
+            if (newTime < timeSlider.minValue)
+                newTime += timeSlider.maxValue;
             if (newTime > timeSlider.maxValue)
             {
                 timeSlider.value = newTime - timeSlider.maxValue;
@@ -568,11 +571,11 @@ namespace UltimateSurvival
         public void SubstractHourTimeButton()
         {
             int oldHour = chosenHourToWakeUp;
-            float newTime = chosenHourToWakeUp + chosenMinutesToWakeUp;
+            chosenHourToWakeUp = (oldHour - 1 + (int)timeSlider.maxValue) % (int)timeSlider.maxValue;
+            float newTime = chosenHourToWakeUp + chosenMinutesToWakeUp / 60f - SliderAdjustValue;
             if (newTime < timeSlider.minValue)
             {
                 timeSlider.value = timeSlider.maxValue + newTime;
-                chosenHourToWakeUp = (int)timeSlider.maxValue - 1;
             }
             else
                 timeSlider.value = newTime;
@@ -643,9 +646,9 @@ namespace UltimateSurvival
                 DeactivatePossibilityToSleep();
                 clockFaceScript.enabled = false;
                 UniStormSystem uss = GameControllerSecond.unistorm;
-                chosenHour.text = (uss.Hour + questForceHoursSleep).ToString() + ":" + (uss.Minute + questForceMinutesSleep).ToString();
-                chosenHourToWakeUp = uss.Hour + questForceHoursSleep;
-                chosenMinutesToWakeUp = uss.Minute + questForceMinutesSleep;
+                chosenHourToWakeUp = (uss.Hour + questForceHoursSleep + (uss.Minute + questForceMinutesSleep) / 60) % 24;
+                chosenMinutesToWakeUp = (uss.Minute + questForceMinutesSleep) % 60;
+                chosenHour.text = chosenHourToWakeUp.ToString() + ":" + chosenMinutesToWakeUp.ToString();
                 while (!PlayerTouchscreen.Instance.canChange)
                     yield return new WaitForSecondsRealtime(2);
                 FallASleep();

@@ -492,8 +492,8 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 
 	public virtual void refreshSave()
 	{
-		// Writes only for objects with a VehicleController and without SemiTrailerData.
-		if (!base.GetComponent<VehicleController>() || base.GetComponent<SemiTrailerData>())
+		// Skips objects with a VehicleController or with SemiTrailerData.
+		if (base.GetComponent<VehicleController>() || base.GetComponent<SemiTrailerData>())
 		{
 			return;
 		}
@@ -1053,6 +1053,10 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		{
 			this.oxygenDevice.onManualDestroy();
 		}
+		if (this.methaneDevice)
+		{
+			this.methaneDevice.onManualDestroy();
+		}
 		if (this.powerDevice)
 		{
 			this.powerDevice.onManualDestroy();
@@ -1239,9 +1243,9 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 				SavableItem currentItem = containerData._cointainer.DragElements[tuple.Item1[j]].CurrentItem;
 				int num2;
 				MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(currentItem, currentItem.CurrentInStack, out num2);
-				// The hotbar is tried only when the main inventory's out count is below 1. The
-				// notification shows the sum of both out counts.
-				if (num2 < 1)
+				// The hotbar is tried only when the main inventory's out count is below the stack
+				// size. The notification shows the sum of both out counts.
+				if (num2 < currentItem.CurrentInStack)
 				{
 					GameControllerSecond.hotbar.m_HotbarContainer.TryAddItem(currentItem, currentItem.CurrentInStack - num2, out num);
 				}

@@ -60,17 +60,17 @@ namespace Utils
         }
 
         /// <summary>
-        /// The end pose is read from the last argument, which is also the transform that gets
+        /// The end pose is read from targetTransform; the last argument is the transform that gets
         /// moved.
         /// </summary>
         public void InitializeProcess(Transform startTransform, Transform targetTransform, float duration, 
             Transform targetTranform)
         {
             startPosition = startTransform.position;
-            targetPosition = targetTranform.position;
+            targetPosition = targetTransform.position;
 
             startRotation = startTransform.rotation;
-            targetRotation = targetTranform.rotation;
+            targetRotation = targetTransform.rotation;
 
             this.duration = duration;
 

@@ -146,7 +146,10 @@ namespace Utils
             if (listener != null)
             {
                 listener.OnCutsceneFinished();
-                UnlockPlayerInteractions();
+                if (PlayerActivator.instance != null)
+                {
+                    UnlockPlayerInteractions();
+                }
             }
 
             Deinitialize();

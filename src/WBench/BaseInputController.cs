@@ -83,6 +83,10 @@ namespace WBench
                 }
                 listener.UpdateCubeToFollow(checkRaycastHit.point);
             }
+            else if (hitObject != null)
+            {
+                HittedOtherObject();
+            }
         }
 
         public virtual void ManageInputCases(bool isGrabbed) { 

@@ -106,6 +106,10 @@ namespace WBench
                     }
                     listener.UpdateCubeToFollow(checkRaycastHit.point);
                 }
+                else if (hitObject != null)
+                {
+                    HittedOtherObject();
+                }
             }
             else
             {

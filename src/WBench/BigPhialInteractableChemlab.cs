@@ -48,6 +48,8 @@ namespace WBench
 
         private Transform rootPosition;
 
+        private Vector3 rootStartPosition;
+
         public float reduceAmmount;
 
         #endregion
@@ -58,6 +60,7 @@ namespace WBench
         {
             base.Start();
             rootPosition = transform;
+            rootStartPosition = transform.position;
             bigPhial = GetComponent<BigPhialChemlab>();
             // Each ReduceSubstanceAmmount call removes 0.1 of fill. This value overrides the
             // inspector value at Start.
@@ -102,7 +105,7 @@ namespace WBench
             base.StopInteraction(controller);
 
             (this.controller as ChemlabTable).grabController.LeftItem();
-            transform.position = rootPosition.position;
+            transform.position = rootStartPosition;
         }
 
         public bool ContainsAlcoholSubstance()

@@ -164,6 +164,7 @@ namespace WBench
 			{
 				interactable.canInteract = true;
 				interactable.createOutlineAtHit = true;
+				interactable.canGrab = true;
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace WBench
 				cachedPart.StartIndication ();
 				
 				Vector3 scaleVector = cachedPart.transform.lossyScale;
-				transform.localScale.Set (scaleVector.x, scaleVector.y, scaleVector.z);
+				transform.localScale = new Vector3 (scaleVector.x, scaleVector.y, scaleVector.z);
 				isSwitched = true;
 				
 				// The broken look stays until ResetPosition restores the material captured in

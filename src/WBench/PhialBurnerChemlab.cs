@@ -94,6 +94,8 @@ namespace WBench
             proceedBurn = true;
             startTime = Time.time;
             MakeInteractable(false);
+            interactable.canInteract = true;
+            interactable.createOutlineAtHit = true;
             uiBurner.gameObject.SetActive(true);
             burnPhialRenderer = burnPhialSpot.currentPhial.testRenderer;
             resultPhialRenderer = resultPhialSpot.currentPhial.testRenderer;

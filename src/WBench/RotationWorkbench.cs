@@ -120,6 +120,7 @@ public class RotationWorkbench : MonoBehaviour
 			rotationState = RotationState.idle;
 			canflipglobal = true;
 			StopAllCoroutines();
+			transform.DOKill();
 			transform.position = startPos;
 			transform.rotation = startRot;
 		}

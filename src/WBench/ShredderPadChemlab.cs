@@ -64,12 +64,14 @@ namespace WBench
                 }
                 else if(currentStep == 1)
                 {
-                    currentVibrationPos.position = rootPosition.position;
+                    currentVibrationPos = rootPosition;
                     startTime = Time.time;
+                    currentStep--;
                 }
                 else
                 {
                     processVibration = false;
+                    currentStep = stepAmmount;
                 }
             }
         }

@@ -47,10 +47,11 @@ namespace WBench
 		public bool processFillDioxide;
 
 		/// <summary>
-		/// Shared by the water stages and the CO2 ramp, so starting either fill restarts the clock
-		/// of the other one.
+		/// Start time of the current water stage.
 		/// </summary>
 		private float startTime;
+
+		private float dioxideStartTime;
 
 		public HolderSpot WaterSpot => waterSpot;
 
@@ -110,7 +111,7 @@ namespace WBench
 			}
 			// Runs from 0 to 1 over duration * 2. Mathf.Lerp clamps it, so at duration 1 and 1.5 s
 			// elapsed: rate 22.5, emission 0.375.
-			float num = (Time.time - startTime) / (duration * 2f);
+			float num = (Time.time - dioxideStartTime) / (duration * 2f);
 			dioxideEmission.rateOverTime =Mathf.Lerp(0f, 30f, num);
 			dioxideTapLight.material.SetFloat("_Emission", Mathf.Lerp(0f, 0.5f, num));
 			if (num >= 1)
@@ -151,7 +152,7 @@ namespace WBench
 			// Cached because ProcessFillWithCO2 writes the emission rate every frame.
 			dioxideEmission = dioxideSpot.currentPhial.BubbleParticles.emission;
 			processFillDioxide = true;
-			startTime = Time.time;
+			dioxideStartTime = Time.time;
 		}
 
 		public void InteractableElementsActivation(bool activate)

@@ -47,10 +47,10 @@ namespace WBench
             switch (stage)
             {
                 case RobotStage.ToDefault:
-                    // From here on, the destination holds the spot's Transform itself, not a copy
-                    // of its position.
+                    // From here on, the destination holds a copy of the spot's position, not the
+                    // spot's Transform itself.
                     stage = RobotStage.ToTarget;
-                    robot.destinationPosition = nextPosition;
+                    robot.destinationPosition.position = nextPosition.position;
                     break;
 
                 case RobotStage.ToTarget:

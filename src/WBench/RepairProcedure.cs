@@ -132,12 +132,10 @@ namespace WBench
             {
                 // Update recipe (for complection of later stage repair)
                 currentRecipe = currentSchedule[0];
-                // Multi-stage parts need a spot controller, because the next stage's tool is
-                // pushed into it without a null check.
                 currentRecipe.Init(this, currentPart);
 
                 // Update internal spot data
-                currentPart.spotController.Init(currentRecipe.requiredToolToRepair);
+                if (currentPart.spotController != null) currentPart.spotController.Init(currentRecipe.requiredToolToRepair);
             }
         }
 

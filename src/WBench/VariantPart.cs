@@ -152,7 +152,7 @@ namespace WBench
                 isMissing = true;
 
                 // Deactive spots for this part
-                spotController.SpotActivation(false);
+                if (spotController != null) spotController.SpotActivation(false);
 
                 // Set fast target
                 repairProfile.currentSchedule[0].OnStageCompleted();
@@ -196,9 +196,7 @@ namespace WBench
         {
             // Trigger part finished repair
             isBroken = false;
-            // A part needs a spot controller to finish repair, since this call is not
-            // null-checked.
-            spotController.SpotActivation(false);
+            if (spotController != null) spotController.SpotActivation(false);
 
             // Notify listener
             listener.OnPartRepairFinished(this);

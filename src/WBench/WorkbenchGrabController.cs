@@ -21,6 +21,7 @@ namespace WBench
             // A new grab first rejects the item already held.
             if (currentGrabbedObject != null)
             {
+                currentGrabbedObject.gameObject.layer = 0;
                 currentGrabbedObject.OnReject(controller);
             }
 

@@ -35,9 +35,9 @@ namespace WBench
 
             // The single & evaluates both sides but gives the same result as &&. It runs after
             // base.UpdateInput, so on the same frame ManageInputWhileGrabbed has already sent
-            // OnInteraction with the target, if any. OnInteraction(null) asks the receiver to fit
-            // the held part.
-            if((OnlyInteractionClicked() || OnlyActionClicked()) & isGrabbed)
+            // OnInteraction with the target, if any. Only without a target does OnInteraction(null)
+            // ask the receiver to fit the held part.
+            if((OnlyInteractionClicked() || OnlyActionClicked()) & isGrabbed && hitObject == null)
             {
                 Debug.Log("Interaction Clicked and im holding something");
                 listener.OnInteraction(null);

@@ -267,13 +267,23 @@ namespace WBench
                 {
                     int value = Mathf.Abs(1 - repairSlot.ItemHolder.CurrentItem.CurrentInStack);
                     var pos = repairSlot.CurrentItem.Name;
-                    MonoSingleton<InventoryController>.Instance.mainInventory.RemoveItems(pos, repairSlot.ItemHolder.CurrentItem.CurrentInStack - value, out var exitValue);
+                    int removeCount = repairSlot.ItemHolder.CurrentItem.CurrentInStack - value;
+                    MonoSingleton<InventoryController>.Instance.mainInventory.RemoveItems(pos, removeCount, out var exitValue);
+                    if (exitValue < removeCount)
+                    {
+                        MonoSingleton<InventoryController>.Instance.hotbar.m_HotbarContainer.RemoveItems(pos, removeCount - exitValue, out exitValue);
+                    }
                     uiController.inventoryView.DeactivateButtons();
                 }
                 else
                 {
                     var pos = repairSlot.CurrentItem.Name;
-                    MonoSingleton<InventoryController>.Instance.mainInventory.RemoveItems(pos, repairSlot.ItemHolder.CurrentItem.CurrentInStack, out var exitValue);
+                    int removeCount = repairSlot.ItemHolder.CurrentItem.CurrentInStack;
+                    MonoSingleton<InventoryController>.Instance.mainInventory.RemoveItems(pos, removeCount, out var exitValue);
+                    if (exitValue < removeCount)
+                    {
+                        MonoSingleton<InventoryController>.Instance.hotbar.m_HotbarContainer.RemoveItems(pos, removeCount - exitValue, out exitValue);
+                    }
                     uiController.inventoryView.DeactivateButtons();
                 }
             }
@@ -448,6 +458,7 @@ namespace WBench
             if(slotWithItemToRemove != null )
             {
                 slotWithItemToRemove.ItemHolder.SetItem(null);
+                slotWithItemToRemove = null;
                 Debug.Log(String.Format("Tool <color=red>{0}</color> removed", repairSlot.CurrentItem.Name));
             }
             else

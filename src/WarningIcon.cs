@@ -64,6 +64,7 @@ public class WarningIcon : MonoBehaviour
 
             // Starts a loop in which ChangeColor and ChangeColorHelper call each other every
             // second while isShow is true. SetColor must run first; WarningIconsView does this.
+            image.DOKill();
             ChangeColor();
         }
         else

@@ -112,6 +112,7 @@ public class WaterDetector : MonoBehaviour
     protected float scaningSpeed;
     protected Ray rockDetectionRay;
     protected bool targetPointCreated;
+    protected Transform targetPointTransform;
     protected Coroutine durabilityCor;
     protected int slot;
     protected bool forceStopCor;
@@ -128,6 +129,7 @@ public class WaterDetector : MonoBehaviour
         if (toolDurability && !toolDurability.ToolUnusable && durabilityCor == null)
         {
             slot = MonoSingleton<InventoryController>.Instance.hotbar.getIndexOfSelected();
+            forceStopCor = false;
             // Wears the tool by 2.5 per second of use, for example 25 over ten seconds.
             durabilityCor = StartCoroutine(DurabilityHoldCor(2.5f));
         }
@@ -315,7 +317,7 @@ public class WaterDetector : MonoBehaviour
             if (targetPointCreated)
             {
                 targetPointCreated = false;
-                TargetManager.RemoveTransformTarget(currentSpot.transform);
+                TargetManager.RemoveTransformTarget(targetPointTransform);
             }
             currentSpot = mSpots[0];
         }
@@ -519,7 +521,7 @@ public class WaterDetector : MonoBehaviour
             if (targetPointCreated)
             {
                 targetPointCreated = false;
-                TargetManager.RemoveTransformTarget(currentSpot.transform);
+                TargetManager.RemoveTransformTarget(targetPointTransform);
             }
             return;
         }
@@ -529,6 +531,7 @@ public class WaterDetector : MonoBehaviour
             if (!targetPointCreated)
             {
                 targetPointCreated = true;
+                targetPointTransform = currentSpot.transform;
                 MonoSingleton<TargetManager>.Instance.AddNewTransformTarget(currentSpot.transform, TargetType.WaterSpot);
             }
             distanceText.text = distanceToWaterSpot.ToString("00.");

@@ -154,14 +154,14 @@ public class WindManager : UltimateSurvival.MonoSingleton<WindManager>
         }
     }
     /// <summary>
-    /// Any weather start cancels a pending ramp-up. NONE means windy weather has ended, so it arms
-    /// three slow-down steps.
+    /// Any weather start cancels a pending ramp-up. NONE while the ratio is held at the heavy value
+    /// means windy weather has ended, so it arms three slow-down steps.
     /// </summary>
     public void HourUpdateWeatherForce(WeatherType weatherType)
     {
         windyWeatherIncoming = false;
 
-        if (weatherType == WeatherType.NONE)
+        if (weatherType == WeatherType.NONE && windRatio == heavyWindRatio)
         {
             slowDownWindAfterWindyWeather = true;
             tenMinutesIntervals = 2;

@@ -26,9 +26,9 @@ namespace cakeslice
 
         private void OnEnable()
         {
-            // The query is lazy. OnDisable re-reads Camera.allCameras, so cameras enabled or
-            // disabled in between change which effects are touched.
-            effects = Camera.allCameras.AsEnumerable().Select(c => c.GetComponent<OutlineEffect>()).Where(e => e != null);
+            // The effects are captured once here, so OnDisable removes from exactly the
+            // effects that received this outline.
+            effects = Camera.allCameras.AsEnumerable().Select(c => c.GetComponent<OutlineEffect>()).Where(e => e != null).ToList();
             foreach (var effect in effects)
             {
                 effect.AddOutline(this);

@@ -124,6 +124,13 @@ public class SpottyData : MonoBehaviour
         return spottyAI;
     }
 
+    private bool isQuitting;
+
+    void OnApplicationQuit()
+    {
+        isQuitting = true;
+    }
+
     void Start()
     {
         DataManager.OnSaveData += InitSave;
@@ -131,8 +138,8 @@ public class SpottyData : MonoBehaviour
 
     void OnDestroy()
     {
-        // Destroying the robot deletes its save entry, except during loading.
-        DeInitSave();
+        // Destroying the robot deletes its save entry, except during loading, scene unload or quit.
+        if(!isQuitting && gameObject.scene.isLoaded) DeInitSave();
         DataManager.OnSaveData -= InitSave;
     }
 

@@ -69,9 +69,9 @@ public class Importer : MonoBehaviour
 
         foreach (FileInfo info in fileInfo)
         {
-            // Takes the text between the first and second dot, so "a.b.obj" gives "b". A name
-            // without a dot throws here.
-            string type = info.Name.Split('.')[1];
+            // Takes the text after the last dot, so "a.b.obj" gives "obj". A name without a dot
+            // gives an empty string.
+            string type = Path.GetExtension(info.Name).TrimStart('.');
 
             // Skips Unity's .meta sidecar files, and also any file with "meta" anywhere in its
             // name.

@@ -85,6 +85,7 @@ public class J100_CustomObjects : EngineTest
             Assert.True(File.Exists(Path.Combine(folder, "crateNormal.png")));
 
             // Added: the menu lists the folder with a button; the player clicks it and the object is built from the copies.
+            File.WriteAllText(Path.Combine(folder, "README"), "x");   // a note without an extension beside them: passed over
             explorer.AddObject();
             Frames(1);
             var listed = content.transform.Find("button_" + importer.folderNames.IndexOf("crate")).GetComponent<Button>();

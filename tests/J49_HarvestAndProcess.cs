@@ -139,6 +139,21 @@ public class J49_HarvestAndProcess : EngineTest
     }
 
     [Fact]
+    public void ABigBatchKeepsAllItsFullPackages()
+    {
+        m_Scene = GameScene.Build();
+        m_Scene.AddItem("ProcessedFood", 60, 400, new Value("Hunger Change", Type.RandomFloat, new RandomFloat(0f, 0f)));
+        var tomato = m_Scene.AddItem("Tomato", 61, 1000, GameScene.Float("Durability", 100f),
+            new Value("Hunger Change", Type.RandomFloat, new RandomFloat(1f, 2f)), new Value("GHSpecies", Type.String, "Tomato"));
+        var processor = Device<FoodProcessingUnit>("FoodProcessingUnit", 4, "ContainerProcessing");
+        processor.ContainerProcessing.ItemHolders[0].SetItem(new SavableItem(tomato, 850));
+        processor.startProcessing();
+        Assert.Equal(800, processor.leftCreatedItem.ItemToAdd.CurrentInStack);   // two full packages
+        Assert.Equal(50, processor.rightCreatedItem.ItemToAdd.CurrentInStack);
+        Assert.False(processor.ContainerProcessing.ItemHolders[0].HasItem);
+    }
+
+    [Fact]
     public void RipePlantIsHarvestedIntoTheBackpack()
     {
         m_Scene = GameScene.Build();

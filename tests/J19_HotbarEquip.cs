@@ -130,6 +130,23 @@ public class J19_HotbarEquip : EngineTest
         Assert.Equal(98f, scene.Player.EquippedItem.Get().GetPropertyValue("Durability").Float.Current);
     }
 
+    /// <summary>The extinguisher's spray reaching an ember with two flames (the engine's OnParticleCollision on the spray):
+    /// both flames stop and the ember is gone.</summary>
+    [Fact]
+    public void SprayPutsOutAnEmberWithTwoFlames()
+    {
+        var spray = new GameObject("Spray").AddComponent<Extinction>();
+        var ember = new GameObject("Ember").AddComponent<Subfire>();
+        for (int i = 0; i < 2; i++) ember.FireToDisable.Add(new GameObject("Flame" + i).AddComponent<ParticleSystem>());
+        ember.FireToDisable.ForEach(flame => flame.Play()); // burning (they play on awake)
+        var last = ember.FireToDisable[1];
+        Frames(1);
+
+        spray.SendMessage("OnParticleCollision", ember.gameObject);
+        Assert.False(last.isPlaying);
+        Assert.True(ember == null);
+    }
+
     /// <summary>The game started (the loading screen's start button), the player on the ground with his input handler and his
     /// hands holding the tool for <paramref name="item"/>; the item put in the hotbar's first slot and drawn by its key.</summary>
     internal static void Draw(GameScene scene, ItemData item, PlayerTools kind, params FPTool.ToolPurpose[] purposes) => Draw(scene, false, item, kind, purposes);

@@ -14,7 +14,8 @@ using Xunit;
 /// </summary>
 public class J52_CampaignMissions : EngineTest
 {
-    public override void Dispose() { DataManager.Instance = null; base.Dispose(); }
+    readonly bool m_Hud = Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD;
+    public override void Dispose() { Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD = m_Hud; DataManager.Instance = null; base.Dispose(); }
 
     internal static Mission Mission(string name, WayOfCompletion way, QuestTranslation text)
     {
@@ -123,5 +124,24 @@ public class J52_CampaignMissions : EngineTest
         scene.GameEvents.CallOnPlantGrowed("Potato", "Field");
         Assert.True(grow.MissionIsEnded);
         Assert.Equal(new[] { "Land" }, controller.activeMissions.ConvertAll(m => m.name));
+    }
+
+    [Fact]
+    public void AMarkerTakenWhileTheHudWasOffLeavesWithItsMission()
+    {
+        var scene = GameScene.NewFreePlay(true, _ => Campaign(Mission("Build", WayOfCompletion.Build, QuestTranslation.IbqOpenTabletPrompt),
+            Mission("Land", WayOfCompletion.Another, (QuestTranslation)3)));
+        scene.DataManager.ClickStartButton();
+        var gui = GameScene.Crosshair().GetComponentInParent<UltimateSurvival.GUISystem.GUIController>(); // the HUD, its indicators' parent
+        gui.spownParent = new GameObject("Indicators").transform;
+        var controller = Object.FindObjectOfType<QuestController>();
+        controller.questLines[0].QuestLine[0].missionTarget.Add(new GameObject("Site").transform); // the first mission's place
+        Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD = false; // the player's HUD off
+        controller.StartAfterIntro();
+        Evlemex.OccupyMars.GameSettings.Values.Interface.ENABLE_HUD = true; // and on again
+
+        scene.GameEvents.CallOnBuildingFinished("Solar Panel");
+        scene.GameEvents.CallOnBuildingFinished("Solar Panel"); // Build done: its marker goes, Land is tracked
+        Assert.Same(controller.GetMission("Land"), controller.currentNavigation);
     }
 }

@@ -76,4 +76,16 @@ public class J51_KnowledgeBase : EngineTest
         Assert.Equal("vehicles_rovers,plants_tomato", ES2.Load<string>("GameData?tag=KnowledgeTargets"));
         Assert.Equal("Tomato explained", knowledge.pagesObjects[0].PageTextContent.text);
     }
+
+    /// <summary>A setting of one category: the tablet's knowledge page starts with it closed, its section linked up to it.</summary>
+    [Fact]
+    public void OneCategorySettingStarts()
+    {
+        var scene = GameScene.Build(0);
+        var knowledge = scene.Pipboy.knowledge;
+        knowledge.AvailableSettings[0].categories.RemoveAt(1); // the asset holds only "Vehicles"
+        Frames(2);
+        Assert.Single(knowledge.categoryButtons);
+        Assert.Same(knowledge.categoryButtons[0].button, knowledge.categoryButtons[0].SectionButtons[0].navigation.selectOnUp);
+    }
 }

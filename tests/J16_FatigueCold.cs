@@ -173,6 +173,37 @@ public class J16_FatigueCold : EngineTest
         Assert.Equal(1, dayChanges);
     }
 
+    [Fact]
+    public void TimeButtonsMoveThePickedWakeTime()
+    {
+        // At 22:00 in the rover's bed, 00:00 picked on the dial (two hours ahead); then the hour buttons.
+        var scene = GameScene.Build(2);
+        scene.Player.gameObject.AddComponent<PlayerInputHandler>();
+        var rover = J98_RemoteRover.Rover(scene);
+        var timer = Tablet(scene);
+        var bed = new GameObject("RoverBed").AddComponent<Bed>();
+        bed.camPos = new GameObject("CamPos").transform;
+        rover.RoverPanelController.inLightEnabler.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>());
+        scene.Player.IsGrounded.Set(true);
+        scene.Clock.updateFromForce(22, 0);
+        bed.OnInteract(scene.Player);
+        Frames(2);
+        PlayerAnimatorController.Instance.LookingPipboy();
+        Get<Slider>(timer, "timeSlider").value = 2f;
+        timer.SetHourFromSlider();
+        var text = Get<TMPro.TextMeshProUGUI>(timer, "chosenHour");
+
+        timer.AddTimeHourButton();
+        Assert.Equal("01:00", text.text);
+        Assert.Equal(3f, Get<Slider>(timer, "timeSlider").value, 3); // three hours ahead
+        timer.SubstractHourTimeButton();
+        timer.SubstractHourTimeButton();
+        Assert.Equal("23:00", text.text);
+        Assert.Equal(1f, Get<Slider>(timer, "timeSlider").value, 3);
+        for (int i = 0; i < 6; i++) timer.AddTimeButton(); // ten minutes each: to midnight
+        Assert.Equal("00:00", text.text);
+    }
+
     /// <summary>The wrist tablet's parts (as the scene holds them): its transforms and view, its "Idle" and "Time" pages
     /// (the sleep page on its screen), the player's hands, the things around it its opening touches, and the sleep cutscene's helpers.</summary>
     internal static TimerPanel Tablet(GameScene scene)

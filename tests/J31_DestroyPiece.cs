@@ -177,6 +177,33 @@ public class J31_DestroyPiece : EngineTest
         Assert.True(scene.Body.NoPickupTypeChosen, "the hold's pickup type is kept");
     }
 
+    [Fact]
+    public void DestroyedLockerHandsItsItemsToTheBackpackAndTheRestToTheHotbar()
+    {
+        // A locker (a piece whose vitals keep a container) holding 30 steel; the backpack has room for 10 more.
+        var scene = GameScene.Build();
+        var steel = scene.AddItem("Steel", 10, 50);
+        var prefab = BuildingPieces.Plain("Locker");
+        Object.DestroyImmediate(prefab.GetComponent<GenericVitals>());
+        var vitals = prefab.gameObject.AddComponent<PieceVitals>();
+        prefab.gameObject.AddComponent<EntityDeathHandler>().DoOnDeath.AddListener(vitals.basicDeathMethod);
+        var data = scene.Container(prefab.gameObject, "Shelf", 1).gameObject.AddComponent<ContainerData>();
+        data._cointainer = data.GetComponent<UltimateSurvival.GUISystem.ItemContainer>();
+        Set(vitals, "containersDataToSave", new List<ContainerData> { data });
+        GameScene.Deserialized(prefab.gameObject);
+        var locker = BuildingPieces.Place(scene, prefab, Vector3.zero);
+        var shelf = locker.GetComponentInChildren<UltimateSurvival.GUISystem.ItemContainer>();
+        shelf.Setup(); // as its panel sets its slot up
+        Assert.True(shelf.TryAddItem(steel, 30));
+        int room = scene.Backpack.ItemHolders.Count * 50;
+        Assert.True(scene.Backpack.TryAddItem(steel, room - 10));
+
+        Hit(locker.GetComponent<EntityEventHandler>(), -500f);
+        Frames(2);
+        Assert.Equal(room, scene.Backpack.GetItemCount("Steel"));
+        Assert.Equal(20, scene.HotbarContainer.GetItemCount("Steel"));
+    }
+
     static void Hit(EntityEventHandler entity, float delta)
         => entity.ChangeHealth.Try(new HealthEventData(delta), EntityEventHandler.DamageType.Default, true);
 }

@@ -149,4 +149,34 @@ public class J100_CustomObjects : EngineTest
             if (Directory.Exists(Path.Combine(assets, "heavy"))) Directory.Delete(Path.Combine(assets, "heavy"), true);
         }
     }
+
+    /// <summary>The object maker's texture button with a picture named as a bump map: it goes to the normal map slot, not
+    /// the main one, and the model, given no metallic map, is not drawn metallic.</summary>
+    [Fact]
+    public void BumpMapGoesToTheNormalSlotAndNoMetallicWithoutItsMap()
+    {
+        string folder = Path.Combine(Application.streamingAssetsPath, "rock");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "rock.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+        File.WriteAllBytes(Path.Combine(folder, "rockBump.png"), new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 8, 0, 0, 0, 2 });
+        try
+        {
+            var maker = Ui("list button", typeof(Objectmaker)).GetComponent<Objectmaker>();
+            maker.error = new GameObject("error");
+            Ui("text", typeof(Text), maker.transform).GetComponent<Text>().text = "rock.obj";
+            Ui("text", typeof(Text), new GameObject("butt(Clone)").transform).GetComponent<Text>().text = "rock.obj";
+            Ui("text", typeof(Text), new GameObject("Texture(Clone)").transform).GetComponent<Text>().text = "rockBump.png";
+            maker.Create_Object_viaButton("");
+            maker.ApplyTextureButton();
+            Frames(2);
+            var material = GameObject.FindGameObjectWithTag("Import").GetComponent<Renderer>().material;
+            Assert.Null(material.GetTexture("_MainTex"));
+            Assert.Equal(8, material.GetTexture("_BumpMap").width);
+            Assert.DoesNotContain("_METALLICGLOSSMAP", material.shaderKeywords);
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
 }

@@ -21,7 +21,7 @@ public class J49_HarvestAndProcess : EngineTest
 
     /// <summary>A device building as its prefab holds it: build steps, power controller, container data, its panel
     /// with text fields and drawer, the three shelf items, and its slots; the build then completes.</summary>
-    T Device<T>(string name, int slots, string container) where T : Component
+    internal static T Device<T>(GameScene scene, string name, int slots, string container) where T : Component
     {
         var room = GameScene.Room(name + "Room");
         var go = Child(room, name);
@@ -50,8 +50,8 @@ public class J49_HarvestAndProcess : EngineTest
                 f.SetValue(device, shelf.AddComponent(f.FieldType));
             }
         }
-        Set(device, "ContainerPlayer", m_Scene.Container(go, "ContainerPlayer", m_Scene.Backpack.ItemHolders.Count));
-        Set(device, container, m_Scene.Container(go, container, slots));
+        Set(device, "ContainerPlayer", scene.Container(go, "ContainerPlayer", scene.Backpack.ItemHolders.Count));
+        Set(device, container, scene.Container(go, container, slots));
         GameScene.Deserialized(room);
         room.SetActive(true);
         Frames(1);
@@ -105,7 +105,7 @@ public class J49_HarvestAndProcess : EngineTest
         var tomato = m_Scene.AddItem("Tomato", 61, 500, GameScene.Float("Durability", 100f),
             new Value("Hunger Change", Type.RandomFloat, new RandomFloat(1f, 2f)), new Value("GHSpecies", Type.String, "Tomato"));
 
-        var processor = Device<FoodProcessingUnit>("FoodProcessingUnit", 4, "ContainerProcessing");
+        var processor = Device<FoodProcessingUnit>(m_Scene, "FoodProcessingUnit", 4, "ContainerProcessing");
         processor.startProcessing(); // nothing in the slots
         Assert.True(processor.shelfIsEmpty());
 
@@ -123,7 +123,7 @@ public class J49_HarvestAndProcess : EngineTest
             GameScene.Float("GHSeedsBonus", 0f), new Value("GHSpecies", Type.String, "Tomato"));
         var pack = m_Scene.AddItem("TomatoPack", 63, 20, GameScene.Float("Durability", 100f), GameScene.Float("GHSpeedBonus", 0.2f),
             GameScene.Float("GHSeedsBonus", 0f), new Value("GHSeedCount", Type.Int, new Int(10)), new Value("GHSeedName", Type.String, "TomatoSeeds"));
-        var machine = Device<SeedMachine>("SeedMachine", 2, "ContainerCombine");
+        var machine = Device<SeedMachine>(m_Scene, "SeedMachine", 2, "ContainerCombine");
         machine.startCombine(); // nothing in the slots
         Assert.False(machine.centerCreatedItem.gameObject.activeSelf);
 
@@ -145,7 +145,7 @@ public class J49_HarvestAndProcess : EngineTest
         m_Scene.AddItem("ProcessedFood", 60, 400, new Value("Hunger Change", Type.RandomFloat, new RandomFloat(0f, 0f)));
         var tomato = m_Scene.AddItem("Tomato", 61, 1000, GameScene.Float("Durability", 100f),
             new Value("Hunger Change", Type.RandomFloat, new RandomFloat(1f, 2f)), new Value("GHSpecies", Type.String, "Tomato"));
-        var processor = Device<FoodProcessingUnit>("FoodProcessingUnit", 4, "ContainerProcessing");
+        var processor = Device<FoodProcessingUnit>(m_Scene, "FoodProcessingUnit", 4, "ContainerProcessing");
         processor.ContainerProcessing.ItemHolders[0].SetItem(new SavableItem(tomato, 850));
         processor.startProcessing();
         Assert.Equal(800, processor.leftCreatedItem.ItemToAdd.CurrentInStack);   // two full packages

@@ -156,4 +156,49 @@ public class J59_TutorialSteps : EngineTest
         Assert.False(tutorial.enabled);
         Assert.Same(steel, helper.TargetObj);
     }
+
+    /// <summary>The growing plants room's step asking for seeds, its tutorial object the room's helper with the greenhouse:
+    /// it starts (the greenhouse's seed machine marked) and waits; once the machine has made seeds from a pack, the tutorial ends.</summary>
+    [Fact]
+    public void SeedsStepEndsWhenTheSeedMachineMakesSeeds()
+    {
+        var scene = GameScene.Build();
+        J48_Plants.Tomato(scene);
+        var pack = scene.AddItem("TomatoPack", 63, 20, GameScene.Float("Durability", 100f), GameScene.Float("GHSpeedBonus", 0f),
+            GameScene.Float("GHSeedsBonus", 0f), new ItemProperty.Value("GHSeedCount", ItemProperty.Type.Int, new ItemProperty.Int(10)), new ItemProperty.Value("GHSeedName", ItemProperty.Type.String, "TomatoSeeds"));
+        TipsHud(out var hud);
+        J92_Explosives.Markers(scene, UltimateSurvival.GUISystem.GUIController.Instance); // the step marks the seed machine
+        GameScene.Deserialized(hud);
+        var machine = J49_HarvestAndProcess.Device<Evlemex.OccupyMars.PlantSystem.SeedMachine>(scene, "SeedMachine", 2, "ContainerCombine");
+        foreach (var shelf in new[] { machine.leftCreatedItem, machine.centerCreatedItem, machine.rightCreatedItem }) // empty, as the prefab's serialized stacks
+            shelf.ItemToAdd = (SavableItem)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SavableItem));
+        var greenHouseGo = new GameObject("GreenHouse");
+        greenHouseGo.SetActive(false);
+        var greenHouse = greenHouseGo.AddComponent<Evlemex.OccupyMars.PlantSystem.GreenHouse>();
+        greenHouse.coverPlateAnimator = greenHouseGo.AddComponent<Animator>();
+        greenHouse.seedMachine = machine;
+        greenHouseGo.SetActive(true);
+        var helper = new GameObject("PlantsHelper").AddComponent<TutorialPlantsReferenceHelper>();
+        Set(helper, "greenHouse", greenHouse);
+        var room = new GameObject("Room");
+        room.SetActive(false);
+        var tutorial = room.AddComponent<NewTutorialController>();
+        Set(tutorial, "tutorialSteps", new List<TutorialBaseStep> { ScriptableObject.CreateInstance<PlantToSeedsStep>() });
+        Set(tutorial, "tutorialObjects", new List<GameObject> { helper.gameObject });
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        Frames(1);
+
+        tutorial.Init();
+        Frames(5);
+        Assert.IsType<PlantToSeedsStep>(tutorial.currentStep);
+        Assert.True(tutorial.enabled);
+        Assert.Same(machine.gameObject, tutorial.currentStep.tutorialObject);
+
+        machine.ContainerCombine.ItemHolders[0].SetItem(new SavableItem(pack, 3));
+        machine.startCombine();
+        Frames(5);
+        Assert.False(tutorial.enabled);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+    }
 }

@@ -13,11 +13,11 @@ using Xunit;
 /// deleted.</summary>
 public class J08_DeleteSave : EngineTest
 {
-    static void SaveOnDisk(string folder, string name, int minute)
+    static void SaveOnDisk(string folder, string name, int minute, GameMode mode = GameMode.Campaign)
     {
         ES2.Save(name, "SaveData/" + folder + "/GameData?tag=RealSaveName");
         ES2.Save(new RealDateES2(new DateTime(2024, 5, 1, 12, minute, 0)), "SaveData/" + folder + "/GameData?tag=RealSaveDate");
-        ES2.Save(GameMode.Campaign, "SaveData/" + folder + "/GameData?tag=GameMode");
+        ES2.Save(mode, "SaveData/" + folder + "/GameData?tag=GameMode");
     }
 
     static TextMeshProUGUI Text(GameObject parent)
@@ -27,17 +27,14 @@ public class J08_DeleteSave : EngineTest
         return go.AddComponent<TextMeshProUGUI>();
     }
 
-    [Fact]
-    public void SelectedSaveIsDeletedAndLastSaveTagMoves()
+    /// <summary>The program started and the menu's save list (SaveLoadMainMenuPanel) set up as the menu's scene holds it,
+    /// the menu started.</summary>
+    static (SaveLoadMainMenuPanel, GameObject, Evlemex.MainMenu, UIMenuManager) Menu()
     {
-        SaveOnDisk("Slot_A", "Slot A", 1);
-        SaveOnDisk("Slot_B", "Slot B", 2);
-        ES2.Save("Slot_B", "playerProfile?tag=lastSaveTag");
         // The program starts (DataManager wakes) and its start scene gives way to the menu's.
         StartScene.Register();
         EngineHost.OpenScene(StartScene.Name);
         Frames(3);
-        var dm = DataManager.Instance;
         new GameObject("Input").AddComponent<RewiredInputManager>();
 
         var panelGo = new GameObject("SaveLoadPanel");
@@ -72,6 +69,17 @@ public class J08_DeleteSave : EngineTest
         panelGo.SetActive(true);
         menuGo.SetActive(true); // the menu starts: its panels are set up a moment later
         for (int i = 0; i < 3; i++) EngineHost.Frame(0.1f);
+        return (panel, list, menu, menuManager);
+    }
+
+    [Fact]
+    public void SelectedSaveIsDeletedAndLastSaveTagMoves()
+    {
+        SaveOnDisk("Slot_A", "Slot A", 1);
+        SaveOnDisk("Slot_B", "Slot B", 2);
+        ES2.Save("Slot_B", "playerProfile?tag=lastSaveTag");
+        var (panel, list, menu, menuManager) = Menu();
+        var dm = DataManager.Instance;
 
         var buttons = list.GetComponentsInChildren<ButtonSave>();
         Assert.Equal(new[] { "Slot B", "Slot A" }, Array.ConvertAll(buttons, b => b.name)); // newest first
@@ -99,5 +107,26 @@ public class J08_DeleteSave : EngineTest
         Assert.False(menu.DeleteButton.interactable);
         Assert.False(menu.LoadButton.interactable);
         Assert.False(menu.Continue.activeSelf);
+    }
+
+    /// <summary>Two campaign saves and a free play save: the free play list shown, its save deleted, and the campaign list
+    /// shown again: the list holds the two campaign saves, on the buttons made at the start.</summary>
+    [Fact]
+    public void ButtonsAreReusedOverCategoriesAndADelete()
+    {
+        SaveOnDisk("Slot_A", "Slot A", 1);
+        SaveOnDisk("Slot_B", "Slot B", 2);
+        SaveOnDisk("Slot_F", "Slot F", 3, GameMode.FreePlay);
+        var (panel, list, _, _) = Menu();
+
+        panel.OnCategoryChange((int)GameMode.FreePlay);
+        var slotF = Assert.Single(list.GetComponentsInChildren<ButtonSave>());
+        slotF.SelectButton();
+        panel.SetLastSelected(slotF);
+        panel.DeleteSave();
+        Frames(1);
+        panel.OnCategoryChange((int)GameMode.Campaign);
+        Assert.Equal(new[] { "Slot B", "Slot A" }, Array.ConvertAll(list.GetComponentsInChildren<ButtonSave>(), b => b.name));
+        Assert.Equal(3, list.GetComponentsInChildren<ButtonSave>(true).Length); // the two shown and the prefab
     }
 }

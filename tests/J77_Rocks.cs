@@ -132,6 +132,22 @@ public class J77_Rocks : EngineTest
         Assert.Equal((2, 5), (loot[0].m_MinAmount, loot[0].m_MaxAmount));
     }
 
+    /// <summary>A cuttable rock broken by a hit that leaves nothing over for its piece: the piece, not hit again, is
+    /// saved once it has settled and is back after a load.</summary>
+    [Fact]
+    public void ABrokenCuttableRocksPieceNotHitAgainIsKeptOverALoad()
+    {
+        var scene = GameScene.NewFreePlay(false, CuttableRock);
+        scene.DataManager.ClickStartButton();
+        var rock = GameObject.Find("Kutable Basalt").GetComponent<RockDestroyer3>();
+        rock.applyDamage(1, EntityEventHandler.DamageType.Normal); // the first hit sets the rock up
+        Frames(5);
+        rock.applyDamage(rock.HP, EntityEventHandler.DamageType.Normal); // broken, with nothing over
+        for (int i = 0; i < 30; i++) EngineHost.Frame(0.1f);
+        scene.SaveAndLoad();
+        Assert.Single(Object.FindObjectsOfType<RockDestroyer3>());
+    }
+
     /// <summary>The scene's RockHolder with a Basalt rock's two parts (prefabs): "00", the whole rock with its piece's place
     /// "01", and the piece "01"; and a cuttable Basalt rock holding Iron Ore (2 to 5).</summary>
     static void CuttableRock(GameScene g)

@@ -164,4 +164,41 @@ public class J45_WorkbenchBoardRepair : EngineTest
         Assert.True(tabletTask.isCompleted);
         Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, tablets.techState);
     }
+
+    [Fact]
+    public void MissingPartWithoutSpotsIsPutAside()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("BoardTest", 95, 1, GameScene.Float("Durability", 0f), new Value("UseOnWorkbench", Type.Bool, true));
+        Assert.True(scene.Backpack.TryAddItem("BoardTest"));
+        BaseVariant variant = null;
+        var table = WorkbenchPrefab.Build(scene, t =>
+        {
+            var board = Child(t.gameObject, "BoardTest");
+            board.SetActive(false);
+            variant = board.AddComponent<BaseVariant>();
+            board.AddComponent<RotationWorkbench>();
+            GameScene.Parts(variant, "pathMask", "RepairedTabletPosition", "BluePrintCanvas");
+            for (int i = 0; i < 7; i++) // parts without spots: hot air, then put back by hand
+            {
+                var part = Child(Child(board, "Slot" + i), "Part" + i);
+                part.AddComponent<MeshRenderer>();
+                part.AddComponent<ItemInteractableWorkbench>().controller = t;
+                part.AddComponent<VariantPart>().repairProfile = new RepairProcedure { repairOrder = new List<Tool> { Tool.HotAir, Tool.Hand } };
+                Child(part, "Shadow").AddComponent<VariantShadow>();
+            }
+            t.availableVariants = new List<BaseVariant> { variant };
+            t.variantsNames = new List<string> { "BoardTest" };
+        });
+        Frames(2);
+
+        // The worn board laid out: its broken part is the missing one, put aside for the player to bring back.
+        UnityEngine.Random.InitState(3);
+        table.slotController.repairSlot.ItemHolder.SetItem(scene.Backpack.ItemHolders.Find(h => h.HasItem).CurrentItem);
+        table.slotController.CheckItemToRepair();
+        Frames(20);
+        var missing = Assert.IsType<VariantPart>(Assert.Single(variant.brokenParts));
+        Assert.True(missing.partPutAway);
+        Assert.Contains(missing, variant.relocatedParts);
+    }
 }

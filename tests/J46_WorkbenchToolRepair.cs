@@ -72,4 +72,23 @@ public class J46_WorkbenchToolRepair : EngineTest
         var taken = scene.Backpack.ItemHolders.Find(h => h.HasItem && h.CurrentItem.Name == "HandDrill").CurrentItem;
         Assert.Equal(100f, taken.GetPropertyValue("Durability").Float.Current);
     }
+
+    [Fact]
+    public void KitKeptOnlyInTheHotbarIsTakenForAssembly()
+    {
+        var scene = GameScene.Build();
+        scene.AddItem("RocketKit", 92, 5, GameScene.Float("Assembled", 20f));
+        Assert.True(scene.HotbarContainer.TryAddItem("RocketKit"));
+        var pickup = new GameObject("RocketKitPickup").AddComponent<ItemPickup>();
+        Set(pickup, "m_DefaultItem", "RocketKit");
+        var table = WorkbenchPrefab.Build(scene, t => t.assemblyController.tools = new List<ToolAssemblyPackage> { new ToolAssemblyPackage { toolType = PlayerTools.RocketKit,
+            Name = "RocketKit", Stack = 1, root = Child(t.gameObject, "KitOnTable"), pickables = new List<ItemPickup> { pickup }, animationSpots = new List<Transform>() } });
+        Frames(2);
+
+        // The kit dragged from the hotbar into the bench's slot and assembled: it is on the table and gone from the hotbar.
+        table.slotController.repairSlot.ItemHolder.SetItem(scene.HotbarContainer.ItemHolders.Find(h => h.HasItem).CurrentItem);
+        table.slotController.CheckItemToAssemble();
+        Assert.True(table.assemblyController.DuringAction());
+        Assert.Equal(0, scene.HotbarContainer.GetItemCount("RocketKit"));
+    }
 }

@@ -84,4 +84,21 @@ public class J64_WeatherSchedule : EngineTest
         for (int i = 0; i < 55; i++) EngineHost.Frame(0.1f);
         Assert.Equal(3, Object.FindObjectsOfType<Thunder2>().Length);
     }
+
+    [Fact]
+    public void WindStaysCalmAfterASolarStorm()
+    {
+        var scene = GameScene.Build(mode: GameMode.FreePlay);
+        var wind = WindManager.Instance;
+        void Tick() { int m = scene.Clock.Hour * 60 + scene.Clock.Minute + 10; scene.Clock.updateFromForce(m / 60 % 24, m % 60); Frames(7); }
+        Tick();   // the calm wind drifts off 1
+        scene.Weather.StartWeather(WeatherType.SOLAR_STORM, 5);   // from the console
+        Tick();
+        scene.Weather.StopWeather();
+        for (int i = 0; i < 3; i++)
+        {
+            Tick();
+            Assert.InRange(wind.WindRatio, 0.8f, 1.2f);   // no windy weather: no slow-down from a heavy wind
+        }
+    }
 }

@@ -41,6 +41,7 @@ public static class WorkbenchPrefab
         table.workbenchNotification.cam = table.cam;
         Parts(table.uIController.inventoryView, "itemName", "repairButton", "upgradeButton", "takeButton", "assemblyButton");
         Parts(table.uIController.toolRepairView, "itemName", "progressText", "reparingProccesText", "progressBar", "itemIcon");
+        Parts(table.uIController.toolAssemblyView, "itemName", "progressText", "assemblyProccesText", "progressBar", "itemIcon");
         table.uIController.splashView.gameObject.SetActive(false); // the monitor's views, hidden until shown
         table.uIController.repairView.gameObject.SetActive(false);
         // The bench's inventory panel: the player's inventory beside the bench's repair slot (set up when it starts).
@@ -68,6 +69,8 @@ public static class WorkbenchPrefab
         }
         table.repairController.slotController = table.slotController;
         table.repairController.uiController = table.uIController;
+        table.assemblyController.slotController = table.slotController;
+        table.assemblyController.uiController = table.uIController;
         table.slotController.uiController = table.uIController;
         table.slotController.slots = new List<WorkbenchItemSlotController> { table.repairController, table.upgradeController, table.assemblyController };
         more?.Invoke(table);

@@ -161,8 +161,10 @@ namespace UnityEngine.SceneManagement
         {
             if (d == null || !d.loaded) return;
             var scene = new Scene(d.handle);
-            foreach (var g in scene.GetRootGameObjects()) g.DestroyNow();
+            // As in the engine, the scene no longer counts as loaded while its objects are destroyed.
+            var roots = scene.GetRootGameObjects();
             d.loaded = false;
+            foreach (var g in roots) g.DestroyNow();
             if (d.name != "") EngineHost.LogSink?.Invoke("[scene] unloaded: " + d.name);
             if (s_Active == d)
             {

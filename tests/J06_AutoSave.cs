@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,5 +33,18 @@ public class J06_AutoSave : EngineTest
         Assert.True(ES2.Exists("SaveData/000_AutoSave_Campaign/GameData?tag=PlayerAndSuitParams"));
         Assert.Equal("000_AutoSave_Campaign", dm.PlayerPrefsManager.GetLastSaveTag());
         Assert.Single(Directory.GetDirectories(Path.Combine(DataPath, "SaveData")));
+    }
+
+    [Fact]
+    public void AutoSaveWhileOnTheDefaultMapGivesTheMapsBack()
+    {
+        GameScene.Build();
+        J11_RemapControls.Rewired(); // the input manager's "Default" map
+        var maps = Rewired.ReInput.players.GetPlayer(0).controllers.maps;
+        UltimateSurvivalMod.GameControllerSecond.RewiredInput.setDefaultInput(); // as sitting down does
+        var dm = DataManager.Instance;
+        dm.StartCoroutine(dm.SaveFileManager.AutoSave());
+        Frames(4);
+        Assert.True(maps.GetAllMaps().Single().enabled);
     }
 }

@@ -22,7 +22,7 @@ public class J11_RemapControls : EngineTest
         base.Dispose();
     }
 
-    static InputManager Rewired()
+    internal static InputManager Rewired()
     {
         var go = new GameObject("Rewired Input Manager");
         go.SetActive(false);

@@ -30,14 +30,20 @@ public class J60_QuestCollect : EngineTest
         return list;
     }
 
-    [Fact]
-    public void TargetsAreShownOneByOneAndProgressIsSavedAndResumed()
+    static TutorialController Tutorial()
     {
         ES2.Save(new[] { true, true, true, true, true, false }, "GameData?tag=settingsVisibleHUDComponents");
         new GameObject("Targets").AddComponent<TargetManager>();
         var tutorial = new GameObject("Tutorial").AddComponent<TutorialController>();
         tutorial.TutorialQuests = new TutorialQuest[40];
         for (int i = 0; i < 40; i++) tutorial.TutorialQuests[i] = new TutorialQuest();
+        return tutorial;
+    }
+
+    [Fact]
+    public void TargetsAreShownOneByOneAndProgressIsSavedAndResumed()
+    {
+        var tutorial = Tutorial();
 
         var a = Chain("A", 2);
         var b = Chain("B", 1);
@@ -83,5 +89,19 @@ public class J60_QuestCollect : EngineTest
         Object.DestroyImmediate(a2[1]);
         Assert.Equal(new List<int> { 2, 1 }, ES2.LoadList<int>(Key));
         Assert.Equal(3, again.collectProgress);
+    }
+
+    [Fact]
+    public void LeavingTheSceneCollectsNothing()
+    {
+        var tutorial = Tutorial();
+        MakeQuest(new[] { Chain("A", 2), Chain("B", 1) });
+        Frames(1);
+        tutorial.currID = (int)TutorialController.QuestName.Hydrophonics;
+        tutorial.StartQuest();
+
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu"); // the player quits to the menu
+        Frames(1);
+        Assert.False(ES2.Exists(Key));
     }
 }

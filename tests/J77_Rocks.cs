@@ -119,11 +119,7 @@ public class J77_Rocks : EngineTest
     [Fact]
     public void ABrokenCuttableRocksPieceKeepsItsOreRangeOverALoad()
     {
-        var scene = GameScene.NewFreePlay(false, CuttableRock);
-        scene.DataManager.ClickStartButton();
-        var rock = GameObject.Find("Kutable Basalt").GetComponent<RockDestroyer3>();
-        rock.applyDamage(1, EntityEventHandler.DamageType.Normal); // the first hit sets the rock up
-        Frames(5);
+        var (scene, rock) = CuttableRockHitOnce();
         rock.applyDamage(rock.maxHP + 1000, EntityEventHandler.DamageType.Normal); // broken: the piece gets the rest of the hit
         Frames(20);
         Assert.NotNull(Object.FindObjectOfType<RockDestroyer3>());
@@ -137,15 +133,22 @@ public class J77_Rocks : EngineTest
     [Fact]
     public void ABrokenCuttableRocksPieceNotHitAgainIsKeptOverALoad()
     {
-        var scene = GameScene.NewFreePlay(false, CuttableRock);
-        scene.DataManager.ClickStartButton();
-        var rock = GameObject.Find("Kutable Basalt").GetComponent<RockDestroyer3>();
-        rock.applyDamage(1, EntityEventHandler.DamageType.Normal); // the first hit sets the rock up
-        Frames(5);
+        var (scene, rock) = CuttableRockHitOnce();
         rock.applyDamage(rock.HP, EntityEventHandler.DamageType.Normal); // broken, with nothing over
         for (int i = 0; i < 30; i++) EngineHost.Frame(0.1f);
         scene.SaveAndLoad();
         Assert.Single(Object.FindObjectsOfType<RockDestroyer3>());
+    }
+
+    /// <summary>Free play with the cuttable rock, started, and the rock hit once (the first hit sets the rock up).</summary>
+    static (GameScene, RockDestroyer3) CuttableRockHitOnce()
+    {
+        var scene = GameScene.NewFreePlay(false, CuttableRock);
+        scene.DataManager.ClickStartButton();
+        var rock = GameObject.Find("Kutable Basalt").GetComponent<RockDestroyer3>();
+        rock.applyDamage(1, EntityEventHandler.DamageType.Normal);
+        Frames(5);
+        return (scene, rock);
     }
 
     /// <summary>The scene's RockHolder with a Basalt rock's two parts (prefabs): "00", the whole rock with its piece's place

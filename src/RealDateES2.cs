@@ -1,11 +1,15 @@
 using System;
 
 /// <summary>
+/// Storing date time as an int numbers.
 /// Holds a date as separate whole-second fields for saving. Milliseconds and DateTimeKind are lost.
 /// </summary>
 [Serializable]
 public class RealDateES2
 {
+    /// <summary>
+    /// Values from current date and time.
+    /// </summary>
     public int second;
     public int minute;
     public int hour;

@@ -11,6 +11,9 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
         event Action OnDeviceActivated;
         event Action OnDeviceDeactivated;
         DevicePowerUsageController PowerUsageController { get; }
+        /// <summary>
+        /// One method with a bool covers both turning the device on and turning it off.
+        /// </summary>
         void Activate(bool activate);
         bool IsActivated { get; }
     }

@@ -160,6 +160,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
     public class TerrainSpawnedObjectNotMonoES2
     {
         public CordsES2 cords;
+        [Tooltip("If do not reload after save, data will be resetted on loading game.")]
         public bool resetDataAfterLoad;
         public int ID;
 

@@ -28,7 +28,7 @@ namespace Evlemex.OccupyMars.Core
             // 100 gives 100 * 2 * 0.03 = 6.
             mass =
                 Mathf.RoundToInt(
-                    (float)mass *
+                    mass *
                     (float)(3 - Freeplay.Data.FreeplayStartConditions.WEALTH_RESOURCES) *
                     0.03f);
             return mass;

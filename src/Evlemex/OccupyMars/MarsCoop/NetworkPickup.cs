@@ -62,7 +62,7 @@ namespace Evlemex.OccupyMars.MarsCoop
             pickup.OnDestroyed.AddListener(OnPickupDestroyed);
             initialized = true;
 
-            if (holdingPlayerId == (long)NetworkClient.localPlayer.netId)
+            if (holdingPlayerId == NetworkClient.localPlayer.netId)
             {
                 roomManager.LocalPlayer.GiveAuthority(this);
                 return;
@@ -86,7 +86,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         private void OnHoldingPlayerUpdated(int oldValue, int newValue)
         {
             if (newValue == -1) return;
-            if (newValue != ((long)NetworkClient.localPlayer.netId))
+            if (newValue != NetworkClient.localPlayer.netId)
             {
                 pickup.gameObject.SetActive(false);
             }
@@ -96,7 +96,7 @@ namespace Evlemex.OccupyMars.MarsCoop
         {
             MarsCoopLog.Log(this, "On pickup destroyed");
 
-            if (draggingPlayerId == ((long)NetworkClient.localPlayer.netId))
+            if (draggingPlayerId == NetworkClient.localPlayer.netId)
             {
                 MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null, null);
             }
@@ -167,7 +167,7 @@ namespace Evlemex.OccupyMars.MarsCoop
 
         void OnDestroy()
         {
-            if (draggingPlayerId == ((long)NetworkClient.localPlayer.netId))
+            if (draggingPlayerId == NetworkClient.localPlayer.netId)
             {
                 MarsCoopManager.Instance.NetworkPlayer.ObjectsInHands.UpdateHoldItem(null, null);
             }

@@ -57,12 +57,12 @@ namespace Evlemex.OccupyMars.PlantSystem
         {
             // Float division keeps the ratio from truncating to zero. For example, 6 fruit models
             // with 2 of 4 fruit gives 6 - 3 = 3 models to disable.
-            return fruits.Count - (int)((float)actualFruitCount / (float)maxFruitCount * (float)fruits.Count);
+            return fruits.Count - (int)(actualFruitCount / (float)maxFruitCount * fruits.Count);
         }
 
         public int howManyFruitsEnable(int actualFruitCount, int maxFruitCount)
         {
-            return (int)((float)actualFruitCount / (float)maxFruitCount * (float)fruits.Count);
+            return (int)(actualFruitCount / (float)maxFruitCount * fruits.Count);
         }
 
         public override void OnInteract(PlayerEventHandler player)

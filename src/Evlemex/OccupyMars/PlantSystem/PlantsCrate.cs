@@ -246,7 +246,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 					Plant currentPlant = mySlots[i].currentPlant;
 					// Each elapsed update costs 10 durability, clamped to 0..defaultDurability.
 					// From 100, 3 updates leave 70 and 12 updates leave 0.
-					currentPlant.setDurability(Mathf.Clamp(currentPlant.getDurability() + -10f * (float)howManyTimes, 0f, currentPlant.defaultDurability));
+					currentPlant.setDurability(Mathf.Clamp(currentPlant.getDurability() + -10f * howManyTimes, 0f, currentPlant.defaultDurability));
 				}
 			}
 		}

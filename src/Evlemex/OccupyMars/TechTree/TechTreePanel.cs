@@ -532,7 +532,7 @@ namespace Evlemex.OccupyMars.TechTree
         public void EnableTechTreePanel(CategoryType categoryType)
         {
             OnCategoryChange(categoryType);
-            uiManager.ChangeTree(GetIndexOfCategory((CategoryType)categoryType));
+            uiManager.ChangeTree(GetIndexOfCategory(categoryType));
         }
 
         /// <summary>

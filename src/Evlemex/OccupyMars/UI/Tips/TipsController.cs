@@ -473,7 +473,7 @@ namespace Evlemex.OccupyMars.UI.Tips
             SwapToTips();
             if (waitingTips.Count > 0)
             {
-                yield return new WaitForSeconds((float)waitingTips.Peek().showTime);
+                yield return new WaitForSeconds(waitingTips.Peek().showTime);
             }
             else
             {

@@ -943,7 +943,7 @@ public partial class HelmetGUI : MonoBehaviour
             unistorm.Year = gameDateCopy.year;
             // Same time-of-day fraction as in onLoad, so the restored hour and minute match the
             // sky position.
-            UniStormSystem.Instance.m_TimeFloat = ((float)GameControllerSecond.unistorm.Hour / 24f) + ((float)GameControllerSecond.unistorm.Minute / 1440f);
+            UniStormSystem.Instance.m_TimeFloat = (GameControllerSecond.unistorm.Hour / 24f) + (GameControllerSecond.unistorm.Minute / 1440f);
             OnChanged_Day();
             OnChanged_Hour();
             GameControllerSecond.unistorm.TimeFlow = UniStormSystem.EnableFeature.Enabled;
@@ -987,7 +987,7 @@ public partial class HelmetGUI : MonoBehaviour
                 GameControllerSecond.unistorm.Year = uniDate.year;
                 // UniStorm time of day as a 0–1 fraction. Example: 18:30 gives 18/24 + 30/1440 =
                 // 0.75 + 0.0208 = 0.7708.
-                UniStormSystem.Instance.m_TimeFloat = ((float)GameControllerSecond.unistorm.Hour / 24f) + ((float)GameControllerSecond.unistorm.Minute / 1440f);
+                UniStormSystem.Instance.m_TimeFloat = (GameControllerSecond.unistorm.Hour / 24f) + (GameControllerSecond.unistorm.Minute / 1440f);
                 OnChanged_Day();
                 OnChanged_Hour();
                 // After a load the clock is left stopped here. LoadDateCopy is the path shown that

@@ -353,7 +353,7 @@ public class PieceParameters : PieceVitals
             // allocating a list per renderer. Only the first material whose name contains
             // "BuildingEmiss" is taken from each renderer.
             emissionMaterials.Clear();
-            ((Renderer)emissonMesh).GetMaterials(emissionMaterials);
+            emissonMesh.GetMaterials(emissionMaterials);
             for (int j = 0; j < emissionMaterials.Count; j++)
             {
                 if (emissionMaterials[j].name.Contains("BuildingEmiss"))
@@ -443,7 +443,7 @@ public class PieceParameters : PieceVitals
             damageController.Init(this);
             // healthFactor is the share of hull damages still intact. Example: 10 damages with 2
             // damaged gives 0.8.
-            healthFactor = (float)(damageController.allDamages.Count - damageController.DamagedCount) / (float)damageController.allDamages.Count;
+            healthFactor = (damageController.allDamages.Count - damageController.DamagedCount) / (float)damageController.allDamages.Count;
             previousHealth = Entity.Health.Get();
         }
         else
@@ -517,7 +517,7 @@ public class PieceParameters : PieceVitals
         {
             Material mat = null;
             emissionMaterials.Clear();
-            ((Renderer)emissonMesh).GetMaterials(emissionMaterials);
+            emissonMesh.GetMaterials(emissionMaterials);
             for (int j = 0; j < emissionMaterials.Count; j++)
             {
                 if (emissionMaterials[j].name.Contains("BuildingEmiss"))
@@ -569,7 +569,7 @@ public class PieceParameters : PieceVitals
         {
             Material mat = null;
             emissionMaterials.Clear();
-            ((Renderer)emissonMesh).GetMaterials(emissionMaterials);
+            emissonMesh.GetMaterials(emissionMaterials);
             for (int j = 0; j < emissionMaterials.Count; j++)
             {
                 if (emissionMaterials[j].name.Contains("BuildingEmiss"))
@@ -915,7 +915,7 @@ public class PieceParameters : PieceVitals
         // max 200 health stops at 140. The factor follows the hull damages open now.
         if (damageController != null)
         {
-            healthFactor = (float)(damageController.allDamages.Count - damageController.DamagedCount) / (float)damageController.allDamages.Count;
+            healthFactor = (damageController.allDamages.Count - damageController.DamagedCount) / (float)damageController.allDamages.Count;
         }
         if (Entity.Health.Get() + healthEventData.Delta > m_MaxHealth * healthFactor && healthEventData.Delta > 0)
         {

@@ -155,7 +155,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 		{
 			// In FreePlay, usage scales with the consumption setting: setting 0 halves
 			// EnergyUsage, 1 keeps it, and 2 gives 1.5 times.
-			this.energyUsage = (float)(FreeplayStartConditions.CONSUMPTION_PARAMETERS + 1) * (this.EnergyUsage / 2f);
+			this.energyUsage = (FreeplayStartConditions.CONSUMPTION_PARAMETERS + 1) * (this.EnergyUsage / 2f);
 		}
 		else
 		{
@@ -207,7 +207,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 	public void UpdateParams(int duration)
 	{
 		int steps = duration / 10;
-		float usage = this.energyUsage * (float)steps;
+		float usage = this.energyUsage * steps;
 		// With sleepLimit set, a drain that would end below 15% of maxEnergy clamps energy to 15%
 		// instead. Example: maxEnergy 60 gives a floor of 9. If energy is already below the floor,
 		// it is left as it is.
@@ -708,7 +708,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 		// tick, multiplied by howManyTimes.
 		if (this.radiation.Get() > this.radiationBorderValue && (!UltimateSurvival.MonoSingleton<UltimateSurvival.GameController>.Instance.getHeavySuitWorn() || UltimateSurvival.MonoSingleton<PlayerAndSuitParams>.Instance.energy.Get() <= 0f))
 		{
-			UltimateSurvival.GameController.LocalPlayer.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-((this.radiation.Get() - this.radiationBorderValue) / 20f) * (float)howManyTimes, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Radiation, true);
+			UltimateSurvival.GameController.LocalPlayer.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-((this.radiation.Get() - this.radiationBorderValue) / 20f) * howManyTimes, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Radiation, true);
 		}
 	}
 
@@ -1261,7 +1261,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 		{
 			return 0f;
 		}
-		float energyPerBattery = this.maxEnergy / (float)this.batteryItemContainer.ItemHolders.Count;
+		float energyPerBattery = this.maxEnergy / this.batteryItemContainer.ItemHolders.Count;
 		for (int i = 0; i < this.batteryItemContainer.ItemHolders.Count; i++)
 		{
 			if (this.batteryItemContainer.ItemHolders[i].HasItem)
@@ -1307,7 +1307,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 			return;
 		}
 		float remainingEnergy = energyToSet;
-		float energyPerBattery = this.maxEnergy / (float)this.batteryItemContainer.ItemHolders.Count;
+		float energyPerBattery = this.maxEnergy / this.batteryItemContainer.ItemHolders.Count;
 		for (int i = 0; i < this.batteryItemContainer.ItemHolders.Count; i++)
 		{
 			if (this.batteryItemContainer.ItemHolders[i].HasItem && index != i)
@@ -1347,7 +1347,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 			return this.maxEnergy;
 		}
 		float maxValue = 0f;
-		float energyPerBattery = this.maxEnergy / (float)this.batteryItemContainer.ItemHolders.Count;
+		float energyPerBattery = this.maxEnergy / this.batteryItemContainer.ItemHolders.Count;
 		for (int i = 0; i < this.batteryItemContainer.ItemHolders.Count; i++)
 		{
 			if (this.batteryItemContainer.ItemHolders[i].HasItem)

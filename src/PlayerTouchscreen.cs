@@ -104,7 +104,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     GameController.WorldCamera.GetComponent<WorldCamera>().SetUICameraDeepth(1);
     this.opened = true;
     CameraBlend.instance.ResetBlend(false);
-    if (GameController.LocalPlayer.SelectedDragableObject.Get() != (UnityEngine.Object) null)
+    if (GameController.LocalPlayer.SelectedDragableObject.Get() != null)
       GameController.LocalPlayer.SelectedDragableObject.Get().EndDragFunctionWrap();
     MonoSingleton<GameController>.Instance.InteractablesManager.enabled = false;
     DataManager.Instance.SaveFileManager.TakeScreenshot();
@@ -141,7 +141,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     else
       MonoSingleton<SoundManager>.Instance.PlayClip(MonoSingleton<SoundManager>.Instance.envSounds, MonoSingleton<SoundManager>.Instance.envClips, 4, false);
     GameControllerSecond.TargetManager.HideAllTargets();
-    if ((UnityEngine.Object) this.camerToggler == (UnityEngine.Object) null)
+    if (this.camerToggler == null)
       this.camerToggler = GameController.LocalPlayer.GetComponent<CameraTypeToggler>();
     this.PipboyChangePanelGroup.EnableGroup("Idle");
     MonoSingleton<GameControllerSecond>.Instance.PlayerRemoteRangeObjectsIdGenerated = false;
@@ -155,7 +155,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     while (this.actor.GetBool(Keys.PlayerAnimatorKeys.CROUCH))
     {
       this.actor.SetBool(Keys.PlayerAnimatorKeys.CROUCH, false);
-      yield return (object) new WaitForSeconds(0.05f);
+      yield return new WaitForSeconds(0.05f);
     }
     this.actor.SetBool(Keys.PlayerAnimatorKeys.PIPBOY_LOOK_START, true);
   }
@@ -175,7 +175,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     MonoSingleton<Touchscreen>.Instance.enableCameraPauseMenu(this.transform, this.touchscreenTransition, this.touchscreenAngles, this.gameObject, this.movingTime, this.FOV);
     MonoSingleton<SoundManager>.Instance.PlayClip(MonoSingleton<SoundManager>.Instance.envSounds, MonoSingleton<SoundManager>.Instance.envClips, 4, false);
     MonoSingleton<SoundManager>.Instance.MuteSourcesForPause(true);
-    if ((UnityEngine.Object) this.camerToggler == (UnityEngine.Object) null)
+    if (this.camerToggler == null)
       this.camerToggler = GameController.LocalPlayer.GetComponent<CameraTypeToggler>();
     MonoSingleton<TipsController>.Instance.HidePanel();
     MonoSingleton<GameControllerSecond>.Instance.PauseMenuManager.EnablePauseMenuPanel();
@@ -187,7 +187,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     }
     catch
     {
-      UnityEngine.Debug.LogError((object) "Target manager error");
+      UnityEngine.Debug.LogError("Target manager error");
     }
   }
 
@@ -205,7 +205,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     GameController.Crossair.m_CurrentCrosshair.SetActive(this.LastCrosshairState);
     GameController.Crossair.RefreshCrosshair();
     MonoSingleton<GameControllerSecond>.Instance.PauseMenuManager.DisablePauseMenuPanel();
-    if ((bool) (UnityEngine.Object) this.camerToggler)
+    if ((bool) this.camerToggler)
       this.camerToggler.RefreshMouseLook();
     GameControllerSecond.TargetManager.ShowAllTargets();
     // The tips panel comes back only during a tutorial with the HUD enabled.
@@ -225,7 +225,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     MonoSingleton<Touchscreen>.Instance.enableCameraTutorialMenu(this.transform, this.touchscreenTransition, this.touchscreenAngles, this.gameObject, this.movingTime, this.FOV);
     GameControllerSecond.RewiredInput.setTouchscreenInput();
     GameControllerSecond.TargetManager.HideAllTargets();
-    if ((UnityEngine.Object) this.camerToggler == (UnityEngine.Object) null)
+    if (this.camerToggler == null)
       this.camerToggler = GameController.LocalPlayer.GetComponent<CameraTypeToggler>();
     MonoSingleton<GameControllerSecond>.Instance.TutorialMenuManager.EnableTutorialPanel(keyTranslation);
     GameController.LocalPlayer.GetComponent<PlayerInputHandler>().IsDuringTutorialMenu = true;
@@ -241,9 +241,9 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     GameController.Crossair.m_CurrentCrosshair.SetActive(true);
     GameControllerSecond.RewiredInput.setPlayerMovementInput();
     GameControllerSecond.TargetManager.ShowAllTargets();
-    if ((UnityEngine.Object) this.camerToggler == (UnityEngine.Object) null)
+    if (this.camerToggler == null)
       this.camerToggler = GameController.LocalPlayer.GetComponent<CameraTypeToggler>();
-    if ((bool) (UnityEngine.Object) this.camerToggler)
+    if ((bool) this.camerToggler)
       this.camerToggler.RefreshMouseLook();
     GameController.LocalPlayer.GetComponent<PlayerInputHandler>().IsDuringTutorialMenu = false;
   }
@@ -258,14 +258,14 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
   private IEnumerator ResetRaycastDataEnumerator()
   {
     // Waits two frames before clearing the raycast target.
-    yield return (object) null;
-    yield return (object) null;
+    yield return null;
+    yield return null;
     RaycastData raycastData = GameController.LocalPlayer.RaycastData.Get();
     if ((bool) raycastData)
     {
       if (raycastData.ObjectIsInteractable)
         raycastData.InteractableObject.OnRaycastEnd(GameController.LocalPlayer);
-      GameController.LocalPlayer.RaycastData.Set((RaycastData) null);
+      GameController.LocalPlayer.RaycastData.Set(null);
     }
   }
 
@@ -305,9 +305,9 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     if (!this.canChange)
       return;
     GameControllerSecond.helmetGUI.HelmetAllViews.RefreshAllViewCanvases();
-    if ((bool) (UnityEngine.Object) MonoSingleton<GameControllerSecond>.Instance)
+    if ((bool) MonoSingleton<GameControllerSecond>.Instance)
       MonoSingleton<GameControllerSecond>.Instance.InsideAreaController.ResetPlayerTriggerAreasCounter();
-    UnityEngine.Debug.LogError((object) "Closing pipboy stared");
+    UnityEngine.Debug.LogError("Closing pipboy stared");
     if (!GameController.controllerGUI.ItemContextMenu.Window.WindowFullyClosed())
       GameController.controllerGUI.ItemContextMenu.Window.InstantClose();
     if (!GameController.controllerGUI.ItemContextCounterMenu.Window.WindowFullyClosed())
@@ -323,7 +323,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     PlayerInputHandler.restoreDelegate();
     PlayerInputHandler.OnCancel -= new PlayerInputHandler.InputEvents(this.Hide);
     GameControllerSecond.InvokePipboyClose();
-    UnityEngine.Debug.LogError((object) "Closing pipboy in progress");
+    UnityEngine.Debug.LogError("Closing pipboy in progress");
     this.canvas.SetActive(false);
     MonoSingleton<Touchscreen>.Instance.disableCamera(this.movingTime);
     this.actor.SetBool(Keys.PlayerAnimatorKeys.PIPBOY_LOOK_START, false);
@@ -333,25 +333,25 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
       HotbarVisible.SetVisible(false);
     MonoSingleton<RGBcontroller>.Instance.UpdateKeysLists();
     GameController.Crossair.m_CurrentCrosshair.SetActive(true);
-    UnityEngine.Debug.LogError((object) "Closing pipboy almost ended");
+    UnityEngine.Debug.LogError("Closing pipboy almost ended");
     this.StartCoroutine(this.Refresh(PipboyRaiseState.Hide.ToString()));
     GameControllerSecond.TargetManager.ShowAllTargets();
     // Runs once the lowering tween ends (movingTime, 0.6 s by default) to finish the close.
     this.Invoke("makeSure", this.movingTime);
-    if ((bool) (UnityEngine.Object) this.camerToggler)
+    if ((bool) this.camerToggler)
       this.camerToggler.RefreshMouseLook();
     MonoSingleton<PlayerDayCycle>.Instance.dustMaskStartPlayerTouchscreenHide(this.movingTime);
     this.PipboyChangePanelGroup.DisableLastGroupCheckIsRemote();
     this.opened = false;
     MonoSingleton<GameControllerSecond>.Instance.PlayerRemoteRangeObjectsIdGenerated = false;
-    UnityEngine.Debug.LogError((object) "Closing pipboy ended");
+    UnityEngine.Debug.LogError("Closing pipboy ended");
   }
 
   private void SetInterfaceVisible(bool visible)
   {
     foreach (CanvasFade canvasFade in this._canvasFade)
     {
-      if ((UnityEngine.Object) canvasFade != (UnityEngine.Object) null)
+      if (canvasFade != null)
         canvasFade.ChangeFade(visible);
     }
   }
@@ -362,14 +362,14 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     while ((double) MonoSingleton<SoundManager>.Instance.musicAudio.volume < 1.0)
     {
       MonoSingleton<SoundManager>.Instance.musicAudio.volume += 0.2f * Time.deltaTime * 2f;
-      yield return (object) null;
+      yield return null;
     }
   }
 
   private IEnumerator Refresh(string action)
   {
     MonoSingleton<GameEvents>.Instance.CallOnPipboyRaised(action);
-    yield return (object) new WaitForSeconds(this.movingTime + 0.2f);
+    yield return new WaitForSeconds(this.movingTime + 0.2f);
     this.canChange = true;
   }
 
@@ -380,7 +380,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     GameController.WorldCamera.GetComponent<WorldCamera>().SetUICameraDeepth(0);
     this.toolCamera.clearFlags = CameraClearFlags.Depth;
     // The camera goes back under forcePos only when the player is not lying or sitting.
-    if ((UnityEngine.Object) this.forcePos != (UnityEngine.Object) null && !GameController.LocalPlayer.Lie.Active && !GameController.LocalPlayer.Sit.Active && !GameController.LocalPlayer.SitIdle.Active)
+    if (this.forcePos != null && !GameController.LocalPlayer.Lie.Active && !GameController.LocalPlayer.Sit.Active && !GameController.LocalPlayer.SitIdle.Active)
     {
       Camera.main.transform.SetParent(this.forcePos);
       Camera.main.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
@@ -410,12 +410,12 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
   /// </summary>
   public void ChangingCameraPosRotForTouchScreen()
   {
-    float aspectRatio = (float) Math.Round((double) ((float) Screen.width / (float) Screen.height), 2);
+    float aspectRatio = (float) Math.Round((double) (Screen.width / (float) Screen.height), 2);
     float smallestDifference = 10f;
-    PlayerTouchscreen.ResolutionBreakPoints closestBreakPoint = (PlayerTouchscreen.ResolutionBreakPoints) null;
+    PlayerTouchscreen.ResolutionBreakPoints closestBreakPoint = null;
     foreach (PlayerTouchscreen.ResolutionBreakPoints breakPoint in this.resolutions)
     {
-      if ((double) aspectRatio == (double) breakPoint.screenAspectRatio)
+      if ((double) aspectRatio == breakPoint.screenAspectRatio)
       {
         closestBreakPoint = breakPoint;
         break;

@@ -313,7 +313,7 @@ public class QuestDisplayer : MonoBehaviour
         }
         if (mission.objectivesFormat != null)
         {
-            for (int i = 0; i < (int)mission.objectivesFormat.formats.Count; i++)
+            for (int i = 0; i < mission.objectivesFormat.formats.Count; i++)
             {
                 KeyValuePair<string, float> pair = mission.objectivesFormat.GetPairAtIndex(i);
                 if (str.Contains(pair.Key))

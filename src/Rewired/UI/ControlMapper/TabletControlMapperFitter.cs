@@ -59,7 +59,7 @@ namespace Rewired.UI.ControlMapper {
         }
 
         int GetClosestBreakPointIndex() {
-            float aspectRatio = (float)Screen.width / (float)Screen.height;
+            float aspectRatio = Screen.width / (float)Screen.height;
             float aspectDiff = float.PositiveInfinity;
             int index = 0;
             for(int i = 0; i < breakPoints.Length; i++) {

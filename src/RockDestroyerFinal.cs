@@ -121,7 +121,7 @@ public class RockDestroyerFinal : BaseRockDestroyer
             return;
         }
         
-        if (((ISaveHelper)MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper).Exists(GetDetachedSaveTag()))
+        if (MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper.Exists(GetDetachedSaveTag()))
         {
             OnMined(EntityEventHandler.DamageType.Natural);
         }
@@ -399,10 +399,10 @@ public class RockDestroyerFinal : BaseRockDestroyer
         try
         {
             if (MonoSingleton<GameControllerSecond>.Instance != null
-                && !((ISaveHelper)MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper).Exists(GetDetachedSaveTag()))
+                && !MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper.Exists(GetDetachedSaveTag()))
             {
                 // I'am not sure, is this necessary
-                ((ISaveHelper)MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper).Save(GetDetachedSaveTag(), true);
+                MonoSingleton<GameControllerSecond>.Instance.EnvironmentDataSaveHelper.Save(GetDetachedSaveTag(), true);
             }
 
             DetachFromRock();

@@ -295,7 +295,7 @@ public class Trailer : MonoBehaviour
         this.StartCoroutine(this.PlaySound());
         // AfterDropManageSemiTrailerType still reads ConnectedObject and WhatIsConnected. Both are
         // therefore cleared only after it runs.
-        this.ConnectedObject.SetParent((Transform) null);
+        this.ConnectedObject.SetParent(null);
         this.ConnectedObjectCollider.enabled = true;
         this.ConnectedObjectRigidbody.useGravity = true;
         this.ConnectedObjectRigidbody.isKinematic = false;

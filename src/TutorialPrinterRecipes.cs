@@ -351,7 +351,7 @@ public class TutorialPrinterRecipes : MonoBehaviour
 		blueprintsButtons.AddRange(shredderPanel.craftingList.GetComponentsInChildren<RecipeSlot>());
 		for (int i = 0; i < blueprintsButtons.Count; i++)
 		{
-			if (((Object)blueprintsButtons[i]).name.Contains(name))
+			if (blueprintsButtons[i].name.Contains(name))
 			{
 				ActivateButton(blueprintsButtons[i]);
 			}

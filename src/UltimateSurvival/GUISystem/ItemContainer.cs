@@ -653,10 +653,10 @@ namespace UltimateSurvival.GUISystem {
                 // Both locals read the same Durability value. floatPropertyDefault is given
                 // Default as Current and written back only when it differs from the re-read
                 // current value. Otherwise the method returns before any repair kit is used.
-                ItemProperty.Float floatPropertyDefault = (ItemProperty.Float) inspectedDragElement.CurrentItem.GetPropertyValue("Durability").Float;
-                ItemProperty.Float floatPropertyCurrent = (ItemProperty.Float) inspectedDragElement.CurrentItem.GetPropertyValue("Durability").Float;
+                ItemProperty.Float floatPropertyDefault = inspectedDragElement.CurrentItem.GetPropertyValue("Durability").Float;
+                ItemProperty.Float floatPropertyCurrent = inspectedDragElement.CurrentItem.GetPropertyValue("Durability").Float;
                 floatPropertyDefault.Current = floatPropertyCurrent.Default;
-                floatPropertyCurrent = (ItemProperty.Float) inspectedDragElement.CurrentItem.GetPropertyValue("Durability").Float;
+                floatPropertyCurrent = inspectedDragElement.CurrentItem.GetPropertyValue("Durability").Float;
                 if (Mathf.Approximately(floatPropertyCurrent.Current, floatPropertyDefault.Current)) {
                     return;
                 }
@@ -1144,10 +1144,10 @@ namespace UltimateSurvival.GUISystem {
         {
             var hasDurabilityBeforeWither = item.HasProperty("DurabilityBeforeWither");
             if (hasDurabilityBeforeWither)
-                updatedDurabilityBeforeWither = (ItemProperty.Float) item.GetPropertyValue("DurabilityBeforeWither").Float;
+                updatedDurabilityBeforeWither = item.GetPropertyValue("DurabilityBeforeWither").Float;
             else
                 updatedDurabilityBeforeWither = default(ItemProperty.Float);
-            var durability = (ItemProperty.Float) item.GetPropertyValue("Durability").Float;
+            var durability = item.GetPropertyValue("Durability").Float;
             // Zero means "work out the count from the stored UpdateDate". Any other value is used
             // as given, but simulationDate is still refreshed from UpdateDate so the stored date
             // moves forward.

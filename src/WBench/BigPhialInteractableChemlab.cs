@@ -131,8 +131,8 @@ namespace WBench
             else
             {
                 ChangeDescription("BigPhial");
-                (bigPhial as BigPhialChemlab).moistured = false;
-                (bigPhial as BigPhialChemlab).currentContent.Clear();
+                bigPhial.moistured = false;
+                bigPhial.currentContent.Clear();
             }
         }
 

@@ -59,11 +59,11 @@ public class CableSystemFreezeTube : CableSystemFreeze
     {
         InitList();
         NumSegments = NumberOfNodes - 1;
-        int num = NumSegments + 1;
+        int nodeCount = NumSegments + 1;
 
         // Each existing node is replaced by a fresh prefab instance. The new node copies the world
         // position, name and free/attached state, and then the old node is destroyed.
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < nodeCount; i++)
         {
             Transform tempTransform = GameObject.Instantiate(PrefabNode, Vector3.zero, Quaternion.identity);
             var oldPos = CableNodes[i].transform.position;
@@ -484,9 +484,9 @@ public class CableSystemFreezeTube : CableSystemFreeze
     {
         if (!IsStoped)
         {
-            int num = NumSegments + 1;
+            int nodeCount = NumSegments + 1;
             int startNumOfNodes = 0;
-            int endNumOfNodes = num;
+            int endNumOfNodes = nodeCount;
             if (freezeFromStart)
             {
                 startNumOfNodes += numberOfFreezed - 1;
@@ -496,8 +496,8 @@ public class CableSystemFreezeTube : CableSystemFreeze
             else
             {
                 endNumOfNodes = endNumOfNodes - (numberOfFreezed - 1);
-                if (endNumOfNodes > num)
-                    endNumOfNodes = num;
+                if (endNumOfNodes > nodeCount)
+                    endNumOfNodes = nodeCount;
             }
             for (int i = startNumOfNodes; i < endNumOfNodes; i++)
             {

@@ -47,14 +47,14 @@ public class BuildStepByStepBase : MonoBehaviour
         List<int> values = new List<int>();
         for (int i = 0; i < m_BuildStage.m_RequiredComponents.Count; i++)
         {
-            int val;
-            // val counts only what reached the main inventory or hotbar. Units dropped on the
+            int addedAmount;
+            // addedAmount counts only what reached the main inventory or hotbar. Units dropped on the
             // ground are not included, so the notification can show less than the required amount.
-            AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, m_BuildStage.m_RequiredComponents[i].m_ComonentsAmmount,out val);
-            if (val > 0)
+            AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, m_BuildStage.m_RequiredComponents[i].m_ComonentsAmmount,out addedAmount);
+            if (addedAmount > 0)
             {
                 items.Add(m_BuildStage.m_RequiredComponents[i].m_Components);
-                values.Add(val);
+                values.Add(addedAmount);
             }
         }
         MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(items, values));
@@ -313,10 +313,10 @@ public class BuildStepByStepBase : MonoBehaviour
             // the notification.
             if (value > 0)
             {
-                int val;
-                AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value, out val);
+                int addedAmount;
+                AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value, out addedAmount);
                 itemData.Add(m_BuildStage.m_RequiredComponents[i].m_Components);
-                amount.Add(val + valueNext);
+                amount.Add(addedAmount + valueNext);
             }
         }
         MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(itemData, amount));
@@ -344,10 +344,10 @@ public class BuildStepByStepBase : MonoBehaviour
             int valueNext = 0;
             if (value > 0)
             {
-                int val;
-                AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value, out val);
+                int addedAmount;
+                AddItemToInventory(m_BuildStage.m_RequiredComponents[i].m_Components, value, out addedAmount);
                 itemData.Add(m_BuildStage.m_RequiredComponents[i].m_Components);
-                amount.Add(val + valueNext);
+                amount.Add(addedAmount + valueNext);
             }
         }
         MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(itemData, amount));

@@ -482,15 +482,15 @@ namespace Evlemex.OccupyMars.PlantSystem
         public override void changeAnimState()
         {
             if (!ItemToAdd) { Debug.Log("Not ItemToAdd in PlantLastStageItemPickup"); return; }
-            var t = ItemToAdd.GetPropertyValue("GHGrowStatus");
-            if (t != null)
+            var growStatus = ItemToAdd.GetPropertyValue("GHGrowStatus");
+            if (growStatus != null)
             {
-                var val = t.FloatRange;
+                var growRange = growStatus.FloatRange;
                 // Normalised animation time is (Current - Min) / (Max - Min). For example, Min 0,
                 // Max 120 and Current 30 gives 0.25.
-                anim.Play("Grow", 0, (val.Current - val.Min) / (val.Max - val.Min));
+                anim.Play("Grow", 0, (growRange.Current - growRange.Min) / (growRange.Max - growRange.Min));
 
-                if (Mathf.Approximately(val.Current, val.Max))
+                if (Mathf.Approximately(growRange.Current, growRange.Max))
                 {
                     activateFruits();
                 }

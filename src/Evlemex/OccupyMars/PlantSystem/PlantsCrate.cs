@@ -38,8 +38,8 @@ namespace Evlemex.OccupyMars.PlantSystem
 		{ 
 			base.Awake();
 			// Indicators are initialised before any OnEnable can switch their visibility.
-			foreach (var c in mySlots)
-				c.plotIndicator.Init();
+			foreach (var slot in mySlots)
+				slot.plotIndicator.Init();
 		}
 
 		protected override void Start()
@@ -199,14 +199,14 @@ namespace Evlemex.OccupyMars.PlantSystem
 				nameText.text = Language.Get(it.TranslationName);
 				// Durability is shown as a truncated whole percent; 45.6 becomes 45. "F2" on an
 				// int always prints ".00".
-				int a = (int)(mySlots[currentSlotIndex].currentPlant.getDurability() / mySlots[currentSlotIndex].currentPlant.defaultDurability * 100);
-				durText.text = a.ToString("F2") + " %";
-				int b = (int)(mySlots[currentSlotIndex].currentPlant.grainBonus * 100);
-				grainText.text = b.ToString("F2") + " %";
-				int c = (int)(mySlots[currentSlotIndex].currentPlant.speedBonus * 100);
-				speedText.text = c.ToString("F2") + " %";
-				int d = (int)(mySlots[currentSlotIndex].currentPlant.seedsBonus * 100);
-				seedText.text = d.ToString("F2") + " %";
+				int durabilityPercent = (int)(mySlots[currentSlotIndex].currentPlant.getDurability() / mySlots[currentSlotIndex].currentPlant.defaultDurability * 100);
+				durText.text = durabilityPercent.ToString("F2") + " %";
+				int grainBonusPercent = (int)(mySlots[currentSlotIndex].currentPlant.grainBonus * 100);
+				grainText.text = grainBonusPercent.ToString("F2") + " %";
+				int speedBonusPercent = (int)(mySlots[currentSlotIndex].currentPlant.speedBonus * 100);
+				speedText.text = speedBonusPercent.ToString("F2") + " %";
+				int seedsBonusPercent = (int)(mySlots[currentSlotIndex].currentPlant.seedsBonus * 100);
+				seedText.text = seedsBonusPercent.ToString("F2") + " %";
 			}
 		}
 		#endregion

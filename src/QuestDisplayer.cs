@@ -303,27 +303,27 @@ public class QuestDisplayer : MonoBehaviour
         {
             return "!BK- " + mission.name;
         }
-        string str = "";
-        str = Language.Get(mission.objectiveText);
-        if (str.Contains("..") && mission.completionType == WayOfCompletion.Build)
+        string objective = "";
+        objective = Language.Get(mission.objectiveText);
+        if (objective.Contains("..") && mission.completionType == WayOfCompletion.Build)
         {
             // For Build missions, ".." becomes the first building value, so "Build..panels" with 3
             // gives "Build 3 panels". buildingValue needs at least one entry.
-            str = str.Replace("..", " " + mission.buildingValue[0].ToString() + " ");
+            objective = objective.Replace("..", " " + mission.buildingValue[0].ToString() + " ");
         }
         if (mission.objectivesFormat != null)
         {
             for (int i = 0; i < mission.objectivesFormat.formats.Count; i++)
             {
                 KeyValuePair<string, float> pair = mission.objectivesFormat.GetPairAtIndex(i);
-                if (str.Contains(pair.Key))
+                if (objective.Contains(pair.Key))
                 {
                     // Each format key is replaced by its value padded with spaces.
-                    str = str.Replace(pair.Key, " " + pair.Value.ToString() + " ");
+                    objective = objective.Replace(pair.Key, " " + pair.Value.ToString() + " ");
                 }
             }
         }
 
-        return str;
+        return objective;
     }
 }

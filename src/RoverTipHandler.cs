@@ -25,10 +25,10 @@ public abstract class RoverTipHandler : MonoBehaviour
     public static bool checkMoveForeach(List<RayBox> rayBoxes){
         // Starts as true, so an empty list means the move is allowed.
         bool result = true;
-        foreach(RayBox b in rayBoxes){
+        foreach(RayBox rayBox in rayBoxes){
             // Any single hit blocks the move, so the loop stops at the first RayBox that reports
             // one and skips the rest.
-            if(b.raycast()){
+            if(rayBox.raycast()){
                 result = false; break;
             }
         }

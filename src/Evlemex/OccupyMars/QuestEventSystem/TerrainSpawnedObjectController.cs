@@ -37,9 +37,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
             int? saveVersion = DataManager.Instance.SaveFileManager.SaveVersion;
             if (DataManager.isLoadData && saveVersion.HasValue)
             {
-                int? num = saveVersion;
-                int num2 = 42;
-                if (num.GetValueOrDefault() == num2 & num.HasValue)
+                if (saveVersion == 42)
                 {
                     if (MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.SaveIDManager.TryGetTerrainSpawnedObjectOfID(id) != null)
                     {

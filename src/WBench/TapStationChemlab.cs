@@ -111,10 +111,10 @@ namespace WBench
 			}
 			// Runs from 0 to 1 over duration * 2. Mathf.Lerp clamps it, so at duration 1 and 1.5 s
 			// elapsed: rate 22.5, emission 0.375.
-			float num = (Time.time - dioxideStartTime) / (duration * 2f);
-			dioxideEmission.rateOverTime =Mathf.Lerp(0f, 30f, num);
-			dioxideTapLight.material.SetFloat("_Emission", Mathf.Lerp(0f, 0.5f, num));
-			if (num >= 1)
+			float elapsedFraction = (Time.time - dioxideStartTime) / (duration * 2f);
+			dioxideEmission.rateOverTime =Mathf.Lerp(0f, 30f, elapsedFraction);
+			dioxideTapLight.material.SetFloat("_Emission", Mathf.Lerp(0f, 0.5f, elapsedFraction));
+			if (elapsedFraction >= 1)
 			{
 				processFillDioxide = false;
 				dioxideSpot.currentPhial.MakeInteractable(controller: true);
@@ -187,10 +187,10 @@ namespace WBench
 		{
 			// The light goes up five times faster than the tap fill. With duration 1 it is at full
 			// 0.5 after 0.2 s, while _FillBottom takes the whole second to reach 0.643.
-			float num = (Time.time - startTime) / duration;
-			waterRenderer.material.SetFloat("_FillBottom", Mathf.Lerp(0f, 0.643f, num));
-			waterTapLight.material.SetFloat("_Emission", Mathf.Lerp(0f, 0.5f, num * 5f));
-			if (num >= 1)
+			float elapsedFraction = (Time.time - startTime) / duration;
+			waterRenderer.material.SetFloat("_FillBottom", Mathf.Lerp(0f, 0.643f, elapsedFraction));
+			waterTapLight.material.SetFloat("_Emission", Mathf.Lerp(0f, 0.5f, elapsedFraction * 5f));
+			if (elapsedFraction >= 1)
 			{
 				progress = TapStationProgress.FillingPhial;
 				startTime = Time.time;
@@ -199,10 +199,10 @@ namespace WBench
 
 		public void FillingPhialStage()
 		{
-			float num = (Time.time - startTime) / duration;
+			float elapsedFraction = (Time.time - startTime) / duration;
 			// The phial content rises to 0.7 during this stage.
-			waterSpot.currentPhial.testRenderer.material.SetFloat("_Fill", Mathfx.Lerp(0f, 0.7f, num));
-			if (num >= 1)
+			waterSpot.currentPhial.testRenderer.material.SetFloat("_Fill", Mathfx.Lerp(0f, 0.7f, elapsedFraction));
+			if (elapsedFraction >= 1)
 			{
 				progress = TapStationProgress.PhialAlmostFilled;
 				startTime = Time.time;
@@ -211,11 +211,11 @@ namespace WBench
 
 		public void PhialAlmostFilledStage()
 		{
-			float num = (Time.time - startTime) / duration;
-			waterRenderer.material.SetFloat("_Fill", Mathf.Lerp(1f, 0.538f, num));
+			float elapsedFraction = (Time.time - startTime) / duration;
+			waterRenderer.material.SetFloat("_Fill", Mathf.Lerp(1f, 0.538f, elapsedFraction));
 			// The phial goes from 0.7 to 0.91 while the tap level drops from 1 to 0.538.
-			waterSpot.currentPhial.testRenderer.material.SetFloat("_Fill", Mathfx.Sinerp(0.7f, 0.91f, num));
-			if (num >= 1)
+			waterSpot.currentPhial.testRenderer.material.SetFloat("_Fill", Mathfx.Sinerp(0.7f, 0.91f, elapsedFraction));
+			if (elapsedFraction >= 1)
 			{
 				// Tap materials go back to their resting values so the next fill starts from the
 				// same state.

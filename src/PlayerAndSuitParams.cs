@@ -376,15 +376,15 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 	/// it later falls below. A level exactly equal to warningLevel does neither. indexOfAlertClip
 	/// indexes alertsClips.
 	/// </summary>
-	private void CheckWarningConditions(ref bool flag, float warningLevel, float currnetOxygenLevel, int indexOfAlertClip)
+	private void CheckWarningConditions(ref bool isArmed, float warningLevel, float currnetOxygenLevel, int indexOfAlertClip)
 	{
-		if (!flag && currnetOxygenLevel > warningLevel)
+		if (!isArmed && currnetOxygenLevel > warningLevel)
 		{
-			flag = true;
+			isArmed = true;
 		}
-		if (flag && currnetOxygenLevel < warningLevel)
+		if (isArmed && currnetOxygenLevel < warningLevel)
 		{
-			flag = false;
+			isArmed = false;
 			UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[indexOfAlertClip], 0f);
 		}
 	}
@@ -393,19 +393,19 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 	/// Same hysteresis, but shows a text message instead. It runs only once auto-change is
 	/// unlocked, and only when no spare battery is in the inventory or hotbar.
 	/// </summary>
-	private void CheckWarningConditions(ref bool flag, float warningLevel, float currnetOxygenLevel, KeyTranslation textToDisplay)
+	private void CheckWarningConditions(ref bool isArmed, float warningLevel, float currnetOxygenLevel, KeyTranslation textToDisplay)
 	{
 		if (!this.autoChangeUnlocked)
 		{
 			return;
 		}
-		if (!flag && currnetOxygenLevel > warningLevel)
+		if (!isArmed && currnetOxygenLevel > warningLevel)
 		{
-			flag = true;
+			isArmed = true;
 		}
-		if (flag && currnetOxygenLevel < warningLevel)
+		if (isArmed && currnetOxygenLevel < warningLevel)
 		{
-			flag = false;
+			isArmed = false;
 			SavableItem savableItem = null;
 			if (!this.GetBattery(out savableItem))
 			{

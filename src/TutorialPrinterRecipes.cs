@@ -109,10 +109,10 @@ public class TutorialPrinterRecipes : MonoBehaviour
 	{
 		if (ES2.Exists("GameData?tag=ProgressCrusherPanel"))
 		{
-			bool[] array = ES2.LoadArray<bool>("GameData?tag=ProgressCrusherPanel");
-			isWaitForPrint = array[0];
-			wasPrinted = array[1];
-			isWaitForSwap = array[2];
+			bool[] savedProgress = ES2.LoadArray<bool>("GameData?tag=ProgressCrusherPanel");
+			isWaitForPrint = savedProgress[0];
+			wasPrinted = savedProgress[1];
+			isWaitForSwap = savedProgress[2];
 		}
 	}
 
@@ -179,13 +179,13 @@ public class TutorialPrinterRecipes : MonoBehaviour
 	private void PreparePanel()
 	{
 		panelIsLock = true;
-		Button[] array;
+		Button[] buttonsToDeactivate;
 		switch (progressPanel)
 		{
 		case 0:
 		{
-			array = new Button[5] { resourcesButton, trailersButton, printingButton, plusButton, minusButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[5] { resourcesButton, trailersButton, printingButton, plusButton, minusButton };
+			DeactivateButtons(buttonsToDeactivate);
 			// Matches by substring. Every slot whose name contains the text is tried, but only the
 			// first is highlighted.
 			ActiveRecipeSlot("Well");
@@ -201,47 +201,47 @@ public class TutorialPrinterRecipes : MonoBehaviour
 			}
 			break;
 		case 2:
-			array = new Button[1] { AddButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[1] { AddButton };
+			DeactivateButtons(buttonsToDeactivate);
 			DeactiveRecipeSlot();
 			// PrintingEnd only advances while this flag is set.
 			isWaitForPrint = true;
 			break;
 		case 3:
-			array = new Button[6] { trailerChoiseButton, manageButton, swapButton, arrowButton, resourcesButton, printingButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[6] { trailerChoiseButton, manageButton, swapButton, arrowButton, resourcesButton, printingButton };
+			DeactivateButtons(buttonsToDeactivate);
 			ActivateButton(trailersButton);
 			break;
 		case 4:
-			array = new Button[1] { trailersButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[1] { trailersButton };
+			DeactivateButtons(buttonsToDeactivate);
 			ActivateButton(trailerChoiseButton);
 			break;
 		case 5:
-			array = new Button[1] { trailerChoiseButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[1] { trailerChoiseButton };
+			DeactivateButtons(buttonsToDeactivate);
 			ActivateButton(manageButton);
 			break;
 		case 6:
-			array = new Button[1] { manageButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[1] { manageButton };
+			DeactivateButtons(buttonsToDeactivate);
 			ActivateButton(arrowButton);
 			break;
 		case 7:
-			array = new Button[1] { arrowButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[1] { arrowButton };
+			DeactivateButtons(buttonsToDeactivate);
 			ActivateButton(trailersButton);
 			break;
 		case 8:
-			array = new Button[1] { trailersButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[1] { trailersButton };
+			DeactivateButtons(buttonsToDeactivate);
 			ActivateButton(swapButton);
 			isWaitForSwap = true;
 			break;
 		case 9:
 		{
-			array = new Button[1] { swapButton };
-			DeactivateButtons(array);
+			buttonsToDeactivate = new Button[1] { swapButton };
+			DeactivateButtons(buttonsToDeactivate);
 			break;
 		}
 		case 10:
@@ -301,13 +301,12 @@ public class TutorialPrinterRecipes : MonoBehaviour
 			button.targetGraphic.color = activeCol;
 			button.onClick.AddListener(OnClickActiveButton);
 			currentActiveButton = button;
-			Text componentInChildren = button.GetComponentInChildren<Text>();
-			if ((bool)componentInChildren)
+			Text buttonText = button.GetComponentInChildren<Text>();
+			if ((bool)buttonText)
 			{
-				componentInChildren.color = activeCol;
+				buttonText.color = activeCol;
 			}
-			Image[] componentsInChildren = button.transform.GetComponentsInChildren<Image>();
-			foreach (Image image in componentsInChildren)
+			foreach (Image image in button.transform.GetComponentsInChildren<Image>())
 			{
 				image.color = activeCol;
 			}
@@ -332,13 +331,12 @@ public class TutorialPrinterRecipes : MonoBehaviour
 				buttons[i].onClick.RemoveListener(OnClickActiveButton);
 			}
 			buttons[i].targetGraphic.color = deactivCol;
-			Text componentInChildren = buttons[i].GetComponentInChildren<Text>();
-			if ((bool)componentInChildren)
+			Text buttonText = buttons[i].GetComponentInChildren<Text>();
+			if ((bool)buttonText)
 			{
-				componentInChildren.color = deactivCol;
+				buttonText.color = deactivCol;
 			}
-			Image[] componentsInChildren = buttons[i].transform.GetComponentsInChildren<Image>();
-			foreach (Image image in componentsInChildren)
+			foreach (Image image in buttons[i].transform.GetComponentsInChildren<Image>())
 			{
 				image.color = deactivCol;
 			}
@@ -388,13 +386,12 @@ public class TutorialPrinterRecipes : MonoBehaviour
 				blueprintsButtons[i].interactable = true;
 			}
 			blueprintsButtons[i].targetGraphic.color = normalCol;
-			Text componentInChildren = blueprintsButtons[i].GetComponentInChildren<Text>();
-			if ((bool)componentInChildren)
+			Text buttonText = blueprintsButtons[i].GetComponentInChildren<Text>();
+			if ((bool)buttonText)
 			{
-				componentInChildren.color = normalCol;
+				buttonText.color = normalCol;
 			}
-			Image[] componentsInChildren = blueprintsButtons[i].transform.GetComponentsInChildren<Image>();
-			foreach (Image image in componentsInChildren)
+			foreach (Image image in blueprintsButtons[i].transform.GetComponentsInChildren<Image>())
 			{
 				image.color = normalCol;
 			}
@@ -403,22 +400,22 @@ public class TutorialPrinterRecipes : MonoBehaviour
 
 	private void ClearButtons()
 	{
-		Button[] array = new Button[10] { resourcesButton, trailersButton, printingButton, AddButton, plusButton, minusButton, trailerChoiseButton, manageButton, arrowButton, swapButton };
-		for (int i = 0; i < array.Length; i++)
+		Button[] allButtons = new Button[10] { resourcesButton, trailersButton, printingButton, AddButton, plusButton, minusButton, trailerChoiseButton, manageButton, arrowButton, swapButton };
+		for (int i = 0; i < allButtons.Length; i++)
 		{
-			if (array[i] == null)
+			if (allButtons[i] == null)
 			{
 				continue;
 			}
-			array[i].interactable = true;
-			if (array[i].targetGraphic.color == activeCol)
+			allButtons[i].interactable = true;
+			if (allButtons[i].targetGraphic.color == activeCol)
 			{
-				array[i].onClick.RemoveListener(OnClickActiveButton);
+				allButtons[i].onClick.RemoveListener(OnClickActiveButton);
 			}
-			array[i].targetGraphic.color = normalCol;
-			if ((bool)array[i].GetComponentInChildren<Text>())
+			allButtons[i].targetGraphic.color = normalCol;
+			if ((bool)allButtons[i].GetComponentInChildren<Text>())
 			{
-				array[i].GetComponentInChildren<Text>().color = normalCol;
+				allButtons[i].GetComponentInChildren<Text>().color = normalCol;
 			}
 		}
 	}

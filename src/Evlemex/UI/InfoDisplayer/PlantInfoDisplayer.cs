@@ -22,11 +22,10 @@ namespace Evlemex.UI.InfoDisplayer
         {
             base.InitPanel(stats);
             plantName.text = stats.plant.ItemToAdd.TranslationName;
-            string s = stats.plant.speciesName;
             ItemData item;
             // The icon is looked up in the inventory database by species name, not by the item
             // that is added.
-            MonoSingleton<InventoryController>.Instance.Database.FindItemByName(s, out item);
+            MonoSingleton<InventoryController>.Instance.Database.FindItemByName(stats.plant.speciesName, out item);
             plantAvatar.sprite = item.Icon;
             // The branches fill different numbers of lines. Clearing every line stops lines from a
             // previously viewed plant from remaining.

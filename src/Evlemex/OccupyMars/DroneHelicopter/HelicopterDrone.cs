@@ -483,9 +483,9 @@ namespace Evlemex.OccupyMars.DroneHelicopter
             {
                 yield return waitPeriod;
 
-                bool value = CheckGround();
+                bool isOnGround = CheckGround();
 
-                if (!value)
+                if (!isOnGround)
                 {
                     body.isKinematic = false;
 
@@ -495,7 +495,7 @@ namespace Evlemex.OccupyMars.DroneHelicopter
                     }
                 }
 
-                blockGroundRotation = value;
+                blockGroundRotation = isOnGround;
             }
         }
 

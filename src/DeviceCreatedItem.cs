@@ -192,13 +192,13 @@ public class DeviceCreatedItem : InteractableObject, ISynchronizedComponent
 		deviceCreatedItemNetworkParameters = parameters;
 		// Incoming parameters replace the local ones. The item is replaced only when the payload
 		// carries one, while the enabled flag is always applied.
-		bool value = parameters[0].Values[0].BoolVal.Value;
+		bool isEnabled = parameters[0].Values[0].BoolVal.Value;
 		if (parameters[1].Values[0].HasValue)
 		{
 			ItemToAdd = NetworkParameterHelper.GetSaveableItemFromParameter(parameters[1], out var _);
 		}
 		// Activating or deactivating runs OnEnable or OnDisable, which sends the state out again
 		// once the synchronizer is initialized.
-		base.gameObject.SetActive(value);
+		base.gameObject.SetActive(isEnabled);
 	}
 }

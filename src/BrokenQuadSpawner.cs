@@ -48,7 +48,7 @@ public class BrokenQuadSpawner : MonoBehaviour
         float curDistance = 999999999999;
         float curDistanceTemp = 0;
 
-        int value = -1;
+        int closestIndex = -1;
 
         for (int i = 0; i < brokenQuadSpawners.Count; i++)
         {
@@ -56,13 +56,13 @@ public class BrokenQuadSpawner : MonoBehaviour
             if(curDistanceTemp < curDistance)
             {
                 curDistance = curDistanceTemp;
-                value = i;
+                closestIndex = i;
             }
         }
 
-        if(value > -1)
+        if(closestIndex > -1)
         {
-            brokenQuadSpawners[value].SpawnQuad();
+            brokenQuadSpawners[closestIndex].SpawnQuad();
         }
     }
 

@@ -1016,8 +1016,7 @@ public partial class HelmetGUI : MonoBehaviour
         try
         {
             saveIconTransparencyChanger.Enable();
-            DateES2 eS2 = new DateES2(GameControllerSecond.unistorm);
-            ES2.Save(eS2, "EnviroData?tag=UniDate");
+            ES2.Save(new DateES2(GameControllerSecond.unistorm), "EnviroData?tag=UniDate");
         }
         catch (Exception ex)
         {
@@ -1036,8 +1035,7 @@ public partial class HelmetGUI : MonoBehaviour
         {
             if (!ES2.Exists("EnviroData?tag=UniStartDate"))
             {
-                DateES2 eS2 = new DateES2(GameControllerSecond.unistorm);
-                ES2.Save(eS2, "EnviroData?tag=UniStartDate");
+                ES2.Save(new DateES2(GameControllerSecond.unistorm), "EnviroData?tag=UniStartDate");
             }
         }
         catch (Exception ex)

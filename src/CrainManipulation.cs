@@ -1719,7 +1719,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		while (i <= 50)
 		{
 			yield return new WaitForSeconds(0.01f);
-			indicator.material.SetColor("_JawColor", new Color(0f, 1f, 0f, (float)(50 - i) / 50f));
+			indicator.material.SetColor("_JawColor", new Color(0f, 1f, 0f, (50 - i) / 50f));
 			int num = i;
 			i = num + 1;
 		}
@@ -1954,7 +1954,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				// Grabs the first touched object that Point0 has counted at least 5 times, whose
 				// stored value is at least 27 and more than 10 above the jaw opening. Example:
 				// with value 40, the jaws must have closed below 30.
-				if (keyValuePair.Key >= 5 && this.objToParnt == null && keyValuePair.Value >= 27 && (float)keyValuePair.Value > this.GrabberOpenValue + 10f)
+				if (keyValuePair.Key >= 5 && this.objToParnt == null && keyValuePair.Value >= 27 && keyValuePair.Value > this.GrabberOpenValue + 10f)
 				{
 					Rigidbody component = this.grabberClosingKeys[i].GetComponent<Rigidbody>();
 					if (component == null)
@@ -2415,8 +2415,8 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 					{
 						// Keyboard axes are scaled to plus or minus 2 (inputStepCount / 2). The
 						// mouse or stick axes use CRANE_SENSITIVITY and the invert settings.
-						float num = inputVarRoverCrain.moveHorizontal * (float)this.inputStepCount / 2f;
-						float num2 = inputVarRoverCrain.moveVertical * (float)this.inputStepCount / 2f;
+						float num = inputVarRoverCrain.moveHorizontal * this.inputStepCount / 2f;
+						float num2 = inputVarRoverCrain.moveVertical * this.inputStepCount / 2f;
 						float num3 = inputVarRoverCrain.noKeyboardMoveHorizontal * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT_HORIZONTAL ? -1f : 1f);
 						float num4 = inputVarRoverCrain.noKeyboardMoveVertical * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT ? -1f : 1f);
 						float num5 = inputVarRoverCrain.noKeyboardMoveVerticalArm2 * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT ? -1f : 1f);
@@ -2509,19 +2509,19 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 								{
 									if (num > 0f)
 									{
-										num10 += Mathf.Clamp(num * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 2));
+										num10 += Mathf.Clamp(num * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 									}
 									if (num < 0f)
 									{
-										num10 -= Mathf.Clamp(-num * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 2));
+										num10 -= Mathf.Clamp(-num * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 									}
 									if (num2 < 0f)
 									{
-										num14 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+										num14 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
 									else if (num2 > 0f)
 									{
-										num14 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+										num14 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
 								}
 								else if (inputVarRoverCrain.endRotationModifier)
@@ -2530,19 +2530,19 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 									{
 										if (num < 0f)
 										{
-											num16 -= Mathf.Clamp(-num * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num16 -= Mathf.Clamp(-num * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 										else if (num > 0f)
 										{
-											num16 += Mathf.Clamp(num * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num16 += Mathf.Clamp(num * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 										if (num2 < 0f)
 										{
-											num18 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num18 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 										else if (num2 > 0f)
 										{
-											num18 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num18 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 									}
 								}
@@ -2550,19 +2550,19 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 								{
 									if (num > 0f)
 									{
-										num7 += Mathf.Clamp(num * 30f * Time.deltaTime, 0f, (float)this.inputStepCount);
+										num7 += Mathf.Clamp(num * 30f * Time.deltaTime, 0f, this.inputStepCount);
 									}
 									if (num < 0f)
 									{
-										num7 -= Mathf.Clamp(-num * 30f * Time.deltaTime, 0f, (float)this.inputStepCount);
+										num7 -= Mathf.Clamp(-num * 30f * Time.deltaTime, 0f, this.inputStepCount);
 									}
 									if (num2 < 0f)
 									{
-										num11 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+										num11 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
 									else if (num2 > 0f)
 									{
-										num11 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+										num11 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
 								}
 								if (MonoSingleton<CrainManipulation>.Instance.remoteController != null && MonoSingleton<CrainManipulation>.Instance.remoteController.LockedCamera || GameControllerSecond.cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.TPP || this.noKeyboardInputEnabled)
@@ -2573,19 +2573,19 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 										{
 											if (num3 < 0f)
 											{
-												num17 -= Mathf.Clamp(-num3 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+												num17 -= Mathf.Clamp(-num3 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
 											else if (num3 > 0f)
 											{
-												num17 += Mathf.Clamp(num3 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+												num17 += Mathf.Clamp(num3 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
 											if (num4 < 0f)
 											{
-												num19 -= Mathf.Clamp(-num4 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+												num19 -= Mathf.Clamp(-num4 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
 											else if (num4 > 0f)
 											{
-												num19 += Mathf.Clamp(num4 * 30f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+												num19 += Mathf.Clamp(num4 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
 										}
 									}
@@ -2593,35 +2593,35 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 									{
 										if (num3 > 0f)
 										{
-											num8 += Mathf.Clamp(num3 * 7.5f * Time.deltaTime, 0f, (float)this.inputStepCount);
+											num8 += Mathf.Clamp(num3 * 7.5f * Time.deltaTime, 0f, this.inputStepCount);
 										}
 										if (num3 < 0f)
 										{
-											num8 -= Mathf.Clamp(-num3 * 7.5f * Time.deltaTime, 0f, (float)this.inputStepCount);
+											num8 -= Mathf.Clamp(-num3 * 7.5f * Time.deltaTime, 0f, this.inputStepCount);
 										}
 										if (num6 > 0f)
 										{
-											num12 += Mathf.Clamp(num6 * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 2));
+											num12 += Mathf.Clamp(num6 * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 										}
 										if (num6 < 0f)
 										{
-											num12 -= Mathf.Clamp(-num6 * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 2));
+											num12 -= Mathf.Clamp(-num6 * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 										}
 										if (num5 < 0f)
 										{
-											num15 -= Mathf.Clamp(-num5 * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num15 -= Mathf.Clamp(-num5 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 										else if (num5 > 0f)
 										{
-											num15 += Mathf.Clamp(num5 * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num15 += Mathf.Clamp(num5 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 										if (num4 < 0f)
 										{
-											num13 -= Mathf.Clamp(-num4 * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num13 -= Mathf.Clamp(-num4 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 										else if (num4 > 0f)
 										{
-											num13 += Mathf.Clamp(num4 * 4f * Time.deltaTime, 0f, (float)(this.inputStepCount - 1));
+											num13 += Mathf.Clamp(num4 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 									}
 								}
@@ -2634,22 +2634,22 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 								float num23 = num14 + num13;
 								float num24 = num16 + num17;
 								float num25 = num18 + num19;
-								num20 = Mathf.Clamp(num20, (float)(-(float)this.inputStepCount) + 0.01f, (float)this.inputStepCount - 0.01f);
-								num21 = Mathf.Clamp(num21, (float)(-(float)this.inputStepCount) + 2.01f, (float)this.inputStepCount - 2.01f);
-								num22 = Mathf.Clamp(num22, (float)(-(float)this.inputStepCount) + 1.01f, (float)this.inputStepCount - 1.01f);
-								num23 = Mathf.Clamp(num23, (float)(-(float)this.inputStepCount) + 1.01f, (float)this.inputStepCount - 1.01f);
-								num24 = Mathf.Clamp(num24, (float)(-(float)this.inputStepCount) + 1.01f, (float)this.inputStepCount - 1.01f);
-								num25 = Mathf.Clamp(num25, (float)(-(float)this.inputStepCount) + 1.01f, (float)this.inputStepCount - 1.01f);
+								num20 = Mathf.Clamp(num20, -(float)this.inputStepCount + 0.01f, this.inputStepCount - 0.01f);
+								num21 = Mathf.Clamp(num21, -(float)this.inputStepCount + 2.01f, this.inputStepCount - 2.01f);
+								num22 = Mathf.Clamp(num22, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
+								num23 = Mathf.Clamp(num23, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
+								num24 = Mathf.Clamp(num24, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
+								num25 = Mathf.Clamp(num25, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
 								// The frame's motion is split into 1 + floor(largest delta)
 								// substeps. Example: a 3.5 degree turn gives 4 substeps of 0.875
 								// each.
 								int num26 = 1 + (int)Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Abs(num21), Mathf.Abs(num20)), Mathf.Abs(num24)), Mathf.Abs(num22)), Mathf.Abs(num23)), Mathf.Abs(num25));
-								float num27 = num20 / (float)num26;
-								float num28 = num21 / (float)num26;
-								float num29 = num22 / (float)num26;
-								float value = num23 / (float)num26;
-								float num30 = num24 / (float)num26;
-								float num31 = num25 / (float)num26;
+								float num27 = num20 / num26;
+								float num28 = num21 / num26;
+								float num29 = num22 / num26;
+								float value = num23 / num26;
+								float num30 = num24 / num26;
+								float num31 = num25 / num26;
 								// Between substeps, forceSetCrainSimple poses the transforms so
 								// the ray boxes test each intermediate pose; a blocked check stops
 								// only that joint's substep. The last substep's pose is left to

@@ -162,7 +162,7 @@ public class FoodProcessingUnit : ChangePanel, IPoweredDevice
         InputEnabled = false;
 
         // Clears the UI selection only when this unit is the active change panel.
-        if (GameControllerSecond.Instance && GameControllerSecond.MasterChangePanel == ((ChangePanel)this)) {
+        if (GameControllerSecond.Instance && GameControllerSecond.MasterChangePanel == this) {
             EventSystem.current.SetSelectedGameObject(null);
         }
 

@@ -217,7 +217,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
                 return;
             if (SubstanceType == global::SubstanceType.Methane)
             {
-                (BrokenFX.GetComponent<ExplosionMethane>() as ExplosionMethane).Explode();
+                BrokenFX.GetComponent<ExplosionMethane>().Explode();
                 return;
             }
             if (currentHP < 100)

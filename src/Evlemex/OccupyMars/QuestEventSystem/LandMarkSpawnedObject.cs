@@ -235,7 +235,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
         /// </summary>
         public LandMarkSpawnedObjectController()
         {
-            if ((int?)DataManager.Instance.SaveFileManager.SaveVersion < 41)
+            if (DataManager.Instance.SaveFileManager.SaveVersion < 41)
             {
                 saveIDForLoad = "EnviroData?tag=LandMarkObjectList";
             }

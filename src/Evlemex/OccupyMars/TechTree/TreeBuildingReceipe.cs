@@ -36,7 +36,7 @@ namespace Evlemex.OccupyMars.TechTree
 
             // For StayIn the record is the player's stay time, so taskRequirement is compared
             // against time rather than a count.
-            currentValue = (float)dict.GetRecordValue(buildName).value;
+            currentValue = dict.GetRecordValue(buildName).value;
         }
 
         public override bool CheckReceipeConditions()

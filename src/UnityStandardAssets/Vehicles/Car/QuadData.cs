@@ -63,7 +63,7 @@ namespace UnityStandardAssets.Vehicles.Car
             // same key, so the two must change together. The second argument records whether the
             // local player is parented to this quad.
             ES2.Save(new QuadDataES2_V18(transform, UltimateSurvival.GameController.LocalPlayer.transform.parent == transform,
-                (LightVehicleBatteryController)ed.batteryController, ed.jetController,
+                ed.batteryController, ed.jetController,
                 GetComponent<UnitVitals>(), ed, ed.BoardController, this, vehicleReset, vehicleId, IsUnlocked), Enabler.identifier + VehicleId);
             // Reset data goes under its own key with an "AdditionalData" suffix.
             ES2.Save(new AdditionalLightVehicleDataES2(vehicleReset), Enabler.identifier + VehicleId + "AdditionalData");

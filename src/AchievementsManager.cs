@@ -197,20 +197,20 @@ public class AchievementsManager : MonoBehaviour {
         {
             dumbWaysStatus[(int)type] = true;
             ES2.Save(dumbWaysStatus, "playerProfile?tag=DumpWaysStatus");
-            int num = 0;
+            int recordedTypeCount = 0;
             for(int i = 0; i < (int) DumpWaysDead.Count; i++)
             {
                 if (dumbWaysStatus[i])
                 {
-                    num += 1;
+                    recordedTypeCount += 1;
                 }
             }
 
-            if (num < (int) DumpWaysDead.Count)
+            if (recordedTypeCount < (int) DumpWaysDead.Count)
             {
                 if (SDKFacade.Instance.Initialized)
                 {
-                    SDKFacade.Instance.SetAchievementProgress(Achievement.NEW_ACHIEVEMENT_DUMB_WAYS, num, (int) DumpWaysDead.Count);
+                    SDKFacade.Instance.SetAchievementProgress(Achievement.NEW_ACHIEVEMENT_DUMB_WAYS, recordedTypeCount, (int) DumpWaysDead.Count);
                 }
             }
             else

@@ -29,10 +29,10 @@ public class ConnectPlugStepHotbarInfo : TutorialBaseStep
         base.UpdateStep();
 
         // If the item is not in the hotbar (-1), the last known or serialized slot is kept.
-        var temp = ItemHotbarSlot(itemName);
-        if (temp != -1 && hotbarSlot != temp)
+        var itemSlot = ItemHotbarSlot(itemName);
+        if (itemSlot != -1 && hotbarSlot != itemSlot)
         {
-            hotbarSlot = temp;
+            hotbarSlot = itemSlot;
         }
         UpdateText();
 

@@ -20,12 +20,12 @@ namespace Evlemex.OccupyMars.Scripts.Car
 
         public override bool DoesOverlapOtherVehicles()
         {
-            Quaternion simux = Quaternion.Euler(transform.eulerAngles);
+            Quaternion boxRotation = Quaternion.Euler(transform.eulerAngles);
             
             // The box is centred at position plus offset in world space, so offset does not turn
             // with the vehicle. The box itself does rotate with the vehicle, and its half extents
             // are size/2. Hits beyond the shared buffer's capacity are dropped.
-            var count = Physics.OverlapBoxNonAlloc(transform.position + offset, size / 2, GameControllerSecond.MemoryBuffer.OverlapCast, simux, layerMask);
+            var count = Physics.OverlapBoxNonAlloc(transform.position + offset, size / 2, GameControllerSecond.MemoryBuffer.OverlapCast, boxRotation, layerMask);
             
             var result = false;
             for (int i = 0; i < count; i++)

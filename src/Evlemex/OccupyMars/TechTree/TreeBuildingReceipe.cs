@@ -166,12 +166,12 @@ namespace Evlemex.OccupyMars.TechTree
         /// Arguments are ignored; the recheck reads statistics again rather than using the event
         /// data.
         /// </summary>
-        public void invokeEvent(string a)
+        public void invokeEvent(string buildingId)
         {
             techToEvents.checkRecipe(this);
         }
 
-        public void invokeEvent(string a, float b)
+        public void invokeEvent(string buildingId, float stayTime)
         {
             techToEvents.checkRecipe(this);
         }

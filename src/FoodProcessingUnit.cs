@@ -350,8 +350,8 @@ public class FoodProcessingUnit : ChangePanel, IPoweredDevice
             {
                 // For an exact multiple, one center item carries the whole batch as its stack
                 // count.
-                SavableItem savItem0 = new SavableItem(foodData, foodProductStacks);
-                centerCreatedItem.ItemToAdd = savItem0;
+                SavableItem centerItem = new SavableItem(foodData, foodProductStacks);
+                centerCreatedItem.ItemToAdd = centerItem;
                 if (foodPackagePickupQuestActive)
                 {
                     centerCreatedItem.ItemToAdd.QuestItem = true;
@@ -365,16 +365,16 @@ public class FoodProcessingUnit : ChangePanel, IPoweredDevice
                 // With a remainder and at least one full package, the left item gets the full
                 // packages as its stack and the right item gets the remainder. For example, 450
                 // gives 400 and 50, and 850 gives 800 and 50.
-                SavableItem savItem1 = new SavableItem(foodData, foodProductStacks);
+                SavableItem leftItem = new SavableItem(foodData, foodProductStacks);
                 ItemData foodData1 = new ItemData();
                 InventoryController.Instance.Database.FindItemByName(foodProduct, out foodData1);
-                SavableItem savItem2 = new SavableItem(foodData, 1);
-                leftCreatedItem.ItemToAdd = savItem1;
+                SavableItem rightItem = new SavableItem(foodData, 1);
+                leftCreatedItem.ItemToAdd = leftItem;
                 leftCreatedItem.gameObject.SetActive(true);
 
                 leftCreatedItem.SetBonus(hungerChangeMin, hungerChangeMax);
                 leftCreatedItem.ItemToAdd.CurrentInStack = foodProductStacks * 400;
-                rightCreatedItem.ItemToAdd = savItem2;
+                rightCreatedItem.ItemToAdd = rightItem;
                 rightCreatedItem.gameObject.SetActive(true);
 
                 rightCreatedItem.SetBonus(hungerChangeMin, hungerChangeMax);
@@ -388,8 +388,8 @@ public class FoodProcessingUnit : ChangePanel, IPoweredDevice
             else
             {
                 // For a batch under 400, one center item carries the whole batch.
-                SavableItem savItem0 = new SavableItem(foodData, 1);
-                centerCreatedItem.ItemToAdd = savItem0;
+                SavableItem centerItem = new SavableItem(foodData, 1);
+                centerCreatedItem.ItemToAdd = centerItem;
                 if (foodPackagePickupQuestActive)
                 {
                     centerCreatedItem.ItemToAdd.QuestItem = true;

@@ -78,16 +78,16 @@ public class PickableRock : ItemPickup
 		}
 
 		var itemToPickupPointPosition = PickupPoint.position - base.transform.position;
-		// via is the geometric mean of the scale. For scale (0.5, 0.5, 0.5), via = 0.5 and b = 2.
+		// via is the geometric mean of the scale. For scale (0.5, 0.5, 0.5), via = 0.5 and inverseMeanScale = 2.
 		var via = Mathf.Pow(
 			base.transform.localScale.x * base.transform.localScale.y * base.transform.localScale.z,
 			1.0f / 3.0f);
-		var b = 1f / via;
-		// This equals offset * (b - 1): with b = 2 the rock moves the full offset, onto the pickup
+		var inverseMeanScale = 1f / via;
+		// This equals offset * (inverseMeanScale - 1): with inverseMeanScale = 2 the rock moves the full offset, onto the pickup
 		// point.
-		var num2 = (PickupPoint.transform.position + itemToPickupPointPosition * b -
+		var positionShift = (PickupPoint.transform.position + itemToPickupPointPosition * inverseMeanScale -
 		            itemToPickupPointPosition) - PickupPoint.position;
-		base.transform.position += num2;
+		base.transform.position += positionShift;
 	}
 
 	public override void initSave()

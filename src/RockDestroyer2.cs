@@ -53,11 +53,11 @@ public class RockDestroyer2 : InteractableObject
             if (ES2.Exists("EnviroData?tag=" + id))
             {
 
-                float h = ES2.Load<float>("EnviroData?tag=" + id);
+                float savedHealth = ES2.Load<float>("EnviroData?tag=" + id);
 
                 // A saved value of 0 means fully broken: the renderers are hidden and the collider
                 // is off.
-                if (h == 0)
+                if (savedHealth == 0)
                 {
                     for (int i = 0; i < materials.Length; i++)
                     {
@@ -68,9 +68,9 @@ public class RockDestroyer2 : InteractableObject
                 else
                 {
 
-                    ChangeMaterials(h);
+                    ChangeMaterials(savedHealth);
 
-                    SetColliders(h);
+                    SetColliders(savedHealth);
                 }
 
 
@@ -121,13 +121,13 @@ public class RockDestroyer2 : InteractableObject
     }
     void SetColliders(float value)
     {
-        float temp = 100;
+        float threshold = 100;
         // Advances one collider for each full step the saved value lies below 100, capped at the
         // last collider. Step 33 with value 50 gives collider 1. currentStep is not restored, so
         // the hit count restarts after load.
-        while (temp - step > value)
+        while (threshold - step > value)
         {
-            temp -= step;
+            threshold -= step;
             if (currCollider < colliders.Length - 1)
             {
                 currCollider++;

@@ -516,13 +516,13 @@ public class RockDestroyer3 : InteractableObject, IExplosionEffect
             if (exp.byAngle)
             {
                 Vector3 direction = transform.position - exp.transform.position;
-                Vector3 direction2 = new Vector3(direction.x, 0, direction.z);
-                Vector3 vector32 = exp.transform.forward;
+                Vector3 horizontalDirection = new Vector3(direction.x, 0, direction.z);
+                Vector3 explosionForward = exp.transform.forward;
 
                 // Horizontal signed angle in the range -180..180 between the explosion's forward
                 // and the direction to the rock. Only the first matching range in each list is
                 // used, but both lists can apply.
-                float angle = Vector3.SignedAngle(direction2, vector32, Vector3.up);
+                float angle = Vector3.SignedAngle(horizontalDirection, explosionForward, Vector3.up);
 
                 foreach (ExplosionEffect.MinMax minMax in exp.explosionMinMax)
                 {

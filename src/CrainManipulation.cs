@@ -354,62 +354,62 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 	/// </summary>
 	private bool CheckMoveForward()
 	{
-		bool flag = RoverTipHandler.checkMoveForeach(this.forwardRayBoxes);
-		if (flag && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
+		bool canMove = RoverTipHandler.checkMoveForeach(this.forwardRayBoxes);
+		if (canMove && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 		{
-			flag = this.drillHandler.getRayBoxes().CheckForwardMoveAllCrane();
+			canMove = this.drillHandler.getRayBoxes().CheckForwardMoveAllCrane();
 		}
-		return flag;
+		return canMove;
 	}
 
 	private bool CheckMoveRight()
 	{
-		bool flag = RoverTipHandler.checkMoveForeach(this.rightRayBoxes);
-		if (flag && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
+		bool canMove = RoverTipHandler.checkMoveForeach(this.rightRayBoxes);
+		if (canMove && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 		{
-			flag = this.drillHandler.getRayBoxes().CheckRightMoveAllCrane();
+			canMove = this.drillHandler.getRayBoxes().CheckRightMoveAllCrane();
 		}
-		return flag;
+		return canMove;
 	}
 
 	private bool CheckMoveBackward()
 	{
-		bool flag = RoverTipHandler.checkMoveForeach(this.backwardRayBoxes);
-		if (flag && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
+		bool canMove = RoverTipHandler.checkMoveForeach(this.backwardRayBoxes);
+		if (canMove && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 		{
-			flag = this.drillHandler.getRayBoxes().CheckBackwardMoveAllCrane();
+			canMove = this.drillHandler.getRayBoxes().CheckBackwardMoveAllCrane();
 		}
-		return flag;
+		return canMove;
 	}
 
 	private bool CheckMoveLeft()
 	{
-		bool flag = RoverTipHandler.checkMoveForeach(this.leftRayBoxes);
-		if (flag && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
+		bool canMove = RoverTipHandler.checkMoveForeach(this.leftRayBoxes);
+		if (canMove && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 		{
-			flag = this.drillHandler.getRayBoxes().CheckLeftMoveAllCrane();
+			canMove = this.drillHandler.getRayBoxes().CheckLeftMoveAllCrane();
 		}
-		return flag;
+		return canMove;
 	}
 
 	private bool CheckMoveUp()
 	{
-		bool flag = RoverTipHandler.checkMoveForeach(this.upRayBoxes);
-		if (flag && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
+		bool canMove = RoverTipHandler.checkMoveForeach(this.upRayBoxes);
+		if (canMove && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 		{
-			flag = this.drillHandler.getRayBoxes().CheckUpMoveAllCrane();
+			canMove = this.drillHandler.getRayBoxes().CheckUpMoveAllCrane();
 		}
-		return flag;
+		return canMove;
 	}
 
 	private bool CheckMoveDown()
 	{
-		bool flag = RoverTipHandler.checkMoveForeach(this.downRayBoxes);
-		if (flag && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
+		bool canMove = RoverTipHandler.checkMoveForeach(this.downRayBoxes);
+		if (canMove && ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 		{
-			flag = this.drillHandler.getRayBoxes().CheckDownMoveAllCrane();
+			canMove = this.drillHandler.getRayBoxes().CheckDownMoveAllCrane();
 		}
-		return flag;
+		return canMove;
 	}
 
 	/// <summary>
@@ -679,8 +679,8 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				// crainRotBeyond0 reads tmpStep and absRot when the first leg completes, so
 				// neither may change while that leg runs.
 				this.tmpStep = this.automaticMovementManager.Step - 1;
-				float num = (this.CrainRotation > 180f) ? 360 : 0;
-				if (Mathf.Approximately(num, 360f))
+				float seamAngle = (this.CrainRotation > 180f) ? 360 : 0;
+				if (Mathf.Approximately(seamAngle, 360f))
 				{
 					this.absRot = 360f - this.CrainRotation + this.automaticMovementManager.NextAnimStep[this.automaticMovementManager.Step - 1].CrainRotation;
 				}
@@ -695,14 +695,14 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 					this.crainRotationTween = DOTween.To(() => this.CrainRotation, delegate(float x)
 					{
 						this.CrainRotation = x;
-					}, num, this.automaticMovementManager.NextAnimStep[this.automaticMovementManager.Step - 1].CrainRotationTime * ((num == 0f) ? this.CrainRotation : (360f - this.CrainRotation)) / this.absRot).SetEase(Ease.Linear).OnComplete(new TweenCallback(this.crainRotBeyond0));
+					}, seamAngle, this.automaticMovementManager.NextAnimStep[this.automaticMovementManager.Step - 1].CrainRotationTime * ((seamAngle == 0f) ? this.CrainRotation : (360f - this.CrainRotation)) / this.absRot).SetEase(Ease.Linear).OnComplete(new TweenCallback(this.crainRotBeyond0));
 				}
 				else
 				{
 					this.crainRotationTween = DOTween.To(() => this.CrainRotation, delegate(float x)
 					{
 						this.CrainRotation = x;
-					}, num, this.automaticMovementManager.NextAnimStep[this.automaticMovementManager.Step - 1].CrainRotationTime * ((num == 0f) ? this.CrainRotation : (360f - this.CrainRotation)) / this.absRot).SetEase(Ease.Linear);
+					}, seamAngle, this.automaticMovementManager.NextAnimStep[this.automaticMovementManager.Step - 1].CrainRotationTime * ((seamAngle == 0f) ? this.CrainRotation : (360f - this.CrainRotation)) / this.absRot).SetEase(Ease.Linear);
 				}
 			}
 			else
@@ -981,68 +981,68 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 	/// </summary>
 	public float SetCrainGrabRock()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float attachDelay = 0f;
+		float releaseDelay = 0f;
 		this.automaticMovementManager.ClearSteps();
 		RaycastHit raycastHit;
 		Physics.Raycast(this.automaticGrabPontFromRaycast.transform.position, -this.automaticGrabPontFromRaycast.transform.up, out raycastHit, 25f, 37750784, QueryTriggerInteraction.Ignore);
-		RockStats component = raycastHit.collider.gameObject.GetComponent<RockStats>();
-		if (!component)
+		RockStats rockStats = raycastHit.collider.gameObject.GetComponent<RockStats>();
+		if (!rockStats)
 		{
-			component = raycastHit.collider.gameObject.GetComponentInParent<RockStats>();
+			rockStats = raycastHit.collider.gameObject.GetComponentInParent<RockStats>();
 		}
-		if (component)
+		if (rockStats)
 		{
 			GameControllerSecond.helmetGUI.HelmetTPP.AutograbMessageGUITPP.IsGrabbing = true;
-			// num3 is the hit height relative to the crane and num4 its distance; the arm
+			// hitHeight is the hit height relative to the crane and hitDistance its distance; the arm
 			// extension is the distance beyond 4.5. Example: a hit 7 away and 1 below gives
 			// extension 2.5, height -20.8 + 15.5 * -2 - 7 * -2 = -37.8, and second joint 19.5.
-			float num3 = raycastHit.point.y - base.transform.position.y;
-			float num4 = Vector3.Distance(raycastHit.point, base.transform.position);
-			float num5 = num4 - 4.5f;
-			float num6 = -20.8f + 15.5f * (num3 - 1f) - num4 * (num3 - 1f);
-			float num7 = 19.5f;
+			float hitHeight = raycastHit.point.y - base.transform.position.y;
+			float hitDistance = Vector3.Distance(raycastHit.point, base.transform.position);
+			float armExtension = hitDistance - 4.5f;
+			float armHeight = -20.8f + 15.5f * (hitHeight - 1f) - hitDistance * (hitHeight - 1f);
+			float secondJoint = 19.5f;
 			// Closer than 4.5, the arm stays retracted and both joints fold instead. Example: 4
 			// away at equal height gives height -29.5 - 10 + 18 = -21.5 and second joint 16.5 - 28
 			// = -11.5.
-			if (num5 < 0f)
+			if (armExtension < 0f)
 			{
-				num5 = 0f;
-				num6 = -29.5f + 10f * (num3 - 1f) - (num4 - 4.5f) * 36f;
-				num7 = 16.5f + (num4 - 4.5f) * 56f;
+				armExtension = 0f;
+				armHeight = -29.5f + 10f * (hitHeight - 1f) - (hitDistance - 4.5f) * 36f;
+				secondJoint = 16.5f + (hitDistance - 4.5f) * 56f;
 			}
 			// Keeps the targets inside the ranges the manual controls use for CrainOpenValue (0 to
 			// 6) and CrainHeight (-89 to 40). The second joint value is not clamped here.
-			num5 = Mathf.Clamp(num5, 0f, 6f);
-			num6 = Mathf.Clamp(num6, -89f, 40f);
-			this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(num5, this.CrainRotation, num6, num7, 55.05f, 2f, 2f, 2f, 2f, 2f, 2f, 8, Ease.Linear, null));
-			// num is the delay until the jaws reach the rock and SetCrainGrabRockAfter attaches
-			// it. num2 runs on to the release time.
-			num += 2f;
-			num2 += 2f;
-			this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(num5, this.CrainRotation, num6, num7, 10f, 1f, 1f, 1f, 1f, 1f, 1f, -1, Ease.Linear, null));
-			num2 += 1f;
-			this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(num5, this.CrainRotation, 25.7f, -24f, 10f, 1.5f, 1.5f, 1.5f, 1.5f, 1.5f, 1.5f, 9, Ease.Linear, null));
-			num2 += 1.5f;
+			armExtension = Mathf.Clamp(armExtension, 0f, 6f);
+			armHeight = Mathf.Clamp(armHeight, -89f, 40f);
+			this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(armExtension, this.CrainRotation, armHeight, secondJoint, 55.05f, 2f, 2f, 2f, 2f, 2f, 2f, 8, Ease.Linear, null));
+			// attachDelay is the delay until the jaws reach the rock and SetCrainGrabRockAfter attaches
+			// it. releaseDelay runs on to the release time.
+			attachDelay += 2f;
+			releaseDelay += 2f;
+			this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(armExtension, this.CrainRotation, armHeight, secondJoint, 10f, 1f, 1f, 1f, 1f, 1f, 1f, -1, Ease.Linear, null));
+			releaseDelay += 1f;
+			this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(armExtension, this.CrainRotation, 25.7f, -24f, 10f, 1.5f, 1.5f, 1.5f, 1.5f, 1.5f, 1.5f, 9, Ease.Linear, null));
+			releaseDelay += 1.5f;
 			Trailer trailer;
 			if (this._roverEnabler.tyl.TryGetComponent<Trailer>(out trailer))
 			{
 				if (trailer.WhatIsConnected == Trailer.SemiTruckType.Tipper)
 				{
 					GameControllerSecond.helmetGUI.HelmetTPP.AutograbMessageGUITPP.NotUsingTipper = false;
-					float value = this.FindRouteForCraine(out var timeUpKipper);
-					this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(2f, value, 25.7f, -24f, 10f, timeUpKipper, timeUpKipper, timeUpKipper, timeUpKipper, timeUpKipper, timeUpKipper, 9, Ease.Linear, null));
-					num2 += timeUpKipper;
+					float tipperRotation = this.FindRouteForCraine(out var timeUpKipper);
+					this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(2f, tipperRotation, 25.7f, -24f, 10f, timeUpKipper, timeUpKipper, timeUpKipper, timeUpKipper, timeUpKipper, timeUpKipper, 9, Ease.Linear, null));
+					releaseDelay += timeUpKipper;
 					// The bucket step's depth follows the bucket's _Progress shader value: 0.5
 					// gives 10, against the 25.7 used in the steps around it.
-					float num8 = trailer._roverBucket.Bucket.material.GetFloat("_Progress") * 20f;
-					this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(2f, value, num8, -24f, 50f, 1f, 1f, 1f, 1f, 1f, 1f, 9, Ease.Linear, null));
+					float bucketDepth = trailer._roverBucket.Bucket.material.GetFloat("_Progress") * 20f;
+					this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(2f, tipperRotation, bucketDepth, -24f, 50f, 1f, 1f, 1f, 1f, 1f, 1f, 9, Ease.Linear, null));
 					// Counts 0.9 for this 1 s step, so the release fires 0.1 s before it ends.
 					// Example: with timeUpKipper 3, release comes at 2 + 1 + 1.5 + 3 + 0.9 = 8.4
 					// s.
-					num2 += 0.9f;
-					this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(2f, value, 25.7f, -24f, 10f, 1f, 1f, 1f, 1f, 1f, 1f, 9, Ease.Linear, null));
-					base.Invoke("SetCrainGrabRockRelease", num2);
+					releaseDelay += 0.9f;
+					this.automaticMovementManager.NextAnimStep.Add(new NextAnimStepsRoverCrane(2f, tipperRotation, 25.7f, -24f, 10f, 1f, 1f, 1f, 1f, 1f, 1f, 9, Ease.Linear, null));
+					base.Invoke("SetCrainGrabRockRelease", releaseDelay);
 				}
 				else
 				{
@@ -1060,10 +1060,10 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 			this.automaticMovementManager.AnimStepStart();
 			// The rock's and rover's positions are recorded so SetCrainGrabRockAfter can abort if
 			// either moved during the reach.
-			this.tempObjToParent = component.gameObject;
+			this.tempObjToParent = rockStats.gameObject;
 			this.tempObjToParentLastPosition = this.tempObjToParent.transform.position;
 			this.tempRoverToParentLastPosition = this.vehicleCont.transform.position;
-			base.Invoke("SetCrainGrabRockAfter", num);
+			base.Invoke("SetCrainGrabRockAfter", attachDelay);
 		}
 		return this.automaticMovementManager.CalculateAllTime();
 	}
@@ -1085,35 +1085,35 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 			timeUpKipper = this.CrainRotation / 180f * timeUpKipper;
 		}
 		timeUpKipper = Mathf.Clamp(timeUpKipper, 1f, 5f);
-		float num;
+		float trailerAngle;
 		if (this.vehicleCont.transform.localEulerAngles.y > 270f && this._roverEnabler.tyl.transform.localEulerAngles.y < 90f)
 		{
-			num = -(this.vehicleCont.transform.localEulerAngles.y - this._roverEnabler.tyl.transform.localEulerAngles.y - 360f);
+			trailerAngle = -(this.vehicleCont.transform.localEulerAngles.y - this._roverEnabler.tyl.transform.localEulerAngles.y - 360f);
 		}
 		else if (this.vehicleCont.transform.localEulerAngles.y < 90f && this._roverEnabler.tyl.transform.localEulerAngles.y > 270f)
 		{
-			num = -(this.vehicleCont.transform.localEulerAngles.y - this._roverEnabler.tyl.transform.localEulerAngles.y + 360f);
+			trailerAngle = -(this.vehicleCont.transform.localEulerAngles.y - this._roverEnabler.tyl.transform.localEulerAngles.y + 360f);
 		}
 		else
 		{
-			num = -(this.vehicleCont.transform.localEulerAngles.y - this._roverEnabler.tyl.transform.localEulerAngles.y);
+			trailerAngle = -(this.vehicleCont.transform.localEulerAngles.y - this._roverEnabler.tyl.transform.localEulerAngles.y);
 		}
 		// Negative angles wrap into 0 to 360.
-		if (num < 0f)
+		if (trailerAngle < 0f)
 		{
-			num = 360f + num;
+			trailerAngle = 360f + trailerAngle;
 		}
 		// Pulls the angle 20 percent toward 0/360: 40 becomes 32 and 330 becomes 336.
-		if (num < 180f)
+		if (trailerAngle < 180f)
 		{
-			num *= 0.8f;
+			trailerAngle *= 0.8f;
 		}
 		else
 		{
-			num += (360f - num) * 0.2f;
+			trailerAngle += (360f - trailerAngle) * 0.2f;
 		}
-		num = Mathf.Clamp(num, 0f, 360f);
-		return num;
+		trailerAngle = Mathf.Clamp(trailerAngle, 0f, 360f);
+		return trailerAngle;
 	}
 
 	/// <summary>
@@ -1363,23 +1363,22 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				{
 					while (enumerator.MoveNext())
 					{
-						Collider collider = enumerator.Current;
-						collider.enabled = false;
+						enumerator.Current.enabled = false;
 					}
 				}
 				// With a remote controller the orbit camera uses click mode; otherwise it follows
 				// cameraTPPPlayerTransform in manual mode.
-				ThirdPersonOrbitCamMod tpporbitCamMod = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
+				ThirdPersonOrbitCamMod orbitCamera = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
 				if (this.remoteController != null)
 				{
-					tpporbitCamMod.mode = ThirdPersonOrbitCamMod.Mode.OnClick;
+					orbitCamera.mode = ThirdPersonOrbitCamMod.Mode.OnClick;
 				}
 				else
 				{
-					tpporbitCamMod.mode = ThirdPersonOrbitCamMod.Mode.Manual;
-					tpporbitCamMod.player = MonoSingleton<CrainManipulation>.Instance.cameraTPPPlayerTransform;
+					orbitCamera.mode = ThirdPersonOrbitCamMod.Mode.Manual;
+					orbitCamera.player = MonoSingleton<CrainManipulation>.Instance.cameraTPPPlayerTransform;
 				}
-				tpporbitCamMod.canScroll = false;
+				orbitCamera.canScroll = false;
 				if (this.remoteController != null && this.remoteController.LockedCamera)
 				{
 					MouseLook.Instance.locked = true;
@@ -1442,18 +1441,17 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				{
 					while (enumerator.MoveNext())
 					{
-						Collider collider2 = enumerator.Current;
-						collider2.enabled = true;
+						enumerator.Current.enabled = true;
 					}
 				}
-				ThirdPersonOrbitCamMod tpporbitCamMod2 = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
-				tpporbitCamMod2.mode = ThirdPersonOrbitCamMod.Mode.Normal;
+				ThirdPersonOrbitCamMod orbitCamera = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
+				orbitCamera.mode = ThirdPersonOrbitCamMod.Mode.Normal;
 				MouseLook.Instance.locked = false;
 				if (this.remoteController == null)
 				{
-					tpporbitCamMod2.player = MonoSingleton<CrainManipulation>.Instance.transform;
+					orbitCamera.player = MonoSingleton<CrainManipulation>.Instance.transform;
 				}
-				tpporbitCamMod2.canScroll = true;
+				orbitCamera.canScroll = true;
 				if (this.RPC.craneCameraEnabled)
 				{
 					GameControllerSecond.cameraTypeToggler.canScroll = true;
@@ -1525,19 +1523,19 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 	{
 		if (this.objToParnt != null)
 		{
-			Rigidbody component = this.objToParnt.GetComponent<Rigidbody>();
-			if (component.mass <= 1.6E+16f)
+			Rigidbody heldBody = this.objToParnt.GetComponent<Rigidbody>();
+			if (heldBody.mass <= 1.6E+16f)
 			{
-				foreach (Collider collider in this.Point0.ignoringCollidersList)
+				foreach (Collider jawCollider in this.Point0.ignoringCollidersList)
 				{
-					Collider component2;
-					if (this.objToParnt.TryGetComponent<Collider>(out component2))
+					Collider rootCollider;
+					if (this.objToParnt.TryGetComponent<Collider>(out rootCollider))
 					{
-						Physics.IgnoreCollision(component2, collider, true);
+						Physics.IgnoreCollision(rootCollider, jawCollider, true);
 					}
-					foreach (Collider collider2 in this.objToParnt.GetComponentsInChildren<Collider>(true))
+					foreach (Collider childCollider in this.objToParnt.GetComponentsInChildren<Collider>(true))
 					{
-						Physics.IgnoreCollision(collider2, collider, true);
+						Physics.IgnoreCollision(childCollider, jawCollider, true);
 					}
 				}
 				// Layers are cached before they are overwritten so the release can restore every
@@ -1552,22 +1550,22 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				this.objToParnt.transform.parent = this.Point0.transform;
 				if (this.objToParnt.GetComponent<RockStats>())
 				{
-					DragableObject component3;
-					if (this.objToParnt.TryGetComponent<DragableObject>(out component3))
+					DragableObject dragableObject;
+					if (this.objToParnt.TryGetComponent<DragableObject>(out dragableObject))
 					{
-						component3.endRigidCor();
+						dragableObject.endRigidCor();
 					}
 					this.objToParnt.GetComponent<RockStats>().stopCorFreezeCoroutine();
-					component.isKinematic = true;
-					component.constraints = (RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ);
-					if (component.mass > 1.6E+16f)
+					heldBody.isKinematic = true;
+					heldBody.constraints = (RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ);
+					if (heldBody.mass > 1.6E+16f)
 					{
 						MonoSingleton<CrainManipulation>.Instance.tooManyWieght = true;
 					}
-					MeshCollider component4;
-					if (this.objToParnt.TryGetComponent<MeshCollider>(out component4))
+					MeshCollider rootMeshCollider;
+					if (this.objToParnt.TryGetComponent<MeshCollider>(out rootMeshCollider))
 					{
-						component4.enabled = false;
+						rootMeshCollider.enabled = false;
 					}
 					foreach (MeshCollider meshCollider in this.objToParnt.GetComponentsInChildren<MeshCollider>(true))
 					{
@@ -1595,16 +1593,16 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 			this.grabController = value;
 			if (this.grabController >= 5)
 			{
-				foreach (Collider collider in this.Point0.ignoringCollidersList)
+				foreach (Collider jawCollider in this.Point0.ignoringCollidersList)
 				{
-					Collider component;
-					if (this.objToParnt.TryGetComponent<Collider>(out component))
+					Collider rootCollider;
+					if (this.objToParnt.TryGetComponent<Collider>(out rootCollider))
 					{
-						Physics.IgnoreCollision(component, collider, true);
+						Physics.IgnoreCollision(rootCollider, jawCollider, true);
 					}
-					foreach (Collider collider2 in this.objToParnt.GetComponentsInChildren<Collider>(true))
+					foreach (Collider childCollider in this.objToParnt.GetComponentsInChildren<Collider>(true))
 					{
-						Physics.IgnoreCollision(collider2, collider, true);
+						Physics.IgnoreCollision(childCollider, jawCollider, true);
 					}
 				}
 				this.objToParnt.transform.parent = this.Point0.transform;
@@ -1720,8 +1718,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		{
 			yield return new WaitForSeconds(0.01f);
 			indicator.material.SetColor("_JawColor", new Color(0f, 1f, 0f, (50 - i) / 50f));
-			int num = i;
-			i = num + 1;
+			i = i + 1;
 		}
 		this.indicatorAlphaCoroutine = null;
 		yield break;
@@ -1773,38 +1770,38 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				}
 				else if (Physics.Raycast(this.automaticGrabPontFromRaycast.transform.position, -this.automaticGrabPontFromRaycast.transform.up, out raycastHit, 25f, 37750784, QueryTriggerInteraction.Ignore))
 				{
-					RockStats component = raycastHit.collider.GetComponent<RockStats>();
-					if (!component)
+					RockStats rockStats = raycastHit.collider.GetComponent<RockStats>();
+					if (!rockStats)
 					{
-						component = raycastHit.collider.GetComponentInParent<RockStats>();
+						rockStats = raycastHit.collider.GetComponentInParent<RockStats>();
 					}
-					if (component)
+					if (rockStats)
 					{
-						Rigidbody component2 = component.GetComponent<Rigidbody>();
-						if (component2 == null)
+						Rigidbody rockBody = rockStats.GetComponent<Rigidbody>();
+						if (rockBody == null)
 						{
 							projector.material.SetColor("_CrossColor", Color.red);
 							this.canAutmoaticGrab = false;
 							return;
 						}
-						if (component2.mass > 1.6E+16f)
+						if (rockBody.mass > 1.6E+16f)
 						{
 							projector.material.SetColor("_CrossColor", Color.red);
 							this.canAutmoaticGrab = false;
 						}
 						else
 						{
-							float num = raycastHit.point.y - base.transform.position.y;
-							float num2 = Vector3.Distance(raycastHit.point, base.transform.position);
-							RockDestroyerBigRock component3 = component2.GetComponent<RockDestroyerBigRock>();
+							float hitHeight = raycastHit.point.y - base.transform.position.y;
+							float hitDistance = Vector3.Distance(raycastHit.point, base.transform.position);
+							RockDestroyerBigRock bigRock = rockBody.GetComponent<RockDestroyerBigRock>();
 							// Big rocks are grabbable only when marked special.
-							if (component3 == null || component3.special)
+							if (bigRock == null || bigRock.special)
 							{
 								// Inside rotation 162 to 204, distance 6.36 to 9.4 and height at
 								// or below 0.18 + (distance - 6.36) * 0.05, neither the colour nor
 								// canAutmoaticGrab changes this frame. Example: at distance 8 the
 								// height bound is 0.262.
-								if (this.CrainRotation > 204f || this.CrainRotation < 162f || num2 > 9.4f || num2 < 6.36f || num > 0.18f + (num2 - 6.36f) * 0.05f)
+								if (this.CrainRotation > 204f || this.CrainRotation < 162f || hitDistance > 9.4f || hitDistance < 6.36f || hitHeight > 0.18f + (hitDistance - 6.36f) * 0.05f)
 								{
 									projector.material.SetColor("_CrossColor", Color.green);
 									this.canAutmoaticGrab = true;
@@ -1873,11 +1870,11 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				}
 				if (this.objToParnt.GetComponent<RockStats>())
 				{
-					DragableObject component;
-					if (this.objToParnt.TryGetComponent<DragableObject>(out component))
+					DragableObject dragableObject;
+					if (this.objToParnt.TryGetComponent<DragableObject>(out dragableObject))
 					{
-						component.endRigidCor();
-						component.WaitForCheckingOfMovement();
+						dragableObject.endRigidCor();
+						dragableObject.WaitForCheckingOfMovement();
 					}
 					this.objToParnt.GetComponent<RockStats>().startFreezeCoroutine();
 					this.objToParnt.GetComponent<Rigidbody>().isKinematic = false;
@@ -1887,24 +1884,24 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				{
 					this.objToParnt.GetComponent<GrabbableObject>().ReleaseObject();
 				}
-				foreach (Collider collider in this.Point0.ignoringCollidersList)
+				foreach (Collider jawCollider in this.Point0.ignoringCollidersList)
 				{
-					Collider component2;
-					if (this.objToParnt.TryGetComponent<Collider>(out component2))
+					Collider rootCollider;
+					if (this.objToParnt.TryGetComponent<Collider>(out rootCollider))
 					{
-						Physics.IgnoreCollision(component2, collider, false);
+						Physics.IgnoreCollision(rootCollider, jawCollider, false);
 					}
-					foreach (Collider collider2 in this.objToParnt.GetComponentsInChildren<Collider>(true))
+					foreach (Collider childCollider in this.objToParnt.GetComponentsInChildren<Collider>(true))
 					{
-						Physics.IgnoreCollision(collider2, collider, false);
+						Physics.IgnoreCollision(childCollider, jawCollider, false);
 					}
 				}
 				// Restores the layers cached by setParent.
 				this.objToParnt.transform.LoadCacheLayers(this.objToParntCachedLayers);
-				MeshCollider component3;
-				if (this.objToParnt.TryGetComponent<MeshCollider>(out component3))
+				MeshCollider rootMeshCollider;
+				if (this.objToParnt.TryGetComponent<MeshCollider>(out rootMeshCollider))
 				{
-					component3.enabled = true;
+					rootMeshCollider.enabled = true;
 				}
 				foreach (MeshCollider meshCollider in this.objToParnt.GetComponentsInChildren<MeshCollider>(true))
 				{
@@ -1956,13 +1953,13 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				// with value 40, the jaws must have closed below 30.
 				if (keyValuePair.Key >= 5 && this.objToParnt == null && keyValuePair.Value >= 27 && keyValuePair.Value > this.GrabberOpenValue + 10f)
 				{
-					Rigidbody component = this.grabberClosingKeys[i].GetComponent<Rigidbody>();
-					if (component == null)
+					Rigidbody touchedBody = this.grabberClosingKeys[i].GetComponent<Rigidbody>();
+					if (touchedBody == null)
 					{
 						return;
 					}
-					RockDestroyerBigRock component2 = component.GetComponent<RockDestroyerBigRock>();
-					if (component.mass > 1.6E+16f || (component2 != null && !component2.special))
+					RockDestroyerBigRock bigRock = touchedBody.GetComponent<RockDestroyerBigRock>();
+					if (touchedBody.mass > 1.6E+16f || (bigRock != null && !bigRock.special))
 					{
 						break;
 					}

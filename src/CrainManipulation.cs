@@ -2054,9 +2054,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		{
 			if (this.CheckMoveForward())
 			{
-				float crainOpenValue = this.CrainOpenValue;
+				float previousOpenValue = this.CrainOpenValue;
 				this.CrainOpenValue = Mathf.Clamp(this.CrainOpenValue + value, 0f, 6f);
-				if (!Mathf.Approximately(this.CrainOpenValue, crainOpenValue))
+				if (!Mathf.Approximately(this.CrainOpenValue, previousOpenValue))
 				{
 					if (this.RPC.transprtModeActived)
 					{
@@ -2078,9 +2078,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		}
 		else if (value < 0f && this.CheckMoveBackward())
 		{
-			float crainOpenValue2 = this.CrainOpenValue;
+			float previousOpenValue = this.CrainOpenValue;
 			this.CrainOpenValue = Mathf.Clamp(this.CrainOpenValue + value, 0f, 6f);
-			if (!Mathf.Approximately(this.CrainOpenValue, crainOpenValue2))
+			if (!Mathf.Approximately(this.CrainOpenValue, previousOpenValue))
 			{
 				if (this.RPC.transprtModeActived)
 				{
@@ -2107,23 +2107,23 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 	{
 		if (value < 0f)
 		{
-			bool flag = this.CheckMoveDown();
-			if (flag)
+			bool canMove = this.CheckMoveDown();
+			if (canMove)
 			{
 				foreach (RayBox rayBox in this.armDownRayBoxes)
 				{
 					if (rayBox.raycast())
 					{
-						flag = false;
+						canMove = false;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (canMove)
 			{
-				float crainHeight = this.CrainHeight;
+				float previousHeight = this.CrainHeight;
 				this.CrainHeight = Mathf.Clamp(this.CrainHeight + value, -89f, 40f);
-				if (!Mathf.Approximately(this.CrainHeight, crainHeight))
+				if (!Mathf.Approximately(this.CrainHeight, previousHeight))
 				{
 					if (this.RPC.transprtModeActived)
 					{
@@ -2145,23 +2145,23 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		}
 		else if (value > 0f)
 		{
-			bool flag2 = this.CheckMoveUp();
-			if (flag2)
+			bool canMove = this.CheckMoveUp();
+			if (canMove)
 			{
-				foreach (RayBox rayBox2 in this.armUpRayBoxes)
+				foreach (RayBox rayBox in this.armUpRayBoxes)
 				{
-					if (rayBox2.raycast())
+					if (rayBox.raycast())
 					{
-						flag2 = false;
+						canMove = false;
 						break;
 					}
 				}
 			}
-			if (flag2)
+			if (canMove)
 			{
-				float crainHeight2 = this.CrainHeight;
+				float previousHeight = this.CrainHeight;
 				this.CrainHeight = Mathf.Clamp(this.CrainHeight + value, -89f, 40f);
-				if (!Mathf.Approximately(this.CrainHeight, crainHeight2))
+				if (!Mathf.Approximately(this.CrainHeight, previousHeight))
 				{
 					if (this.RPC.transprtModeActived)
 					{
@@ -2188,9 +2188,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		{
 			if (this.CheckMoveDown())
 			{
-				float crainHeight = this.CrainHeight2;
+				float previousHeight = this.CrainHeight2;
 				this.CrainHeight2 = Mathf.Clamp(this.CrainHeight2 + value, -130f, 20f);
-				if (!Mathf.Approximately(this.CrainHeight2, crainHeight))
+				if (!Mathf.Approximately(this.CrainHeight2, previousHeight))
 				{
 					if (this.RPC.transprtModeActived)
 					{
@@ -2211,9 +2211,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		}
 		else if (value > 0f && this.CheckMoveUp())
 		{
-			float crainHeight2 = this.CrainHeight2;
+			float previousHeight = this.CrainHeight2;
 			this.CrainHeight2 = Mathf.Clamp(this.CrainHeight2 + value, -130f, 20f);
-			if (!Mathf.Approximately(this.CrainHeight2, crainHeight2))
+			if (!Mathf.Approximately(this.CrainHeight2, previousHeight))
 			{
 				if (this.RPC.transprtModeActived)
 				{
@@ -2247,13 +2247,13 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				{
 					this.RPC.disableTransportModeEmis();
 				}
-				float endRotation = this.EndRotation;
+				float previousRotation = this.EndRotation;
 				this.EndRotation += value;
 				if (this.EndRotation >= 360f)
 				{
 					this.EndRotation -= 360f;
 				}
-				this.drillHandler.SetDrillRotationIncrement(this.EndRotation, endRotation, this.EndHeight);
+				this.drillHandler.SetDrillRotationIncrement(this.EndRotation, previousRotation, this.EndHeight);
 				return;
 			}
 		}
@@ -2263,13 +2263,13 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 			{
 				this.RPC.disableTransportModeEmis();
 			}
-			float endRotation2 = this.EndRotation;
+			float previousRotation = this.EndRotation;
 			this.EndRotation -= -value;
 			if (this.EndRotation < 0f)
 			{
 				this.EndRotation = 360f + this.EndRotation;
 			}
-			this.drillHandler.SetDrillRotationDecrement(this.EndRotation, endRotation2, this.EndHeight);
+			this.drillHandler.SetDrillRotationDecrement(this.EndRotation, previousRotation, this.EndHeight);
 		}
 	}
 
@@ -2282,30 +2282,30 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		{
 			if (this.drillHandler.getRayBoxes().CheckBackwardMoveOnlyTip())
 			{
-				float endHeight = this.EndHeight;
+				float previousHeight = this.EndHeight;
 				this.EndHeight = Mathf.Clamp(this.EndHeight + value, -58f, 58f);
-				if (!Mathf.Approximately(this.EndHeight, endHeight))
+				if (!Mathf.Approximately(this.EndHeight, previousHeight))
 				{
 					if (this.RPC.transprtModeActived)
 					{
 						this.RPC.disableTransportModeEmis();
 					}
-					this.drillHandler.SetDrillHeightDecrement(this.EndHeight, endHeight, this.EndRotation);
+					this.drillHandler.SetDrillHeightDecrement(this.EndHeight, previousHeight, this.EndRotation);
 					return;
 				}
 			}
 		}
 		else if (value > 0f && this.drillHandler.getRayBoxes().CheckForwardMoveOnlyTip())
 		{
-			float endHeight2 = this.EndHeight;
+			float previousHeight = this.EndHeight;
 			this.EndHeight = Mathf.Clamp(this.EndHeight + value, -58f, 58f);
-			if (!Mathf.Approximately(this.EndHeight, endHeight2))
+			if (!Mathf.Approximately(this.EndHeight, previousHeight))
 			{
 				if (this.RPC.transprtModeActived)
 				{
 					this.RPC.disableTransportModeEmis();
 				}
-				this.drillHandler.SetDrillHeightIncrement(this.EndHeight, endHeight2, this.EndRotation);
+				this.drillHandler.SetDrillHeightIncrement(this.EndHeight, previousHeight, this.EndRotation);
 			}
 		}
 	}
@@ -2318,9 +2318,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 			return;
 		}
 		this.grabIndicatorUpdate();
-		// flag captures CanUse before the toggle below, so the frame that switches modes does not
+		// wasInCraneMode captures CanUse before the toggle below, so the frame that switches modes does not
 		// also apply crane input.
-		bool flag = this.CanUse;
+		bool wasInCraneMode = this.CanUse;
 		if (this.Enable)
 		{
 			InputVariableRover inputVarRover = GameControllerSecond.RewiredInput.inputVarRover;
@@ -2335,21 +2335,21 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				}
 			}
 		}
-		if (this.CanUse && flag)
+		if (this.CanUse && wasInCraneMode)
 		{
 			InputVariableRoverCrain inputVarRoverCrain = GameControllerSecond.RewiredInput.inputVarRoverCrain;
 			// Switching to the click-orbit camera starts its pivot at the manual pivot's position.
 			if (inputVarRoverCrain.manualCameraDown)
 			{
-				ThirdPersonOrbitCamMod tpporbitCamMod = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
-				if (tpporbitCamMod.mode != ThirdPersonOrbitCamMod.Mode.OnClick)
+				ThirdPersonOrbitCamMod orbitCamera = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
+				if (orbitCamera.mode != ThirdPersonOrbitCamMod.Mode.OnClick)
 				{
 					this.cameraTPPPlayerTransformOnClick.position = this.cameraTPPPlayerTransform.position;
 					if (this.remoteController == null)
 					{
-						tpporbitCamMod.player = this.cameraTPPPlayerTransformOnClick;
+						orbitCamera.player = this.cameraTPPPlayerTransformOnClick;
 					}
-					tpporbitCamMod.mode = ThirdPersonOrbitCamMod.Mode.OnClick;
+					orbitCamera.mode = ThirdPersonOrbitCamMod.Mode.OnClick;
 				}
 			}
 			if (inputVarRoverCrain.manualCameraBackDown)
@@ -2358,9 +2358,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				{
 					if (this.remoteController == null)
 					{
-						ThirdPersonOrbitCamMod tpporbitCamMod2 = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
-						tpporbitCamMod2.player = this.cameraTPPPlayerTransform;
-						tpporbitCamMod2.mode = ThirdPersonOrbitCamMod.Mode.Manual;
+						ThirdPersonOrbitCamMod orbitCamera = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
+						orbitCamera.player = this.cameraTPPPlayerTransform;
+						orbitCamera.mode = ThirdPersonOrbitCamMod.Mode.Manual;
 					}
 				}
 				else if (this.remoteController != null)
@@ -2406,42 +2406,42 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				}
 				if (!inputVarRoverCrain.zoomCamera && !inputVarRoverCrain.manualCamera && !this.automaticMovementManager.AutomaticMovement)
 				{
-					bool flag2 = false;
-					bool flag3 = false;
+					bool audioPlayed = false;
+					bool audioPlayedArm = false;
 					if (Time.time > this.waitForUse + this.timeToWait)
 					{
 						// Keyboard axes are scaled to plus or minus 2 (inputStepCount / 2). The
 						// mouse or stick axes use CRANE_SENSITIVITY and the invert settings.
-						float num = inputVarRoverCrain.moveHorizontal * this.inputStepCount / 2f;
-						float num2 = inputVarRoverCrain.moveVertical * this.inputStepCount / 2f;
-						float num3 = inputVarRoverCrain.noKeyboardMoveHorizontal * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT_HORIZONTAL ? -1f : 1f);
-						float num4 = inputVarRoverCrain.noKeyboardMoveVertical * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT ? -1f : 1f);
-						float num5 = inputVarRoverCrain.noKeyboardMoveVerticalArm2 * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT ? -1f : 1f);
+						float keyboardHorizontal = inputVarRoverCrain.moveHorizontal * this.inputStepCount / 2f;
+						float keyboardVertical = inputVarRoverCrain.moveVertical * this.inputStepCount / 2f;
+						float noKeyboardHorizontal = inputVarRoverCrain.noKeyboardMoveHorizontal * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT_HORIZONTAL ? -1f : 1f);
+						float noKeyboardVertical = inputVarRoverCrain.noKeyboardMoveVertical * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT ? -1f : 1f);
+						float noKeyboardVerticalArm2 = inputVarRoverCrain.noKeyboardMoveVerticalArm2 * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * (Evlemex.OccupyMars.GameSettings.Values.Game.MOUSE_INVERT ? -1f : 1f);
 						// The size axis is damped as sensitivity rises. At sensitivity 10 the
 						// factor is 0.75, giving 3 * 10 * 0.75 = 22.5 per unit of input; from 20
 						// up the factor stays 0.5.
-						float num6 = inputVarRoverCrain.noKeyboardCrainSize * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * Mathf.Lerp(1f, 0.5f, Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY / 20f);
-						float num7 = 0f;
-						float num8 = 0f;
-						float num10 = 0f;
-						float num11 = 0f;
-						float num12 = 0f;
-						float num13 = 0f;
-						float num14 = 0f;
-						float num15 = 0f;
-						float num16 = 0f;
-						float num17 = 0f;
-						float num18 = 0f;
-						float num19 = 0f;
+						float noKeyboardSize = inputVarRoverCrain.noKeyboardCrainSize * 3f * Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY * Mathf.Lerp(1f, 0.5f, Evlemex.OccupyMars.GameSettings.Values.Game.CRANE_SENSITIVITY / 20f);
+						float keyboardRotation = 0f;
+						float noKeyboardRotation = 0f;
+						float keyboardExtension = 0f;
+						float keyboardArm = 0f;
+						float noKeyboardExtension = 0f;
+						float noKeyboardArm2 = 0f;
+						float keyboardArm2 = 0f;
+						float noKeyboardArm = 0f;
+						float keyboardEndRotation = 0f;
+						float noKeyboardEndRotation = 0f;
+						float keyboardEndHeight = 0f;
+						float noKeyboardEndHeight = 0f;
 						// In transport mode, any input over 0.2 mounts the grabber instead of
 						// moving the crane.
 						if (this.RPC.transprtModeActived)
 						{
-							if (Mathf.Abs(num) > 0.2 || Mathf.Abs(num2) > 0.2)
+							if (Mathf.Abs(keyboardHorizontal) > 0.2 || Mathf.Abs(keyboardVertical) > 0.2)
 							{
 								RoverChangeBitController.Instance.setGrabberEnd();
 							}
-							else if ((GameControllerSecond.cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.TPP || this.RPC.craneCameraEnabled) && (Mathf.Abs(num3) > 0.2 || Mathf.Abs(num4) > 0.2 || Mathf.Abs(num5) > 0.2 || Mathf.Abs(num6) > 0.2))
+							else if ((GameControllerSecond.cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.TPP || this.RPC.craneCameraEnabled) && (Mathf.Abs(noKeyboardHorizontal) > 0.2 || Mathf.Abs(noKeyboardVertical) > 0.2 || Mathf.Abs(noKeyboardVerticalArm2) > 0.2 || Mathf.Abs(noKeyboardSize) > 0.2))
 							{
 								RoverChangeBitController.Instance.setGrabberEnd();
 							}
@@ -2467,11 +2467,11 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 							{
 								if (inputVarRoverCrain.grabberOpen)
 								{
-									float grabberOpenValue = this.GrabberOpenValue;
+									float previousGrabberOpenValue = this.GrabberOpenValue;
 									// Jaws move 60 per second between 0 and 58. Closing stops at
 									// maxGrabberClose once something is held.
 									this.GrabberOpenValue = Mathf.Clamp(this.GrabberOpenValue + 60f * Time.deltaTime, 0f, 58f);
-									if (!Mathf.Approximately(grabberOpenValue, this.GrabberOpenValue))
+									if (!Mathf.Approximately(previousGrabberOpenValue, this.GrabberOpenValue))
 									{
 										this.grabberOpening();
 									}
@@ -2482,9 +2482,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 								}
 								else
 								{
-									float grabberOpenValue2 = this.GrabberOpenValue;
+									float previousGrabberOpenValue = this.GrabberOpenValue;
 									this.GrabberOpenValue = Mathf.Clamp(this.GrabberOpenValue - 60f * Time.deltaTime, Mathf.Max(0f, this.maxGrabberClose), 58f);
-									if (!Mathf.Approximately(grabberOpenValue2, this.GrabberOpenValue))
+									if (!Mathf.Approximately(previousGrabberOpenValue, this.GrabberOpenValue))
 									{
 										this.grabberClosing();
 									}
@@ -2504,62 +2504,62 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 							{
 								if (inputVarRoverCrain.sizeModifier)
 								{
-									if (num > 0f)
+									if (keyboardHorizontal > 0f)
 									{
-										num10 += Mathf.Clamp(num * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
+										keyboardExtension += Mathf.Clamp(keyboardHorizontal * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 									}
-									if (num < 0f)
+									if (keyboardHorizontal < 0f)
 									{
-										num10 -= Mathf.Clamp(-num * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
+										keyboardExtension -= Mathf.Clamp(-keyboardHorizontal * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 									}
-									if (num2 < 0f)
+									if (keyboardVertical < 0f)
 									{
-										num14 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+										keyboardArm2 -= Mathf.Clamp(-keyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
-									else if (num2 > 0f)
+									else if (keyboardVertical > 0f)
 									{
-										num14 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+										keyboardArm2 += Mathf.Clamp(keyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
 								}
 								else if (inputVarRoverCrain.endRotationModifier)
 								{
 									if (ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 									{
-										if (num < 0f)
+										if (keyboardHorizontal < 0f)
 										{
-											num16 -= Mathf.Clamp(-num * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											keyboardEndRotation -= Mathf.Clamp(-keyboardHorizontal * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
-										else if (num > 0f)
+										else if (keyboardHorizontal > 0f)
 										{
-											num16 += Mathf.Clamp(num * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											keyboardEndRotation += Mathf.Clamp(keyboardHorizontal * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
-										if (num2 < 0f)
+										if (keyboardVertical < 0f)
 										{
-											num18 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											keyboardEndHeight -= Mathf.Clamp(-keyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
-										else if (num2 > 0f)
+										else if (keyboardVertical > 0f)
 										{
-											num18 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											keyboardEndHeight += Mathf.Clamp(keyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 									}
 								}
 								else
 								{
-									if (num > 0f)
+									if (keyboardHorizontal > 0f)
 									{
-										num7 += Mathf.Clamp(num * 30f * Time.deltaTime, 0f, this.inputStepCount);
+										keyboardRotation += Mathf.Clamp(keyboardHorizontal * 30f * Time.deltaTime, 0f, this.inputStepCount);
 									}
-									if (num < 0f)
+									if (keyboardHorizontal < 0f)
 									{
-										num7 -= Mathf.Clamp(-num * 30f * Time.deltaTime, 0f, this.inputStepCount);
+										keyboardRotation -= Mathf.Clamp(-keyboardHorizontal * 30f * Time.deltaTime, 0f, this.inputStepCount);
 									}
-									if (num2 < 0f)
+									if (keyboardVertical < 0f)
 									{
-										num11 -= Mathf.Clamp(-num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+										keyboardArm -= Mathf.Clamp(-keyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
-									else if (num2 > 0f)
+									else if (keyboardVertical > 0f)
 									{
-										num11 += Mathf.Clamp(num2 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+										keyboardArm += Mathf.Clamp(keyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 									}
 								}
 								if (MonoSingleton<CrainManipulation>.Instance.remoteController != null && MonoSingleton<CrainManipulation>.Instance.remoteController.LockedCamera || GameControllerSecond.cameraTypeToggler.cameraType == CameraTypeToggler.CameraType.TPP || this.noKeyboardInputEnabled)
@@ -2568,98 +2568,98 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 									{
 										if (ChangeRoverBit.actualUseEnd == global::CrainEnd.hamer)
 										{
-											if (num3 < 0f)
+											if (noKeyboardHorizontal < 0f)
 											{
-												num17 -= Mathf.Clamp(-num3 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+												noKeyboardEndRotation -= Mathf.Clamp(-noKeyboardHorizontal * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
-											else if (num3 > 0f)
+											else if (noKeyboardHorizontal > 0f)
 											{
-												num17 += Mathf.Clamp(num3 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+												noKeyboardEndRotation += Mathf.Clamp(noKeyboardHorizontal * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
-											if (num4 < 0f)
+											if (noKeyboardVertical < 0f)
 											{
-												num19 -= Mathf.Clamp(-num4 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+												noKeyboardEndHeight -= Mathf.Clamp(-noKeyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
-											else if (num4 > 0f)
+											else if (noKeyboardVertical > 0f)
 											{
-												num19 += Mathf.Clamp(num4 * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
+												noKeyboardEndHeight += Mathf.Clamp(noKeyboardVertical * 30f * Time.deltaTime, 0f, this.inputStepCount - 1);
 											}
 										}
 									}
 									else
 									{
-										if (num3 > 0f)
+										if (noKeyboardHorizontal > 0f)
 										{
-											num8 += Mathf.Clamp(num3 * 7.5f * Time.deltaTime, 0f, this.inputStepCount);
+											noKeyboardRotation += Mathf.Clamp(noKeyboardHorizontal * 7.5f * Time.deltaTime, 0f, this.inputStepCount);
 										}
-										if (num3 < 0f)
+										if (noKeyboardHorizontal < 0f)
 										{
-											num8 -= Mathf.Clamp(-num3 * 7.5f * Time.deltaTime, 0f, this.inputStepCount);
+											noKeyboardRotation -= Mathf.Clamp(-noKeyboardHorizontal * 7.5f * Time.deltaTime, 0f, this.inputStepCount);
 										}
-										if (num6 > 0f)
+										if (noKeyboardSize > 0f)
 										{
-											num12 += Mathf.Clamp(num6 * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
+											noKeyboardExtension += Mathf.Clamp(noKeyboardSize * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 										}
-										if (num6 < 0f)
+										if (noKeyboardSize < 0f)
 										{
-											num12 -= Mathf.Clamp(-num6 * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
+											noKeyboardExtension -= Mathf.Clamp(-noKeyboardSize * 4f * Time.deltaTime, 0f, this.inputStepCount - 2);
 										}
-										if (num5 < 0f)
+										if (noKeyboardVerticalArm2 < 0f)
 										{
-											num15 -= Mathf.Clamp(-num5 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											noKeyboardArm -= Mathf.Clamp(-noKeyboardVerticalArm2 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
-										else if (num5 > 0f)
+										else if (noKeyboardVerticalArm2 > 0f)
 										{
-											num15 += Mathf.Clamp(num5 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											noKeyboardArm += Mathf.Clamp(noKeyboardVerticalArm2 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
-										if (num4 < 0f)
+										if (noKeyboardVertical < 0f)
 										{
-											num13 -= Mathf.Clamp(-num4 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											noKeyboardArm2 -= Mathf.Clamp(-noKeyboardVertical * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
-										else if (num4 > 0f)
+										else if (noKeyboardVertical > 0f)
 										{
-											num13 += Mathf.Clamp(num4 * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
+											noKeyboardArm2 += Mathf.Clamp(noKeyboardVertical * 4f * Time.deltaTime, 0f, this.inputStepCount - 1);
 										}
 									}
 								}
 								// Each joint's frame delta is the sum of its keyboard and mouse
 								// parts, clamped just under a whole-step bound: rotation within
 								// 3.99, extension within 1.99, the others within 2.99.
-								float num20 = num7 + num8;
-								float num21 = num10 + num12;
-								float num22 = num11 + num15;
-								float num23 = num14 + num13;
-								float num24 = num16 + num17;
-								float num25 = num18 + num19;
-								num20 = Mathf.Clamp(num20, -(float)this.inputStepCount + 0.01f, this.inputStepCount - 0.01f);
-								num21 = Mathf.Clamp(num21, -(float)this.inputStepCount + 2.01f, this.inputStepCount - 2.01f);
-								num22 = Mathf.Clamp(num22, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
-								num23 = Mathf.Clamp(num23, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
-								num24 = Mathf.Clamp(num24, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
-								num25 = Mathf.Clamp(num25, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
+								float rotationDelta = keyboardRotation + noKeyboardRotation;
+								float extensionDelta = keyboardExtension + noKeyboardExtension;
+								float armDelta = keyboardArm + noKeyboardArm;
+								float arm2Delta = keyboardArm2 + noKeyboardArm2;
+								float endRotationDelta = keyboardEndRotation + noKeyboardEndRotation;
+								float endHeightDelta = keyboardEndHeight + noKeyboardEndHeight;
+								rotationDelta = Mathf.Clamp(rotationDelta, -(float)this.inputStepCount + 0.01f, this.inputStepCount - 0.01f);
+								extensionDelta = Mathf.Clamp(extensionDelta, -(float)this.inputStepCount + 2.01f, this.inputStepCount - 2.01f);
+								armDelta = Mathf.Clamp(armDelta, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
+								arm2Delta = Mathf.Clamp(arm2Delta, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
+								endRotationDelta = Mathf.Clamp(endRotationDelta, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
+								endHeightDelta = Mathf.Clamp(endHeightDelta, -(float)this.inputStepCount + 1.01f, this.inputStepCount - 1.01f);
 								// The frame's motion is split into 1 + floor(largest delta)
 								// substeps. Example: a 3.5 degree turn gives 4 substeps of 0.875
 								// each.
-								int num26 = 1 + (int)Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Abs(num21), Mathf.Abs(num20)), Mathf.Abs(num24)), Mathf.Abs(num22)), Mathf.Abs(num23)), Mathf.Abs(num25));
-								float num27 = num20 / num26;
-								float num28 = num21 / num26;
-								float num29 = num22 / num26;
-								float value = num23 / num26;
-								float num30 = num24 / num26;
-								float num31 = num25 / num26;
+								int substepCount = 1 + (int)Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Max(Mathf.Abs(extensionDelta), Mathf.Abs(rotationDelta)), Mathf.Abs(endRotationDelta)), Mathf.Abs(armDelta)), Mathf.Abs(arm2Delta)), Mathf.Abs(endHeightDelta));
+								float rotationStep = rotationDelta / substepCount;
+								float extensionStep = extensionDelta / substepCount;
+								float armStep = armDelta / substepCount;
+								float arm2Step = arm2Delta / substepCount;
+								float endRotationStep = endRotationDelta / substepCount;
+								float endHeightStep = endHeightDelta / substepCount;
 								// Between substeps, forceSetCrainSimple poses the transforms so
 								// the ray boxes test each intermediate pose; a blocked check stops
 								// only that joint's substep. The last substep's pose is left to
 								// forceSetCrain at the end of Update.
-								for (int i = 0; i < num26; i++)
+								for (int i = 0; i < substepCount; i++)
 								{
-									this.crainRotating(num27, ref flag2);
-									this.crainPistonsMoving(num28, ref flag3);
-									this.crainArmMoving(num29, ref flag2);
-									this.crainArm2Moving(value, ref flag2);
-									this.crainEndRotating(num30);
-									this.crainEndHeight(num31);
-									if (i != num26 - 1)
+									this.crainRotating(rotationStep, ref audioPlayed);
+									this.crainPistonsMoving(extensionStep, ref audioPlayedArm);
+									this.crainArmMoving(armStep, ref audioPlayed);
+									this.crainArm2Moving(arm2Step, ref audioPlayed);
+									this.crainEndRotating(endRotationStep);
+									this.crainEndHeight(endHeightStep);
+									if (i != substepCount - 1)
 									{
 										this.forceSetCrainSimple();
 									}
@@ -2674,9 +2674,9 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 								MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[17], 0f);
 							}
 						}
-						// flag2 and flag3 stay false when no substep moved a joint, which fades
+						// audioPlayed and audioPlayedArm stay false when no substep moved a joint, which fades
 						// out the motor or arm sound.
-						if (!flag2)
+						if (!audioPlayed)
 						{
 							if (this.enableAudioCor != null)
 							{
@@ -2698,7 +2698,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 								this.disableAudioCor = base.StartCoroutine(this.disableAudioAfterTime());
 							}
 						}
-						if (!flag3)
+						if (!audioPlayedArm)
 						{
 							if (this.enableAudioArmCor != null)
 							{
@@ -3167,23 +3167,23 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		{
 			this.objToParnt.GetComponent<GrabbableObject>().ReleaseObject();
 		}
-		foreach (Collider collider in this.Point0.ignoringCollidersList)
+		foreach (Collider jawCollider in this.Point0.ignoringCollidersList)
 		{
-			Collider component;
-			if (this.objToParnt.TryGetComponent<Collider>(out component))
+			Collider rootCollider;
+			if (this.objToParnt.TryGetComponent<Collider>(out rootCollider))
 			{
-				Physics.IgnoreCollision(component, collider, false);
+				Physics.IgnoreCollision(rootCollider, jawCollider, false);
 			}
-			foreach (Collider collider2 in this.objToParnt.GetComponentsInChildren<Collider>(true))
+			foreach (Collider childCollider in this.objToParnt.GetComponentsInChildren<Collider>(true))
 			{
-				Physics.IgnoreCollision(collider2, collider, false);
+				Physics.IgnoreCollision(childCollider, jawCollider, false);
 			}
 		}
 		this.objToParnt.transform.LoadCacheLayers(this.objToParntCachedLayers);
-		MeshCollider component2;
-		if (this.objToParnt.TryGetComponent<MeshCollider>(out component2))
+		MeshCollider rootMeshCollider;
+		if (this.objToParnt.TryGetComponent<MeshCollider>(out rootMeshCollider))
 		{
-			component2.enabled = true;
+			rootMeshCollider.enabled = true;
 		}
 		foreach (MeshCollider meshCollider in this.objToParnt.GetComponentsInChildren<MeshCollider>(true))
 		{

@@ -1283,12 +1283,12 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 
 	public void AddTriggerToIgnor(Collider colliderToAdd)
 	{
-		FivePointCheker[] componentsInChildren = base.GetComponentsInChildren<FivePointCheker>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		FivePointCheker[] pointCheckers = base.GetComponentsInChildren<FivePointCheker>(true);
+		for (int i = 0; i < pointCheckers.Length; i++)
 		{
-			if (componentsInChildren[i].GetComponent<Collider>())
+			if (pointCheckers[i].GetComponent<Collider>())
 			{
-				Physics.IgnoreCollision(colliderToAdd, componentsInChildren[i].GetComponent<Collider>());
+				Physics.IgnoreCollision(colliderToAdd, pointCheckers[i].GetComponent<Collider>());
 			}
 		}
 	}
@@ -3027,12 +3027,12 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 			this.CrainEnd.rotation = Quaternion.Euler(new Vector3(-90f, 0f, 0f));
 			this.CrainEnd.localRotation = Quaternion.Euler(new Vector3(this.CrainEnd.localEulerAngles.x, 0f, 0f));
 		}
-		ThirdPersonOrbitCamMod tpporbitCamMod = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
-		if (tpporbitCamMod.mode == ThirdPersonOrbitCamMod.Mode.Manual)
+		ThirdPersonOrbitCamMod orbitCamera = GameControllerSecond.cameraTypeToggler.TPPCameraScript;
+		if (orbitCamera.mode == ThirdPersonOrbitCamMod.Mode.Manual)
 		{
 			// Manual camera yaw is 180 + crane rotation + rover yaw, at pitch -30. Example: crane
 			// 90 on a rover at 10 gives 280.
-			tpporbitCamMod.setPositionManual(180f + this.CrainRotation + this.vehicleCont.transform.localEulerAngles.y, -30f);
+			orbitCamera.setPositionManual(180f + this.CrainRotation + this.vehicleCont.transform.localEulerAngles.y, -30f);
 		}
 	}
 

@@ -93,8 +93,8 @@ public class CableConnectorCreator
                 // Only unfrozen nodes count towards the reach. With length 10, 20 nodes and 4
                 // frozen, that is 10 * 16 / 20 = 8, plus strech. Zero nodes gives a non-finite
                 // float rather than an exception.
-                spawnedCableScriptStart.maxLength = spawnedCableScript.CableLength * ((float)(spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptStart.strech;
-                spawnedCableScriptEnd.maxLength = spawnedCableScript.CableLength * ((float)(spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptEnd.strech;
+                spawnedCableScriptStart.maxLength = spawnedCableScript.CableLength * ((spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptStart.strech;
+                spawnedCableScriptEnd.maxLength = spawnedCableScript.CableLength * ((spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptEnd.strech;
 
                 // Only the power branch interacts with the plugs as the local player; the fluid
                 // branch skips this step.
@@ -185,8 +185,8 @@ public class CableConnectorCreator
                 else
                     spawnedCableScriptEnd.plug = spawnedCableScript.GetEndNode();
 
-                spawnedCableScriptStart.maxLength = spawnedCableScript.CableLength * ((float)(spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptStart.strech;
-                spawnedCableScriptEnd.maxLength = spawnedCableScript.CableLength * ((float)(spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptEnd.strech;
+                spawnedCableScriptStart.maxLength = spawnedCableScript.CableLength * ((spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptStart.strech;
+                spawnedCableScriptEnd.maxLength = spawnedCableScript.CableLength * ((spawnedCableScript.NumberOfNodes - spawnedCableScript.numberOfFreezed) / (float)spawnedCableScript.NumberOfNodes) + spawnedCableScriptEnd.strech;
 
                 if (realNodePosition)
                 {

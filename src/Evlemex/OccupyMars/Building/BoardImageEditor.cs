@@ -142,7 +142,7 @@ namespace Evlemex.OccupyMars.Building
                 instantinatedButton = Instantiate(emptyButtonPrefab, buttonsContainer);
                 instantinatedButton.name = name;
                 Sprite newSprite = Sprite.Create(textureFromImage,
-                    new Rect(0f, 0f, (float)textureFromImage.width, (float)textureFromImage.height), Vector2.zero);
+                    new Rect(0f, 0f, textureFromImage.width, textureFromImage.height), Vector2.zero);
                 instantinatedButton.transform.GetChild(0).GetComponent<Image>().sprite = newSprite;
                 spritesFromTexture.Add(newSprite);
                 instantinatedButton.onClick.RemoveAllListeners();

@@ -44,11 +44,11 @@ namespace Evlemex.OccupyMars.IntroBaseNewSystem
 			CableConnectorCreator cableConnectorCreator = new CableConnectorCreator();
 			// Both ends use hub index 0, with zero offsets and no rotation.
 			cableConnectorCreator.createCable(SubstanceType.Power, new CableConnectorCreator.ConnectedHubs(electtricityPiece, electricityHub, 0), new CableConnectorCreator.ConnectedHubs(connectedElectricityIntroPiece, connectedElectricityIntroPieceHub, 0), out BuildingCable cable, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), Quaternion.identity);
-			((Component)(cable.Cable as CableSystemFreezeTube).tubeRenderer).gameObject.SetActive(value: false);
+			(cable.Cable as CableSystemFreezeTube).tubeRenderer.gameObject.SetActive(value: false);
 			CableConnectorCreator cableConnectorCreator2 = new CableConnectorCreator();
 			cableConnectorCreator2.createCable(SubstanceType.Water, new CableConnectorCreator.ConnectedHubs(waterPiece, waterHub, 0), new CableConnectorCreator.ConnectedHubs(connectedWaterIntroPiece, connectedWaterIntroPieceHub, 0), out BuildingCable cable2, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), Quaternion.identity);
-			((Component)(cable2.Cable as CableSystemFreezeTube).tubeRenderer).gameObject.SetActive(value: false);
-			((Component)waterPiece).GetComponent<SingleWaterDevice>().setActualStore(((Component)waterPiece).GetComponent<SingleWaterDevice>().maxStoreValue);
+			(cable2.Cable as CableSystemFreezeTube).tubeRenderer.gameObject.SetActive(value: false);
+			waterPiece.GetComponent<SingleWaterDevice>().setActualStore(waterPiece.GetComponent<SingleWaterDevice>().maxStoreValue);
 			// Fills only the first oxygen section, so the building needs at least one.
 			connectedWaterIntroPiece.GetBuilding().OxygenSections[0].AddGeneratedToStore(connectedWaterIntroPiece.GetBuilding().OxygenSections[0].getMaxStore());
 			// OnLoad reads these tags back, so they must match letter for letter.
@@ -60,7 +60,7 @@ namespace Evlemex.OccupyMars.IntroBaseNewSystem
 		{
             electtricityPiece.SetState(PieceState.Builded, false, false);
             waterPiece.SetState(PieceState.Builded, false, false);
-			((Component)waterPiece).GetComponent<SingleWaterDevice>().setActualStore(((Component)waterPiece).GetComponent<SingleWaterDevice>().maxStoreValue);
+			waterPiece.GetComponent<SingleWaterDevice>().setActualStore(waterPiece.GetComponent<SingleWaterDevice>().maxStoreValue);
 			// Static event; OnDestroy removes the handler so a destroyed object is not called.
 			DataManager.OnLoadDataAfter3xBuildings += OnLoad;
 		}
@@ -84,7 +84,7 @@ namespace Evlemex.OccupyMars.IntroBaseNewSystem
 			{
 				if (ES2.Exists("BuildingSpecificData?tag=IntBaseWaterCableID"))
 				{
-					Debug.LogError((object)("Changed Cable ID: " + ES2.Load<int>("BuildingSpecificData?tag=IntBaseWaterCableID")));
+					Debug.LogError("Changed Cable ID: " + ES2.Load<int>("BuildingSpecificData?tag=IntBaseWaterCableID"));
 				}
 			}
 			// Runs on every load whether or not hiding succeeded, refilling the section to its

@@ -357,7 +357,7 @@ namespace Evlemex.OccupyMars.Minimap
     {
         float mapGridLinesProc;
         if (actualOrthographicSize >= minLineAplhaOnOrthographicSize)
-            mapGridLinesProc = (float)(actualOrthographicSize - minLineAplhaOnOrthographicSize) /
+            mapGridLinesProc = (actualOrthographicSize - minLineAplhaOnOrthographicSize) /
                                (float)(maxLineAplhaOnOrthographicSize - minLineAplhaOnOrthographicSize);
         else
             mapGridLinesProc = 0;
@@ -549,8 +549,8 @@ namespace Evlemex.OccupyMars.Minimap
         x += (int)(mapCollider.size.x / 2);
         y += (int)(mapCollider.size.y / 2);
 
-        pixelUV.x = (float)x / mapCollider.size.x;
-        pixelUV.y = (float)y / mapCollider.size.y;
+        pixelUV.x = x / mapCollider.size.x;
+        pixelUV.y = y / mapCollider.size.y;
 
         return true;
     }
@@ -572,8 +572,8 @@ namespace Evlemex.OccupyMars.Minimap
         x += (int)(mapCollider.size.x / 2);
         y += (int)(mapCollider.size.y / 2);
 
-        pixelUV.x = (float)x / mapCollider.size.x;
-        pixelUV.y = (float)y / mapCollider.size.y;
+        pixelUV.x = x / mapCollider.size.x;
+        pixelUV.y = y / mapCollider.size.y;
 
         return true;
     }

@@ -161,7 +161,7 @@ namespace Evlemex.OccupyMars.PlantSystem
         private void UpdateAtmosphereUI()
         {
             UpdateOxygenUsage();
-            wheel.fillAmount = (float)oxygenProcentage / 100.0f; 
+            wheel.fillAmount = oxygenProcentage / 100.0f; 
             oxyText.text = oxygenProcentage.ToString() + "%";
             carbonText.text = carbonProcentage.ToString() + "%";
         }

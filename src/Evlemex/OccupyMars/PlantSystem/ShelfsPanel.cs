@@ -65,22 +65,22 @@ namespace Evlemex.OccupyMars.PlantSystem
             {
                 tmpFloat = 1000f;
             }
-            modifyTargetValue(tmpFloat, (BasePlantsContainer)GH.shelfs[activeSegmentIndex]);
+            modifyTargetValue(tmpFloat, GH.shelfs[activeSegmentIndex]);
         }
 
         public override void modifyToNeedValue()
         {
-            modifyToNeedValue((BasePlantsContainer)GH.shelfs[activeSegmentIndex]);
+            modifyToNeedValue(GH.shelfs[activeSegmentIndex]);
         }
 
         public override void modifyTargetValue(float value)
         {
-            modifyTargetValue(value, (BasePlantsContainer)GH.shelfs[activeSegmentIndex]);
+            modifyTargetValue(value, GH.shelfs[activeSegmentIndex]);
         }
 
         public override void modifyPlusMinus(float value)
         {
-            modifyPlusMinus(value, (BasePlantsContainer)GH.shelfs[activeSegmentIndex]);
+            modifyPlusMinus(value, GH.shelfs[activeSegmentIndex]);
         }
 
         public override void onScreenLook()

@@ -144,7 +144,7 @@ namespace Evlemex.OccupyMars.TechTree
                     // Progress is clamped to 0..taskRequirement, so 7 of 5 shows 5/5 with a full
                     // bar, and a negative value shows 0.
                     string fraction = string.Format("{0}/{1}", Mathf.Clamp(receipes[i].GetCurrentTaskValue(), 0f, receipes[i].taskRequirement), receipes[i].taskRequirement);
-                    float imgFraction = (float)Mathf.Clamp(receipes[i].GetCurrentTaskValue(), 0f, receipes[i].taskRequirement) / (float)receipes[i].taskRequirement;
+                    float imgFraction = (float)Mathf.Clamp(receipes[i].GetCurrentTaskValue(), 0f, receipes[i].taskRequirement) / receipes[i].taskRequirement;
 
                     requirementsList[slot].Init(title, fraction, imgFraction);
                     slot++;

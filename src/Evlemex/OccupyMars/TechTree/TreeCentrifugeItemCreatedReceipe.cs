@@ -50,7 +50,7 @@ namespace Evlemex.OccupyMars.TechTree
 
         public void RefreshTaskValue(DictionaryLists<DictionaryListsUlong> dict)
         {
-            currentValue = (float)dict.GetRecordValue(itemName).value;
+            currentValue = dict.GetRecordValue(itemName).value;
         }
 
         public override void assigneEvents(TechTreeTechnology tech)

@@ -28,7 +28,7 @@ public class PreapearTouchscreenForTutorial : MonoBehaviour
   {
     PreapearTouchscreenForTutorial.Instance = this;
     // Appends to any buttons set in the inspector. Only children active at Awake are found.
-    this.buttonsHolder.AddRange((IEnumerable<Button>) this.GetComponentsInChildren<Button>());
+    this.buttonsHolder.AddRange(this.GetComponentsInChildren<Button>());
   }
 
   public void StartPanel(int ID)

@@ -120,7 +120,7 @@ public class RoverBucket :BaseContainer
         // This clamps the field directly and bypasses the ActualRB setter. maxRB must be positive
         // for the ratio to be a number.
         actualRB = Mathf.Clamp(actualRB, 0, maxRB);
-        return (float)actualRB / (float)maxRB;
+        return actualRB / (float)maxRB;
     }
 
     public override void connectRover(IVehiclePanelController rover)
@@ -160,7 +160,7 @@ public class RoverBucket :BaseContainer
     {
         // An empty bucket keeps _Progress at 0. Any non-empty load is raised to the minimum, e.g.
         // a minimum of 0.2 and a fill of 0.05 give 0.2.
-        float fillAmount = (float)fromES2.actualRb / (float)maxRB;
+        float fillAmount = fromES2.actualRb / (float)maxRB;
         float curvyFillAmount = 0f;
         if (fillAmount > 0f)
         {
@@ -269,7 +269,7 @@ public class RoverBucket :BaseContainer
                         connectRover(MonoSingleton<CrainManipulation>.Instance.RPC);
                     }
                     // Progress is 1 - actual/start, e.g. a start of 1000 with 250 left gives 0.75.
-                    ConnectedRover.RefreshUnloadProgressPanel(Mathf.Abs((float)actualRB / (float)startStuffValue - 1f),RoverPanelController.ProgressRoverNotification.ProgressType.UNLOAD);
+                    ConnectedRover.RefreshUnloadProgressPanel(Mathf.Abs(actualRB / (float)startStuffValue - 1f),RoverPanelController.ProgressRoverNotification.ProgressType.UNLOAD);
 
                     sendStorageInfoToRover();
                     break;
@@ -543,7 +543,7 @@ public class RoverBucket :BaseContainer
                     {
                         connectRover(MonoSingleton<CrainManipulation>.Instance.RPC);
                     }
-                    ConnectedRover.RefreshUnloadProgressPanel(Mathf.Abs((float)actualRB / (float)startStuffValue - 1f), RoverPanelController.ProgressRoverNotification.ProgressType.UNLOAD);
+                    ConnectedRover.RefreshUnloadProgressPanel(Mathf.Abs(actualRB / (float)startStuffValue - 1f), RoverPanelController.ProgressRoverNotification.ProgressType.UNLOAD);
 
                     sendStorageInfoToRover();
                     break;

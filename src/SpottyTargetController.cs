@@ -884,7 +884,7 @@ public class SpottyTargetController : MonoBehaviour
         //If not printer [SmallShredder].
         else
         {
-            SmallShredderPanel smallShredderPanel = ((MonoBehaviour)shredder).GetComponentInChildren<SmallShredderPanel>();
+            SmallShredderPanel smallShredderPanel = shredder.GetComponentInChildren<SmallShredderPanel>();
             if (smallShredderPanel != null)
             {
                 inventories.Add(smallShredderPanel.CrusherInventory);

@@ -1062,8 +1062,8 @@ namespace Statistics
 				}
 				catch (Exception ex)
 				{
-					Debug.LogError((object)$"Exception caught: {ex.Message}");
-					Debug.LogError((object)$"Stack Trace: {ex.StackTrace}");
+					Debug.LogError($"Exception caught: {ex.Message}");
+					Debug.LogError($"Stack Trace: {ex.StackTrace}");
 				}
 			}
 

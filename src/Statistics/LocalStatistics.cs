@@ -350,7 +350,7 @@ namespace Statistics
                 //get player stay time in base
                 List<float> tempPlayerStay = new List<float>() {
                     (float)CollectValues(UltimateSurvival.MonoSingleton<GlobalStatistics>.Instance.buildingsStatistics.buildingPlayerStayTime)/60,
-                    ((float)storedData.Count - ((float)CollectValues(UltimateSurvival.MonoSingleton<GlobalStatistics>.Instance.buildingsStatistics.buildingPlayerStayTime)/60))};
+                    (storedData.Count - ((float)CollectValues(UltimateSurvival.MonoSingleton<GlobalStatistics>.Instance.buildingsStatistics.buildingPlayerStayTime)/60))};
             #endregion
 
             //store current data

@@ -160,7 +160,7 @@ public class TornadoFlies2 : MonoBehaviour
             // distance 100 deals 150; the minimum is 30.
             float damage = Mathf.Clamp(250 - distance, 30, 300);
             UnitVitals component = collision.transform.GetComponentInParent<UnitVitals>();
-            if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+            if (component != null)
             {
                 component.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(damage * -1.0f), EntityEventHandler.DamageType.Natural, true);
             }
@@ -173,7 +173,7 @@ public class TornadoFlies2 : MonoBehaviour
             float damage = Mathf.Clamp(250 - distance, 1, 80);
             PlayerEventHandler component = collision.transform.GetComponent<PlayerEventHandler>();
 
-            if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+            if (component != null)
             {
                 component.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(damage * -1.0f), EntityEventHandler.DamageType.Natural, true);
             }
@@ -184,7 +184,7 @@ public class TornadoFlies2 : MonoBehaviour
             ParticleSpawn(false);
             float damage = Mathf.Clamp(250 - distance, 30, 300);
             UnitVitals component = collision.transform.GetComponentInParent<UnitVitals>();
-            if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+            if (component != null)
             {
                 component.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(damage * -1.0f), EntityEventHandler.DamageType.Natural, true);
             }

@@ -627,9 +627,9 @@ namespace UltimateSurvival
                                 }
                                 else
                                 {
-                                    // The float casts keep the fraction: Progres 3 of CompletMax
+                                    // The float cast keeps the fraction: Progres 3 of CompletMax
                                     // 12 gives 0.25 rather than 0.
-                                    MonoSingleton<HPCirclePanel>.Instance.fillImage((float)buildStepByStepBase.Progres /
+                                    MonoSingleton<HPCirclePanel>.Instance.fillImage(buildStepByStepBase.Progres /
                                                                                     (float)buildStepByStepBase
                                                                                         .CompletMax);
                                 }
@@ -658,7 +658,7 @@ namespace UltimateSurvival
                             }
                             else
                             {
-                                MonoSingleton<HPCirclePanel>.Instance.fillImage((float)partic.progresbar /
+                                MonoSingleton<HPCirclePanel>.Instance.fillImage(partic.progresbar /
                                                                                 partic.generatedparts);
                             }
                         }
@@ -699,8 +699,8 @@ namespace UltimateSurvival
                                 }
                                 else
                                 {
-                                    MonoSingleton<HPCirclePanel>.Instance.fillImage((float)repairer.hp /
-                                                                                    (float)repairer.maxHp);
+                                    MonoSingleton<HPCirclePanel>.Instance.fillImage(repairer.hp /
+                                                                                    repairer.maxHp);
                                 }
                             }
                             else

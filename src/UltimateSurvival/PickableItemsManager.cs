@@ -325,7 +325,7 @@ public class PickableItemsManager : MonoBehaviour
         UnityEngine.Object a = Resources.Load("Rubble/" + dataLoaded.itemID);
         if (a)
         {
-            GameObject itemPickup = (GameObject) Instantiate(a as GameObject);
+            GameObject itemPickup = Instantiate(a as GameObject);
                         itemPickup.transform.position = StandardCords.GetRelativePosition(dataLoaded.position);
 
                         itemPickup.transform.rotation = Quaternion.Euler(dataLoaded.euler);
@@ -360,7 +360,7 @@ public class PickableItemsManager : MonoBehaviour
         UnityEngine.Object a = Resources.Load("Rubble/" + dataLoaded.itemName);
         if (a)
         {
-            GameObject itemPickup = (GameObject) Instantiate(a as GameObject);
+            GameObject itemPickup = Instantiate(a as GameObject);
             itemPickup.transform.position = StandardCords.GetRelativePosition(dataLoaded.RSES2.Position);
 
             itemPickup.transform.rotation = dataLoaded.RSES2.Rotation;
@@ -406,7 +406,7 @@ public class PickableItemsManager : MonoBehaviour
     public static ItemPickup LoadItemPickupPropertyES2(ItemDatabase database, ItemPickupPropertyES2_V20 dataLoaded)
     {
         database.FindItemById(dataLoaded.itemID, out var item);
-        GameObject itemPickup = (GameObject) Instantiate(item.WorldObject);
+        GameObject itemPickup = Instantiate(item.WorldObject);
                             itemPickup.transform.position = StandardCords.GetRelativePosition(dataLoaded.position);
                             itemPickup.transform.rotation = Quaternion.Euler(dataLoaded.euler);
 
@@ -663,7 +663,7 @@ public class PickableItemsManager : MonoBehaviour
     public static DragBuilder LoadDragBuilderES2(ItemDatabase database, DragBuilderES2_V20 dataLoaded)
     {
         database.FindItemById(dataLoaded.itemID, out var item);
-        GameObject itemPickup = (GameObject) Instantiate(item.WorldObject);
+        GameObject itemPickup = Instantiate(item.WorldObject);
         itemPickup.transform.position = StandardCords.GetRelativePosition(dataLoaded.position);
         itemPickup.transform.rotation = Quaternion.Euler(dataLoaded.euler);
 
@@ -743,7 +743,7 @@ public class PickableItemsManager : MonoBehaviour
         {
             return null;
         }
-        GameObject itemPickup = (GameObject) Instantiate(item.WorldObject);
+        GameObject itemPickup = Instantiate(item.WorldObject);
         itemPickup.transform.position = StandardCords.GetRelativePosition(dataLoaded.position);
         itemPickup.transform.rotation = Quaternion.Euler(dataLoaded.euler);
 

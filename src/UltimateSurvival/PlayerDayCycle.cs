@@ -506,7 +506,7 @@ namespace UltimateSurvival
 				return;
 			}
 
-			float value = -(float)overnightDamge * 3 / (nightDurationInHours * 3);
+			float value = -overnightDamge * 3 / (nightDurationInHours * 3);
 			player.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(value), EntityEventHandler.DamageType.Exhaustion, true);
 			playerVitals.PauseHealthRegen(ANIMATION_TILL_END_WAIT_TIME + 14);
 		}
@@ -856,7 +856,7 @@ namespace UltimateSurvival
 			// Recovery is linear, with 7 slept hours giving a full reset. Example: 3 hours slept
 			// gives t ≈ 0.4286. With 72 ticks awake (12 h), awakeRatio is 0.75, so (0.75 - 0.4286)
 			// * 96 ≈ 30.86, which truncates to 30 ticks.
-			float t = ((float)sleepCounter / 7f);
+			float t = (sleepCounter / 7f);
 			if (t >= 1f)
 			{
 				hoursAwake = 0;
@@ -1079,7 +1079,7 @@ namespace UltimateSurvival
 		/// </summary>
 		public int CalculateHoursToSleep()
         {
-			if((float)hoursAwake / 6 < 12.8f)
+			if(hoursAwake / 6 < 12.8f)
             {
 				return 0;
             }

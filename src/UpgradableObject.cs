@@ -217,7 +217,7 @@ public class UpgradableObject : InteractableObject
     public void DisplayComponenetList()
     {
         // Fill fraction, e.g. Progres 3 of completMax 6 gives 0.5.
-        GameControllerSecond.helmetGUI.BuildingRequiredPanel.SetInfo(GetRequierComponenetList(), (float)Progres / (float)completMax);
+        GameControllerSecond.helmetGUI.BuildingRequiredPanel.SetInfo(GetRequierComponenetList(), Progres / (float)completMax);
     }
     protected void onChangeEq()
     {

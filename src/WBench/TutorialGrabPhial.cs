@@ -31,7 +31,7 @@ namespace WBench
 
 		public override bool CheckFinishCondition()
 		{
-			return ((ChemlabTable)controller).grabController.currentGrabbedObject == (BaseInteractableWorkbench)phial.interactable;
+			return ((ChemlabTable)controller).grabController.currentGrabbedObject == phial.interactable;
 		}
 
 		public override void OnStepFinished()

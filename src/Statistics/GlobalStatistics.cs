@@ -87,8 +87,8 @@ namespace Statistics
 				// keep the same order, and new fields can only go at the end. Fewer than 8
 				// segments resets every field. An empty string splits into one empty segment, so
 				// it resets too.
-				string[] array = load.Split('@');
-				if (array.Length < 8)
+				string[] segments = load.Split('@');
+				if (segments.Length < 8)
 				{
 					Init();
 				}
@@ -96,22 +96,22 @@ namespace Statistics
 				{
 					// A string with exactly 8 segments has no powerCharged segment. That field
 					// starts empty and the other eight are still read.
-					if (array.Length < 9)
+					if (segments.Length < 9)
 					{
 						powerCharged = new DictionaryLists<DictionaryListsFloat>();
 					}
 					else
 					{
-						powerCharged = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[8]);
+						powerCharged = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[8]);
 					}
-					vehicleEnterCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[0]);
-					vehicleDistanceTraveled = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[1]);
-					vehicleFellOffCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[2]);
-					vehicleDestroyedCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[3]);
-					vehicleRechargeSesion = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[4]);
-					trailerChange = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[5]);
-					timeinRoverController = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[6]);
-					semiTrailerUnloaded = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[7]);
+					vehicleEnterCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[0]);
+					vehicleDistanceTraveled = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[1]);
+					vehicleFellOffCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[2]);
+					vehicleDestroyedCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[3]);
+					vehicleRechargeSesion = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[4]);
+					trailerChange = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[5]);
+					timeinRoverController = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[6]);
+					semiTrailerUnloaded = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[7]);
 				}
 			}
 
@@ -229,20 +229,20 @@ namespace Statistics
 			/// </summary>
 			public void Load(string load)
 			{
-				string[] array = load.Split('@');
-				if (array.Length < 7)
+				string[] segments = load.Split('@');
+				if (segments.Length < 7)
 				{
 					Init();
 				}
 				else
 				{
-					boardsRepaired = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[0]);
-					boardsStartedRepair = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[1]);
-					productsCreated = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[2]);
-					tablesEntered = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[3]);
-					partsRepaired = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[4]);
-					tabletRepaired = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[5]);
-					techTreeTableUsed = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[6]);
+					boardsRepaired = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[0]);
+					boardsStartedRepair = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[1]);
+					productsCreated = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[2]);
+					tablesEntered = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[3]);
+					partsRepaired = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[4]);
+					tabletRepaired = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[5]);
+					techTreeTableUsed = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[6]);
 				}
 			}
 
@@ -363,27 +363,27 @@ namespace Statistics
 			/// </summary>
 			public void Load(string load)
 			{
-				string[] array = load.Split('@');
-				if (array.Length < 6)
+				string[] segments = load.Split('@');
+				if (segments.Length < 6)
 				{
 					Init();
 				}
 				else
 				{
-					if (array.Length < 7)
+					if (segments.Length < 7)
 					{
 						buildedInside = new DictionaryLists<DictionaryListsStringUlongPair>();
 					}
 					else
 					{
-						buildedInside = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[6]);
+						buildedInside = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[6]);
 					}
-					buildingsStartedBuilding = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[0]);
-					buildingsFinishedBuilding = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[1]);
-					buildingsDestroyed = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[2]);
-					buildingPlayerStayTime = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[3]);
-					buildingEnterCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[4]);
-					buildingFinishedByRover = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[5]);
+					buildingsStartedBuilding = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[0]);
+					buildingsFinishedBuilding = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[1]);
+					buildingsDestroyed = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[2]);
+					buildingPlayerStayTime = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[3]);
+					buildingEnterCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[4]);
+					buildingFinishedByRover = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[5]);
 				}
 			}
 
@@ -492,31 +492,31 @@ namespace Statistics
 
 			public void Load(string load)
 			{
-				string[] array = load.Split('@');
+				string[] segments = load.Split('@');
 				// Fewer than 9 segments resets everything.
-				if (array.Length < 9)
+				if (segments.Length < 9)
 				{
 					Init();
 					return;
 				}
 				// With exactly 9 segments, only mineRocksType starts empty.
-				if (array.Length < 10)
+				if (segments.Length < 10)
 				{
 					mineRocksType = new DictionaryLists<DictionaryListsUlong>();
 				}
 				else
 				{
-					mineRocksType = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[9]);
+					mineRocksType = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[9]);
 				}
-				totalResourcesCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[0]);
-				currentResourcesCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[1]);
-				resourcesGainedFromRS = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[2]);
-				destroyedResourceSource = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[3]);
-				mineRocks = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[4]);
-				findWaterSpot = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[5]);
-				scanRocks = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[6]);
-				fillWaterBottle = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[7]);
-				fillOxygenTank = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[8]);
+				totalResourcesCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[0]);
+				currentResourcesCount = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[1]);
+				resourcesGainedFromRS = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[2]);
+				destroyedResourceSource = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[3]);
+				mineRocks = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[4]);
+				findWaterSpot = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[5]);
+				scanRocks = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[6]);
+				fillWaterBottle = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[7]);
+				fillOxygenTank = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[8]);
 			}
 
 			public void OnResourceChange(RockResources type, int value, bool removeFromTotal)
@@ -725,31 +725,31 @@ namespace Statistics
 
 			public void Load(string load)
 			{
-				string[] array = load.Split('@');
+				string[] segments = load.Split('@');
 				// No shorter layout is accepted here. Fewer than 16 segments resets all 16 fields.
-				if (array.Length < 16)
+				if (segments.Length < 16)
 				{
 					Init();
 					return;
 				}
 				// The reading order does not matter; only the array index ties each segment to its
 				// field.
-				maxProduction = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[6]);
-				maxMagazine = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[7]);
-				maxConnectedIN = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[8]);
-				maxSubsUsage = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[9]);
-				currentProductionDay = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[10]);
-				currentMagazine = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[11]);
-				currentSubsUsageDay = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[12]);
-				currentProductionNight = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[13]);
-				currentSubsUsageNight = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[14]);
-				solarPanelCleaned = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[15]);
-				buildingElecSubsSupplied = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[0]);
-				connectedIN = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[1]);
-				disconnectedIN = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[2]);
-				connectedOUT = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[3]);
-				disconnectedOUT = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[4]);
-				producedSubstance = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(array[5]);
+				maxProduction = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[6]);
+				maxMagazine = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[7]);
+				maxConnectedIN = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[8]);
+				maxSubsUsage = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[9]);
+				currentProductionDay = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[10]);
+				currentMagazine = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[11]);
+				currentSubsUsageDay = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[12]);
+				currentProductionNight = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[13]);
+				currentSubsUsageNight = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[14]);
+				solarPanelCleaned = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[15]);
+				buildingElecSubsSupplied = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[0]);
+				connectedIN = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[1]);
+				disconnectedIN = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[2]);
+				connectedOUT = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[3]);
+				disconnectedOUT = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[4]);
+				producedSubstance = JsonUtility.FromJson<DictionaryLists<DictionaryListsFloat>>(segments[5]);
 			}
 
 			/// <summary>
@@ -795,42 +795,42 @@ namespace Statistics
 			{
 				// subMethod runs before the counts are read back, so the connection being reported
 				// is already included in them.
-				string text = subMethod(connectedIN, piece, subsType);
-				List<DictionaryListsStringUlongPair> recordsValue = connectedIN.GetRecordsValue(piece.Name);
-				List<DictionaryListsStringUlongPair> recordsValue2 = maxConnectedIN.GetRecordsValue(piece.Name);
-				List<DictionaryListsStringUlongPair> recordsValue3 = disconnectedIN.GetRecordsValue(piece.Name);
-				ulong num = 0uL;
-				ulong num2 = 0uL;
-				ulong num3 = 0uL;
-				for (int i = 0; i < recordsValue.Count; i++)
+				string tag = subMethod(connectedIN, piece, subsType);
+				List<DictionaryListsStringUlongPair> connectedRecords = connectedIN.GetRecordsValue(piece.Name);
+				List<DictionaryListsStringUlongPair> peakRecords = maxConnectedIN.GetRecordsValue(piece.Name);
+				List<DictionaryListsStringUlongPair> disconnectedRecords = disconnectedIN.GetRecordsValue(piece.Name);
+				ulong connections = 0uL;
+				ulong disconnections = 0uL;
+				ulong peak = 0uL;
+				for (int i = 0; i < connectedRecords.Count; i++)
 				{
-					if (recordsValue[i].stringValue == text)
+					if (connectedRecords[i].stringValue == tag)
 					{
-						num += recordsValue[i].ulongValue;
+						connections += connectedRecords[i].ulongValue;
 						break;
 					}
 				}
-				for (int j = 0; j < recordsValue3.Count; j++)
+				for (int j = 0; j < disconnectedRecords.Count; j++)
 				{
-					if (recordsValue3[j].stringValue == text)
+					if (disconnectedRecords[j].stringValue == tag)
 					{
-						num2 += recordsValue3[j].ulongValue;
+						disconnections += disconnectedRecords[j].ulongValue;
 					}
 				}
-				for (int k = 0; k < recordsValue2.Count; k++)
+				for (int k = 0; k < peakRecords.Count; k++)
 				{
-					if (recordsValue2[k].stringValue == text)
+					if (peakRecords[k].stringValue == tag)
 					{
-						num3 = recordsValue2[k].ulongValue;
+						peak = peakRecords[k].ulongValue;
 						break;
 					}
 				}
 				// Open inputs for this tag are connections minus disconnections. Only the rise
 				// above the stored peak is added, so the peak ends at the new open count. Example:
 				// 5 connections, 2 disconnections and a peak of 2 give 3 open, and 1 is added.
-				if (num - num2 > num3)
+				if (connections - disconnections > peak)
 				{
-					maxConnectedIN.AddRecord(piece.Name, new DictionaryListsStringUlongPair(text, num - num2 - num3));
+					maxConnectedIN.AddRecord(piece.Name, new DictionaryListsStringUlongPair(tag, connections - disconnections - peak));
 				}
 			}
 
@@ -886,70 +886,70 @@ namespace Statistics
 			{
 				if (subsType == SubstanceType.Water)
 				{
-					float value2 = dictonary.GetRecordValue("Wat").value;
+					float storedValue = dictonary.GetRecordValue("Wat").value;
 					// Only the rise above the stored maximum is added, so the maximum ends at
 					// value. Example: stored 30 and value 45 add 15 and, for maxProduction, send
 					// 15 experience units. A value at or below the maximum changes nothing.
-					if (value2 < value)
+					if (storedValue < value)
 					{
-						dictonary.AddRecord("Wat", new DictionaryListsFloat(value - value2));
+						dictonary.AddRecord("Wat", new DictionaryListsFloat(value - storedValue));
 						// This is a reference comparison. Only raising maxProduction earns
 						// experience; raising the usage or magazine maximum never does. Night
 						// production also feeds maxProduction, so it earns the "ProducedDay"
 						// activity as well.
 						if (dictonary == maxProduction)
 						{
-							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - value2);
+							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - storedValue);
 						}
 					}
 				}
 				else if (subsType == SubstanceType.Power)
 				{
-					float value3 = dictonary.GetRecordValue("Pow").value;
-					if (value3 < value)
+					float storedValue = dictonary.GetRecordValue("Pow").value;
+					if (storedValue < value)
 					{
-						dictonary.AddRecord("Pow", new DictionaryListsFloat(value - value3));
+						dictonary.AddRecord("Pow", new DictionaryListsFloat(value - storedValue));
 						if (dictonary == maxProduction)
 						{
 							// Power is the only substance with its own activity. Water, oxygen,
 							// methane and None all count as chemical production.
-							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstancePowProducedDay, value - value3);
+							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstancePowProducedDay, value - storedValue);
 						}
 					}
 				}
 				else if (subsType == SubstanceType.Oxygen)
 				{
-					float value4 = dictonary.GetRecordValue("Oxy").value;
-					if (value4 < value)
+					float storedValue = dictonary.GetRecordValue("Oxy").value;
+					if (storedValue < value)
 					{
-						dictonary.AddRecord("Oxy", new DictionaryListsFloat(value - value4));
+						dictonary.AddRecord("Oxy", new DictionaryListsFloat(value - storedValue));
 						if (dictonary == maxProduction)
 						{
-							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - value4);
+							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - storedValue);
 						}
 					}
 				}
 				else if (subsType == SubstanceType.Methane)
 				{
-					float value5 = dictonary.GetRecordValue("Met").value;
-					if (value5 < value)
+					float storedValue = dictonary.GetRecordValue("Met").value;
+					if (storedValue < value)
 					{
-						dictonary.AddRecord("Met", new DictionaryListsFloat(value - value5));
+						dictonary.AddRecord("Met", new DictionaryListsFloat(value - storedValue));
 						if (dictonary == maxProduction)
 						{
-							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - value5);
+							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - storedValue);
 						}
 					}
 				}
 				else if (subsType == SubstanceType.None)
 				{
-					float value6 = dictonary.GetRecordValue("Und").value;
-					if (value6 < value)
+					float storedValue = dictonary.GetRecordValue("Und").value;
+					if (storedValue < value)
 					{
-						dictonary.AddRecord("Und", new DictionaryListsFloat(value - value6));
+						dictonary.AddRecord("Und", new DictionaryListsFloat(value - storedValue));
 						if (dictonary == maxProduction)
 						{
-							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - value6);
+							SendActivityToDevPoints(TechTreeEnums.ActivityType.ChangedMaxSubstanceChemProducedDay, value - storedValue);
 						}
 					}
 				}
@@ -964,28 +964,28 @@ namespace Statistics
 			{
 				if (subsType == SubstanceType.Water)
 				{
-					float value2 = dictonary.GetRecordValue("Wat").value;
-					dictonary.AddRecord("Wat", new DictionaryListsFloat(value - value2));
+					float storedValue = dictonary.GetRecordValue("Wat").value;
+					dictonary.AddRecord("Wat", new DictionaryListsFloat(value - storedValue));
 				}
 				else if (subsType == SubstanceType.Power)
 				{
-					float value3 = dictonary.GetRecordValue("Pow").value;
-					dictonary.AddRecord("Pow", new DictionaryListsFloat(value - value3));
+					float storedValue = dictonary.GetRecordValue("Pow").value;
+					dictonary.AddRecord("Pow", new DictionaryListsFloat(value - storedValue));
 				}
 				else if (subsType == SubstanceType.Oxygen)
 				{
-					float value4 = dictonary.GetRecordValue("Oxy").value;
-					dictonary.AddRecord("Oxy", new DictionaryListsFloat(value - value4));
+					float storedValue = dictonary.GetRecordValue("Oxy").value;
+					dictonary.AddRecord("Oxy", new DictionaryListsFloat(value - storedValue));
 				}
 				else if (subsType == SubstanceType.Methane)
 				{
-					float value5 = dictonary.GetRecordValue("Met").value;
-					dictonary.AddRecord("Met", new DictionaryListsFloat(value - value5));
+					float storedValue = dictonary.GetRecordValue("Met").value;
+					dictonary.AddRecord("Met", new DictionaryListsFloat(value - storedValue));
 				}
 				else if (subsType == SubstanceType.None)
 				{
-					float value6 = dictonary.GetRecordValue("Und").value;
-					dictonary.AddRecord("Und", new DictionaryListsFloat(value - value6));
+					float storedValue = dictonary.GetRecordValue("Und").value;
+					dictonary.AddRecord("Und", new DictionaryListsFloat(value - storedValue));
 				}
 			}
 
@@ -1079,14 +1079,14 @@ namespace Statistics
 			public void Load(string load)
 			{
 				// Both segments are required. Otherwise both lists start empty.
-				string[] array = load.Split('@');
-				if (array.Length < 2)
+				string[] segments = load.Split('@');
+				if (segments.Length < 2)
 				{
 					Init();
 					return;
 				}
-				storedWater = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[0]);
-				storedOxygen = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[1]);
+				storedWater = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[0]);
+				storedOxygen = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[1]);
 			}
 		}
 
@@ -1155,38 +1155,38 @@ namespace Statistics
 
 			public void Load(string load)
 			{
-				string[] array = load.Split('@');
+				string[] segments = load.Split('@');
 				// Fewer than 8 segments resets everything.
-				if (array.Length < 8)
+				if (segments.Length < 8)
 				{
 					Init();
 					return;
 				}
 				// With 8 segments, both trailing fields start empty. With 9, only fruitGathered
 				// does.
-				if (array.Length < 9)
+				if (segments.Length < 9)
 				{
 					maxPlantSeeded = new DictionaryLists<DictionaryListsUlong>();
 					fruitGathered = new DictionaryLists<DictionaryListsUlong>();
 				}
-				else if (array.Length < 10)
+				else if (segments.Length < 10)
 				{
-					maxPlantSeeded = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[8]);
+					maxPlantSeeded = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[8]);
 					fruitGathered = new DictionaryLists<DictionaryListsUlong>();
 				}
 				else
 				{
-					maxPlantSeeded = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[8]);
-					fruitGathered = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[9]);
+					maxPlantSeeded = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[8]);
+					fruitGathered = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[9]);
 				}
-				plantGrowed = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[0]);
-				plantWithered = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[1]);
-				seedsMutated = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlongUlongPair>>(array[2]);
-				plantSeeded = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[3]);
-				plantRemoved = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(array[4]);
-				processedFruits = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[5]);
-				wasteTankProduced = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[6]);
-				recycledItems = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlongUlongPair>>(array[7]);
+				plantGrowed = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[0]);
+				plantWithered = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[1]);
+				seedsMutated = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlongUlongPair>>(segments[2]);
+				plantSeeded = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[3]);
+				plantRemoved = JsonUtility.FromJson<DictionaryLists<DictionaryListsStringUlongPair>>(segments[4]);
+				processedFruits = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[5]);
+				wasteTankProduced = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[6]);
+				recycledItems = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlongUlongPair>>(segments[7]);
 			}
 
 			public void OnPlantGrowed(string plantName, string placeType)
@@ -1213,25 +1213,25 @@ namespace Statistics
 			{
 				// The new seeding is recorded first, so it is part of the sum below.
 				plantSeeded.AddRecord(plantName, new DictionaryListsStringUlongPair(placeType, 1uL));
-				List<DictionaryListsStringUlongPair> recordsValue = plantSeeded.GetRecordsValue(plantName);
+				List<DictionaryListsStringUlongPair> seededRecords = plantSeeded.GetRecordsValue(plantName);
 				ulong value = maxPlantSeeded.GetRecordValue(plantName).value;
-				List<DictionaryListsStringUlongPair> recordsValue2 = plantRemoved.GetRecordsValue(plantName);
-				ulong num = 0uL;
-				ulong num2 = 0uL;
-				for (int i = 0; i < recordsValue.Count; i++)
+				List<DictionaryListsStringUlongPair> removedRecords = plantRemoved.GetRecordsValue(plantName);
+				ulong seeded = 0uL;
+				ulong removed = 0uL;
+				for (int i = 0; i < seededRecords.Count; i++)
 				{
-					num += recordsValue[i].ulongValue;
+					seeded += seededRecords[i].ulongValue;
 				}
-				for (int j = 0; j < recordsValue2.Count; j++)
+				for (int j = 0; j < removedRecords.Count; j++)
 				{
-					num2 += recordsValue2[j].ulongValue;
+					removed += removedRecords[j].ulongValue;
 				}
 				// Plants seeded at once is seeded minus removed. Only the rise above the stored
 				// peak is added, and experience is sent only when the peak grows. Example: 7
 				// seeded, 3 removed and a peak of 3 give 4 at once, so 1 is added.
-				if (num - num2 > value)
+				if (seeded - removed > value)
 				{
-					maxPlantSeeded.AddRecord(plantName, new DictionaryListsUlong(num - num2 - value));
+					maxPlantSeeded.AddRecord(plantName, new DictionaryListsUlong(seeded - removed - value));
 					SendActivityToDevPoints(TechTreeEnums.ActivityType.MaxPlantSeeded);
 				}
 			}
@@ -1346,16 +1346,16 @@ namespace Statistics
 
 			public void Load(string load)
 			{
-				string[] array = load.Split('@');
+				string[] segments = load.Split('@');
 				// All three segments are required. Otherwise all three lists start empty.
-				if (array.Length < 3)
+				if (segments.Length < 3)
 				{
 					Init();
 					return;
 				}
-				item = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[0]);
-				printedItems = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[1]);
-				finishDragBuilder = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(array[2]);
+				item = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[0]);
+				printedItems = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[1]);
+				finishDragBuilder = JsonUtility.FromJson<DictionaryLists<DictionaryListsUlong>>(segments[2]);
 			}
 
 			public void OnPickup(string pickupName, ulong count)

@@ -156,10 +156,10 @@ public class CaladanBase : MonoBehaviour
             // the name counts as a match.
             if (this.WasBuildied("Power Switch"))
             {
-                Transform building2 = this.GetBuilding("Power Switch");
-                if (building2)
+                Transform powerSwitch = this.GetBuilding("Power Switch");
+                if (powerSwitch)
                 {
-                    this.switchContainer = building2.GetComponent<PowerContainer>();
+                    this.switchContainer = powerSwitch.GetComponent<PowerContainer>();
                     this.powerTargets.SetTransformatorTargets(this.switchContainer);
                     this.switchContainer.OnCreateConnection += this.OnSwitchConnected;
                 }
@@ -177,10 +177,10 @@ public class CaladanBase : MonoBehaviour
             }
             if (this.WasBuildied("BatteryOutdoor"))
             {
-                Transform building3 = this.GetBuilding("BatteryOutdoor");
-                if (building3)
+                Transform battery = this.GetBuilding("BatteryOutdoor");
+                if (battery)
                 {
-                    this.batteryContainer = building3.GetComponent<PowerContainer>();
+                    this.batteryContainer = battery.GetComponent<PowerContainer>();
                     this.powerTargets.SetBatteryTargets(this.batteryContainer);
                     this.batteryContainer.OnCreateConnection += this.OnBatteryConnected;
                     MonoSingleton<GameEvents>.Instance.OnElecSectionConnected += this.OnSubsSectionConnected;
@@ -253,8 +253,7 @@ public class CaladanBase : MonoBehaviour
     /// </summary>
     private void RememberBuilding(BuildingPiece pieceToRemember)
     {
-        int id = pieceToRemember.ID;
-        this.buildingsID = this.buildingsID + id.ToString() + ";";
+        this.buildingsID = this.buildingsID + pieceToRemember.ID.ToString() + ";";
         ES2.Save<string>(this.buildingsID, "GameData?tag=CaladanBuildings");
     }
 
@@ -268,19 +267,19 @@ public class CaladanBase : MonoBehaviour
     {
         // A string ending in ';' splits with a trailing empty entry, for example "A;B;" gives "A",
         // "B" and "". The empty entry never contains a non-empty name.
-        string[] array = this.buildingsID.Split(new char[]
+        string[] entries = this.buildingsID.Split(new char[]
         {
             ';'
         });
-        List<Transform> list = new List<Transform>();
-        for (int i = 0; i < array.Length; i++)
+        List<Transform> buildings = new List<Transform>();
+        for (int i = 0; i < entries.Length; i++)
         {
-            if (array[i].Contains(pieceName))
+            if (entries[i].Contains(pieceName))
             {
                 Debug.LogError("FINDING ITEMS NEED REWORK");
             }
         }
-        return list;
+        return buildings;
     }
 
     private Transform GetBuildingFromDictionary(int id)
@@ -328,7 +327,7 @@ public class CaladanBase : MonoBehaviour
         // Only connections named "SolarPanel_Small" count, and only until all solars are done.
         if (connected.Contains("SolarPanel_Small") && !this.solarConnection)
         {
-            int num = 0;
+            int connectedSolars = 0;
             // While solarConnection is false, every matching connection advances the power target
             // by one step.
             this.CalculateNextTarget();
@@ -340,14 +339,14 @@ public class CaladanBase : MonoBehaviour
                 {
                     continue;
                 }
-                SinglePowerDevice component = this.smallSolars[i].GetComponent<SinglePowerDevice>();
-                if (component.outHub.plugs[0].Connected)
+                SinglePowerDevice solarDevice = this.smallSolars[i].GetComponent<SinglePowerDevice>();
+                if (solarDevice.outHub.plugs[0].Connected)
                 {
-                    num++;
-                    this.powerTargets.HideSolarsTargets(component.outHub.plugs[0].transform);
-                    // num can reach 4 only when all four slots hold a connected solar. The step is
+                    connectedSolars++;
+                    this.powerTargets.HideSolarsTargets(solarDevice.outHub.plugs[0].transform);
+                    // connectedSolars can reach 4 only when all four slots hold a connected solar. The step is
                     // then recomputed with the flag set.
-                    if (num == 4)
+                    if (connectedSolars == 4)
                     {
                         this.solarConnection = true;
                         this.CalculateNextTarget();
@@ -559,18 +558,18 @@ public class CaladanBase : MonoBehaviour
         {
             this.HangarPiece = this.GetBuilding("Hangar").GetComponent<BuildingPiece>();
         }
-        Hangar component = this.HangarPiece.GetComponent<Hangar>();
+        Hangar hangar = this.HangarPiece.GetComponent<Hangar>();
         // The flag is set before either branch so that OnDestroy knows the door handler may be
         // attached.
         this.OpenHangarDoorMissionWasInit = true;
-        if (component.doorOpener.IsOpen)
+        if (hangar.doorOpener.IsOpen)
         {
             // If the door is already open, no change event will come, so the quest is ended after
             // a 0.3 s delay.
             base.Invoke("EndMissionOpenHangar", 0.3f);
             return;
         }
-        component.doorOpener.OnDoorChange += this.HangarDoorWasChange;
+        hangar.doorOpener.OnDoorChange += this.HangarDoorWasChange;
     }
 
     private void HangarDoorWasChange(bool isOpen)

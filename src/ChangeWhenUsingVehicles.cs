@@ -158,10 +158,10 @@ public class ChangeWhenUsingVehicles : MonoBehaviour
 	{
 		// Casts 30 units straight up. Mask 256 selects only layer 8, and triggers are ignored. The
 		// hit count is capped by the shared buffer's length.
-		int num = Physics.RaycastNonAlloc(GameController.LocalPlayer.transform.position, Vector3.up, GameControllerSecond.MemoryBuffer.RaycastHit, 30f, 256, QueryTriggerInteraction.Ignore);
+		int hitCount = Physics.RaycastNonAlloc(GameController.LocalPlayer.transform.position, Vector3.up, GameControllerSecond.MemoryBuffer.RaycastHit, 30f, 256, QueryTriggerInteraction.Ignore);
 		PieceParameters nearest = null;
 		float nearestDistance = float.MaxValue;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < hitCount; i++)
 		{
 			newPieceParameters = GameControllerSecond.MemoryBuffer.RaycastHit[i].collider.GetComponentInParent<PieceParameters>();
 			// RaycastNonAlloc hits are unordered, so the nearest qualifying piece is kept.

@@ -11,11 +11,11 @@ public class UIFloater : MonoBehaviour {
     void Update () {
         // The axes are swapped and inverted. The panel then eases toward factor times that offset,
         // and a higher speed settles it faster.
-        Vector2 vector2 = UltimateSurvival.MouseLook.Instance.GetSmoothMove() * -1f;
-        float x = vector2.x;
-        vector2.x = vector2.y;
-        vector2.y = x;
-        mainPanel.anchoredPosition = Vector2.Lerp(mainPanel.anchoredPosition, vector2 * factor, Time.deltaTime * speed);
+        Vector2 offset = UltimateSurvival.MouseLook.Instance.GetSmoothMove() * -1f;
+        float x = offset.x;
+        offset.x = offset.y;
+        offset.y = x;
+        mainPanel.anchoredPosition = Vector2.Lerp(mainPanel.anchoredPosition, offset * factor, Time.deltaTime * speed);
     }
 }
 }

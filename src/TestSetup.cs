@@ -60,7 +60,6 @@ public class TestSetup : MonoBehaviour
 			GameController.LocalPlayer.transform.position = spawnPosition.position;
 			GameController.LocalPlayer.transform.rotation = spawnPosition.rotation;
 		}
-		string text = "Kilopower";
 		if (isSpawnKilopowers)
 		{
 			// The loop runs over shredders, so shredderSpawnPositions needs at least as many
@@ -68,8 +67,7 @@ public class TestSetup : MonoBehaviour
 			for (int i = 0; i < shredders.Count; i++)
 			{
 				Transform transform = shredderSpawnPositions[i].transform;
-				Vector3 vector = new Vector3(0f, 0f, 15f);
-				BuildingPiece source = SpawnConstruction(text, transform, vector);
+				BuildingPiece source = SpawnConstruction("Kilopower", transform, new Vector3(0f, 0f, 15f));
 				CableConnectorCreator cableConnectorCreator = new CableConnectorCreator();
 				cableConnectorCreator.createCable(SubstanceType.Power, new CableConnectorCreator.ConnectedHubs(shredders[i].GetComponent<BuildingPiece>(), "PowerHub", 0), new CableConnectorCreator.ConnectedHubs(source, "PowerHub (2)", 0), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), Quaternion.identity);
 			}
@@ -118,29 +116,29 @@ public class TestSetup : MonoBehaviour
 			else
 			{
 				// Anything that is not a BigShredder is cast to SmallShredder.
-				SmallShredderPanel componentInChildren = (shredderBase as SmallShredder).GetComponentInChildren<SmallShredderPanel>();
-				if (componentInChildren != null)
+				SmallShredderPanel smallShredderPanel = (shredderBase as SmallShredder).GetComponentInChildren<SmallShredderPanel>();
+				if (smallShredderPanel != null)
 				{
-					itemContainer = componentInChildren.CrusherInventory;
+					itemContainer = smallShredderPanel.CrusherInventory;
 				}
 			}
-			List<ItemRef> list = new List<ItemRef>();
+			List<ItemRef> shredderItems = new List<ItemRef>();
 			foreach (ItemRef itemsForShredder in itemsForShredders)
 			{
 				if (itemsForShredder.ShredderID == i)
 				{
-					list.Add(itemsForShredder);
+					shredderItems.Add(itemsForShredder);
 				}
 			}
-			foreach (ItemRef item in list)
+			foreach (ItemRef item in shredderItems)
 			{
-				GameController.ItemDatabase.FindItemByName(item.Name, out var item2);
+				GameController.ItemDatabase.FindItemByName(item.Name, out var itemData);
 				if (item.IsSpawnItem)
 				{
-					itemContainer.TryAddItem(item2, item.Amount, out var _);
+					itemContainer.TryAddItem(itemData, item.Amount, out var _);
 					continue;
 				}
-				foreach (RequiredItem requiredItem in item2.Recipe.RequiredItems)
+				foreach (RequiredItem requiredItem in itemData.Recipe.RequiredItems)
 				{
 					// Example: Amount 3 with a recipe needing 2 of an ingredient adds 6 of it.
 					itemContainer.TryAddItem(requiredItem.Name, requiredItem.Amount * item.Amount, out var _);

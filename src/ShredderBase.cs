@@ -187,8 +187,8 @@ public class ShredderBase : MonoBehaviour, ISemiTrailerHandler
 		// although isWorking has already been set.
 		if (database.FindItemByName(rockResources.GetItemNameByRockResource(), out var item))
 		{
-			SavableItem item2 = new SavableItem(item, mass, null);
-			GetShredderInventory().TryAddItem(item2);
+			SavableItem savableItem = new SavableItem(item, mass, null);
+			GetShredderInventory().TryAddItem(savableItem);
 			MonoSingleton<GameEvents>.Instance.CallOnResourceChange(rockResources, mass, false);
 		}
 	}

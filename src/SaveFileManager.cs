@@ -516,8 +516,7 @@ public class SaveFileManager
     /// </summary>
     public bool HasAnySave()
     {
-        bool result = Directory.Exists(Application.persistentDataPath + "/SaveData");
-        if( !result ) { return false; }
+        if( !Directory.Exists(Application.persistentDataPath + "/SaveData") ) { return false; }
         saveFiles = ES2.GetFolders("SaveData/");
         return saveFiles.Length > 0;
     }

@@ -153,11 +153,9 @@ public class SemiTrailerDragHandler : UIDragHandler<SemiTrailerDragContainer, Se
 		if (!dragElement.HasItem)
 			return;
 
-		var val = GameControllerSecond.RewiredInput.inputVarUI.transferModifier;
-
 		// With the transfer modifier held, the trailer goes to the other container instead of
 		// being picked up. Its selection is gone, so the inspector is closed.
-		if (val)
+		if (GameControllerSecond.RewiredInput.inputVarUI.transferModifier)
 		{
 			dragElement.Parent.TransferToAnotherContainer(dragElement);
 			GUIController.Instance.SemiTrailerItemInspector.CloseByLostSelection();

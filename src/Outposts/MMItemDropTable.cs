@@ -133,9 +133,7 @@ namespace Outposts
         {
             // dropChance is compared against a value in [0, 1], so 0.3 sends about 30% of calls to
             // the pools and the rest to default items.
-            float val = UnityEngine.Random.Range(0f, 1f);
-
-            if (val < dropChance)
+            if (UnityEngine.Random.Range(0f, 1f) < dropChance)
             {
                 // The first pool is drained completely before the second is touched; default items
                 // come with replacement and never run out.

@@ -954,12 +954,12 @@ namespace UltimateSurvival
                         // moved to the new hit point and put at the end of the list.
                         if (pieceParameters.FXSteam.Count < 50)
                         {
-                            var obj = Instantiate(Resources.Load("Part_HoleAirExterior", typeof(GameObject))) as GameObject;
-                            obj.transform.position = gqh.hit.point;
-                            obj.transform.rotation =
+                            var airHole = Instantiate(Resources.Load("Part_HoleAirExterior", typeof(GameObject))) as GameObject;
+                            airHole.transform.position = gqh.hit.point;
+                            airHole.transform.rotation =
                                 Quaternion.LookRotation(gqh.collisionNormal);
-                            obj.transform.parent = pieceParameters.transform;
-                            pieceParameters.FXSteam.Add(obj);
+                            airHole.transform.parent = pieceParameters.transform;
+                            pieceParameters.FXSteam.Add(airHole);
                         }
                         else
                         {

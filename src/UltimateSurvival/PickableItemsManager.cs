@@ -322,10 +322,10 @@ public class PickableItemsManager : MonoBehaviour
         ES2.Delete("ItemsData" + "?tag=" + tags );
         // Prefabs are looked up by saved ID under Resources "Rubble/". If none is found, nothing
         // is created.
-        UnityEngine.Object a = Resources.Load("Rubble/" + dataLoaded.itemID);
-        if (a)
+        UnityEngine.Object rubblePrefab = Resources.Load("Rubble/" + dataLoaded.itemID);
+        if (rubblePrefab)
         {
-            GameObject itemPickup = Instantiate(a as GameObject);
+            GameObject itemPickup = Instantiate(rubblePrefab as GameObject);
                         itemPickup.transform.position = StandardCords.GetRelativePosition(dataLoaded.position);
 
                         itemPickup.transform.rotation = Quaternion.Euler(dataLoaded.euler);
@@ -357,10 +357,10 @@ public class PickableItemsManager : MonoBehaviour
         ResourcesSourceVersionDynamicES2 dataLoaded =
             ES2.Load<ResourcesSourceVersionDynamicES2>("ItemsData" + "?tag=" + tags);
         ES2.Delete("ItemsData" + "?tag=" + tags);
-        UnityEngine.Object a = Resources.Load("Rubble/" + dataLoaded.itemName);
-        if (a)
+        UnityEngine.Object rubblePrefab = Resources.Load("Rubble/" + dataLoaded.itemName);
+        if (rubblePrefab)
         {
-            GameObject itemPickup = Instantiate(a as GameObject);
+            GameObject itemPickup = Instantiate(rubblePrefab as GameObject);
             itemPickup.transform.position = StandardCords.GetRelativePosition(dataLoaded.RSES2.Position);
 
             itemPickup.transform.rotation = dataLoaded.RSES2.Rotation;
@@ -442,91 +442,91 @@ public class PickableItemsManager : MonoBehaviour
                             {
                                 case ItemProperty.Type.Float:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Float;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Float;
 
                                     if (item.Name.Equals("RoverPowerExtension"))
                                     {
-                                        test.Current = Math.Min(ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]),
-                                            test.Default);
+                                        typedValue.Current = Math.Min(ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]),
+                                            typedValue.Default);
                                     }
                                     else
                                     {
-                                        test.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
+                                        typedValue.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
                                     }
 
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.Float, test);
+                                        .SetValue(ItemProperty.Type.Float, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.FloatRange:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).FloatRange;
-                                    test.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).FloatRange;
+                                    typedValue.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.FloatRange, test);
+                                        .SetValue(ItemProperty.Type.FloatRange, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.Int:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Int;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Int;
 
                                     if (item.Name.Equals("RoverPowerExtension"))
                                     {
-                                        test.Current = Math.Min(int.Parse(dataLoaded.propertyValue[i]), test.Default);
+                                        typedValue.Current = Math.Min(int.Parse(dataLoaded.propertyValue[i]), typedValue.Default);
                                     }
                                     else
                                     {
-                                        test.Current = int.Parse(dataLoaded.propertyValue[i]);
+                                        typedValue.Current = int.Parse(dataLoaded.propertyValue[i]);
                                     }
 
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.Int, test);
+                                        .SetValue(ItemProperty.Type.Int, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.IntRange:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).IntRange;
-                                    test.Current = int.Parse(dataLoaded.propertyValue[i]);
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).IntRange;
+                                    typedValue.Current = int.Parse(dataLoaded.propertyValue[i]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.IntRange, test);
+                                        .SetValue(ItemProperty.Type.IntRange, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.String:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).String;
-                                    test = dataLoaded.propertyValue[i];
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).String;
+                                    typedValue = dataLoaded.propertyValue[i];
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.String, test);
+                                        .SetValue(ItemProperty.Type.String, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.Bool:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Bool;
-                                    test = bool.Parse(dataLoaded.propertyValue[i]);
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Bool;
+                                    typedValue = bool.Parse(dataLoaded.propertyValue[i]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.Bool, test);
+                                        .SetValue(ItemProperty.Type.Bool, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.RandomInt:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomInt;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomInt;
                                     string[] data = dataLoaded.propertyValue[i]
                                         .Split(';');
-                                    test.setMin(int.Parse(data[0]));
-                                    test.setMax(int.Parse(data[1]));
+                                    typedValue.setMin(int.Parse(data[0]));
+                                    typedValue.setMax(int.Parse(data[1]));
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.RandomInt, test);
+                                        .SetValue(ItemProperty.Type.RandomInt, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.RandomFloat:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomFloat;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomFloat;
                                     float[] data = ItemDataParser.ParseDataFloat(dataLoaded.propertyValue[i]
                                         .Split(';'));
-                                    test.setMin(data[0]);
-                                    test.setMax(data[1]);
+                                    typedValue.setMin(data[0]);
+                                    typedValue.setMax(data[1]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.RandomFloat, test);
+                                        .SetValue(ItemProperty.Type.RandomFloat, typedValue);
                                     break;
                                 }
                             }
@@ -548,80 +548,80 @@ public class PickableItemsManager : MonoBehaviour
                             {
                                 case ItemProperty.Type.Float:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Float;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Float;
 
                                     {
-                                        test.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
+                                        typedValue.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
                                     }
 
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.Float, test);
+                                        .SetValue(ItemProperty.Type.Float, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.FloatRange:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).FloatRange;
-                                    test.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).FloatRange;
+                                    typedValue.Current = ItemDataParser.ParseFloat(dataLoaded.propertyValue[i]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.FloatRange, test);
+                                        .SetValue(ItemProperty.Type.FloatRange, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.Int:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Int;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Int;
 
                                     {
-                                        test.Current = int.Parse(dataLoaded.propertyValue[i]);
+                                        typedValue.Current = int.Parse(dataLoaded.propertyValue[i]);
                                     }
 
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.Int, test);
+                                        .SetValue(ItemProperty.Type.Int, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.IntRange:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).IntRange;
-                                    test.Current = int.Parse(dataLoaded.propertyValue[i]);
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).IntRange;
+                                    typedValue.Current = int.Parse(dataLoaded.propertyValue[i]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.IntRange, test);
+                                        .SetValue(ItemProperty.Type.IntRange, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.String:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).String;
-                                    test = dataLoaded.propertyValue[i];
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).String;
+                                    typedValue = dataLoaded.propertyValue[i];
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.String, test);
+                                        .SetValue(ItemProperty.Type.String, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.Bool:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Bool;
-                                    test = bool.Parse(dataLoaded.propertyValue[i]);
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).Bool;
+                                    typedValue = bool.Parse(dataLoaded.propertyValue[i]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.Bool, test);
+                                        .SetValue(ItemProperty.Type.Bool, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.RandomInt:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomInt;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomInt;
                                     string[] data = dataLoaded.propertyValue[i]
                                         .Split(';');
-                                    test.setMin(int.Parse(data[0]));
-                                    test.setMax(int.Parse(data[1]));
+                                    typedValue.setMin(int.Parse(data[0]));
+                                    typedValue.setMax(int.Parse(data[1]));
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.RandomInt, test);
+                                        .SetValue(ItemProperty.Type.RandomInt, typedValue);
                                     break;
                                 }
                                 case ItemProperty.Type.RandomFloat:
                                 {
-                                    var test = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomFloat;
+                                    var typedValue = itemToAdd.GetPropertyValue(dataLoaded.propertyName[i]).RandomFloat;
                                     float[] data = ItemDataParser.ParseDataFloat(dataLoaded.propertyValue[i]
                                         .Split(';'));
-                                    test.setMin(data[0]);
-                                    test.setMax(data[1]);
+                                    typedValue.setMin(data[0]);
+                                    typedValue.setMax(data[1]);
                                     itemToAdd.GetPropertyValue(dataLoaded.propertyName[i])
-                                        .SetValue(ItemProperty.Type.RandomFloat, test);
+                                        .SetValue(ItemProperty.Type.RandomFloat, typedValue);
                                     break;
                                 }
                             }

@@ -41,19 +41,19 @@ namespace Evlemex.OccupyMars.IntroBaseNewSystem
 
 		public override void Init()
 		{
-			CableConnectorCreator cableConnectorCreator = new CableConnectorCreator();
+			CableConnectorCreator powerCableCreator = new CableConnectorCreator();
 			// Both ends use hub index 0, with zero offsets and no rotation.
-			cableConnectorCreator.createCable(SubstanceType.Power, new CableConnectorCreator.ConnectedHubs(electtricityPiece, electricityHub, 0), new CableConnectorCreator.ConnectedHubs(connectedElectricityIntroPiece, connectedElectricityIntroPieceHub, 0), out BuildingCable cable, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), Quaternion.identity);
-			(cable.Cable as CableSystemFreezeTube).tubeRenderer.gameObject.SetActive(value: false);
-			CableConnectorCreator cableConnectorCreator2 = new CableConnectorCreator();
-			cableConnectorCreator2.createCable(SubstanceType.Water, new CableConnectorCreator.ConnectedHubs(waterPiece, waterHub, 0), new CableConnectorCreator.ConnectedHubs(connectedWaterIntroPiece, connectedWaterIntroPieceHub, 0), out BuildingCable cable2, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), Quaternion.identity);
-			(cable2.Cable as CableSystemFreezeTube).tubeRenderer.gameObject.SetActive(value: false);
+			powerCableCreator.createCable(SubstanceType.Power, new CableConnectorCreator.ConnectedHubs(electtricityPiece, electricityHub, 0), new CableConnectorCreator.ConnectedHubs(connectedElectricityIntroPiece, connectedElectricityIntroPieceHub, 0), out BuildingCable powerCable, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), Quaternion.identity);
+			(powerCable.Cable as CableSystemFreezeTube).tubeRenderer.gameObject.SetActive(value: false);
+			CableConnectorCreator waterCableCreator = new CableConnectorCreator();
+			waterCableCreator.createCable(SubstanceType.Water, new CableConnectorCreator.ConnectedHubs(waterPiece, waterHub, 0), new CableConnectorCreator.ConnectedHubs(connectedWaterIntroPiece, connectedWaterIntroPieceHub, 0), out BuildingCable waterCable, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), Quaternion.identity);
+			(waterCable.Cable as CableSystemFreezeTube).tubeRenderer.gameObject.SetActive(value: false);
 			waterPiece.GetComponent<SingleWaterDevice>().setActualStore(waterPiece.GetComponent<SingleWaterDevice>().maxStoreValue);
 			// Fills only the first oxygen section, so the building needs at least one.
 			connectedWaterIntroPiece.GetBuilding().OxygenSections[0].AddGeneratedToStore(connectedWaterIntroPiece.GetBuilding().OxygenSections[0].getMaxStore());
 			// OnLoad reads these tags back, so they must match letter for letter.
-			ES2.Save<int>(cable2.ID, "BuildingSpecificData?tag=IntBaseWaterCableID");
-			ES2.Save<int>(cable.ID, "BuildingSpecificData?tag=IntBaseElecCableID");
+			ES2.Save<int>(waterCable.ID, "BuildingSpecificData?tag=IntBaseWaterCableID");
+			ES2.Save<int>(powerCable.ID, "BuildingSpecificData?tag=IntBaseElecCableID");
 		}
 
 		public override void InitOnPlayLoad()

@@ -72,10 +72,10 @@ public class UpgradableObject : InteractableObject
     {
         try
         {
-            int[] temp = ES2.LoadArray<int>("BuildingSpecificData?tag=" + name + StandardCords.GetSaveString(this.transform.position, false) + "upgrade");
-            loadedInit(temp);
+            int[] savedData = ES2.LoadArray<int>("BuildingSpecificData?tag=" + name + StandardCords.GetSaveString(this.transform.position, false) + "upgrade");
+            loadedInit(savedData);
             // A length above 1 means amounts were saved, and they may already complete the stage.
-            if (temp.Length > 1)
+            if (savedData.Length > 1)
             {
                 CheckIfFinished();
             }
@@ -255,16 +255,16 @@ public class UpgradableObject : InteractableObject
         {
             return false;
         }
-        var has = false;
+        var hasBuildPurpose = false;
         for (int i = 0; i < TP.Length; i++)
         {
             if (TP[i] == ToolPurpose.BuildObjects)
             {
-                has = true;
+                hasBuildPurpose = true;
             }
         }
 
-        if (!has)
+        if (!hasBuildPurpose)
         {
             return false;
         }
@@ -441,13 +441,13 @@ public class UpgradableObject : InteractableObject
         {
             // Same layout onload expects: index 0 holds the stage and each later entry the amount
             // of one component. Example: stage 1 with 3 and 5 added saves [1, 3, 5].
-            int[] ar = new int[cur_ComponentAdded.Count + 1];
-            ar[0] = actualUpgradeLvl; //Nr stage
-            for (int i = 1; i < ar.Length; i++)
+            int[] savedData = new int[cur_ComponentAdded.Count + 1];
+            savedData[0] = actualUpgradeLvl; //Nr stage
+            for (int i = 1; i < savedData.Length; i++)
             {
-                ar[i] = cur_ComponentAdded[i-1].m_ComonentsAmmount;
+                savedData[i] = cur_ComponentAdded[i-1].m_ComonentsAmmount;
             }
-            ES2.Save(ar, "BuildingSpecificData?tag=" + name + StandardCords.GetSaveString(this.transform.position, false) + "upgrade");
+            ES2.Save(savedData, "BuildingSpecificData?tag=" + name + StandardCords.GetSaveString(this.transform.position, false) + "upgrade");
         }
         catch (System.Exception ex)
         {

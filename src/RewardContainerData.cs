@@ -422,8 +422,7 @@ public class RewardContainerData : MonoBehaviour
                     Debug.LogError("No item found");
                     continue;
                 }
-                SavableItem si = new SavableItem(itemData, itemNormal[i].questItem, itemNormal[i].amountInStack, null);
-                savableItems.Add(si);
+                savableItems.Add(new SavableItem(itemData, itemNormal[i].questItem, itemNormal[i].amountInStack, null));
             }
 
             for (int i = 0; i < itemProperty.Length; i++)
@@ -436,69 +435,69 @@ public class RewardContainerData : MonoBehaviour
 
                 // Properties start from what the SavableItem constructor gives, and only the saved
                 // names are overwritten. Each changed value is written back with SetValue.
-                SavableItem c = new SavableItem(itemData, itemProperty[i].questItem, itemProperty[i].amountInStack, null);
+                SavableItem savableItem = new SavableItem(itemData, itemProperty[i].questItem, itemProperty[i].amountInStack, null);
 
                 for (int j = 0; j < itemProperty[i].propertyName.Length; j++)
                 {
-                    ItemProperty.Value value = c.GetPropertyValue(itemProperty[i].propertyName[j]);
+                    ItemProperty.Value value = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]);
 
                     try
                     {
                         switch (value.Type)
                         {
                             case ItemProperty.Type.Float:
-                                ItemProperty.Float myFloat = c.GetPropertyValue(itemProperty[i].propertyName[j]).Float;
+                                ItemProperty.Float myFloat = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).Float;
                                 myFloat.Current = ItemDataParser.ParseFloat(itemProperty[i].propertyValue[j]);
                                 // A NaN from parsing falls back to the default, so a bad value
                                 // does not stay on the item.
                                 if (float.IsNaN(myFloat.Current))
                                 {
-                                    Debug.LogError("NaN float while loading " + c.Name);
+                                    Debug.LogError("NaN float while loading " + savableItem.Name);
                                     myFloat.Current = myFloat.Default;
                                 }
                         
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.Float, myFloat);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.Float, myFloat);
                                 break;
                             case ItemProperty.Type.FloatRange:
-                                ItemProperty.FloatRange myFloatRange = c.GetPropertyValue(itemProperty[i].propertyName[j]).FloatRange;
+                                ItemProperty.FloatRange myFloatRange = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).FloatRange;
                                 myFloatRange.Current = ItemDataParser.ParseFloat(itemProperty[i].propertyValue[j]);
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.FloatRange, myFloatRange);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.FloatRange, myFloatRange);
                                 break;
                             case ItemProperty.Type.Int:
-                                ItemProperty.Int myInt = c.GetPropertyValue(itemProperty[i].propertyName[j]).Int;
+                                ItemProperty.Int myInt = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).Int;
                                 myInt.Current = int.Parse(itemProperty[i].propertyValue[j]);
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.Int, myInt);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.Int, myInt);
                                 break;
                             case ItemProperty.Type.IntRange:
-                                ItemProperty.IntRange myIntRange = c.GetPropertyValue(itemProperty[i].propertyName[j]).IntRange;
+                                ItemProperty.IntRange myIntRange = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).IntRange;
                                 myIntRange.Current = int.Parse(itemProperty[i].propertyValue[j]);
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.IntRange, myIntRange);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.IntRange, myIntRange);
                                 break;
                             case ItemProperty.Type.String:
-                                string myString = c.GetPropertyValue(itemProperty[i].propertyName[j]).String;
+                                string myString = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).String;
                                 myString = itemProperty[i].propertyValue[j];
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.String, myString);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.String, myString);
                                 break;
                             case ItemProperty.Type.Bool:
-                                bool myBool = c.GetPropertyValue(itemProperty[i].propertyName[j]).Bool;
+                                bool myBool = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).Bool;
                                 myBool = bool.Parse(itemProperty[i].propertyValue[j]);
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.Bool, myBool);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.Bool, myBool);
                                 break;
                             case ItemProperty.Type.RandomInt:
-                                ItemProperty.RandomInt myRandomInt = c.GetPropertyValue(itemProperty[i].propertyName[j]).RandomInt;
+                                ItemProperty.RandomInt myRandomInt = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).RandomInt;
                                 // "2;7" becomes min 2 and max 7. A value without a semicolon
                                 // throws and is caught below.
                                 string[] randomIntString = itemProperty[i].propertyValue[j].Split(';');
                                 myRandomInt.setMin(int.Parse(randomIntString[0]));
                                 myRandomInt.setMax(int.Parse(randomIntString[1]));
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.RandomInt, myRandomInt);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.RandomInt, myRandomInt);
                                 break;
                             case ItemProperty.Type.RandomFloat:
-                                ItemProperty.RandomFloat myRandomFloat = c.GetPropertyValue(itemProperty[i].propertyName[j]).RandomFloat;
+                                ItemProperty.RandomFloat myRandomFloat = savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).RandomFloat;
                                 float[] randomFloatString = ItemDataParser.ParseDataFloat(itemProperty[i].propertyValue[j].Split(';'));
                                 myRandomFloat.setMin(randomFloatString[0]);
                                 myRandomFloat.setMax(randomFloatString[1]);
-                                c.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.RandomFloat, myRandomFloat);
+                                savableItem.GetPropertyValue(itemProperty[i].propertyName[j]).SetValue(ItemProperty.Type.RandomFloat, myRandomFloat);
                                 break;
                         }
                     }
@@ -508,12 +507,12 @@ public class RewardContainerData : MonoBehaviour
                         // added with its remaining properties.
                         Debug.LogError("Exception caught: " + e.Message);
                         Debug.LogError("Stack Trace: " + e.StackTrace);
-                        Debug.LogError("Broken item load: " + c.Name);
+                        Debug.LogError("Broken item load: " + savableItem.Name);
                         continue;
                     }
                 }
 
-                savableItems.Add(c);
+                savableItems.Add(savableItem);
             }
 
             // Minigame containers keep the items for GetSavedItems. Others hand them straight to

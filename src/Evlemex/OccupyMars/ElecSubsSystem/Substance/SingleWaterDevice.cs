@@ -1028,15 +1028,15 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                                 newValue = getMaxStore();
                             }
 
-                            var dd = newValue - getActualStore();
+                            var fitted = newValue - getActualStore();
 
                             // valueGained is set before callSupplyEvent, which compares it with
                             // the previous tick's value to decide the supply flag.
-                            setValueGained(gainedValue - actualHowManyCanGet + dd);
+                            setValueGained(gainedValue - actualHowManyCanGet + fitted);
 
                             callSupplyEvent();
                             setActualStore(newValue);
-                            var overProd = actualHowManyCanGet - dd;
+                            var overProd = actualHowManyCanGet - fitted;
 
                             var overAllUniqueStore = 0f;
                             // Overflow is returned only when something was drawn and it is
@@ -1083,15 +1083,15 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                             // Calculate-only counterpart of the block above. It uses
                             // currentStored, the store as it would be after consumption, and sets
                             // only valueGained and the supply flag.
-                            var dd = currentStored + actualHowManyCanGet;
+                            var newValue = currentStored + actualHowManyCanGet;
 
-                            if (dd > getMaxStore())
+                            if (newValue > getMaxStore())
                             {
-                                dd = getMaxStore();
+                                newValue = getMaxStore();
                             }
 
-                            var temp = dd - currentStored;
-                            setValueGained(gainedValue - actualHowManyCanGet + temp);
+                            var fitted = newValue - currentStored;
+                            setValueGained(gainedValue - actualHowManyCanGet + fitted);
 
                             callSupplyEvent();
                         }

@@ -79,12 +79,10 @@ namespace Evlemex.OccupyMars.TechTree
             // between assign and unassign, or the handler stays subscribed.
             switch (requirementType) {
                 case TechTreeEnums.PlayerRequirementType.consume:
-                    GameEvents e = MonoSingleton<GameEvents>.Instance;
-                    e.OnConsumed += invokeEvent;
+                    MonoSingleton<GameEvents>.Instance.OnConsumed += invokeEvent;
                     break;
                 case TechTreeEnums.PlayerRequirementType.consumeFruit:
-                    GameEvents ev = MonoSingleton<GameEvents>.Instance;
-                    ev.OnConsumed += invokeEvent;
+                    MonoSingleton<GameEvents>.Instance.OnConsumed += invokeEvent;
                     break;
             }
 
@@ -93,12 +91,10 @@ namespace Evlemex.OccupyMars.TechTree
         public override void unAssigneEvents() {
             switch (requirementType) {
                 case TechTreeEnums.PlayerRequirementType.consume:
-                    GameEvents e = MonoSingleton<GameEvents>.Instance;
-                    e.OnConsumed -= invokeEvent;
+                    MonoSingleton<GameEvents>.Instance.OnConsumed -= invokeEvent;
                     break;
                 case TechTreeEnums.PlayerRequirementType.consumeFruit:
-                    GameEvents ev = MonoSingleton<GameEvents>.Instance;
-                    ev.OnConsumed -= invokeEvent;
+                    MonoSingleton<GameEvents>.Instance.OnConsumed -= invokeEvent;
                     break;
             }
         }
@@ -106,7 +102,7 @@ namespace Evlemex.OccupyMars.TechTree
         /// <summary>
         /// The consumed name and amount are ignored. The recheck reads totals from statistics.
         /// </summary>
-        public void invokeEvent(string a, ulong b) {
+        public void invokeEvent(string consumedName, ulong count) {
             techToEvents.checkRecipe(this);
         }
 

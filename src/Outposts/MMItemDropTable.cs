@@ -83,8 +83,7 @@ namespace Outposts
             {
                 // Pools are restored only when the first list was saved; otherwise those from
                 // SetupItems stay.
-                var st = ES2.Exists("GameData?tag=FirstItemList");
-                if (st)
+                if (ES2.Exists("GameData?tag=FirstItemList"))
                 {
                     if (CheckListExist("FirstItemList"))
                     {

@@ -69,9 +69,8 @@ public class CrusherTargets : MultiTarget
 
 	private void OnBuildSupply(UltimateSurvival.Building.BuildingPiece supplyBuild, SubstanceType supplySubstance)
 	{
-		string str = "supply ";
 		UltimateSurvival.Building.BuildingPiece buildingPiece = supplyBuild;
-		Debug.Log(str + (((object)buildingPiece != null) ? buildingPiece.ToString() : null));
+		Debug.Log("supply " + (((object)buildingPiece != null) ? buildingPiece.ToString() : null));
 		if (supplyBuild.Name.Contains("BigShredder"))
 		{
 			GameEvents instance = MonoSingleton<GameEvents>.Instance;

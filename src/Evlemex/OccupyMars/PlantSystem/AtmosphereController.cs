@@ -177,13 +177,13 @@ namespace Evlemex.OccupyMars.PlantSystem
         {
             // Oxygen use is percent / 5 in integer math, so 47% gives 9. It is pushed to the
             // device only when it changes.
-            int tmp = oxygenProcentage / 5;
-            Debug.Log(string.Format("Current oxygen usage: {0}",tmp));
+            int oxygenUsage = oxygenProcentage / 5;
+            Debug.Log(string.Format("Current oxygen usage: {0}",oxygenUsage));
            
-            if (tmp != tmpOxygenUsage)
+            if (oxygenUsage != tmpOxygenUsage)
             {
-                GH.pieceParameters.oxygenDevice.SetValuePerHourDay(tmp);
-                tmpOxygenUsage = tmp;
+                GH.pieceParameters.oxygenDevice.SetValuePerHourDay(oxygenUsage);
+                tmpOxygenUsage = oxygenUsage;
             }
         }
 
@@ -191,16 +191,16 @@ namespace Evlemex.OccupyMars.PlantSystem
         {
             // Power use is |min - temperature| / 5, truncated. With min -10 and temperature 23
             // this gives 33 / 5 = 6.
-            int tmp = Mathf.Abs((minTemperature - temperature)/5);
-            int have = (int)GH.pieceParameters.powerDevice.getHowManyCanGet();
+            int powerUsage = Mathf.Abs((minTemperature - temperature)/5);
+            int available = (int)GH.pieceParameters.powerDevice.getHowManyCanGet();
             // A rise beyond what the device can supply is not applied, so the previous usage
             // stays.
-            if (tmp != tmpPowerUsage && tmp <= have)
+            if (powerUsage != tmpPowerUsage && powerUsage <= available)
             {
                 // Swaps this controller's old share for the new one within the device total. For
                 // example, total 20, old 4 and new 6 give 22.
-                GH.pieceParameters.powerDevice.SetValuePerHourDay(GH.pieceParameters.powerDevice.GetValuePerHourNow() - tmpPowerUsage + tmp);
-                tmpPowerUsage = tmp;
+                GH.pieceParameters.powerDevice.SetValuePerHourDay(GH.pieceParameters.powerDevice.GetValuePerHourNow() - tmpPowerUsage + powerUsage);
+                tmpPowerUsage = powerUsage;
             }
         }
 

@@ -920,9 +920,9 @@ namespace UltimateSurvival
                         var healthEvent = UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-m_Efficiency * 7f *
                             1f);
 
-                        var r = genericVitals.Try_ChangeHealth(healthEvent,
+                        var damageApplied = genericVitals.Try_ChangeHealth(healthEvent,
                             EntityEventHandler.DamageType.Intentional, true);
-                        if (r && toolDurability)
+                        if (damageApplied && toolDurability)
                         {
                             toolDurability.ManageToolDurability(0.25f);
                         }
@@ -1049,9 +1049,9 @@ namespace UltimateSurvival
                             var healthEvent = UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-m_Efficiency * 14f *
                                 1.5f);
 
-                            var r = genericVitals.Try_ChangeHealth(healthEvent,
+                            var damageApplied = genericVitals.Try_ChangeHealth(healthEvent,
                                 EntityEventHandler.DamageType.Intentional, true);
-                            if (r && toolDurability)
+                            if (damageApplied && toolDurability)
                             {
                                 toolDurability.ManageToolDurability(0.5f);
                             }
@@ -1091,9 +1091,9 @@ namespace UltimateSurvival
                         var healthEvent = UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-m_Efficiency * 14f *
                             1.5f);
 
-                        var r = genericVitals.Try_ChangeHealth(healthEvent,
+                        var damageApplied = genericVitals.Try_ChangeHealth(healthEvent,
                             EntityEventHandler.DamageType.Intentional, true);
-                        if (r && toolDurability)
+                        if (damageApplied && toolDurability)
                         {
                             toolDurability.ManageToolDurability(0.5f);
                         }

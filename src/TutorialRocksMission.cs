@@ -92,23 +92,23 @@ public class TutorialRocksMission : MonoBehaviour
 				Invoke("Settup", 0.30f);
 				return;
 			}
-			List<RockES2> list = ES2.LoadList<RockES2>("EnviroData?tag=CampaigneRocks");
-			for (int i = 0; i < list.Count; i++)
+			List<RockES2> savedRocks = ES2.LoadList<RockES2>("EnviroData?tag=CampaigneRocks");
+			for (int i = 0; i < savedRocks.Count; i++)
 			{
-				string text = "EnviroData?tag=" + StandardCords.GetSaveString(list[i].position) + "ROCK";
+				string rockKey = "EnviroData?tag=" + StandardCords.GetSaveString(savedRocks[i].position) + "ROCK";
 				// Only rocks whose own entry, keyed by saved position plus "ROCK", has HP below
 				// zero are respawned. That entry is deleted, and a fresh prefab instance takes the
 				// saved state.
-				if (ES2.Exists(text) && ES2.Load<RockES2>(text).HP < 0f)
+				if (ES2.Exists(rockKey) && ES2.Load<RockES2>(rockKey).HP < 0f)
 				{
 					for (int j = 0; j < prefabsToSpawn.Count; j++)
 					{
 						// Matched by rockName. Every prefab with that name spawns a copy.
-						if (prefabsToSpawn[j].rockName == list[i].rockname)
+						if (prefabsToSpawn[j].rockName == savedRocks[i].rockname)
 						{
-							ES2.Delete(text);
+							ES2.Delete(rockKey);
 							RockDestroyer3 rd = UnityEngine.Object.Instantiate(prefabsToSpawn[j].gameObject).GetComponent<RockDestroyer3>();
-							StartCoroutine(SetAfterSpawn(rd, list[i]));
+							StartCoroutine(SetAfterSpawn(rd, savedRocks[i]));
 						}
 					}
 				}
@@ -140,12 +140,12 @@ public class TutorialRocksMission : MonoBehaviour
 	/// </summary>
 	private void CreateData()
 	{
-		List<RockES2> list = new List<RockES2>();
+		List<RockES2> rocks = new List<RockES2>();
 		for (int i = 0; i < destroyersList.Count; i++)
 		{
-			list.Add(new RockES2(destroyersList[i], destroyersList[i].transform));
+			rocks.Add(new RockES2(destroyersList[i], destroyersList[i].transform));
 		}
-		ES2.Save(list, "EnviroData?tag=CampaigneRocks");
+		ES2.Save(rocks, "EnviroData?tag=CampaigneRocks");
 	}
 
 	private void OnTriggerEnter(Collider other)
@@ -188,8 +188,7 @@ public class TutorialRocksMission : MonoBehaviour
 		// A rock's collider may sit on a child, so the parent is checked as well.
 		if (other.transform.parent && other.transform.parent.GetComponent<RockDestroyer3>())
 		{
-			RockDestroyer3 rd = other.transform.parent.GetComponent<RockDestroyer3>();
-			TryAddDestroyerToList(rd);
+			TryAddDestroyerToList(other.transform.parent.GetComponent<RockDestroyer3>());
 		}
 		if (other.GetComponent<RockDestroyer3>())
 		{

@@ -83,8 +83,7 @@ public class SaveFileManager
         // SaveData.
         try 
         {
-            PersistentDataInitializer pdi = new PersistentDataInitializer(Application.persistentDataPath, Application.persistentDataPath + "/BackupData/", "version.txt");
-            pdi.InitializePersistentData();
+            new PersistentDataInitializer(Application.persistentDataPath, Application.persistentDataPath + "/BackupData/", "version.txt").InitializePersistentData();
         }
         catch (Exception ex)
         {

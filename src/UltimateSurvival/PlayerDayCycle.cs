@@ -794,10 +794,10 @@ namespace UltimateSurvival
 			// The flag is passed straight to SetActive, so false hides the listed objects.
 			SetPlayerVisibility(false);
 			//Calculate amount of hours you slept.
-			int t = sleepStopTime;
+			int wakeHour = sleepStopTime;
 			// Hours slept wrap through midnight. Going to bed at 22 to wake at 7 gives 24 - (22 -
 			// 7) = 9. From 3 to 7 gives 4. The same hour counts as a full 24.
-			sleepCounter = (t <= GameControllerSecond.unistorm.Hour) ? 24 - (GameControllerSecond.unistorm.Hour - t) : t - GameControllerSecond.unistorm.Hour;
+			sleepCounter = (wakeHour <= GameControllerSecond.unistorm.Hour) ? 24 - (GameControllerSecond.unistorm.Hour - wakeHour) : wakeHour - GameControllerSecond.unistorm.Hour;
 			underSleep = true;
 			sleepState = SleepState.Sleep;
             SoundManager.Instance.PlayLoopForTime(SoundManager.Instance.musicAudio, SoundManager.Instance.GoodbackGroundLoop, 0, 100);

@@ -215,36 +215,36 @@ namespace Evlemex.UI.InfoDisplayer
                 if (!HasPower(unitVitals.powerDevice))
                 {
                     SetInfoText(0, Language.Get(KeyTranslation.NeedsPower));
-                    // value1 is what the section can deliver. value2 is this device's share of it,
+                    // sectionAvailable is what the section can deliver. deviceShare is this device's share of it,
                     // in proportion to its demand. For example, a section giving 10 with the
                     // device asking 4 of the section's 20 gives 10 * 4 / 20 = 2.00.
-                    var value1 = 0f;
-                    var value2 = 0f;
-                    var value3 = 0f;
-                    var value4 = 0f;
+                    var sectionAvailable = 0f;
+                    var deviceShare = 0f;
+                    var productionValue = 0f;
+                    var storeValue = 0f;
 
                     if (unitVitals.powerDevice.getSection())
                     {
-                        value1 = unitVitals.powerDevice.getSection().GeHowManyCanGetPerHourNow(out value3, out value4);
-                        value2 = value1 * (unitVitals.powerDevice.GetValuePerHourNow() /
+                        sectionAvailable = unitVitals.powerDevice.getSection().GeHowManyCanGetPerHourNow(out productionValue, out storeValue);
+                        deviceShare = sectionAvailable * (unitVitals.powerDevice.GetValuePerHourNow() /
                                            unitVitals.powerDevice.getSection().GetValuePerHourNow());
                     }
                     else
                     {
                         // With no section, the device's own obtainable amount is used, scaled by 6
                         // like the other gained values.
-                        value2 = unitVitals.powerDevice.getHowManyCanGet() * 6f;
+                        deviceShare = unitVitals.powerDevice.getHowManyCanGet() * 6f;
                     }
 
                     SetInfoText(2,
-                        value2.ToString("F2") + "/" + unitVitals.powerDevice.GetValuePerHourNow().ToString("F2") +
+                        deviceShare.ToString("F2") + "/" + unitVitals.powerDevice.GetValuePerHourNow().ToString("F2") +
                         " <sprite=0>");
 
                     // For PieceParameters in a section, row 3 also shows the section's available
                     // amount against its demand.
                     if (unitVitals is PieceParameters && unitVitals.powerDevice.getSection())
                         SetInfoText(3,
-                            Language.Get(KeyTranslation.StructureColon) + " " + value1.ToString("F2") + "/" +
+                            Language.Get(KeyTranslation.StructureColon) + " " + sectionAvailable.ToString("F2") + "/" +
                             unitVitals.powerDevice.getSection().GetValuePerHourNow().ToString("F2") + " <sprite=0>");
 
                     return;

@@ -45,28 +45,22 @@ namespace Outposts
 
         private List<int> GetRandomList(int count)
         {
-            var lst = new List<int>(UniqueRandom(0, count - 1));
-            return lst;
+            return new List<int>(UniqueRandom(0, count - 1));
         }
 
         List<int> LoadList(string id)
         {
-            string str = "GameData?tag=" + id;
-            var arr = ES2.LoadArray<int>(str);
-            var newlist = new List<int>(arr);
-            return newlist;
+            return new List<int>(ES2.LoadArray<int>("GameData?tag=" + id));
         }
 
         bool CheckListExist(string id)
         {
-            string str = "GameData?tag=" + id;
-            return ES2.Exists(str);
+            return ES2.Exists("GameData?tag=" + id);
         }
 
         void SaveList(List<int> list, string id)
         {
-            string str = "GameData?tag=" + id;
-            ES2.Save(list.ToArray(), str);
+            ES2.Save(list.ToArray(), "GameData?tag=" + id);
         }
 
         void OnSave()
@@ -284,8 +278,7 @@ namespace Outposts
         {
             if (!isSimple)
             {
-                DropEventLoot drop = GetNextDropEventLoot();
-                return drop;
+                return GetNextDropEventLoot();
             }
             else
             {

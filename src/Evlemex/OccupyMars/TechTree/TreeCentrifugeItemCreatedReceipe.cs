@@ -62,9 +62,7 @@ namespace Evlemex.OccupyMars.TechTree
 
             techToEvents = tech;
 
-            GameEvents events = MonoSingleton<GameEvents>.Instance;
-
-            events.OnPrint += InvokeEvent;
+            MonoSingleton<GameEvents>.Instance.OnPrint += InvokeEvent;
 
         }
 
@@ -77,9 +75,7 @@ namespace Evlemex.OccupyMars.TechTree
             // ignores late events.
             techToEvents = null;
 
-            GameEvents events = MonoSingleton<GameEvents>.Instance;
-
-            events.OnPrint -= InvokeEvent;
+            MonoSingleton<GameEvents>.Instance.OnPrint -= InvokeEvent;
         }
 
         public void InvokeEvent(string itemName, ulong itemCount)

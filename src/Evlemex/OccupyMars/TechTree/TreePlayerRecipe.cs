@@ -52,8 +52,7 @@ namespace Evlemex.OccupyMars.TechTree
 
             }
         public bool consumeCondition() {
-            ulong value = statistics.playerStatistics.consumed.GetRecordValue(consumeName).value;
-            currentValue = value;
+            currentValue = statistics.playerStatistics.consumed.GetRecordValue(consumeName).value;
             return currentValue >= taskRequirement;
         }
         /// <summary>

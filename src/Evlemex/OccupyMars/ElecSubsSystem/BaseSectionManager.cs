@@ -253,15 +253,15 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 					// share is taken out now and recorded so any surplus can be returned.
 					if (connectedUnits[i].connected.unit.canStoring())
 					{
-						float wynik = connectedUnits[i].connected.distribution
+						float storeShare = connectedUnits[i].connected.distribution
 							* connectedUnits[i].connected.unit.GetValuePer10MinNow();
-						gainedValue += wynik;
+						gainedValue += storeShare;
 						if (!onlyCalculate)
 						{
 							connectedUnits[i].connected.unit.setActualStore
-								(connectedUnits[i].connected.unit.getActualStore() - wynik);
+								(connectedUnits[i].connected.unit.getActualStore() - storeShare);
 							storeDevices.Add(new BaseElecSubsManager<DragCableType, DeviceType, SectionType, HubType, ContainerType>.StoreDevices(
-								connectedUnits[i].connected.unit, wynik));
+								connectedUnits[i].connected.unit, storeShare));
 						}
 					}
 					else if (connectedUnits[i].connected.unit.canProducing())
@@ -273,10 +273,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 				// Gain is clamped to this section's 10-minute need, and the shortfall is stored.
 				// Example: need 10, gained 14, so valueGained is 10, the shortfall is 0 and
 				// gainedValueFinal is 4.
-				float wynik_ = Mathf.Clamp(gainedValue, 0f, GetValuePer10MinNow());
-				valueGained.Set(wynik_);
-				valueMoreNeedPer10Min.Set(GetValuePer10MinNow() - wynik_);
-				float gainedValueFinal = gainedValue - wynik_;
+				float clampedGain = Mathf.Clamp(gainedValue, 0f, GetValuePer10MinNow());
+				valueGained.Set(clampedGain);
+				valueMoreNeedPer10Min.Set(GetValuePer10MinNow() - clampedGain);
+				float gainedValueFinal = gainedValue - clampedGain;
 				if (!onlyCalculate)
 				{
 					float sum = 0;
@@ -288,10 +288,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 					{
 						for (int i = 0; i < storeDevices.Count; i++)
 						{
-							float wynik = (storeDevices[i].value / sum)
+							float returnedShare = (storeDevices[i].value / sum)
 								* gainedValueFinal;
 							storeDevices[i].unit.setActualStore(
-								storeDevices[i].unit.getActualStore() + wynik);
+								storeDevices[i].unit.getActualStore() + returnedShare);
 						}
 					}
 				}
@@ -314,7 +314,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem
 						// Each device gets the clamped gain in proportion to its own rate over the
 						// section's. The section rate is nonzero in this branch. Example: need 10,
 						// gained 8, a device rated 5 gets 4.
-						float value = wynik_ * (deviceInSection[i].GetValuePer10MinNow() / GetValuePer10MinNow());
+						float value = clampedGain * (deviceInSection[i].GetValuePer10MinNow() / GetValuePer10MinNow());
 						deviceInSection[i].setValueGained(value);
 						deviceInSection[i].setHowManyCanGet(value + gainedValueFinal);
 						howManySet += value;

@@ -101,14 +101,14 @@ public class TornadoFlies2 : MonoBehaviour
 
     private void CheckPosition()
     {
-        float randomH = transform.position.y;
+        float height = transform.position.y;
         // Below parent −15 it gets a strong lift (50000 up). Above +5 it gets a light downward
         // pull. In between, directionPull keeps its last value.
-        if (randomH < (transform.parent.position.y - 15))
+        if (height < (transform.parent.position.y - 15))
         {
             directionPull = (verticalForce * -1) * correctionForce;
         }
-        else if(randomH > (transform.parent.position.y + 5))
+        else if(height > (transform.parent.position.y + 5))
         {
             directionPull = verticalForce;
         }

@@ -86,7 +86,7 @@ public class BuildStepByStep : BuildStepByStepBase
                 // This is the number of hits per visual stage, spread over the gaps between
                 // stages. With maxProgressStep 9 and 5 stages it is 8 / 4 = 2, so a new stage
                 // appears every 2 hits.
-                stepToNext = ((float)maxProgressStep - 1) / (float)(m_BuildStage.BuildingStages.Count - 1);
+                stepToNext = ((float)maxProgressStep - 1) / (m_BuildStage.BuildingStages.Count - 1);
                 currentStep = 0;
             }
         }
@@ -108,7 +108,7 @@ public class BuildStepByStep : BuildStepByStepBase
             loadedStart(fromES2);
             data.CreateIDsForDependables();
 
-            stepToNext = ((float)maxProgressStep - 1) / (float)(m_BuildStage.BuildingStages.Count - 1);
+            stepToNext = ((float)maxProgressStep - 1) / (m_BuildStage.BuildingStages.Count - 1);
             currentStep = 0;
 
             // A finished save skips the stage visuals and only raises OnBuildComplete. An
@@ -128,7 +128,7 @@ public class BuildStepByStep : BuildStepByStepBase
         {
             normalStart();
 
-            stepToNext = ((float)maxProgressStep - 1) / (float)(m_BuildStage.BuildingStages.Count - 1);
+            stepToNext = ((float)maxProgressStep - 1) / (m_BuildStage.BuildingStages.Count - 1);
             currentStep = 0;
         }
     }
@@ -826,7 +826,7 @@ public class BuildStepByStep : BuildStepByStepBase
         {
             // Material-only builds show progress as progressStep / maxProgressStep. For example, 3
             // of 12 tweens _Progress to 0.25 over 1 s.
-            MatToProcced.DOFloat(((float)progressStep / (float)maxProgressStep), "_Progress", 1);
+            MatToProcced.DOFloat((progressStep / (float)maxProgressStep), "_Progress", 1);
         }
     }
 
@@ -961,7 +961,7 @@ public class BuildStepByStep : BuildStepByStepBase
             {
                 if (MatToProcced.HasProperty("_Progress"))
                 {
-                    MatToProcced.DOFloat(((float)progressStep / (float)maxProgressStep), "_Progress", 1);
+                    MatToProcced.DOFloat((progressStep / (float)maxProgressStep), "_Progress", 1);
                 }
             }
         }
@@ -1148,7 +1148,7 @@ public class BuildStepByStep : BuildStepByStepBase
 
         var buildingInfoState = GetRequierComponenetList();
         // The second call returns the cached array, so both refer to the same data.
-        GameControllerSecond.helmetGUI.BuildingRequiredPanel.SetInfo(GetRequierComponenetList(), (float)((float)progres / (float)completMax));
+        GameControllerSecond.helmetGUI.BuildingRequiredPanel.SetInfo(GetRequierComponenetList(), progres / (float)completMax);
 
         for (int i = 0; i < buildingInfoState.Length; i++)
         {
@@ -1179,7 +1179,7 @@ public class BuildStepByStep : BuildStepByStepBase
     public void DisplayComponenetListItemsFromInv(BuildingPiece piece)
     {
         var buildingInfoState = GetRequierComponenetListItemsFromInv();
-        GameControllerSecond.helmetGUI.BuildingRequiredPanel.SetInfo(buildingInfoState, (float)((float)progres / (float)completMax));
+        GameControllerSecond.helmetGUI.BuildingRequiredPanel.SetInfo(buildingInfoState, progres / (float)completMax);
         var unit = piece.GetComponent<UnitVitals>();
 
         string circleText = "";

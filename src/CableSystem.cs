@@ -459,7 +459,7 @@ public class CableSystem : MonoBehaviour
                 for (int i=1;i<numberOfNodes-1;i++)
                 {
                     // For example, with 10 nodes node 3 sits 3/9 of the way from start to end.
-                    float ratioBetweenIndexAndQuantity = (float)i / (float)(numberOfNodes - 1);
+                    float ratioBetweenIndexAndQuantity = i / (float)(numberOfNodes - 1);
                     CableNodes[i].transform.position = CreateInitialNodePosition(CableStartInitialization.transform.position, vectorBetweenStartEnd, ratioBetweenIndexAndQuantity);
                 }   
             }

@@ -177,7 +177,7 @@ public class ConteinerInventoryPanel : ChangePanel
 	{
 		if (item.HasItem)
 		{
-			tmpStorage += (float)item.CurrentItem.CurrentInStack / (float)item.CurrentItem.ItemData.StackSize / (float)SlotsFoContainer;
+			tmpStorage += item.CurrentItem.CurrentInStack / (float)item.CurrentItem.ItemData.StackSize / SlotsFoContainer;
 		}
 	}
 

@@ -402,7 +402,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Centrifuge
         {
             containerPipes.TryAddItem(pipeItemData, 1);
 
-            MonoSingleton<GameEvents>.Instance.CallOnPrint(pipeItemData.Name, (uint)1);
+            MonoSingleton<GameEvents>.Instance.CallOnPrint(pipeItemData.Name, 1);
 
             slotsProducing.Remove(index);
             

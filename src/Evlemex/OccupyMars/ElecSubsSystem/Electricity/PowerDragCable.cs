@@ -212,7 +212,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
         {
             if (device.isSwitch())
             {
-                if((object)device is BatteryContainer)
+                if(device is BatteryContainer)
                 {
                     if (((object)device as BatteryContainer).getDistrubution(0) + ((object)device as BatteryContainer).getDistrubution(2) > 0)
                     {

@@ -94,7 +94,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
 	{
 		public QuestEventSystemObjectController()
 		{
-			if((int?)DataManager.Instance.SaveFileManager.SaveVersion < 41)
+			if(DataManager.Instance.SaveFileManager.SaveVersion < 41)
 			{
 				saveIDForLoad = "EnviroData?tag=QuestEventSystemObjectList";
 			}

@@ -42,7 +42,7 @@ namespace Evlemex.OccupyMars.TechTree
                 total += dict.GetRecordValue(buildName[i]).value;
             }
 
-            currentValue = (float)total;
+            currentValue = total;
         }
 
         public override bool CheckReceipeConditions()

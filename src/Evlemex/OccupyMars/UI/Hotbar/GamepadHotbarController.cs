@@ -241,7 +241,7 @@ namespace Evlemex.OccupyMars.UI.Hotbar
                 // Centres run from startAngle plus half the extension to the far end. Dividing by
                 // itemsCount - 1 puts the first and last slots on the ends, and the Range of at
                 // least 2 keeps the divisor above zero.
-                float angle = startAngle + halfNonSelectionAngle + (float)i / (float)(itemsCount - 1) * (rangeAngle - nonSelectionAngleExtension);
+                float angle = startAngle + halfNonSelectionAngle + i / (float)(itemsCount - 1) * (rangeAngle - nonSelectionAngleExtension);
                 // C# % keeps the sign of the left operand, so negative starts are wrapped by
                 // adding 360.
                 float slotStart = (angle - halfSlotAngle - halfExtensionAngle) % FULL_ROTATION;
@@ -308,8 +308,8 @@ namespace Evlemex.OccupyMars.UI.Hotbar
 
         private IEnumerable<Vector3> GeneratePoints()
         {
-            return Enumerable.Range(0, itemsCount).Select(i => new Vector3(Mathf.Sin((startAngle + (float)i / (float)(itemsCount - 1) * rangeAngle) * Mathf.Deg2Rad),
-                                                                           Mathf.Cos((startAngle + (float)i / (float)(itemsCount - 1) * rangeAngle) * Mathf.Deg2Rad),
+            return Enumerable.Range(0, itemsCount).Select(i => new Vector3(Mathf.Sin((startAngle + i / (float)(itemsCount - 1) * rangeAngle) * Mathf.Deg2Rad),
+                                                                           Mathf.Cos((startAngle + i / (float)(itemsCount - 1) * rangeAngle) * Mathf.Deg2Rad),
                                                                            transform.position.z));
         }
 
@@ -355,7 +355,7 @@ namespace Evlemex.OccupyMars.UI.Hotbar
 
         private bool IsInRange(int slotIndex, float selectionAngle, bool checkWithPrecision = false)
         {
-            float angle = startAngle + halfNonSelectionAngle + (float)slotIndex / (float)(itemsCount - 1) * (rangeAngle - nonSelectionAngleExtension);
+            float angle = startAngle + halfNonSelectionAngle + slotIndex / (float)(itemsCount - 1) * (rangeAngle - nonSelectionAngleExtension);
             float slotStart = (angle - halfSlotAngle - halfExtensionAngle) % FULL_ROTATION;
 
             if (slotStart < 0.0f) slotStart = FULL_ROTATION + slotStart;
@@ -488,7 +488,7 @@ namespace Evlemex.OccupyMars.UI.Hotbar
             // Waits disableAnimatorDelay plus one second for each clip playing on layer 0, then
             // disables the animator.
             yield return new WaitForSeconds(disableAnimatorDelay);
-            yield return new WaitForSeconds((float)animator.GetCurrentAnimatorClipInfo(0).Length);
+            yield return new WaitForSeconds(animator.GetCurrentAnimatorClipInfo(0).Length);
             animator.enabled = false;
             disableAnimatorCoroutine = null;
         }

@@ -17,10 +17,10 @@ namespace Evlemex.OccupyMars.Utils.Clothes
 			// An empty list means every active Cloth under this object.
 			if (this.clothesToAssign.Length == 0)
 			{
-				this.clothesToAssign = ((Component)this).gameObject.GetComponentsInChildren<Cloth>();
+				this.clothesToAssign = this.gameObject.GetComponentsInChildren<Cloth>();
 			}
 			// The local player and its PlayerData must exist by Start.
-			CapsuleCollider[] clothColliders = ((Component)GameController.LocalPlayer).GetComponent<PlayerData>().ClothColliders;
+			CapsuleCollider[] clothColliders = GameController.LocalPlayer.GetComponent<PlayerData>().ClothColliders;
 			Cloth[] clothes = this.clothesToAssign;
 			foreach (Cloth cloth in clothes)
 			{

@@ -98,12 +98,12 @@ public class FreePlayPanel : MonoBehaviour, IUICancelElement
     {
         // Wide layout applies above 2:1 (3440x1440 is 2.39) and default below it (1920x1080 is
         // 1.78). At exactly 2:1 neither branch runs, so the grid keeps its current sizes.
-        if (((float)Screen.width / (float)Screen.height) > 2)
+        if ((Screen.width / (float)Screen.height) > 2)
         {
             equipmentsHolderGrid.cellSize = cellSizeWide;
             equipmentsHolderGrid.spacing = spacingWide;
         }
-        else if (((float)Screen.width / (float)Screen.height) < 2)
+        else if ((Screen.width / (float)Screen.height) < 2)
         {
             equipmentsHolderGrid.cellSize = cellSizeDefault;
             equipmentsHolderGrid.spacing = spacingDefault;

@@ -498,7 +498,7 @@ namespace PlayerProfile
             UpdateAgeSlider(defaultDataToSet.playerAgeIndex);
             UpdatePhysiqueSlider(defaultDataToSet.playerPhysiqueIndex);
 
-            SetSexDisplay((PlayerAvatarSex)defaultDataToSet.playerAvatarSex);
+            SetSexDisplay(defaultDataToSet.playerAvatarSex);
 
             // The suit is applied by clicking its button, so that button's own handlers run. Heavy
             // or any unlisted suit clicks nothing and keeps the current selection.

@@ -225,7 +225,7 @@ public class ResourcesSourcesDynamic : MonoBehaviour, IExplosionEffect
             for (int j = 0; j < BRCList.Count; j++) {
                 // For 10 units over 3 pieces, f is 3.33 and then 3.67 with the carry. The first
                 // two pieces get 3 each and the last gets 4.
-                float f = (float)BRCList[j].m_ComonentsAmmount / (float)RSDynamic.Length + leftToDistribuate;
+                float f = BRCList[j].m_ComonentsAmmount / (float)RSDynamic.Length + leftToDistribuate;
 
                 if ((int)f > BRCList[j].m_ComonentsAmmount - availableSpace[j]) {
                     int valueMinus = (int)f - (BRCList[j].m_ComonentsAmmount - availableSpace[j]);

@@ -197,7 +197,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
             // Cumulative percentages: amounts 10 and 30 of 40 give 25 and 100. A roll of 1..100
             // takes the first entry it is below, so a roll equal to the last value adds nothing on
             // that pass.
-            float chanceToDrop = ((float)cur_ComponentAdded[i].m_ComonentsAmmount / (float)componentAmmount) * 100;
+            float chanceToDrop = (cur_ComponentAdded[i].m_ComonentsAmmount / (float)componentAmmount) * 100;
             dropProbability.Add(i == 0 ? chanceToDrop : chanceToDrop + dropProbability[i - 1]);
         }
 
@@ -407,7 +407,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
         if (!showUpgradeGrinderMessange) return;
         showUpgradeGrinderMessange = false;
 
-        ExecuteAfter.Delay((float)(2), () =>
+        ExecuteAfter.Delay(2, () =>
         {
             showUpgradeGrinderMessange = true;
         });
@@ -450,7 +450,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
             // keeps the current stage.
             for (int i = 1; i < m_ResourceInfo.CompletProcentageToNextStage.Count; i++)
             {
-                float actual = (float)((float)Progres / (float)completMax);
+                float actual = Progres / (float)completMax;
 
                 if (m_ResourceInfo.CompletProcentageToNextStage[i - 1] < actual && m_ResourceInfo.CompletProcentageToNextStage[i] > actual && BuildingID != i)
                     BuildingID = i;
@@ -465,7 +465,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
         {
             // With completMax 40 and Progres 39 the factor is 79/80. The target is taken from the
             // current scale, which may still be easing toward the previous target.
-            tempScale = (float)(completMax + Progres) / (float)(completMax + Progres + 1);
+            tempScale = (completMax + Progres) / (float)(completMax + Progres + 1);
 
             temporaryScale = transform.localScale * tempScale;
 

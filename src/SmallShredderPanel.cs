@@ -102,7 +102,7 @@ public class SmallShredderPanel : MonoBehaviour
 			// shown as "3.0/needed".
 			energyErrorPanelText.text = GetPowerValueGained().ToString("F1") + "/" + GetPowerValueNeeded().ToString("F1") + " " + Language.Get(KeyTranslation.kWSlashH);
 			changePanel.InputEnabled = false;
-			if (MonoSingleton<GameControllerSecond>.Instance != null && (Object)GameControllerSecond.MasterChangePanel == this)
+			if (MonoSingleton<GameControllerSecond>.Instance != null && GameControllerSecond.MasterChangePanel == this)
 			{
 				// Selection is cleared only when this panel is the master, so focus does not stay
 				// on disabled input.

@@ -589,7 +589,7 @@ namespace UltimateSurvival.Building
                     if (!DataManager.isLoadData)
                     {
                         var localPlayer = GameController.LocalPlayer;
-                        var playerBuildier = localPlayer.GetComponent<PlayerBuilder>() as PlayerBuilder;
+                        var playerBuildier = localPlayer.GetComponent<PlayerBuilder>();
                         playerBuildier.m_BuildingHelpers.BuildPiece(this) ;
                     }
                     // The return skips the assignment at the end, which would otherwise overwrite
@@ -658,7 +658,7 @@ namespace UltimateSurvival.Building
                     // finished outside loading.
                     var localPlayer = GameController.LocalPlayer;
 
-                    var playerBuildier = localPlayer.GetComponent<PlayerBuilder>() as PlayerBuilder;
+                    var playerBuildier = localPlayer.GetComponent<PlayerBuilder>();
                     playerBuildier.m_BuildingHelpers.BuildPiece(this);
                     return;
                 }

@@ -28,7 +28,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		this.crackHP = 500;
 		while (this.crackHP >= 0)
 		{
-			this.crackMaterial.SetFloat("_HitTime", (float)this.crackHP);
+			this.crackMaterial.SetFloat("_HitTime", this.crackHP);
 			yield return null;
 			this.crackHP -= 28;
 		}

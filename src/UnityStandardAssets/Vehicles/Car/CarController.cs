@@ -218,7 +218,7 @@ namespace UnityStandardAssets.Vehicles.Car
 
         private void CalculateGearFactor()
         {
-            float f = (1f / (float)NoOfGears);
+            float f = (1f / NoOfGears);
             // Position within the current gear's band, eased toward its target at 5 × deltaTime
             // per step. For example, 0.5 of top speed in gear 2 gives a target of 0.5.
             float targetGearFactor = Mathf.InverseLerp(f * this.m_GearNum, f * (this.m_GearNum + 1), Mathf.Abs(this.CurrentSpeed / this.MaxSpeed));

@@ -65,7 +65,7 @@ namespace Utils
                 // Only the hit count is used, so the shared buffer's contents don't matter here.
                 int overlapCachter = Physics.OverlapSphereNonAlloc(newPosition, objectRadius, GameControllerSecond.MemoryBuffer.OverlapCast, layer);
                 
-                bool rayCheck = Physics.Linecast(currentVector, newPosition, (int)LayerMask.GetMask("MapMagic"));
+                bool rayCheck = Physics.Linecast(currentVector, newPosition, LayerMask.GetMask("MapMagic"));
 
                 if (overlapCachter > 0 || rayCheck)
                 {

@@ -231,13 +231,13 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		}
 		if (this.oxygenDevice != null)
 		{
-			SingleWaterDevice singleWaterDevice2 = this.oxygenDevice;
-			singleWaterDevice2.OnSupplyEvent = (UnityAction<SubstanceType>)Delegate.Combine(singleWaterDevice2.OnSupplyEvent, new UnityAction<SubstanceType>(this.callOnSupply));
+			SingleWaterDevice oxygenWaterDevice = this.oxygenDevice;
+			oxygenWaterDevice.OnSupplyEvent = (UnityAction<SubstanceType>)Delegate.Combine(oxygenWaterDevice.OnSupplyEvent, new UnityAction<SubstanceType>(this.callOnSupply));
 		}
 		if (this.methaneDevice != null)
 		{
-			SingleWaterDevice singleWaterDevice3 = this.methaneDevice;
-			singleWaterDevice3.OnSupplyEvent = (UnityAction<SubstanceType>)Delegate.Combine(singleWaterDevice3.OnSupplyEvent, new UnityAction<SubstanceType>(this.callOnSupply));
+			SingleWaterDevice methaneWaterDevice = this.methaneDevice;
+			methaneWaterDevice.OnSupplyEvent = (UnityAction<SubstanceType>)Delegate.Combine(methaneWaterDevice.OnSupplyEvent, new UnityAction<SubstanceType>(this.callOnSupply));
 		}
 		if (this.buildStepByStepBase && this.buildStepByStepBase is BuildStepByStep)
 		{
@@ -497,15 +497,15 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		{
 			return;
 		}
-		BuildingPiece component = base.GetComponent<BuildingPiece>();
-		BuildingPiece component2;
+		BuildingPiece piece = base.GetComponent<BuildingPiece>();
+		BuildingPiece parentPiece;
 		// A unit nested under another BuildingPiece is stored inside that piece's data.
-		if (base.transform.parent != null && base.transform.parent.TryGetComponent<BuildingPiece>(out component2))
+		if (base.transform.parent != null && base.transform.parent.TryGetComponent<BuildingPiece>(out parentPiece))
 		{
-			BuildingData.CreateDataInside(component.ID, component.transform, component2, component.buildingColor);
+			BuildingData.CreateDataInside(piece.ID, piece.transform, parentPiece, piece.buildingColor);
 			return;
 		}
-		BuildingData.CreateData(component.ID, component.transform, component.buildingColor);
+		BuildingData.CreateData(piece.ID, piece.transform, piece.buildingColor);
 	}
 
 	public void onWeatherEventChange(WeatherType weatherType)
@@ -573,7 +573,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		{
 			for (int i = 0; i < 10; i++)
 			{
-				int num = 0;
+				int slotOffset = 0;
 				for (int j = 0; j < this.damgeParticle.Length; j++)
 				{
 					// Errors are logged per parent so that one broken parent does not stop the
@@ -582,19 +582,18 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 					{
 						// The same slot mapping as manageDamageParticle. A slot with no spawned
 						// particle ends the search for that slot.
-						if (this.damgeParticle[j].particleParent.childCount + num > i)
+						if (this.damgeParticle[j].particleParent.childCount + slotOffset > i)
 						{
-							if (this.damgeParticle[j].particleParent.GetChild(i - num).childCount == 0)
+							if (this.damgeParticle[j].particleParent.GetChild(i - slotOffset).childCount == 0)
 							{
 								break;
 							}
-							bool flag = status;
-							this.damgeParticle[j].particleParent.GetChild(i - num).GetChild(0).gameObject.SetActive(flag);
+							this.damgeParticle[j].particleParent.GetChild(i - slotOffset).GetChild(0).gameObject.SetActive(status);
 							break;
 						}
 						else
 						{
-							num += this.damgeParticle[j].particleParent.childCount;
+							slotOffset += this.damgeParticle[j].particleParent.childCount;
 						}
 					}
 					catch (Exception ex)
@@ -616,16 +615,16 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		{
 			for (int i = 0; i < 10; i++)
 			{
-				int num = 0;
+				int slotOffset = 0;
 				for (int j = 0; j < this.damgeParticle.Length; j++)
 				{
-					if (this.damgeParticle[j].particleParent.childCount + num > i)
+					if (this.damgeParticle[j].particleParent.childCount + slotOffset > i)
 					{
-						if (this.damgeParticle[j].particleParent.GetChild(i - num).childCount == 0)
+						if (this.damgeParticle[j].particleParent.GetChild(i - slotOffset).childCount == 0)
 						{
 							break;
 						}
-						bool flag = true;
+						bool showParticle = true;
 						// A particle shows only while its substance is supplied. Power checks the
 						// first power hub. Other substances check the first hub carrying that
 						// substance, and with no such hub the particle shows.
@@ -633,7 +632,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 						{
 							if (this.powerHubsList.Count == 0 || !this.powerHubsList[0].currentDevice.haveSupply())
 							{
-								flag = false;
+								showParticle = false;
 							}
 						}
 						else if (this.damgeParticle[j].particleSubstance == SubstanceType.Water)
@@ -644,7 +643,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 								{
 									if (!this.waterHubsList[k].currentDevice.haveSupply())
 									{
-										flag = false;
+										showParticle = false;
 										break;
 									}
 									break;
@@ -659,7 +658,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 								{
 									if (!this.waterHubsList[l].currentDevice.haveSupply())
 									{
-										flag = false;
+										showParticle = false;
 										break;
 									}
 									break;
@@ -674,17 +673,17 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 								{
 									if (!this.waterHubsList[m].currentDevice.haveSupply())
 									{
-										flag = false;
+										showParticle = false;
 										break;
 									}
 									break;
 								}
 							}
 						}
-						this.damgeParticle[j].particleParent.GetChild(i - num).GetChild(0).gameObject.SetActive(flag);
+						this.damgeParticle[j].particleParent.GetChild(i - slotOffset).GetChild(0).gameObject.SetActive(showParticle);
 						break;
 					}
-					num += this.damgeParticle[j].particleParent.childCount;
+					slotOffset += this.damgeParticle[j].particleParent.childCount;
 				}
 			}
 		}
@@ -796,10 +795,10 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		// The particle count grows by one per 10% of health lost, offset so the first particle
 		// appears at 98%. Full health gives (int)0.8 = 0, 92% gives (int)1.6 = 1, and zero health
 		// gives 10.
-		int num = (int)(10.8 - base.Entity.Health.Get() / this.m_MaxHealth * 10f);
-		if (this.spawnedDamageParticleIndex.Count != num)
+		int targetParticleCount = (int)(10.8 - base.Entity.Health.Get() / this.m_MaxHealth * 10f);
+		if (this.spawnedDamageParticleIndex.Count != targetParticleCount)
 		{
-			if (this.spawnedDamageParticleIndex.Count < num)
+			if (this.spawnedDamageParticleIndex.Count < targetParticleCount)
 			{
 				this.listWithRandomNumbers.Clear();
 				this.listWithRandomNumbers.AddRange(new int[]
@@ -819,21 +818,21 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 				// tracked particle.
 				this.listWithRandomNumbers.RemoveAll((int l) => this.spawnedDamageParticleIndex.Contains(l));
 				int i = 0;
-				int num2 = num - this.spawnedDamageParticleIndex.Count;
-				while (i < num2)
+				int particlesToAdd = targetParticleCount - this.spawnedDamageParticleIndex.Count;
+				while (i < particlesToAdd)
 				{
 					int index = UnityEngine.Random.Range(0, this.listWithRandomNumbers.Count);
-					GameObject gameObject = null;
-					int num3 = 0;
+					GameObject particle = null;
+					int slotOffset = 0;
 					for (int j = 0; j < this.damgeParticle.Length; j++)
 					{
 						// Slots 0-9 are numbered across all particle parents in array order. A
 						// slot belongs to the first parent whose running child total exceeds it.
 						// For example, with parents of 4 and 6 children, slot 5 is child 1 of the
 						// second parent.
-						if (this.damgeParticle[j].particleParent.childCount + num3 > this.listWithRandomNumbers[index])
+						if (this.damgeParticle[j].particleParent.childCount + slotOffset > this.listWithRandomNumbers[index])
 						{
-							bool flag = true;
+							bool showParticle = true;
 							if (this.damgeParticle[j].particleSubstance == SubstanceType.Power)
 							{
 								// Dependent units take power state from their parent instead of
@@ -842,12 +841,12 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 								{
 									if (!this.RequirementsMet)
 									{
-										flag = false;
+										showParticle = false;
 									}
 								}
 								else if (this.powerHubsList.Count == 0 || !this.powerHubsList[0].currentDevice.haveSupply())
 								{
-									flag = false;
+									showParticle = false;
 								}
 							}
 							else if (this.damgeParticle[j].particleSubstance == SubstanceType.Water)
@@ -858,7 +857,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 									{
 										if (!this.waterHubsList[k].currentDevice.haveSupply())
 										{
-											flag = false;
+											showParticle = false;
 											break;
 										}
 										break;
@@ -873,7 +872,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 									{
 										if (!this.waterHubsList[l].currentDevice.haveSupply())
 										{
-											flag = false;
+											showParticle = false;
 											break;
 										}
 										break;
@@ -888,33 +887,33 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 									{
 										if (!this.waterHubsList[m].currentDevice.haveSupply())
 										{
-											flag = false;
+											showParticle = false;
 											break;
 										}
 										break;
 									}
 								}
 							}
-							gameObject = UnityEngine.Object.Instantiate<GameObject>(this.damgeParticle[j].particlePrefab);
+							particle = UnityEngine.Object.Instantiate<GameObject>(this.damgeParticle[j].particlePrefab);
 							// The parents must hold enough children in total to cover every slot
-							// drawn. Otherwise no parent matches and gameObject is still null
+							// drawn. Otherwise no parent matches and particle is still null
 							// below.
-							gameObject.transform.parent = this.damgeParticle[j].particleParent.GetChild(this.listWithRandomNumbers[index] - num3);
+							particle.transform.parent = this.damgeParticle[j].particleParent.GetChild(this.listWithRandomNumbers[index] - slotOffset);
 							// The newest particle becomes child 0 because the toggle loops always
 							// read GetChild(0). A removed particle may still be fading under the
 							// same slot.
-							gameObject.transform.SetAsFirstSibling();
-							gameObject.SetActive(flag);
+							particle.transform.SetAsFirstSibling();
+							particle.SetActive(showParticle);
 							break;
 						}
-						num3 += this.damgeParticle[j].particleParent.childCount;
+						slotOffset += this.damgeParticle[j].particleParent.childCount;
 					}
-					gameObject.transform.localPosition = Vector3.zero;
-					gameObject.transform.localRotation = Quaternion.identity;
+					particle.transform.localPosition = Vector3.zero;
+					particle.transform.localRotation = Quaternion.identity;
 					// A slot mirrored on z in world space gets local scale (1, 1, -1).
-					if (gameObject.transform.parent.transform.lossyScale.z < 0f)
+					if (particle.transform.parent.transform.lossyScale.z < 0f)
 					{
-						gameObject.transform.parent.transform.localScale = new Vector3(1f, 1f, -1f);
+						particle.transform.parent.transform.localScale = new Vector3(1f, 1f, -1f);
 					}
 					this.spawnedDamageParticleIndex.Add(this.listWithRandomNumbers[index]);
 					this.listWithRandomNumbers.RemoveAt(index);
@@ -923,25 +922,25 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 				return;
 			}
 			int n = 0;
-			int num4 = this.spawnedDamageParticleIndex.Count - num;
-			while (n < num4)
+			int particlesToRemove = this.spawnedDamageParticleIndex.Count - targetParticleCount;
+			while (n < particlesToRemove)
 			{
-				int index2 = UnityEngine.Random.Range(0, this.spawnedDamageParticleIndex.Count);
-				int num5 = 0;
-				for (int num6 = 0; num6 < this.damgeParticle.Length; num6++)
+				int removeIndex = UnityEngine.Random.Range(0, this.spawnedDamageParticleIndex.Count);
+				int slotOffset = 0;
+				for (int j = 0; j < this.damgeParticle.Length; j++)
 				{
-					if (this.damgeParticle[num6].particleParent.childCount + num5 > this.spawnedDamageParticleIndex[index2])
+					if (this.damgeParticle[j].particleParent.childCount + slotOffset > this.spawnedDamageParticleIndex[removeIndex])
 					{
-						GameObject gameObject2 = this.damgeParticle[num6].particleParent.GetChild(this.spawnedDamageParticleIndex[index2] - num5).GetChild(0).gameObject;
-						gameObject2.GetComponent<ParticleSystem>().Stop();
+						GameObject particle = this.damgeParticle[j].particleParent.GetChild(this.spawnedDamageParticleIndex[removeIndex] - slotOffset).GetChild(0).gameObject;
+						particle.GetComponent<ParticleSystem>().Stop();
 						// The slot is freed at once, but the object is destroyed only after 2 s so
 						// its stopped particles can finish.
-						UnityEngine.Object.Destroy(gameObject2, 2f);
+						UnityEngine.Object.Destroy(particle, 2f);
 						break;
 					}
-					num5 += this.damgeParticle[num6].particleParent.childCount;
+					slotOffset += this.damgeParticle[j].particleParent.childCount;
 				}
-				this.spawnedDamageParticleIndex.RemoveAt(index2);
+				this.spawnedDamageParticleIndex.RemoveAt(removeIndex);
 				n++;
 			}
 		}
@@ -999,13 +998,13 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 			this.trashObjects[i].SetActive(true);
 			if (base.Entity.damageType == EntityEventHandler.DamageType.Explosion)
 			{
-				Rigidbody componentInParent = this.trashObjects[i].GetComponentInParent<Rigidbody>();
-				if (componentInParent != null && this.lastExplosion != null)
+				Rigidbody trashRigidbody = this.trashObjects[i].GetComponentInParent<Rigidbody>();
+				if (trashRigidbody != null && this.lastExplosion != null)
 				{
 					// Trash with a Rigidbody on itself or a parent is pushed away from the last
 					// explosion. With radius 5 and the default modifiers, force is 3000 over
 					// radius 5.
-					componentInParent.AddExplosionForce(this.lastExplosion.radius * this.explosionForceModifier, this.lastExplosion.transform.position, this.lastExplosion.radius * this.explosionRadiusModifier);
+					trashRigidbody.AddExplosionForce(this.lastExplosion.radius * this.explosionForceModifier, this.lastExplosion.transform.position, this.lastExplosion.radius * this.explosionRadiusModifier);
 				}
 			}
 		}
@@ -1076,21 +1075,21 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 
 	public override void OnExplossionHit(ExplosionEffect expEffect, Vector3 expCollidPos)
 	{
-		float num = Vector3.Distance(expEffect.transform.position, expCollidPos);
+		float distance = Vector3.Distance(expEffect.transform.position, expCollidPos);
 		// Hits at or beyond the radius do nothing and do not become lastExplosion.
-		if (num < expEffect.radius)
+		if (distance < expEffect.radius)
 		{
 			this.lastExplosion = expEffect;
 			// Linear falloff from the centre. With radius 10, distance 4 and forceModifier 1:
-			// falloff 0.6, num3 = 6, health delta = -105.
-			float num2 = 1f - num / expEffect.radius;
-			float num3 = num2 * expEffect.radius * expEffect.forceModifier;
-			this.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-17.5f * num3, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Explosion, expEffect.CanDestroyObjects);
+			// falloff 0.6, force = 6, health delta = -105.
+			float falloff = 1f - distance / expEffect.radius;
+			float force = falloff * expEffect.radius * expEffect.forceModifier;
+			this.Try_ChangeHealth(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-17.5f * force, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Explosion, expEffect.CanDestroyObjects);
 			if (expEffect.makeSmog)
 			{
 				// Smog is added only in the inner 40% of the radius, where falloff exceeds 0.6.
 				// Falloff 0.8 adds 0.5 and the centre adds 1, clamped to 0-1 overall.
-				this.smogLevel = Mathf.Clamp(this.smogLevel + Mathf.Clamp(2.5f * num2 - 1.5f, 0f, 1f), 0f, 1f);
+				this.smogLevel = Mathf.Clamp(this.smogLevel + Mathf.Clamp(2.5f * falloff - 1.5f, 0f, 1f), 0f, 1f);
 				this.manageSmog(this.smogLevel);
 			}
 		}
@@ -1155,14 +1154,14 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 		{
 			return;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.dustParticle);
-		ParticleSystem componentInChildren = gameObject.GetComponentInChildren<ParticleSystem>(true);
-		ParticleSystem.ShapeModule shape = componentInChildren.shape;
+		GameObject dust = UnityEngine.Object.Instantiate<GameObject>(this.dustParticle);
+		ParticleSystem dustSystem = dust.GetComponentInChildren<ParticleSystem>(true);
+		ParticleSystem.ShapeModule shape = dustSystem.shape;
 		// Dust is emitted from the unit's own mesh, and burst 0 sets its amount, so the prefab
 		// needs at least one burst.
 		shape.shapeType = ParticleSystemShapeType.MeshRenderer;
 		shape.meshRenderer = thunderEffectsElement;
-		ParticleSystem.EmissionModule emission = componentInChildren.emission;
+		ParticleSystem.EmissionModule emission = dustSystem.emission;
 		ParticleSystem.Burst burst = emission.GetBurst(0);
 		burst.count = dustSizeElement;
 		emission.SetBurst(0, burst);
@@ -1186,7 +1185,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 			UnityEngine.Object.Destroy(thunderEffectsElement.transform.GetChild(j).gameObject);
 		}
 		// Both the particle and the kept mesh are destroyed after 5 s.
-		UnityEngine.Object.Destroy(gameObject, 5f);
+		UnityEngine.Object.Destroy(dust, 5f);
 		UnityEngine.Object.Destroy(thunderEffectsElement.gameObject, 5f);
 	}
 
@@ -1239,17 +1238,17 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 			Tuple<List<int>, int> tuple = containerData._cointainer.FindUsedSlots();
 			for (int j = 0; j < tuple.Item1.Count; j++)
 			{
-				int num = 0;
+				int addedToHotbar = 0;
 				SavableItem currentItem = containerData._cointainer.DragElements[tuple.Item1[j]].CurrentItem;
-				int num2;
-				MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(currentItem, currentItem.CurrentInStack, out num2);
+				int addedToInventory;
+				MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(currentItem, currentItem.CurrentInStack, out addedToInventory);
 				// The hotbar is tried only when the main inventory's out count is below the stack
 				// size. The notification shows the sum of both out counts.
-				if (num2 < currentItem.CurrentInStack)
+				if (addedToInventory < currentItem.CurrentInStack)
 				{
-					GameControllerSecond.hotbar.m_HotbarContainer.TryAddItem(currentItem, currentItem.CurrentInStack - num2, out num);
+					GameControllerSecond.hotbar.m_HotbarContainer.TryAddItem(currentItem, currentItem.CurrentInStack - addedToInventory, out addedToHotbar);
 				}
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(currentItem.ItemData, num2 + num), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(currentItem.ItemData, addedToInventory + addedToHotbar), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
 			}
 		}
 	}

@@ -254,7 +254,7 @@ public class BuildStepByStep : BuildStepByStepBase
             return false;
 
         bool added = false;
-        string temp = "";
+        string componentName = "";
 
         // This picks the first component still short. ID stays set for RemoveItem and for the
         // highlight in the helmet panel.
@@ -262,7 +262,7 @@ public class BuildStepByStep : BuildStepByStepBase
         {
             if (cur_ComponentAdded[i].m_ComonentsAmmount < m_BuildStage.m_RequiredComponents[i].m_ComonentsAmmount)
             {
-                temp = cur_ComponentAdded[i].m_Components.Name;
+                componentName = cur_ComponentAdded[i].m_Components.Name;
                 ID = i;
                 break;
             }
@@ -271,10 +271,10 @@ public class BuildStepByStep : BuildStepByStepBase
         }
 
         Debug.Log("Mam w" + progressStep);
-        if (data.HasItem(temp))
+        if (data.HasItem(componentName))
         {
             Debug.Log("Mam w EQ");
-            RemoveItem(data, temp);
+            RemoveItem(data, componentName);
             added = true;
             CheckIfFinished();
         }
@@ -288,9 +288,9 @@ public class BuildStepByStep : BuildStepByStepBase
                 var slot = data.GetSlotWithItem(item);
                 GUIController.Instance.CircuitBoardsContainerPanel.LoadItems(slot);
                 SavableItem board = null;
-                if (IsBoardFound(ref board, GUIController.Instance.CircuitBoardsContainerPanel.Container, temp))
+                if (IsBoardFound(ref board, GUIController.Instance.CircuitBoardsContainerPanel.Container, componentName))
                 {
-                    RemoveItem(GUIController.Instance.CircuitBoardsContainerPanel.Container, temp);
+                    RemoveItem(GUIController.Instance.CircuitBoardsContainerPanel.Container, componentName);
                     GUIController.Instance.CircuitBoardsContainerPanel.SaveItems();
                     added = true;
                     CheckIfFinished();
@@ -305,7 +305,7 @@ public class BuildStepByStep : BuildStepByStepBase
         return added;
     }
 
-    void RemoveItem(ItemContainer data, string temp)
+    void RemoveItem(ItemContainer data, string itemName)
     {
         // This moves at most one chunk, capped at what the component still needs.
         var stackSize = m_BuildStage.m_RequiredComponents[ID].m_Components.StackSize / 100 + 1;
@@ -313,9 +313,9 @@ public class BuildStepByStep : BuildStepByStepBase
         {
             stackSize = m_BuildStage.m_RequiredComponents[ID].m_ComonentsAmmount - cur_ComponentAdded[ID].m_ComonentsAmmount;
         }
-        var test = 0;
-        data.RemoveItems(temp, stackSize, out test);
-        if (test > 0)
+        var removed = 0;
+        data.RemoveItems(itemName, stackSize, out removed);
+        if (removed > 0)
         {
             if (cur_ComponentAdded[ID].m_ComonentsAmmount == 0)
             {
@@ -324,7 +324,7 @@ public class BuildStepByStep : BuildStepByStepBase
             else
             {
                 var before = (cur_ComponentAdded[ID].m_ComonentsAmmount - 1) / ((m_BuildStage.m_RequiredComponents[ID].m_Components.StackSize / 100) + 1);
-                var after = (cur_ComponentAdded[ID].m_ComonentsAmmount + test - 1) / ((m_BuildStage.m_RequiredComponents[ID].m_Components.StackSize / 100) + 1);
+                var after = (cur_ComponentAdded[ID].m_ComonentsAmmount + removed - 1) / ((m_BuildStage.m_RequiredComponents[ID].m_Components.StackSize / 100) + 1);
 
                 if (before != after)
                 {
@@ -332,8 +332,8 @@ public class BuildStepByStep : BuildStepByStepBase
                 }
             }
         }
-        cur_ComponentAdded[ID].m_ComonentsAmmount += test;
-        progres += test;
+        cur_ComponentAdded[ID].m_ComonentsAmmount += removed;
+        progres += removed;
     }
 
     public void ObjectWasPlaced()
@@ -450,7 +450,7 @@ public class BuildStepByStep : BuildStepByStepBase
         if (!isBuildTool)
             return false;
 
-        string temp = "";
+        string componentName = "";
         ItemData requiredItem = null;
 
         // Components are filled strictly in list order: only the first one below its required
@@ -459,7 +459,7 @@ public class BuildStepByStep : BuildStepByStepBase
         {
             if (cur_ComponentAdded[i].m_ComonentsAmmount < m_BuildStage.m_RequiredComponents[i].m_ComonentsAmmount)
             {
-                temp = cur_ComponentAdded[i].m_Components.Name;
+                componentName = cur_ComponentAdded[i].m_Components.Name;
                 requiredItem = cur_ComponentAdded[i].m_Components;
                 ID = i;
                 break;
@@ -474,8 +474,8 @@ public class BuildStepByStep : BuildStepByStepBase
 
         // For boards the item count alone is not enough. A board with durability of at least 64
         // must also have been found, which is checked next.
-        if (InventoryController.Instance.mainInventory.GetItemCount(temp) > 0 ||
-            GameControllerSecond.hotbar.m_HotbarContainer.GetItemCount(temp) > 0 ||
+        if (InventoryController.Instance.mainInventory.GetItemCount(componentName) > 0 ||
+            GameControllerSecond.hotbar.m_HotbarContainer.GetItemCount(componentName) > 0 ||
             containerWithBoard != null)
         {
             if (isBoardRequired && board == null)
@@ -510,17 +510,17 @@ public class BuildStepByStep : BuildStepByStepBase
             }
             else
             {
-                InventoryController.Instance.mainInventory.RemoveItems(temp, stackSize, out mainContainerRemoved);                
+                InventoryController.Instance.mainInventory.RemoveItems(componentName, stackSize, out mainContainerRemoved);                
                 // The main inventory is used first; the hotbar only supplies what is still
                 // missing.
                 if (mainContainerRemoved < stackSize)
                 {
-                    GameControllerSecond.hotbar.m_HotbarContainer.RemoveItems(temp, stackSize - mainContainerRemoved, out hotbarContainerRemoved);
+                    GameControllerSecond.hotbar.m_HotbarContainer.RemoveItems(componentName, stackSize - mainContainerRemoved, out hotbarContainerRemoved);
                 }
             }
-            int test = mainContainerRemoved + hotbarContainerRemoved;
+            int removed = mainContainerRemoved + hotbarContainerRemoved;
 
-            if (test > 0)
+            if (removed > 0)
             {
                 // The first units of a component always open its first step.
                 if (cur_ComponentAdded[ID].m_ComonentsAmmount == 0)
@@ -533,7 +533,7 @@ public class BuildStepByStep : BuildStepByStepBase
                     // new total passes into a new chunk. With chunk 3, going from 3 to 4 gives
                     // before 2 / 3 = 0 and after 3 / 3 = 1.
                     var before = (cur_ComponentAdded[ID].m_ComonentsAmmount - 1) / ((m_BuildStage.m_RequiredComponents[ID].m_Components.StackSize / 100) + 1);
-                    var after = (cur_ComponentAdded[ID].m_ComonentsAmmount + test - 1) / ((m_BuildStage.m_RequiredComponents[ID].m_Components.StackSize / 100) + 1);
+                    var after = (cur_ComponentAdded[ID].m_ComonentsAmmount + removed - 1) / ((m_BuildStage.m_RequiredComponents[ID].m_Components.StackSize / 100) + 1);
 
                     if (before != after)
                     {
@@ -541,8 +541,8 @@ public class BuildStepByStep : BuildStepByStepBase
                     }
                 }
             }
-            cur_ComponentAdded[ID].m_ComonentsAmmount += test;
-            progres += test;
+            cur_ComponentAdded[ID].m_ComonentsAmmount += removed;
+            progres += removed;
             CheckIfFinished(true);
             WaitToAddComopnent = true;
             if (progres >= completMax)
@@ -646,10 +646,10 @@ public class BuildStepByStep : BuildStepByStepBase
         if (lastAlertTime + alertTimeStep < Time.time)
         {
             lastAlertTime = Time.time;
-            string text1 = Language.Get(KeyTranslation.DontHaveMaterialsToBuild);
+            string message = Language.Get(KeyTranslation.DontHaveMaterialsToBuild);
             // The translated text must be at least three characters long, since its last three are
             // removed.
-            NotificationController.Instance.PushConsoleMessage(text1.Remove(text1.Length - 3), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(message.Remove(message.Length - 3), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
         }
         PlayLackOfMaterialsAudioClip();
         requiercomponentID = ID;
@@ -698,13 +698,13 @@ public class BuildStepByStep : BuildStepByStepBase
                     {
                         stackSize = cur_ComponentAdded[i].m_ComonentsAmmount;
                     }
-                    var test = 0;
-                    AddItemToInventory(cur_ComponentAdded[i].m_Components, stackSize, out test);
+                    var added = 0;
+                    AddItemToInventory(cur_ComponentAdded[i].m_Components, stackSize, out added);
 
-                    if (test > 0)
+                    if (added > 0)
                     {
                         itemData.Add(cur_ComponentAdded[i].m_Components);
-                        items.Add(test);
+                        items.Add(added);
                     }
 
                     canRemove = false;
@@ -1018,7 +1018,7 @@ public class BuildStepByStep : BuildStepByStepBase
         if (progres >= completMax)
             return null;
 
-        BuildingInfoState temp = new BuildingInfoState();
+        BuildingInfoState info = new BuildingInfoState();
 
         int i = requiercomponentID;
         // If the remembered component is full, the next one is shown instead, clamped to the last
@@ -1026,11 +1026,11 @@ public class BuildStepByStep : BuildStepByStepBase
         if (cur_ComponentAdded[i].m_ComonentsAmmount == m_BuildStage.m_RequiredComponents[i].m_ComonentsAmmount)
             i = Math.Clamp(i + 1, 0, m_BuildStage.m_RequiredComponents.Count - 1);
 
-        temp._Name = Language.Get(m_BuildStage.m_RequiredComponents[i].m_Components.TranslationName);
-        temp.Icon = m_BuildStage.m_RequiredComponents[i].m_Components.Icon;
-        temp.currAmmount = cur_ComponentAdded[i].m_ComonentsAmmount;
-        temp.RequiredAmount = m_BuildStage.m_RequiredComponents[i].m_ComonentsAmmount;
-        return temp;
+        info._Name = Language.Get(m_BuildStage.m_RequiredComponents[i].m_Components.TranslationName);
+        info.Icon = m_BuildStage.m_RequiredComponents[i].m_Components.Icon;
+        info.currAmmount = cur_ComponentAdded[i].m_ComonentsAmmount;
+        info.RequiredAmount = m_BuildStage.m_RequiredComponents[i].m_ComonentsAmmount;
+        return info;
     }
 
     public BuildingInfoState[] GetRequierComponenetList()
@@ -1355,21 +1355,21 @@ public class BuildStepByStep : BuildStepByStepBase
         List<int> items = new List<int>();
         for (int i = 0; i < m_BuildStage.m_RequiredComponents.Count; i++)
         {
-            var test2 = 0;
-            int test = 0;
+            var addedToHotbar = 0;
+            int addedToInventory = 0;
             // Returned materials go to the main inventory, then the hotbar, and whatever neither
             // takes is dropped at the site. The message lists only the amounts stored.
-            InventoryController.Instance.mainInventory.TryAddItem(m_BuildStage.m_RequiredComponents[i].m_Components, cur_ComponentAdded[i].m_ComonentsAmmount, out test);
-            if (test < cur_ComponentAdded[i].m_ComonentsAmmount)
+            InventoryController.Instance.mainInventory.TryAddItem(m_BuildStage.m_RequiredComponents[i].m_Components, cur_ComponentAdded[i].m_ComonentsAmmount, out addedToInventory);
+            if (addedToInventory < cur_ComponentAdded[i].m_ComonentsAmmount)
             {
-                GameControllerSecond.hotbar.m_HotbarContainer.TryAddItem(m_BuildStage.m_RequiredComponents[i].m_Components, cur_ComponentAdded[i].m_ComonentsAmmount - test, out test2);
-                if (test + test2 < cur_ComponentAdded[i].m_ComonentsAmmount)
+                GameControllerSecond.hotbar.m_HotbarContainer.TryAddItem(m_BuildStage.m_RequiredComponents[i].m_Components, cur_ComponentAdded[i].m_ComonentsAmmount - addedToInventory, out addedToHotbar);
+                if (addedToInventory + addedToHotbar < cur_ComponentAdded[i].m_ComonentsAmmount)
                 {
-                    InventoryController.Instance.dropItemInWorld(transform.position, m_BuildStage.m_RequiredComponents[i].m_Components, cur_ComponentAdded[i].m_ComonentsAmmount - (test + test2));
+                    InventoryController.Instance.dropItemInWorld(transform.position, m_BuildStage.m_RequiredComponents[i].m_Components, cur_ComponentAdded[i].m_ComonentsAmmount - (addedToInventory + addedToHotbar));
                 }
             }
             itemData.Add(m_BuildStage.m_RequiredComponents[i].m_Components);
-            items.Add(test + test2);
+            items.Add(addedToInventory + addedToHotbar);
         }
 
         NotificationController.Instance.PushConsoleMessage(new GroupMessageItemData(itemData, items), 10, false, new Color(), 16, InfoPanelManager.MType.Info);

@@ -70,33 +70,33 @@ namespace Cinematics.Cutscene
 				// destroying it.
 				currentRocketLander.gameObject.SetActive(true);
 			}
-			bool flag = false;
+			bool foundWorkshop = false;
 			// Stops at the first piece named "MainWorkshop" in any building. With none found, the
 			// rocket lands near the local player instead.
-			foreach (UltimateSurvival.Building.BuildingHolder allBuilding in MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.allBuildings)
+			foreach (UltimateSurvival.Building.BuildingHolder building in MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.allBuildings)
 			{
-				foreach (BuildingRoom room in allBuilding.Rooms)
+				foreach (BuildingRoom room in building.Rooms)
 				{
 					for (int i = 0; i < room.Pieces.Count; i++)
 					{
 						if (room.Pieces[i].BuildingPiece.m_PieceName == "MainWorkshop")
 						{
 							landingPlace = room.Pieces[i].transform;
-							flag = true;
+							foundWorkshop = true;
 							break;
 						}
 					}
-					if (flag)
+					if (foundWorkshop)
 					{
 						break;
 					}
 				}
-				if (flag)
+				if (foundWorkshop)
 				{
 					break;
 				}
 			}
-			if (!flag)
+			if (!foundWorkshop)
 			{
 				landingPlace = GameController.LocalPlayer.transform;
 			}

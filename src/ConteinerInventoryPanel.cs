@@ -146,26 +146,26 @@ public class ConteinerInventoryPanel : ChangePanel
 	/// </summary>
 	public void slotUpdated(ItemHolder holder)
 	{
-		int num = m_ItemHolders.IndexOf(holder);
+		int holderIndex = m_ItemHolders.IndexOf(holder);
 		if (!holder.HasItem)
 		{
-			if (lastItemsInHolder[num] != -1)
+			if (lastItemsInHolder[holderIndex] != -1)
 			{
 				calculateRecive();
-				lastItemsInHolder[num] = -1;
+				lastItemsInHolder[holderIndex] = -1;
 			}
 		}
-		else if (lastItemsInHolder[num] == -1)
+		else if (lastItemsInHolder[holderIndex] == -1)
 		{
 			float tmpStorage = 0f;
 			calculateReciveInOne(holder, ref tmpStorage);
 			storage += tmpStorage;
-			lastItemsInHolder[num] = holder.CurrentItem.Id;
+			lastItemsInHolder[holderIndex] = holder.CurrentItem.Id;
 		}
 		else
 		{
 			calculateRecive();
-			lastItemsInHolder[num] = holder.CurrentItem.Id;
+			lastItemsInHolder[holderIndex] = holder.CurrentItem.Id;
 		}
 		if ((bool)conDataHolder.connectedRover)
 		{

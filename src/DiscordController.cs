@@ -27,10 +27,10 @@ public class DiscordController : MonoBehaviour
         {
             if (s_instance == null)
             {
-                DiscordController obj = new GameObject("DiscordController").AddComponent<DiscordController>();
-                DontDestroyOnLoad(obj.gameObject);
-                s_instance = obj;
-                return obj;
+                DiscordController controller = new GameObject("DiscordController").AddComponent<DiscordController>();
+                DontDestroyOnLoad(controller.gameObject);
+                s_instance = controller;
+                return controller;
             }
             else
             {

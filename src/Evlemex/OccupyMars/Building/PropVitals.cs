@@ -54,16 +54,16 @@ namespace Evlemex.OccupyMars.Building
             int mask = 147712;
             // Only the first buffered hit is used, because the loop always breaks. If that
             // collider has no PieceParameters parent, the downward ray is tried.
-            int num = Physics.RaycastNonAlloc(transform.position, Vector3.up, GameControllerSecond.MemoryBuffer.RaycastHit, 20f, mask, QueryTriggerInteraction.Ignore);
-            for (int i = 0; i < num; i++)
+            int hitCount = Physics.RaycastNonAlloc(transform.position, Vector3.up, GameControllerSecond.MemoryBuffer.RaycastHit, 20f, mask, QueryTriggerInteraction.Ignore);
+            for (int i = 0; i < hitCount; i++)
             {
                 pieceParameters = GameControllerSecond.MemoryBuffer.RaycastHit[i].collider.GetComponentInParent<PieceParameters>();
                 break;
             }
             if (!pieceParameters)
             {
-                num = Physics.RaycastNonAlloc(transform.position, Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 20f, mask, QueryTriggerInteraction.Ignore);
-                for (int i = 0; i < num; i++)
+                hitCount = Physics.RaycastNonAlloc(transform.position, Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 20f, mask, QueryTriggerInteraction.Ignore);
+                for (int i = 0; i < hitCount; i++)
                 {
                     pieceParameters = GameControllerSecond.MemoryBuffer.RaycastHit[i].collider.GetComponentInParent<PieceParameters>();
                     break;

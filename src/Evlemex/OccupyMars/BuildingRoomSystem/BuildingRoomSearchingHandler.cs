@@ -45,11 +45,11 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
 							{
 								continue;
 							}
-							Vector3 vector = component.RoomHandler.Sockets[j].transform.eulerAngles + pieceOffset.RotationOffsetEuler;
+							Vector3 socketAngles = component.RoomHandler.Sockets[j].transform.eulerAngles + pieceOffset.RotationOffsetEuler;
 							// % keeps each angle below 360. For example, 350 + 20 = 370 becomes
 							// 10.
-							vector = new Vector3(vector.x % 360f, vector.y % 360f, vector.z % 360f);
-							float angleDifference = Mathf.Abs(vector.y - piece.transform.eulerAngles.y);
+							socketAngles = new Vector3(socketAngles.x % 360f, socketAngles.y % 360f, socketAngles.z % 360f);
+							float angleDifference = Mathf.Abs(socketAngles.y - piece.transform.eulerAngles.y);
 							// Headings match within 5° either way; the 355 bound covers the wrap
 							// at 0/360. For example, 358 against 2 gives 356, which is accepted.
 							// Positions must be within 0.1 units.
@@ -98,9 +98,9 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
 							{
 								continue;
 							}
-							Vector3 vector = piecesWithSockets[i].socketWthConnection[j].socket.transform.eulerAngles + pieceOffset.RotationOffsetEuler;
-							vector = new Vector3(vector.x % 360f, vector.y % 360f, vector.z % 360f);
-							float angleDifference = Mathf.Abs(vector.y - piece.piece.piece.transform.eulerAngles.y);
+							Vector3 socketAngles = piecesWithSockets[i].socketWthConnection[j].socket.transform.eulerAngles + pieceOffset.RotationOffsetEuler;
+							socketAngles = new Vector3(socketAngles.x % 360f, socketAngles.y % 360f, socketAngles.z % 360f);
+							float angleDifference = Mathf.Abs(socketAngles.y - piece.piece.piece.transform.eulerAngles.y);
 							// Accepts a difference ≤ tolerance or ≥ 360 − tolerance. With a
 							// tolerance of 1, both 0.5 and 359.5 match.
 							if ((!(angleDifference > rotationErrorOffset) || !(angleDifference < 360f - rotationErrorOffset)) && Vector3.Distance(piecesWithSockets[i].socketWthConnection[j].socket.transform.position + piecesWithSockets[i].socketWthConnection[j].socket.transform.TransformVector(pieceOffset.PositionOffset), piece.piece.piece.transform.position) <= errorOffset)

@@ -286,10 +286,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                                     // by child index from the end.
                                     inT.parent = inHub.transform;
                                     Transform outT = pieces[j].transform.Find("BuildTarget/Out");
-                                    var socketList2 = outT.GetComponentsInChildren<Socket>();
-                                    outHub.sockets.AddRange(socketList2);
+                                    var outSocketList = outT.GetComponentsInChildren<Socket>();
+                                    outHub.sockets.AddRange(outSocketList);
                                     outHub.plugs.AddRange(outT.GetComponentsInChildren<BasePlugSocket>());
-                                    for (int k = 0; k < socketList2.Length; k++) {
+                                    for (int k = 0; k < outSocketList.Length; k++) {
                                         outHub.pluggedDragCable.Add(null);
                                         valueDistribution.Add(0);
                                     }
@@ -471,13 +471,13 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 									}
 								}
 							}
-							float fifty = 1f;
+							float share = 1f;
 							if (howMany > 0)
-								fifty = 1f / howMany;
-							valueInput[list[i].socketId] += (fifty * list[i].unit.getSection().GetValuePerHourNow() * list[i].distribution);
+								share = 1f / howMany;
+							valueInput[list[i].socketId] += (share * list[i].unit.getSection().GetValuePerHourNow() * list[i].distribution);
 							if (list[i].unit.canProducing()) {
 								// Producing units also add the well's last production scaled by 6.
-								valueInput[list[i].socketId] += (fifty * list[i].unit.GetComponentInParent<Well>().GetLastProduction(list[i].unit.getSubstance()) * 6 * list[i].distribution);
+								valueInput[list[i].socketId] += (share * list[i].unit.GetComponentInParent<Well>().GetLastProduction(list[i].unit.getSubstance()) * 6 * list[i].distribution);
 							}
 						}
 					}
@@ -500,14 +500,14 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 								}
 							}
 						}
-						float fifty = 1f;
+						float share = 1f;
 						if (howMany > 0)
-							fifty = 1f / howMany;
+							share = 1f / howMany;
 						if (listConected[j].unit.canProducing()) {
-							valueInput[listConected[j].socketId] += (fifty * listConected[j].unit.GetValuePerHourNow() * listConected[j].distribution);
+							valueInput[listConected[j].socketId] += (share * listConected[j].unit.GetValuePerHourNow() * listConected[j].distribution);
 						}
 						else if (listConected[j].unit.canStoring()) {
-							valueInput[listConected[j].socketId] += (fifty * listConected[j].unit.GetValuePerHourNow() * listConected[j].distribution);
+							valueInput[listConected[j].socketId] += (share * listConected[j].unit.GetValuePerHourNow() * listConected[j].distribution);
 						}
 					}
 				}
@@ -543,10 +543,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             }
             inT.parent = inHub.transform;
             Transform outT = temporaryUpgradeBuildingPiece.transform.Find("BuildTarget/Out");
-            var sockets2 = outT.GetComponentsInChildren<Socket>();
-            outHub.sockets.AddRange(sockets2);
+            var outSockets = outT.GetComponentsInChildren<Socket>();
+            outHub.sockets.AddRange(outSockets);
             outHub.plugs.AddRange(outT.GetComponentsInChildren<BasePlugSocket>());
-            for (int k = 0; k < sockets2.Length; k++) {
+            for (int k = 0; k < outSockets.Length; k++) {
                 outHub.pluggedDragCable.Add(null);
                 valueDistribution.Add(0);
             }
@@ -597,25 +597,25 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 		}
 		/// <summary>
 		/// Losing one segment also removes every segment after it, because each segment hangs on
-		/// the previous one's socket. howMany is the lost piece's index among the segments, and
-		/// howMany2 counts it plus all later ones. For example, with 4 segments where index 2 dies,
-		/// howMany2 is 2.
+		/// the previous one's socket. lostIndex is the lost piece's index among the segments, and
+		/// lostCount counts it plus all later ones. For example, with 4 segments where index 2 dies,
+		/// lostCount is 2.
 		/// </summary>
 		public virtual void onUpgradeDeath(BuildingPiece UBP) {
             List<BuildingPiece> pieces = new List<BuildingPiece>(GetComponentsInChildren<BuildingPiece>());
             pieces.Remove(GetComponent<BuildingPiece>());
-            int howMany = pieces.IndexOf(UBP);
-            int howMany2 = pieces.Count - howMany;
+            int lostIndex = pieces.IndexOf(UBP);
+            int lostCount = pieces.Count - lostIndex;
             EntityEventHandler.DamageType damageType = UBP.GetComponent<EntityEventHandler>().damageType;
             Transform tIn = transform.Find("BuildTarget/In");
             Transform tOut = transform.Find("BuildTarget/Out");
             // Losing the first segment frees the container's own socket and turns paging off.
-            if (howMany == 0) {
+            if (lostIndex == 0) {
                 GetComponentInChildren<Socket>().howManyPieceIsPlaced = 0;
                 panelSwitch.disablePageManager();
             }
             else {
-                pieces[howMany - 1].GetComponentInChildren<Socket>().howManyPieceIsPlaced = 0;
+                pieces[lostIndex - 1].GetComponentInChildren<Socket>().howManyPieceIsPlaced = 0;
             }
             bool lastOne = false;
             if (pieces[pieces.Count - 1].State != PieceState.Builded) {
@@ -623,7 +623,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             }
             // A last segment that is not yet built never added sockets, so it is left out of the
             // count. With 4 segments, the last one unbuilt and index 2 dying, this runs once.
-            for (int i = 0; i < pieces.Count - howMany - (lastOne ? 1 : 0); i++) {
+            for (int i = 0; i < pieces.Count - lostIndex - (lastOne ? 1 : 0); i++) {
                 upgradesCount--;
                 // Children are taken from the end of the hubs, matching the list removals from the
                 // end. This relies on In/Out children having been appended in chain order.
@@ -652,11 +652,11 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 valueInput.RemoveRange(valueInput.Count - sockets.Length, sockets.Length);
                 Destroy(localIn.gameObject);
                 Transform localOut = tOut.GetChild(tOut.childCount - 1 - i);
-                var sockets2 = localOut.GetComponentsInChildren<Socket>();
-                outHub.sockets.RemoveRange(outHub.sockets.Count - sockets2.Length, sockets2.Length);
-                outHub.pluggedDragCable.RemoveRange(outHub.pluggedDragCable.Count - sockets2.Length, sockets2.Length);
-                outHub.plugs.RemoveRange(outHub.plugs.Count - sockets2.Length, sockets2.Length);
-                valueDistribution.RemoveRange(valueDistribution.Count - sockets2.Length, sockets2.Length);
+                var outSockets = localOut.GetComponentsInChildren<Socket>();
+                outHub.sockets.RemoveRange(outHub.sockets.Count - outSockets.Length, outSockets.Length);
+                outHub.pluggedDragCable.RemoveRange(outHub.pluggedDragCable.Count - outSockets.Length, outSockets.Length);
+                outHub.plugs.RemoveRange(outHub.plugs.Count - outSockets.Length, outSockets.Length);
+                valueDistribution.RemoveRange(valueDistribution.Count - outSockets.Length, outSockets.Length);
                 Destroy(localOut.gameObject);
                 // The lost piece itself is not destroyed here. Later pieces are refunded:
                 // intentional damage puts items in the inventory and accidental damage drops them.
@@ -686,9 +686,9 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             }
             BoxCollider bC = GetComponent<BoxCollider>();
             // This undoes the growth added per built segment; an unbuilt last segment added none.
-            // With howMany2 = 2, all built, the centre moves +2 and the size shrinks by 4 along z.
-            bC.center = new Vector3(bC.center.x, bC.center.y, bC.center.z + (howMany2 - (lastOne ? 1 : 0)));
-            bC.size = new Vector3(bC.size.x, bC.size.y, bC.size.z - 2 * (howMany2 - (lastOne ? 1 : 0)));
+            // With lostCount = 2, all built, the centre moves +2 and the size shrinks by 4 along z.
+            bC.center = new Vector3(bC.center.x, bC.center.y, bC.center.z + (lostCount - (lastOne ? 1 : 0)));
+            bC.size = new Vector3(bC.size.x, bC.size.y, bC.size.z - 2 * (lostCount - (lastOne ? 1 : 0)));
             // Keeps the panel pages within the remaining upgrade count.
             if (getPanel().inPageManager.actualPage > upgradesCount) {
 				getPanel().inPageManager.actualPage = upgradesCount;

@@ -58,12 +58,12 @@ namespace Evlemex.OccupyMars.PlantSystem
 		/// </summary>
 		public int GetActualSoilLevel()
 		{
-			int num = 0;
+			int soilLevel = 0;
 			foreach (BasePlantsContainer incubatorsAndShelf in incubatorsAndShelfs)
 			{
-				num += incubatorsAndShelf.soil;
+				soilLevel += incubatorsAndShelf.soil;
 			}
-			return num;
+			return soilLevel;
 		}
 
 		public override void updateDomeFieldPanel()
@@ -75,9 +75,9 @@ namespace Evlemex.OccupyMars.PlantSystem
 
 		protected void Load_V9()
 		{
-			DomeES2_V9 domeES2_V = ES2.Load<DomeES2_V9>("BuildingSpecificData?tag=DomeParam" + pieceParameters.BuildingPiece.ID);
-			nitrogen.Set(domeES2_V.nitrogen);
-			soil.Set(domeES2_V.soil);
+			DomeES2_V9 domeData = ES2.Load<DomeES2_V9>("BuildingSpecificData?tag=DomeParam" + pieceParameters.BuildingPiece.ID);
+			nitrogen.Set(domeData.nitrogen);
+			soil.Set(domeData.soil);
 		}
 
 		/// <summary>
@@ -90,21 +90,18 @@ namespace Evlemex.OccupyMars.PlantSystem
 			{
 				Load_V9();
 			}
-			BasePlantsContainer[] array = incubatorsAndShelfs;
-			foreach (BasePlantsContainer basePlantsContainer in array)
+			foreach (BasePlantsContainer basePlantsContainer in incubatorsAndShelfs)
 			{
 				if (!(basePlantsContainer == null))
 				{
 					basePlantsContainer.onLoad();
 				}
 			}
-			BuildingPiece[] componentsInChildren = GetComponentsInChildren<BuildingPiece>();
-			Socket[] componentsInChildren2 = GetComponentsInChildren<Socket>();
-			BuildingPiece[] array2 = componentsInChildren;
-			foreach (BuildingPiece buildingPiece in array2)
+			BuildingPiece[] pieces = GetComponentsInChildren<BuildingPiece>();
+			Socket[] sockets = GetComponentsInChildren<Socket>();
+			foreach (BuildingPiece buildingPiece in pieces)
 			{
-				Socket[] array3 = componentsInChildren2;
-				foreach (Socket socket in array3)
+				foreach (Socket socket in sockets)
 				{
 					Socket.PieceOffset value;
 					// A piece sits on a socket when it lies within 0.2 units of the socket's
@@ -140,21 +137,20 @@ namespace Evlemex.OccupyMars.PlantSystem
 		public override void hourUpdate()
 		{
 			UpdateActualAll();
-			float num = nitrogen.Get();
-			BasePlantsContainer[] array = incubatorsAndShelfs;
-			foreach (BasePlantsContainer basePlantsContainer in array)
+			float nitrogenLevel = nitrogen.Get();
+			foreach (BasePlantsContainer basePlantsContainer in incubatorsAndShelfs)
 			{
 				if ((bool)basePlantsContainer)
 				{
 					basePlantsContainer.UpdateAllPlants();
-					num -= basePlantsContainer.nitrogen / 6f;
+					nitrogenLevel -= basePlantsContainer.nitrogen / 6f;
 				}
 			}
-			if (num < 0f)
+			if (nitrogenLevel < 0f)
 			{
-				num = 0f;
+				nitrogenLevel = 0f;
 			}
-			nitrogen.Set(num);
+			nitrogen.Set(nitrogenLevel);
 		}
 
 		protected override void OnSave()

@@ -83,11 +83,11 @@ namespace Evlemex.OccupyMars.TechTree
             // Sums every substance's record, so maxima of 40 and 60 give 100.
             if (subtanceType == SubstanceType.All) {//Check full substancePool
                 var allValues = statistics.elecSubsStatistics.maxMagazine.GetAllValues();
-                float t = 0;
+                float total = 0;
                 for (int i = 0; i < allValues.Count; i++) {
-                    t += allValues[i].value;
+                    total += allValues[i].value;
                 }
-                currentValue = t;
+                currentValue = total;
                 return currentValue >= taskRequirement;
             }
             var value = statistics.elecSubsStatistics.maxMagazine.GetRecordValue(substanceName).value;
@@ -98,11 +98,11 @@ namespace Evlemex.OccupyMars.TechTree
         public bool substanceMaxProductionCondition() {
             if (subtanceType == SubstanceType.All) {//Check full substancePool
                 var allValues = statistics.elecSubsStatistics.maxProduction.GetAllValues();
-                float t = 0;
+                float total = 0;
                 for (int i = 0; i < allValues.Count; i++) {
-                    t += allValues[i].value;
+                    total += allValues[i].value;
                 }
-                currentValue = t;
+                currentValue = total;
                 return currentValue >= taskRequirement;
             }
             var value = statistics.elecSubsStatistics.maxProduction.GetRecordValue(substanceName).value;
@@ -113,11 +113,11 @@ namespace Evlemex.OccupyMars.TechTree
         public bool substanceMaxUsageCondition() {
             if (subtanceType == SubstanceType.All) {//Check full substancePool
                 var allValues = statistics.elecSubsStatistics.maxSubsUsage.GetAllValues();
-                float t = 0;
+                float total = 0;
                 for (int i = 0; i < allValues.Count; i++) {
-                    t += allValues[i].value;
+                    total += allValues[i].value;
                 }
-                currentValue = t;
+                currentValue = total;
                 return currentValue >= taskRequirement;
             }
             var value = statistics.elecSubsStatistics.maxSubsUsage.GetRecordValue(substanceName).value;
@@ -128,11 +128,11 @@ namespace Evlemex.OccupyMars.TechTree
         public bool substanceProducedCondition() {
             if (subtanceType == SubstanceType.All) {//Check full substancePool
                 var allValues = statistics.elecSubsStatistics.producedSubstance.GetAllValues();
-                float t = 0;
+                float total = 0;
                 for (int i = 0; i < allValues.Count; i++) {
-                    t += allValues[i].value;
+                    total += allValues[i].value;
                 }
-                currentValue = t;
+                currentValue = total;
                 return currentValue >= taskRequirement;
             }
             var value = statistics.elecSubsStatistics.producedSubstance.GetRecordValue(substanceName).value;

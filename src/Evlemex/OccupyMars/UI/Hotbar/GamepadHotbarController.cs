@@ -293,11 +293,11 @@ namespace Evlemex.OccupyMars.UI.Hotbar
             }
         }
 
-        private float FindDegree(Vector2 vector)
+        private float FindDegree(Vector2 direction)
         {
             // Atan2(x, y) measures clockwise from straight up: (0,1) gives 0, (1,0) gives 90, and
             // (-1,0) gives -90, which becomes 270.
-            float result = (float)(Mathf.Atan2(vector.x, vector.y) / Math.PI * 180);
+            float result = (float)(Mathf.Atan2(direction.x, direction.y) / Math.PI * 180);
 
             if (result < 0)
             {

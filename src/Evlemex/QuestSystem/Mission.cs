@@ -746,10 +746,10 @@ namespace Evlemex.QuestSystem
                 OnItemPick(GameController.LocalPlayer.SelectedDragableObject.Get().AsItemPickup().ItemName);
         }
 
-        void OnSlotHotbarChanged(UltimateSurvival.GUISystem.Slot obj)
+        void OnSlotHotbarChanged(UltimateSurvival.GUISystem.Slot slot)
         {
-            if (obj.CurrentItem != null)
-                OnItemPick(obj.CurrentItem.Name);
+            if (slot.CurrentItem != null)
+                OnItemPick(slot.CurrentItem.Name);
         }
 
         void OnItemPick(string itemName)
@@ -1200,7 +1200,7 @@ namespace Evlemex.QuestSystem
         /// </summary>
         bool IsAnyTargetFromListCompleted(Dictionary<string, int> achievedValues, List<string> targetsList, List<int> targetValuesList) // Sprawdza wystarczającą ilość jakichkolwiek celów, nie zwraca false jeżeli celów nie starczy
         {
-            int num = 0;
+            int metTargets = 0;
             for (int i = 0; i < targetsList.Count; i++)
             {
                 var target = targetsList[i];
@@ -1208,8 +1208,8 @@ namespace Evlemex.QuestSystem
 
                 if (achieved >= targetValuesList[i])
                 {
-                    num++;
-                    if (num >= targetsToComplete)
+                    metTargets++;
+                    if (metTargets >= targetsToComplete)
                         return true;
                 }
             }
@@ -1223,14 +1223,14 @@ namespace Evlemex.QuestSystem
         /// </summary>
         bool IsSumTargetFromListCompleted(Dictionary<string, int> achievedValues, List<string> targetsList, int sumValue) // Sprawdza wartość osiągniḉtą w celach, nie zwraca false jeżeli celów nie starczy
         {
-            int num = 0;
+            int total = 0;
             for (int i = 0; i < targetsList.Count; i++)
             {
                 var target = targetsList[i];
                 achievedValues.TryGetValue(target, out int achieved);
 
-                num += achieved;
-                if (num >= sumValue)
+                total += achieved;
+                if (total >= sumValue)
                     return true;
             }
             return false;

@@ -94,21 +94,21 @@ public class Fire : MonoBehaviour, IObjectInterior
         if (currentValuePartikle < MaxParticle)
         {
             currentValuePartikle++;
-            var obj = Instantiate(subFire);
+            var subFireObject = Instantiate(subFire);
 
-            Subfire s = obj.GetComponent<Subfire>();
+            Subfire newSubfire = subFireObject.GetComponent<Subfire>();
                 
-            mySubFire.Add(s);
+            mySubFire.Add(newSubfire);
             
             // The parent must be set before Init, because Init copies the parent's localPosition.
             if (specificParentForProgress)
-                obj.transform.parent = parent.transform;
+                subFireObject.transform.parent = parent.transform;
             else
-                obj.transform.parent = transform.parent.parent;
-            s.Init();
+                subFireObject.transform.parent = transform.parent.parent;
+            newSubfire.Init();
             
             if (mRoom != null)
-                mRoom.AddInteriorObject(s);
+                mRoom.AddInteriorObject(newSubfire);
         }
         else
         {

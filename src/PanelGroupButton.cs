@@ -34,17 +34,17 @@ public class PanelGroupButton : MonoBehaviour
 
     public void ToggleButtonLock(Color color, Color textColor, bool isLock)
     {
-        var flag = !isLock;
+        var isUnlocked = !isLock;
         if (animator != null)
         {
-            animator.enabled = flag;
+            animator.enabled = isUnlocked;
         }
         
         if (button != null)
         {
-            button.interactable = flag;
+            button.interactable = isUnlocked;
 
-            RefreshButtonNavigation(button, flag);
+            RefreshButtonNavigation(button, isUnlocked);
         }
 
         if (buttonText != null)
@@ -65,7 +65,7 @@ public class PanelGroupButton : MonoBehaviour
         if (backgroundBorder != null)
         {
             backgroundBorder.color = color;
-            if (!flag)
+            if (!isUnlocked)
             {
                 // A locked border is almost transparent (alpha 0.02) and its height is collapsed
                 // to 0.
@@ -87,7 +87,7 @@ public class PanelGroupButton : MonoBehaviour
 
         foreach (Image item in leftBars)
         {
-            item.enabled = flag;
+            item.enabled = isUnlocked;
         }
     }
 

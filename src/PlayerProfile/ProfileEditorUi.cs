@@ -284,9 +284,9 @@ namespace PlayerProfile
                 facialHairPanel.SetActive(true);
                 faceLookDetailsPanel.offsetMin = new Vector2(0f, 0f);
 
-                foreach (Button go in maleFacialHairs)
+                foreach (Button facialHairButton in maleFacialHairs)
                 {
-                    go.gameObject.SetActive(true);
+                    facialHairButton.gameObject.SetActive(true);
                 }
 
             }

@@ -43,12 +43,12 @@ public class RoverDrivingCollider : MonoBehaviour
 		{
 			return false;
 		}
-		if (other.TryGetComponent<RoverDrivingColliderIgnore>(out var component) && component.IsActive)
+		if (other.TryGetComponent<RoverDrivingColliderIgnore>(out var ignore) && ignore.IsActive)
 		{
 			return false;
 		}
 		// A search source on the collider takes precedence over vitals on the collider itself.
-		if (other.TryGetComponent<RoverDrivingColliderVitalsSearchSource>(out var component2) && component2.TrySearchForVitals(out vitals))
+		if (other.TryGetComponent<RoverDrivingColliderVitalsSearchSource>(out var searchSource) && searchSource.TrySearchForVitals(out vitals))
 		{
 			return true;
 		}
@@ -61,8 +61,7 @@ public class RoverDrivingCollider : MonoBehaviour
 
 	public void onRoverHit(Collider collider, GenericVitals genericVitals)
 	{
-		GenericVitals genericVitals2 = genericVitals;
-		if (!genericVitals2)
+		if (!genericVitals)
 		{
 			return;
 		}
@@ -71,12 +70,11 @@ public class RoverDrivingCollider : MonoBehaviour
 			return;
 		}
 		float magnitude = rigidbody.GetPointVelocity(collider.transform.position).magnitude;
-		bool flag = magnitude == 0f;
-		if (flag)
+		if (magnitude == 0f)
 		{
 			return;
 		}
-		if (genericVitals2.GetComponent<PlayerVitals>() != null)
+		if (genericVitals.GetComponent<PlayerVitals>() != null)
 		{
 			if (MonoSingleton<CrainManipulation>.Instance.RPC.inLightEnabler.IsPlayerInTrigger())
 			{
@@ -89,13 +87,13 @@ public class RoverDrivingCollider : MonoBehaviour
 				Debug.Log(string.Format("{0} PLAYER HIT, RB sqr magnitude: {1}, magni: {2}", gameObject.name, rigidbody.velocity.sqrMagnitude, magnitude));
 				// Player damage is point speed divided by healthModifier; at 6 units per second
 				// with the default 1, health drops by 6.
-				genericVitals2.Entity.ChangeHealth.Try(UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-magnitude / healthModifier, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Natural, true);
+				genericVitals.Entity.ChangeHealth.Try(UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-magnitude / healthModifier, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Natural, true);
 				Vector3 hitPoint = collider.transform.TransformPoint(collider.transform.position);
 				MonoSingleton<PlayerRagdollController>.Instance.OnCrashRagdoll(rigidbody.GetRelativePointVelocity(hitPoint.normalized / forceModifier));
 				UltimateSurvivalMod.GameControllerSecond.Achievements.UnlockAchievement(Achievement.ACHIEVEMENT_DRIVERS_LICENSE);
 				// Checked after the damage, so only a hit that leaves health at zero or below
 				// counts toward this death type.
-				if (genericVitals2.Entity.Health.Get() <= 0f)
+				if (genericVitals.Entity.Health.Get() <= 0f)
 				{
 					UltimateSurvivalMod.GameControllerSecond.Achievements.ProgressDumpWays(AchievementsManager.DumpWaysDead.rideRover);
 				}
@@ -109,7 +107,7 @@ public class RoverDrivingCollider : MonoBehaviour
 			}
 			// Other creatures take twenty times the point speed, only above 4; at 5 units per
 			// second that is 100 damage.
-			genericVitals2.Entity.ChangeHealth.Try(UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-magnitude * 20f, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Natural, true);
+			genericVitals.Entity.ChangeHealth.Try(UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.HealthEventData.Set(-magnitude * 20f, null, default(Vector3), default(Vector3), 0f), EntityEventHandler.DamageType.Natural, true);
 		}
 	}
 }

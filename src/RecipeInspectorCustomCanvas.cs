@@ -554,8 +554,7 @@ public class RecipeInspectorCustomCanvas : RecipeInspector, IUICancelElement
     public virtual void OnEndEditInputField(string value)
     {
         // The text must parse as an integer, because int.Parse throws otherwise.
-        int v = int.Parse(value);
-        TryChangeAmount(v);
+        TryChangeAmount(int.Parse(value));
     }
     #endregion
 

@@ -603,7 +603,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
 
         shape.meshRenderer = dustParticleMeshRenderer;
 
-        var m = shape.meshRenderer;
+        var shapeRenderer = shape.meshRenderer;
 
         var emission = ps.emission;
         var burst = emission.GetBurst(0);
@@ -611,26 +611,26 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
         burst.count = dustParticleMeshRenderer.bounds.size.magnitude * 400f;
         emission.SetBurst(0, burst);
 
-        m.transform.SetNullParent();
+        shapeRenderer.transform.SetNullParent();
         var allrenderers = new List<Component>();
 
-        m.GetComponents(typeof(Component), allrenderers);
-        allrenderers.AddRange(m.GetComponentsInChildren(typeof(Component)));
+        shapeRenderer.GetComponents(typeof(Component), allrenderers);
+        allrenderers.AddRange(shapeRenderer.GetComponentsInChildren(typeof(Component)));
 
-        foreach (var r in allrenderers)
+        foreach (var component in allrenderers)
         {
-            if (r is MeshRenderer)
+            if (component is MeshRenderer)
             {
-                (r as MeshRenderer).enabled = false;
+                (component as MeshRenderer).enabled = false;
             }
-            else if (!(r is MeshFilter) && !(r is Transform))
+            else if (!(component is MeshFilter) && !(component is Transform))
             {
-                Destroy(r);
+                Destroy(component);
             }
         }
 
         Destroy(particleInstantiate, 5f);
-        Destroy(m.gameObject, 5f);
+        Destroy(shapeRenderer.gameObject, 5f);
     }
 
     /// <summary>

@@ -92,8 +92,8 @@ public class ResourcesSourcesDynamic : MonoBehaviour, IExplosionEffect
                         // Mirrors the blast origin through the piece. It stays at the same
                         // distance, so falloff is unchanged, but the force points back toward the
                         // blast.
-                        Vector3 pos2 = exp.transform.position + 2 * (rigid.transform.position - exp.transform.position);
-                        rigid.AddExplosionForce(exp.radius * 600 * exp.forceModifier, pos2, exp.radius);
+                        Vector3 forcePosition = exp.transform.position + 2 * (rigid.transform.position - exp.transform.position);
+                        rigid.AddExplosionForce(exp.radius * 600 * exp.forceModifier, forcePosition, exp.radius);
                         break;
                     }
                 }
@@ -102,9 +102,9 @@ public class ResourcesSourcesDynamic : MonoBehaviour, IExplosionEffect
             }
             else {
                 if (exp.implode) {
-                    Vector3 pos2 = exp.transform.position + 2 * (rigid.transform.position - exp.transform.position);
+                    Vector3 forcePosition = exp.transform.position + 2 * (rigid.transform.position - exp.transform.position);
 
-                    rigid.AddExplosionForce(exp.radius * 600 * exp.forceModifier, pos2, exp.radius);
+                    rigid.AddExplosionForce(exp.radius * 600 * exp.forceModifier, forcePosition, exp.radius);
                 }
                 else {
                     rigid.AddExplosionForce(exp.radius * 600 * exp.forceModifier, exp.transform.position, exp.radius);
@@ -223,30 +223,30 @@ public class ResourcesSourcesDynamic : MonoBehaviour, IExplosionEffect
         for (int i = 0; i < RSDynamic.Length - 1; i++) {
             ResourcesSourcesDynamic rsd = RSDynamic[i].GetComponent<ResourcesSourcesDynamic>();
             for (int j = 0; j < BRCList.Count; j++) {
-                // For 10 units over 3 pieces, f is 3.33 and then 3.67 with the carry. The first
+                // For 10 units over 3 pieces, pieceShare is 3.33 and then 3.67 with the carry. The first
                 // two pieces get 3 each and the last gets 4.
-                float f = BRCList[j].m_ComonentsAmmount / (float)RSDynamic.Length + leftToDistribuate;
+                float pieceShare = BRCList[j].m_ComonentsAmmount / (float)RSDynamic.Length + leftToDistribuate;
 
-                if ((int)f > BRCList[j].m_ComonentsAmmount - availableSpace[j]) {
-                    int valueMinus = (int)f - (BRCList[j].m_ComonentsAmmount - availableSpace[j]);
-                    if (f - valueMinus >= 1) {
-                        BuildingRequiredComponents brc = new BuildingRequiredComponents(BRCList[j].m_Components, (int)f - valueMinus);
-                        availableSpace[j] += (int)f - valueMinus;
+                if ((int)pieceShare > BRCList[j].m_ComonentsAmmount - availableSpace[j]) {
+                    int valueMinus = (int)pieceShare - (BRCList[j].m_ComonentsAmmount - availableSpace[j]);
+                    if (pieceShare - valueMinus >= 1) {
+                        BuildingRequiredComponents brc = new BuildingRequiredComponents(BRCList[j].m_Components, (int)pieceShare - valueMinus);
+                        availableSpace[j] += (int)pieceShare - valueMinus;
                         rsd.m_RequiredComponents.Add(brc);
 
                     }
-                    leftToDistribuate = f - ((int)f - valueMinus);
+                    leftToDistribuate = pieceShare - ((int)pieceShare - valueMinus);
 
                 }
                 else {
                     // A type is left out of this piece when it would receive less than one unit.
-                    if (f >= 1) {
-                        BuildingRequiredComponents brc = new BuildingRequiredComponents(BRCList[j].m_Components, (int)f);
-                        availableSpace[j] += (int)f;
+                    if (pieceShare >= 1) {
+                        BuildingRequiredComponents brc = new BuildingRequiredComponents(BRCList[j].m_Components, (int)pieceShare);
+                        availableSpace[j] += (int)pieceShare;
                         rsd.m_RequiredComponents.Add(brc);
                     }
 
-                    leftToDistribuate = f - (int)f;
+                    leftToDistribuate = pieceShare - (int)pieceShare;
 
                 }
             }

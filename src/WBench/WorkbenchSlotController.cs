@@ -109,9 +109,9 @@ namespace WBench
             uiController.inventoryView.DeactivateButtons();
             uiController.inventoryView.SetItemName(repairSlot.CurrentItem.TranslationName);
 
-            // flag stays true unless the durability check below sets it. It gates both the Repair
+            // isFullDurability stays true unless the durability check below sets it. It gates both the Repair
             // button here and the Upgrade button further down.
-            var flag = true;
+            var isFullDurability = true;
 
             if(repairSlot.CurrentItem.HasProperty(useOnWorkbenchTag))
             {
@@ -123,9 +123,9 @@ namespace WBench
                     var tempDurability = repairSlot.CurrentItem.GetPropertyValue("Durability").Float;
                     tempDurability.Current = repairSlot.CurrentItem.GetPropertyValue("Durability").Float.Default;
 
-                    flag = Mathf.Approximately(repairSlot.CurrentItem.GetPropertyValue("Durability").Float.Current, tempDurability.Current);
+                    isFullDurability = Mathf.Approximately(repairSlot.CurrentItem.GetPropertyValue("Durability").Float.Current, tempDurability.Current);
 
-                    if (!flag)
+                    if (!isFullDurability)
                     {
                         uiController.inventoryView.ActivateRepairButton();
                     }
@@ -163,7 +163,7 @@ namespace WBench
                 // A tool at ToolLevel 3 never gets the Upgrade button. CheckItemToUpgrade stops at
                 // the same level (3 - 1 == 2).
                 if (repairSlot.CurrentItem.GetPropertyValue(toolLevelTag).Int.Current != 3 &&
-                    flag &&
+                    isFullDurability &&
                     BlockToolUpgrade.instance.IsOnCanUpgradeList(
                         repairSlot.CurrentItem.Name, 
                         repairSlot.CurrentItem.GetPropertyValue(toolLevelTag).Int.Current))
@@ -431,21 +431,21 @@ namespace WBench
 
         private void RemoveBoardFromInventory()
         {
-            var flag = false;
+            var removed = false;
 
             // Removes one board from the first inventory or hotbar container that has it. The
             // repair-start event fires only if a removal succeeded.
             foreach (var item in MonoSingleton<InventoryController>.Instance.ItemContainers(MonoSingleton<InventoryController>.Instance.InventoryHotbar))
             {
-                flag = item.TryRemoveItem(repairSlot.CurrentItem, 1);
+                removed = item.TryRemoveItem(repairSlot.CurrentItem, 1);
 
-                if(flag)
+                if(removed)
                 {
                     break;
                 }
             }
 
-            if(flag)
+            if(removed)
             {
                 Debug.Log(String.Format("Item <color=red>{0}</color> removed from inventory", repairSlot.CurrentItem.Name));
 
@@ -489,8 +489,8 @@ namespace WBench
             // destroyed.
             if (database && database.FindItemByName(boardName, out ItemData itemData))
             {
-                var temp = new SavableItem(itemData, 1);
-                var durability = temp.GetPropertyValue(durabilityTag).Float;
+                var board = new SavableItem(itemData, 1);
+                var durability = board.GetPropertyValue(durabilityTag).Float;
                 
                 // Current is Default times the variant's durability in both branches. Only the
                 // exact value 64 also sets startingdurability to -1.
@@ -504,9 +504,9 @@ namespace WBench
                     durability.Current = durability.Default * controller.currentVariant.durability;
                 }
 
-                temp.GetPropertyValue(durabilityTag).SetValue(ItemProperty.Type.Float, durability);
+                board.GetPropertyValue(durabilityTag).SetValue(ItemProperty.Type.Float, durability);
 
-                MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(temp);
+                MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(board);
                 if (repairSlot != null && repairSlot.ItemHolder != null)
                 {
                     repairSlot.ItemHolder.SetItem(null);

@@ -273,15 +273,15 @@ namespace UnityStandardAssets.Vehicles.Car
 
             if (handbrake > 0f)
             {
-                float num = handbrake * this.m_MaxHandbrakeTorque;
-                handBrakeTorque = num;
+                float brakeTorque = handbrake * this.m_MaxHandbrakeTorque;
+                handBrakeTorque = brakeTorque;
                 // The rear pair (2 and 3) always takes the handbrake; the front pair takes it too.
-                this.m_WheelColliders[2].brakeTorque = num;
-                this.m_WheelColliders[3].brakeTorque = num;
+                this.m_WheelColliders[2].brakeTorque = brakeTorque;
+                this.m_WheelColliders[3].brakeTorque = brakeTorque;
                 try
                 {
-                    this.m_WheelColliders[0].brakeTorque = num;
-                    this.m_WheelColliders[1].brakeTorque = num;
+                    this.m_WheelColliders[0].brakeTorque = brakeTorque;
+                    this.m_WheelColliders[1].brakeTorque = brakeTorque;
                 }
                 catch { }
             }
@@ -316,26 +316,26 @@ namespace UnityStandardAssets.Vehicles.Car
 
         private void CapSpeed()
         {
-            float num = this.m_Rigidbody.velocity.magnitude;
+            float speed = this.m_Rigidbody.velocity.magnitude;
             switch (this.m_SpeedType)
             {
                 case SpeedType.MPH:
-                    num *= 2.2369363f;
-                    if (num > this.m_Topspeed)
+                    speed *= 2.2369363f;
+                    if (speed > this.m_Topspeed)
                         this.m_Rigidbody.velocity = (this.m_Topspeed / 2.2369363f) * this.m_Rigidbody.velocity.normalized;
                     break;
                 case SpeedType.KPH:
                     // Converts m/s to kph. A 50 kph cap clamps the velocity to about 13.9 m/s,
                     // keeping its direction.
-                    num = num * 3.6f;
-                    currentSpeedInKph = num;
-                    if (num > this.m_Topspeed)
+                    speed = speed * 3.6f;
+                    currentSpeedInKph = speed;
+                    if (speed > this.m_Topspeed)
                         this.m_Rigidbody.velocity = (this.m_Topspeed / 3.6f) * this.m_Rigidbody.velocity.normalized;
                     break;
             }
             // The speed shown is truncated to whole units of the selected speed type.
             if (this.quadScreenParamsPasser != null)
-                this.quadScreenParamsPasser.OnSpeedChange((int)num, (int)this.jetController.minPossibleMaxSpeed);
+                this.quadScreenParamsPasser.OnSpeedChange((int)speed, (int)this.jetController.minPossibleMaxSpeed);
         }
 
         private void ApplyDrive(float accel, float footbrake)
@@ -432,9 +432,9 @@ namespace UnityStandardAssets.Vehicles.Car
                 {
                     this.isTouchingGround = true;
                     flyTime = 0;
-                    foreach (WheelEffects wheelEffects2 in this.m_WheelEffects)
+                    foreach (WheelEffects wheelEffects in this.m_WheelEffects)
                     {
-                        wheelEffects2.OnGround();
+                        wheelEffects.OnGround();
                     }
                 }
             }

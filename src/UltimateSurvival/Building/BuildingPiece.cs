@@ -987,12 +987,12 @@ namespace UltimateSurvival.Building
                         {
                             // Convert the euler angles to a 0-360 range that expresses every angle without
                             // repetitions
-                            Vector3 temp1 = socket.transform.eulerAngles + offsets.RotationOffsetEuler;
+                            Vector3 socketAngles = socket.transform.eulerAngles + offsets.RotationOffsetEuler;
                             // Unity returns eulerAngles in the 0–360 range, but adding the offset
                             // can go past it. For example, 350 + 20 = 370, which becomes 10 here
                             // before it is compared with the piece's own y angle.
-                            temp1 = new Vector3(temp1.x % 360.0f, temp1.y % 360.0f, temp1.z % 360.0f);
-                            float diff = Mathf.Abs(temp1.y - buildingPiece.transform.eulerAngles.y);
+                            socketAngles = new Vector3(socketAngles.x % 360.0f, socketAngles.y % 360.0f, socketAngles.z % 360.0f);
+                            float diff = Mathf.Abs(socketAngles.y - buildingPiece.transform.eulerAngles.y);
                             // Angles within 5 degrees count as a match, on either side of the
                             // wrap. For example, 358 against 2 gives a difference of 356, which is
                             // at least 355, so it matches. 10 against 2 gives 8, so that socket is

@@ -510,13 +510,13 @@ public class CableSystem : MonoBehaviour
             if (tempNode.IsFree)
             {
                 //inertion applying
-                Vector3 tmp = (tempNode.OldPosition - tempNode.LocalPosition) * Drag;
+                Vector3 velocity = (tempNode.OldPosition - tempNode.LocalPosition) * Drag;
                 // This has to be stored before the target is built, because the next step's
                 // inertia is read from it.
                 tempNode.OldPosition = tempNode.LocalPosition;
                 // GravityFactor is gravity per step squared. With substepTime 0.02, gravity -9.81
                 // and scale 1, each step adds -0.003924 on y.
-                tempNode.TargetPosition = tempNode.Position + GravityFactor + tmp;
+                tempNode.TargetPosition = tempNode.Position + GravityFactor + velocity;
             }
         }
     }

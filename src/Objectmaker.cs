@@ -649,16 +649,16 @@ public class Objectmaker : MonoBehaviour
         string[] Filepaths = Directory.GetFiles(folderpath);
         foreach (string temppath in Filepaths)
         {
-            string temp = Path.GetFileName(temppath);
+            string fileName = Path.GetFileName(temppath);
 
 
-            if (temp.Contains("obj"))
+            if (fileName.Contains("obj"))
             {
 
                 GameObject button = Instantiate(buttonTemplate) as GameObject;
                 // The template may be kept inactive, so each clone is switched on explicitly.
                 button.SetActive(true);
-                button.GetComponent<ButtonList>().setText(temp);
+                button.GetComponent<ButtonList>().setText(fileName);
 
                 button.transform.SetParent(buttonTemplate.transform.parent, false);
 

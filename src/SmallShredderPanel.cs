@@ -48,12 +48,11 @@ public class SmallShredderPanel : MonoBehaviour
 		crusherInventory.Setup();
 		playerInventory.CreateChangePanelSetLastSelectedOnSelectAction(changePanel);
 		crusherInventory.CreateChangePanelSetLastSelectedOnSelectAction(changePanel);
-		ContainerData[] array = containerData;
-		foreach (ContainerData containerData in array)
+		foreach (ContainerData data in containerData)
 		{
 			// Every handler added here must be removed in OnDestroy. Otherwise the event keeps
 			// references to this panel.
-			DataManager.OnLoadDataAfterBuildings += containerData.load;
+			DataManager.OnLoadDataAfterBuildings += data.load;
 		}
 	}
 
@@ -129,10 +128,9 @@ public class SmallShredderPanel : MonoBehaviour
 	public void OnDestroy()
 	{
 		unSubscribeEvent();
-		ContainerData[] array = containerData;
-		foreach (ContainerData containerData in array)
+		foreach (ContainerData data in containerData)
 		{
-			DataManager.OnLoadDataAfterBuildings -= containerData.load;
+			DataManager.OnLoadDataAfterBuildings -= data.load;
 		}
 	}
 

@@ -27,22 +27,22 @@ public class SecondMapMainList : MonoBehaviour
             string[] Filepaths = Directory.GetFiles(folderpath);
             foreach (string temppath in Filepaths)
             {
-                string temp = Path.GetFileName(temppath);
+                string fileName = Path.GetFileName(temppath);
 
                 // These are case-sensitive substring tests anywhere in the file name, and only the
                 // listed spellings count.
-                if (temp.Contains("second") || temp.Contains("Second") || temp.Contains("SM") || temp.Contains("sm") || temp.Contains("spec"))
+                if (fileName.Contains("second") || fileName.Contains("Second") || fileName.Contains("SM") || fileName.Contains("sm") || fileName.Contains("spec"))
                 {
                     // Unity's .meta side files also contain the image extension in their names, so
                     // they are skipped before the extension tests.
-                    if (!temp.Contains(".meta"))
+                    if (!fileName.Contains(".meta"))
                     {
                         // All branches do the same work. Because of the else-if order, a name
                         // matching several extensions still gets only one button.
-                        if (temp.Contains("jpg"))
+                        if (fileName.Contains("jpg"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             // Passing false keeps the template's local layout instead of its world
                             // position, so the clone sits beside the template under the same
                             // parent.
@@ -50,26 +50,26 @@ public class SecondMapMainList : MonoBehaviour
                             button.GetComponent<Image>().color = Color.white;
                         }
 
-                        else if (temp.Contains("png"))
+                        else if (fileName.Contains("png"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             button.transform.SetParent(buttonTemplate.transform.parent, false);
                             button.GetComponent<Image>().color = Color.white;
                         }
 
-                        else if (temp.Contains("tga"))
+                        else if (fileName.Contains("tga"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             button.transform.SetParent(buttonTemplate.transform.parent, false);
                             button.GetComponent<Image>().color = Color.white;
 
                         }
-                        else if (temp.Contains("psd"))
+                        else if (fileName.Contains("psd"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             button.transform.SetParent(buttonTemplate.transform.parent, false);
                             button.GetComponent<Image>().color = Color.white;
                         }
@@ -83,40 +83,40 @@ public class SecondMapMainList : MonoBehaviour
             string[] Filepaths = Directory.GetFiles(Application.persistentDataPath);
             foreach (string temppath in Filepaths)
             {
-                string temp = Path.GetFileName(temppath);
+                string fileName = Path.GetFileName(temppath);
 
-                if (temp.Contains("second") || temp.Contains("Second") || temp.Contains("SM") || temp.Contains("sm") || temp.Contains("spec"))
+                if (fileName.Contains("second") || fileName.Contains("Second") || fileName.Contains("SM") || fileName.Contains("sm") || fileName.Contains("spec"))
                 {
-                    if (!temp.Contains(".meta"))
+                    if (!fileName.Contains(".meta"))
                     {
-                        if (temp.Contains("jpg"))
+                        if (fileName.Contains("jpg"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             button.transform.SetParent(buttonTemplate.transform.parent, false);
                             button.GetComponent<Image>().color = Color.white;
                         }
 
-                        else if (temp.Contains("png"))
+                        else if (fileName.Contains("png"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             button.transform.SetParent(buttonTemplate.transform.parent, false);
                             button.GetComponent<Image>().color = Color.white;
                         }
 
-                        else if (temp.Contains("tga"))
+                        else if (fileName.Contains("tga"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             button.transform.SetParent(buttonTemplate.transform.parent, false);
                             button.GetComponent<Image>().color = Color.white;
                         }
 
-                        else if (temp.Contains("psd"))
+                        else if (fileName.Contains("psd"))
                         {
                             GameObject button = Instantiate(buttonTemplate) as GameObject;
-                            button.GetComponent<ButtonList>().setText(temp);
+                            button.GetComponent<ButtonList>().setText(fileName);
                             button.transform.SetParent(buttonTemplate.transform.parent, false);
                             button.GetComponent<Image>().color = Color.white;
                         }

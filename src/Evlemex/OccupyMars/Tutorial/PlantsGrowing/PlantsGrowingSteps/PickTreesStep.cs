@@ -30,10 +30,10 @@ namespace Evlemex.OccupyMars.Tutorial.PlantsGrowing.PlantsGrowingSteps
             shelfTarget = null;
             foreach (Shelf shelf in greenHouse.shelfs)
             {
-                BasePlantsContainer component;
-                if (shelf.TryGetComponent(out component))
+                BasePlantsContainer plantsContainer;
+                if (shelf.TryGetComponent(out plantsContainer))
                 {
-                    if (component.mySpecieName == plantSpecialName)
+                    if (plantsContainer.mySpecieName == plantSpecialName)
                     {
                         shelfTarget = shelf;
                         tutorialObject = shelf.gameObject;

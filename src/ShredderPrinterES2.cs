@@ -116,19 +116,19 @@ public class ShredderPrinterContainerES2 : SaveObject
             containerItemStack[i] = item.CurrentInStack;
             var names = new List<string>();
             var values = new List<string>();
-            foreach (var p in item.CurrentPropertyValues)
+            foreach (var property in item.CurrentPropertyValues)
             {
-                string v = null;
-                switch (p.Type)
+                string valueText = null;
+                switch (property.Type)
                 {
-                    case UltimateSurvival.ItemProperty.Type.Float: v = p.Float.Current.ToString(); break;
-                    case UltimateSurvival.ItemProperty.Type.FloatRange: v = p.FloatRange.Current.ToString(); break;
-                    case UltimateSurvival.ItemProperty.Type.Int: v = p.Int.Current.ToString(); break;
-                    case UltimateSurvival.ItemProperty.Type.IntRange: v = p.IntRange.Current.ToString(); break;
-                    case UltimateSurvival.ItemProperty.Type.String: v = p.String; break;
-                    case UltimateSurvival.ItemProperty.Type.Bool: v = p.Bool.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.Float: valueText = property.Float.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.FloatRange: valueText = property.FloatRange.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.Int: valueText = property.Int.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.IntRange: valueText = property.IntRange.Current.ToString(); break;
+                    case UltimateSurvival.ItemProperty.Type.String: valueText = property.String; break;
+                    case UltimateSurvival.ItemProperty.Type.Bool: valueText = property.Bool.ToString(); break;
                 }
-                if (v != null) { names.Add(p.Name); values.Add(v); }
+                if (valueText != null) { names.Add(property.Name); values.Add(valueText); }
             }
             containerItemPropertyId[i] = names.Count == 0 ? -1 : lists.Count;
             if (names.Count > 0)

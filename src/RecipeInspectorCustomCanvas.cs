@@ -506,15 +506,15 @@ public class RecipeInspectorCustomCanvas : RecipeInspector, IUICancelElement
         if (!slot.ignoreDeselect.Contains(desiredAmountTmp.gameObject))
         {
             slot.ignoreDeselect.Add(desiredAmountTmp.gameObject);
-            GameObject obj = desiredAmountTmp.gameObject;
-            while (obj.transform.childCount > 0)
+            GameObject current = desiredAmountTmp.gameObject;
+            while (current.transform.childCount > 0)
             {
-                if (obj.transform.childCount > 1)
+                if (current.transform.childCount > 1)
                 {
-                    slot.ignoreDeselect.Add(obj.transform.GetChild(1).gameObject);
+                    slot.ignoreDeselect.Add(current.transform.GetChild(1).gameObject);
                 }
-                obj = obj.transform.GetChild(0).gameObject;
-                slot.ignoreDeselect.Add(obj);
+                current = current.transform.GetChild(0).gameObject;
+                slot.ignoreDeselect.Add(current);
             }
         }
     }

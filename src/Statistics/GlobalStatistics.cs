@@ -1540,111 +1540,66 @@ namespace Statistics
 			// created.
 			if (vehicleStatistics != null)
 			{
-				GameEvents gameEvents = events;
-				gameEvents.OnVehicleEnter = (UnityAction<VehicleType>)Delegate.Combine(gameEvents.OnVehicleEnter, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleEnter));
-				GameEvents gameEvents2 = events;
-				gameEvents2.OnVehicleFellOff = (UnityAction<VehicleType>)Delegate.Combine(gameEvents2.OnVehicleFellOff, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleFellOff));
-				GameEvents gameEvents3 = events;
-				gameEvents3.OnVehicleDestroyed = (UnityAction<VehicleType>)Delegate.Combine(gameEvents3.OnVehicleDestroyed, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleDestroyed));
-				GameEvents gameEvents4 = events;
-				gameEvents4.OnVehicleRechargeCompleted = (UnityAction<VehicleType>)Delegate.Combine(gameEvents4.OnVehicleRechargeCompleted, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleRecharged));
-				GameEvents gameEvents5 = events;
-				gameEvents5.OnVehicleDistanceTraveled = (UnityAction<VehicleType, float>)Delegate.Combine(gameEvents5.OnVehicleDistanceTraveled, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleDistanceTraveled));
-				GameEvents gameEvents6 = events;
-				gameEvents6.OnTrailerChange = (UnityAction)Delegate.Combine(gameEvents6.OnTrailerChange, new UnityAction(vehicleStatistics.OnTrailerChange));
-				GameEvents gameEvents7 = events;
-				gameEvents7.OnRoverControllerEnd = (UnityAction<int>)Delegate.Combine(gameEvents7.OnRoverControllerEnd, new UnityAction<int>(vehicleStatistics.OnRoverControllerEnd));
-				GameEvents gameEvents8 = events;
-				gameEvents8.OnVehicleGetPower = (UnityAction<VehicleType, float>)Delegate.Combine(gameEvents8.OnVehicleGetPower, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleGetPower));
-				GameEvents gameEvents9 = events;
-				gameEvents9.OnSemiTrailerUnload = (UnityAction<float>)Delegate.Combine(gameEvents9.OnSemiTrailerUnload, new UnityAction<float>(vehicleStatistics.OnSemiTrailerUnload));
+				events.OnVehicleEnter = (UnityAction<VehicleType>)Delegate.Combine(events.OnVehicleEnter, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleEnter));
+				events.OnVehicleFellOff = (UnityAction<VehicleType>)Delegate.Combine(events.OnVehicleFellOff, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleFellOff));
+				events.OnVehicleDestroyed = (UnityAction<VehicleType>)Delegate.Combine(events.OnVehicleDestroyed, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleDestroyed));
+				events.OnVehicleRechargeCompleted = (UnityAction<VehicleType>)Delegate.Combine(events.OnVehicleRechargeCompleted, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleRecharged));
+				events.OnVehicleDistanceTraveled = (UnityAction<VehicleType, float>)Delegate.Combine(events.OnVehicleDistanceTraveled, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleDistanceTraveled));
+				events.OnTrailerChange = (UnityAction)Delegate.Combine(events.OnTrailerChange, new UnityAction(vehicleStatistics.OnTrailerChange));
+				events.OnRoverControllerEnd = (UnityAction<int>)Delegate.Combine(events.OnRoverControllerEnd, new UnityAction<int>(vehicleStatistics.OnRoverControllerEnd));
+				events.OnVehicleGetPower = (UnityAction<VehicleType, float>)Delegate.Combine(events.OnVehicleGetPower, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleGetPower));
+				events.OnSemiTrailerUnload = (UnityAction<float>)Delegate.Combine(events.OnSemiTrailerUnload, new UnityAction<float>(vehicleStatistics.OnSemiTrailerUnload));
 			}
 			if (tableStatistics != null)
 			{
-				GameEvents gameEvents10 = events;
-				gameEvents10.OnTableEnter = (UnityAction<TableType>)Delegate.Combine(gameEvents10.OnTableEnter, new UnityAction<TableType>(tableStatistics.OnTableEnter));
-				GameEvents gameEvents11 = events;
-				gameEvents11.OnPartRepaired = (UnityAction<string>)Delegate.Combine(gameEvents11.OnPartRepaired, new UnityAction<string>(tableStatistics.OnPartRepaired));
-				GameEvents gameEvents12 = events;
-				gameEvents12.OnBoardRepaired = (UnityAction<string>)Delegate.Combine(gameEvents12.OnBoardRepaired, new UnityAction<string>(tableStatistics.OnBoardRepaired));
-				GameEvents gameEvents13 = events;
-				gameEvents13.OnTabletRepaired = (UnityAction<string>)Delegate.Combine(gameEvents13.OnTabletRepaired, new UnityAction<string>(tableStatistics.OnTabletRepaired));
-				GameEvents gameEvents14 = events;
-				gameEvents14.OnProductCreated = (UnityAction<string>)Delegate.Combine(gameEvents14.OnProductCreated, new UnityAction<string>(tableStatistics.OnProductCreated));
-				GameEvents gameEvents15 = events;
-				gameEvents15.OnBoardStartRepair = (UnityAction<string>)Delegate.Combine(gameEvents15.OnBoardStartRepair, new UnityAction<string>(tableStatistics.OnBoardStartRepair));
-				GameEvents gameEvents16 = events;
-				gameEvents16.OnTechTreeTableUsed = (UnityAction<TechTreeEnums.Category, string, float>)Delegate.Combine(gameEvents16.OnTechTreeTableUsed, new UnityAction<TechTreeEnums.Category, string, float>(tableStatistics.OnTechTreeTableUse));
+				events.OnTableEnter = (UnityAction<TableType>)Delegate.Combine(events.OnTableEnter, new UnityAction<TableType>(tableStatistics.OnTableEnter));
+				events.OnPartRepaired = (UnityAction<string>)Delegate.Combine(events.OnPartRepaired, new UnityAction<string>(tableStatistics.OnPartRepaired));
+				events.OnBoardRepaired = (UnityAction<string>)Delegate.Combine(events.OnBoardRepaired, new UnityAction<string>(tableStatistics.OnBoardRepaired));
+				events.OnTabletRepaired = (UnityAction<string>)Delegate.Combine(events.OnTabletRepaired, new UnityAction<string>(tableStatistics.OnTabletRepaired));
+				events.OnProductCreated = (UnityAction<string>)Delegate.Combine(events.OnProductCreated, new UnityAction<string>(tableStatistics.OnProductCreated));
+				events.OnBoardStartRepair = (UnityAction<string>)Delegate.Combine(events.OnBoardStartRepair, new UnityAction<string>(tableStatistics.OnBoardStartRepair));
+				events.OnTechTreeTableUsed = (UnityAction<TechTreeEnums.Category, string, float>)Delegate.Combine(events.OnTechTreeTableUsed, new UnityAction<TechTreeEnums.Category, string, float>(tableStatistics.OnTechTreeTableUse));
 			}
 			if (buildingsStatistics != null)
 			{
-				GameEvents gameEvents17 = events;
-				gameEvents17.OnBuildingStay = (UnityAction<string, float>)Delegate.Combine(gameEvents17.OnBuildingStay, new UnityAction<string, float>(buildingsStatistics.OnBuldingStayTime));
-				GameEvents gameEvents18 = events;
-				gameEvents18.OnBuildingEnter = (UnityAction<string>)Delegate.Combine(gameEvents18.OnBuildingEnter, new UnityAction<string>(buildingsStatistics.OnBuildingEnter));
-				GameEvents gameEvents19 = events;
-				gameEvents19.OnBuildingDestroyed = (UnityAction<string>)Delegate.Combine(gameEvents19.OnBuildingDestroyed, new UnityAction<string>(buildingsStatistics.OnBuildingDestroyed));
-				GameEvents gameEvents20 = events;
-				gameEvents20.OnBuildingStartConstructing = (UnityAction<string>)Delegate.Combine(gameEvents20.OnBuildingStartConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingStartBuilding));
-				GameEvents gameEvents21 = events;
-				gameEvents21.OnBuildingFinishedConstructing = (UnityAction<string>)Delegate.Combine(gameEvents21.OnBuildingFinishedConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedBuilding));
-				GameEvents gameEvents22 = events;
-				gameEvents22.OnBuildingFinishedByRover = (UnityAction<string>)Delegate.Combine(gameEvents22.OnBuildingFinishedByRover, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedByRover));
-				GameEvents gameEvents23 = events;
-				gameEvents23.OnBuildedInside = (UnityAction<string, string>)Delegate.Combine(gameEvents23.OnBuildedInside, new UnityAction<string, string>(buildingsStatistics.OnBuildedInside));
+				events.OnBuildingStay = (UnityAction<string, float>)Delegate.Combine(events.OnBuildingStay, new UnityAction<string, float>(buildingsStatistics.OnBuldingStayTime));
+				events.OnBuildingEnter = (UnityAction<string>)Delegate.Combine(events.OnBuildingEnter, new UnityAction<string>(buildingsStatistics.OnBuildingEnter));
+				events.OnBuildingDestroyed = (UnityAction<string>)Delegate.Combine(events.OnBuildingDestroyed, new UnityAction<string>(buildingsStatistics.OnBuildingDestroyed));
+				events.OnBuildingStartConstructing = (UnityAction<string>)Delegate.Combine(events.OnBuildingStartConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingStartBuilding));
+				events.OnBuildingFinishedConstructing = (UnityAction<string>)Delegate.Combine(events.OnBuildingFinishedConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedBuilding));
+				events.OnBuildingFinishedByRover = (UnityAction<string>)Delegate.Combine(events.OnBuildingFinishedByRover, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedByRover));
+				events.OnBuildedInside = (UnityAction<string, string>)Delegate.Combine(events.OnBuildedInside, new UnityAction<string, string>(buildingsStatistics.OnBuildedInside));
 			}
 			if (uiStatistics != null)
 			{
-				GameEvents gameEvents24 = events;
-				gameEvents24.OnPipboyWindowOpened = (UnityAction<string>)Delegate.Combine(gameEvents24.OnPipboyWindowOpened, new UnityAction<string>(uiStatistics.OnPipboyWindowOpened));
+				events.OnPipboyWindowOpened = (UnityAction<string>)Delegate.Combine(events.OnPipboyWindowOpened, new UnityAction<string>(uiStatistics.OnPipboyWindowOpened));
 			}
 			if (resourcesStatistics != null)
 			{
-				GameEvents gameEvents25 = events;
-				gameEvents25.OnResourceChange = (UnityAction<RockResources, int, bool>)Delegate.Combine(gameEvents25.OnResourceChange, new UnityAction<RockResources, int, bool>(resourcesStatistics.OnResourceChange));
-				GameEvents gameEvents26 = events;
-				gameEvents26.ResourcefromRSGain = (UnityAction<string, string>)Delegate.Combine(gameEvents26.ResourcefromRSGain, new UnityAction<string, string>(resourcesStatistics.OnResourcefromRSGain));
-				GameEvents gameEvents27 = events;
-				gameEvents27.DestroyedResourceSource = (UnityAction<string>)Delegate.Combine(gameEvents27.DestroyedResourceSource, new UnityAction<string>(resourcesStatistics.OnDestroyedResourceSource));
-				GameEvents gameEvents28 = events;
-				gameEvents28.MineRocks = (UnityAction<string>)Delegate.Combine(gameEvents28.MineRocks, new UnityAction<string>(resourcesStatistics.OnMineRocks));
-				GameEvents gameEvents29 = events;
-				gameEvents29.OnFindWaterSpot = (UnityAction)Delegate.Combine(gameEvents29.OnFindWaterSpot, new UnityAction(resourcesStatistics.OnFindWaterSpot));
-				GameEvents gameEvents30 = events;
-				gameEvents30.OnScanRock = (UnityAction<bool>)Delegate.Combine(gameEvents30.OnScanRock, new UnityAction<bool>(resourcesStatistics.OnScanRock));
-				GameEvents gameEvents31 = events;
-				gameEvents31.MineRocksType = (UnityAction<string>)Delegate.Combine(gameEvents31.MineRocksType, new UnityAction<string>(resourcesStatistics.OnMineRocksType));
-				GameEvents gameEvents32 = events;
-				gameEvents32.OnFillWaterBottle = (UnityAction<ulong>)Delegate.Combine(gameEvents32.OnFillWaterBottle, new UnityAction<ulong>(resourcesStatistics.OnFillWaterBottle));
-				GameEvents gameEvents33 = events;
-				gameEvents33.OnFillOxygenTank = (UnityAction<ulong>)Delegate.Combine(gameEvents33.OnFillOxygenTank, new UnityAction<ulong>(resourcesStatistics.OnFillOxygenTank));
+				events.OnResourceChange = (UnityAction<RockResources, int, bool>)Delegate.Combine(events.OnResourceChange, new UnityAction<RockResources, int, bool>(resourcesStatistics.OnResourceChange));
+				events.ResourcefromRSGain = (UnityAction<string, string>)Delegate.Combine(events.ResourcefromRSGain, new UnityAction<string, string>(resourcesStatistics.OnResourcefromRSGain));
+				events.DestroyedResourceSource = (UnityAction<string>)Delegate.Combine(events.DestroyedResourceSource, new UnityAction<string>(resourcesStatistics.OnDestroyedResourceSource));
+				events.MineRocks = (UnityAction<string>)Delegate.Combine(events.MineRocks, new UnityAction<string>(resourcesStatistics.OnMineRocks));
+				events.OnFindWaterSpot = (UnityAction)Delegate.Combine(events.OnFindWaterSpot, new UnityAction(resourcesStatistics.OnFindWaterSpot));
+				events.OnScanRock = (UnityAction<bool>)Delegate.Combine(events.OnScanRock, new UnityAction<bool>(resourcesStatistics.OnScanRock));
+				events.MineRocksType = (UnityAction<string>)Delegate.Combine(events.MineRocksType, new UnityAction<string>(resourcesStatistics.OnMineRocksType));
+				events.OnFillWaterBottle = (UnityAction<ulong>)Delegate.Combine(events.OnFillWaterBottle, new UnityAction<ulong>(resourcesStatistics.OnFillWaterBottle));
+				events.OnFillOxygenTank = (UnityAction<ulong>)Delegate.Combine(events.OnFillOxygenTank, new UnityAction<ulong>(resourcesStatistics.OnFillOxygenTank));
 			}
 			if (elecSubsStatistics != null)
 			{
-				GameEvents gameEvents34 = events;
-				gameEvents34.OnBuildingSubstanceSupply = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(gameEvents34.OnBuildingSubstanceSupply, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnSubstanceSupply));
-				GameEvents gameEvents35 = events;
-				gameEvents35.OnConnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(gameEvents35.OnConnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedIn));
-				GameEvents gameEvents36 = events;
-				gameEvents36.OnConnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(gameEvents36.OnConnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedOut));
-				GameEvents gameEvents37 = events;
-				gameEvents37.OnDisconnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(gameEvents37.OnDisconnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedIn));
-				GameEvents gameEvents38 = events;
-				gameEvents38.OnDisconnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(gameEvents38.OnDisconnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedOut));
-				GameEvents gameEvents39 = events;
-				gameEvents39.OnSubstanceProduced = (UnityAction<SubstanceType, float>)Delegate.Combine(gameEvents39.OnSubstanceProduced, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnSubstaceProduced));
-				GameEvents gameEvents40 = events;
-				gameEvents40.OnChangedMaxSubstanceProducedDay = (UnityAction<SubstanceType, float>)Delegate.Combine(gameEvents40.OnChangedMaxSubstanceProducedDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionDay));
-				GameEvents gameEvents41 = events;
-				gameEvents41.OnSubstanceMagazineChanged = (UnityAction<SubstanceType, float>)Delegate.Combine(gameEvents41.OnSubstanceMagazineChanged, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeMagazine));
-				GameEvents gameEvents42 = events;
-				gameEvents42.OnChangedMaxSubstanceUsageDay = (UnityAction<SubstanceType, float>)Delegate.Combine(gameEvents42.OnChangedMaxSubstanceUsageDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageDay));
-				GameEvents gameEvents43 = events;
-				gameEvents43.OnChangedMaxSubstanceProducedNight = (UnityAction<SubstanceType, float>)Delegate.Combine(gameEvents43.OnChangedMaxSubstanceProducedNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionNight));
-				GameEvents gameEvents44 = events;
-				gameEvents44.OnChangedMaxSubstanceUsageNight = (UnityAction<SubstanceType, float>)Delegate.Combine(gameEvents44.OnChangedMaxSubstanceUsageNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageNight));
-				GameEvents gameEvents45 = events;
-				gameEvents45.OnSolarPanelCleaned = (UnityAction<string>)Delegate.Combine(gameEvents45.OnSolarPanelCleaned, new UnityAction<string>(elecSubsStatistics.OnSolarPanelCleaned));
+				events.OnBuildingSubstanceSupply = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(events.OnBuildingSubstanceSupply, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnSubstanceSupply));
+				events.OnConnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(events.OnConnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedIn));
+				events.OnConnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(events.OnConnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedOut));
+				events.OnDisconnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(events.OnDisconnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedIn));
+				events.OnDisconnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Combine(events.OnDisconnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedOut));
+				events.OnSubstanceProduced = (UnityAction<SubstanceType, float>)Delegate.Combine(events.OnSubstanceProduced, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnSubstaceProduced));
+				events.OnChangedMaxSubstanceProducedDay = (UnityAction<SubstanceType, float>)Delegate.Combine(events.OnChangedMaxSubstanceProducedDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionDay));
+				events.OnSubstanceMagazineChanged = (UnityAction<SubstanceType, float>)Delegate.Combine(events.OnSubstanceMagazineChanged, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeMagazine));
+				events.OnChangedMaxSubstanceUsageDay = (UnityAction<SubstanceType, float>)Delegate.Combine(events.OnChangedMaxSubstanceUsageDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageDay));
+				events.OnChangedMaxSubstanceProducedNight = (UnityAction<SubstanceType, float>)Delegate.Combine(events.OnChangedMaxSubstanceProducedNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionNight));
+				events.OnChangedMaxSubstanceUsageNight = (UnityAction<SubstanceType, float>)Delegate.Combine(events.OnChangedMaxSubstanceUsageNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageNight));
+				events.OnSolarPanelCleaned = (UnityAction<string>)Delegate.Combine(events.OnSolarPanelCleaned, new UnityAction<string>(elecSubsStatistics.OnSolarPanelCleaned));
 			}
 			if (storedStatistics != null)
 			{
@@ -1655,43 +1610,29 @@ namespace Statistics
 			}
 			if (greenhouseStatistics != null)
 			{
-				GameEvents gameEvents46 = events;
-				gameEvents46.OnPlantGrowed = (UnityAction<string, string>)Delegate.Combine(gameEvents46.OnPlantGrowed, new UnityAction<string, string>(greenhouseStatistics.OnPlantGrowed));
-				GameEvents gameEvents47 = events;
-				gameEvents47.OnPlantWithered = (UnityAction<string, string>)Delegate.Combine(gameEvents47.OnPlantWithered, new UnityAction<string, string>(greenhouseStatistics.OnPlantWithered));
-				GameEvents gameEvents48 = events;
-				gameEvents48.OnSeedsMutated = (UnityAction<string, float, int>)Delegate.Combine(gameEvents48.OnSeedsMutated, new UnityAction<string, float, int>(greenhouseStatistics.OnSeedsMutated));
-				GameEvents gameEvents49 = events;
-				gameEvents49.OnPlantSeeded = (UnityAction<string, string>)Delegate.Combine(gameEvents49.OnPlantSeeded, new UnityAction<string, string>(greenhouseStatistics.OnPlantSeeded));
-				GameEvents gameEvents50 = events;
-				gameEvents50.OnPlantRemoved = (UnityAction<string, string>)Delegate.Combine(gameEvents50.OnPlantRemoved, new UnityAction<string, string>(greenhouseStatistics.OnPlantRemoved));
-				GameEvents gameEvents51 = events;
-				gameEvents51.OnProcessedFruit = (UnityAction<string, ulong>)Delegate.Combine(gameEvents51.OnProcessedFruit, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitProcessed));
-				GameEvents gameEvents52 = events;
-				gameEvents52.OnFruitGathered = (UnityAction<string, ulong>)Delegate.Combine(gameEvents52.OnFruitGathered, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitGathered));
-				GameEvents gameEvents53 = events;
-				gameEvents53.OnWasteTankProduced = (UnityAction<ulong>)Delegate.Combine(gameEvents53.OnWasteTankProduced, new UnityAction<ulong>(greenhouseStatistics.OnWasteTankProduced));
-				GameEvents gameEvents54 = events;
-				gameEvents54.OnRecycleClicked = (UnityAction<ulong, ulong>)Delegate.Combine(gameEvents54.OnRecycleClicked, new UnityAction<ulong, ulong>(greenhouseStatistics.OnRecycleClicked));
+				events.OnPlantGrowed = (UnityAction<string, string>)Delegate.Combine(events.OnPlantGrowed, new UnityAction<string, string>(greenhouseStatistics.OnPlantGrowed));
+				events.OnPlantWithered = (UnityAction<string, string>)Delegate.Combine(events.OnPlantWithered, new UnityAction<string, string>(greenhouseStatistics.OnPlantWithered));
+				events.OnSeedsMutated = (UnityAction<string, float, int>)Delegate.Combine(events.OnSeedsMutated, new UnityAction<string, float, int>(greenhouseStatistics.OnSeedsMutated));
+				events.OnPlantSeeded = (UnityAction<string, string>)Delegate.Combine(events.OnPlantSeeded, new UnityAction<string, string>(greenhouseStatistics.OnPlantSeeded));
+				events.OnPlantRemoved = (UnityAction<string, string>)Delegate.Combine(events.OnPlantRemoved, new UnityAction<string, string>(greenhouseStatistics.OnPlantRemoved));
+				events.OnProcessedFruit = (UnityAction<string, ulong>)Delegate.Combine(events.OnProcessedFruit, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitProcessed));
+				events.OnFruitGathered = (UnityAction<string, ulong>)Delegate.Combine(events.OnFruitGathered, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitGathered));
+				events.OnWasteTankProduced = (UnityAction<ulong>)Delegate.Combine(events.OnWasteTankProduced, new UnityAction<ulong>(greenhouseStatistics.OnWasteTankProduced));
+				events.OnRecycleClicked = (UnityAction<ulong, ulong>)Delegate.Combine(events.OnRecycleClicked, new UnityAction<ulong, ulong>(greenhouseStatistics.OnRecycleClicked));
 			}
 			if (playerStatistics != null)
 			{
-				GameEvents gameEvents55 = events;
-				gameEvents55.OnConsumed = (UnityAction<string, ulong>)Delegate.Combine(gameEvents55.OnConsumed, new UnityAction<string, ulong>(playerStatistics.OnConsumed));
+				events.OnConsumed = (UnityAction<string, ulong>)Delegate.Combine(events.OnConsumed, new UnityAction<string, ulong>(playerStatistics.OnConsumed));
 			}
 			if (itemsStatistics != null)
 			{
-				GameEvents gameEvents56 = events;
-				gameEvents56.OnPickup = (UnityAction<string, ulong>)Delegate.Combine(gameEvents56.OnPickup, new UnityAction<string, ulong>(itemsStatistics.OnPickup));
-				GameEvents gameEvents57 = events;
-				gameEvents57.OnPrint = (UnityAction<string, ulong>)Delegate.Combine(gameEvents57.OnPrint, new UnityAction<string, ulong>(itemsStatistics.OnPrint));
-				GameEvents gameEvents58 = events;
-				gameEvents58.OnDragBuilderFinish = (UnityAction<string>)Delegate.Combine(gameEvents58.OnDragBuilderFinish, new UnityAction<string>(itemsStatistics.OnDragBuilderFinish));
+				events.OnPickup = (UnityAction<string, ulong>)Delegate.Combine(events.OnPickup, new UnityAction<string, ulong>(itemsStatistics.OnPickup));
+				events.OnPrint = (UnityAction<string, ulong>)Delegate.Combine(events.OnPrint, new UnityAction<string, ulong>(itemsStatistics.OnPrint));
+				events.OnDragBuilderFinish = (UnityAction<string>)Delegate.Combine(events.OnDragBuilderFinish, new UnityAction<string>(itemsStatistics.OnDragBuilderFinish));
 			}
 			if (robotStatistics != null)
 			{
-				GameEvents gameEvents59 = events;
-				gameEvents59.OnRobotTaskReceived = (UnityAction<RobotType>)Delegate.Combine(gameEvents59.OnRobotTaskReceived, new UnityAction<RobotType>(robotStatistics.OnRobotTaskReceived));
+				events.OnRobotTaskReceived = (UnityAction<RobotType>)Delegate.Combine(events.OnRobotTaskReceived, new UnityAction<RobotType>(robotStatistics.OnRobotTaskReceived));
 			}
 		}
 
@@ -1704,114 +1645,69 @@ namespace Statistics
 			isAssigned = false;
 			if (vehicleStatistics != null)
 			{
-				GameEvents gameEvents = events;
 				// Delegate.Remove matches by target and method, so a new delegate over the same
 				// method removes the one added in AssignEvents. Removing a handler that is not
 				// present leaves the list unchanged.
-				gameEvents.OnVehicleEnter = (UnityAction<VehicleType>)Delegate.Remove(gameEvents.OnVehicleEnter, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleEnter));
-				GameEvents gameEvents2 = events;
-				gameEvents2.OnVehicleFellOff = (UnityAction<VehicleType>)Delegate.Remove(gameEvents2.OnVehicleFellOff, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleFellOff));
-				GameEvents gameEvents3 = events;
-				gameEvents3.OnVehicleDestroyed = (UnityAction<VehicleType>)Delegate.Remove(gameEvents3.OnVehicleDestroyed, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleDestroyed));
-				GameEvents gameEvents4 = events;
-				gameEvents4.OnVehicleDistanceTraveled = (UnityAction<VehicleType, float>)Delegate.Remove(gameEvents4.OnVehicleDistanceTraveled, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleDistanceTraveled));
-				GameEvents gameEvents5 = events;
-				gameEvents5.OnVehicleRechargeCompleted = (UnityAction<VehicleType>)Delegate.Remove(gameEvents5.OnVehicleRechargeCompleted, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleRecharged));
-				GameEvents gameEvents6 = events;
-				gameEvents6.OnTrailerChange = (UnityAction)Delegate.Remove(gameEvents6.OnTrailerChange, new UnityAction(vehicleStatistics.OnTrailerChange));
-				GameEvents gameEvents7 = events;
-				gameEvents7.OnRoverControllerEnd = (UnityAction<int>)Delegate.Remove(gameEvents7.OnRoverControllerEnd, new UnityAction<int>(vehicleStatistics.OnRoverControllerEnd));
-				GameEvents gameEvents8 = events;
-				gameEvents8.OnVehicleGetPower = (UnityAction<VehicleType, float>)Delegate.Remove(gameEvents8.OnVehicleGetPower, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleGetPower));
-				GameEvents gameEvents9 = events;
-				gameEvents9.OnSemiTrailerUnload = (UnityAction<float>)Delegate.Remove(gameEvents9.OnSemiTrailerUnload, new UnityAction<float>(vehicleStatistics.OnSemiTrailerUnload));
+				events.OnVehicleEnter = (UnityAction<VehicleType>)Delegate.Remove(events.OnVehicleEnter, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleEnter));
+				events.OnVehicleFellOff = (UnityAction<VehicleType>)Delegate.Remove(events.OnVehicleFellOff, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleFellOff));
+				events.OnVehicleDestroyed = (UnityAction<VehicleType>)Delegate.Remove(events.OnVehicleDestroyed, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleDestroyed));
+				events.OnVehicleDistanceTraveled = (UnityAction<VehicleType, float>)Delegate.Remove(events.OnVehicleDistanceTraveled, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleDistanceTraveled));
+				events.OnVehicleRechargeCompleted = (UnityAction<VehicleType>)Delegate.Remove(events.OnVehicleRechargeCompleted, new UnityAction<VehicleType>(vehicleStatistics.OnVehicleRecharged));
+				events.OnTrailerChange = (UnityAction)Delegate.Remove(events.OnTrailerChange, new UnityAction(vehicleStatistics.OnTrailerChange));
+				events.OnRoverControllerEnd = (UnityAction<int>)Delegate.Remove(events.OnRoverControllerEnd, new UnityAction<int>(vehicleStatistics.OnRoverControllerEnd));
+				events.OnVehicleGetPower = (UnityAction<VehicleType, float>)Delegate.Remove(events.OnVehicleGetPower, new UnityAction<VehicleType, float>(vehicleStatistics.OnVehicleGetPower));
+				events.OnSemiTrailerUnload = (UnityAction<float>)Delegate.Remove(events.OnSemiTrailerUnload, new UnityAction<float>(vehicleStatistics.OnSemiTrailerUnload));
 			}
 			if (tableStatistics != null)
 			{
-				GameEvents gameEvents10 = events;
-				gameEvents10.OnTableEnter = (UnityAction<TableType>)Delegate.Remove(gameEvents10.OnTableEnter, new UnityAction<TableType>(tableStatistics.OnTableEnter));
-				GameEvents gameEvents11 = events;
-				gameEvents11.OnPartRepaired = (UnityAction<string>)Delegate.Remove(gameEvents11.OnPartRepaired, new UnityAction<string>(tableStatistics.OnPartRepaired));
-				GameEvents gameEvents12 = events;
-				gameEvents12.OnTabletRepaired = (UnityAction<string>)Delegate.Remove(gameEvents12.OnTabletRepaired, new UnityAction<string>(tableStatistics.OnTabletRepaired));
-				GameEvents gameEvents13 = events;
-				gameEvents13.OnBoardRepaired = (UnityAction<string>)Delegate.Remove(gameEvents13.OnBoardRepaired, new UnityAction<string>(tableStatistics.OnBoardRepaired));
-				GameEvents gameEvents14 = events;
-				gameEvents14.OnProductCreated = (UnityAction<string>)Delegate.Remove(gameEvents14.OnProductCreated, new UnityAction<string>(tableStatistics.OnProductCreated));
-				GameEvents gameEvents15 = events;
-				gameEvents15.OnBoardStartRepair = (UnityAction<string>)Delegate.Remove(gameEvents15.OnBoardStartRepair, new UnityAction<string>(tableStatistics.OnBoardStartRepair));
-				GameEvents gameEvents16 = events;
-				gameEvents16.OnTechTreeTableUsed = (UnityAction<TechTreeEnums.Category, string, float>)Delegate.Remove(gameEvents16.OnTechTreeTableUsed, new UnityAction<TechTreeEnums.Category, string, float>(tableStatistics.OnTechTreeTableUse));
+				events.OnTableEnter = (UnityAction<TableType>)Delegate.Remove(events.OnTableEnter, new UnityAction<TableType>(tableStatistics.OnTableEnter));
+				events.OnPartRepaired = (UnityAction<string>)Delegate.Remove(events.OnPartRepaired, new UnityAction<string>(tableStatistics.OnPartRepaired));
+				events.OnTabletRepaired = (UnityAction<string>)Delegate.Remove(events.OnTabletRepaired, new UnityAction<string>(tableStatistics.OnTabletRepaired));
+				events.OnBoardRepaired = (UnityAction<string>)Delegate.Remove(events.OnBoardRepaired, new UnityAction<string>(tableStatistics.OnBoardRepaired));
+				events.OnProductCreated = (UnityAction<string>)Delegate.Remove(events.OnProductCreated, new UnityAction<string>(tableStatistics.OnProductCreated));
+				events.OnBoardStartRepair = (UnityAction<string>)Delegate.Remove(events.OnBoardStartRepair, new UnityAction<string>(tableStatistics.OnBoardStartRepair));
+				events.OnTechTreeTableUsed = (UnityAction<TechTreeEnums.Category, string, float>)Delegate.Remove(events.OnTechTreeTableUsed, new UnityAction<TechTreeEnums.Category, string, float>(tableStatistics.OnTechTreeTableUse));
 			}
 			if (buildingsStatistics != null)
 			{
-				GameEvents gameEvents17 = events;
-				gameEvents17.OnBuildingStay = (UnityAction<string, float>)Delegate.Remove(gameEvents17.OnBuildingStay, new UnityAction<string, float>(buildingsStatistics.OnBuldingStayTime));
-				GameEvents gameEvents18 = events;
-				gameEvents18.OnBuildingEnter = (UnityAction<string>)Delegate.Remove(gameEvents18.OnBuildingEnter, new UnityAction<string>(buildingsStatistics.OnBuildingEnter));
-				GameEvents gameEvents19 = events;
-				gameEvents19.OnBuildingDestroyed = (UnityAction<string>)Delegate.Remove(gameEvents19.OnBuildingDestroyed, new UnityAction<string>(buildingsStatistics.OnBuildingDestroyed));
-				GameEvents gameEvents20 = events;
-				gameEvents20.OnBuildingStartConstructing = (UnityAction<string>)Delegate.Remove(gameEvents20.OnBuildingStartConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingStartBuilding));
-				GameEvents gameEvents21 = events;
-				gameEvents21.OnBuildingFinishedConstructing = (UnityAction<string>)Delegate.Remove(gameEvents21.OnBuildingFinishedConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedBuilding));
-				GameEvents gameEvents22 = events;
-				gameEvents22.OnBuildingFinishedByRover = (UnityAction<string>)Delegate.Remove(gameEvents22.OnBuildingFinishedByRover, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedByRover));
-				GameEvents gameEvents23 = events;
-				gameEvents23.OnBuildedInside = (UnityAction<string, string>)Delegate.Remove(gameEvents23.OnBuildedInside, new UnityAction<string, string>(buildingsStatistics.OnBuildedInside));
+				events.OnBuildingStay = (UnityAction<string, float>)Delegate.Remove(events.OnBuildingStay, new UnityAction<string, float>(buildingsStatistics.OnBuldingStayTime));
+				events.OnBuildingEnter = (UnityAction<string>)Delegate.Remove(events.OnBuildingEnter, new UnityAction<string>(buildingsStatistics.OnBuildingEnter));
+				events.OnBuildingDestroyed = (UnityAction<string>)Delegate.Remove(events.OnBuildingDestroyed, new UnityAction<string>(buildingsStatistics.OnBuildingDestroyed));
+				events.OnBuildingStartConstructing = (UnityAction<string>)Delegate.Remove(events.OnBuildingStartConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingStartBuilding));
+				events.OnBuildingFinishedConstructing = (UnityAction<string>)Delegate.Remove(events.OnBuildingFinishedConstructing, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedBuilding));
+				events.OnBuildingFinishedByRover = (UnityAction<string>)Delegate.Remove(events.OnBuildingFinishedByRover, new UnityAction<string>(buildingsStatistics.OnBuildingFinishedByRover));
+				events.OnBuildedInside = (UnityAction<string, string>)Delegate.Remove(events.OnBuildedInside, new UnityAction<string, string>(buildingsStatistics.OnBuildedInside));
 			}
 			if (uiStatistics != null)
 			{
-				GameEvents gameEvents24 = events;
-				gameEvents24.OnPipboyWindowOpened = (UnityAction<string>)Delegate.Remove(gameEvents24.OnPipboyWindowOpened, new UnityAction<string>(uiStatistics.OnPipboyWindowOpened));
+				events.OnPipboyWindowOpened = (UnityAction<string>)Delegate.Remove(events.OnPipboyWindowOpened, new UnityAction<string>(uiStatistics.OnPipboyWindowOpened));
 			}
 			if (resourcesStatistics != null)
 			{
-				GameEvents gameEvents25 = events;
-				gameEvents25.OnResourceChange = (UnityAction<RockResources, int, bool>)Delegate.Remove(gameEvents25.OnResourceChange, new UnityAction<RockResources, int, bool>(resourcesStatistics.OnResourceChange));
-				GameEvents gameEvents26 = events;
-				gameEvents26.ResourcefromRSGain = (UnityAction<string, string>)Delegate.Remove(gameEvents26.ResourcefromRSGain, new UnityAction<string, string>(resourcesStatistics.OnResourcefromRSGain));
-				GameEvents gameEvents27 = events;
-				gameEvents27.DestroyedResourceSource = (UnityAction<string>)Delegate.Remove(gameEvents27.DestroyedResourceSource, new UnityAction<string>(resourcesStatistics.OnDestroyedResourceSource));
-				GameEvents gameEvents28 = events;
-				gameEvents28.MineRocks = (UnityAction<string>)Delegate.Remove(gameEvents28.MineRocks, new UnityAction<string>(resourcesStatistics.OnMineRocks));
-				GameEvents gameEvents29 = events;
-				gameEvents29.OnFindWaterSpot = (UnityAction)Delegate.Remove(gameEvents29.OnFindWaterSpot, new UnityAction(resourcesStatistics.OnFindWaterSpot));
-				GameEvents gameEvents30 = events;
-				gameEvents30.OnScanRock = (UnityAction<bool>)Delegate.Remove(gameEvents30.OnScanRock, new UnityAction<bool>(resourcesStatistics.OnScanRock));
-				GameEvents gameEvents31 = events;
-				gameEvents31.MineRocksType = (UnityAction<string>)Delegate.Remove(gameEvents31.MineRocksType, new UnityAction<string>(resourcesStatistics.OnMineRocksType));
-				GameEvents gameEvents32 = events;
-				gameEvents32.OnFillWaterBottle = (UnityAction<ulong>)Delegate.Remove(gameEvents32.OnFillWaterBottle, new UnityAction<ulong>(resourcesStatistics.OnFillWaterBottle));
-				GameEvents gameEvents33 = events;
-				gameEvents33.OnFillOxygenTank = (UnityAction<ulong>)Delegate.Remove(gameEvents33.OnFillOxygenTank, new UnityAction<ulong>(resourcesStatistics.OnFillOxygenTank));
+				events.OnResourceChange = (UnityAction<RockResources, int, bool>)Delegate.Remove(events.OnResourceChange, new UnityAction<RockResources, int, bool>(resourcesStatistics.OnResourceChange));
+				events.ResourcefromRSGain = (UnityAction<string, string>)Delegate.Remove(events.ResourcefromRSGain, new UnityAction<string, string>(resourcesStatistics.OnResourcefromRSGain));
+				events.DestroyedResourceSource = (UnityAction<string>)Delegate.Remove(events.DestroyedResourceSource, new UnityAction<string>(resourcesStatistics.OnDestroyedResourceSource));
+				events.MineRocks = (UnityAction<string>)Delegate.Remove(events.MineRocks, new UnityAction<string>(resourcesStatistics.OnMineRocks));
+				events.OnFindWaterSpot = (UnityAction)Delegate.Remove(events.OnFindWaterSpot, new UnityAction(resourcesStatistics.OnFindWaterSpot));
+				events.OnScanRock = (UnityAction<bool>)Delegate.Remove(events.OnScanRock, new UnityAction<bool>(resourcesStatistics.OnScanRock));
+				events.MineRocksType = (UnityAction<string>)Delegate.Remove(events.MineRocksType, new UnityAction<string>(resourcesStatistics.OnMineRocksType));
+				events.OnFillWaterBottle = (UnityAction<ulong>)Delegate.Remove(events.OnFillWaterBottle, new UnityAction<ulong>(resourcesStatistics.OnFillWaterBottle));
+				events.OnFillOxygenTank = (UnityAction<ulong>)Delegate.Remove(events.OnFillOxygenTank, new UnityAction<ulong>(resourcesStatistics.OnFillOxygenTank));
 			}
 			if (elecSubsStatistics != null)
 			{
-				GameEvents gameEvents34 = events;
-				gameEvents34.OnBuildingSubstanceSupply = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(gameEvents34.OnBuildingSubstanceSupply, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnSubstanceSupply));
-				GameEvents gameEvents35 = events;
-				gameEvents35.OnConnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(gameEvents35.OnConnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedIn));
-				GameEvents gameEvents36 = events;
-				gameEvents36.OnConnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(gameEvents36.OnConnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedOut));
-				GameEvents gameEvents37 = events;
-				gameEvents37.OnDisconnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(gameEvents37.OnDisconnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedIn));
-				GameEvents gameEvents38 = events;
-				gameEvents38.OnDisconnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(gameEvents38.OnDisconnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedOut));
-				GameEvents gameEvents39 = events;
-				gameEvents39.OnSubstanceProduced = (UnityAction<SubstanceType, float>)Delegate.Remove(gameEvents39.OnSubstanceProduced, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnSubstaceProduced));
-				GameEvents gameEvents40 = events;
-				gameEvents40.OnChangedMaxSubstanceProducedDay = (UnityAction<SubstanceType, float>)Delegate.Remove(gameEvents40.OnChangedMaxSubstanceProducedDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionDay));
-				GameEvents gameEvents41 = events;
-				gameEvents41.OnSubstanceMagazineChanged = (UnityAction<SubstanceType, float>)Delegate.Remove(gameEvents41.OnSubstanceMagazineChanged, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeMagazine));
-				GameEvents gameEvents42 = events;
-				gameEvents42.OnChangedMaxSubstanceUsageDay = (UnityAction<SubstanceType, float>)Delegate.Remove(gameEvents42.OnChangedMaxSubstanceUsageDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageDay));
-				GameEvents gameEvents43 = events;
-				gameEvents43.OnChangedMaxSubstanceProducedNight = (UnityAction<SubstanceType, float>)Delegate.Remove(gameEvents43.OnChangedMaxSubstanceProducedNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionNight));
-				GameEvents gameEvents44 = events;
-				gameEvents44.OnChangedMaxSubstanceUsageNight = (UnityAction<SubstanceType, float>)Delegate.Remove(gameEvents44.OnChangedMaxSubstanceUsageNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageNight));
-				GameEvents gameEvents45 = events;
-				gameEvents45.OnSolarPanelCleaned = (UnityAction<string>)Delegate.Remove(gameEvents45.OnSolarPanelCleaned, new UnityAction<string>(elecSubsStatistics.OnSolarPanelCleaned));
+				events.OnBuildingSubstanceSupply = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(events.OnBuildingSubstanceSupply, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnSubstanceSupply));
+				events.OnConnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(events.OnConnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedIn));
+				events.OnConnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(events.OnConnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnConnectedOut));
+				events.OnDisconnectedIN = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(events.OnDisconnectedIN, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedIn));
+				events.OnDisconnectedOUT = (UnityAction<BuildingPiece, SubstanceType>)Delegate.Remove(events.OnDisconnectedOUT, new UnityAction<BuildingPiece, SubstanceType>(elecSubsStatistics.OnDisconnectedOut));
+				events.OnSubstanceProduced = (UnityAction<SubstanceType, float>)Delegate.Remove(events.OnSubstanceProduced, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnSubstaceProduced));
+				events.OnChangedMaxSubstanceProducedDay = (UnityAction<SubstanceType, float>)Delegate.Remove(events.OnChangedMaxSubstanceProducedDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionDay));
+				events.OnSubstanceMagazineChanged = (UnityAction<SubstanceType, float>)Delegate.Remove(events.OnSubstanceMagazineChanged, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeMagazine));
+				events.OnChangedMaxSubstanceUsageDay = (UnityAction<SubstanceType, float>)Delegate.Remove(events.OnChangedMaxSubstanceUsageDay, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageDay));
+				events.OnChangedMaxSubstanceProducedNight = (UnityAction<SubstanceType, float>)Delegate.Remove(events.OnChangedMaxSubstanceProducedNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeProductionNight));
+				events.OnChangedMaxSubstanceUsageNight = (UnityAction<SubstanceType, float>)Delegate.Remove(events.OnChangedMaxSubstanceUsageNight, new UnityAction<SubstanceType, float>(elecSubsStatistics.OnChangeUsageNight));
+				events.OnSolarPanelCleaned = (UnityAction<string>)Delegate.Remove(events.OnSolarPanelCleaned, new UnityAction<string>(elecSubsStatistics.OnSolarPanelCleaned));
 			}
 			if (storedStatistics != null)
 			{
@@ -1820,43 +1716,29 @@ namespace Statistics
 			}
 			if (greenhouseStatistics != null)
 			{
-				GameEvents gameEvents46 = events;
-				gameEvents46.OnPlantGrowed = (UnityAction<string, string>)Delegate.Remove(gameEvents46.OnPlantGrowed, new UnityAction<string, string>(greenhouseStatistics.OnPlantGrowed));
-				GameEvents gameEvents47 = events;
-				gameEvents47.OnPlantWithered = (UnityAction<string, string>)Delegate.Remove(gameEvents47.OnPlantWithered, new UnityAction<string, string>(greenhouseStatistics.OnPlantWithered));
-				GameEvents gameEvents48 = events;
-				gameEvents48.OnSeedsMutated = (UnityAction<string, float, int>)Delegate.Remove(gameEvents48.OnSeedsMutated, new UnityAction<string, float, int>(greenhouseStatistics.OnSeedsMutated));
-				GameEvents gameEvents49 = events;
-				gameEvents49.OnPlantSeeded = (UnityAction<string, string>)Delegate.Remove(gameEvents49.OnPlantSeeded, new UnityAction<string, string>(greenhouseStatistics.OnPlantSeeded));
-				GameEvents gameEvents50 = events;
-				gameEvents50.OnPlantRemoved = (UnityAction<string, string>)Delegate.Remove(gameEvents50.OnPlantRemoved, new UnityAction<string, string>(greenhouseStatistics.OnPlantRemoved));
-				GameEvents gameEvents51 = events;
-				gameEvents51.OnProcessedFruit = (UnityAction<string, ulong>)Delegate.Remove(gameEvents51.OnProcessedFruit, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitProcessed));
-				GameEvents gameEvents52 = events;
-				gameEvents52.OnFruitGathered = (UnityAction<string, ulong>)Delegate.Remove(gameEvents52.OnFruitGathered, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitGathered));
-				GameEvents gameEvents53 = events;
-				gameEvents53.OnWasteTankProduced = (UnityAction<ulong>)Delegate.Remove(gameEvents53.OnWasteTankProduced, new UnityAction<ulong>(greenhouseStatistics.OnWasteTankProduced));
-				GameEvents gameEvents54 = events;
-				gameEvents54.OnRecycleClicked = (UnityAction<ulong, ulong>)Delegate.Remove(gameEvents54.OnRecycleClicked, new UnityAction<ulong, ulong>(greenhouseStatistics.OnRecycleClicked));
+				events.OnPlantGrowed = (UnityAction<string, string>)Delegate.Remove(events.OnPlantGrowed, new UnityAction<string, string>(greenhouseStatistics.OnPlantGrowed));
+				events.OnPlantWithered = (UnityAction<string, string>)Delegate.Remove(events.OnPlantWithered, new UnityAction<string, string>(greenhouseStatistics.OnPlantWithered));
+				events.OnSeedsMutated = (UnityAction<string, float, int>)Delegate.Remove(events.OnSeedsMutated, new UnityAction<string, float, int>(greenhouseStatistics.OnSeedsMutated));
+				events.OnPlantSeeded = (UnityAction<string, string>)Delegate.Remove(events.OnPlantSeeded, new UnityAction<string, string>(greenhouseStatistics.OnPlantSeeded));
+				events.OnPlantRemoved = (UnityAction<string, string>)Delegate.Remove(events.OnPlantRemoved, new UnityAction<string, string>(greenhouseStatistics.OnPlantRemoved));
+				events.OnProcessedFruit = (UnityAction<string, ulong>)Delegate.Remove(events.OnProcessedFruit, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitProcessed));
+				events.OnFruitGathered = (UnityAction<string, ulong>)Delegate.Remove(events.OnFruitGathered, new UnityAction<string, ulong>(greenhouseStatistics.OnFruitGathered));
+				events.OnWasteTankProduced = (UnityAction<ulong>)Delegate.Remove(events.OnWasteTankProduced, new UnityAction<ulong>(greenhouseStatistics.OnWasteTankProduced));
+				events.OnRecycleClicked = (UnityAction<ulong, ulong>)Delegate.Remove(events.OnRecycleClicked, new UnityAction<ulong, ulong>(greenhouseStatistics.OnRecycleClicked));
 			}
 			if (playerStatistics != null)
 			{
-				GameEvents gameEvents55 = events;
-				gameEvents55.OnConsumed = (UnityAction<string, ulong>)Delegate.Remove(gameEvents55.OnConsumed, new UnityAction<string, ulong>(playerStatistics.OnConsumed));
+				events.OnConsumed = (UnityAction<string, ulong>)Delegate.Remove(events.OnConsumed, new UnityAction<string, ulong>(playerStatistics.OnConsumed));
 			}
 			if (itemsStatistics != null)
 			{
-				GameEvents gameEvents56 = events;
-				gameEvents56.OnPickup = (UnityAction<string, ulong>)Delegate.Remove(gameEvents56.OnPickup, new UnityAction<string, ulong>(itemsStatistics.OnPickup));
-				GameEvents gameEvents57 = events;
-				gameEvents57.OnPrint = (UnityAction<string, ulong>)Delegate.Remove(gameEvents57.OnPrint, new UnityAction<string, ulong>(itemsStatistics.OnPrint));
-				GameEvents gameEvents58 = events;
-				gameEvents58.OnDragBuilderFinish = (UnityAction<string>)Delegate.Remove(gameEvents58.OnDragBuilderFinish, new UnityAction<string>(itemsStatistics.OnDragBuilderFinish));
+				events.OnPickup = (UnityAction<string, ulong>)Delegate.Remove(events.OnPickup, new UnityAction<string, ulong>(itemsStatistics.OnPickup));
+				events.OnPrint = (UnityAction<string, ulong>)Delegate.Remove(events.OnPrint, new UnityAction<string, ulong>(itemsStatistics.OnPrint));
+				events.OnDragBuilderFinish = (UnityAction<string>)Delegate.Remove(events.OnDragBuilderFinish, new UnityAction<string>(itemsStatistics.OnDragBuilderFinish));
 			}
 			if (robotStatistics != null)
 			{
-				GameEvents gameEvents59 = events;
-				gameEvents59.OnRobotTaskReceived = (UnityAction<RobotType>)Delegate.Remove(gameEvents59.OnRobotTaskReceived, new UnityAction<RobotType>(robotStatistics.OnRobotTaskReceived));
+				events.OnRobotTaskReceived = (UnityAction<RobotType>)Delegate.Remove(events.OnRobotTaskReceived, new UnityAction<RobotType>(robotStatistics.OnRobotTaskReceived));
 			}
 		}
 

@@ -3,6 +3,7 @@ using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 public class CO2ScrubberTrigger : MonoBehaviour
 {
     public Door door;
@@ -12,7 +13,7 @@ public class CO2ScrubberTrigger : MonoBehaviour
     {
         // Only colliders on layer 24 toggle the outline and registration. Other objects entering
         // or leaving are ignored.
-        if (other.gameObject.layer == 24)
+        if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
         {
             cO2Scrubber.toogleOutlines(true);
             // The Contains check keeps this trigger listed once when several layer-24 colliders
@@ -24,7 +25,7 @@ public class CO2ScrubberTrigger : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer == 24)
+        if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
         {
             cO2Scrubber.toogleOutlines(false);
             MonoSingleton<GameControllerSecond>.Instance.actualCO2ScrubberTriggers.Remove(this);

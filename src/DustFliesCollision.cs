@@ -2,6 +2,7 @@ using Evlemex.UI.View;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Damages whatever it hits on layers 30, 24 or 26 in proportion to the collision impulse, and
@@ -74,7 +75,7 @@ public class DustFliesCollision : MonoBehaviour
         }
         else
         {
-            if (collision.collider.gameObject.layer == 24)
+            if (collision.collider.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
             {
                 //DUST!
                 Vector3 sumCollision = collision.impulse;

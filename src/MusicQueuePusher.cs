@@ -1,5 +1,6 @@
 using UltimateSurvival;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class MusicQueuePusher : MonoBehaviour
 {
@@ -8,7 +9,7 @@ public class MusicQueuePusher : MonoBehaviour
     private void OnTriggerEnter(Collider other)
     {
         // Reacts only to colliders on layer 24.
-        if (other.gameObject.layer == 24)
+        if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
         {
             MonoSingleton<SoundManager>.Instance.PlayPriorityMusic(
                 MonoSingleton<SoundManager>.Instance.musicAudio,
@@ -19,7 +20,7 @@ public class MusicQueuePusher : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer == 24)
+        if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
         {
             // Leaving the trigger notifies every subscriber of the shared asset.
             musicPlayer.MusicFinished();

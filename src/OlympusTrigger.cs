@@ -1,6 +1,7 @@
 using MapMagic;
 using UltimateSurvival;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Plays this zone's priority music while the local player is inside, and keeps the trigger off
@@ -36,7 +37,7 @@ public class OlympusTrigger : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other.gameObject.layer == 24)
+        if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
         {
             this.EnteredInTrigger();
         }
@@ -58,7 +59,7 @@ public class OlympusTrigger : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer != 24)
+        if (other.gameObject.layer != Values.LayerValue.PLAYER_LAYER)
             return;
 
         WorldShifter.OnWorldShiftedStart -= this.WorldShiftStart;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 
 /// <summary>
@@ -286,7 +287,7 @@ public class OutpostRoot : MonoBehaviour
     void OnTriggerEnter(Collider other)
     {
         // Colliders on layer 24 start initialization only while no room holds the player.
-        if (other.gameObject.layer == 24 && this.enabled && playerRoom == null)
+        if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER && this.enabled && playerRoom == null)
         {
             StartCoroutine(InitDistCheck(true));    
         }
@@ -342,7 +343,7 @@ public class OutpostRoot : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer == 24 && this.enabled)
+        if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER && this.enabled)
         {
            
             DeInit();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UltimateSurvival;
 using UltimateSurvivalMod;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Debris piece that circles with its rotator, is kept near the parent's height, and damages what
@@ -166,7 +167,7 @@ public class TornadoFlies2 : MonoBehaviour
             }
             StartPos();
         }
-        else if (collision.collider.gameObject.layer == 24) //игрок
+        else if (collision.collider.gameObject.layer == Values.LayerValue.PLAYER_LAYER) //игрок
         {
             transform.GetComponent<SphereCollider>().enabled = false;
             // Player damage is capped at 80. At distance 100, the 150 is cut to 80.

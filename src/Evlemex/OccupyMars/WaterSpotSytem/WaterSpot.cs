@@ -4,6 +4,7 @@ using Evlemex.OccupyMars.QuestEventSystem;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.WaterSpotSytem
 {
@@ -117,7 +118,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
         private void OnTriggerEnter(Collider other)
         {
             // Only colliders on layer 24 raise the event, and it fires on every entry.
-            if (other.gameObject.layer == 24)
+            if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
             {
                 MonoSingleton<GameEvents>.Instance.CallOnFindWaterSpot();
             }

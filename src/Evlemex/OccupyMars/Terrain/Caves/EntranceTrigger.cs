@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Terrain.Caves
 {
@@ -12,7 +13,7 @@ namespace Evlemex.OccupyMars.Terrain.Caves
         /// </summary>
         private void OnTriggerEnter(Collider other)
         {
-            if (other.gameObject.layer == 24)
+            if (other.gameObject.layer == Values.LayerValue.PLAYER_LAYER)
             {
                 PlayerEntered?.Invoke();
             }

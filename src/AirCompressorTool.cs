@@ -288,7 +288,7 @@ public class AirCompressorTool : FPTool
 	private ObjectDetected CheckIsSomethingDetected()
 	{
 		// Layer 22 counts as ground and is checked before any building.
-		if (_toolRaycast.GameObject.layer == 22)
+		if (_toolRaycast.GameObject.layer == Values.LayerValue.MAPMAGIC)
 		{
 			return ObjectDetected.Ground;
 		}

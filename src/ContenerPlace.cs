@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Hangar slot that parks an incoming trailer under the transform for its type and tells the hangar
@@ -21,11 +22,11 @@ public class ContenerPlace : MonoBehaviour
     {
         // Colliders on layers 22, 14, 0, 24 and 2 are ignored. Any other collider staying inside
         // marks the slot occupied on every physics step.
-        if (other.gameObject.layer != 22 &&
-            other.gameObject.layer != 14 &&
-            other.gameObject.layer != 0 &&
-            other.gameObject.layer != 24 &&
-            other.gameObject.layer != 2) 
+        if (other.gameObject.layer != Values.LayerValue.MAPMAGIC &&
+            other.gameObject.layer != Values.LayerValue.BUILDING_PIECE &&
+            other.gameObject.layer != Values.LayerValue.DEFAULT &&
+            other.gameObject.layer != Values.LayerValue.PLAYER_LAYER &&
+            other.gameObject.layer != Values.LayerValue.IGNORE_RAYCAST) 
         { 
             isOccupy = true;
         }
@@ -33,11 +34,11 @@ public class ContenerPlace : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer != 22 &&
-            other.gameObject.layer != 14 &&
-            other.gameObject.layer != 0 &&
-            other.gameObject.layer != 24 &&
-            other.gameObject.layer != 2)
+        if (other.gameObject.layer != Values.LayerValue.MAPMAGIC &&
+            other.gameObject.layer != Values.LayerValue.BUILDING_PIECE &&
+            other.gameObject.layer != Values.LayerValue.DEFAULT &&
+            other.gameObject.layer != Values.LayerValue.PLAYER_LAYER &&
+            other.gameObject.layer != Values.LayerValue.IGNORE_RAYCAST)
         { 
             // Any non-ignored collider leaving clears the flag. A collider still inside sets it
             // again on its next OnTriggerStay.

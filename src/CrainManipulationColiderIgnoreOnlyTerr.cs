@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class CrainManipulationColiderIgnoreOnlyTerr : CrainManipulationColider
 {
@@ -7,12 +8,12 @@ public class CrainManipulationColiderIgnoreOnlyTerr : CrainManipulationColider
     /// a flag.
     /// </summary>
     protected override void OnTriggerEnter(Collider other) {
-        if(other.gameObject.layer != 22 && !other.GetComponent<UltimateSurvival.ItemPickup>()) {
+        if(other.gameObject.layer != Values.LayerValue.MAPMAGIC && !other.GetComponent<UltimateSurvival.ItemPickup>()) {
             base.OnTriggerEnter(other);
         }
     }
     protected override void OnTriggerExit(Collider other) {
-        if(other.gameObject.layer != 22 && !other.GetComponent<UltimateSurvival.ItemPickup>()) {
+        if(other.gameObject.layer != Values.LayerValue.MAPMAGIC && !other.GetComponent<UltimateSurvival.ItemPickup>()) {
             base.OnTriggerExit(other);
         }
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class CrainManipulationColiderIgnoreRockTerr : CrainManipulationColider
 {
@@ -7,12 +8,12 @@ public class CrainManipulationColiderIgnoreRockTerr : CrainManipulationColider
     /// ignored. Enter and exit must stay identical so ignored objects never clear a flag.
     /// </summary>
     protected override void OnTriggerEnter(Collider other) {
-        if(other.gameObject.layer != 22 &&!other.GetComponent<RockStats>() && !other.GetComponent<UltimateSurvival.ItemPickup>() && !other.GetComponent<RockDestroyer2>() && !other.GetComponent<GrabbableObject>()) {
+        if(other.gameObject.layer != Values.LayerValue.MAPMAGIC &&!other.GetComponent<RockStats>() && !other.GetComponent<UltimateSurvival.ItemPickup>() && !other.GetComponent<RockDestroyer2>() && !other.GetComponent<GrabbableObject>()) {
             base.OnTriggerEnter(other);
         }
     }
     protected override void OnTriggerExit(Collider other) {
-        if(other.gameObject.layer != 22 &&!other.GetComponent<RockStats>() && !other.GetComponent<UltimateSurvival.ItemPickup>() && !other.GetComponent<RockDestroyer2>() && !other.GetComponent<GrabbableObject>()) {
+        if(other.gameObject.layer != Values.LayerValue.MAPMAGIC &&!other.GetComponent<RockStats>() && !other.GetComponent<UltimateSurvival.ItemPickup>() && !other.GetComponent<RockDestroyer2>() && !other.GetComponent<GrabbableObject>()) {
             base.OnTriggerExit(other);
         }
     }

@@ -4,6 +4,7 @@ using Freeplay.Data;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class MapMagicData : MonoBehaviour
 {
@@ -54,7 +55,7 @@ public class MapMagicData : MonoBehaviour
 
     private float GetDistance(Vector3 direction)
     {
-        if (Physics.Raycast(GameController.LocalPlayer.transform.position, direction, out RaycastHit hit, 1000f, 1 << 22))
+        if (Physics.Raycast(GameController.LocalPlayer.transform.position, direction, out RaycastHit hit, 1000f, 1 << Values.LayerValue.MAPMAGIC))
         {
             return hit.distance;
         }

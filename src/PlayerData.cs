@@ -5,6 +5,7 @@ using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Saves and restores the player position, records explored map chunks, plays chunk music, and puts
@@ -94,7 +95,7 @@ public class PlayerData : MonoBehaviour
         }
 
         // Only colliders on layer 22 count as ground.
-        int detectionLayer = (1 << 22);
+        int detectionLayer = (1 << Values.LayerValue.MAPMAGIC);
         Vector3 playerPosition = transform.position;
 
         // Ground below the player means they are above the terrain, so the hit is kept and no

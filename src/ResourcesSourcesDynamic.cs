@@ -6,6 +6,7 @@ using Evlemex.OccupyMars.Explosions;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvivalMod;
 using System.Linq;
+using Evlemex.OccupyMars.Utils.Keys;
 
 
 
@@ -34,7 +35,7 @@ public class ResourcesSourcesDynamic : MonoBehaviour, IExplosionEffect
         if (rigid != null && !rigid.isKinematic) {
 
 
-            if (collision.collider.gameObject.layer == 22) {
+            if (collision.collider.gameObject.layer == Values.LayerValue.MAPMAGIC) {
                 // Touching layer 22 while moving freezes the piece 3 s later. Cancelling first
                 // makes each new contact restart the timer instead of stacking calls.
                 CancelInvoke("disableRigid");

@@ -26,6 +26,7 @@ using UnityStandardAssets.Utility;
 using UnityStandardAssets.Vehicles.Car;
 using UnityStandardAssets.Vehicles.Vehicle;
 using Random = UnityEngine.Random;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 {
@@ -1473,7 +1474,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 		// one unit behind the trailer pivot and half a unit above it, and runs 0.5 down along the
 		// trailer, so it reaches roughly pivot height. Layers 0 and 22 only.
 		return base.IsGrounded() && Physics.Raycast(trailer.transform.position - trailer.transform.forward - -trailer.transform.up / 2,
-			-trailer.transform.up, 0.5f, (1 << 0) | (1 << 22));
+			-trailer.transform.up, 0.5f, (1 << Values.LayerValue.DEFAULT) | (1 << Values.LayerValue.MAPMAGIC));
 	}
 
 	public void tryChangeTrailerStatus()

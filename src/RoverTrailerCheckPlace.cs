@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Trigger que detecta se o trailer do rover está caindo em algum objeto que não é o terreno ou outro trailer
@@ -12,7 +13,7 @@ public class RoverTrailerCheckPlace : MonoBehaviour
     {
         // Any solid collider not on layer 22 and not under a root tagged "Semi Trailer" calls
         // BreakDroopHook.
-        if (!other.isTrigger && other.gameObject.layer != 22 && !other.transform.root.CompareTag("Semi Trailer"))
+        if (!other.isTrigger && other.gameObject.layer != Values.LayerValue.MAPMAGIC && !other.transform.root.CompareTag("Semi Trailer"))
         {
             trailer.BreakDroopHook();
         }

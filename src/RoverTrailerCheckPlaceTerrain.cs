@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Trigger que detecta se o trailer do rover está caindo no terreno
@@ -11,7 +12,7 @@ public class RoverTrailerCheckPlaceTerrain : MonoBehaviour
     void OnTriggerStay(Collider other)
     {
         // Only solid colliders on layer 22 call BreakDroopHook here.
-        if (!other.isTrigger && other.gameObject.layer == 22)
+        if (!other.isTrigger && other.gameObject.layer == Values.LayerValue.MAPMAGIC)
         {
             trailer.BreakDroopHook();
         }

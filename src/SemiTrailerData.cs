@@ -6,6 +6,7 @@ using UltimateSurvival;
 using UltimateSurvivalMod;
 using System.Linq;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Per-trailer save, load and rover attach logic. The static lists hold every live trailer and the
@@ -136,7 +137,7 @@ public class SemiTrailerData : MonoBehaviour
     {
         RaycastHit hit;
         // The mask 1 << 22 hits only layer 22, up to 100 units down. No hit counts as not hanging.
-        if (Physics.Raycast(transform.position, Vector3.down, out hit, 100f, 1 << 22))
+        if (Physics.Raycast(transform.position, Vector3.down, out hit, 100f, 1 << Values.LayerValue.MAPMAGIC))
         {
             Debug.Log("Distance " + hit.distance); 
             // More than 2 units above the hit point counts as hanging.
@@ -153,7 +154,7 @@ public class SemiTrailerData : MonoBehaviour
     {
         Debug.LogError("snap to terrain");
         RaycastHit hit;
-        if (Physics.Raycast(transform.position, Vector3.down, out hit, 100f, 1 << 22))
+        if (Physics.Raycast(transform.position, Vector3.down, out hit, 100f, 1 << Values.LayerValue.MAPMAGIC))
         {
             // The trailer lands 1.5 units above the hit point. With no hit within 100 units the
             // pose is unchanged, but cables still snap.

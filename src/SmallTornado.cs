@@ -1,6 +1,7 @@
 using static Evlemex.OccupyMars.GameSettings.QualityController;
 using UnityEngine;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// One dust devil. Many methods are self-arming: the first call sets a flag, and Update then calls
@@ -248,7 +249,7 @@ public class SmallTornado : MonoBehaviour
         Vector3 startRaychecker = new Vector3(randomX, 400, randomZ);
 
         RaycastHit _HitInfo;
-        if (Physics.Raycast(startRaychecker, Vector3.down, out _HitInfo, 350f, 1 << 22))
+        if (Physics.Raycast(startRaychecker, Vector3.down, out _HitInfo, 350f, 1 << Values.LayerValue.MAPMAGIC))
         {
             float _yPos = _HitInfo.point.y;
 
@@ -337,7 +338,7 @@ public class SmallTornado : MonoBehaviour
             {
 
                 RaycastHit _HitInfo;
-                if (Physics.Raycast(new Vector3(_lerpTarget.x, (_lerpTarget.y + 50), _lerpTarget.z), Vector3.down, out _HitInfo, 200f, 1 << 22))
+                if (Physics.Raycast(new Vector3(_lerpTarget.x, (_lerpTarget.y + 50), _lerpTarget.z), Vector3.down, out _HitInfo, 200f, 1 << Values.LayerValue.MAPMAGIC))
                 {
                     float _yPos = _HitInfo.point.y;
 

@@ -13,6 +13,7 @@ using Evlemex.OccupyMars.RemoteControlling;
 using UnityEngine;
 using UnityEngine.Events;
 using Evlemex.OccupyMars.SaveSystem;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace UltimateSurvival.Building
 {
@@ -773,7 +774,7 @@ namespace UltimateSurvival.Building
             // 1 << 22 = 4194304, so only colliders on layer 22 are tested, and triggers are
             // skipped. Any single hit counts as blocked. Hits beyond the shared buffer's length
             // are not returned, but one hit is enough.
-            if (Physics.OverlapBoxNonAlloc(transform.position + transform.TransformVector(bound.center), bound.extents, GameControllerSecond.MemoryBuffer.OverlapCast, transform.rotation, 1 << 22, QueryTriggerInteraction.Ignore) > 0)
+            if (Physics.OverlapBoxNonAlloc(transform.position + transform.TransformVector(bound.center), bound.extents, GameControllerSecond.MemoryBuffer.OverlapCast, transform.rotation, 1 << Values.LayerValue.MAPMAGIC, QueryTriggerInteraction.Ignore) > 0)
             {
                 return true;
             }

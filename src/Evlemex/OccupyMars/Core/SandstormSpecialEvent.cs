@@ -4,6 +4,7 @@ using Evlemex.OccupyMars.QuestEventSystem.Sandstorm;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Core
 {
@@ -115,7 +116,7 @@ namespace Evlemex.OccupyMars.Core
             
             // Casts down from 1000 units above, against layer 22 only. If nothing is hit, the
             // crate stays at the spawn position.
-            if (Physics.Raycast(new Vector3(parentSpawn.position.x, parentSpawn.position.y + 1000, parentSpawn.position.z), Vector3.down, out var hit, Mathf.Infinity, 1 << 22))
+            if (Physics.Raycast(new Vector3(parentSpawn.position.x, parentSpawn.position.y + 1000, parentSpawn.position.z), Vector3.down, out var hit, Mathf.Infinity, 1 << Values.LayerValue.MAPMAGIC))
             {
                 spawnedLoot.transform.position = new Vector3(hit.point.x, hit.point.y + 0.2f, hit.point.z);
             }

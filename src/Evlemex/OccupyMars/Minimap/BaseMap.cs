@@ -12,6 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Utils;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Minimap
 {
@@ -257,7 +258,7 @@ namespace Evlemex.OccupyMars.Minimap
         // Ray starts 1 unit above the player and reaches 3000 units down, on layer 22 only. The
         // noise position comes from the hit collider's transform, not from the hit point.
         if (Physics.Raycast(GameController.LocalPlayer.transform.position + Vector3.up,
-            Vector3.down, out rayHit, 3000f, 1 << 22))
+            Vector3.down, out rayHit, 3000f, 1 << Values.LayerValue.MAPMAGIC))
         {
             baseMapCamera.SetNoisePosition(rayHit.collider.transform.position);
             

@@ -8,6 +8,7 @@ using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
 using Zenject;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.QuestEventSystem
 {
@@ -289,7 +290,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
         /// </summary>
         public void CheckPositionAndUnlock(Transform position, bool force)
         {
-            var layer = 1 << 22;
+            var layer = 1 << Values.LayerValue.MAPMAGIC;
             if (!Physics.Raycast(new Vector3(position.position.x, position.position.y, position.position.z) + raycastPositionModifier, Vector3.down, out hit, 5000f, layer))
             {
                 Debug.Log("Player is not on the ground");

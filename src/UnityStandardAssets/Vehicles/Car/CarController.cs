@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace UnityStandardAssets.Vehicles.Car
 {
@@ -481,14 +482,14 @@ namespace UnityStandardAssets.Vehicles.Car
 
         private void OnTriggerEnter(Collider other)
         {
-            if (other.gameObject.layer == 22 && this.quadEnabler.isInside == false)
+            if (other.gameObject.layer == Values.LayerValue.MAPMAGIC && this.quadEnabler.isInside == false)
             {
             }
         }
 
         private void OnTriggerStay(Collider other)
         {
-            if (other.gameObject.layer == 22)
+            if (other.gameObject.layer == Values.LayerValue.MAPMAGIC)
             {
                 // A sideways push applied 5 units below the centre also rolls the rover while it
                 // stays in a layer 22 trigger.

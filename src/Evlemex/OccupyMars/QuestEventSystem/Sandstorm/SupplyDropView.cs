@@ -5,6 +5,7 @@ using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.QuestEventSystem.Sandstorm
 {
@@ -201,7 +202,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Sandstorm
             // The ray starts 1000 units above the loot, points straight down and tests layer 22
             // only. The loot is placed 0.2 above the hit, so a hit at y=12 puts it at y=12.2. With
             // no hit the loot stays where it is.
-            if (Physics.Raycast(new Vector3(spawnedLoot.transform.position.x, spawnedLoot.transform.position.y + 1000,spawnedLoot.transform.position.z), Vector3.down, out raycastHit, Mathf.Infinity, 1 << 22))
+            if (Physics.Raycast(new Vector3(spawnedLoot.transform.position.x, spawnedLoot.transform.position.y + 1000,spawnedLoot.transform.position.z), Vector3.down, out raycastHit, Mathf.Infinity, 1 << Values.LayerValue.MAPMAGIC))
             {
                 spawnedLoot.transform.position = new Vector3(raycastHit.point.x,
                     raycastHit.point.y + 0.2f, raycastHit.point.z);

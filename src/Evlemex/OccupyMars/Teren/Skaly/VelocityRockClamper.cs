@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Teren.Skaly
 {
@@ -40,7 +41,7 @@ namespace Evlemex.OccupyMars.Teren.Skaly
 
             // Three or more contacts with an object on layer 22 freeze the rock as kinematic.
             // OnCollisionExit with two or fewer contacts releases it.
-            if (collision.contactCount > 2 && collision.gameObject.layer == 22)
+            if (collision.contactCount > 2 && collision.gameObject.layer == Values.LayerValue.MAPMAGIC)
             {
                 rigidbody.isKinematic = true;
                 rigidbody.velocity = Vector3.zero;
@@ -49,7 +50,7 @@ namespace Evlemex.OccupyMars.Teren.Skaly
         
         private void OnCollisionExit(Collision collision)
         {
-            if (collision.contactCount <= 2 && collision.gameObject.layer == 22)
+            if (collision.contactCount <= 2 && collision.gameObject.layer == Values.LayerValue.MAPMAGIC)
             {
                 rigidbody.isKinematic = false;
             }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Scripts.Car.LightVehicles.Raycast
 {
@@ -42,7 +43,7 @@ namespace Evlemex.OccupyMars.Scripts.Car.LightVehicles.Raycast
             var result = Physics.BoxCast(position + Vector3.up * raycastDistance, new Vector3(boxSizeX, boxSizeY, boxSizeZ) * 0.5f, Vector3.down, out var raycastHit, Quaternion.identity, Mathf.Infinity);
 
             // Only a hit on layer 22 is accepted. Anything else on top rejects the spot.
-            if (result && raycastHit.collider.gameObject.layer == 22)
+            if (result && raycastHit.collider.gameObject.layer == Values.LayerValue.MAPMAGIC)
             {
                 return raycastHit.point;
             }

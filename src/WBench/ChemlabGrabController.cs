@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -60,7 +61,7 @@ namespace WBench
             currentGrabbedObject = objectToGrab;
             // Layer 2 is Unity's built-in Ignore Raycast layer, so the held item does not block
             // the hover raycast aimed past it.
-            currentGrabbedObject.gameObject.layer = 2;
+            currentGrabbedObject.gameObject.layer = Values.LayerValue.IGNORE_RAYCAST;
             currentGrabbedObject.OnGrab();
             // Only phials update the table's holders. ResetItemToStartPosition clears them with
             // null.
@@ -80,7 +81,7 @@ namespace WBench
                 status = ChemlabEnums.GrabReadinessStatus.Free;
                 isGrabbed = false;
                 // Back to layer 0 (Default) so the item can be hit by the raycast again.
-                currentGrabbedObject.gameObject.layer = 0;
+                currentGrabbedObject.gameObject.layer = Values.LayerValue.DEFAULT;
                 currentGrabbedObject = null;
             }
         }
@@ -103,7 +104,7 @@ namespace WBench
 
             isGrabbed = false;
             if (currentGrabbedObject != null)
-                currentGrabbedObject.gameObject.layer = 0;
+                currentGrabbedObject.gameObject.layer = Values.LayerValue.DEFAULT;
             // The item is handed to leftOverPositions before the reference is cleared below.
             // Swapping these lines would pass null.
             leftOverPositions.LeftItem(currentGrabbedObject);

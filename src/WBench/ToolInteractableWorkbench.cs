@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using static WBench.WorkbenchEnums;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -86,7 +87,7 @@ public class ToolInteractableWorkbench : BaseInteractableWorkbench
 			base.OnGrab();
 			// Layer 2 is Unity's built-in Ignore Raycast layer, so raycasts skip the tool while it
 			// is held.
-			gameObject.layer = 2;
+			gameObject.layer = Values.LayerValue.IGNORE_RAYCAST;
 			transform.parent.localRotation = Quaternion.Euler(grabRotation);
 		}
 

@@ -3,6 +3,7 @@ using System.Linq;
 using TypeP = WBench.WorkbenchEnums.PartType;
 using ToolType = WBench.WorkbenchEnums.ToolType;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -386,7 +387,7 @@ namespace WBench
                 controller.grabController.isGrabbed = false;
 
                 // Restore default layer
-                gameObject.layer = 0;
+                gameObject.layer = Values.LayerValue.DEFAULT;
                 // partPutAway is cleared only on a successful fit.
                 partPutAway = false;
             }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -38,7 +39,7 @@ namespace WBench
         public void StartIndication()
         {
             // Set as shadow layer (conecpt - shadow belongs to Level 2 (not Level 1) )
-            gameObject.layer = 0;
+            gameObject.layer = Values.LayerValue.DEFAULT;
 
             // Invoke coroutine that will pusle the shadow over time (has to be enabled in a gradual way)
             Material originalMaterial = GetComponent<Renderer>().material;
@@ -49,7 +50,7 @@ namespace WBench
         public void StopIndication()
         {
             // Set as shadow layer (conecpt - shadow belongs to Level 2 (not Level 1) )
-            gameObject.layer = 13;
+            gameObject.layer = Values.LayerValue.PLACE_POS_WORKBENCH;
 
             // Stop the curutine as well
             if (colorChange != null)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -21,7 +22,7 @@ namespace WBench
             // A new grab first rejects the item already held.
             if (currentGrabbedObject != null)
             {
-                currentGrabbedObject.gameObject.layer = 0;
+                currentGrabbedObject.gameObject.layer = Values.LayerValue.DEFAULT;
                 currentGrabbedObject.OnReject(controller);
             }
 
@@ -32,7 +33,7 @@ namespace WBench
             currentGrabbedObject = objectToGrab;
             // Layer 2 is Unity's built-in Ignore Raycast layer, so the held item does not block
             // the centre ray that picks targets beneath it.
-            objectToGrab.gameObject.layer = 2;
+            objectToGrab.gameObject.layer = Values.LayerValue.IGNORE_RAYCAST;
             currentGrabbedObject.OnGrab();
             if (currentGrabbedObject.TypeOfInteractable == WorkbenchEnums.InteractableType.Object)
             {
@@ -71,7 +72,7 @@ namespace WBench
                 isGrabbed = false;
 
                 // Layer 0 is Default, so rays hit the item again after it is put down.
-                currentGrabbedObject.gameObject.layer = 0;
+                currentGrabbedObject.gameObject.layer = Values.LayerValue.DEFAULT;
 
                 currentGrabbedObject.OnPutOff(controller);
                 currentGrabbedObject = null;
@@ -88,7 +89,7 @@ namespace WBench
             {
                 isGrabbed = false;
 
-                currentGrabbedObject.gameObject.layer = 0;
+                currentGrabbedObject.gameObject.layer = Values.LayerValue.DEFAULT;
                 currentGrabbedObject.OnReject(controller);
                 currentGrabbedObject = null;
             }

@@ -1542,10 +1542,10 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 				// child's layer.
 				this.objToParntCachedLayers.Clear();
 				this.objToParnt.transform.CacheLayers(ref this.objToParntCachedLayers);
-				this.objToParnt.layer = 21;
+				this.objToParnt.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.CRAIN_COLLIDERS;
 				foreach (Transform transform in this.objToParnt.GetComponentsInChildren<Transform>(true))
 				{
-					transform.gameObject.layer = 21;
+					transform.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.CRAIN_COLLIDERS;
 				}
 				this.objToParnt.transform.parent = this.Point0.transform;
 				if (this.objToParnt.GetComponent<RockStats>())

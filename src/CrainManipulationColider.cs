@@ -1,5 +1,6 @@
 using UnityEngine;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Direction sensor. A solid contact marks its moveType as blocked on the parent
@@ -19,12 +20,12 @@ public class CrainManipulationColider : MonoBehaviour
         // Trigger colliders never block, so overlapping sensors cannot stop each other.
         if(other.isTrigger)return;
         // Objects on layer 21 that carry RockStats are passed through.
-        if(other.gameObject.layer == 21 && other.GetComponent<RockStats>())return;
+        if(other.gameObject.layer == Values.LayerValue.CRAIN_COLLIDERS && other.GetComponent<RockStats>())return;
         helper.onColidEnter(moveType);
     }
     protected virtual void OnTriggerExit(Collider other) {
         if(other.isTrigger)return;
-        if(other.gameObject.layer == 21 && other.GetComponent<RockStats>())return;
+        if(other.gameObject.layer == Values.LayerValue.CRAIN_COLLIDERS && other.GetComponent<RockStats>())return;
         helper.onColidExit(moveType);
     }
 }

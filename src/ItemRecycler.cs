@@ -9,6 +9,7 @@ using Evlemex.OccupyMars.Utils;
 using UltimateSurvival;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Base recycler. It tracks bodies that enter its trigger and, every half second, recycles each one
@@ -327,7 +328,7 @@ public class ItemRecycler : MonoBehaviour
     {
         // Exits on layer 27 are ignored, so those bodies stay tracked and keep PickableRock
         // disabled.
-        if (other.gameObject.layer == 27)
+        if (other.gameObject.layer == Values.LayerValue.EXPLOSION_EFFECT)
         {
             return;
         }

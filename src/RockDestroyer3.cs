@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Mineable rock. A first-level rock breaks into RockDestroyer3 fragments, and those fragments
@@ -470,9 +471,9 @@ public class RockDestroyer3 : InteractableObject, IExplosionEffect
             GameObject worldColld = new GameObject();
             worldColld.AddComponent<SphereCollider>();
             worldColld.transform.parent = newRock.transform;
-            worldColld.layer = 27;
+            worldColld.layer = Values.LayerValue.EXPLOSION_EFFECT;
             worldColld.transform.localPosition = Vector3.zero;
-            newRock.layer = 25;
+            newRock.layer = Values.LayerValue.SKALY;
 
 
         }

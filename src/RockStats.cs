@@ -11,6 +11,7 @@ using Evlemex.OccupyMars.Core;
 using Evlemex.OccupyMars.TechTree;
 using Evlemex.OccupyMars.DynamicSaveHelpers;
 using System.Linq;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Health, splitting and settling for a mineable rock. HP comes from the rigidbody mass, and the
@@ -26,15 +27,15 @@ public class RockStats : InteractableObject, IExplosionEffect, IIdentifyable
     /// </summary>
     private const float ANGULAR_VELOCITY_FREEZE_TRESHOLD = 0.0174532924f * 1f;
 
-    private const int TERRAIN_LAYER = 22;
+    private const int TERRAIN_LAYER = Values.LayerValue.MAPMAGIC;
     /// <summary>
     /// Layers 22 and 25. A spawned rock lying between this rock and the terrain is hit first by the
     /// freeze raycast, so this rock is not treated as over terrain.
     /// </summary>
-    private const int FREEZE_RAYCAST_LAYER_MASK = (1 << 22) | (1 << 25);
+    private const int FREEZE_RAYCAST_LAYER_MASK = (1 << TERRAIN_LAYER) | (1 << SPAWNED_ROCK_LAYER);
     private const int DEAD_ROCK_LAYER = 8;
-    private const int SPAWNED_ROCK_LAYER = 25;
-    private const int COLLIDER_HELPER_LAYER = 27;
+    private const int SPAWNED_ROCK_LAYER = Values.LayerValue.SKALY;
+    private const int COLLIDER_HELPER_LAYER = Values.LayerValue.EXPLOSION_EFFECT;
 
     private RockDestroyerFinal RDF;
 

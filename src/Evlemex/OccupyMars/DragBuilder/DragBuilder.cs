@@ -8,6 +8,7 @@ using Evlemex.OccupyMars.Explosions;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.DragBuilder
 {
@@ -120,7 +121,7 @@ namespace Evlemex.OccupyMars.DragBuilder
                     item.enabled = true;
                 }
             }
-            mainCollider.layer = 11;
+            mainCollider.layer = Values.LayerValue.PICKUP;
             foreach (DragBuilderPart dbp in GetComponentsInChildren<DragBuilderPart>())
             {
                 dbp.colliderToPickup();
@@ -617,7 +618,7 @@ namespace Evlemex.OccupyMars.DragBuilder
             }
             // Layer 2 is Unity's Ignore Raycast layer, so the carried builder does not block
             // raycasts.
-            mainCollider.layer = 2;
+            mainCollider.layer = Values.LayerValue.IGNORE_RAYCAST;
             foreach (DragBuilderPart dbp in GetComponentsInChildren<DragBuilderPart>())
             {
                 dbp.colliderToRaycastIgnore();

@@ -4,6 +4,7 @@ using System.Threading;
 using UnityEngine;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.DragBuilder
 {
@@ -61,7 +62,7 @@ namespace Evlemex.OccupyMars.DragBuilder
             foreach (Collider col in temp)
             {
 
-                if (col.gameObject.layer == 27)
+                if (col.gameObject.layer == Values.LayerValue.EXPLOSION_EFFECT)
                 {
                     expCollider.Add(col);
                 }
@@ -79,7 +80,7 @@ namespace Evlemex.OccupyMars.DragBuilder
             foreach (Collider col in temp)
             {
 
-                if (col.gameObject.layer != 27)
+                if (col.gameObject.layer != Values.LayerValue.EXPLOSION_EFFECT)
                 {
                     disableOnDragCollider.Add(col);
                 }
@@ -438,7 +439,7 @@ namespace Evlemex.OccupyMars.DragBuilder
             var raycastManager = MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.RaycastManager;
             // Clears layer 15 from the raycast mask. endDragFunc does the same, so the bit is
             // cleared however the drag ends.
-            raycastManager.LayerMask &= ~(1 << 15);
+            raycastManager.LayerMask &= ~(1 << Values.LayerValue.ONLY_RAYCAST_OUTLINE);
             
             Extensions.LoadCacheLayers(gameObject,cachedLayers, children);
             // Raised last, after the builder has recorded the part.
@@ -585,7 +586,7 @@ namespace Evlemex.OccupyMars.DragBuilder
 
 
             var raycastManager = MonoSingleton<UltimateSurvivalMod.GameControllerSecond>.Instance.RaycastManager;
-            raycastManager.LayerMask &= ~(1 << 15);
+            raycastManager.LayerMask &= ~(1 << Values.LayerValue.ONLY_RAYCAST_OUTLINE);
 
             GameController.DragableController.CurrentDragBuilderPart = null;
 

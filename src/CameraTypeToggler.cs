@@ -322,16 +322,16 @@ public class CameraTypeToggler : MonoBehaviour
     {
         if (type == CameraType.FPP)
         {
-            playerMaleMesh.transform.gameObject.layer = 10;
-            playerFemaleMesh.transform.gameObject.layer = 10;
+            playerMaleMesh.transform.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.FIRST_PERSON;
+            playerFemaleMesh.transform.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.FIRST_PERSON;
             toolCamera.enabled = true;
             // Clears the TPPAdditionalLayers bits whether or not they were set beforehand.
             worldCamera.cullingMask &= ~TPPAdditionalLayers.value;
         }
         else
         {
-            playerMaleMesh.transform.gameObject.layer = 0;
-            playerFemaleMesh.transform.gameObject.layer = 0;
+            playerMaleMesh.transform.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.DEFAULT;
+            playerFemaleMesh.transform.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.DEFAULT;
             toolCamera.enabled = false;
             worldCamera.cullingMask |= TPPAdditionalLayers;
         }

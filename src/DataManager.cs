@@ -898,7 +898,7 @@ public class DataManager : MonoBehaviour
         terrainSceneAO = null;
         
         // Layer 28 is the one ChangeUIMask shows only for the third-person camera.
-        GameController.WorldCamera.cullingMask |= 1 << 28;
+        GameController.WorldCamera.cullingMask |= 1 << Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.ONLY_HELMET;
     }
 
     public void OnLoadGame()
@@ -1832,11 +1832,11 @@ public class DataManager : MonoBehaviour
             // Layer 28 is shown only with the third-person camera.
             if (GameController.LocalPlayer.GetComponent<CameraTypeToggler>().cameraType == CameraTypeToggler.CameraType.TPP)
             {
-                GameController.WorldCamera.cullingMask |= 1 << 28;                
+                GameController.WorldCamera.cullingMask |= 1 << Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.ONLY_HELMET;                
             }
             else
             {
-                GameController.WorldCamera.cullingMask &= ~(1 << 28);
+                GameController.WorldCamera.cullingMask &= ~(1 << Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.ONLY_HELMET);
             }
 
             MonoSingleton<Evlemex.OccupyMars.GameSettings.QualityController>.Instance.SetEnviromentRenderStateWithPlayerInsideCondition(false);

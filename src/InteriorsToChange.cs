@@ -54,7 +54,7 @@ public class InteriorsToChange : MonoBehaviour, IObjectInterior
     private void ChangeRenderers(bool activeState)
     {
         if (renderersToChange.Count == 0) return;
-        var toLayer = activeState ? 17 : 31;
+        var toLayer = activeState ? Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.BUILDINGS_INTSIDES : Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.NOT_RENDERER;
         // Layers are switched through QualityController rather than set here.
         MonoSingleton<QualityController>.Instance.SwitchObjectsToLayer(renderersToChange, toLayer);
         

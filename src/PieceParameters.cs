@@ -1620,12 +1620,12 @@ public class PieceParameters : PieceVitals
     {
         // Inside and panel renderers always move to the same layer, and outside renderers use
         // their own pair of layers. The layers stay swapped until this is called again.
-        int insideLayerId = activeState ? 17 : 31;
+        int insideLayerId = activeState ? Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.BUILDINGS_INTSIDES : Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.NOT_RENDERER;
 
         MonoSingleton<QualityController>.Instance.SwitchObjectsToLayer(InsidesRenderers, insideLayerId);
         MonoSingleton<QualityController>.Instance.SwitchObjectsToLayer(AdditionalPanelRenderers, insideLayerId);
 
-        int outsideLayerId = activeState ? 0 : 30;
+        int outsideLayerId = activeState ? Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.DEFAULT : Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.BUILDINGS_OUTSIDES;
         MonoSingleton<QualityController>.Instance.SwitchObjectsToLayer(OutsidesRenderers, outsideLayerId);
 
     }

@@ -100,7 +100,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
     // Layer 10 is kept while the tablet is open. makeSure puts the models back on layer 0 and the
     // UI camera depth back to 0.
     foreach (GameObject gameObject in this.tabletModel)
-      gameObject.layer = 10;
+      gameObject.layer = Values.LayerValue.FIRST_PERSON;
     GameController.WorldCamera.GetComponent<WorldCamera>().SetUICameraDeepth(1);
     this.opened = true;
     CameraBlend.instance.ResetBlend(false);
@@ -376,7 +376,7 @@ public class PlayerTouchscreen : MonoSingleton<PlayerTouchscreen>
   public void makeSure()
   {
     foreach (GameObject gameObject in this.tabletModel)
-      gameObject.layer = 0;
+      gameObject.layer = Values.LayerValue.DEFAULT;
     GameController.WorldCamera.GetComponent<WorldCamera>().SetUICameraDeepth(0);
     this.toolCamera.clearFlags = CameraClearFlags.Depth;
     // The camera goes back under forcePos only when the player is not lying or sitting.

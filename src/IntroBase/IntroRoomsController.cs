@@ -90,7 +90,7 @@ namespace IntroBase
 
             foreach(Renderer renderer in simplifiedMeshes)
             {
-                renderer.gameObject.layer = 0;
+                renderer.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.DEFAULT;
             }
         }
 
@@ -258,7 +258,7 @@ namespace IntroBase
                     Debug.LogError("Some of renderers are empty. Use CollectRenderers method from ContextMenu of IntroRoomController");
                     continue;
                 }
-                Renderer.gameObject.layer = 0;
+                Renderer.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.DEFAULT;
                 lightGroup.SetActive(false);
             }
         }
@@ -274,7 +274,7 @@ namespace IntroBase
                 }
                 // Layer 31 here, layer 0 in MakeObjectsRendered. The two methods toggle between
                 // these values only.
-                Renderer.gameObject.layer = 31;
+                Renderer.gameObject.layer = Evlemex.OccupyMars.Utils.Keys.Values.LayerValue.NOT_RENDERER;
                 lightGroup.SetActive(false);
             }
         }

@@ -4,6 +4,7 @@ namespace Utils
     using UltimateSurvivalMod;
     using UnityEngine;
     using UnityEngine.UI;
+    using Evlemex.OccupyMars.Utils.Keys;
 
     /// <summary>
     /// The last Awake overwrites instance. GameController.LocalPlayer must exist at Awake, because
@@ -43,7 +44,7 @@ namespace Utils
             ccController.enabled = true;
 
             // Applies only in third person, and moves the mesh only when it is on layer 0.
-            if (cameraToogler.cameraType == CameraTypeToggler.CameraType.TPP && playerMesh.layer == 0)
+            if (cameraToogler.cameraType == CameraTypeToggler.CameraType.TPP && playerMesh.layer == Values.LayerValue.DEFAULT)
             {
                 playerMesh.layer = 10;
             }

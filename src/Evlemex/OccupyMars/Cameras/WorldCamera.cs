@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Cameras
 {
@@ -31,12 +32,12 @@ namespace Evlemex.OccupyMars.Cameras
         public void EnableUIMask()
         {
             // Bit 5 is layer 5. Setting or clearing it twice has no further effect.
-            GetComponent<Camera>().cullingMask = GetComponent<Camera>().cullingMask | 1 << 5;
+            GetComponent<Camera>().cullingMask = GetComponent<Camera>().cullingMask | 1 << Values.LayerValue.UI;
         }
 
         public void DisableUIMask()
         {
-            GetComponent<Camera>().cullingMask = GetComponent<Camera>().cullingMask & ~(1 << 5);
+            GetComponent<Camera>().cullingMask = GetComponent<Camera>().cullingMask & ~(1 << Values.LayerValue.UI);
         }
 
         public void SetUICameraDeepth(int value)

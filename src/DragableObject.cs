@@ -10,6 +10,7 @@ using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// A world object the player can grab, carry and drop. Most behaviour runs only when this is an
@@ -236,11 +237,11 @@ public class DragableObject : InteractableObject, IObjectInterior
         CharacterController characterController = GameController.LocalPlayer.transform.GetComponent<CharacterController>();
         var layerMask = new LayerMask ();
         Vector3 rayOrigin = characterController.transform.position + new Vector3 (0, 0.2f, 0);
-        layerMask |= (1 << 0);
-        layerMask |= (1 << 25);
-        layerMask |= (1 << 30);
-        layerMask |= (1 << 17);
-        layerMask |= (1 << 26);
+        layerMask |= (1 << Values.LayerValue.DEFAULT);
+        layerMask |= (1 << Values.LayerValue.SKALY);
+        layerMask |= (1 << Values.LayerValue.BUILDINGS_OUTSIDES);
+        layerMask |= (1 << Values.LayerValue.BUILDINGS_INTSIDES);
+        layerMask |= (1 << Values.LayerValue.WHEELS_COLIDER_IGNORE);
         Physics.Raycast (rayOrigin, 
             characterController.transform.forward, 
             out RaycastHit hitInFront, 
@@ -304,12 +305,12 @@ public class DragableObject : InteractableObject, IObjectInterior
         var terrainHit = false;
 
         LayerMask layerMask = new LayerMask();
-        layerMask |= (1 << 0);
-        layerMask |= (1 << 30);
-        layerMask |= (1 << 17);
-        layerMask |= 1 << 25;
-        layerMask |= 1 << 22;
-        layerMask |= 1 << 26;
+        layerMask |= (1 << Values.LayerValue.DEFAULT);
+        layerMask |= (1 << Values.LayerValue.BUILDINGS_OUTSIDES);
+        layerMask |= (1 << Values.LayerValue.BUILDINGS_INTSIDES);
+        layerMask |= 1 << Values.LayerValue.SKALY;
+        layerMask |= 1 << Values.LayerValue.MAPMAGIC;
+        layerMask |= 1 << Values.LayerValue.WHEELS_COLIDER_IGNORE;
         if (newPosition != null)
             transform.position = newPosition.Value;
         Vector3 rayOrigin = transform.position + new Vector3 (xOffset, yOffset + 1, zOffset);
@@ -1034,7 +1035,7 @@ public class DragableObject : InteractableObject, IObjectInterior
         {
             // Children tagged MapPin keep their layer.
             if (children[i] == null || children[i].gameObject.CompareTag("MapPin")) continue;
-            children[i].gameObject.layer = 10;
+            children[i].gameObject.layer = Values.LayerValue.FIRST_PERSON;
         }
     }
 
@@ -1053,7 +1054,7 @@ public class DragableObject : InteractableObject, IObjectInterior
     {
         // A falling object that is not held and hits a layer-22 collider restarts the 8 s timer,
         // marks disableByTerrain and leaves its building.
-        if (rigid != null && !rigid.isKinematic && collision.collider.gameObject.layer == 22 && GameController.LocalPlayer != null && GameController.LocalPlayer.SelectedDragableObject.Get() != this)
+        if (rigid != null && !rigid.isKinematic && collision.collider.gameObject.layer == Values.LayerValue.MAPMAGIC && GameController.LocalPlayer != null && GameController.LocalPlayer.SelectedDragableObject.Get() != this)
         {
             endRigidCor();
             startRigidCor();

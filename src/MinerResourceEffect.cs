@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class MinerResourceEffect : MonoBehaviour
 {
@@ -32,7 +33,7 @@ public class MinerResourceEffect : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other.gameObject.layer == 6)
+        if (other.gameObject.layer == Values.LayerValue.MINERDETECTOR)
         {
             sonar = other.gameObject;
             var obj = sonar.GetComponent<ReferenceObjHelper>();

@@ -16,6 +16,7 @@ using static UltimateSurvival.GameController;
 using Evlemex.OccupyMars.Rover;
 using TechTree.Features;
 using Evlemex.OccupyMars.SemiTrailer;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class RoverPanelController : MonoBehaviour, IVehiclePanelController
 {
@@ -1786,7 +1787,7 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
         {
             if (item != null)
             {
-                item.layer = 5; //UI
+                item.layer = Values.LayerValue.UI; //UI
             }
         }
     }
@@ -1797,7 +1798,7 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
         {
             if (item != null)
             {
-                item.layer = 26; //WheelColliderIgnore
+                item.layer = Values.LayerValue.WHEELS_COLIDER_IGNORE; //WheelColliderIgnore
             }
         }
     }

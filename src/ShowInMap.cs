@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 public class ShowInMap : MonoBehaviour
 {
     public bool isVisible;
@@ -13,16 +14,16 @@ public class ShowInMap : MonoBehaviour
     [ContextMenu("SHOW")]
     public void Show()
     {
-        if(gameObject.layer == 8)
+        if(gameObject.layer == Values.LayerValue.MINIMAP)
             return;
         isVisible = true;
-        gameObject.layer = 8;
+        gameObject.layer = Values.LayerValue.MINIMAP;
     }
 
     [ContextMenu("HIDE")]
     public void Hide()
     {
-        gameObject.layer = 23;
+        gameObject.layer = Values.LayerValue.MINIMAP_HIDE;
         isVisible = false;
     }
 }

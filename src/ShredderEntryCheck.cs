@@ -1,6 +1,7 @@
 using UnityEngine;
 using UltimateSurvival;
 using Species;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class ShredderEntryCheck : MonoBehaviour {
     private bool isItemDestroyed;
@@ -8,7 +9,7 @@ public class ShredderEntryCheck : MonoBehaviour {
 
     private void OnTriggerEnter(Collider other) {
         // Any collider on layer 11 sets the flag, and nothing clears it.
-        if (other.gameObject.layer == 11) {
+        if (other.gameObject.layer == Values.LayerValue.PICKUP) {
             isItemDestroyed = true;
         }
     }

@@ -2,6 +2,7 @@ using UltimateSurvival.Building;
 using UnityEngine;
 using UnityEngine.UI;
 using Evlemex.OccupyMars.UI.ChangePanel;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Building
 {
@@ -297,13 +298,13 @@ namespace Evlemex.OccupyMars.Building
             // Only another monitor's tablet moves this board's canvases to layer 0 (Default).
             if (this.monitor2 == monitor2) return;
 
-            foreach (Transform t in canvasesChildrens) t.gameObject.layer = 0;
+            foreach (Transform t in canvasesChildrens) t.gameObject.layer = Values.LayerValue.DEFAULT;
         }
 
         public void ManageOnTabletHide()
         {
             // Puts every cached transform back on layer 5 (UI).
-            foreach (Transform t in canvasesChildrens) t.gameObject.layer = 5;
+            foreach (Transform t in canvasesChildrens) t.gameObject.layer = Values.LayerValue.UI;
         }
 
         [SerializeField] Transform canvasesParent;

@@ -628,7 +628,7 @@ namespace Evlemex.OccupyMars.Minimap
         // only until the next cast.
         int hits = Physics.RaycastNonAlloc(
               baseMapCamera.Camera.ViewportToWorldPoint(new Vector3(pixelUV.x, pixelUV.y, 6)),
-              Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 3000f, 1 << 8);
+              Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 3000f, 1 << Values.LayerValue.MINIMAP);
 
         // An existing pin under the cursor takes priority. Its menu opens and no new pin is made.
         for (int i = 0; i < hits; i++)
@@ -717,7 +717,7 @@ namespace Evlemex.OccupyMars.Minimap
     {
         int hits = Physics.RaycastNonAlloc(
               baseMapCamera.Camera.ViewportToWorldPoint(new Vector3(pixelUV.x, pixelUV.y, 6)),
-              Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 3000f, 1 << 8);
+              Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 3000f, 1 << Values.LayerValue.MINIMAP);
 
         for (int i = 0; i < hits; i++)
         {
@@ -742,7 +742,7 @@ namespace Evlemex.OccupyMars.Minimap
     {
         int hits = Physics.RaycastNonAlloc(
               baseMapCamera.Camera.ViewportToWorldPoint(new Vector3(pixelUV.x, pixelUV.y, 6)),
-              Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 3000f, 1 << 8);
+              Vector3.down, GameControllerSecond.MemoryBuffer.RaycastHit, 3000f, 1 << Values.LayerValue.MINIMAP);
 
         for (int i = 0; i < hits; i++)
         {

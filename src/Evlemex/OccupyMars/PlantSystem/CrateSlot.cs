@@ -1,5 +1,6 @@
 using UltimateSurvival;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -29,13 +30,13 @@ namespace Evlemex.OccupyMars.PlantSystem
         {
             // Layer 10 is set only on the plant, its children and their children. Deeper levels
             // keep their layer.
-            currentPlant.gameObject.layer = 10;
+            currentPlant.gameObject.layer = Values.LayerValue.FIRST_PERSON;
             for (int i = 0; i < currentPlant.transform.childCount; i++)
             {
-                currentPlant.transform.GetChild(i).gameObject.layer = 10;
+                currentPlant.transform.GetChild(i).gameObject.layer = Values.LayerValue.FIRST_PERSON;
                 for (int j = 0; j < currentPlant.transform.GetChild(i).childCount; j++)
                 {
-                    currentPlant.transform.GetChild(i).GetChild(j).gameObject.layer = 10;
+                    currentPlant.transform.GetChild(i).GetChild(j).gameObject.layer = Values.LayerValue.FIRST_PERSON;
                 }
 
             }

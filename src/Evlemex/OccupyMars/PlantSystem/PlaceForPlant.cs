@@ -2,6 +2,7 @@ using UltimateSurvival;
 using UnityEngine;
 using Evlemex.OccupyMars.Sounds;
 using Evlemex.OccupyMars.UI.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 namespace Evlemex.OccupyMars.PlantSystem
 {
     public class PlaceForPlant : InteractableObject, ISurfaceSound
@@ -547,13 +548,13 @@ namespace Evlemex.OccupyMars.PlantSystem
             // Layer 0 is applied to the plant and two levels of children; deeper descendants keep
             // their layer.
             plantfromCrate.enabled = true;
-            plantfromCrate.gameObject.layer = 0;
+            plantfromCrate.gameObject.layer = Values.LayerValue.DEFAULT;
             for (int i = 0; i < plantfromCrate.transform.childCount; i++)
             {
-                plantfromCrate.transform.GetChild(i).gameObject.layer = 0;
+                plantfromCrate.transform.GetChild(i).gameObject.layer = Values.LayerValue.DEFAULT;
                 for (int j = 0; j < plantfromCrate.transform.GetChild(i).childCount; j++)
                 {
-                    plantfromCrate.transform.GetChild(i).GetChild(j).gameObject.layer = 0;
+                    plantfromCrate.transform.GetChild(i).GetChild(j).gameObject.layer = Values.LayerValue.DEFAULT;
                 }
             }
             plantfromCrate.parentPlace = this;

@@ -5,6 +5,7 @@ using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Buildings.BatteryRack
 {
@@ -77,7 +78,7 @@ namespace Evlemex.OccupyMars.Buildings.BatteryRack
 
             // Only layer 0 (Default) is queried, so sockets on other layers are never blocked.
             LayerMask mask = new LayerMask();
-            mask |= (1 << 0);
+            mask |= (1 << Values.LayerValue.DEFAULT);
             // OverlapBox takes half extents, hence the division by 2. For example, a boundsSize of
             // (0.4, 0.2, 0.3) gives (0.2, 0.1, 0.15). The centre offset is scaled by the
             // transform, but the size is not. Trigger colliders count. Results go into a shared

@@ -5,6 +5,7 @@ using Evlemex.OccupyMars.Minimap;
 using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 using Evlemex.OccupyMars.UI.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
     public class BatteryContainer : PowerContainer {
@@ -94,10 +95,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
         public override float GetValuePer10MinNow() {
             // A tenth of an hour is treated as the hourly output divided by 6, capped at 2000
             // (12000 / 6). It never exceeds the charge held before the update.
-            return Mathf.Min(currentAcumulatedPowerBeforeUpdate, Mathf.Min(2000, valuePowerOut / 6f));
+            return Mathf.Min(currentAcumulatedPowerBeforeUpdate, Mathf.Min(Values.ElecSubsValue.MAX_SPEED_PER_10MIN_BATTERY, valuePowerOut / 6f));
         }
         public override float GetValuePerHourNow() {
-            return Mathf.Min(currentAcumulatedPowerBeforeUpdate, Mathf.Min(12000, valuePowerOut));
+            return Mathf.Min(currentAcumulatedPowerBeforeUpdate, Mathf.Min(Values.ElecSubsValue.MAX_SPEED_PER_HOUR_BATTERY, valuePowerOut));
         }
         public override void setActualStore(float value) {
             currentAcumulatedPower = value;
@@ -126,7 +127,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
         public override void onBuildComplete() {
             // Each finished segment adds 270 to the basic capacity. 500 + 270 = 770, and with a
             // multiplier of 2 that gives 1540.
-            maxAcumulatedPowerBasic += 270f;
+            maxAcumulatedPowerBasic += Values.ElecSubsValue.BATTERY_OUTDOOR_UPGRADE_CAPACITY;
             maxAcumulatedPower = maxAcumulatedPowerBasic * MonoSingleton<GameControllerSecond>.Instance.featureElectricity.BatteryStorageMultiplayer;
             panelSwitch.setTextOnPanel();
             BuildingPiece BP = GetComponent<BuildingPiece>();
@@ -224,7 +225,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
                                 temporaryUpgradeBuildingPiece = allBP[k];
                             } else {
                                 //additional power 
-                                maxAcumulatedPowerBasic += 270f;
+                                maxAcumulatedPowerBasic += Values.ElecSubsValue.BATTERY_OUTDOOR_UPGRADE_CAPACITY;
                                 maxAcumulatedPower = maxAcumulatedPowerBasic * MonoSingleton<GameControllerSecond>.Instance.featureElectricity.BatteryStorageMultiplayer;
                                 panelSwitch.setTextOnPanel();
 
@@ -333,7 +334,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
         }
 
         private void FindAccumulatedPower() {
-            maxAcumulatedPowerBasic -= 270f;
+            maxAcumulatedPowerBasic -= Values.ElecSubsValue.BATTERY_OUTDOOR_UPGRADE_CAPACITY;
             maxAcumulatedPower = maxAcumulatedPowerBasic * MonoSingleton<GameControllerSecond>.Instance.featureElectricity.BatteryStorageMultiplayer;
         }
 

@@ -8,6 +8,7 @@ using UltimateSurvivalMod;
 using UnityEngine;
 
 using HubDir = Evlemex.OccupyMars.ElecSubsSystem.BaseHubManager<Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterDragCable, Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterHubManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterContainer>.ElecSubsUnitInOut.InOrOut;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 {
@@ -692,7 +693,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 return GetValuePerHourNow() /
                        6;
             // Jeżeli producent nie wystawia magazynu to minimal consume wynosi 1000l żeby animacje się odpalały prawidłowo i hub nie psuł się przy unplugowaniu kabli
-            return Mathf.Min(getActualStoreBeforeUpdate(), 1000);
+            return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE);
         }
 
         public override float GetValuePer10MinDay()
@@ -701,7 +702,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 return GetValuePerHourDay() /
                        6;
             // Jeżeli producent nie wystawia magazynu to minimal consume wynosi 1000l żeby animacje się odpalały prawidłowo i hub nie psuł się przy unplugowaniu kabli
-            return Mathf.Min(getActualStoreBeforeUpdate(), 1000);
+            return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE);
         }
 
         public override float GetValuePer10MinNight()
@@ -710,7 +711,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 return GetValuePerHourNight() /
                        6;
             // Jeżeli producent nie wystawia magazynu to minimal consume wynosi 1000l żeby animacje się odpalały prawidłowo i hub nie psuł się przy unplugowaniu kabli
-            return Mathf.Min(getActualStoreBeforeUpdate(), 1000);
+            return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE);
         }
 
         public override float GetValuePerHourNow()
@@ -718,21 +719,21 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             if (canConsuming())
                 return valuePerHour;
             // Hourly cap for non-consumers is 6000, six ticks of the 1000 cap used per 10 minutes.
-            return Mathf.Min(getActualStoreBeforeUpdate(), 6000);
+            return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_HOUR_WATER_DEVICE);
         }
 
         public override float GetValuePerHourDay()
         {
             if (canConsuming())
                 return valuePerHour;
-            return Mathf.Min(getActualStoreBeforeUpdate(), 6000);
+            return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_HOUR_WATER_DEVICE);
         }
 
         public override float GetValuePerHourNight()
         {
             if (canConsuming())
                 return valuePerHourNight;
-            return Mathf.Min(getActualStoreBeforeUpdate(), 6000);
+            return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_HOUR_WATER_DEVICE);
         }
 
         public override bool isComboHub()

@@ -7,6 +7,7 @@ using UltimateSurvival;
 using UnityEngine;
 using StoreDevices = Evlemex.OccupyMars.ElecSubsSystem.BaseElecSubsManager<Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterDragCable, Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterHubManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterContainer>.StoreDevices;
 using HubDir = Evlemex.OccupyMars.ElecSubsSystem.BaseHubManager<Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterDragCable, Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterHubManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterContainer>.ElecSubsUnitInOut.InOrOut;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 {
@@ -437,7 +438,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 			}
 			else
 			{
-				return Mathf.Min(getActualStoreBeforeUpdate(), 1000);
+				return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE);
 			}
 		}
 
@@ -449,7 +450,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 			}
 			else
 			{
-				return Mathf.Min(getActualStoreBeforeUpdate(), 1000);
+				return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE);
 			}
 		}
 
@@ -461,7 +462,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 			}
 			else
 			{
-				return Mathf.Min(getActualStoreBeforeUpdate(), 1000);
+				return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE);
 			}
 		}
 
@@ -473,7 +474,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 			}
 			else
 			{
-				return Mathf.Min(getActualStoreBeforeUpdate(), 1000 * 6);
+				return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE * 6);
 			}
 		}
 
@@ -485,7 +486,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 			}
 			else
 			{
-				return Mathf.Min(getActualStoreBeforeUpdate(), 1000 * 6);
+				return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE * 6);
 			}
 		}
 
@@ -497,7 +498,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 			}
 			else
 			{
-				return Mathf.Min(getActualStoreBeforeUpdate(), 1000 * 6);
+				return Mathf.Min(getActualStoreBeforeUpdate(), Values.ElecSubsValue.MAX_SPEED_PER_10MIN_WATER_DEVICE * 6);
 			}
 		}
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -47,7 +48,7 @@ namespace WBench
             burningParticlesMain = burningParticles.main;
             // 78 lies inside the 40–100 range of CalculateTemperature. UIBurnerChemlab hard-codes
             // the same 78.
-            targetTemperature = 78f;
+            targetTemperature = Values.ChemlabValues.BURNER_TARGET_TEMPERATURE;
         }
     
         public override void OnInteraction(ChemlabTable controller)

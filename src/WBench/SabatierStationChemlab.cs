@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using static WBench.WorkbenchEnums;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -37,8 +38,8 @@ namespace WBench
 		/// A reaction starts only when the rounded current values equal its pair exactly, e.g. 400
 		/// and 1000 for Sabatier. The start values 350 and 1000 match neither pair.
 		/// </summary>
-		private const float requiredTemperatureSabatier = 400f, requiredPressureSabatier = 1000f;
-		private const float requiredTemperatureAlcohol = 50f, requiredPressureAlcohol = 1100f;
+		private const float requiredTemperatureSabatier = Values.ChemlabValues.SABATIER_REQUIRED_TEMPERATURE, requiredPressureSabatier = Values.ChemlabValues.SABATIER_REQUIRED_PRESSURE;
+		private const float requiredTemperatureAlcohol = Values.ChemlabValues.ALCOHOL_REQUIRED_TEMPERATURE, requiredPressureAlcohol = Values.ChemlabValues.ALCOHOL_REQUIRED_PRESSURE;
 		private bool exploded;
 		private float targetTemperature, targetPressure;
 		private float currentTemperature, currentPressure;

@@ -2,6 +2,7 @@ using UnityEngine;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine.UI;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -42,7 +43,7 @@ namespace WBench
 
             if(value > 0)
             {
-                lowerIndicator.fillAmount = Mathf.Lerp(0f, 1f, (currentTemperature - 78f) /22f);
+                lowerIndicator.fillAmount = Mathf.Lerp(0f, 1f, (currentTemperature - Values.ChemlabValues.BURNER_TARGET_TEMPERATURE) /22f);
                 higherIndicator.fillAmount = 0f;
                 return;
             }            

@@ -491,7 +491,7 @@ public class AirCompressorTool : FPTool
 	{
 		// The step scales inversely with max HP. For example, 350 HP gives 0.1 per tick, and 700
 		// HP gives 0.05.
-		_buildingMaterialChanger.CleanAll(350f / _buildingMaterialChanger.GetResourceSourceMaxHP() * 0.1f);
+		_buildingMaterialChanger.CleanAll(Values.ToolsValue.AIR_COMPRESSOR_RESOURCES_SOURCE_MAXHP_FOR_CLEANING_STEP / _buildingMaterialChanger.GetResourceSourceMaxHP() * Values.ToolsValue.AIR_COMPRESSOR_CLEANING_STEP);
 		if (_buildingMaterialChanger.BiggestDirtVlalue <= 0f)
 		{
 			UltimateSurvival.MonoSingleton<ProgressPanel>.Instance.hide();
@@ -505,7 +505,7 @@ public class AirCompressorTool : FPTool
 	{
 		// Same scaling with 374. A 374 HP building loses 0.1 dirt per tick, and DirtLevel is
 		// forced to exactly 0 once it goes to or below 0.
-		_buildingToClear.DirtLevel -= 374f / _buildingToClear.m_MaxHealth * 0.1f;
+		_buildingToClear.DirtLevel -= Values.ToolsValue.AIR_COMPRESSOR_BUILDING_MAXHP_FOR_CLEANING_STEP / _buildingToClear.m_MaxHealth * Values.ToolsValue.AIR_COMPRESSOR_CLEANING_STEP;
 		UltimateSurvival.MonoSingleton<ProgressPanel>.Instance.fillImage(_buildingToClear.DirtLevel);
 		if (_buildingToClear.DirtLevel <= 0f)
 		{
@@ -532,7 +532,7 @@ public class AirCompressorTool : FPTool
 		if (Time.time > _nextActionTime + cleaningFrequency)
 		{
 			_nextActionTime = Time.time;
-			_currentBottleValue.Current -= 1f;
+			_currentBottleValue.Current -= Values.ToolsValue.AIR_COMPRESSOR_BOTTLE_USAGE_FOR_CLEANING_STEP;
 			if (_currentBottleValue.Current < 0f)
 			{
 				_currentBottleValue.Current = 0f;

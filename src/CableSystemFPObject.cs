@@ -5,6 +5,7 @@ using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// First-person cable tool. Drawing it takes 15 cable and spawns a placed cable whose end the
@@ -124,7 +125,7 @@ public class CableSystemFPObject : FPObject, IFpObjectStateEvents
             }
             
             // Spawns 2 m above and 1.65 m behind the player, facing the player's heading.
-            GameObject cable = Instantiate(cablePrefab, GameController.LocalPlayer.transform.position + new Vector3(0f, 2f, 0f) + GameController.LocalPlayer.transform.forward * -1.65f, GameController.LocalPlayer.transform.rotation);
+            GameObject cable = Instantiate(cablePrefab, GameController.LocalPlayer.transform.position + new Vector3(0f, 2f, 0f) + GameController.LocalPlayer.transform.forward * Values.CableSystemValue.DRAW_CABLE_PLAYER_BACKWARD_SHIFT, GameController.LocalPlayer.transform.rotation);
             
             BuildingCable _cable = cable.GetComponent<BuildingCable>();
             // Placed at once, then its inside end is handed to the player to drag.

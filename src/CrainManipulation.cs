@@ -1125,7 +1125,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 	{
 		if (this.tempObjToParent && Vector3.Distance(this.tempObjToParentLastPosition, this.tempObjToParent.transform.position) < 0.1f && Vector3.Distance(this.tempRoverToParentLastPosition, this.vehicleCont.transform.position) < 0.1f)
 		{
-			if (this.tempObjToParent.GetComponent<Rigidbody>().mass <= 1.6E+16f)
+			if (this.tempObjToParent.GetComponent<Rigidbody>().mass <= Evlemex.OccupyMars.Utils.Keys.Values.RoverValue.MAX_ROCK_MASS_TO_GRAB)
 			{
 				Collider collider = this.tempObjToParent.GetComponent<Collider>();
 				if (!collider)
@@ -1418,7 +1418,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 			{
 				PlayerInputHandler.restoreDelegate();
 				// Objects over the mass limit are dropped when leaving crane mode.
-				if (this.objToParnt && this.objToParnt.GetComponent<Rigidbody>().mass > 1.6E+16f)
+				if (this.objToParnt && this.objToParnt.GetComponent<Rigidbody>().mass > Evlemex.OccupyMars.Utils.Keys.Values.RoverValue.MAX_ROCK_MASS_TO_GRAB)
 				{
 					this.ForceReleaseObject();
 				}
@@ -1524,7 +1524,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 		if (this.objToParnt != null)
 		{
 			Rigidbody heldBody = this.objToParnt.GetComponent<Rigidbody>();
-			if (heldBody.mass <= 1.6E+16f)
+			if (heldBody.mass <= Evlemex.OccupyMars.Utils.Keys.Values.RoverValue.MAX_ROCK_MASS_TO_GRAB)
 			{
 				foreach (Collider jawCollider in this.Point0.ignoringCollidersList)
 				{
@@ -1558,7 +1558,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 					this.objToParnt.GetComponent<RockStats>().stopCorFreezeCoroutine();
 					heldBody.isKinematic = true;
 					heldBody.constraints = (RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ);
-					if (heldBody.mass > 1.6E+16f)
+					if (heldBody.mass > Evlemex.OccupyMars.Utils.Keys.Values.RoverValue.MAX_ROCK_MASS_TO_GRAB)
 					{
 						MonoSingleton<CrainManipulation>.Instance.tooManyWieght = true;
 					}
@@ -1678,7 +1678,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 	{
 		if (this.CanUse)
 		{
-			if (this.objToParnt && this.objToParnt.GetComponent<Rigidbody>().mass > 1.6E+16f)
+			if (this.objToParnt && this.objToParnt.GetComponent<Rigidbody>().mass > Evlemex.OccupyMars.Utils.Keys.Values.RoverValue.MAX_ROCK_MASS_TO_GRAB)
 			{
 				this.ForceReleaseObject();
 			}
@@ -1784,7 +1784,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 							this.canAutmoaticGrab = false;
 							return;
 						}
-						if (rockBody.mass > 1.6E+16f)
+						if (rockBody.mass > Evlemex.OccupyMars.Utils.Keys.Values.RoverValue.MAX_ROCK_MASS_TO_GRAB)
 						{
 							projector.material.SetColor("_CrossColor", Color.red);
 							this.canAutmoaticGrab = false;
@@ -1959,7 +1959,7 @@ public class CrainManipulation : MonoSingleton<CrainManipulation>, IAutomaticMov
 						return;
 					}
 					RockDestroyerBigRock bigRock = touchedBody.GetComponent<RockDestroyerBigRock>();
-					if (touchedBody.mass > 1.6E+16f || (bigRock != null && !bigRock.special))
+					if (touchedBody.mass > Evlemex.OccupyMars.Utils.Keys.Values.RoverValue.MAX_ROCK_MASS_TO_GRAB || (bigRock != null && !bigRock.special))
 					{
 						break;
 					}

@@ -14,6 +14,7 @@ using UnityStandardAssets.Vehicles.Car;
 using UltimateSurvival.GUISystem;
 using static UltimateSurvivalMod.GameControllerSecond;
 using FloatProperty = UltimateSurvival.ItemProperty.Float;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Singleton that consumes air each game-time tick from the backpack, a vehicle or area device, or
@@ -92,7 +93,7 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
         DataManager.OnNewGame += OnNewGameParameters;
         if (DataManager.Instance.GetMode() == GameMode.Campaign)
         {
-            currentOxygenUsage = 2.083f;
+            currentOxygenUsage = Values.ElecSubsValue.PLAYER_OXYGEN_USAGE_FOR_10MIN;
         }
         else
         {
@@ -348,7 +349,7 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
                 }
                 if (reserveTimeOver)
                 {
-                    GetComponent<PlayerVitals>().PauseHealthRegen(20.1f);
+                    GetComponent<PlayerVitals>().PauseHealthRegen(Values.PlayerValue.HEALTH_PAUSE_TIME);
                     // Damage scales with the uncovered share of the demand, measured against the
                     // demand before the sleep halving. Example: demand 2.0, sleeping gives 1.0; if
                     // all 1.0 goes unmet the ratio is 0.5, so 5 damage becomes 2.5.

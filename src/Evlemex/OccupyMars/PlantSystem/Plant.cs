@@ -8,6 +8,7 @@ using UltimateSurvival.CameraSystem;
 using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -478,9 +479,9 @@ namespace Evlemex.OccupyMars.PlantSystem
                     // by a quarter, to 1.2.
                     plantGrow += plantGrow * speedBonus;
                     if (!Mathf.Approximately(parentPlace.parentPlantsContainer.maxGrowStatus, growStatusFloatRange.Max))
-                        plantGrow -= plantGrow * 0.25f;
-                    else if (plantConditions >= 0.9f)
-                        grainBonus = Mathf.Clamp(grainBonus + plantGrow / 250f, 0, 0.5f);
+                        plantGrow -= plantGrow * Values.GreenHouseValue.BAD_DEVICE_MINUS_PLANT_GROW;
+                    else if (plantConditions >= Values.GreenHouseValue.PLANT_CONDITION_TO_GRAIN_BONUS)
+                        grainBonus = Mathf.Clamp(grainBonus + plantGrow / Values.GreenHouseValue.GRAIN_BONUS_PARAMETER, 0, Values.GreenHouseValue.GRAIN_BONUS_MAX);
 
                     return grow(UpperClamp(plantGrow + clampCurrentGrow, maxGrowStatus));
                 }

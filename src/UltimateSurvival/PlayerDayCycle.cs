@@ -522,7 +522,7 @@ namespace UltimateSurvival
 
 						// Increments of 1 past 96 always fall back to 96, so the stored value
 						// never exceeds 16 hours.
-						if(hoursAwake/6 > 16)
+						if(hoursAwake/6 > Evlemex.OccupyMars.Utils.Keys.Values.SleepValues.HOURS_TO_SLEEP_DEPRIVATION)
                         {
 							hoursAwake = 96;
                         }
@@ -537,7 +537,7 @@ namespace UltimateSurvival
 								float forcefulness = (Normalize(player.Hunger.Get(), 100, ParametersImprotance.hungerImportance, true) +
 									 Normalize(player.Thirst.Get(), 100, ParametersImprotance.thirstImportance, true) +
 									 Normalize(oxygenUsage.GetCurrentOxygenValue(), 100, ParametersImprotance.oxygenImportance, true) +
-									 Normalize(hoursAwake/6, 16, ParametersImprotance.hoursAwakeImportance, false)) /
+									 Normalize(hoursAwake/6, Evlemex.OccupyMars.Utils.Keys.Values.SleepValues.HOURS_TO_SLEEP_DEPRIVATION, ParametersImprotance.hoursAwakeImportance, false)) /
 									ParametersImprotance.importancesSummary;
 								// The floor of 0.06 keeps the stamina computed on waking above
 								// zero.
@@ -547,7 +547,7 @@ namespace UltimateSurvival
 						// The tired threshold is (16 - h) / 16 < 0.15, i.e. more than 13.6 hours,
 						// reached at 82 ticks. isTired makes the alerts fire once on entry and
 						// clear once on exit.
-						if ((16 - hoursAwake/6) / 16 < 0.15f)
+						if ((Evlemex.OccupyMars.Utils.Keys.Values.SleepValues.HOURS_TO_SLEEP_DEPRIVATION - hoursAwake/6) / Evlemex.OccupyMars.Utils.Keys.Values.SleepValues.HOURS_TO_SLEEP_DEPRIVATION < 0.15f)
 						{
 							if (!isTired)
 							{

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -31,7 +32,7 @@ namespace WBench
         {
             // Step per press: 25 for temperature and 100 for pressure. knobType is serialized, so
             // it is already set in Awake.
-            changeValue = knobType == ChemlabEnums.KnobType.Temperature ? 25f : 100f;
+            changeValue = knobType == ChemlabEnums.KnobType.Temperature ? Values.ChemlabValues.KNOB_TEMPERATURE_CHANGE_VALUE : Values.ChemlabValues.KNOB_PRESSURE_CHANGE_VALUE;
         }
 
         /// <summary>

@@ -344,7 +344,7 @@ public class AntennaController : InteractableObject
             currentTravelTime += 10;
             // Example: TravelTime 60 after three ticks gives fill 30/60 = 0.5 and text "50".
             flightProgress.fillAmount = currentTravelTime / (float)TravelTime;
-            progressValue.text = ((float)(currentTravelTime * 100) / (float)TravelTime).ToString("0.");
+            progressValue.text = (currentTravelTime * 100 / (float)TravelTime).ToString("0.");
         }
         else if (currentWaitingTime < WaitingForLandingTime)
         {

@@ -81,7 +81,7 @@ public class AuraVolumeTimeChanger : MonoBehaviour
 
             // Minutes as a fraction of the hour, e.g. 45 min gives 0.75, so progress moves within
             // an hour.
-            float uniormWorldTime = (float)uniStormSystem.Minute / 60f;
+            float uniormWorldTime = uniStormSystem.Minute / 60f;
 
             // Windows are applied in list order and a later match overwrites an earlier one. The
             // falling loop runs second, so it wins over any overlapping growing window.

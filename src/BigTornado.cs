@@ -239,7 +239,7 @@ public class BigTornado : MonoBehaviour, IWeather
             // area, or inside one that is weather-susceptible or an outpost.
             if ((int)GameControllerSecond.Instance.PlayerState1 == 0 && !GameControllerSecond.Instance.WeatherSafe  && (!GameControllerSecond.Instance.InsideAreaController.PlayerInArea() || GameControllerSecond.Instance.InsideAreaController.CurrentArea.SusceptibleToWeatherEffects() || (bool)GameControllerSecond.Instance.InsideAreaController.CurrentArea.GetComponent<OutpostInsideArea>()))
             {
-                if ((UnityEngine.Object)GameControllerSecond.MasterChangePanel != (UnityEngine.Object)null)
+                if (GameControllerSecond.MasterChangePanel != null)
                 {
                     // This return ends Update for the frame, so no push builds up while the menus
                     // are open.
@@ -479,13 +479,13 @@ public class BigTornado : MonoBehaviour, IWeather
         else
         {
             // The root rate is 200 / (5 − level): 40 at level 0 and 100 at level 3.
-            this.particleGo.transform.GetComponent<ParticleSystem>().emissionRate = (int)(200 / (num1 + 1));
+            this.particleGo.transform.GetComponent<ParticleSystem>().emissionRate = 200 / (num1 + 1);
             for (int i = 0; i < this.particleGo.transform.childCount; i++)
             {
                 int j = this.remap(i, 0, 4, 4, 0);
                 // At level 0, child 0 gets 50 and child 4 gets 10; higher levels add 10 per step.
                 int num2 = 10 * (j + 1 + num);
-                this.particleGo.transform.GetChild(i).transform.GetComponent<ParticleSystem>().emissionRate = (int)num2;
+                this.particleGo.transform.GetChild(i).transform.GetComponent<ParticleSystem>().emissionRate = num2;
             }
         }
         // Toggling restarts the particle systems with the new rates and leaves them active.

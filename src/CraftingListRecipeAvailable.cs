@@ -143,7 +143,7 @@ public class CraftingListRecipeAvailable : CraftingList
         if (viewportChange)
         {
             // counter includes slots hidden below. Example: 10 recipes at 3 per row gives 4 rows.
-            int numOfRowCounts = Mathf.CeilToInt((float)counter / (float)viewportItemInRow);
+            int numOfRowCounts = Mathf.CeilToInt(counter / (float)viewportItemInRow);
 
             // At viewportMaxRow rows or more, the viewport takes full height. Fewer rows shrink it
             // and shift it by half the unused height to stay centred. Example: height 800, 8 max

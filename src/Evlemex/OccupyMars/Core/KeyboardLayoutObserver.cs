@@ -57,7 +57,7 @@ namespace Evlemex.OccupyMars.Core
                 // The low 16 bits of the layout handle hold the language id, e.g. 0x04090409 &
                 // 0xffff = 0x0409 = 1033. A zero id falls back to DEFAULT, and so does any
                 // exception, such as user32.dll being unavailable.
-                int layoutId = (int)GetKeyboardLayout(GetWindowThreadProcessId(GetForegroundWindow(), IntPtr.Zero)).ToInt32() & 0xffff;
+                int layoutId = GetKeyboardLayout(GetWindowThreadProcessId(GetForegroundWindow(), IntPtr.Zero)).ToInt32() & 0xffff;
                 if (layoutId == 0)
                 {
                     layoutId = KeyboardLayoutConstraints.DEFAULT;

@@ -240,8 +240,8 @@ namespace Evlemex.OccupyMars.PlantSystem
 		/// </summary>
 		public virtual void plantRemoved(Plant plant)
 		{
-			allWaterNeed -= allWaterNeed / (float)plantsCount;
-			allNitrogenNeed -= allNitrogenNeed / (float)plantsCount;
+			allWaterNeed -= allWaterNeed / plantsCount;
+			allNitrogenNeed -= allNitrogenNeed / plantsCount;
 			plantsCount--;
 			if (plantsCount <= 0)
 			{
@@ -316,8 +316,8 @@ namespace Evlemex.OccupyMars.PlantSystem
 			{
 				// Adds one share before the count goes up. With 2 plants and need 8, the share is
 				// 4 and the total becomes 12.
-				allWaterNeed += allWaterNeed / (float)plantsCount;
-				allNitrogenNeed += allNitrogenNeed / (float)plantsCount;
+				allWaterNeed += allWaterNeed / plantsCount;
+				allNitrogenNeed += allNitrogenNeed / plantsCount;
 			}
 			plantController.PieceParameters.AddInteriorObject(plant);
 			plantsCount++;

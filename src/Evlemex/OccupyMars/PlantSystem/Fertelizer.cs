@@ -216,11 +216,11 @@ namespace Evlemex.OccupyMars.PlantSystem
             {
                 if (item.CurrentItem.HasProperty("GHWaste"))
                 {
-                    tmpNitrogen += (float)item.CurrentItem.CurrentInStack * (float)item.CurrentItem.GetPropertyValue("GHWaste").Float.Current;
+                    tmpNitrogen += item.CurrentItem.CurrentInStack * item.CurrentItem.GetPropertyValue("GHWaste").Float.Current;
                 }
                 if (item.CurrentItem.HasProperty("GHWasteEarth"))
                 {
-                    tmpEarth += (float)item.CurrentItem.CurrentInStack * (float)item.CurrentItem.GetPropertyValue("GHWasteEarth").Float.Current;
+                    tmpEarth += item.CurrentItem.CurrentInStack * item.CurrentItem.GetPropertyValue("GHWasteEarth").Float.Current;
                 }
             }
         }

@@ -72,7 +72,7 @@ namespace Evlemex.OccupyMars.PlantSystem
             // The floor height interpolates between minEarthPosition and maxEarthPosition by
             // terrain soil fraction. Example: level 9 of 18 puts it halfway.
             floor.localPosition = new Vector3(floor.localPosition.x, 
-                minEarthPosition + ((maxEarthPosition - minEarthPosition) * ((float)GetActualTerrainSoilLevel() / (float)GetMaxTerrainSoilLevel())), 
+                minEarthPosition + ((maxEarthPosition - minEarthPosition) * (GetActualTerrainSoilLevel() / (float)GetMaxTerrainSoilLevel())), 
                 floor.localPosition.z);
         }
 

@@ -133,7 +133,7 @@ namespace Evlemex.OccupyMars.PlantSystem
             {
                 tmpFloat = 1000f;
             }
-                modifyTargetValue(tmpFloat, (BasePlantsContainer)GH.fields[activeSegmentIndex]);
+                modifyTargetValue(tmpFloat, GH.fields[activeSegmentIndex]);
         }
 
         public override void modifyToNeedValue()
@@ -143,7 +143,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                 modifyTargetValue(GH.fields[activeSegmentIndex].allSoilNeed);
                 return;
             }
-            modifyToNeedValue((BasePlantsContainer)GH.fields[activeSegmentIndex]);
+            modifyToNeedValue(GH.fields[activeSegmentIndex]);
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                 }
                 return;
             }
-            modifyTargetValue(value, (BasePlantsContainer)GH.fields[activeSegmentIndex]);
+            modifyTargetValue(value, GH.fields[activeSegmentIndex]);
         }
 
         public override void modifyPlusMinus(float value)
@@ -194,7 +194,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                 modifyTargetValue(tmp);
                 return;
             }
-            modifyPlusMinus(value, (BasePlantsContainer)GH.fields[activeSegmentIndex]);
+            modifyPlusMinus(value, GH.fields[activeSegmentIndex]);
         }
 
         public override void onScreenLook()

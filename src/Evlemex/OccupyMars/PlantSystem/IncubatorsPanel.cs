@@ -72,22 +72,22 @@ namespace Evlemex.OccupyMars.PlantSystem
             {
                 tmpFloat = 1000f;
             }
-            modifyTargetValue(tmpFloat, (BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+            modifyTargetValue(tmpFloat, GH.incubators[activeSegmentIndex]);
         }
 
         public override void modifyToNeedValue()
         {
-            modifyToNeedValue((BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+            modifyToNeedValue(GH.incubators[activeSegmentIndex]);
         }
 
         public override void modifyTargetValue(float value)
         {
-            modifyTargetValue(value, (BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+            modifyTargetValue(value, GH.incubators[activeSegmentIndex]);
         }
 
         public override void modifyPlusMinus(float value)
         {
-            modifyPlusMinus(value, (BasePlantsContainer)GH.incubators[activeSegmentIndex]);
+            modifyPlusMinus(value, GH.incubators[activeSegmentIndex]);
         }
 
         public override void onScreenLook()

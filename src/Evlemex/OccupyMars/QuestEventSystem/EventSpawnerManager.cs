@@ -58,7 +58,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
         {
             if (ES2.Exists("GameData?tag=EventSpawnerManager"))
             {
-                EventSpawnerManagerES2 data = (EventSpawnerManagerES2)ES2.Load<EventSpawnerManagerES2>("GameData?tag=EventSpawnerManager");
+                EventSpawnerManagerES2 data = ES2.Load<EventSpawnerManagerES2>("GameData?tag=EventSpawnerManager");
 
                 for (int i = 0; i < data.eventWaitingToSpawn.Length; i++)
                 {

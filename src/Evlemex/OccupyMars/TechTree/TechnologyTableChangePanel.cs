@@ -458,7 +458,7 @@ namespace Evlemex.OccupyMars.TechTree
                 return;
             ItemProperty.Float energyFloat = currentPendrive.GetPropertyValue("Durability").Float;
             // Fill shows the fraction consumed, so a durability of 25 out of 100 fills 0.75.
-            progressBar.fillAmount = 1 - (energyFloat.Current / (float)energyFloat.Default);
+            progressBar.fillAmount = 1 - (energyFloat.Current / energyFloat.Default);
         }
 
         private void AddNewPendrivesInfo(SavableItem pendrive)

@@ -231,7 +231,7 @@ public class FeedbackManager: MonoBehaviour {
             this.submitTimeoutDateTime = DateTime.Now;
             // Deadline is now plus steamApiTimeout, so with the default 60 a submit started at
             // time t expires at t + 60 s.
-            this.submitTimeoutDateTime = this.submitTimeoutDateTime.AddSeconds((double) this.steamApiTimeout);
+            this.submitTimeoutDateTime = this.submitTimeoutDateTime.AddSeconds(this.steamApiTimeout);
             
             // Trigger some event to gather some data.
             this.triggerSetOtherDataEvent();

@@ -50,8 +50,8 @@ public class OlympusLoader : MonoBehaviour
         }
         catch (Exception ex)
         {
-            Debug.LogError((object) ("Exception caught: " + ex.Message));
-            Debug.LogError((object) ("Stack Trace: " + ex.StackTrace));
+            Debug.LogError("Exception caught: " + ex.Message);
+            Debug.LogError("Stack Trace: " + ex.StackTrace);
         }
     }
 
@@ -72,8 +72,8 @@ public class OlympusLoader : MonoBehaviour
         }
         catch (Exception ex)
         {
-            Debug.LogError((object) ("Exception caught: " + ex.Message));
-            Debug.LogError((object) ("Stack Trace: " + ex.StackTrace));
+            Debug.LogError("Exception caught: " + ex.Message);
+            Debug.LogError("Stack Trace: " + ex.StackTrace);
         }
     }
 

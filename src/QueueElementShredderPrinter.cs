@@ -63,7 +63,7 @@ public class QueueElementShredderPrinter : QueueElementCustomDevice
         // counted as 1 in the print event. A name outside these four cases adds no trailer.
         if (m_Result.HasProperty("matUseFullItem")) //czy to jest naczepa na niej jesli tak musze dodac do odpowiednich trailerkow.
         {
-            MonoSingleton<GameEvents>.Instance.CallOnPrint(m_Result.Name, (ulong)1);
+            MonoSingleton<GameEvents>.Instance.CallOnPrint(m_Result.Name, 1);
 
             switch (m_Result.Name)
             {

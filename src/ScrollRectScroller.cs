@@ -29,7 +29,7 @@ public class ScrollRectScroller : MonoBehaviour
     {
         if (this.scrollRect)
         {
-            this.scrollTransform = ((Component)this.scrollRect).transform as RectTransform;
+            this.scrollTransform = this.scrollRect.transform as RectTransform;
         }
     }
 

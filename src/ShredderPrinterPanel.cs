@@ -430,15 +430,15 @@ public class ShredderPrinterPanel : Printer3DPanel
 				// methane are shown as none.
 				if (((ShredderSemiTank)selectedSemiTrailer).substance == SubstanceType.Water)
 				{
-					selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Water).ToUpper() + ": " + ((float)((ShredderSemiTank)selectedSemiTrailer).value).ToString("F1");
+					selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Water).ToUpper() + ": " + ((ShredderSemiTank)selectedSemiTrailer).value.ToString("F1");
 				}
 				else if (((ShredderSemiTank)selectedSemiTrailer).substance == SubstanceType.Oxygen)
 				{
-					selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Oxygen).ToUpper() + ": " + ((float)((ShredderSemiTank)selectedSemiTrailer).value).ToString("F1");
+					selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Oxygen).ToUpper() + ": " + ((ShredderSemiTank)selectedSemiTrailer).value.ToString("F1");
 				}
 				else if (((ShredderSemiTank)selectedSemiTrailer).substance == SubstanceType.Methane)
 				{
-					selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Methane).ToUpper() + ": " + ((float)((ShredderSemiTank)selectedSemiTrailer).value).ToString("F1");
+					selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Methane).ToUpper() + ": " + ((ShredderSemiTank)selectedSemiTrailer).value.ToString("F1");
 				}
 				else
 				{
@@ -478,9 +478,9 @@ public class ShredderPrinterPanel : Printer3DPanel
 					selectedSemiTrailerContentText[i].gameObject.SetActive(false);
 				}
 				// value is read in the order water, oxygen, methane.
-				selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Water).ToUpper() + ": " + ((float)((ShredderSemiTank3In1)selectedSemiTrailer).value[0]).ToString("F1");
-				selectedSemiTrailerContentText[1].text = "- " + Language.Get(KeyTranslation.Oxygen).ToUpper() + ": " + ((float)((ShredderSemiTank3In1)selectedSemiTrailer).value[1]).ToString("F1");
-				selectedSemiTrailerContentText[2].text = "- " + Language.Get(KeyTranslation.Methane).ToUpper() + ": " + ((float)((ShredderSemiTank3In1)selectedSemiTrailer).value[2]).ToString("F1");
+				selectedSemiTrailerContentText[0].text = "- " + Language.Get(KeyTranslation.Water).ToUpper() + ": " + ((ShredderSemiTank3In1)selectedSemiTrailer).value[0].ToString("F1");
+				selectedSemiTrailerContentText[1].text = "- " + Language.Get(KeyTranslation.Oxygen).ToUpper() + ": " + ((ShredderSemiTank3In1)selectedSemiTrailer).value[1].ToString("F1");
+				selectedSemiTrailerContentText[2].text = "- " + Language.Get(KeyTranslation.Methane).ToUpper() + ": " + ((ShredderSemiTank3In1)selectedSemiTrailer).value[2].ToString("F1");
 				break;
 		}
 	}

@@ -79,13 +79,13 @@ namespace TechTree
         {
             // The record is looked up by the enum name of targetVehicle, so statistics must be
             // stored under the same name.
-            currentValue = ((DictionaryListsUlong)dict.GetRecordValue(targetVehicle.ToString())).value;
+            currentValue = dict.GetRecordValue(targetVehicle.ToString()).value;
             return currentValue >= taskRequirement || isCompleted == true;
         }
         public bool CheckRequirement(DictionaryLists<DictionaryListsFloat> dict)
         {
 
-            currentValue = ((DictionaryListsFloat)dict.GetRecordValue(targetVehicle.ToString())).value;
+            currentValue = dict.GetRecordValue(targetVehicle.ToString()).value;
             return currentValue >= taskRequirement || isCompleted == true;
         }
         /// <summary>

@@ -116,18 +116,18 @@ public class AirCompressorTool : FPTool
 		int[] magazineIdsArray = _magazineIdsArray;
 		for (int i = 0; i < magazineIdsArray.Length; i++)
 		{
-			int num = magazineIdsArray[i];
-			if (InventoryController.Instance.mainInventory.HasItem(num) || UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.HasItem(num))
+			int magazineId = magazineIdsArray[i];
+			if (InventoryController.Instance.mainInventory.HasItem(magazineId) || UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.HasItem(magazineId))
 			{
-				List<SavableItem> allItems = InventoryController.Instance.mainInventory.GetAllItems(num);
+				List<SavableItem> allItems = InventoryController.Instance.mainInventory.GetAllItems(magazineId);
 				if (allItems.Count > 0)
 				{
 					_savableItemsList.AddRange(allItems);
 				}
-				List<SavableItem> allItems2 = UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.GetAllItems(num);
-				if (allItems2.Count > 0)
+				List<SavableItem> hotbarItems = UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.GetAllItems(magazineId);
+				if (hotbarItems.Count > 0)
 				{
-					_savableItemsList.AddRange(allItems2);
+					_savableItemsList.AddRange(hotbarItems);
 				}
 			}
 		}
@@ -324,10 +324,10 @@ public class AirCompressorTool : FPTool
 	{
 		// `_moveClicked` stays true while the axis is held, so one press moves the selection one
 		// step. A positive axis steps down.
-		bool flag = false;
+		bool axisHeld = false;
 		if (UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarPlayerMovement.plantsCrateVertical != 0f && _savableItemsList.Count > 0)
 		{
-			flag = true;
+			axisHeld = true;
 			if (!_moveClicked)
 			{
 				if (UltimateSurvivalMod.GameControllerSecond.RewiredInput.inputVarPlayerMovement.plantsCrateVertical > 0f)
@@ -343,7 +343,7 @@ public class AirCompressorTool : FPTool
 			UltimateSurvivalMod.GameControllerSecond.helmetGUI.BuildingRequiredPanel.SetInfo(_magazineInfosList, _currentIndex);
 			UltimateSurvivalMod.GameControllerSecond.helmetGUI.BuildingRequiredPanel.LightUpRequested(2, Color.yellow, 1f);
 		}
-		_moveClicked = flag;
+		_moveClicked = axisHeld;
 	}
 
 	/// <summary>
@@ -597,22 +597,22 @@ public class AirCompressorTool : FPTool
 		// The copy takes the already reduced count. If no slot is free in either container, the
 		// items are dropped at the tool.
 		SavableItem savableItem = new SavableItem(item.ItemData, item.CurrentInStack);
-		InventoryController.Instance.mainInventory.GetFirstEmptySlot(out var result);
-		if (result == -1)
+		InventoryController.Instance.mainInventory.GetFirstEmptySlot(out var emptySlot);
+		if (emptySlot == -1)
 		{
-			UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.GetFirstEmptySlot(out result);
-			if (result == -1)
+			UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.GetFirstEmptySlot(out emptySlot);
+			if (emptySlot == -1)
 			{
 				InventoryController.Instance.dropItemInWorld(base.transform.position, item.ItemData, item.CurrentInStack);
 			}
 			else
 			{
-				UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.TryAddItemTargetSlot(savableItem, result);
+				UltimateSurvivalMod.GameControllerSecond.hotbar.m_HotbarContainer.TryAddItemTargetSlot(savableItem, emptySlot);
 			}
 		}
 		else
 		{
-			InventoryController.Instance.mainInventory.TryAddItemTargetSlot(savableItem, result);
+			InventoryController.Instance.mainInventory.TryAddItemTargetSlot(savableItem, emptySlot);
 		}
 	}
 

@@ -354,12 +354,12 @@ public class AntennaController : InteractableObject
             {
                 MonoSingleton<NotificationController>.Instance.ShowMessage("Rocket with colonists waiting for agree to landing",10, false, InfoPanelManager.MType.Info);
                 SetButton(agreeLanding, true);
-                Mission temp = questController.GetMission(MissionLanding.name);
+                Mission landingMission = questController.GetMission(MissionLanding.name);
                 // MissionLanding may have ended on an earlier flight. The flag is cleared so the
                 // mission can be started again.
-                if (temp.MissionIsEnded)
+                if (landingMission.MissionIsEnded)
                 {
-                    temp.MissionIsEnded = false;
+                    landingMission.MissionIsEnded = false;
                 }
                 questController.StartMission(MissionLanding);
 

@@ -22,31 +22,31 @@ public class BasePlantsContainerES2_V2
 	/// Only occupied places are saved, and each plant keeps its slot index. Example: plants in
 	/// slots 0 and 2 give two entries with positions 0 and 2.
 	/// </summary>
-	public BasePlantsContainerES2_V2(BasePlantsContainer GHBPC)
+	public BasePlantsContainerES2_V2(BasePlantsContainer container)
 	{
-		int num = 0;
-		foreach (PlaceForPlant placesForPlant in GHBPC.PlacesForPlants)
+		int occupiedCount = 0;
+		foreach (PlaceForPlant place in container.PlacesForPlants)
 		{
-			if (placesForPlant.plant != null)
+			if (place.plant != null)
 			{
-				num++;
+				occupiedCount++;
 			}
 		}
-		plants = new PlantES2_V2[num];
-		int num2 = 0;
-		int num3 = 0;
-		foreach (PlaceForPlant placesForPlant2 in GHBPC.PlacesForPlants)
+		plants = new PlantES2_V2[occupiedCount];
+		int slotIndex = 0;
+		int plantIndex = 0;
+		foreach (PlaceForPlant place in container.PlacesForPlants)
 		{
-			if (placesForPlant2.plant != null)
+			if (place.plant != null)
 			{
-				plants[num3] = new PlantES2_V2(placesForPlant2.plant, num2);
-				num3++;
+				plants[plantIndex] = new PlantES2_V2(place.plant, slotIndex);
+				plantIndex++;
 			}
-			num2++;
+			slotIndex++;
 		}
-		water = GHBPC.water;
-		nitrogen = GHBPC.nitrogen;
-		lightParam = GHBPC.power;
-		soil = GHBPC.soil;
+		water = container.water;
+		nitrogen = container.nitrogen;
+		lightParam = container.power;
+		soil = container.soil;
 	}
 }

@@ -466,8 +466,8 @@ public class BigTornado : MonoBehaviour, IWeather
     }
 
     public void SetQuality(QualityController.WeatherQualityLevel qualityLevel) {
-        int num = (int)qualityLevel;
-        int num1 = this.remap(num, 0, 4, 4, 0);
+        int level = (int)qualityLevel;
+        int invertedLevel = this.remap(level, 0, 4, 4, 0);
         if (qualityLevel == QualityController.WeatherQualityLevel.FANTASTIC)
         {
             this.particleGo.transform.GetComponent<ParticleSystem>().emissionRate = 100f;
@@ -479,13 +479,12 @@ public class BigTornado : MonoBehaviour, IWeather
         else
         {
             // The root rate is 200 / (5 − level): 40 at level 0 and 100 at level 3.
-            this.particleGo.transform.GetComponent<ParticleSystem>().emissionRate = 200 / (num1 + 1);
+            this.particleGo.transform.GetComponent<ParticleSystem>().emissionRate = 200 / (invertedLevel + 1);
             for (int i = 0; i < this.particleGo.transform.childCount; i++)
             {
                 int j = this.remap(i, 0, 4, 4, 0);
                 // At level 0, child 0 gets 50 and child 4 gets 10; higher levels add 10 per step.
-                int num2 = 10 * (j + 1 + num);
-                this.particleGo.transform.GetChild(i).transform.GetComponent<ParticleSystem>().emissionRate = num2;
+                this.particleGo.transform.GetChild(i).transform.GetComponent<ParticleSystem>().emissionRate = 10 * (j + 1 + level);
             }
         }
         // Toggling restarts the particle systems with the new rates and leaves them active.

@@ -404,12 +404,12 @@ public class BuildingData : MonoBehaviour
                 {
                     var insideWho = MonoSingleton<GameControllerSecond>.Instance.SaveIDManager.TryGetBuildingOfID(dataLoaded.insideWhoID);
                     bp.transform.parent = insideWho.transform;
-                    var BP = bp.GetComponent<BuildingPanel>();
-                    if (BP)
+                    var buildingPanel = bp.GetComponent<BuildingPanel>();
+                    if (buildingPanel)
                     {
-                        var PP2 = insideWho.GetComponent<BuildingPiece>();
-                        BP.setLods(PP2);
-                        PP2.GetComponent<PieceParameters>().addBuildingPanel(BP);
+                        var parentPiece = insideWho.GetComponent<BuildingPiece>();
+                        buildingPanel.setLods(parentPiece);
+                        parentPiece.GetComponent<PieceParameters>().addBuildingPanel(buildingPanel);
                     }
 
                     bp.GetComponent<BuildingPiece>().AttachedOn = insideWho.GetComponent<BuildingPiece>();
@@ -608,10 +608,10 @@ public class BuildingData : MonoBehaviour
         string[] tagsBDI, out GameObject spawned, out BuildingPiece insideWho, out GenericVitals GV)
     {
         // Prefabs are looked up as "Buildings/" + prefabName in Resources.
-        var _ = Resources.Load("Buildings/" + dataLoaded.prefabName);
-        if (_)
+        var prefab = Resources.Load("Buildings/" + dataLoaded.prefabName);
+        if (prefab)
         {
-            spawned = (GameObject)Instantiate(_ as GameObject, StandardCords.GetRelativePosition(dataLoaded.position), Quaternion.Euler(dataLoaded.euler));
+            spawned = (GameObject)Instantiate(prefab as GameObject, StandardCords.GetRelativePosition(dataLoaded.position), Quaternion.Euler(dataLoaded.euler));
             spawned.transform.localScale = dataLoaded.lossyScale;
 
             progress = (index + 1f + tagsBD.Length * 2) / (tagsBD.Length * 2f + tagsBDI.Length);
@@ -636,9 +636,9 @@ public class BuildingData : MonoBehaviour
             var BPanel = spawned.GetComponent<BuildingPanel>();
             if (BPanel)
             {
-                var PP2 = insideWho.GetComponent<BuildingPiece>();
-                BPanel.setLods(PP2);
-                PP2.GetComponent<PieceParameters>().addBuildingPanel(BPanel);
+                var parentPiece = insideWho.GetComponent<BuildingPiece>();
+                BPanel.setLods(parentPiece);
+                parentPiece.GetComponent<PieceParameters>().addBuildingPanel(BPanel);
             }
             spawned.GetComponent<BuildingPiece>().AttachedOn = insideWho.GetComponent<BuildingPiece>();
 
@@ -683,11 +683,11 @@ public class BuildingData : MonoBehaviour
     private static bool SpawnBuildingPieceFromResourcesFirstStep(BuildingDataSocketsES2 dataLoadedBD, ref GameObject createdBD, int index, string[] tagsBD,
         string[] tagsBDI, out GameObject spawned, out GenericVitals GV)
     {
-        var _ = Resources.Load("Buildings/" + dataLoadedBD.prefabName);
+        var prefab = Resources.Load("Buildings/" + dataLoadedBD.prefabName);
 
-        if (_)
+        if (prefab)
         {
-            spawned = (GameObject)Instantiate(_ as GameObject, StandardCords.GetRelativePosition(dataLoadedBD.position), Quaternion.Euler(dataLoadedBD.euler));
+            spawned = (GameObject)Instantiate(prefab as GameObject, StandardCords.GetRelativePosition(dataLoadedBD.position), Quaternion.Euler(dataLoadedBD.euler));
             spawned.transform.localScale = dataLoadedBD.lossyScale;
             createdBD = spawned;
             var BP = spawned.GetComponent<BuildingPiece>();

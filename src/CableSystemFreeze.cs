@@ -310,32 +310,32 @@ public class CableSystemFreeze : CableSystem
     /// </summary>
     protected virtual void SolveDistanceConstraint2nd(CableSystemNode NodeA, CableSystemNode NodeB)
     {
-        Vector3 vector = NodeB.TargetPosition - NodeA.TargetPosition;
-        float magnitude = vector.magnitude;
-        float num = magnitude - SegmentLength * stiffnessNewParam;
-        if (num >= 0f || Mathf.Abs(num) < SegmentLengthError)
+        Vector3 offset = NodeB.TargetPosition - NodeA.TargetPosition;
+        float magnitude = offset.magnitude;
+        float stretch = magnitude - SegmentLength * stiffnessNewParam;
+        if (stretch >= 0f || Mathf.Abs(stretch) < SegmentLengthError)
         {
             return;
         }
-        float num2 = num / magnitude;
-        // num2 is negative here, so the subtraction moves the free node away. An attached node
+        float correction = stretch / magnitude;
+        // correction is negative here, so the subtraction moves the free node away. An attached node
         // never moves, and two free nodes share the correction equally.
         if (!NodeA.IsFree)
         {
             if (NodeB.IsFree)
             {
-                NodeB.TargetPosition -= num2 * vector;
+                NodeB.TargetPosition -= correction * offset;
             }
         }
         else if (!NodeB.IsFree)
         {
-            NodeA.TargetPosition += num2 * vector;
+            NodeA.TargetPosition += correction * offset;
         }
         else
         {
-            Vector3 vector2 = num2 * 0.5f * vector;
-            NodeA.TargetPosition += vector2;
-            NodeB.TargetPosition -= vector2;
+            Vector3 halfCorrection = correction * 0.5f * offset;
+            NodeA.TargetPosition += halfCorrection;
+            NodeB.TargetPosition -= halfCorrection;
         }
     }
 

@@ -69,8 +69,8 @@ public class CraftingListRecipeAvailable : CraftingList
         // Must come after the destroy loop above. The holders share this list instance, so
         // clearing it first would leave the old slots alive.
         objectList.Clear();
-        ObjectHolder holder1 = new ObjectHolder("Printer3D", objectList);
-        m_RecipesByCategory.Add(holder1);
+        ObjectHolder recipeHolder = new ObjectHolder("Printer3D", objectList);
+        m_RecipesByCategory.Add(recipeHolder);
 
         int numRecipes = 0;
 
@@ -110,33 +110,33 @@ public class CraftingListRecipeAvailable : CraftingList
                     if (item.IsCraftable)
                     {
                         InventoryRecipe recipe = item.Recipe;
-                        RecipeSlot component = Instantiate(m_RecipeTemplate.gameObject, m_ListTransform.position, m_ListTransform.rotation, m_ListTransform).GetComponent<RecipeSlot>();
-                        component.name = string.Format("Recipe Slot ({0})", item.Name);
-                        component.ShowRecipeForItem(item);
+                        RecipeSlot slot = Instantiate(m_RecipeTemplate.gameObject, m_ListTransform.position, m_ListTransform.rotation, m_ListTransform).GetComponent<RecipeSlot>();
+                        slot.name = string.Format("Recipe Slot ({0})", item.Name);
+                        slot.ShowRecipeForItem(item);
 
                         // Unknown recipes are still listed, only painted inactive.
                         if (InventoryController.Instance.recipeInventory.Contains(item.Name))
                         {
-                            component.SetActive(normalColor);
+                            slot.SetActive(normalColor);
                         }
                         else
                         {
-                            component.SetInactive(inactiveColor);
+                            slot.SetInactive(inactiveColor);
                         }
 
-                        objectList.Add(component.gameObject);
+                        objectList.Add(slot.gameObject);
                         numRecipes++;
 
 
                         counter++;
 
-                        recipeSlots.Add(component);
+                        recipeSlots.Add(slot);
                     }
                 }
 
-                // holder1 is added once per built category, so oldRecipes can hold it more than
+                // recipeHolder is added once per built category, so oldRecipes can hold it more than
                 // once.
-                oldRecipes.Add(holder1);
+                oldRecipes.Add(recipeHolder);
             }
         }
 
@@ -170,16 +170,16 @@ public class CraftingListRecipeAvailable : CraftingList
 
             // Blueprint items appear only in the blueprint tab. Other items appear in tabs that
             // include their category.
-            foreach (RecipeSlot panel2 in recipeSlots)
+            foreach (RecipeSlot slot in recipeSlots)
             {
-                if ((actualSelectedCat.HasCategory(panel2.Result.Category) && !panel2.Result.ShowInBluePrintCategory)
-                    || (panel2.Result.ShowInBluePrintCategory && isBlueprintCategory))
+                if ((actualSelectedCat.HasCategory(slot.Result.Category) && !slot.Result.ShowInBluePrintCategory)
+                    || (slot.Result.ShowInBluePrintCategory && isBlueprintCategory))
                 {
-                    panel2.gameObject.SetActive(true);
+                    slot.gameObject.SetActive(true);
                 }
                 else
                 {
-                    panel2.gameObject.SetActive(false);
+                    slot.gameObject.SetActive(false);
                 }
             }
         }

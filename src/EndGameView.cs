@@ -109,12 +109,12 @@ public class EndGameView : MonoSingleton<EndGameView>
     /// </summary>
     private void SetMissionNumberText()
     {
-        System.DateTime c = new System.DateTime(GameControllerSecond.unistorm.Year, GameControllerSecond.unistorm.Month, GameControllerSecond.unistorm.Day);
-        System.DateTime d = new System.DateTime(uniStartYear, uniStartMonth, uniStartDay);
-        System.TimeSpan f = c - d;
-        int missionday = System.Convert.ToInt32(f.TotalDays);
+        System.DateTime currentDate = new System.DateTime(GameControllerSecond.unistorm.Year, GameControllerSecond.unistorm.Month, GameControllerSecond.unistorm.Day);
+        System.DateTime startDate = new System.DateTime(uniStartYear, uniStartMonth, uniStartDay);
+        System.TimeSpan elapsed = currentDate - startDate;
+        int missionday = System.Convert.ToInt32(elapsed.TotalDays);
         if (missionday > 0)
-            solValue = System.Convert.ToInt32(f.TotalDays) + 1;
+            solValue = System.Convert.ToInt32(elapsed.TotalDays) + 1;
         else
         {
             solValue = 1;
@@ -389,15 +389,15 @@ public class EndGameView : MonoSingleton<EndGameView>
         }
         else
         {
-            bool value = DataManager.Instance.SaveFileManager.HasAnySave();
+            bool hasAnySave = DataManager.Instance.SaveFileManager.HasAnySave();
             skipEscapeButton.SetActive(false);
             tryAgainText.SetActive(false);
 
             mainMenuButton.SetActive(true);
             restartText.SetActive(true);
             detailsButton.SetActive(true);
-            restartLevelButton.SetActive(!value && true);
-            quickLoadButton.SetActive(value);
+            restartLevelButton.SetActive(!hasAnySave && true);
+            quickLoadButton.SetActive(hasAnySave);
         }
 
         // Same selection priority as in ShowTutorialEndView.

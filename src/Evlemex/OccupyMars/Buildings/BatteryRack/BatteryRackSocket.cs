@@ -82,19 +82,19 @@ namespace Evlemex.OccupyMars.Buildings.BatteryRack
             // OverlapBox takes half extents, hence the division by 2. For example, a boundsSize of
             // (0.4, 0.2, 0.3) gives (0.2, 0.1, 0.15). The centre offset is scaled by the
             // transform, but the size is not. Trigger colliders count. Results go into a shared
-            // buffer, so num is capped by its length.
-            int num = Physics.OverlapBoxNonAlloc(transform.position + transform.TransformVector(boundsCenterOffset),
+            // buffer, so hitCount is capped by its length.
+            int hitCount = Physics.OverlapBoxNonAlloc(transform.position + transform.TransformVector(boundsCenterOffset),
                 boundsSize / 2f, GameControllerSecond.MemoryBuffer.OverlapCast, transform.rotation, mask,
                 QueryTriggerInteraction.Collide);
-            for (int index = 0; index < num; ++index)
+            for (int index = 0; index < hitCount; ++index)
             {
                 if (GameControllerSecond.MemoryBuffer.OverlapCast[index] != null)
                 {
-                    BatteryRackSocket component = GameControllerSecond.MemoryBuffer.OverlapCast[index]
+                    BatteryRackSocket otherSocket = GameControllerSecond.MemoryBuffer.OverlapCast[index]
                         .GetComponent<BatteryRackSocket>();
-                    if (!(component == null))
+                    if (!(otherSocket == null))
                     {
-                        blockedSockets.Add(component);
+                        blockedSockets.Add(otherSocket);
                     }
                 }
             }

@@ -201,16 +201,12 @@ namespace Evlemex.OccupyMars
         {
             // Each step is a tenth: value 3 adds 0.3 and -1 subtracts 0.1. Clamping happens in
             // SetDistrbution.
-            float result = targetDistribution[currentIndex] + value / 10f;
-
-            SetDistrbution(result);
+            SetDistrbution(targetDistribution[currentIndex] + value / 10f);
         }
 
         public virtual void ModifyPlusMinusJoystick(float value)
         {
-            float result = targetDistribution[currentIndex] + value / 10f;
-
-            SetDistrbution(result);
+            SetDistrbution(targetDistribution[currentIndex] + value / 10f);
         }
 
         public virtual void SetDistrbution(string value)
@@ -223,8 +219,7 @@ namespace Evlemex.OccupyMars
                 return;
             }
 
-            float result = float.Parse(value);
-            SetDistrbution(result);
+            SetDistrbution(float.Parse(value));
         }
 
         /// <summary>

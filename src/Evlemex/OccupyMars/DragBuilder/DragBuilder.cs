@@ -180,7 +180,7 @@ namespace Evlemex.OccupyMars.DragBuilder
         public void createPart(float param, ExplosionEffect exp = null)
         {
             // The cast truncates: param 0.5 with 7 sockets gives 3 snapped parts.
-            int num = (int)(param * sockets.Length);
+            int partCount = (int)(param * sockets.Length);
 
             notEnd = true;
 
@@ -200,7 +200,7 @@ namespace Evlemex.OccupyMars.DragBuilder
 
             Rigidbody.isKinematic = true;
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < partCount; ++i)
             {               
                 // Picks only among open sockets. Placing a part can open more sockets through
                 // EnableOnPlace.

@@ -58,7 +58,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 
 
         /// <summary>
-        /// id is the row on screen and id + s the slot on the hub. The cycle runs Methane, Oxygen,
+        /// id is the row on screen and id + pageStart the slot on the hub. The cycle runs Methane, Oxygen,
         /// Water, then Methane again; any other value becomes Undef.
         /// </summary>
         public override void setNextSubstanceButtonOut(int id){
@@ -75,8 +75,8 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 newSub = SubstanceType.Methane;
                 break;
             }
-            int s = outPageManager.actualPage * elementsInOneScreen;
-            WaterDragCable thisCable = elecSubsSwitch.outHub.pluggedDragCable[id + s];
+            int pageStart = outPageManager.actualPage * elementsInOneScreen;
+            WaterDragCable thisCable = elecSubsSwitch.outHub.pluggedDragCable[id + pageStart];
             if (thisCable!= null){
                 if (thisCable.secondDragCable.connectedHub != null){
                     if (thisCable.secondDragCable.connectedHub.currentDevice.isSwitch()){
@@ -85,7 +85,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                         // This first call runs before any type is changed, so it receives the
                         // cable's old substance and refreshPannels false. The second call, at the
                         // end, receives the new substance and true.
-                        elecSubsSwitch.outHub.PlugInDoIfSwitch(elecSubsSwitch.outHub.pluggedDragCable[id + s], ref refreshPannels, false, false, elecSubsSwitch.outHub.sockets[id + s], true, elecSubsSwitch.outHub.pluggedDragCable[id + s].SubstanceType, true);
+                        elecSubsSwitch.outHub.PlugInDoIfSwitch(elecSubsSwitch.outHub.pluggedDragCable[id + pageStart], ref refreshPannels, false, false, elecSubsSwitch.outHub.sockets[id + pageStart], true, elecSubsSwitch.outHub.pluggedDragCable[id + pageStart].SubstanceType, true);
                         thisCable.secondDragCable.connectedHub.plugs[inIndex].SubstanceType = newSub;
 
                         // The far panel repaints its out or in button depending on which of its
@@ -103,7 +103,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                     else if (! thisCable.secondDragCable.connectedHub.currentDevice.getSection()){
                         if (thisCable.secondDragCable.connectedHub.currentDevice.canSwapSubstance(thisCable.secondDragCable.connectedHub)){
                             bool refreshPannels = false;
-                            elecSubsSwitch.outHub.PlugInDoIfSwitch(elecSubsSwitch.outHub.pluggedDragCable[id + s], ref refreshPannels, false, false, elecSubsSwitch.outHub.sockets[id + s], true, elecSubsSwitch.outHub.pluggedDragCable[id + s].SubstanceType, true);
+                            elecSubsSwitch.outHub.PlugInDoIfSwitch(elecSubsSwitch.outHub.pluggedDragCable[id + pageStart], ref refreshPannels, false, false, elecSubsSwitch.outHub.sockets[id + pageStart], true, elecSubsSwitch.outHub.pluggedDragCable[id + pageStart].SubstanceType, true);
 
                             thisCable.secondDragCable.connectedHub.currentDevice.setSubstanceRecursively(newSub,thisCable.secondDragCable.connectedHub);
 
@@ -122,13 +122,13 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 }
             }
             outButtons[id].changeColor(this,newSub);
-            elecSubsSwitch.outHub.plugs[id + s].SubstanceType = newSub;
+            elecSubsSwitch.outHub.plugs[id + pageStart].SubstanceType = newSub;
             // This must come after the plug type is set, because the recalculation picks the other
             // slots by comparing against plug types.
-            recalculateDistrubutionOut(id + s);
+            recalculateDistrubutionOut(id + pageStart);
             if (thisCable != null && thisCable.secondDragCable.connectedHub !=null){
                 bool refreshPannels = true;
-                 elecSubsSwitch.outHub.PlugInDoIfSwitch(elecSubsSwitch.outHub.pluggedDragCable[id + s], ref refreshPannels, false, false, elecSubsSwitch.outHub.sockets[id + s], true, elecSubsSwitch.outHub.pluggedDragCable[id + s].SubstanceType, true);
+                 elecSubsSwitch.outHub.PlugInDoIfSwitch(elecSubsSwitch.outHub.pluggedDragCable[id + pageStart], ref refreshPannels, false, false, elecSubsSwitch.outHub.sockets[id + pageStart], true, elecSubsSwitch.outHub.pluggedDragCable[id + pageStart].SubstanceType, true);
             }
         }
 
@@ -169,14 +169,14 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 newSub = SubstanceType.Methane;
                 break;
             }
-            int s = inPageManager.actualPage * elementsInOneScreen;
-            WaterDragCable thisCable = elecSubsSwitch.inHub.pluggedDragCable[id + s];
+            int pageStart = inPageManager.actualPage * elementsInOneScreen;
+            WaterDragCable thisCable = elecSubsSwitch.inHub.pluggedDragCable[id + pageStart];
             if (thisCable!= null){
                 if (thisCable.secondDragCable.connectedHub != null){
                     if (thisCable.secondDragCable.connectedHub.currentDevice.isSwitch()){
                         int inIndex = thisCable.secondDragCable.connectedHub.pluggedDragCable.IndexOf(thisCable.secondDragCable);
                         bool refreshPannels = false;
-                        elecSubsSwitch.inHub.PlugInDoIfSwitch(elecSubsSwitch.inHub.pluggedDragCable[id + s], ref refreshPannels, false, false, elecSubsSwitch.inHub.sockets[id + s], true, elecSubsSwitch.inHub.pluggedDragCable[id + s].SubstanceType, true);
+                        elecSubsSwitch.inHub.PlugInDoIfSwitch(elecSubsSwitch.inHub.pluggedDragCable[id + pageStart], ref refreshPannels, false, false, elecSubsSwitch.inHub.sockets[id + pageStart], true, elecSubsSwitch.inHub.pluggedDragCable[id + pageStart].SubstanceType, true);
                         thisCable.secondDragCable.connectedHub.plugs[inIndex].SubstanceType = newSub;
 
                         if (thisCable.secondDragCable.connectedHub == thisCable.secondDragCable.connectedHub.currentDevice.outHub){
@@ -192,7 +192,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                     else if (! thisCable.secondDragCable.connectedHub.currentDevice.getSection()){
                         if (thisCable.secondDragCable.connectedHub.currentDevice.canSwapSubstance(thisCable.secondDragCable.connectedHub)){
                             bool refreshPannels = false;
-                            elecSubsSwitch.inHub.PlugInDoIfSwitch(elecSubsSwitch.inHub.pluggedDragCable[id + s], ref refreshPannels, false, false, elecSubsSwitch.inHub.sockets[id + s], true, elecSubsSwitch.inHub.pluggedDragCable[id + s].SubstanceType, true);
+                            elecSubsSwitch.inHub.PlugInDoIfSwitch(elecSubsSwitch.inHub.pluggedDragCable[id + pageStart], ref refreshPannels, false, false, elecSubsSwitch.inHub.sockets[id + pageStart], true, elecSubsSwitch.inHub.pluggedDragCable[id + pageStart].SubstanceType, true);
 
                             thisCable.secondDragCable.connectedHub.currentDevice.setSubstanceRecursively(newSub,thisCable.secondDragCable.connectedHub);
 
@@ -211,10 +211,10 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                 }
             }
             inButtons[id].changeColor(this,newSub);
-            elecSubsSwitch.inHub.plugs[id + s].SubstanceType = newSub;
+            elecSubsSwitch.inHub.plugs[id + pageStart].SubstanceType = newSub;
             if (thisCable != null && thisCable.secondDragCable.connectedHub !=null){
                 bool refreshPannels = true;
-                 elecSubsSwitch.inHub.PlugInDoIfSwitch(elecSubsSwitch.inHub.pluggedDragCable[id + s], ref refreshPannels, false, false, elecSubsSwitch.inHub.sockets[id + s], true, elecSubsSwitch.inHub.pluggedDragCable[id + s].SubstanceType, true);
+                 elecSubsSwitch.inHub.PlugInDoIfSwitch(elecSubsSwitch.inHub.pluggedDragCable[id + pageStart], ref refreshPannels, false, false, elecSubsSwitch.inHub.sockets[id + pageStart], true, elecSubsSwitch.inHub.pluggedDragCable[id + pageStart].SubstanceType, true);
             }
         }
 
@@ -275,7 +275,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
             if (value > 1)
                 value = 1;
 
-            int s = outPageManager.actualPage * elementsInOneScreen;
+            int pageStart = outPageManager.actualPage * elementsInOneScreen;
             elecSubsSwitch.distributionChanged(currentIndex, value);
 
             float currentOfThisType = 0;
@@ -320,7 +320,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
                         }
                         elecSubsSwitch.distributionChanged(i, Mathf.Round((elecSubsSwitch.valueDistribution[i] - overflowOne) * 100f) / 100f);
                         // Only slots on the visible out page have a label to update.
-                        if (i >= s && i < s + elementsInOneScreen){
+                        if (i >= pageStart && i < pageStart + elementsInOneScreen){
                             distributionTMP[i % elementsInOneScreen].text = Mathf.Round(elecSubsSwitch.valueDistribution[i] * 100f).ToString();
 
                         }
@@ -336,9 +336,9 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 
 
         public override void updateInValue(){
-            int val = inPageManager.actualPage * elementsInOneScreen;
+            int pageStart = inPageManager.actualPage * elementsInOneScreen;
             for (int i = 0; i < inputValueTMP.Count; i++){
-                inputValueTMP[i].text  = elecSubsSwitch.valueInput[i + val].ToString("F1");
+                inputValueTMP[i].text  = elecSubsSwitch.valueInput[i + pageStart].ToString("F1");
             }
             allValueInputWater = 0;
             allValueInputOxygen = 0;
@@ -371,32 +371,32 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
         /// </summary>
         public override void updateOutValue()
         {
-            int val = outPageManager.actualPage * elementsInOneScreen;
-            float valTemp;
+            int pageStart = outPageManager.actualPage * elementsInOneScreen;
+            float rowValue;
             for (int i = 0; i < distributionTMPValue.Count; i++)
             {
                 // Any substance other than Water or Methane, Undef included, is shown with the
                 // oxygen total.
                 if (outButtons[i].actualSubs == SubstanceType.Water)
                 {
-                    valTemp = allValueInputWater;
+                    rowValue = allValueInputWater;
                 }
                 else if (outButtons[i].actualSubs == SubstanceType.Methane)
                 {
-                    valTemp = allValueInputMethane;
+                    rowValue = allValueInputMethane;
                 }
                 else
                 {
-                    valTemp = allValueInputOxygen;
+                    rowValue = allValueInputOxygen;
                 }
 
                 // A row's value is its substance's total input times its share. Example: 10 water
                 // in with a 0.45 share shows "4.5".
-                valTemp *= elecSubsSwitch.valueDistribution[i + val];
+                rowValue *= elecSubsSwitch.valueDistribution[i + pageStart];
 
-                distributionTMPValue[i].text = valTemp.ToString("F1");
+                distributionTMPValue[i].text = rowValue.ToString("F1");
 
-                distributionTMP[i].text = Mathf.Round(elecSubsSwitch.valueDistribution[i + val] * 100f).ToString();
+                distributionTMP[i].text = Mathf.Round(elecSubsSwitch.valueDistribution[i + pageStart] * 100f).ToString();
             }
             float outputWater = 0;
             float outputMethane = 0;
@@ -479,14 +479,14 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
         /// page.
         /// </summary>
         private void CheckForCorrectColorIdentificators(){
-            int s= inPageManager.actualPage * elementsInOneScreen;
-            int s2= outPageManager.actualPage * elementsInOneScreen;
-            for (int i = s; i < s + elementsInOneScreen; i++){
+            int inPageStart= inPageManager.actualPage * elementsInOneScreen;
+            int outPageStart= outPageManager.actualPage * elementsInOneScreen;
+            for (int i = inPageStart; i < inPageStart + elementsInOneScreen; i++){
                 if (inButtons[i % elementsInOneScreen].actualSubs != elecSubsSwitch.inHub.plugs[i].SubstanceType){
                     forceChangeSubstanceButtonIn(i, elecSubsSwitch.inHub.plugs[i].SubstanceType);
                 }
             }
-            for (int i = s2; i < s2 + elementsInOneScreen; i++){
+            for (int i = outPageStart; i < outPageStart + elementsInOneScreen; i++){
                 if (outButtons[i % elementsInOneScreen].actualSubs != elecSubsSwitch.outHub.plugs[i].SubstanceType){
                     forceChangeSubstanceButtonOut(i,elecSubsSwitch.outHub.plugs[i].SubstanceType, false);
                 }

@@ -304,10 +304,10 @@ namespace Evlemex.OccupyMars.PlantSystem
 				else
 				{
 					database.FindItemByName(plant.ItemToAdd.GetPropertyValue("GHPrevStage").String, out itemData);
-					SavableItem savableItem2 = new SavableItem(itemData, 1);
-					allPowerNeed = savableItem2.GetPropertyValue("GHLight").Float.Current;
-					allWaterNeed += savableItem2.GetPropertyValue("GHWater").Float.Current;
-					allNitrogenNeed += savableItem2.GetPropertyValue("GHNitrogen").Float.Current;
+					SavableItem prevStageItem = new SavableItem(itemData, 1);
+					allPowerNeed = prevStageItem.GetPropertyValue("GHLight").Float.Current;
+					allWaterNeed += prevStageItem.GetPropertyValue("GHWater").Float.Current;
+					allNitrogenNeed += prevStageItem.GetPropertyValue("GHNitrogen").Float.Current;
 				}
 				database.FindItemByName(plant.speciesName, out itemData);
 				plantController.setFruitIcon(this, itemData.Icon);
@@ -346,18 +346,18 @@ namespace Evlemex.OccupyMars.PlantSystem
 		{
 			if (allPowerNeed != 0f)
 			{
-				float num = allPowerGet / (allPowerNeed / 6f);
-				if (num > 1f)
+				float powerRatio = allPowerGet / (allPowerNeed / 6f);
+				if (powerRatio > 1f)
 				{
-					num = 1f;
+					powerRatio = 1f;
 				}
-				if (num < 0.25f)
+				if (powerRatio < 0.25f)
 				{
 					isWithering = true;
 					return;
 				}
 				devider += 1f;
-				returning += num;
+				returning += powerRatio;
 			}
 		}
 
@@ -373,19 +373,19 @@ namespace Evlemex.OccupyMars.PlantSystem
 			isWithering = false;
 			if (allWaterNeed != 0f)
 			{
-				float num = allWaterGet / (allWaterNeed / 6f);
-				if (num > 1f)
+				float waterRatio = allWaterGet / (allWaterNeed / 6f);
+				if (waterRatio > 1f)
 				{
-					num = 1f;
+					waterRatio = 1f;
 				}
-				if (num < 0.25f)
+				if (waterRatio < 0.25f)
 				{
 					isWithering = true;
 				}
 				else
 				{
 					devider += 1f;
-					returning += num;
+					returning += waterRatio;
 				}
 			}
 			CheckPlantConditionElectricity(ref devider, ref returning, ref isWithering);
@@ -399,27 +399,27 @@ namespace Evlemex.OccupyMars.PlantSystem
 			returning /= devider;
 			if (allNitrogenNeed != 0f)
 			{
-				float num2 = allNitrogenGet / (allNitrogenNeed / 6f);
-				if (num2 > 1f)
+				float nitrogenRatio = allNitrogenGet / (allNitrogenNeed / 6f);
+				if (nitrogenRatio > 1f)
 				{
-					num2 = 1f;
+					nitrogenRatio = 1f;
 				}
-				if (num2 < 0f)
+				if (nitrogenRatio < 0f)
 				{
 					isWithering = true;
 				}
 				else
 				{
-					returning += returning * (0.4f * num2);
+					returning += returning * (0.4f * nitrogenRatio);
 				}
 			}
 			// 16 or more degrees away from 21, for example 5 or 37, withers the bed outright.
-			float num3 = Mathf.Abs(plantController.GetRoom().getTemperature() - 21f);
-			if (num3 >= 6f)
+			float temperatureOffset = Mathf.Abs(plantController.GetRoom().getTemperature() - 21f);
+			if (temperatureOffset >= 6f)
 			{
-				if (num3 < 16f)
+				if (temperatureOffset < 16f)
 				{
-					returning -= returning * (0.1f * (num3 - 6f));
+					returning -= returning * (0.1f * (temperatureOffset - 6f));
 				}
 				else
 				{
@@ -451,10 +451,10 @@ namespace Evlemex.OccupyMars.PlantSystem
 		public void UpdateAllPlants()
 		{
 			bool isWithering;
-			float num = CheckPlantConditions(out isWithering);
+			float growFactor = CheckPlantConditions(out isWithering);
 			if (isWithering)
 			{
-				bool flag = false;
+				bool closeToWither = false;
 				foreach (PlaceForPlant placesForPlant in placesForPlants)
 				{
 					try
@@ -463,13 +463,13 @@ namespace Evlemex.OccupyMars.PlantSystem
 						// plant.
 						if ((bool)placesForPlant.plant && !(placesForPlant.plant.getDurability() == 0f))
 						{
-							float num2 = -10f;
+							float newDurability = -10f;
 							if ((bool)slowerWitheringFeature)
 							{
-								num2 *= slowerWitheringFeature.CalculateMultiplayer();
+								newDurability *= slowerWitheringFeature.CalculateMultiplayer();
 							}
-							num2 += placesForPlant.plant.getDurability();
-							placesForPlant.plant.setDurability(Mathf.Clamp(num2, 0f, placesForPlant.plant.defaultDurability));
+							newDurability += placesForPlant.plant.getDurability();
+							placesForPlant.plant.setDurability(Mathf.Clamp(newDurability, 0f, placesForPlant.plant.defaultDurability));
 							if (placesForPlant.plant.getDurability() == 0f)
 							{
 								MonoSingleton<GameEvents>.Instance.CallOnPlantWithered(placesForPlant.plant.speciesName, getTypeName());
@@ -478,7 +478,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 							{
 								// Close to withering means at or below a tenth of default
 								// durability, for example 10 of 100.
-								flag = true;
+								closeToWither = true;
 							}
 						}
 						continue;
@@ -493,7 +493,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 				MainTimeControler.gHManager.alertWithering();
 				// The close-to-wither alert is throttled. Setting the counter to 19 allows at most
 				// one such alert every 19 passes, since the counter runs down on every pass.
-				if (flag && witheringCounter == 0)
+				if (closeToWither && witheringCounter == 0)
 				{
 					MainTimeControler.gHManager.alertCloseToWither();
 					witheringCounter = 19;
@@ -501,81 +501,81 @@ namespace Evlemex.OccupyMars.PlantSystem
 			}
 			else
 			{
-				bool flag2 = false;
-				bool flag3 = false;
-				float num3 = 0f;
-				foreach (PlaceForPlant placesForPlant2 in placesForPlants)
+				bool readyToAlert = false;
+				bool hasLastStage = false;
+				float oxygenSum = 0f;
+				foreach (PlaceForPlant placesForPlant in placesForPlants)
 				{
 					try
 					{
-						if (!placesForPlant2.plant || placesForPlant2.plant.getDurability() == 0f)
+						if (!placesForPlant.plant || placesForPlant.plant.getDurability() == 0f)
 						{
 							continue;
 						}
-						if (!Mathf.Approximately(placesForPlant2.plant.getDurability(), placesForPlant2.plant.defaultDurability))
+						if (!Mathf.Approximately(placesForPlant.plant.getDurability(), placesForPlant.plant.defaultDurability))
 						{
-							placesForPlant2.plant.setDurability(Mathf.Clamp(placesForPlant2.plant.getDurability() + 10f, 0f, placesForPlant2.plant.defaultDurability));
+							placesForPlant.plant.setDurability(Mathf.Clamp(placesForPlant.plant.getDurability() + 10f, 0f, placesForPlant.plant.defaultDurability));
 						}
-						bool flag4 = placesForPlant2.plant.UpdatePlant(maxGrowStatus, num);
-						if (flag4)
+						bool reachedMax = placesForPlant.plant.UpdatePlant(maxGrowStatus, growFactor);
+						if (reachedMax)
 						{
-							if (placesForPlant2.plant is PlantLastStage)
+							if (placesForPlant.plant is PlantLastStage)
 							{
-								flag3 = true;
+								hasLastStage = true;
 							}
-							flag2 = flag4;
+							readyToAlert = reachedMax;
 						}
 						// Oxygen from all living plants is summed and added to the section in one
 						// call.
-						num3 += placesForPlant2.plant.oxygenProduction;
+						oxygenSum += placesForPlant.plant.oxygenProduction;
 						continue;
 					}
-					catch (global::System.Exception ex2)
+					catch (global::System.Exception ex)
 					{
-						Debug.LogError("Exception caught: " + ex2.Message);
-						Debug.LogError("Stack Trace: " + ex2.StackTrace);
+						Debug.LogError("Exception caught: " + ex.Message);
+						Debug.LogError("Stack Trace: " + ex.StackTrace);
 						continue;
 					}
 				}
 				try
 				{
-					plantController.oxygenDevice.getSection().AddGeneratedToStore(num3);
+					plantController.oxygenDevice.getSection().AddGeneratedToStore(oxygenSum);
 				}
-				catch (global::System.Exception ex3)
+				catch (global::System.Exception ex)
 				{
-					Debug.LogError("Exception caught: " + ex3.Message);
-					Debug.LogError("Stack Trace: " + ex3.StackTrace);
+					Debug.LogError("Exception caught: " + ex.Message);
+					Debug.LogError("Stack Trace: " + ex.StackTrace);
 				}
 				try
 				{
 					// Alerts only when no planted place lags behind. With a last-stage plant, each
 					// plant must be at its own max. Otherwise each must be at or above
 					// maxGrowStatus.
-					if (flag2)
+					if (readyToAlert)
 					{
-						foreach (PlaceForPlant placesForPlant3 in placesForPlants)
+						foreach (PlaceForPlant placesForPlant in placesForPlants)
 						{
-							if (!placesForPlant3.plant)
+							if (!placesForPlant.plant)
 							{
 								continue;
 							}
-							if (flag3)
+							if (hasLastStage)
 							{
-								if (!Mathf.Approximately(placesForPlant3.plant.growStatusFloatRange.Current, placesForPlant3.plant.growStatusFloatRange.Max))
+								if (!Mathf.Approximately(placesForPlant.plant.growStatusFloatRange.Current, placesForPlant.plant.growStatusFloatRange.Max))
 								{
-									flag2 = false;
+									readyToAlert = false;
 									break;
 								}
 							}
-							else if (placesForPlant3.plant.growStatusFloatRange.Current < maxGrowStatus)
+							else if (placesForPlant.plant.growStatusFloatRange.Current < maxGrowStatus)
 							{
-								flag2 = false;
+								readyToAlert = false;
 								break;
 							}
 						}
-						if (flag2)
+						if (readyToAlert)
 						{
-							if (flag3)
+							if (hasLastStage)
 							{
 								MainTimeControler.gHManager.alertReadyToHarvest();
 							}
@@ -586,10 +586,10 @@ namespace Evlemex.OccupyMars.PlantSystem
 						}
 					}
 				}
-				catch (global::System.Exception ex4)
+				catch (global::System.Exception ex)
 				{
-					Debug.LogError("Exception caught: " + ex4.Message);
-					Debug.LogError("Stack Trace: " + ex4.StackTrace);
+					Debug.LogError("Exception caught: " + ex.Message);
+					Debug.LogError("Stack Trace: " + ex.StackTrace);
 				}
 			}
 			if (witheringCounter > 0)
@@ -604,14 +604,14 @@ namespace Evlemex.OccupyMars.PlantSystem
 			{
 				// onSave builds the key the same way, so both must change together or saved beds
 				// stop loading.
-				string text = segmentId + "B" + buildingPiece.ID;
-				if (ES2.Exists("BuildingSpecificData?tag=" + text + "GHBPC"))
+				string saveId = segmentId + "B" + buildingPiece.ID;
+				if (ES2.Exists("BuildingSpecificData?tag=" + saveId + "GHBPC"))
 				{
 					if (buildingPiece.State == PieceState.Builded && onCompleteBuild != null)
 					{
 						onCompleteBuild(buildingPiece);
 					}
-					LoadV2(text);
+					LoadV2(saveId);
 					UpdateSoilLvl();
 				}
 			}
@@ -624,16 +624,16 @@ namespace Evlemex.OccupyMars.PlantSystem
 
 		private void LoadV2(string id)
 		{
-			BasePlantsContainerES2_V2 basePlantsContainerES2_V = ES2.Load<BasePlantsContainerES2_V2>("BuildingSpecificData?tag=" + id + "GHBPC");
-			water = basePlantsContainerES2_V.water;
+			BasePlantsContainerES2_V2 saved = ES2.Load<BasePlantsContainerES2_V2>("BuildingSpecificData?tag=" + id + "GHBPC");
+			water = saved.water;
 			// Get values are a sixth of saved totals, so saved water 12 gives 2.
 			allWaterGet = water / 6f;
-			nitrogen = basePlantsContainerES2_V.nitrogen;
+			nitrogen = saved.nitrogen;
 			allNitrogenGet = nitrogen / 6f;
-			power = basePlantsContainerES2_V.lightParam;
+			power = saved.lightParam;
 			allPowerGet = power / 6f;
-			soil = basePlantsContainerES2_V.soil;
-			foreach (PlantES2_V2 plant in basePlantsContainerES2_V.plants)
+			soil = saved.soil;
+			foreach (PlantES2_V2 plant in saved.plants)
 			{
 				// Plants return to places by saved index, so the child place order must not change
 				// between save and load.
@@ -645,8 +645,8 @@ namespace Evlemex.OccupyMars.PlantSystem
 		{
 			try
 			{
-				string str = segmentId + "B" + buildingPiece.ID;
-				ES2.Save(new BasePlantsContainerES2_V2(this), "BuildingSpecificData?tag=" + str + "GHBPC");
+				string saveId = segmentId + "B" + buildingPiece.ID;
+				ES2.Save(new BasePlantsContainerES2_V2(this), "BuildingSpecificData?tag=" + saveId + "GHBPC");
 			}
 			catch (global::System.Exception ex)
 			{
@@ -690,8 +690,8 @@ namespace Evlemex.OccupyMars.PlantSystem
 			{
 				for (int j = 0; j < waterParticle.Count; j++)
 				{
-					ParticleSystem.EmissionModule emission2 = waterParticle[j].emission;
-					emission2.rateOverTime = value * 45f;
+					ParticleSystem.EmissionModule emission = waterParticle[j].emission;
+					emission.rateOverTime = value * 45f;
 				}
 			}
 		}
@@ -794,31 +794,31 @@ namespace Evlemex.OccupyMars.PlantSystem
 			{
 				return;
 			}
-			Plant[] componentsInChildren = GetComponentsInChildren<Plant>(true);
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			Plant[] childPlants = GetComponentsInChildren<Plant>(true);
+			for (int i = 0; i < childPlants.Length; i++)
 			{
-				PlaceForPlant componentInParent = componentsInChildren[i].GetComponentInParent<PlaceForPlant>();
-				if ((bool)componentInParent)
+				PlaceForPlant place = childPlants[i].GetComponentInParent<PlaceForPlant>();
+				if ((bool)place)
 				{
-					float num = componentsInChildren[i].growStatusFloatRange.Current;
-					componentsInChildren[i].SetPlantProperties(0f, 0f, 0f);
-					componentInParent.MovePlantFromCrate(componentsInChildren[i], null);
-					if (num < componentsInChildren[i].growStatusFloatRange.Min)
+					float growStatus = childPlants[i].growStatusFloatRange.Current;
+					childPlants[i].SetPlantProperties(0f, 0f, 0f);
+					place.MovePlantFromCrate(childPlants[i], null);
+					if (growStatus < childPlants[i].growStatusFloatRange.Min)
 					{
 						// Random status from Min to Max-1. Min 2 and Max 10 give 2 to 9.
-						num = Random.Range(componentsInChildren[i].growStatusFloatRange.Min, componentsInChildren[i].growStatusFloatRange.Max - 1f);
+						growStatus = Random.Range(childPlants[i].growStatusFloatRange.Min, childPlants[i].growStatusFloatRange.Max - 1f);
 					}
-					componentsInChildren[i].activateFruits(value: false);
-					componentsInChildren[i].grow(num);
-					water += componentsInChildren[i].water;
+					childPlants[i].activateFruits(value: false);
+					childPlants[i].grow(growStatus);
+					water += childPlants[i].water;
 					allWaterGet = water / 6f;
-					power = componentsInChildren[i].power;
+					power = childPlants[i].power;
 					allPowerGet = power / 6f;
 					soil++;
 				}
 				else
 				{
-					Object.Destroy(componentsInChildren[i].gameObject);
+					Object.Destroy(childPlants[i].gameObject);
 				}
 			}
 			plantController.waterDevice.AddValuePerHourDay(water);
@@ -837,10 +837,10 @@ namespace Evlemex.OccupyMars.PlantSystem
 		{
 			if (initializeFromScene)
 			{
-				Plant[] componentsInChildren = GetComponentsInChildren<Plant>(true);
-				for (int num = componentsInChildren.Length - 1; num >= 0; num--)
+				Plant[] childPlants = GetComponentsInChildren<Plant>(true);
+				for (int i = childPlants.Length - 1; i >= 0; i--)
 				{
-					Object.Destroy(componentsInChildren[num].gameObject);
+					Object.Destroy(childPlants[i].gameObject);
 				}
 			}
 		}

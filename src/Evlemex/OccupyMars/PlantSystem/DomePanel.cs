@@ -97,27 +97,27 @@ namespace Evlemex.OccupyMars.PlantSystem
                     UpdateTextByContainer(activeSegmentIndex, hubBuilding.incubatorsAndShelfs[activeSegmentIndex], selectedParam);
                     return;
                 }
-                int val = (int)parsed;
+                int targetSoil = (int)parsed;
 
                 // Clamped in order: at least one unit per plant, at most the bed maximum, then at
                 // most the current level plus what the building store holds. With a level of 5 and
                 // 3 in store, typing 12 gives 8.
-                if (val < hubBuilding.incubatorsAndShelfs[activeSegmentIndex].plantsCount)
+                if (targetSoil < hubBuilding.incubatorsAndShelfs[activeSegmentIndex].plantsCount)
                 {
-                    val = hubBuilding.incubatorsAndShelfs[activeSegmentIndex].plantsCount;
+                    targetSoil = hubBuilding.incubatorsAndShelfs[activeSegmentIndex].plantsCount;
                 }
-                if (val > hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetMaxSoilLevel())
+                if (targetSoil > hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetMaxSoilLevel())
                 {
-                    val = hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetMaxSoilLevel();
+                    targetSoil = hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetMaxSoilLevel();
                 }
-                if (val - hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel() > GetBuildingWithPlants().Soil.Get())
+                if (targetSoil - hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel() > GetBuildingWithPlants().Soil.Get())
                 {
-                    val = hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel() + GetBuildingWithPlants().Soil.Get();
+                    targetSoil = hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel() + GetBuildingWithPlants().Soil.Get();
                 }
 
                 // An unchanged value only refreshes the text.
-                if (val != hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel())
-                    modifyTargetValue(val);
+                if (targetSoil != hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel())
+                    modifyTargetValue(targetSoil);
                 else
                 {
                     UpdateTextByContainer(activeSegmentIndex, hubBuilding.incubatorsAndShelfs[activeSegmentIndex], selectedParam);
@@ -189,9 +189,7 @@ namespace Evlemex.OccupyMars.PlantSystem
             {
                 // Soil always steps by exactly one unit, whatever the size of value.
                 int change = value > 0 ? 1 : -1;
-                int val = hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel() + change;
-
-                modifyTargetValue(val);
+                modifyTargetValue(hubBuilding.incubatorsAndShelfs[activeSegmentIndex].GetActualSoilLevel() + change);
             }
             else
             {

@@ -89,22 +89,22 @@ namespace Evlemex.OccupyMars.PlantSystem
                 return;
             }
 
-            int tmp;
+            int targetSoil;
             if (selectedParam == SelectedParam.Soil)
             {
-                tmp = (int)parsed;
+                targetSoil = (int)parsed;
                 // Clamp order matters. The floor is the plant count, the cap is the field maximum,
                 // and the pool limit comes last. Example: actual 4, pool 3, max 12, typed 10 gives
                 // 4+3 = 7.
-                if(tmp < GH.fields[activeSegmentIndex].plantsCount) { tmp = GH.fields[activeSegmentIndex].plantsCount; }
-                if(tmp > GH.fields[activeSegmentIndex].GetMaxSoilLevel()) { tmp = GH.fields[activeSegmentIndex].GetMaxSoilLevel(); }
-                if(tmp-GH.fields[activeSegmentIndex].GetActualSoilLevel() > GH.soil.Get()) { tmp = GH.fields[activeSegmentIndex].GetActualSoilLevel()+GH.soil.Get(); }
+                if(targetSoil < GH.fields[activeSegmentIndex].plantsCount) { targetSoil = GH.fields[activeSegmentIndex].plantsCount; }
+                if(targetSoil > GH.fields[activeSegmentIndex].GetMaxSoilLevel()) { targetSoil = GH.fields[activeSegmentIndex].GetMaxSoilLevel(); }
+                if(targetSoil-GH.fields[activeSegmentIndex].GetActualSoilLevel() > GH.soil.Get()) { targetSoil = GH.fields[activeSegmentIndex].GetActualSoilLevel()+GH.soil.Get(); }
 
                 // If clamping lands on the current level, nothing is moved, but the text is still
                 // reset to replace what was typed.
-                if (tmp != GH.fields[activeSegmentIndex].GetActualSoilLevel())
+                if (targetSoil != GH.fields[activeSegmentIndex].GetActualSoilLevel())
                 {
-                    modifyTargetValue(tmp);
+                    modifyTargetValue(targetSoil);
                 }
                 else
                 {
@@ -115,25 +115,25 @@ namespace Evlemex.OccupyMars.PlantSystem
 
             // Rounds to two decimals, so 3.456 becomes 3.46. Negatives become 0 and each parameter
             // is capped at 1000.
-            float tmpFloat = Mathf.Round(parsed * 100f) / 100f;
-            if (tmpFloat < 0f)
+            float targetValue = Mathf.Round(parsed * 100f) / 100f;
+            if (targetValue < 0f)
             {
-                tmpFloat = 0f;
+                targetValue = 0f;
             }
 
-            if (selectedParam == SelectedParam.Water && tmpFloat > 1000f)
+            if (selectedParam == SelectedParam.Water && targetValue > 1000f)
             {
-                tmpFloat = 1000f;
+                targetValue = 1000f;
             }
-            else if (selectedParam == SelectedParam.Power && tmpFloat > 1000f)
+            else if (selectedParam == SelectedParam.Power && targetValue > 1000f)
             {
-                tmpFloat = 1000f;
+                targetValue = 1000f;
             }
-            else if (selectedParam == SelectedParam.Nitrogen && tmpFloat > 1000f)
+            else if (selectedParam == SelectedParam.Nitrogen && targetValue > 1000f)
             {
-                tmpFloat = 1000f;
+                targetValue = 1000f;
             }
-                modifyTargetValue(tmpFloat, GH.fields[activeSegmentIndex]);
+                modifyTargetValue(targetValue, GH.fields[activeSegmentIndex]);
         }
 
         public override void modifyToNeedValue()
@@ -154,22 +154,22 @@ namespace Evlemex.OccupyMars.PlantSystem
         {
             if (selectedParam == SelectedParam.Soil)
             {
-                int val = GH.fields[activeSegmentIndex].GetActualSoilLevel();
+                int actualSoil = GH.fields[activeSegmentIndex].GetActualSoilLevel();
                 // The cast truncates, so 4.9 becomes 4.
-                int tmp = (int)value;
-                if (tmp >= 0 && tmp <= GH.fields[activeSegmentIndex].GetMaxSoilLevel() && tmp >= GH.fields[activeSegmentIndex].plantsCount && tmp-val <= GH.soil.Get())
+                int targetSoil = (int)value;
+                if (targetSoil >= 0 && targetSoil <= GH.fields[activeSegmentIndex].GetMaxSoilLevel() && targetSoil >= GH.fields[activeSegmentIndex].plantsCount && targetSoil-actualSoil <= GH.soil.Get())
                 {
                     if (OnSoilFieldUpdate != null)
                     {
                         // Listeners are told before the field and pool change, while the old level
                         // is still in place.
-                        OnSoilFieldUpdate((tmp - val));
+                        OnSoilFieldUpdate((targetSoil - actualSoil));
                     }
 
-                    GH.fields[activeSegmentIndex].soil = tmp;
+                    GH.fields[activeSegmentIndex].soil = targetSoil;
                     // The pool pays the difference. Example: level 4 to 7 takes 3, and 7 to 4
                     // returns 3.
-                    GH.soil.Set(GH.soil.Get() - (tmp - val));
+                    GH.soil.Set(GH.soil.Get() - (targetSoil - actualSoil));
                     GH.fields[activeSegmentIndex].UpdateSoilLvl();
                     UpdateTextByContainer(activeSegmentIndex, GH.fields[activeSegmentIndex], selectedParam);
                     SetBalanceAmountText(SelectedParam.Soil);
@@ -190,8 +190,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                 // Soil always steps by exactly one, whatever the size of value. A value of 0
                 // counts as minus one.
                 int sign = (value > 0 ? 1 : (-1));
-                int tmp = GH.fields[activeSegmentIndex].GetActualSoilLevel()+sign;
-                modifyTargetValue(tmp);
+                modifyTargetValue(GH.fields[activeSegmentIndex].GetActualSoilLevel()+sign);
                 return;
             }
             modifyPlusMinus(value, GH.fields[activeSegmentIndex]);

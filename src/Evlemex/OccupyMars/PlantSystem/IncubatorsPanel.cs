@@ -54,25 +54,25 @@ namespace Evlemex.OccupyMars.PlantSystem
                 UpdateTextByContainer(activeSegmentIndex, GH.incubators[activeSegmentIndex], selectedParam);
                 return;
             }
-            float tmpFloat = Mathf.Round(parsed * 100f) / 100f;
-            if(tmpFloat < 0f)
+            float targetValue = Mathf.Round(parsed * 100f) / 100f;
+            if(targetValue < 0f)
             {
-                tmpFloat = 0f;
+                targetValue = 0f;
             }
 
-            if (selectedParam == SelectedParam.Water && tmpFloat > 1000f)
+            if (selectedParam == SelectedParam.Water && targetValue > 1000f)
             {
-                tmpFloat = 1000f;
+                targetValue = 1000f;
             }
-            else if (selectedParam == SelectedParam.Power && tmpFloat > 1000f)
+            else if (selectedParam == SelectedParam.Power && targetValue > 1000f)
             {
-                tmpFloat = 1000f;
+                targetValue = 1000f;
             }
-            else if (selectedParam == SelectedParam.Nitrogen && tmpFloat > 1000f)
+            else if (selectedParam == SelectedParam.Nitrogen && targetValue > 1000f)
             {
-                tmpFloat = 1000f;
+                targetValue = 1000f;
             }
-            modifyTargetValue(tmpFloat, GH.incubators[activeSegmentIndex]);
+            modifyTargetValue(targetValue, GH.incubators[activeSegmentIndex]);
         }
 
         public override void modifyToNeedValue()

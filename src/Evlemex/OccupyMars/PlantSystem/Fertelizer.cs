@@ -475,9 +475,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                         ItemData item;
                         MonoSingleton<InventoryController>.Instance.Database.FindItemByName("WasteTank", out item);
 
-                        SavableItem savableItem = new SavableItem(item, 1);
-
-                        wasteCreatedItem.ItemToAdd = savableItem;
+                        wasteCreatedItem.ItemToAdd = new SavableItem(item, 1);
                         wasteCreatedItem.gameObject.SetActive(true);
                     }
                 }

@@ -49,11 +49,11 @@ namespace Evlemex.OccupyMars.PlantSystem
 
         public void afterPlaceField()
         {
-            UpgradableObject tmpUpgr = GetComponentInChildren<UpgradableObject>(true);
+            UpgradableObject upgradable = GetComponentInChildren<UpgradableObject>(true);
             // Unsubscribing first leaves exactly one onUpgrade handler however often this runs.
             // Removing a handler that is not subscribed does nothing in C#.
-            tmpUpgr.OnUpgradeComplete -= onUpgrade;//remove to add only 1 time
-            tmpUpgr.OnUpgradeComplete += onUpgrade;
+            upgradable.OnUpgradeComplete -= onUpgrade;//remove to add only 1 time
+            upgradable.OnUpgradeComplete += onUpgrade;
         }
 
         public override void UpdateSoilLvl()

@@ -91,12 +91,12 @@ namespace Evlemex.OccupyMars.Tutorial.TutorialSteps
         /// </summary>
         public override bool CheckFinishCondition()
         {
-            var result = false;
+            var anyConnected = false;
             foreach (var item in powerDragCables)
             {
                 if (item.IsConnectedToPlayer)
                 {
-                    result = true;
+                    anyConnected = true;
                 }
                 if (GameController.LocalPlayer.SelectedDragableObject.Get() != null &&
                     GameController.LocalPlayer.SelectedDragableObject.Get().gameObject == item.gameObject)
@@ -104,7 +104,7 @@ namespace Evlemex.OccupyMars.Tutorial.TutorialSteps
                     return true;
                 }
             }
-            return cable == null || result;
+            return cable == null || anyConnected;
         }
 
         /// <summary>

@@ -57,10 +57,10 @@ namespace Evlemex.OpenCoop
             if (!inputNumberSeed.text.Equals(""))
             {
                 // Abs drops a sign and the text is rewritten, for example "-42" becomes "42".
-                int value;
-                if (int.TryParse(inputNumberSeed.text, out value))
+                int seed;
+                if (int.TryParse(inputNumberSeed.text, out seed))
                 {
-                    inputNumberSeed.text = Mathf.Abs(value).ToString();
+                    inputNumberSeed.text = Mathf.Abs(seed).ToString();
                 }
                 else
                 {

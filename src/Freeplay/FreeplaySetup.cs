@@ -314,32 +314,32 @@ namespace Freeplay
             {
                 case SpownPlace.Inventory:
                     InventoryController.Instance.mainInventory.TryAddItem(
-                        itemEquipment.databaseName, itemEquipment.stack, out int a);
+                        itemEquipment.databaseName, itemEquipment.stack, out _);
                     break;
 
                 case SpownPlace.Hotbar:
                     InventoryController.Instance.hotbar.m_HotbarContainer.TryAddItem(
-                        itemEquipment.databaseName, itemEquipment.stack, out int b);
+                        itemEquipment.databaseName, itemEquipment.stack, out _);
                     break;
 
                 case SpownPlace.Helmet:
                     InventoryController.Instance.HelmetItemContainer.TryAddItem(
-                        itemEquipment.databaseName, itemEquipment.stack, out int c);
+                        itemEquipment.databaseName, itemEquipment.stack, out _);
                     break;
 
                 case SpownPlace.OxygenTank:
                     InventoryController.Instance.OxygenTankItemContainer.TryAddItem(
-                        itemEquipment.databaseName, itemEquipment.stack, out int d);
+                        itemEquipment.databaseName, itemEquipment.stack, out _);
                     break;
 
                 case SpownPlace.Battery:
                     InventoryController.Instance.BatteryItemContainer.TryAddItem(
-                        itemEquipment.databaseName, itemEquipment.stack, out int e);
+                        itemEquipment.databaseName, itemEquipment.stack, out _);
                     break;
 
                 case SpownPlace.WaterTank:
                     InventoryController.Instance.WaterItemContainer.TryAddItem(
-                        itemEquipment.databaseName, itemEquipment.stack, out int f);
+                        itemEquipment.databaseName, itemEquipment.stack, out _);
                     break;
 
                 default:

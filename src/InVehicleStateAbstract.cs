@@ -62,10 +62,10 @@ public abstract class InVehicleStateAbstract : SpottyState
 		{
 			return result;
 		}
-		Type result2 = OutOfVehicle();
-		if (result2 != null)
+		Type outOfVehicleState = OutOfVehicle();
+		if (outOfVehicleState != null)
 		{
-			return result2;
+			return outOfVehicleState;
 		}
 		if ((bool)spottyAI.SpottyRigidbody && !spottyAI.SpottyRigidbody.isKinematic)
 		{

@@ -99,29 +99,29 @@ public class ES2UserType_ItemPickupES2 : ES2Type
 {
 	public override void Write(object obj, ES2Writer writer)
 	{
-		ItemPickupES2 itemPickupES = (ItemPickupES2)obj;
-		writer.Write<int>(itemPickupES.itemID);
-		writer.Write<int>(itemPickupES.stackValue);
-		writer.Write<CordsES2>(itemPickupES.position);
-		writer.Write<Vector3>(itemPickupES.euler);
-		writer.Write<int>(itemPickupES.connectedBuildingId);
+		ItemPickupES2 data = (ItemPickupES2)obj;
+		writer.Write<int>(data.itemID);
+		writer.Write<int>(data.stackValue);
+		writer.Write<CordsES2>(data.position);
+		writer.Write<Vector3>(data.euler);
+		writer.Write<int>(data.connectedBuildingId);
 	}
 
 	public override object Read(ES2Reader reader)
 	{
-		ItemPickupES2 itemPickupES2_V = new ItemPickupES2();
-		this.Read(reader, itemPickupES2_V);
-		return itemPickupES2_V;
+		ItemPickupES2 data = new ItemPickupES2();
+		this.Read(reader, data);
+		return data;
 	}
 
 	public override void Read(ES2Reader reader, object c)
 	{
-		ItemPickupES2 itemPickupES = (ItemPickupES2)c;
-		itemPickupES.itemID = reader.Read<int>();
-		itemPickupES.stackValue = reader.Read<int>();
-		itemPickupES.position = reader.Read<CordsES2>();
-		itemPickupES.euler = reader.Read<Vector3>();
-		itemPickupES.connectedBuildingId = reader.Read<int>();
+		ItemPickupES2 data = (ItemPickupES2)c;
+		data.itemID = reader.Read<int>();
+		data.stackValue = reader.Read<int>();
+		data.position = reader.Read<CordsES2>();
+		data.euler = reader.Read<Vector3>();
+		data.connectedBuildingId = reader.Read<int>();
 	}
 
 	public ES2UserType_ItemPickupES2()

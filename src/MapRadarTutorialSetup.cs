@@ -24,9 +24,9 @@ public class MapRadarTutorialSetup : TutorialSetup
 
         // Added to the observer before anything spawns, so the observer already holds it when the
         // buildings and cables below report in.
-        MapPinDisposableComponent component = new MapPinDisposableComponent();
-        component.Initialize();
-        ObjectSpawnObserver.AddComponent(component);
+        MapPinDisposableComponent mapPinDisposer = new MapPinDisposableComponent();
+        mapPinDisposer.Initialize();
+        ObjectSpawnObserver.AddComponent(mapPinDisposer);
 
         foreach (BuildingRoomCreator reference in buildingRefrences)
         {

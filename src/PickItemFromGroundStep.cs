@@ -3,7 +3,7 @@ using UnityEngine;
 [CreateAssetMenu(fileName = "PickItemFromGroundStep", menuName = "NewTutorials/GrowingPlants/PickItemFromGroundStep", order = 9)]
 public class PickItemFromGroundStep : TutorialBaseStep
 {
-    GameObject gameObject;
+    GameObject pickedObject;
     [SerializeField] private bool useDynamicObjectName;
     [SerializeField] private string dynamicObjectName;
     [SerializeField] private bool getComponentInChildren;
@@ -14,19 +14,19 @@ public class PickItemFromGroundStep : TutorialBaseStep
         // own transform.
         if (getComponentInChildren)
         {
-            gameObject = tutorialObject.GetComponentInChildren<Transform>().gameObject;
+            pickedObject = tutorialObject.GetComponentInChildren<Transform>().gameObject;
         }
         else if (useDynamicObjectName)
         {
             // GameObject.Find only finds active objects. A null result finishes the step on the
             // first update.
-            gameObject = GameObject.Find(dynamicObjectName);
+            pickedObject = GameObject.Find(dynamicObjectName);
         }
         else
         {
-            gameObject = tutorialObject;
+            pickedObject = tutorialObject;
         }
-        base.Init(gameObject, listener);
+        base.Init(pickedObject, listener);
     }
 
     public override void UpdateStep()
@@ -40,7 +40,7 @@ public class PickItemFromGroundStep : TutorialBaseStep
     public override bool CheckFinishCondition()
     {
         // Unity's == on a destroyed object also reports null.
-        if (gameObject == null || !gameObject.activeInHierarchy)
+        if (pickedObject == null || !pickedObject.activeInHierarchy)
         {
             return true;
         }

@@ -111,24 +111,24 @@ public class ScrollRectScroller : MonoBehaviour
     /// </summary>
     private void MainMethodVertical(RectTransform target)
     {
-        bool flag = false;
+        bool scrolled = false;
         Vector3 worldPointInWidget = this.scrollTransform.GetWorldPointInWidget(target.GetWidgetWorldPoint());
-        Vector3 vector = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTarget.GetWidgetWorldPoint()) - worldPointInWidget;
-        float num = target.sizeDelta.y / this.tresholdParameter;
-        if (vector.y < -num)
+        Vector3 targetOffset = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTarget.GetWidgetWorldPoint()) - worldPointInWidget;
+        float threshold = target.sizeDelta.y / this.tresholdParameter;
+        if (targetOffset.y < -threshold)
         {
             this.scrollRect.vertical = false;
-            this.ScrollToTarget(vector);
-            flag = true;
+            this.ScrollToTarget(targetOffset);
+            scrolled = true;
         }
-        if (!flag)
+        if (!scrolled)
         {
-            Vector3 vector2 = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTargetDown.GetWidgetWorldPoint()) - worldPointInWidget;
-            float num2 = target.sizeDelta.y / this.tresholdParameter;
-            if (vector2.y > num2)
+            Vector3 targetDownOffset = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTargetDown.GetWidgetWorldPoint()) - worldPointInWidget;
+            float thresholdDown = target.sizeDelta.y / this.tresholdParameter;
+            if (targetDownOffset.y > thresholdDown)
             {
                 this.scrollRect.vertical = false;
-                this.ScrollToTarget(vector2);
+                this.ScrollToTarget(targetDownOffset);
             }
         }
     }
@@ -139,24 +139,24 @@ public class ScrollRectScroller : MonoBehaviour
     /// </summary>
     private void MainMethodHorizontal(RectTransform target)
     {
-        bool flag = false;
+        bool scrolled = false;
         Vector3 worldPointInWidget = this.scrollTransform.GetWorldPointInWidget(target.GetWidgetWorldPoint());
-        Vector3 vector = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTarget.GetWidgetWorldPoint()) - worldPointInWidget;
-        float num = target.sizeDelta.x / this.tresholdParameter;
-        if (vector.x > num)
+        Vector3 targetOffset = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTarget.GetWidgetWorldPoint()) - worldPointInWidget;
+        float threshold = target.sizeDelta.x / this.tresholdParameter;
+        if (targetOffset.x > threshold)
         {
             this.scrollRect.horizontal = false;
-            this.ScrollToTarget(vector);
-            flag = true;
+            this.ScrollToTarget(targetOffset);
+            scrolled = true;
         }
-        if (!flag)
+        if (!scrolled)
         {
-            Vector3 vector2 = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTargetDown.GetWidgetWorldPoint()) - worldPointInWidget;
-            float num2 = target.sizeDelta.x / this.tresholdParameter;
-            if (vector2.x < -num2)
+            Vector3 targetDownOffset = this.scrollTransform.GetWorldPointInWidget(this.rectScrollingTargetDown.GetWidgetWorldPoint()) - worldPointInWidget;
+            float thresholdDown = target.sizeDelta.x / this.tresholdParameter;
+            if (targetDownOffset.x < -thresholdDown)
             {
                 this.scrollRect.horizontal = false;
-                this.ScrollToTarget(vector2);
+                this.ScrollToTarget(targetDownOffset);
             }
         }
     }
@@ -191,9 +191,9 @@ public class ScrollRectScroller : MonoBehaviour
             difference.x = 0f;
         }
         difference.z = 0f;
-        RectTransform component = this.content.GetComponent<RectTransform>();
-        Vector2 vector = new Vector2(difference.x / (component.rect.size.x - this.scrollTransform.rect.size.x), difference.y / (component.rect.size.y - this.scrollTransform.rect.size.y));
-        Vector2 endValue = this.scrollRect.normalizedPosition - vector;
+        RectTransform contentRect = this.content.GetComponent<RectTransform>();
+        Vector2 normalizedOffset = new Vector2(difference.x / (contentRect.rect.size.x - this.scrollTransform.rect.size.x), difference.y / (contentRect.rect.size.y - this.scrollTransform.rect.size.y));
+        Vector2 endValue = this.scrollRect.normalizedPosition - normalizedOffset;
         if (this.scrollRect.movementType != ScrollRect.MovementType.Unrestricted)
         {
             endValue.x = Mathf.Clamp01(endValue.x);

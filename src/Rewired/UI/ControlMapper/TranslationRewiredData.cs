@@ -262,26 +262,26 @@ namespace Rewired.UI.ControlMapper {
         /// The empty default is reached only for non-arrow keys, which the isArrow check keeps out.
         /// </summary>
         string GetArrowSign(KeyCode kye) {
-             string kh;
+             string sign;
             switch( kye )
                 {
                 case KeyCode.DownArrow:
-                    kh = Language.Get(KeyTranslation.DownArrow);
+                    sign = Language.Get(KeyTranslation.DownArrow);
                 break;
                 case KeyCode.UpArrow:
-                    kh = Language.Get(KeyTranslation.UpArrow);
+                    sign = Language.Get(KeyTranslation.UpArrow);
                 break;
                 case KeyCode.RightArrow:
-                    kh = Language.Get(KeyTranslation.RightArrow);
+                    sign = Language.Get(KeyTranslation.RightArrow);
                 break;
                 case KeyCode.LeftArrow:
-                    kh = Language.Get(KeyTranslation.LeftArrow);
+                    sign = Language.Get(KeyTranslation.LeftArrow);
                 break;
                 default:
-                    kh = "";
+                    sign = "";
                 break;
             }
-            return kh;
+            return sign;
         }
 
         /// <summary>

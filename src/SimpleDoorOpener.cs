@@ -13,10 +13,10 @@ public class SimpleDoorOpener : MonoBehaviour
 		this.SetTargetValue();
 		if (this.processRotate && !this.isOpen)
 		{
-			float num = 0f;
-			float num2 = 0f;
-			this.Open(ref num, ref num2);
-			if (num >= 1f)
+			float timeProgress = 0f;
+			float doorValue = 0f;
+			this.Open(ref timeProgress, ref doorValue);
+			if (timeProgress >= 1f)
 			{
 				this.processRotate = false;
 				this.isOpen = true;
@@ -27,10 +27,10 @@ public class SimpleDoorOpener : MonoBehaviour
 		}
 		else if (this.processRotate && this.isOpen)
 		{
-			float num3 = 0f;
-			float num4 = 0f;
-			this.Close(ref num3, ref num4);
-			if (num3 >= 1f)
+			float timeProgress = 0f;
+			float doorValue = 0f;
+			this.Close(ref timeProgress, ref doorValue);
+			if (timeProgress >= 1f)
 			{
 				this.processRotate = false;
 				this.isOpen = false;

@@ -403,8 +403,8 @@ public abstract class UIDragContainer<TContainer, TDragElement> : MonoBehaviour
     /// </summary>
     public virtual bool AllowDrop()
     {
-        foreach (var i in contextMenuActionType)
-            if (i == global::ContextMenuActionType.DRAG)
+        foreach (var actionType in contextMenuActionType)
+            if (actionType == global::ContextMenuActionType.DRAG)
                 return true;
 
         return false;
@@ -416,22 +416,22 @@ public abstract class UIDragContainer<TContainer, TDragElement> : MonoBehaviour
     /// </summary>
     protected virtual void OnSlotsCreated()
     {
-        foreach (var i in DragElements)
+        foreach (var slot in DragElements)
         {
-            i.actionPointerDown += On_Slot_PointerDown;
-            i.actionPointerUp += On_Slot_PointerUp;
-            i.actionPointerEnter += On_Slot_PointerEnter;
-            i.actionPointerExit += On_Slot_PointerExit;
-            i.actionSelect += On_Slot_Select;
-            i.actionDeselect += On_Slot_Deselect;
-            i.actionBeginDrag += On_Slot_BeginDrag;
-            i.actionDrag += On_Slot_Drag;
-            i.actionEndDrag += On_Slot_EndDrag;
-            i.actionSubmit += On_Slot_Sumbit;
-            i.actionCancel += On_Slot_Cancel;
-            i.actionSubmitHold += OnSlotSubmitHold;
-            i.actionSubmitDouble += OnSubmitDouble;
-            i.messageRefreshed.AddListener(On_Slot_Refreshed);
+            slot.actionPointerDown += On_Slot_PointerDown;
+            slot.actionPointerUp += On_Slot_PointerUp;
+            slot.actionPointerEnter += On_Slot_PointerEnter;
+            slot.actionPointerExit += On_Slot_PointerExit;
+            slot.actionSelect += On_Slot_Select;
+            slot.actionDeselect += On_Slot_Deselect;
+            slot.actionBeginDrag += On_Slot_BeginDrag;
+            slot.actionDrag += On_Slot_Drag;
+            slot.actionEndDrag += On_Slot_EndDrag;
+            slot.actionSubmit += On_Slot_Sumbit;
+            slot.actionCancel += On_Slot_Cancel;
+            slot.actionSubmitHold += OnSlotSubmitHold;
+            slot.actionSubmitDouble += OnSubmitDouble;
+            slot.messageRefreshed.AddListener(On_Slot_Refreshed);
         }
     }
 
@@ -482,8 +482,8 @@ public abstract class UIDragContainer<TContainer, TDragElement> : MonoBehaviour
         if (!transferContainer.Interactable)
             return false;
 
-        foreach (var i in contextMenuActionType)
-            if (i == global::ContextMenuActionType.TRANSFER)
+        foreach (var actionType in contextMenuActionType)
+            if (actionType == global::ContextMenuActionType.TRANSFER)
                 return true;
 
         return false;
@@ -500,8 +500,8 @@ public abstract class UIDragContainer<TContainer, TDragElement> : MonoBehaviour
         if (!transferContainer.Interactable)
             return false;
 
-        foreach (var i in contextMenuActionType)
-            if (i == global::ContextMenuActionType.TRANSFER_ALL)
+        foreach (var actionType in contextMenuActionType)
+            if (actionType == global::ContextMenuActionType.TRANSFER_ALL)
                 return true;
 
         return false;
@@ -677,14 +677,14 @@ public abstract class UIDragContainer<TContainer, TDragElement> : MonoBehaviour
         // Slots are stored row by row, so the slot at column i of row j is DragElements[j * column
         // + i]. On each side the inner neighbour is always used. EXPANDED wraps at the edge, and
         // CUSTOM or NONE only matter at the edge.
-        Navigation temp = DragElements[j * column + i].navigation;
-        temp.mode = Navigation.Mode.Explicit;
+        Navigation navigation = DragElements[j * column + i].navigation;
+        navigation.mode = Navigation.Mode.Explicit;
 
         if (leftNavigationMode == NavigationMode.EXPANDED || (j * column + i - 1) >= j * column)
         {
             // Left of a row start wraps to the end of the same row. With column = 5, slot 5 (j =
             // 1, i = 0) gets slot 9.
-            temp.selectOnLeft = DragElements[(j * column + i - 1) < j * column ? ((j + 1) * column - 1) : (j * column + i - 1)];
+            navigation.selectOnLeft = DragElements[(j * column + i - 1) < j * column ? ((j + 1) * column - 1) : (j * column + i - 1)];
         }
         else if (leftNavigationMode == NavigationMode.CUSTOM)
         {
@@ -692,46 +692,46 @@ public abstract class UIDragContainer<TContainer, TDragElement> : MonoBehaviour
             // column. Rows or columns past the end of a list reuse its last entry, so a CUSTOM
             // side needs at least one entry.
             if (customLeftNavigationObjects.Count > j)
-                temp.selectOnLeft = customLeftNavigationObjects[j];
+                navigation.selectOnLeft = customLeftNavigationObjects[j];
             else
-                temp.selectOnLeft = customLeftNavigationObjects[customLeftNavigationObjects.Count - 1];
+                navigation.selectOnLeft = customLeftNavigationObjects[customLeftNavigationObjects.Count - 1];
         }
         else if (leftNavigationMode == NavigationMode.NONE)
-            temp.selectOnLeft = null;
+            navigation.selectOnLeft = null;
 
 
         if (rightNavigationMode == NavigationMode.EXPANDED || (j * column + i + 1) < (j + 1) * column)
         {
             // Right of a row end wraps to the start of the same row. With column = 5, slot 9 gets
             // slot 5.
-            temp.selectOnRight = DragElements[(j * column + i + 1) >= (j + 1) * column ? j * column : (j * column + i + 1)];
+            navigation.selectOnRight = DragElements[(j * column + i + 1) >= (j + 1) * column ? j * column : (j * column + i + 1)];
         }
         else if (rightNavigationMode == NavigationMode.CUSTOM)
         {
             if (customRightNavigationObjects.Count > j)
-                temp.selectOnRight = customRightNavigationObjects[j];
+                navigation.selectOnRight = customRightNavigationObjects[j];
             else
-                temp.selectOnRight = customRightNavigationObjects[customRightNavigationObjects.Count - 1];
+                navigation.selectOnRight = customRightNavigationObjects[customRightNavigationObjects.Count - 1];
         }
         else if (rightNavigationMode == NavigationMode.NONE)
-            temp.selectOnRight = null;
+            navigation.selectOnRight = null;
 
 
         if (upNavigationMode == NavigationMode.EXPANDED || (j - 1) * column + i >= 0)
         {
             // Up from the top row wraps to the bottom row. With column = 5 and row = 3, slot 2
             // gets slot 12.
-            temp.selectOnUp = DragElements[(j - 1) * column + i < 0 ? (row - 1) * column + i : (j - 1) * column + i];
+            navigation.selectOnUp = DragElements[(j - 1) * column + i < 0 ? (row - 1) * column + i : (j - 1) * column + i];
         }
         else if (upNavigationMode == NavigationMode.CUSTOM)
         {
             if (customUpNavigationObjects.Count > i)
-                temp.selectOnUp = customUpNavigationObjects[i];
+                navigation.selectOnUp = customUpNavigationObjects[i];
             else
-                temp.selectOnUp = customUpNavigationObjects[customUpNavigationObjects.Count - 1];
+                navigation.selectOnUp = customUpNavigationObjects[customUpNavigationObjects.Count - 1];
         }
         else if (upNavigationMode == NavigationMode.NONE)
-            temp.selectOnUp = null;
+            navigation.selectOnUp = null;
 
         // The bottom edge is tested against elementsCount, not row * column, so a short last row
         // counts as the edge.
@@ -739,19 +739,19 @@ public abstract class UIDragContainer<TContainer, TDragElement> : MonoBehaviour
         {
             // Past the last slot, wrapping goes to the top of the same column. With column = 5 and
             // elementsCount = 12, slot 8 (j = 1, i = 3) gets slot 3.
-            temp.selectOnDown = DragElements[((j + 1) * column + i) >= elementsCount ? i : (j + 1) * column + i];
+            navigation.selectOnDown = DragElements[((j + 1) * column + i) >= elementsCount ? i : (j + 1) * column + i];
         }
         else if (downNavigationMode == NavigationMode.CUSTOM)
         {
             if (customDownNavigationObjects.Count > i)
-                temp.selectOnDown = customDownNavigationObjects[i];
+                navigation.selectOnDown = customDownNavigationObjects[i];
             else
-                temp.selectOnDown = customDownNavigationObjects[customDownNavigationObjects.Count - 1];
+                navigation.selectOnDown = customDownNavigationObjects[customDownNavigationObjects.Count - 1];
         }
         else if (downNavigationMode == NavigationMode.NONE)
-            temp.selectOnDown = null;
+            navigation.selectOnDown = null;
 
-        DragElements[j * column + i].navigation = temp;
+        DragElements[j * column + i].navigation = navigation;
     }
 
     public virtual void SelectElement(BaseEventData eventData, int index)

@@ -32,12 +32,12 @@ public class Thunder2 : MonoBehaviour
 	{
 		Debug.Log("Uderzyłem w " + other.transform.name + " par " + transform.parent);
 
-		PlayerEventHandler component = other.transform.root.GetComponent<PlayerEventHandler>();
+		PlayerEventHandler player = other.transform.root.GetComponent<PlayerEventHandler>();
 
 		UnitVitals unit_vitals = other.transform.GetComponentInParent<UnitVitals>();
 		// Only a non-player with UnitVitals counts as a building. A player that also has
 		// UnitVitals takes the player branch.
-		if (unit_vitals && component == null)
+		if (unit_vitals && player == null)
 		{
             // BUILDING BUILD HIT
             if (unit_vitals.thunderEffects == null) { return; }
@@ -49,13 +49,13 @@ public class Thunder2 : MonoBehaviour
 			shape.shapeType = ParticleSystemShapeType.MeshRenderer;
 			shape.meshRenderer = unit_vitals.thunderEffects;
 		}
-		else if (component != null )
+		else if (player != null )
 		{
             GameControllerSecond GC = GameControllerSecond.Instance;
 			// Damage applies only while awake, not weather-safe and outside the tracked area.
 			if (GC.PlayerState1 == UltimateSurvivalMod.GameControllerSecond.PlayerState.Outside && !GC.WeatherSafe && !GC.InsideAreaController.PlayerInArea())
 			{
-				component.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-25f), EntityEventHandler.DamageType.Electrocution, true);
+				player.ChangeHealth.Try(GameControllerSecond.MemoryBuffer.HealthEventData.Set(-25f), EntityEventHandler.DamageType.Electrocution, true);
 				UnityEngine.Object.Instantiate<GameObject>(this.HitPlayerEffect, other.transform.position, Quaternion.identity);
 
                 // THUNDERSTRUCK
@@ -63,7 +63,7 @@ public class Thunder2 : MonoBehaviour
 
                 // Health is read after the damage, so only a strike that kills counts toward this
                 // death type.
-                if (component.Health.Get() <= 0) GameControllerSecond.Achievements.ProgressDumpWays(AchievementsManager.DumpWaysDead.Thunder);
+                if (player.Health.Get() <= 0) GameControllerSecond.Achievements.ProgressDumpWays(AchievementsManager.DumpWaysDead.Thunder);
             }
 		}
         else
@@ -80,8 +80,8 @@ public class Thunder2 : MonoBehaviour
 	{
 		// MoveTowards never passes targetPos. At speed 100 and a 0.02 s step, the bolt moves 2
 		// units per step.
-		float d = this.speedOfBolt * Time.deltaTime;
-		base.transform.position = Vector3.MoveTowards(base.transform.position, this.targetPos, d);
+		float step = this.speedOfBolt * Time.deltaTime;
+		base.transform.position = Vector3.MoveTowards(base.transform.position, this.targetPos, step);
 	}
 
 	// Token: 0x04000CF0 RID: 3312

@@ -145,11 +145,7 @@ namespace WBench
             // item's TranslationName.
             MonoSingleton<InventoryController>.Instance.Database.FindItemByName(ToolsName.ToolsNames[tool], out itemData);
 
-            KeyTranslation translationKey = itemData.TranslationName;
-
-            string text = Language.Get(translationKey);
-
-            return text;
+            return Language.Get(itemData.TranslationName);
         }
 
 

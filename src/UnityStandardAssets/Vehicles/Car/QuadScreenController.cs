@@ -23,8 +23,7 @@ namespace UnityStandardAssets.Vehicles.Car
         public void OnJetTemperatureChange(float value)
         {
             jetSlider.fillAmount = Mathf.Clamp01(value);
-            int result = Mathf.Clamp((int)(value * 100), 0, 100);
-            jetLevelValueText.text = result.ToString() + "%";
+            jetLevelValueText.text = Mathf.Clamp((int)(value * 100), 0, 100).ToString() + "%";
         }
 
         public void OnOverheat(bool isOverheaten)

@@ -502,77 +502,77 @@ namespace UltimateSurvival
                                     {
 
                                         case ItemProperty.Type.Float:
-                                            ItemProperty.Float temp = item.GetPropertyValue(itemProArray[i].propertyName[z]).Float;
+                                            ItemProperty.Float floatValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Float;
                                             if (itemData.Name.Equals("RoverPowerExtension"))
                                             {
-                                                temp.Current = Mathf.Min(ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]), temp.Default);
+                                                floatValue.Current = Mathf.Min(ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]), floatValue.Default);
                                             }
                                             else
                                             {
-                                                temp.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
+                                                floatValue.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
                                             }
                                             // A NaN read from the save falls back to the
                                             // property's Default.
-                                            if (float.IsNaN(temp.Current))
+                                            if (float.IsNaN(floatValue.Current))
                                             {
                                                 Debug.LogError("NaN float while loading " + item.Name);
-                                                temp.Current = temp.Default;
+                                                floatValue.Current = floatValue.Default;
                                             }
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Float, temp);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Float, floatValue);
 
                                             break;
 
                                         case ItemProperty.Type.FloatRange:
-                                            ItemProperty.FloatRange temp8 = item.GetPropertyValue(itemProArray[i].propertyName[z]).FloatRange;
-                                            temp8.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.FloatRange, temp8);
+                                            ItemProperty.FloatRange floatRangeValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).FloatRange;
+                                            floatRangeValue.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.FloatRange, floatRangeValue);
 
                                             break;
                                         case ItemProperty.Type.Int:
-                                            ItemProperty.Int temp2 = item.GetPropertyValue(itemProArray[i].propertyName[z]).Int;
+                                            ItemProperty.Int intValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Int;
                                             if (itemData.Name.Equals("RoverPowerExtension"))
                                             {
-                                                temp2.Current = Mathf.Min(int.Parse(itemProArray[i].propertyValue[z]), temp2.Default);
+                                                intValue.Current = Mathf.Min(int.Parse(itemProArray[i].propertyValue[z]), intValue.Default);
                                             }
                                             else
                                             {
-                                                temp2.Current = int.Parse(itemProArray[i].propertyValue[z]);
+                                                intValue.Current = int.Parse(itemProArray[i].propertyValue[z]);
                                             }
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Int, temp2);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Int, intValue);
 
                                             break;
                                         case ItemProperty.Type.IntRange:
-                                            ItemProperty.IntRange temp3 = item.GetPropertyValue(itemProArray[i].propertyName[z]).IntRange;
-                                            temp3.Current = int.Parse(itemProArray[i].propertyValue[z]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.IntRange, temp3);
+                                            ItemProperty.IntRange intRangeValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).IntRange;
+                                            intRangeValue.Current = int.Parse(itemProArray[i].propertyValue[z]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.IntRange, intRangeValue);
 
                                             break;
                                         case ItemProperty.Type.String:
-                                            string temp4 = item.GetPropertyValue(itemProArray[i].propertyName[z]).String;
-                                            temp4 = itemProArray[i].propertyValue[z];
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.String, temp4);
+                                            string stringValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).String;
+                                            stringValue = itemProArray[i].propertyValue[z];
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.String, stringValue);
 
                                             break;
                                         case ItemProperty.Type.Bool:
-                                            bool temp5 = item.GetPropertyValue(itemProArray[i].propertyName[z]).Bool;
-                                            temp5 = bool.Parse(itemProArray[i].propertyValue[z]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Bool, temp5);
+                                            bool boolValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Bool;
+                                            boolValue = bool.Parse(itemProArray[i].propertyValue[z]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Bool, boolValue);
 
                                             break;
                                         case ItemProperty.Type.RandomInt:
-                                            ItemProperty.RandomInt temp6 = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomInt;
+                                            ItemProperty.RandomInt randomIntValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomInt;
                                             string[] values = itemProArray[i].propertyValue[z].Split(';');
-                                            temp6.setMin(int.Parse(values[0]));
-                                            temp6.setMax(int.Parse(values[1]));
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomInt, temp6);
+                                            randomIntValue.setMin(int.Parse(values[0]));
+                                            randomIntValue.setMax(int.Parse(values[1]));
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomInt, randomIntValue);
 
                                             break;
                                         case ItemProperty.Type.RandomFloat:
-                                            ItemProperty.RandomFloat temp7 = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomFloat;
+                                            ItemProperty.RandomFloat randomFloatValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomFloat;
                                             var floatValues = ItemDataParser.ParseDataFloat(itemProArray[i].propertyValue[z].Split(';'));
-                                            temp7.setMin(floatValues[0]);
-                                            temp7.setMax(floatValues[1]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomFloat, temp7);
+                                            randomFloatValue.setMin(floatValues[0]);
+                                            randomFloatValue.setMax(floatValues[1]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomFloat, randomFloatValue);
 
                                             break;
                                     }
@@ -603,61 +603,61 @@ namespace UltimateSurvival
                                     {
 
                                         case ItemProperty.Type.Float:
-                                            ItemProperty.Float temp = item.GetPropertyValue(itemProArray[i].propertyName[z]).Float;
-                                            temp.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
-                                            if (float.IsNaN(temp.Current))
+                                            ItemProperty.Float floatValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Float;
+                                            floatValue.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
+                                            if (float.IsNaN(floatValue.Current))
                                             {
                                                 Debug.LogError("NaN float while loading " + item.Name);
-                                                temp.Current = temp.Default;
+                                                floatValue.Current = floatValue.Default;
                                             }
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Float, temp);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Float, floatValue);
 
                                             break;
 
                                         case ItemProperty.Type.FloatRange:
-                                            ItemProperty.FloatRange temp8 = item.GetPropertyValue(itemProArray[i].propertyName[z]).FloatRange;
-                                            temp8.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.FloatRange, temp8);
+                                            ItemProperty.FloatRange floatRangeValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).FloatRange;
+                                            floatRangeValue.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.FloatRange, floatRangeValue);
 
                                             break;
                                         case ItemProperty.Type.Int:
-                                            ItemProperty.Int temp2 = item.GetPropertyValue(itemProArray[i].propertyName[z]).Int;
-                                            temp2.Current = int.Parse(itemProArray[i].propertyValue[z]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Int, temp2);
+                                            ItemProperty.Int intValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Int;
+                                            intValue.Current = int.Parse(itemProArray[i].propertyValue[z]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Int, intValue);
 
                                             break;
                                         case ItemProperty.Type.IntRange:
-                                            ItemProperty.IntRange temp3 = item.GetPropertyValue(itemProArray[i].propertyName[z]).IntRange;
-                                            temp3.Current = int.Parse(itemProArray[i].propertyValue[z]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.IntRange, temp3);
+                                            ItemProperty.IntRange intRangeValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).IntRange;
+                                            intRangeValue.Current = int.Parse(itemProArray[i].propertyValue[z]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.IntRange, intRangeValue);
 
                                             break;
                                         case ItemProperty.Type.String:
-                                            string temp4 = item.GetPropertyValue(itemProArray[i].propertyName[z]).String;
-                                            temp4 = itemProArray[i].propertyValue[z];
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.String, temp4);
+                                            string stringValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).String;
+                                            stringValue = itemProArray[i].propertyValue[z];
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.String, stringValue);
 
                                             break;
                                         case ItemProperty.Type.Bool:
-                                            bool temp5 = item.GetPropertyValue(itemProArray[i].propertyName[z]).Bool;
-                                            temp5 = bool.Parse(itemProArray[i].propertyValue[z]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Bool, temp5);
+                                            bool boolValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Bool;
+                                            boolValue = bool.Parse(itemProArray[i].propertyValue[z]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Bool, boolValue);
 
                                             break;
                                         case ItemProperty.Type.RandomInt:
-                                            ItemProperty.RandomInt temp6 = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomInt;
+                                            ItemProperty.RandomInt randomIntValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomInt;
                                             string[] values = itemProArray[i].propertyValue[z].Split(';');
-                                            temp6.setMin(int.Parse(values[0]));
-                                            temp6.setMax(int.Parse(values[1]));
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomInt, temp6);
+                                            randomIntValue.setMin(int.Parse(values[0]));
+                                            randomIntValue.setMax(int.Parse(values[1]));
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomInt, randomIntValue);
 
                                             break;
                                         case ItemProperty.Type.RandomFloat:
-                                            ItemProperty.RandomFloat temp7 = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomFloat;
+                                            ItemProperty.RandomFloat randomFloatValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomFloat;
                                             var floatValues = ItemDataParser.ParseDataFloat(itemProArray[i].propertyValue[z].Split(';'));
-                                            temp7.setMin(floatValues[0]);
-                                            temp7.setMax(floatValues[1]);
-                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomFloat, temp7);
+                                            randomFloatValue.setMin(floatValues[0]);
+                                            randomFloatValue.setMax(floatValues[1]);
+                                            item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomFloat, randomFloatValue);
 
                                             break;
                                     }
@@ -686,61 +686,61 @@ namespace UltimateSurvival
                                 {
 
                                     case ItemProperty.Type.Float:
-                                        ItemProperty.Float temp = item.GetPropertyValue(itemProArray[i].propertyName[z]).Float;
-                                        temp.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
-                                        if (float.IsNaN(temp.Current))
+                                        ItemProperty.Float floatValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Float;
+                                        floatValue.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
+                                        if (float.IsNaN(floatValue.Current))
                                         {
                                             Debug.LogError("NaN float while loading " + item.Name);
-                                            temp.Current = temp.Default;
+                                            floatValue.Current = floatValue.Default;
                                         }
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Float, temp);
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Float, floatValue);
 
                                         break;
 
                                     case ItemProperty.Type.FloatRange:
-                                        ItemProperty.FloatRange temp8 = item.GetPropertyValue(itemProArray[i].propertyName[z]).FloatRange;
-                                        temp8.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.FloatRange, temp8);
+                                        ItemProperty.FloatRange floatRangeValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).FloatRange;
+                                        floatRangeValue.Current = ItemDataParser.ParseFloat(itemProArray[i].propertyValue[z]);
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.FloatRange, floatRangeValue);
 
                                         break;
                                     case ItemProperty.Type.Int:
-                                        ItemProperty.Int temp2 = item.GetPropertyValue(itemProArray[i].propertyName[z]).Int;
-                                        temp2.Current = int.Parse(itemProArray[i].propertyValue[z]);
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Int, temp2);
+                                        ItemProperty.Int intValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Int;
+                                        intValue.Current = int.Parse(itemProArray[i].propertyValue[z]);
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Int, intValue);
 
                                         break;
                                     case ItemProperty.Type.IntRange:
-                                        ItemProperty.IntRange temp3 = item.GetPropertyValue(itemProArray[i].propertyName[z]).IntRange;
-                                        temp3.Current = int.Parse(itemProArray[i].propertyValue[z]);
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.IntRange, temp3);
+                                        ItemProperty.IntRange intRangeValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).IntRange;
+                                        intRangeValue.Current = int.Parse(itemProArray[i].propertyValue[z]);
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.IntRange, intRangeValue);
 
                                         break;
                                     case ItemProperty.Type.String:
-                                        string temp4 = item.GetPropertyValue(itemProArray[i].propertyName[z]).String;
-                                        temp4 = itemProArray[i].propertyValue[z];
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.String, temp4);
+                                        string stringValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).String;
+                                        stringValue = itemProArray[i].propertyValue[z];
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.String, stringValue);
 
                                         break;
                                     case ItemProperty.Type.Bool:
-                                        bool temp5 = item.GetPropertyValue(itemProArray[i].propertyName[z]).Bool;
-                                        temp5 = bool.Parse(itemProArray[i].propertyValue[z]);
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Bool, temp5);
+                                        bool boolValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).Bool;
+                                        boolValue = bool.Parse(itemProArray[i].propertyValue[z]);
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.Bool, boolValue);
 
                                         break;
                                     case ItemProperty.Type.RandomInt:
-                                        ItemProperty.RandomInt temp6 = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomInt;
+                                        ItemProperty.RandomInt randomIntValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomInt;
                                         string[] values = itemProArray[i].propertyValue[z].Split(';');
-                                        temp6.setMin(int.Parse(values[0]));
-                                        temp6.setMax(int.Parse(values[1]));
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomInt, temp6);
+                                        randomIntValue.setMin(int.Parse(values[0]));
+                                        randomIntValue.setMax(int.Parse(values[1]));
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomInt, randomIntValue);
 
                                         break;
                                     case ItemProperty.Type.RandomFloat:
-                                        ItemProperty.RandomFloat temp7 = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomFloat;
+                                        ItemProperty.RandomFloat randomFloatValue = item.GetPropertyValue(itemProArray[i].propertyName[z]).RandomFloat;
                                         var floatValues = ItemDataParser.ParseDataFloat(itemProArray[i].propertyValue[z].Split(';'));
-                                        temp7.setMin(floatValues[0]);
-                                        temp7.setMax(floatValues[1]);
-                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomFloat, temp7);
+                                        randomFloatValue.setMin(floatValues[0]);
+                                        randomFloatValue.setMax(floatValues[1]);
+                                        item.GetPropertyValue(itemProArray[i].propertyName[z]).SetValue(ItemProperty.Type.RandomFloat, randomFloatValue);
 
                                         break;
                                 }

@@ -153,10 +153,10 @@ namespace UltimateSurvival
                             // same order and length.
                             var index = 0;
 
-                            foreach (var a in items[i].CurrentItem.CurrentPropertyValues)
+                            foreach (var propertyValue in items[i].CurrentItem.CurrentPropertyValues)
                             {
 
-                                switch (a.Type)
+                                switch (propertyValue.Type)
                                 {
                                     // Float and Int compare against their own Default. The range,
                                     // string, bool and random types compare against the matching
@@ -168,11 +168,11 @@ namespace UltimateSurvival
                                                 // Approximate comparison keeps float rounding noise
                                                 // from turning an unchanged item into a property
                                                 // record.
-                                                if (!Mathf.Approximately(a.Float.Current, a.Float.Default))
+                                                if (!Mathf.Approximately(propertyValue.Float.Current, propertyValue.Float.Default))
                                                 {
                                                     normalSave = false;
-                                                    UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
-                                                    UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.Float.Current.ToString());
+                                                    UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
+                                                    UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.Float.Current.ToString());
                                                 }
 
                                             }
@@ -189,11 +189,11 @@ namespace UltimateSurvival
                                     case ItemProperty.Type.FloatRange:
                                         try
                                         {
-                                            if (!Mathf.Approximately(a.FloatRange.Current, items[i].CurrentItem.ItemData.PropertyValues[index].FloatRange.Current))
+                                            if (!Mathf.Approximately(propertyValue.FloatRange.Current, items[i].CurrentItem.ItemData.PropertyValues[index].FloatRange.Current))
                                             {
                                                 normalSave = false;
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.FloatRange.Current.ToString());
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.FloatRange.Current.ToString());
 
                                             }
                                         }
@@ -207,11 +207,11 @@ namespace UltimateSurvival
                                     case ItemProperty.Type.Int:
                                         try
                                         {
-                                            if (a.Int.Current != a.Int.Default)
+                                            if (propertyValue.Int.Current != propertyValue.Int.Default)
                                             {
                                                 normalSave = false;
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.Int.Current.ToString());
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.Int.Current.ToString());
 
                                             }
                                         }
@@ -225,11 +225,11 @@ namespace UltimateSurvival
                                     case ItemProperty.Type.IntRange:
                                         try
                                         {
-                                            if (a.IntRange.Current != items[i].CurrentItem.ItemData.PropertyValues[index].IntRange.Current)
+                                            if (propertyValue.IntRange.Current != items[i].CurrentItem.ItemData.PropertyValues[index].IntRange.Current)
                                             {
                                                 normalSave = false;
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.IntRange.Current.ToString());
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.IntRange.Current.ToString());
 
                                             }
                                         }
@@ -243,11 +243,11 @@ namespace UltimateSurvival
                                     case ItemProperty.Type.String:
                                         try
                                         {
-                                            if (a.String != items[i].CurrentItem.ItemData.PropertyValues[index].String)
+                                            if (propertyValue.String != items[i].CurrentItem.ItemData.PropertyValues[index].String)
                                             {
                                                 normalSave = false;
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.String);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.String);
 
                                             }
                                         }
@@ -261,11 +261,11 @@ namespace UltimateSurvival
                                     case ItemProperty.Type.Bool:
                                         try
                                         {
-                                            if (a.Bool != items[i].CurrentItem.ItemData.PropertyValues[index].Bool)
+                                            if (propertyValue.Bool != items[i].CurrentItem.ItemData.PropertyValues[index].Bool)
                                             {
                                                 normalSave = false;
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.Bool.ToString());
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.Bool.ToString());
 
                                             }
                                         }
@@ -279,13 +279,13 @@ namespace UltimateSurvival
                                     case ItemProperty.Type.RandomInt:
                                         try
                                         {
-                                            if (a.RandomInt.getMin() != items[i].CurrentItem.ItemData.PropertyValues[index].RandomInt.getMin() || a.RandomInt.getMax() != items[i].CurrentItem.ItemData.PropertyValues[index].RandomInt.getMax())
+                                            if (propertyValue.RandomInt.getMin() != items[i].CurrentItem.ItemData.PropertyValues[index].RandomInt.getMin() || propertyValue.RandomInt.getMax() != items[i].CurrentItem.ItemData.PropertyValues[index].RandomInt.getMax())
                                             {
                                                 normalSave = false;
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
                                                 // Stored as "min;max". For example, min 2 and max 5
                                                 // become "2;5", which load splits on ';'.
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.RandomInt.getMin().ToString() + ";" + a.RandomInt.getMax().ToString());
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.RandomInt.getMin().ToString() + ";" + propertyValue.RandomInt.getMax().ToString());
 
                                             }
                                         }
@@ -299,14 +299,14 @@ namespace UltimateSurvival
                                     case ItemProperty.Type.RandomFloat:
                                         try
                                         {
-                                            if (!Mathf.Approximately(a.RandomFloat.getMin(), items[i].CurrentItem.ItemData.PropertyValues[index].RandomFloat.getMin()) || !Mathf.Approximately(a.RandomFloat.getMax(), items[i].CurrentItem.ItemData.PropertyValues[index].RandomFloat.getMax()))
+                                            if (!Mathf.Approximately(propertyValue.RandomFloat.getMin(), items[i].CurrentItem.ItemData.PropertyValues[index].RandomFloat.getMin()) || !Mathf.Approximately(propertyValue.RandomFloat.getMax(), items[i].CurrentItem.ItemData.PropertyValues[index].RandomFloat.getMax()))
                                             {
                                                 normalSave = false;
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(a.Name);
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyNameToSave.Add(propertyValue.Name);
                                                 // Same "min;max" layout as RandomInt. Load reads
                                                 // both halves back through
                                                 // ItemDataParser.ParseDataFloat.
-                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(a.RandomFloat.getMin().ToString() + ";" + a.RandomFloat.getMax().ToString());
+                                                UltimateSurvivalMod.GameControllerSecond.MemoryBuffer.PropertyValueToSave.Add(propertyValue.RandomFloat.getMin().ToString() + ";" + propertyValue.RandomFloat.getMax().ToString());
 
                                             }
                                         }
@@ -758,7 +758,7 @@ namespace UltimateSurvival
                     }
                     // The loaded property values are passed along so the placed item keeps them
                     // instead of starting from ItemData values.
-                    items[itemProArray[i].position].TryAddItem(item.ItemData, item.CurrentInStack, out int remaining2, itemProArray[i].questItem, item.CurrentPropertyValues);
+                    items[itemProArray[i].position].TryAddItem(item.ItemData, item.CurrentInStack, out int remaining, itemProArray[i].questItem, item.CurrentPropertyValues);
                 }
 
             }

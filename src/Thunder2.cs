@@ -9,7 +9,6 @@ using UnityEngine;
 /// </summary>
 public class Thunder2 : MonoBehaviour
 {
-	// Token: 0x06000E1A RID: 3610 RVA: 0x00055274 File Offset: 0x00053474
 	public void SetTarget(Vector3 _target, float _height = 50f)
 	{
 		// The start point sits _height above the target. With the default 50 and a target at y 2,
@@ -21,13 +20,11 @@ public class Thunder2 : MonoBehaviour
 		base.Invoke("Disable", this.timeToDisableWithoutHitting);
 	}
 
-	// Token: 0x06000E1B RID: 3611 RVA: 0x00002E99 File Offset: 0x00001099
 	private void Disable()
 	{
 		UnityEngine.Object.Destroy(base.transform.root.gameObject);
 	}
 
-    // Token: 0x06000E1C RID: 3612 RVA: 0x000552F0 File Offset: 0x000534F0
     private void OnTriggerEnter(Collider other)
 	{
 		Debug.Log("Uderzyłem w " + other.transform.name + " par " + transform.parent);
@@ -75,7 +72,6 @@ public class Thunder2 : MonoBehaviour
 		base.Invoke("Disable", this.timeToDisableAfterHitting);
 	}
 
-	// Token: 0x06000E1D RID: 3613 RVA: 0x0005545C File Offset: 0x0005365C
 	private void FixedUpdate()
 	{
 		// MoveTowards never passes targetPos. At speed 100 and a 0.02 s step, the bolt moves 2
@@ -84,27 +80,20 @@ public class Thunder2 : MonoBehaviour
 		base.transform.position = Vector3.MoveTowards(base.transform.position, this.targetPos, step);
 	}
 
-	// Token: 0x04000CF0 RID: 3312
 	public Transform StartPoint;
 
-	// Token: 0x04000CF1 RID: 3313
 	public GameObject HitBuildingEffect;
 
-	// Token: 0x04000CF2 RID: 3314
 	public GameObject HitPlayerEffect;
 
-	// Token: 0x04000CF3 RID: 3315
 	[SerializeField]
 	private float speedOfBolt = 100f;
 
-	// Token: 0x04000CF4 RID: 3316
 	[SerializeField]
 	private float timeToDisableWithoutHitting = 1f;
 
-	// Token: 0x04000CF5 RID: 3317
 	[SerializeField]
 	private float timeToDisableAfterHitting = 0.1f;
 
-	// Token: 0x04000CF6 RID: 3318
 	private Vector3 targetPos;
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evlemex.OccupyMars.BuildingRoomSystem;
 using Evlemex.OccupyMars.PlantSystem;
+using Evlemex.OccupyMars.Utils.Keys;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
@@ -59,7 +60,7 @@ public class IncubatorPlantStep : TutorialBaseStep
 		foreach (var room in FindObjectOfType<BuildingHolder>().Rooms)
 		{
 			// Every room is set to 21 degrees.
-			room.setTemperature(21f);
+			room.setTemperature(Values.BuildSystemValue.TARGET_TEMPERATURE);
 		}
 
 		if (allDoorsInteractInit)

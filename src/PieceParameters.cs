@@ -752,7 +752,7 @@ public class PieceParameters : PieceVitals
     {
         // Pressure loss starts below 30% of max health. Only a crossing of that line restarts the
         // pressure coroutine in every room, in either direction.
-        if (Entity.Health.Get() < 0.3f * m_MaxHealth)
+        if (Entity.Health.Get() < Evlemex.OccupyMars.Utils.Keys.Values.BuildSystemValue.MAX_HP_PROCENTAGE_TO_LOOSE_PRESSURE * m_MaxHealth)
         {
             if (!loosePressure)
             {

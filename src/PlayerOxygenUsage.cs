@@ -774,7 +774,7 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
     {
         // The room only supplies air when its section has devices and the room pressure is at
         // least 20. Otherwise demand is left untouched.
-        if (oxygenSection.deviceInSection.Count > 0 && newPieceParameters.RoomHandler.Rooms[0].getPressure() >= 20)
+        if (oxygenSection.deviceInSection.Count > 0 && newPieceParameters.RoomHandler.Rooms[0].getPressure() >= Values.BuildSystemValue.MINIMUM_PROCENTAGE_OF_PRESSURE_TO_BREATHING)
         {
             oxygenSection.consumeSomeWater(ref howManyWant);
         }

@@ -9,6 +9,7 @@ using UltimateSurvival.Building;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using UnityEngine.Serialization;
 using Evlemex.OccupyMars.PlantSystem;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.BuildingRoomSystem
 {
@@ -198,7 +199,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
         {
             if (roomWithInsideState.totalVolume > 0)
             {
-                roomWithInsideState.setPressure(Mathf.Clamp(roomWithInsideState.getPressure() - 2000f / roomWithInsideState.totalVolume, 0, 100));
+                roomWithInsideState.setPressure(Mathf.Clamp(roomWithInsideState.getPressure() - Values.BuildSystemValue.ROOM_PRESSURE_DECOMPRESS / roomWithInsideState.totalVolume, 0, 100));
             }
             else
             {
@@ -229,7 +230,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
         {
             float maxVal = roomWithHigherPressure.getPressure();
             if (roomWithLowerPressure.totalVolume > 0)
-                roomWithLowerPressure.setPressure(Mathf.Clamp(roomWithLowerPressure.getPressure() + 2000f / roomWithLowerPressure.totalVolume, 0, maxVal));
+                roomWithLowerPressure.setPressure(Mathf.Clamp(roomWithLowerPressure.getPressure() + Values.BuildSystemValue.ROOM_PRESSURE_DECOMPRESS / roomWithLowerPressure.totalVolume, 0, maxVal));
             else
                 roomWithLowerPressure.setPressure(maxVal);
             //check when it is the end to stop decompress
@@ -284,7 +285,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                             //higher temperature
                             float equalTemp = getTemperature() * (totalVolume / totalValue) + secondRoom.getTemperature() * (secondRoom.totalVolume / totalValue);
                             if (totalVolume > 0)
-                                setTemperature(Mathf.Clamp(getTemperature() - 5000f / totalVolume, equalTemp, 21)); //max 21°C
+                                setTemperature(Mathf.Clamp(getTemperature() - 5000f / totalVolume, equalTemp, Values.BuildSystemValue.TARGET_TEMPERATURE)); //max 21°C
                             else
                                 setTemperature(equalTemp);
                             if (secondRoom.totalVolume > 0)
@@ -301,7 +302,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                             else
                                 setTemperature(equalTemp);
                             if (secondRoom.totalVolume > 0)
-                                secondRoom.setTemperature(Mathf.Clamp(secondRoom.getTemperature() - 5000f / secondRoom.totalVolume, equalTemp, 21)); //max temperature is 21°C
+                                secondRoom.setTemperature(Mathf.Clamp(secondRoom.getTemperature() - 5000f / secondRoom.totalVolume, equalTemp, Values.BuildSystemValue.TARGET_TEMPERATURE)); //max temperature is 21°C
                             else
                                 secondRoom.setTemperature(equalTemp);
                         }
@@ -311,8 +312,8 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                         SwapWithOut = true;
                         if (totalVolume > 0)
                         {
-                            setPressure(Mathf.Clamp(getPressure() - 8000f / totalVolume, 0, 100));
-                            setTemperature(Mathf.Clamp(getTemperature() - 5000f / totalVolume, GameControllerSecond.unistorm.Temperature, 21));
+                            setPressure(Mathf.Clamp(getPressure() - Values.BuildSystemValue.ROOM_PRESSURE_DROP_OUTSIDE / totalVolume, 0, 100));
+                            setTemperature(Mathf.Clamp(getTemperature() - Values.BuildSystemValue.ROOM_TEMPERATURE_DROP_OUTSIDE / totalVolume, GameControllerSecond.unistorm.Temperature, Values.BuildSystemValue.TARGET_TEMPERATURE));
                         }
                         else
                         {
@@ -328,8 +329,8 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                         secondRoom.SwapWithOut = true;
                         if (secondRoom.totalVolume > 0)
                         {
-                            secondRoom.setPressure(Mathf.Clamp(secondRoom.getPressure() - 8000f / secondRoom.totalVolume, 0, 100));
-                            secondRoom.setTemperature(Mathf.Clamp(secondRoom.getTemperature() - 5000f / secondRoom.totalVolume, GameControllerSecond.unistorm.Temperature, 21));
+                            secondRoom.setPressure(Mathf.Clamp(secondRoom.getPressure() - Values.BuildSystemValue.ROOM_PRESSURE_DROP_OUTSIDE / secondRoom.totalVolume, 0, 100));
+                            secondRoom.setTemperature(Mathf.Clamp(secondRoom.getTemperature() - Values.BuildSystemValue.ROOM_TEMPERATURE_DROP_OUTSIDE / secondRoom.totalVolume, GameControllerSecond.unistorm.Temperature, Values.BuildSystemValue.TARGET_TEMPERATURE));
                         }
                         else
                         {
@@ -351,8 +352,8 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                         secondRoom.setPressure(100);
                         if (Pieces[0].powerDevice.isEnoughValue())
                         {
-                            setTemperature(21);
-                            secondRoom.setTemperature(21);
+                            setTemperature(Values.BuildSystemValue.TARGET_TEMPERATURE);
+                            secondRoom.setTemperature(Values.BuildSystemValue.TARGET_TEMPERATURE);
                         }
                         else
                         {
@@ -606,13 +607,13 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                     else {
                         if (totalVolume != 0) {
                             if (!hasDamage) {
-                                setPressure(Mathf.Clamp(getPressure() + 2000f * howMany / totalVolume, 0, 100)); //prirust be 2000*howMany
+                                setPressure(Mathf.Clamp(getPressure() + Values.BuildSystemValue.ROOM_PRESSURE_RAISE * howMany / totalVolume, 0, 100)); //prirust be 2000*howMany
                                 if (Mathf.Approximately(getPressure(), 100)) {
                                     stopPressureCor();
                                 }
                             }
                             else {
-                                setPressure(Mathf.Clamp(getPressure() - 640f * howMany / totalVolume, 0, 100));
+                                setPressure(Mathf.Clamp(getPressure() - Values.BuildSystemValue.ROOM_PRESSURE_DROP * howMany / totalVolume, 0, 100));
                                 if (Mathf.Approximately(getPressure(), 0))
                                     stopPressureCor();
                             }
@@ -692,21 +693,21 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
 					{
                             if (hasPower)
                             {
-                                setTemperature(Mathf.Clamp(getTemperature() + 75f * howMany / totalVolume, getTemperature(), 21));
-                                if (Mathf.Approximately(getTemperature(), 21))
+                                setTemperature(Mathf.Clamp(getTemperature() + Values.BuildSystemValue.ROOM_TEMPERATURE_RAISE * howMany / totalVolume, getTemperature(), Values.BuildSystemValue.TARGET_TEMPERATURE));
+                                if (Mathf.Approximately(getTemperature(), Values.BuildSystemValue.TARGET_TEMPERATURE))
                                     stopTemperatureCor();
                             }
                             else
                             {
                                 if (getTemperature() < GameControllerSecond.unistorm.Temperature)
                                 {
-                                    setTemperature(Mathf.Clamp(getTemperature() + 75f * howMany / totalVolume, getTemperature(), GameControllerSecond.unistorm.Temperature));
+                                    setTemperature(Mathf.Clamp(getTemperature() + Values.BuildSystemValue.ROOM_TEMPERATURE_RAISE * howMany / totalVolume, getTemperature(), GameControllerSecond.unistorm.Temperature));
                                     if (Mathf.Approximately(getTemperature(), GameControllerSecond.unistorm.Temperature))
                                         stopTemperatureCor();
                                 }
                                 else
                                 {
-                                    setTemperature(Mathf.Clamp(getTemperature() - 25f * howMany / totalVolume, GameControllerSecond.unistorm.Temperature, getTemperature()));
+                                    setTemperature(Mathf.Clamp(getTemperature() - Values.BuildSystemValue.ROOM_TEMPERATURE_DROP * howMany / totalVolume, GameControllerSecond.unistorm.Temperature, getTemperature()));
                                     if (Mathf.Approximately(getTemperature(), GameControllerSecond.unistorm.Temperature))
                                         stopTemperatureCor();
                                 }
@@ -717,7 +718,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem
                         if (!SwapWithIn)
                         {
                             if (Pieces[0].powerDevice.isEnoughValue())
-                                setTemperature(21);
+                                setTemperature(Values.BuildSystemValue.TARGET_TEMPERATURE);
                             else
                                 setTemperature(GameControllerSecond.unistorm.Temperature);
                             stopTemperatureCor();

@@ -6,6 +6,7 @@ using UnityEngine;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UltimateSurvivalMod;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.BuildingRoomSystem.Tools
 {
@@ -637,7 +638,7 @@ namespace Evlemex.OccupyMars.BuildingRoomSystem.Tools
                 {
                     // New rooms start at 21. Rooms without inside state get pressure 0 rather than
                     // 100.
-                    room.setTemperature(21);
+                    room.setTemperature(Values.BuildSystemValue.TARGET_TEMPERATURE);
                     if (room.HasInsideState)
                     {
                         room.setPressure(100);

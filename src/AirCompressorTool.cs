@@ -221,7 +221,7 @@ public class AirCompressorTool : FPTool
 				if (Time.time > _timeOfLastMessage + _durationOfMassage)
 				{
 					_timeOfLastMessage = Time.time;
-					MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+					MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
 				}
 				else
 				{

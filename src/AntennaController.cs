@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.UI;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// The AntennaController class is responsible for managing the antenna and its related functionalities.
@@ -314,7 +315,7 @@ public class AntennaController : InteractableObject
     /// </summary>
     public void OrderNewRocket()
     {
-        MonoSingleton<NotificationController>.Instance.ShowMessage("Rocket starting from Earth", 10, false, InfoPanelManager.MType.Info);
+        MonoSingleton<NotificationController>.Instance.ShowMessage("Rocket starting from Earth", Values.NotificationValue.LOW_PRIORITY, false, InfoPanelManager.MType.Info);
         // The button is made non-interactive before the handlers are added, so they are added once
         // per flight.
         SetButton(orderNew,false);
@@ -352,7 +353,7 @@ public class AntennaController : InteractableObject
             // and starts MissionLanding.
             if (currentWaitingTime == 0)
             {
-                MonoSingleton<NotificationController>.Instance.ShowMessage("Rocket with colonists waiting for agree to landing",10, false, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.ShowMessage("Rocket with colonists waiting for agree to landing",Values.NotificationValue.LOW_PRIORITY, false, InfoPanelManager.MType.Info);
                 SetButton(agreeLanding, true);
                 Mission landingMission = questController.GetMission(MissionLanding.name);
                 // MissionLanding may have ended on an earlier flight. The flag is cleared so the
@@ -369,7 +370,7 @@ public class AntennaController : InteractableObject
         else
         {
               // The waiting window is used up: ticking stops and Refresh ends MissionLanding.
-              MonoSingleton<NotificationController>.Instance.ShowMessage("Waiting for landing colonists dead", 10, false, InfoPanelManager.MType.Info);
+              MonoSingleton<NotificationController>.Instance.ShowMessage("Waiting for landing colonists dead", Values.NotificationValue.LOW_PRIORITY, false, InfoPanelManager.MType.Info);
 
                MainTimeControler.after10MinuteUpdateEvent -= FlightProgress;
                MainTimeControler.forceAfter10MinuteEvent -= FlightProgress;

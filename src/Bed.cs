@@ -5,6 +5,7 @@ using UltimateSurvival;
 using static UltimateSurvivalMod.GameControllerSecond;
 using UltimateSurvivalMod;
 using Evlemex.OccupyMars.UI.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Sleeping is allowed only once the build is complete (BSBS missing or Progres at CompletMax). A
@@ -44,7 +45,7 @@ public class Bed : InteractableObject
         if (GameController.LocalPlayer.DragObject.Active || GameController.LocalPlayer.DragObjectAnimation.Active) return;
         if (InteractionsLocked)
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.YouCantDoThat), 10, false, Color.red, 16, InfoPanelManager.MType.Info);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.YouCantDoThat), Values.NotificationValue.LOW_PRIORITY, false, Color.red, 16, InfoPanelManager.MType.Info);
             return;
         }
         if (interactable)

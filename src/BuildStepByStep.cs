@@ -12,6 +12,7 @@ using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using UnityEngine;
 using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// This drives a step-by-step build site. Required components are filled in list order, one chunk
@@ -649,7 +650,7 @@ public class BuildStepByStep : BuildStepByStepBase
             string message = Language.Get(KeyTranslation.DontHaveMaterialsToBuild);
             // The translated text must be at least three characters long, since its last three are
             // removed.
-            NotificationController.Instance.PushConsoleMessage(message.Remove(message.Length - 3), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(message.Remove(message.Length - 3), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
         }
         PlayLackOfMaterialsAudioClip();
         requiercomponentID = ID;
@@ -748,7 +749,7 @@ public class BuildStepByStep : BuildStepByStepBase
                 }
             }
 
-            NotificationController.Instance.PushConsoleMessage(new GroupMessageItemData(itemData, items), 10, false, new Color(), 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(new GroupMessageItemData(itemData, items), Values.NotificationValue.LOW_PRIORITY, false, new Color(), 16, InfoPanelManager.MType.Info);
         }
     }
     private void RemoveParts(int added)
@@ -1372,7 +1373,7 @@ public class BuildStepByStep : BuildStepByStepBase
             items.Add(addedToInventory + addedToHotbar);
         }
 
-        NotificationController.Instance.PushConsoleMessage(new GroupMessageItemData(itemData, items), 10, false, new Color(), 16, InfoPanelManager.MType.Info);
+        NotificationController.Instance.PushConsoleMessage(new GroupMessageItemData(itemData, items), Values.NotificationValue.LOW_PRIORITY, false, new Color(), 16, InfoPanelManager.MType.Info);
     }
 
     public void dropCurrentItems()

@@ -197,7 +197,7 @@ public class CableSystemFPObject : FPObject, IFpObjectStateEvents
         {
             lastAlertTime = Time.time;
 
-            NotificationController.Instance.PushConsoleMessage(notification, 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(notification, Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
         }
     }
 

@@ -1532,7 +1532,7 @@ public class DataManager : MonoBehaviour
         // createNewGame is reset only after this check.
         if (!createNewGame && GetMode() != GameMode.Tutorial && !GetModeAdditional().Contains(GameModeAdditional.DestroyedBaseQuest))
         {
-            NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.LoadDone), 50, true, Color.blue, InfoPanelManager.MType.InfoSaveLoad);
+            NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.LoadDone), Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.MEDOUM_PRIORITY, true, Color.blue, InfoPanelManager.MType.InfoSaveLoad);
         }
 
         saveFileManager.SetCulture(CultureInfo.InvariantCulture);

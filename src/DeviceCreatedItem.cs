@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// A machine-made item that the local player takes or drags. Its enabled state and item data are
@@ -149,7 +150,7 @@ public class DeviceCreatedItem : InteractableObject, ISynchronizedComponent
 				{
 					MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
 					MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[38]);
-					MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, addToLog: true, Color.red);
+					MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, addToLog: true, Color.red);
 				}
 				base.gameObject.SetActive(value: false);
 			}

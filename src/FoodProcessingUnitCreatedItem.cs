@@ -1,5 +1,6 @@
 using UltimateSurvival;
 using static UltimateSurvival.ItemProperty;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class FoodProcessingUnitCreatedItem : DeviceCreatedItem
 {
@@ -35,7 +36,7 @@ public class FoodProcessingUnitCreatedItem : DeviceCreatedItem
 		{
 			MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.LastFullInventoryMessageTime = UnityEngine.Time.time;
 			MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[38]);
-			MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, addToLog: true, UnityEngine.Color.red);
+			MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, addToLog: true, UnityEngine.Color.red);
 		}
 	}
 }

@@ -8,6 +8,7 @@ using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.Vehicles.Car;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Hangar panel: one select button per unlocked light vehicle plus one for the built rover, and a
@@ -244,7 +245,7 @@ public class HangarVehiclesResetter : MonoBehaviour
     {
         if (!IsSpaceForVehicle())
         {
-            NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.HangarSpaceOccupied), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.HangarSpaceOccupied), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
             
             return;
         }

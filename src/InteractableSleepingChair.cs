@@ -2,6 +2,7 @@ using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Chair that starts the sleep flow on interaction. The interaction ends when the sleep panel
@@ -25,7 +26,7 @@ public class InteractableSleepingChair : InteractableChair
         if (!Interactable) return;
         if (InteractionsLocked)
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.YouCantDoThat), 10, false, Color.red);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.YouCantDoThat), Values.NotificationValue.LOW_PRIORITY, false, Color.red);
             return;
         }
 

@@ -351,7 +351,7 @@ public class ItemRecycler : MonoBehaviour
     /// </summary>
     protected virtual IEnumerator ShowFullTruckNotification()
     {
-        NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.MarsTruckOverloadWarning), 10,
+        NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.MarsTruckOverloadWarning), Values.NotificationValue.LOW_PRIORITY,
             false, InfoPanelManager.MType.Info, false);
         yield return new WaitForSeconds(waitingForNotificationTime);
         notificationCoroutine = null;

@@ -8,6 +8,7 @@ using UnityEngine.Audio;
 using Evlemex.OccupyMars.UI.Notification;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using Evlemex.OccupyMars.ElecSubsSystem;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Equipped jetpack. On enable it loads oxygen and methane from the equipped item. It burns both
@@ -365,7 +366,7 @@ public class Jetpack : MonoBehaviour
             if (Mathf.Approximately(actualCableValueToRemove, maxRequiredValue))
             {
                 SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[89], 0f);
-                NotificationController.Instance.PushConsoleMessage(Language.Get(noSubstanceKey), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+                NotificationController.Instance.PushConsoleMessage(Language.Get(noSubstanceKey), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
                 break;
             }
             if (Mathf.Approximately(actualCableValueToRemove, 0f))
@@ -388,7 +389,7 @@ public class Jetpack : MonoBehaviour
             }
 
             //update charging state
-            NotificationController.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(notificationMessageType, chargedToSubstanceKey, (GetActualValueForChargingCoroutine(subsType) / maxValue) * 100f), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(notificationMessageType, chargedToSubstanceKey, (GetActualValueForChargingCoroutine(subsType) / maxValue) * 100f), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 
             // Stops once the tank is full.
             if (Mathf.Approximately(GetActualValueForChargingCoroutine(subsType), maxValue))
@@ -402,14 +403,14 @@ public class Jetpack : MonoBehaviour
             {
                 //play blocked alert sound
                 SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[89], 0f);
-                NotificationController.Instance.PushConsoleMessage(Language.Get(noSubstanceKey), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+                NotificationController.Instance.PushConsoleMessage(Language.Get(noSubstanceKey), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
                 break;
             }
 
             // Compares exact positions, so any movement at all stops the supply.
             if(GameController.LocalPlayer.transform.position != tempPosition || GameController.LocalPlayer.EquippedItem == null)
             {
-                NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.JetpackStopSupply), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+                NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.JetpackStopSupply), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
                 break;
             }
 

@@ -17,6 +17,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityStandardAssets.Vehicles.Car;
 using Zenject;
+using Evlemex.OccupyMars.Utils.Keys;
 
 [RequireComponent(typeof(LightVehicleTeleporter))]
 public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
@@ -1095,7 +1096,7 @@ public class LightVehicleEnabler : BaseVehicleEnabler, ILightVehicleReference
             lastCantLeaveAlertTime = Time.time;
 
             MonoSingleton<NotificationController>.Instance.ShowMessage(
-                Language.Get(KeyTranslation.CantExitVehicle), 100, true, Color.blue);
+                Language.Get(KeyTranslation.CantExitVehicle), Values.NotificationValue.HIGH_PRIORITY, true, Color.blue);
         }
     }
 

@@ -5,6 +5,7 @@ using NotificationController = Evlemex.OccupyMars.UI.Notification.NotificationCo
 using UnityStandardAssets.Vehicles.Car;
 using UltimateSurvivalMod;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 public class MarsTruckCollisionDetection : MonoBehaviour
 {
     [SerializeField] private float timeBetweenNotifications = 2f;
@@ -34,7 +35,7 @@ public class MarsTruckCollisionDetection : MonoBehaviour
 
         // The HUD message is turned off again only when the coroutine finishes the wait.
         GameControllerSecond.helmetGUI.HelmetTPP.CantParkOnTruckMessageGUITPP.Toggle(true);
-        NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.YouCanNotPark), 10, false, Color.red);
+        NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.YouCanNotPark), Values.NotificationValue.LOW_PRIORITY, false, Color.red);
 
 
         yield return new WaitForSeconds(timeBetweenNotifications);

@@ -11,6 +11,7 @@ using UltimateSurvivalMod;
 using static LightVehicleStateAbstract;
 using Debug = UnityEngine.Debug;
 using NotificationController = Evlemex.OccupyMars.UI.Notification.NotificationController;
+using Evlemex.OccupyMars.Utils.Keys;
 /// <summary>
 /// Truck-specific enabler. Enable, disable, break and update are routed through the current state,
 /// which calls back into the Do* methods here.
@@ -386,7 +387,7 @@ public class MarsTruckEnabler : LightVehicleEnabler,
 
         if (lightVehicleScanner && lightVehicleScanner.DoesOverlapOtherVehicles())
         {
-            NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.CantEnterVehicle), 100, true,
+            NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.CantEnterVehicle), Values.NotificationValue.HIGH_PRIORITY, true,
                 Color.red);
             return;
         }

@@ -150,7 +150,7 @@ public class Monitor2 : InteractableObject
         }
         else if (FPManager.Instance.IsToolEquipped)
         {
-            NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ToolInHandWarning), 10);
+            NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ToolInHandWarning), Values.NotificationValue.LOW_PRIORITY);
             return;
         }
         else if (GameController.LocalPlayer.DragObject.Active || GameController.LocalPlayer.DragObjectAnimation.Active || GameController.LocalPlayer.Sit.Active)

@@ -5,6 +5,7 @@ using TMPro;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Shows one badge per tech category. It remembers the dev points last shown and whether new points
@@ -107,7 +108,7 @@ public class NotificationPanelHUD : MonoBehaviour
 
         var message = Language.Get(KeyTranslation.ReceivedExpNotification);
 
-        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(string.Format(message, activityName, exp, techName), 10, false, Color.yellow, 12, InfoPanelManager.MType.Info);
+        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(string.Format(message, activityName, exp, techName), Values.NotificationValue.LOW_PRIORITY, false, Color.yellow, 12, InfoPanelManager.MType.Info);
     }
 
     public void ShowLevelNotification(TechTreeEnums.Category tech)

@@ -18,6 +18,7 @@ using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Singleton holding suit energy and batteries, flashlight drain, radiation exposure and damage,
@@ -409,7 +410,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 			SavableItem savableItem = null;
 			if (!this.GetBattery(out savableItem))
 			{
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(textToDisplay), 10, false, Color.red, 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(textToDisplay), Values.NotificationValue.LOW_PRIORITY, false, Color.red, 16, InfoPanelManager.MType.Info);
 			}
 		}
 	}
@@ -778,7 +779,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 		if (this.lastAlertTime + this.alertTimeStep < Time.time)
 		{
 			this.lastAlertTime = Time.time;
-			UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(key), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+			UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(key), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 		}
 	}
 
@@ -828,7 +829,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 			BatteryContainer developmentDevice = (object)device as BatteryContainer;
 			if (developmentDevice != null && developmentDevice.valuePowerOut <= 0f)
 			{
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 				break;
 			}
 			float maxBatteriesValue = this.GetMaxBatteriesValue();
@@ -839,7 +840,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				device.setActualStore(device.getActualStore() - 0.25f);
 				int batteryIndex = this.CheckForBatteryChangeCharge();
 				this.SetBatteryDurability(newEnergy, false, batteryIndex);
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.SUIT_CHARGED_TO, KeyTranslation.SuitChargedTo, this.energy.Get() / this.maxEnergy * 100f), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.SUIT_CHARGED_TO, KeyTranslation.SuitChargedTo, this.energy.Get() / this.maxEnergy * 100f), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 				if (Mathf.Approximately(this.energy.Get(), this.maxEnergy))
 				{
 					UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[95], 0f);
@@ -852,7 +853,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				device.setActualStore(0f);
 				int batteryIndex2 = this.CheckForBatteryChangeCharge();
 				this.SetBatteryDurability(newEnergy2, false, batteryIndex2);
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.SUIT_CHARGED_TO, KeyTranslation.SuitChargedTo, this.energy.Get() / this.maxEnergy * 100f), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.SUIT_CHARGED_TO, KeyTranslation.SuitChargedTo, this.energy.Get() / this.maxEnergy * 100f), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 				if (Mathf.Approximately(this.energy.Get(), this.maxEnergy))
 				{
 					UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[95], 0f);
@@ -864,20 +865,20 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				// player is told to add batteries.
 				if (!Mathf.Approximately(maxBatteriesValue, this.maxEnergy))
 				{
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoBatteryToCharge), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoBatteryToCharge), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 				}
 				break;
 			}
 			if (Mathf.Approximately(device.getActualStore(), 0f))
 			{
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 				break;
 			}
 			// Any change in position, even a small one, ends charging, because the comparison is
 			// against the position when charging started.
 			if (UltimateSurvival.GameController.LocalPlayer.transform.position != tempPosition)
 			{
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 				break;
 			}
 			yield return new WaitForSeconds(1.85f);
@@ -900,7 +901,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 			this.energy.Set(newEnergy);
 			int batteryIndex = this.CheckForBatteryChangeCharge();
 			this.SetBatteryDurability(newEnergy, false, batteryIndex);
-			UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.SUIT_CHARGED_TO, KeyTranslation.SuitChargedTo, this.energy.Get() / this.maxEnergy * 100f), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+			UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.SUIT_CHARGED_TO, KeyTranslation.SuitChargedTo, this.energy.Get() / this.maxEnergy * 100f), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 			if (Mathf.Approximately(this.energy.Get(), this.maxEnergy))
 			{
 				UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[95], 0f);
@@ -909,13 +910,13 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 			{
 				if (!Mathf.Approximately(maxBatteriesValue, this.maxEnergy))
 				{
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoBatteryToCharge), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoBatteryToCharge), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 				}
 				break;
 			}
 			if (UltimateSurvival.GameController.LocalPlayer.transform.position != tempPosition)
 			{
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 				break;
 			}
 			yield return new WaitForSeconds(1.85f);
@@ -989,10 +990,10 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 					if (!Mathf.Approximately(waterNeeded, 0f))
 					{
 						UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[89], 0f);
-						UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+						UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 						break;
 					}
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.EnoughWater), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.EnoughWater), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 					break;
 				}
 				if (Mathf.Approximately(storeToRemove, 0f))
@@ -1007,7 +1008,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				{
 					UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[102], 0f);
 				}
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.WATER_CHARGED_TO, KeyTranslation.WaterChargedTo, pVitals.Player.Thirst.Get()), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.WATER_CHARGED_TO, KeyTranslation.WaterChargedTo, pVitals.Player.Thirst.Get()), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 				// Stops at 99, not 100, so float drift can't keep the loop running.
 				if (pVitals.Player.Thirst.Get() >= 99f)
 				{
@@ -1016,12 +1017,12 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				if (!Mathf.Approximately(storeToRemove, 0f))
 				{
 					UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[89], 0f);
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 					break;
 				}
 				if (UltimateSurvival.GameController.LocalPlayer.transform.position != tempPosition)
 				{
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 					break;
 				}
 				yield return new WaitForSeconds(0.5f);
@@ -1041,7 +1042,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				if (Mathf.Approximately(oxygenToRemove, oxygenRequested))
 				{
 					UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[89], 0f);
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoOxygen), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoOxygen), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 					break;
 				}
 				if (Mathf.Approximately(oxygenToRemove, 0f))
@@ -1053,7 +1054,7 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 					pOxUsage.AddOxygetToItem(oxygenNeeded * ((oxygenRequested - oxygenToRemove) / oxygenRequested));
 				}
 				UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[102], 0f);
-				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.OXYGEN_CHARGED_TO, KeyTranslation.OxygenChargedTo, pOxUsage.GetProcentageOxygen() * 100f), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageFloatProcentage(GroupMessage.MessageType.OXYGEN_CHARGED_TO, KeyTranslation.OxygenChargedTo, pOxUsage.GetProcentageOxygen() * 100f), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 				UltimateSurvival.MonoSingleton<PlayerOxygenUsage>.Instance.SendToHelmetBackpackOxygenState();
 				if (pOxUsage.IsMax())
 				{
@@ -1062,12 +1063,12 @@ public class PlayerAndSuitParams : UltimateSurvival.MonoSingleton<PlayerAndSuitP
 				if (!Mathf.Approximately(oxygenToRemove, 0f))
 				{
 					UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[89], 0f);
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoOxygen), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoOxygen), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 					break;
 				}
 				if (UltimateSurvival.GameController.LocalPlayer.transform.position != tempPosition)
 				{
-					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+					UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.ChargedStopped), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 					break;
 				}
 				yield return new WaitForSeconds(0.5f);

@@ -66,7 +66,7 @@ public class PlayerForceMover : MonoBehaviour
         if (!reachedDestination)
         {
             ToggleComponents(true);
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(string.Format(Language.Get(KeyTranslation.BlockedPath)), 10, false, Color.red);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(string.Format(Language.Get(KeyTranslation.BlockedPath)), Values.NotificationValue.LOW_PRIORITY, false, Color.red);
             return;
         }
 

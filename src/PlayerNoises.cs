@@ -4,6 +4,7 @@ using Evlemex.OccupyMars.UI.Notification;
 using UnityEngine;
 using UltimateSurvival;
 using UnityEngine.SceneManagement;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Plays heartbeat and breathing loops while health or stamina is low. It shows a one-time warning
@@ -173,7 +174,7 @@ public class PlayerNoises : MonoBehaviour
             isHpWarningWasShown == false)
         {
             MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.BadPhysicalCondition),
-                100, true, 
+                Values.NotificationValue.HIGH_PRIORITY, true, 
                 Color.red,
                 InfoPanelManager.MType.Alert);
 

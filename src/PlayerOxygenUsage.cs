@@ -526,7 +526,7 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
             SavableItem bottle = null;
 
             if (!GetOxygenBottle(out bottle))
-                NotificationController.Instance.PushConsoleMessage(Language.Get(textToDisplay), 10, false, Color.red);
+                NotificationController.Instance.PushConsoleMessage(Language.Get(textToDisplay), Values.NotificationValue.LOW_PRIORITY, false, Color.red);
         }
     }
 

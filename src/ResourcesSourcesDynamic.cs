@@ -170,7 +170,7 @@ public class ResourcesSourcesDynamic : MonoBehaviour, IExplosionEffect
                             MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(cur_ComponentAdded[i].m_Components, 1));
                         }
                         else {
-                            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoMoreSlots), 10, true);
+                            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoMoreSlots), Values.NotificationValue.LOW_PRIORITY, true);
                             MonoSingleton<InventoryController>.Instance.dropItemInWorld(transform.position, itemData, 1);
                         }
                     }

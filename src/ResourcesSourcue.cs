@@ -9,6 +9,7 @@ using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Scrap source that wears down under grinding or blasts. Its items are generated once, then
@@ -379,7 +380,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
                 // and is tried again on the next step.
                 if (MonoSingleton<InventoryController>.Instance.mainInventory.TryAddItem(GeneratedItems[0], 1))
                 {
-                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(GeneratedItems[0], 1), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(GeneratedItems[0], 1), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
                     MonoSingleton<GameEvents>.Instance.CallOnResourcefromRSGain(this.gameObject.name, GeneratedItems[0].Name);
                     GeneratedItems.RemoveAt(0);
                     RemoveParts();
@@ -391,7 +392,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
                     {
                         lastAlertTime = Time.time;
 
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoMoreSlots), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoMoreSlots), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
                     }
                 }
             }
@@ -412,7 +413,7 @@ public class ResourcesSourcue : MonoBehaviour, IExplosionEffect
             showUpgradeGrinderMessange = true;
         });
 
-        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.UpgradeGrinderMsg), 10, false, Color.red, 16, InfoPanelManager.MType.Info);
+        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.UpgradeGrinderMsg), Values.NotificationValue.LOW_PRIORITY, false, Color.red, 16, InfoPanelManager.MType.Info);
     }
 
     /// <summary>

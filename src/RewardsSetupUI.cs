@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TMPro;
 using UltimateSurvival;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Panel that moves reward items into the hotbar or main inventory. Reward rows are pooled: Init
@@ -177,7 +178,7 @@ public class RewardsSetupUI : MonoBehaviour
     {
         MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
         MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[38]);
-        MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NotEnoughtPlaceInInventory), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+        MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NotEnoughtPlaceInInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
     }
 
     public bool AreAllRewardsCollected()

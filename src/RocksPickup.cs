@@ -6,6 +6,7 @@ using UnityEngine;
 using Evlemex.OccupyMars;
 using Evlemex.OccupyMars.UI.Notification;
 using Evlemex.OccupyMars.Core;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// A loose stone that, on interaction, gives 1 to 2 of a random item from ItemsToAdd and destroys
@@ -63,7 +64,7 @@ public class RocksPickup : InteractableObject
                 }
 
 
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(savableItem.ItemData, savableItem.CurrentInStack), 10);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(savableItem.ItemData, savableItem.CurrentInStack), Values.NotificationValue.LOW_PRIORITY);
 
                 // The stone is destroyed only after a successful add. When full, it stays so the
                 // player can retry.
@@ -77,7 +78,7 @@ public class RocksPickup : InteractableObject
                 {
                     MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
                     MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[38], 0.0f);
-                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red);
+                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red);
                 }
             }
 

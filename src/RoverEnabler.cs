@@ -286,7 +286,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 			// warning does not repeat.
 			if (vehicleVitals.Entity.Health.Get() <= 200 && vehicleVitals.Entity.damageType == EntityEventHandler.DamageType.Intentional)
 			{
-				MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.WarningExplosion), 100,
+				MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.WarningExplosion), Values.NotificationValue.HIGH_PRIORITY,
 					true, Color.red,
 					InfoPanelManager.MType.Alert);
 				MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[16]);

@@ -17,6 +17,7 @@ using UnityEngine.SceneManagement;
 using UltimateSurvivalMod;
 using UltimateSurvival;
 using Statistics;
+using Evlemex.OccupyMars.Utils.Keys;
 
 [Serializable]
 public class SaveFileManager
@@ -298,7 +299,7 @@ public class SaveFileManager
         CopyCurrentFilesToSaveFolder();
         if (SceneManager.GetActiveScene().name != "mainMenu")
         {
-            NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.SaveDone), 50, true, Color.blue, InfoPanelManager.MType.InfoSaveLoad, false);
+            NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.SaveDone), Values.NotificationValue.MEDOUM_PRIORITY, true, Color.blue, InfoPanelManager.MType.InfoSaveLoad, false);
         }
         ToggleSavingPopup(false);
     }

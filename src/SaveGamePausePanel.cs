@@ -10,6 +10,7 @@ using DataSlider;
 using Cinemachine;
 using Sirenix.OdinInspector;
 using UltimateSurvivalMod;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// This class is a class that is responsible for the behaviour of the save panel
@@ -38,7 +39,7 @@ public class SaveGamePausePanel : LoadGamePausePanel
         }
         else
         {
-            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50, true, Color.red, InfoPanelManager.MType.Info);
+            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), Values.NotificationValue.MEDOUM_PRIORITY, true, Color.red, InfoPanelManager.MType.Info);
         }
     }
     /// <summary>
@@ -187,7 +188,7 @@ public class SaveGamePausePanel : LoadGamePausePanel
         }
         else
         {
-            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50, true, Color.red, InfoPanelManager.MType.Info);
+            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), Values.NotificationValue.MEDOUM_PRIORITY, true, Color.red, InfoPanelManager.MType.Info);
         }
     }
     /// <summary>

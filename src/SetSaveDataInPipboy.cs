@@ -12,6 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Evlemex.OccupyMars.UI.ChangePanel;
 using Rewired;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Save/load list panel. Save buttons are grouped by category and recycled through a pool instead
@@ -417,7 +418,7 @@ public class SetSaveDataInPipboy : ChangePanel
             }
             else
             {
-                InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50, true, Color.red, InfoPanelManager.MType.Info);
+                InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), Values.NotificationValue.MEDOUM_PRIORITY, true, Color.red, InfoPanelManager.MType.Info);
             }
         }
         else
@@ -590,7 +591,7 @@ public class SetSaveDataInPipboy : ChangePanel
         }
         else
         {
-            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), 50, true, Color.red, InfoPanelManager.MType.Info);
+            InfoPanelManager.Instance.ShowMessage(Language.Get(KeyTranslation.CantSaveRightNow), Values.NotificationValue.MEDOUM_PRIORITY, true, Color.red, InfoPanelManager.MType.Info);
         }
     }
 

@@ -4,6 +4,7 @@ using System;
 using UnityEngine;
 using UltimateSurvival;
 using Object = UnityEngine.Object;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class Shower : MonoBehaviour
 {
@@ -29,7 +30,7 @@ public class Shower : MonoBehaviour
         }
         else
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY);
         }
     }
 
@@ -80,7 +81,7 @@ public class Shower : MonoBehaviour
     {
         if (!checkWater())
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY);
         }
     }
 
@@ -88,7 +89,7 @@ public class Shower : MonoBehaviour
     {
         if (!checkWater())
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY);
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UltimateSurvival;
 using Object = UnityEngine.Object;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Water is rechecked every ten minutes while running. The on/off state is mirrored to co-op peers
@@ -70,7 +71,7 @@ public class Sink : MonoBehaviour, ISynchronizedComponent
         }
         else
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY);
             MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[89], 0);
         }
     }
@@ -141,7 +142,7 @@ public class Sink : MonoBehaviour, ISynchronizedComponent
         }
         else
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY);
         }
     }
 

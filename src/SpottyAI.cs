@@ -16,6 +16,7 @@ using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using Random = UnityEngine.Random;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class SpottyAI : RobotTask.RobotAI {
 	//ready
@@ -271,7 +272,7 @@ public class SpottyAI : RobotTask.RobotAI {
 	{
 		yield return new WaitForSeconds(delay);
 		
-		if (!isLoad) MonoSingleton<NotificationController>.Instance.ShowMessage($"{robotType.RobotName} {Language.Get(KeyTranslation.SpottyStatus)}: {Language.Get(KeyTranslation.Active)}", 10, false, Color.green, InfoPanelManager.MType.Info);
+		if (!isLoad) MonoSingleton<NotificationController>.Instance.ShowMessage($"{robotType.RobotName} {Language.Get(KeyTranslation.SpottyStatus)}: {Language.Get(KeyTranslation.Active)}", Values.NotificationValue.LOW_PRIORITY, false, Color.green, InfoPanelManager.MType.Info);
         isSpottyEnabled = true;
 	}
 
@@ -436,7 +437,7 @@ public class SpottyAI : RobotTask.RobotAI {
 					animator.SetBool("BatteryDead", false);
 					DisconnectCable();
 				}
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage($"{robotType.RobotName}: <color=green>{Language.Get(KeyTranslation.SpottyBattery)} 100%</color>", 10, false);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage($"{robotType.RobotName}: <color=green>{Language.Get(KeyTranslation.SpottyBattery)} 100%</color>", Values.NotificationValue.LOW_PRIORITY, false);
 
 				if (isForceCharging)
 				{
@@ -457,7 +458,7 @@ public class SpottyAI : RobotTask.RobotAI {
 				isBatteryLow = true;
 				isBatteryDead = true;
 				animator.SetBool("BatteryDead", true);
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage($"{robotType.RobotName}: <color=red>{Language.Get(KeyTranslation.SpottyBattery)} 0%</color>", 10, false);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage($"{robotType.RobotName}: <color=red>{Language.Get(KeyTranslation.SpottyBattery)} 0%</color>", Values.NotificationValue.LOW_PRIORITY, false);
 				return stay.GetType();
 			}
 		}
@@ -484,7 +485,7 @@ public class SpottyAI : RobotTask.RobotAI {
 				// UpdateEverySecond counts this down once a second, so the warning repeats about
 				// every 15 s while the battery is low.
 				lowBatteryPingCounter = 15;
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage($"{robotType.RobotName}: <color=yellow>{Language.Get(KeyTranslation.SpottyLowBattery)}</color>", 10, false);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage($"{robotType.RobotName}: <color=yellow>{Language.Get(KeyTranslation.SpottyLowBattery)}</color>", Values.NotificationValue.LOW_PRIORITY, false);
 			}
 		}
 

@@ -9,6 +9,7 @@ using UltimateSurvival.Building;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 using UnityEngine.AI;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class SpottyTargetController : MonoBehaviour
 {
@@ -275,7 +276,7 @@ public class SpottyTargetController : MonoBehaviour
         {
             // The target's current position is recorded. SetTarget and GetClosestPoint then refuse
             // that position until the list is cleared through SetTarget.
-            NotificationController.Instance.PushConsoleMessage(string.Format("{0}: <color=red>{1}</color>", spottyAI.RobotType.RobotName, Language.Get(KeyTranslation.SpottyWrongPath)), 10, false, new Color(0, 0, 0, 0), 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(string.Format("{0}: <color=red>{1}</color>", spottyAI.RobotType.RobotName, Language.Get(KeyTranslation.SpottyWrongPath)), Values.NotificationValue.LOW_PRIORITY, false, new Color(0, 0, 0, 0), 16, InfoPanelManager.MType.Info);
             this.isTargetReachable = false;
             this.unreachableTargetsPos.Add(target.transform.position);
         }
@@ -849,7 +850,7 @@ public class SpottyTargetController : MonoBehaviour
                 targetShredderMachine.name + " " + ((int)Vector3.Distance(spottyAI.transform.position, targetShredderMachine.transform.position)).ToString() + "m.",
                 Language.Get(KeyTranslation.SpottyStatus), status);
             // One console line is pushed per shredder found, whether kept or not.
-            NotificationController.Instance.PushConsoleMessage(consoleMessage, 10, false, new Color(0, 0, 0, 0), 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(consoleMessage, Values.NotificationValue.LOW_PRIORITY, false, new Color(0, 0, 0, 0), 16, InfoPanelManager.MType.Info);
 
             if (isPositionValid) this.spottyTargets.RemoveAt(i);
         }

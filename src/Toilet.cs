@@ -4,6 +4,7 @@ using UnityEngine;
 using UltimateSurvival;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvivalMod;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// At most one waste tank per day. The tank is the createdWasteItem object, and it counts as
@@ -57,7 +58,7 @@ public class Toilet : MonoBehaviour
         {
             if (!wasteSpawnPossible)
             {
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.WasteTankAlreadyRemoved), 10);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.WasteTankAlreadyRemoved), Values.NotificationValue.LOW_PRIORITY);
                 return;
             }
             ItemData waste = new ItemData();
@@ -75,7 +76,7 @@ public class Toilet : MonoBehaviour
         }
         else
         {
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.WasteTankFull), 10);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.WasteTankFull), Values.NotificationValue.LOW_PRIORITY);
         }
     }
 

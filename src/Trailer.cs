@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Hook on the rover that lifts a semi-trailer onto ParentPoint and lowers it again. isPicking
@@ -172,7 +173,7 @@ public class Trailer : MonoBehaviour
 
     private void ShowUnableToDetachTrailerMsg()
     {
-        UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.YouCantDoThat), 10, false, Color.red, InfoPanelManager.MType.Info, false);
+        UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.YouCantDoThat), Values.NotificationValue.LOW_PRIORITY, false, Color.red, InfoPanelManager.MType.Info, false);
         UltimateSurvival.MonoSingleton<CrainManipulation>.Instance._roverEnabler.Crain.RPC.ShowErrorPanel(RoverPanelController.ErrorRoverNotification.RoverErrorMsg.cantDetachTrailer);
         UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[35], 0f);
     }

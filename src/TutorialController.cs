@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Utils;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Drives the tutorial quest chain: restores saved progress on load, shows mission messages, moves
@@ -200,7 +201,7 @@ public class TutorialController : MonoBehaviour, ICutscene
 		// No notification during the first second of play time.
 		if ((bool)InfoPanelManager.Instance && Time.time > 1f)
 		{
-			UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(TutorialQuests[currID].StartMissionMesage), 50, true, InfoPanelManager.MType.Info);
+			UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(TutorialQuests[currID].StartMissionMesage), Values.NotificationValue.MEDOUM_PRIORITY, true, InfoPanelManager.MType.Info);
 		}
 		// Removes the previous quest's target before adding the current one.
 		if (currID > 0 && TutorialQuests[currID - 1].InterestPoint != null)
@@ -248,7 +249,7 @@ public class TutorialController : MonoBehaviour, ICutscene
 		// On the last quest this saves Length. StartGame treats any value of at least Length as
 		// finished, so the tutorial does not resume. For example, 40 quests saves 40.
 		ES2.Save(currID + 1, "GameData?tag=TutorialProgress");
-		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), 50, true, InfoPanelManager.MType.Info);
+		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), Values.NotificationValue.MEDOUM_PRIORITY, true, InfoPanelManager.MType.Info);
 		Object.Destroy(currentTarget);
 		currentTarget = null;
 		isTutorialEnded = true;
@@ -302,7 +303,7 @@ public class TutorialController : MonoBehaviour, ICutscene
 	{
 		// 100 is at least any quest count, so the next load treats the tutorial as ended.
 		ES2.Save(100, "GameData?tag=TutorialProgress");
-		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), 50, true, InfoPanelManager.MType.Info);
+		UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.PlayerStats), Values.NotificationValue.MEDOUM_PRIORITY, true, InfoPanelManager.MType.Info);
 		Instance.currID = 40;
 		Object.Destroy(currentTarget);
 		currentTarget = null;

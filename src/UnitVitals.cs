@@ -18,6 +18,7 @@ using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class UnitVitals : GenericVitals, ISynchronizedComponent
 {
@@ -1248,7 +1249,7 @@ public class UnitVitals : GenericVitals, ISynchronizedComponent
 				{
 					GameControllerSecond.hotbar.m_HotbarContainer.TryAddItem(currentItem, currentItem.CurrentInStack - addedToInventory, out addedToHotbar);
 				}
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(currentItem.ItemData, addedToInventory + addedToHotbar), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(currentItem.ItemData, addedToInventory + addedToHotbar), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class VehicleUnitVitals : UnitVitals, ILightVehicleReference
 {
@@ -57,7 +58,7 @@ public class VehicleUnitVitals : UnitVitals, ILightVehicleReference
 		// non-intentional damage neither warns nor unregisters.
 		if(Entity.Health.Get() <= 200f && Entity.damageType == EntityEventHandler.DamageType.Intentional)
         {
-			MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.WarningExplosion), 100, true, Color.red, InfoPanelManager.MType.Alert, false);
+			MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.WarningExplosion), Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert, false);
 			MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[16], 0f);
 			Entity.Health.RemoveChangeListener(WarningVehicleHPCheck);
         }

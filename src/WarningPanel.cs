@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using Evlemex.OccupyMars.UI.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 
 
 /// <summary>
@@ -117,7 +118,7 @@ public class WarningPanel : MonoBehaviour
                 // again only after StopWarning clears the flag.
                 if (isEnergy != true)
                 {
-                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.LowSuitEnergyWarning), 100, true, Color.red, InfoPanelManager.MType.Alert);
+                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.LowSuitEnergyWarning), Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert);
                     SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[43]);
                     isEnergy = true;
                     EnergyWarrning();
@@ -126,7 +127,7 @@ public class WarningPanel : MonoBehaviour
             case WarningType.radiation:
                 if (isRadiation != true)
                 {
-                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.HighRadiationWarning), 100, true, Color.red, InfoPanelManager.MType.Alert);
+                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.HighRadiationWarning), Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert);
 
                     SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[82]);
 
@@ -145,7 +146,7 @@ public class WarningPanel : MonoBehaviour
             case WarningType.hunger:
                 if (isHunger != true)
                 {
-                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.HighHungerWarning), 100, true, Color.red, InfoPanelManager.MType.Alert);
+                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.HighHungerWarning), Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert);
 
                     // Integer Random.Range excludes the upper bound, so it returns 1, 2 or 3. Clip
                     // 49 plays only for 2 (one time in three); clip 42 plays otherwise.
@@ -159,7 +160,7 @@ public class WarningPanel : MonoBehaviour
             case WarningType.oxygen:
                 if (isOxygen != true)
                 {
-                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.LowOxygenWarning), 100, true, Color.red, InfoPanelManager.MType.Alert);
+                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.LowOxygenWarning), Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert);
                     SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[12]);
                     isOxygen = true;
                     OxygenWarrning();
@@ -168,7 +169,7 @@ public class WarningPanel : MonoBehaviour
             case WarningType.thirst:
                 if (isThirst != true)
                 {
-                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.HighThirstWarning), 100, true, Color.red, InfoPanelManager.MType.Alert);
+                    NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.HighThirstWarning), Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert);
 
                     // Same draw as hunger: clip 11 plays one time in three, clip 22 otherwise.
                     int clipId = Random.Range(1, 4) % 2 == 0 ? 11 : 22;

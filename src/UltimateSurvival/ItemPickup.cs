@@ -6,6 +6,7 @@ using UltimateSurvival.GUISystem;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace UltimateSurvival
 {
@@ -253,7 +254,7 @@ namespace UltimateSurvival
             var sounds = MonoSingleton<SoundManager>.Instance;
             if (sounds != null)
                 sounds.PlayAIClipOrTakeToQueue(sounds.alertsSounds, sounds.alertsClips[38]);
-            notifications.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red);
+            notifications.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red);
         }
 
         public void PlaySound()

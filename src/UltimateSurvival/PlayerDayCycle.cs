@@ -429,7 +429,7 @@ namespace UltimateSurvival
 			        NotificationController.Instance.ChangeWarningIconState(WarningIconType.Night, true, false);
 			        NotificationController.Instance.ShowMessage(
 				        string.Format(Language.Get(KeyTranslation.TemperatureWarning)),
-				        50, true, InfoPanelManager.MType.Warning, false);
+				        Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.MEDOUM_PRIORITY, true, InfoPanelManager.MType.Warning, false);
 		        }
 	        }
 	        else
@@ -555,7 +555,7 @@ namespace UltimateSurvival
 								WarningPanel.Instance.StartWarning(WarningType.sleep);
 								NotificationController.Instance.ChangeWarningIconState(WarningIconType.Tired, true, false);
 								SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[86], 0);
-								NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.TiredTakeRest), 100, true, Color.red, InfoPanelManager.MType.Alert);
+								NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.TiredTakeRest), Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert);
 								GameControllerSecond.Achievements.UnlockAchievement(Achievement.NEW_ACHIEVEMENT_MR_STARK);
 							}
 						}
@@ -656,7 +656,7 @@ namespace UltimateSurvival
 
 		public void ShowSleepMassage()
 		{
-			NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.CantSleepRightNow), 100, true, Color.red, 16, InfoPanelManager.MType.Info);
+			NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.CantSleepRightNow), Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.HIGH_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
 		}
 
 		private IEnumerator GoSleep(int hourToWakeUp, int minuteToWakeUp)
@@ -681,7 +681,7 @@ namespace UltimateSurvival
 			// flow is turned back on because it was disabled just above.
 			if (sleepMode == SleepingMode.ROVER_BED && rotation > angleToSleep && angleToSleep < 360 - rotation)
             {
-                NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.CanSleepOnUnevenSurfaces), 10, false, Color.red, InfoPanelManager.MType.Info);
+                NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.CanSleepOnUnevenSurfaces), Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.LOW_PRIORITY, false, Color.red, InfoPanelManager.MType.Info);
 				GameControllerSecond.unistorm.TimeFlow = UniStorm.UniStormSystem.EnableFeature.Enabled;
                 yield break;
 			}
@@ -965,11 +965,11 @@ namespace UltimateSurvival
 					if (!InfoPanelManager.Instance.m_Image.gameObject.activeSelf)
 					{
 						NotificationController.Instance.ShowMessage(Language.Get(KeyTranslation.FindShelter),
-							100, true, Color.red, InfoPanelManager.MType.Alert);
+							Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.HIGH_PRIORITY, true, Color.red, InfoPanelManager.MType.Alert);
 					}
 
 					PlayLowTempAudioClip();
-					NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FindShelterShort), 100, true,
+					NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FindShelterShort), Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.HIGH_PRIORITY, true,
 						Color.red, 50, InfoPanelManager.MType.Alert);
 				}
 			}

@@ -233,7 +233,7 @@ namespace UltimateSurvival
                     }
                     else
                         InfoPanelManager.Instance.ShowMessage(
-                            Language.Get(KeyTranslation.CantSaveRightNow), 50,
+                            Language.Get(KeyTranslation.CantSaveRightNow), Values.NotificationValue.MEDOUM_PRIORITY,
                             true, Color.red, InfoPanelManager.MType.Info);
                 }
             }
@@ -260,7 +260,7 @@ namespace UltimateSurvival
                 }
                 else
                     InfoPanelManager.Instance.ShowMessage(
-                        Language.Get(KeyTranslation.CantLoadRightNow), 50,
+                        Language.Get(KeyTranslation.CantLoadRightNow), Values.NotificationValue.MEDOUM_PRIORITY,
                         true, Color.red, InfoPanelManager.MType.Info);
             }
 

@@ -8,6 +8,7 @@ using UltimateSurvival.GUISystem;
 using Sirenix.OdinInspector;
 using UltimateSurvivalLevelObjects;
 using WBench;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -59,7 +60,7 @@ namespace WBench
             currentlySpawned.GetComponent<Rigidbody>().isKinematic = true;
 
             MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.ItemAssembled),
-                10, true, Color.blue, InfoPanelManager.MType.Info, true);
+                Values.NotificationValue.LOW_PRIORITY, true, Color.blue, InfoPanelManager.MType.Info, true);
         }
 
         protected override void ShowView(PlayerTools tool, int level, Sprite icon)

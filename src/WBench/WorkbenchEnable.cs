@@ -13,6 +13,7 @@ using Utils;
 using Rewired;
 using Game.HexagonMap;
 using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -132,7 +133,7 @@ namespace WBench
                     // Without a PieceParameters parent, no power check is made.
                     if (ParentPiece && !ParentPiece.powerDevice.isEnoughValue())
                     {
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), 10, true, new Color(), 16, InfoPanelManager.MType.Info);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), Values.NotificationValue.LOW_PRIORITY, true, new Color(), 16, InfoPanelManager.MType.Info);
                         return;
                     }
 

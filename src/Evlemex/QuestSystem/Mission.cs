@@ -11,6 +11,7 @@ using Evlemex.OccupyMars.TechTree;
 using Evlemex.OccupyMars.UI.Notification;
 using Evlemex.OccupyMars.ElecSubsSystem.Electricity;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.QuestSystem
 {
@@ -378,11 +379,11 @@ namespace Evlemex.QuestSystem
                     // instead.
                     if (startMsg != default(QuestTranslation))
                     {
-                        NotificationController.Instance.ShowMessage(Language.Get(startMsg), 50, true, InfoPanelManager.MType.Info, false);
+                        NotificationController.Instance.ShowMessage(Language.Get(startMsg), Values.NotificationValue.MEDOUM_PRIORITY, true, InfoPanelManager.MType.Info, false);
                     }
                     else
                     {
-                        NotificationController.Instance.ShowMessage("!BK-" + name, 50, true, InfoPanelManager.MType.Info, false);
+                        NotificationController.Instance.ShowMessage("!BK-" + name, Values.NotificationValue.MEDOUM_PRIORITY, true, InfoPanelManager.MType.Info, false);
                     }
                 }
 

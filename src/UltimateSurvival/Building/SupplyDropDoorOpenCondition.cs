@@ -4,6 +4,7 @@ using Evlemex.OpenCoop;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 
 namespace UltimateSurvival.Building
@@ -21,7 +22,7 @@ namespace UltimateSurvival.Building
 
         public override void OnFailedToOpenDoor(PlayerEventHandler player)
         {
-            NotificationController.Instance.PushConsoleMessage("The door is locked, grind a container to unlock it", 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage("The door is locked, grind a container to unlock it", Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
         }
     }
 }

@@ -700,7 +700,7 @@ namespace UltimateSurvival.GUISystem {
                     }
                 } else {
                     PlayerTouchscreen.Instance.Hide();
-                    NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.Techtree_all_unlocked), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+                    NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.Techtree_all_unlocked), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
                 }
             }
 

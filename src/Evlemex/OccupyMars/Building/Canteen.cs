@@ -3,6 +3,7 @@ using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
 using UltimateSurvival.Building;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Building
 {
@@ -38,7 +39,7 @@ namespace Evlemex.OccupyMars.Building
                 // charge.
                 MonoSingleton<NotificationController>.Instance.PushConsoleMessage(
                     Language.Get(KeyTranslation.NoPower),
-                    10,
+                    Values.NotificationValue.LOW_PRIORITY,
                     true,
                     default(UnityEngine.Color),
                     16,

@@ -8,6 +8,7 @@ using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.Events;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Building
 {
@@ -100,7 +101,7 @@ namespace Evlemex.OccupyMars.Building
                     if (lastAlertTime + alertStepTime < Time.time)
                     {
                         lastAlertTime = Time.time;
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(global::Language.Get(KeyTranslation.NoMoreSlots), 10, true);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(global::Language.Get(KeyTranslation.NoMoreSlots), Values.NotificationValue.LOW_PRIORITY, true);
                     }
                     return false;
                 }
@@ -135,7 +136,7 @@ namespace Evlemex.OccupyMars.Building
             }
             // The message reports only what reached an inventory, so it shows 0 when the item was
             // dropped.
-            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(item, howManyIAddedString + alreadyWasThereString), 10);
+            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(item, howManyIAddedString + alreadyWasThereString), Values.NotificationValue.LOW_PRIORITY);
         }
         public override void doOnNaturalDeath()
         {

@@ -11,6 +11,7 @@ using Evlemex.OccupyMars.UI.Notification;
 using Evlemex.OccupyMars.MarsCoop.Components;
 using Evlemex.OccupyMars.MarsCoop;
 using Evlemex.OccupyMars.MarsCoop.Synchronization;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.CircuitBoardController
 {
@@ -292,7 +293,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
             // The hotbar is tried only when the main inventory refuses the item.
             if (playerInventory.TryAddItem(item, out int remaining) || playerHotbar.TryAddItem(item, out remaining))
             {
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(item.ItemData, item.CurrentInStack), 10, false, default, 16, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(item.ItemData, item.CurrentInStack), Values.NotificationValue.LOW_PRIORITY, false, default, 16, InfoPanelManager.MType.Info);
 
                 this.isInstalled = false;
                 // For a broken board only the visuals refresh, so subclass SetBoardState overrides
@@ -316,7 +317,7 @@ namespace Evlemex.OccupyMars.CircuitBoardController
                 {
                     MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
                     MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[38], 0);
-                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
                 }
             }
         }

@@ -6,6 +6,7 @@ using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Core
 {
@@ -125,7 +126,7 @@ namespace Evlemex.OccupyMars.Core
         public void AskForWeatherEvent()
         {
             if(!DataManager.isLoadData)
-                MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.SandstormEventNotiffication), 100, true, InfoPanelManager.MType.Info, false);
+                MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.SandstormEventNotiffication), Values.NotificationValue.HIGH_PRIORITY, true, InfoPanelManager.MType.Info, false);
             
             IsAccepted = false;
             WasAsked = true;
@@ -210,7 +211,7 @@ namespace Evlemex.OccupyMars.Core
             if(sandStormObject == null)
                 return;
             
-            MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.SandstormEventLost), 100, true, InfoPanelManager.MType.Info, false);
+            MonoSingleton<NotificationController>.Instance.ShowMessage(Language.Get(KeyTranslation.SandstormEventLost), Values.NotificationValue.HIGH_PRIORITY, true, InfoPanelManager.MType.Info, false);
             EventEnded = true;
 
             WeatherSpecialEvent?.EndEvent();

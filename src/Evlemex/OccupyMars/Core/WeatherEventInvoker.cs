@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Evlemex.DevConsole;
 using Evlemex.OccupyMars.Core.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Core
 {
@@ -174,7 +175,7 @@ namespace Evlemex.OccupyMars.Core
             // weatherType must have an entry in weatherSettingsMap, or the lookup throws.
             notificationSender.SendNotification(
                 weatherSettingsMap[weatherType].WarningIconType, 
-                50, 
+                Values.NotificationValue.MEDOUM_PRIORITY, 
                 InfoPanelManager.MType.Warning, 
                 weatherSettingsMap[weatherType].WarningText(hoursLeft));
             weatherSoundPlayer.PlayMusicAndSoundEffects(weatherSettingsMap[weatherType].WarningClipIndex, 0);
@@ -249,7 +250,7 @@ namespace Evlemex.OccupyMars.Core
                 }
                 notificationSender.SendNotification(
                     weatherSettingsMap[chosenEvent].WarningIconType,
-                    50,
+                    Values.NotificationValue.MEDOUM_PRIORITY,
                     InfoPanelManager.MType.Warning, null);
                 WindManager.Instance.CheckIfFirstLoad(chosenEvent, timeTillNextEvent - currentTime);
             }

@@ -232,7 +232,7 @@ namespace Evlemex.OccupyMars.Core
             weatherSoundPlayer.PlayPriorityMusic(weatherSettingsMap[type].MusicPlayer);
 
             // The alert message goes out with priority 50.
-            notificationSender.SendNotification(weatherSettingsMap[type].WarningIconType,50,
+            notificationSender.SendNotification(weatherSettingsMap[type].WarningIconType,Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.MEDOUM_PRIORITY,
                 InfoPanelManager.MType.Warning, weatherSettingsMap[type].AlertText);
         }
 
@@ -260,7 +260,7 @@ namespace Evlemex.OccupyMars.Core
             weatherEventsController.StartSavedWeather(type);
             weatherSoundPlayer.PlayPriorityMusic(weatherSettingsMap[type].MusicPlayer);
 
-            notificationSender.SendNotification(weatherSettingsMap[type].WarningIconType,50, InfoPanelManager.MType.Warning, null);
+            notificationSender.SendNotification(weatherSettingsMap[type].WarningIconType,Evlemex.OccupyMars.Utils.Keys.Values.NotificationValue.MEDOUM_PRIORITY, InfoPanelManager.MType.Warning, null);
         }
 
 

@@ -2,6 +2,7 @@ namespace Evlemex.OccupyMars.Dialogue {
     using UltimateSurvival;
     using UltimateSurvival.GUISystem;
     using UnityEngine;
+    using Evlemex.OccupyMars.Utils.Keys;
 
     public class InventoryEvent : BaseDialogueEvent {
         enum EventType {
@@ -54,7 +55,7 @@ namespace Evlemex.OccupyMars.Dialogue {
                 UI.Notification.GroupMessageItemData groupMessageItemData = new UI.Notification.GroupMessageItemData(itemData, itemAmount);
                 // Queued instead of shown at once.
                 MonoSingleton<UI.Notification.NotificationController>.Instance
-                    .PushConsoleMessage(groupMessageItemData, 10, false);
+                    .PushConsoleMessage(groupMessageItemData, Values.NotificationValue.LOW_PRIORITY, false);
             }
         }
 

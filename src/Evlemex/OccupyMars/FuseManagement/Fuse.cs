@@ -1,6 +1,7 @@
 using cakeslice;
 using UnityEngine;
 using Zenject;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.FuseManagement
 {
@@ -108,7 +109,7 @@ namespace Evlemex.OccupyMars.FuseManagement
 			);
 
             UltimateSurvival.MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance
-                .PushConsoleMessage(Language.Get(keyTranslation), 10, true, Color.red, 16);
+                .PushConsoleMessage(Language.Get(keyTranslation), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16);
         }
 
         public void TurnFuse(bool manageInventory)

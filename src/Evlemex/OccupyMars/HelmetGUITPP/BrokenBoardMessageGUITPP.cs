@@ -3,6 +3,7 @@ using Evlemex.OccupyMars.UI.Notification;
 using System;
 using UltimateSurvival;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.HelmetGUITPP
 {
@@ -35,7 +36,7 @@ namespace Evlemex.OccupyMars.HelmetGUITPP
                 base.Enable();
                 MonoSingleton<NotificationController>.Instance.PushConsoleMessage(
                     Language.Get(KeyTranslation.CircuitBoardDamaged),
-                    10,
+                    Values.NotificationValue.LOW_PRIORITY,
                     false,
                     Color.red,
                     16,

@@ -13,6 +13,7 @@ using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.UI;
 using static Evlemex.OccupyMars.UI.Notification.NotificationController;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.MinerSpotSytem
 {
@@ -184,17 +185,17 @@ namespace Evlemex.OccupyMars.MinerSpotSytem
                     // The pickup line is shown only when something was actually moved.
                     if (mainContainerRequiredSpace + hotBarRequiredSpace > 0)
                     {
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(rockItemData, mainContainerRequiredSpace + hotBarRequiredSpace), 10, false, default, 16, InfoPanelManager.MType.Info);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(rockItemData, mainContainerRequiredSpace + hotBarRequiredSpace), Values.NotificationValue.LOW_PRIORITY, false, default, 16, InfoPanelManager.MType.Info);
                     }
                 }
                 else
                 {
-                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(rockItemData, mainContainerRequiredSpace + hotBarRequiredSpace), 10, false, default, 16, InfoPanelManager.MType.Info);
+                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(rockItemData, mainContainerRequiredSpace + hotBarRequiredSpace), Values.NotificationValue.LOW_PRIORITY, false, default, 16, InfoPanelManager.MType.Info);
                 }
             }
             else
             {
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(rockItemData, mainContainerRequiredSpace), 10, false, default, 16, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(rockItemData, mainContainerRequiredSpace), Values.NotificationValue.LOW_PRIORITY, false, default, 16, InfoPanelManager.MType.Info);
             }
         }
 
@@ -207,7 +208,7 @@ namespace Evlemex.OccupyMars.MinerSpotSytem
             if (MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime + 2 < Time.time)
             {
                 MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
-                MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[soundClipIndex], 0.0f); MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(keyTranslation), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+                MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[soundClipIndex], 0.0f); MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(keyTranslation), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
             }
         }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Evlemex.OccupyMars.UI.Notification;
 using UnityEngine;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.MinerSpotSytem
 {
@@ -147,7 +148,7 @@ namespace Evlemex.OccupyMars.MinerSpotSytem
                 MonoSingleton<GameEvents>.Instance.CallOnItemPick(ItemToAdd.Name);
                 MonoSingleton<GameEvents>.Instance.CallOnCPickup(ItemToAdd.Name, (ulong) itemsAdded);
                 MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new  GroupMessageItemData(
-                    ItemToAdd.ItemData, itemsAdded), 10, false, default,
+                    ItemToAdd.ItemData, itemsAdded), Values.NotificationValue.LOW_PRIORITY, false, default,
                 16, InfoPanelManager.MType.Info);
                 
                 needRaycastUpdate = true;
@@ -164,7 +165,7 @@ namespace Evlemex.OccupyMars.MinerSpotSytem
                     {
                         MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
                         MonoSingleton<NotificationController>.Instance.PushConsoleMessage(
-                            Language.Get(KeyTranslation.EmptyKey), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+                            Language.Get(KeyTranslation.EmptyKey), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
                     }
                 }
                 else
@@ -174,7 +175,7 @@ namespace Evlemex.OccupyMars.MinerSpotSytem
                     {
                         MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
                         MonoSingleton<NotificationController>.Instance.PushConsoleMessage(
-                            Language.Get(KeyTranslation.FullInventory), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+                            Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
                     }
                 }
             }

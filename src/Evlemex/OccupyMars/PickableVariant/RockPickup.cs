@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.Serialization;
 using Evlemex.OccupyMars.UI;
 using Evlemex.OccupyMars.UI.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PickableVariant
 {
@@ -76,7 +77,7 @@ namespace Evlemex.OccupyMars.PickableVariant
 			{
 				MonoSingleton<SoundManager>.Instance.PlayClip(MonoSingleton<SoundManager>.Instance.interfaceSounds, MonoSingleton<SoundManager>.Instance.interfaceClips, 5);
 				var inventoryMsg = new GroupMessageItemData(ItemToAdd.ItemData, ItemToAdd.CurrentInStack);
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(inventoryMsg,10);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(inventoryMsg,Values.NotificationValue.LOW_PRIORITY);
 				DoAfterPickUp.Invoke();
 				Destroy(gameObject);
 			}
@@ -84,7 +85,7 @@ namespace Evlemex.OccupyMars.PickableVariant
 			{
 				MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
 				MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[38]);
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red);
 			}
 		}
 

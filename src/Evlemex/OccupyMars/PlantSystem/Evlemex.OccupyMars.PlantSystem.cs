@@ -4,6 +4,7 @@ using static UltimateSurvival.ItemProperty;
 using UltimateSurvival;
 using Evlemex.OccupyMars.UI.Notification;
 using Evlemex.OccupyMars.QuestSystem;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -114,7 +115,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                     lastAlertType = AlertType.TooBig;
                     lastAlertTime = Time.time;
                     MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertPlantIsTooBig),
-                        10, true);
+                        Values.NotificationValue.LOW_PRIORITY, true);
                 }
             }
         }
@@ -245,7 +246,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                     lastAlertType = AlertType.TooBig;
                     lastAlertTime = Time.time;
                     MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertPlantIsTooBig),
-                        10, true);
+                        Values.NotificationValue.LOW_PRIORITY, true);
                 }
             }
         }

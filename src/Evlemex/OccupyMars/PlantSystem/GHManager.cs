@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UltimateSurvival;
 using Evlemex.OccupyMars.UI.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -85,19 +86,19 @@ namespace Evlemex.OccupyMars.PlantSystem
             }
             if (witheringCloseAlert)
             {
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsAreNearWither), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsAreNearWither), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
             }
             if (readyToHarvestAlert)
             {
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsReadyForHarvest), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsReadyForHarvest), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
             }
 			if (readyToTransplatingAlert)
 			{
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsReadyToTransplating), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsReadyToTransplating), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 			}
             if (witheringCounter == 0 && witheringAlert)
             {
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsAreWithering), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.PlantsAreWithering), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
                 // Set to 19, then decremented to 18 below in this same call. While withering
                 // persists, the message shows once every 19 hourUpdate calls.
                 witheringCounter = 19;

@@ -178,7 +178,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                     else
                         t.CurrentInStack--;
 
-                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.AddedNitrogenToDome), 10, true, default, 16, InfoPanelManager.MType.Info);
+                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.AddedNitrogenToDome), Values.NotificationValue.LOW_PRIORITY, true, default, 16, InfoPanelManager.MType.Info);
                 }
             }
             else if (this.GetPlant() == null)
@@ -264,21 +264,21 @@ namespace Evlemex.OccupyMars.PlantSystem
                                     }
                                 }
                                 else
-                                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertWitheredToPlant), 10, true, default, 16, InfoPanelManager.MType.Info);
+                                    MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertWitheredToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16, InfoPanelManager.MType.Info);
                             }
                             else
                             {
-                                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertTooBigToPlant), 10, true, default, 16, InfoPanelManager.MType.Info);
+                                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertTooBigToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16, InfoPanelManager.MType.Info);
                             }
                         }
                         else
                         {
-                            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotsameTypeToPlant), 10, true, default, 16, InfoPanelManager.MType.Info);
+                            MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotsameTypeToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16, InfoPanelManager.MType.Info);
                         }
                     }
                     else
                     {
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSoilToPlant), 10, true, default, 16, InfoPanelManager.MType.Info);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSoilToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16, InfoPanelManager.MType.Info);
                     }
                 }
 

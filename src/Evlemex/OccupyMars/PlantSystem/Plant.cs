@@ -354,7 +354,7 @@ namespace Evlemex.OccupyMars.PlantSystem
             SetPlantPropertiesToSavableItem();
             if (inventory.TryAddItem(ItemToAdd))
             {
-                UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(ItemToAdd.ItemData, ItemToAdd.CurrentInStack), 10);
+                UltimateSurvival.MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new GroupMessageItemData(ItemToAdd.ItemData, ItemToAdd.CurrentInStack), Values.NotificationValue.LOW_PRIORITY);
                 UltimateSurvival.MonoSingleton<ProgressPanel>.Instance.hide();
                 UltimateSurvival.MonoSingleton<GameEvents>.Instance.CallOnPlantRemoved(speciesName, parentPlace.parentPlantsContainer.getTypeName());
                 ResetPlantPlace();
@@ -368,7 +368,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                 {
                     NotificationController.Instance.LastFullInventoryMessageTime = Time.time;
                     UltimateSurvival.MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsSounds, UltimateSurvival.MonoSingleton<SoundManager>.Instance.alertsClips[38]);
-                    NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), 10, true, Color.red);
+                    NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.FullInventory), Values.NotificationValue.LOW_PRIORITY, true, Color.red);
                 }
             }
         }

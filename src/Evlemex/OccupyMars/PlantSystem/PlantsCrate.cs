@@ -11,6 +11,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Globalization;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -425,7 +426,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 							{
 								lastAlertType = AlertType.Withered;
 								lastAlertTime = Time.time;
-								NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertWitheredToPlant), 10, true, default, 16,
+								NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertWitheredToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16,
 									InfoPanelManager.MType.Info);
 								SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds,
 									SoundManager.Instance.alertsClips[34]);
@@ -442,7 +443,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 						{
 							lastAlertType = AlertType.TooBig;
 							lastAlertTime = Time.time;
-							NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertTooBigToPlant), 10, true, default, 16,
+							NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertTooBigToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16,
 								InfoPanelManager.MType.Info);
 						}
 					}
@@ -453,7 +454,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 					{
 						lastAlertType = AlertType.NotsameType;
 						lastAlertTime = Time.time;
-						NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotsameTypeToPlant), 10, true, default, 16,
+						NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotsameTypeToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16,
 							InfoPanelManager.MType.Info);
 					}
 				}
@@ -464,7 +465,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 				{
 					lastAlertType = AlertType.NotEnoughSoil;
 					lastAlertTime = Time.time;
-					NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSoilToPlant), 10, true, default, 16,
+					NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSoilToPlant), Values.NotificationValue.LOW_PRIORITY, true, default, 16,
 						InfoPanelManager.MType.Info);
 				}
 			}
@@ -509,7 +510,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 						{
 							lastAlertType = AlertType.TooBig;
 							lastAlertTime = Time.time;
-							NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertPlantIsTooBig), 10, true, default, 16,
+							NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertPlantIsTooBig), Values.NotificationValue.LOW_PRIORITY, true, default, 16,
 								InfoPanelManager.MType.Info);
 						}
 					}

@@ -5,6 +5,7 @@ using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using UnityEngine;
 using UnityEngine.UI;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -189,21 +190,21 @@ namespace Evlemex.OccupyMars.PlantSystem
 								{
 									this.lastAlertType = AlertType.NotsameType;
 									this.lastAlertTime = Time.time;
-									MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotsameTypeToPlant), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+									MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotsameTypeToPlant), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 								}
 							}
 							else if (this.lastAlertType != AlertType.NotEnoughSoil || (this.lastAlertTime + 2.0f) < Time.time)
 							{
 								this.lastAlertType = AlertType.NotEnoughSoil;
 								this.lastAlertTime = Time.time;
-								MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSoilToPlant), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+								MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSoilToPlant), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
 							}
 						}
                         else if (this.lastAlertType != AlertType.NotEnoughSeeds || (this.lastAlertTime + 2.0f) < Time.time)
                         {
                             this.lastAlertType = AlertType.NotEnoughSeeds;
                             this.lastAlertTime = Time.time;
-                            MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSeeds), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+                            MonoSingleton<Evlemex.OccupyMars.UI.Notification.NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.GHAlertNotEnoughSeeds), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
                         }
                     }
 				}

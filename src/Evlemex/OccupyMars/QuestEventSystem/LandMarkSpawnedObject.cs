@@ -129,19 +129,19 @@ namespace Evlemex.OccupyMars.QuestEventSystem
                             ShowMessage(KeyTranslation.NotEnoughtPlaceInInventory, 38);
                             if (remainder + hotbarRemainder > 0)
                             {
-                                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(item, remainder + hotbarRemainder), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+                                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(item, remainder + hotbarRemainder), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 
                                 this.LandMarkSpawnedObjectNotMono.NeedUpdate = true;
                             }
                             return;
                         }
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(item, remainder + hotbarRemainder), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(item, remainder + hotbarRemainder), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
                     }
                     else
                     {
                         lootTableList.Elements[i].ItemCountTaken += remainder;
 
-                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(item, remainder), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+                        MonoSingleton<NotificationController>.Instance.PushConsoleMessage(new Evlemex.OccupyMars.UI.Notification.GroupMessageItemData(item, remainder), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
                     }
                 }
             }
@@ -170,7 +170,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
             {
                 MonoSingleton<NotificationController>.Instance.LastFullInventoryMessageTime = Time.time;
                 MonoSingleton<SoundManager>.Instance.PlayAIClipOrTakeToQueue(MonoSingleton<SoundManager>.Instance.alertsSounds, MonoSingleton<SoundManager>.Instance.alertsClips[soundClipIndex], 0);
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(keyTranslation), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(keyTranslation), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
             }
         }
 
@@ -353,7 +353,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
                     else
                     {
 #pragma warning disable CS0618
-                        MonoSingleton<NotificationController>.Instance.ShowMessage(message, 50, false, Color.blue, InfoPanelManager.MType.ChunkDiscovered, false);
+                        MonoSingleton<NotificationController>.Instance.ShowMessage(message, Values.NotificationValue.MEDOUM_PRIORITY, false, Color.blue, InfoPanelManager.MType.ChunkDiscovered, false);
 #pragma warning restore CS0618
                     }
 

@@ -3,6 +3,7 @@ using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.QuestEventSystem
 {
@@ -77,7 +78,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem
         {
             if (!DataManager.isLoadData)
             {
-                MonoSingleton<NotificationController>.Instance.ShowMessage(message, 100, true, InfoPanelManager.MType.Info, false);
+                MonoSingleton<NotificationController>.Instance.ShowMessage(message, Values.NotificationValue.HIGH_PRIORITY, true, InfoPanelManager.MType.Info, false);
             }
             TrackedEventData trackedEventData;
 

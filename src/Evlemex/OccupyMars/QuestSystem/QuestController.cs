@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UltimateSurvival;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.QuestSystem
 { 
@@ -311,7 +312,7 @@ namespace Evlemex.OccupyMars.QuestSystem
             if (!activeMissions.Exists((Mission s) => s.name == missionToEnd.name) && !completedMissions.Exists((Mission s) => s.name == missionToEnd.name))
             {
                 Debug.Log("=== AfterMissionFinish()  NotificationController.Instance.PushConsoleMessage()");
-                NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.Completed) + " " + Language.Get(missionToEnd.consolText), 50, true);
+                NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.Completed) + " " + Language.Get(missionToEnd.consolText), Values.NotificationValue.MEDOUM_PRIORITY, true);
             }
 
             //isNotSetNext - если по каким либо причинам нужно не выключать targets, или не устанавливать новую миссию

@@ -4,6 +4,7 @@ namespace Evlemex.OccupyMars.Sounds
 	using Evlemex.OccupyMars.UI.Notification;
 	using System;
 	using System.Collections;
+	using Evlemex.OccupyMars.Utils.Keys;
 	using UltimateSurvival;
 	using UltimateSurvival.Building;
 	using static UltimateSurvival.GUISystem.MessageForPlayer;
@@ -195,7 +196,7 @@ namespace Evlemex.OccupyMars.Sounds
 			// shows a message.
 			if (!isPlayerInThisRadioRange)
 			{
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(otherRadioPlaying), 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(otherRadioPlaying), Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 				return;
 			}
 
@@ -367,7 +368,7 @@ namespace Evlemex.OccupyMars.Sounds
 
 				MonoSingleton<SoundManager>.Instance.PlayLoop(radioSource, MonoSingleton<SoundManager>.Instance.PlaylistClips[playlistId].playlist, currentClipId);
 				MonoSingleton<SoundManager>.Instance.CurrentPlaylistId = playlistId;
-				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(playlistMessage) + MonoSingleton<SoundManager>.Instance.PlaylistClips[playlistId].playlistName, 10, false, default(Color), 16, InfoPanelManager.MType.Info);
+				MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(playlistMessage) + MonoSingleton<SoundManager>.Instance.PlaylistClips[playlistId].playlistName, Values.NotificationValue.LOW_PRIORITY, false, default(Color), 16, InfoPanelManager.MType.Info);
 			}
 			else
 			{

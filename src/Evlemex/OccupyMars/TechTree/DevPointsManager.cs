@@ -7,6 +7,7 @@ using Sirenix.Serialization;
 using UnityEngine;
 using UnityEngine.Events;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.TechTree
 {
@@ -543,7 +544,7 @@ namespace Evlemex.OccupyMars.TechTree
 
                 activityExp = devPointsDictionary[description.Tech].ApplyPerks(activityExp);
 
-                NotificationController.Instance.PushConsoleMessage(string.Format(message, activity.Type.ToString(), activityExp, description.Tech.ToString()), 10, false, Color.yellow, 16, InfoPanelManager.MType.Info);
+                NotificationController.Instance.PushConsoleMessage(string.Format(message, activity.Type.ToString(), activityExp, description.Tech.ToString()), Values.NotificationValue.LOW_PRIORITY, false, Color.yellow, 16, InfoPanelManager.MType.Info);
             }
         }
 
@@ -551,20 +552,20 @@ namespace Evlemex.OccupyMars.TechTree
         {
             var category = devPointsDictionary[tech];
             string message = "Current exp for Category: {0} status - exp: {1}, lvl: {2}, expToReach: {3}";
-            NotificationController.Instance.PushConsoleMessage(string.Format(message, tech.ToString(), category.CurrentExp, category.AvailablePoints, category.GetExpToReachNextPoint()), 10, false, Color.blue, 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(string.Format(message, tech.ToString(), category.CurrentExp, category.AvailablePoints, category.GetExpToReachNextPoint()), Values.NotificationValue.LOW_PRIORITY, false, Color.blue, 16, InfoPanelManager.MType.Info);
         }
         void DebugCategoryLevel(TechTreeEnums.Category tech)
         {
             var category = devPointsDictionary[tech];
             string message = "Level upped for Category: {0} current exp: {1}, current lvl: {2}, isMax: {3}";
-            NotificationController.Instance.PushConsoleMessage(string.Format(message, tech.ToString(), category.CurrentExp, category.AvailablePoints, category.IsMaxProgress), 10, false, Color.green, 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(string.Format(message, tech.ToString(), category.CurrentExp, category.AvailablePoints, category.IsMaxProgress), Values.NotificationValue.LOW_PRIORITY, false, Color.green, 16, InfoPanelManager.MType.Info);
         }
 
         void DebugMaxCategoryLevel(TechTreeEnums.Category tech)
         {
             var category = devPointsDictionary[tech];
             string message = "Level is maxed for Category: {0} current exp: {1}, current lvl: {2}, isMax: {3}, exp to reach: {4}";
-            NotificationController.Instance.PushConsoleMessage(string.Format(message, tech.ToString(), category.CurrentExp, category.AvailablePoints, category.IsMaxProgress, category.GetExpToReachNextPoint()), 10, false, Color.red, 16, InfoPanelManager.MType.Info);
+            NotificationController.Instance.PushConsoleMessage(string.Format(message, tech.ToString(), category.CurrentExp, category.AvailablePoints, category.IsMaxProgress, category.GetExpToReachNextPoint()), Values.NotificationValue.LOW_PRIORITY, false, Color.red, 16, InfoPanelManager.MType.Info);
         }
         #endregion
     }

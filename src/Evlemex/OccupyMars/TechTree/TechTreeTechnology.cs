@@ -18,6 +18,7 @@ using UnityEngine.Video;
 using UnityEngine.XR;
 using Evlemex.OccupyMars.UI.PanelGlass;
 using Image = UnityEngine.UI.Image;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.TechTree
 {
@@ -542,7 +543,7 @@ namespace Evlemex.OccupyMars.TechTree
                     {
                         Evlemex.OccupyMars.UI.Notification.NotificationController.Instance.PushConsoleMessage(
                             TechnologyName + " - " + Language.Get(KeyTranslation.RequirementsCompleted),
-                            10, true, default, 16, InfoPanelManager.MType.Info);
+                            Values.NotificationValue.LOW_PRIORITY, true, default, 16, InfoPanelManager.MType.Info);
 
                         // State is written both here and in the controller's status table, then
                         // shown. Both must agree for the colour refresh in the else branch.

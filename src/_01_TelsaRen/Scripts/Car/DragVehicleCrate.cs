@@ -2,6 +2,7 @@ using Evlemex.OccupyMars.DragBuilder;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace _01_TelsaRen.Scripts.Car
 {
@@ -32,7 +33,7 @@ namespace _01_TelsaRen.Scripts.Car
         {
             MonoSingleton<NotificationController>.Instance.PushConsoleMessage(
                 Language.Get(cantMoveCrateWithItemsKey), 
-                10, 
+                Values.NotificationValue.LOW_PRIORITY, 
                 false, 
                 UnityEngine.Color.red,
                 16,

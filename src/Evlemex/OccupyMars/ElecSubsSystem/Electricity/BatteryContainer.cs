@@ -54,7 +54,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity {
                 stopChargingSuit();
                 MonoSingleton<PlayerAndSuitParams>.Instance.StartChargingFromElecSubsSocketCoroutine(getSubstance(), this);
             } else {
-                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), 10, false, default, 16, InfoPanelManager.MType.Info);
+                MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), Values.NotificationValue.LOW_PRIORITY, false, default, 16, InfoPanelManager.MType.Info);
             }
         }
 

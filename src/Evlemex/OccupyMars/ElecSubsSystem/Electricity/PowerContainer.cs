@@ -19,6 +19,7 @@ using UMA.Platformer;
 using Evlemex.OccupyMars;
 using Evlemex.OccupyMars.BuildingRoomSystem;
 using Evlemex.OccupyMars.SingleMultiSimulation;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
 {
@@ -112,7 +113,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
         }
         else
         {
-          MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+          MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
         }
     }
     /// <summary>
@@ -138,7 +139,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Electricity
         }
         else
         {
-          MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), 10, true, default(Color), 16, InfoPanelManager.MType.Info);
+          MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoPower), Values.NotificationValue.LOW_PRIORITY, true, default(Color), 16, InfoPanelManager.MType.Info);
         }
     }
 

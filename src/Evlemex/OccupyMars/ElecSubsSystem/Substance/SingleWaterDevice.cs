@@ -488,7 +488,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
         {
             if (substanceType == SubstanceType.Undef)
             {
-                NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoSubstance), 10, true);
+                NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoSubstance), Values.NotificationValue.LOW_PRIORITY, true);
                 return;
             }
 

@@ -10,6 +10,7 @@ using UltimateSurvival.Building;
 using UltimateSurvivalMod;
 
 using ElecSubsUnitInOut = Evlemex.OccupyMars.ElecSubsSystem.BaseHubManager<Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterDragCable, Evlemex.OccupyMars.ElecSubsSystem.Substance.SingleWaterDevice, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterSectionManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterHubManager, Evlemex.OccupyMars.ElecSubsSystem.Substance.WaterContainer>.ElecSubsUnitInOut;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 {
@@ -196,13 +197,13 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 				switch (actualType)
 				{
 					case SubstanceType.Water:
-						MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), 10, true, new Color());
+						MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoWater), Values.NotificationValue.LOW_PRIORITY, true, new Color());
 						break;
 					case SubstanceType.Oxygen:
-						MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoOxygen), 10, true, new Color());
+						MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoOxygen), Values.NotificationValue.LOW_PRIORITY, true, new Color());
 						break;
 					case SubstanceType.Methane:
-						MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoMethane), 10, true, new Color());
+						MonoSingleton<NotificationController>.Instance.PushConsoleMessage(Language.Get(KeyTranslation.NoMethane), Values.NotificationValue.LOW_PRIORITY, true, new Color());
 						break;
 				}
 			}

@@ -3,6 +3,7 @@ using UnityEngine;
 using UltimateSurvival;
 using UltimateSurvival.GUISystem;
 using Evlemex.OccupyMars.UI.Notification;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Tools.Detonating
 {
@@ -138,7 +139,7 @@ namespace Evlemex.OccupyMars.Tools.Detonating
 				if (lastAlertTime + alertTimeStep < Time.time)
 				{
 					lastAlertTime = Time.time;
-					NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.StackedDynamiteNotification), 10, true, Color.red, 16, InfoPanelManager.MType.Info);
+					NotificationController.Instance.PushConsoleMessage(Language.Get(KeyTranslation.StackedDynamiteNotification), Values.NotificationValue.LOW_PRIORITY, true, Color.red, 16, InfoPanelManager.MType.Info);
 					if (toolDurability)
 						toolDurability.ManageToolDurability();
 				}

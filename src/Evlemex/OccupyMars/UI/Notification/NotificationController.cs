@@ -5,6 +5,7 @@ using UltimateSurvival;
 using UnityEngine;
 using System.Text;
 using Evlemex.OccupyMars.UI.Tips;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.UI.Notification
 {
@@ -125,13 +126,13 @@ namespace Evlemex.OccupyMars.UI.Notification
         /// <summary>
         /// Console messages ignore DisableWarningMessage and are never added to the history.
         /// </summary>
-        public void PushConsoleMessage(string message, int priority = 10, bool addToLog = false, Color color = default, int lineHeight = 16, InfoPanelManager.MType type = InfoPanelManager.MType.Info)
+        public void PushConsoleMessage(string message, int priority = Values.NotificationValue.LOW_PRIORITY, bool addToLog = false, Color color = default, int lineHeight = 16, InfoPanelManager.MType type = InfoPanelManager.MType.Info)
         {
             MessageDisplayer.Instance.PushMessage(this, message, color, lineHeight);
             GameEvents.Instance.CallOnConsoleNotification(type, priority, addToLog);
         }
 
-        public void PushConsoleMessage(GroupMessage message, int priority = 10, bool showOnBackpack = false, Color color = default, int lineHeight = 16, InfoPanelManager.MType type = InfoPanelManager.MType.Info)
+        public void PushConsoleMessage(GroupMessage message, int priority = Values.NotificationValue.LOW_PRIORITY, bool showOnBackpack = false, Color color = default, int lineHeight = 16, InfoPanelManager.MType type = InfoPanelManager.MType.Info)
         {
             MessageDisplayer.Instance.PushMessage(this, message, color, lineHeight);
             GameEvents.Instance.CallOnConsoleNotification(type, priority, showOnBackpack);
@@ -150,7 +151,7 @@ namespace Evlemex.OccupyMars.UI.Notification
             AddToCollection(Msg, shouldBeInCollection);
         }
 
-        public void ShowMessage(string Msg, int priority = 10, bool showOnBackpack = false, InfoPanelManager.MType type = InfoPanelManager.MType.Info, bool shouldBeInCollection = false)
+        public void ShowMessage(string Msg, int priority = Values.NotificationValue.LOW_PRIORITY, bool showOnBackpack = false, InfoPanelManager.MType type = InfoPanelManager.MType.Info, bool shouldBeInCollection = false)
         {
             if (!canShowMessage)
             {

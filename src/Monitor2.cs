@@ -180,7 +180,7 @@ public class Monitor2 : InteractableObject
         
         
         SoundManager.Instance.PlayClip(SoundManager.Instance.interfaceSounds, SoundManager.Instance.interfaceClips, 5, false );
-        Touchscreen.Instance.enableCamera(transform, this.touchscreenTransition,  this.touchscreenAngles, this.gameObject, 0.5f, FOV);
+        Touchscreen.Instance.enableCamera(transform, this.touchscreenTransition,  this.touchscreenAngles, this.gameObject, Values.TouchscreenValue.SHOW_TIME, FOV);
         // Set before the events fire, so their handlers already see the monitor as open.
         isOpen = true;
         // Keeps the player's own touchscreen from switching while this one is in use.

@@ -83,7 +83,7 @@ public class Touchscreen : MonoSingleton<Touchscreen>
         }
     }
 
-    public void enableCamera(Transform where, Vector3 transition, Vector3 angles, GameObject lastTouchscreenParam, float movingTime = .5f, float FOV = 45)
+    public void enableCamera(Transform where, Vector3 transition, Vector3 angles, GameObject lastTouchscreenParam, float movingTime = Evlemex.OccupyMars.Utils.Keys.Values.TouchscreenValue.SHOW_TIME, float FOV = 45)
     {
         IsBlocked = true;
         enableCameraBase();
@@ -202,7 +202,7 @@ public class Touchscreen : MonoSingleton<Touchscreen>
     /// Unlike enableCamera, this does not move the camera. It saves the input map so that
     /// coroutineFuncPauseMenu can restore it.
     /// </summary>
-    public void enableCameraPauseMenu(Transform where, Vector3 transition, Vector3 angles, GameObject lastTouchscreenParam, float movingTime = .5f, float FOV = 45)
+    public void enableCameraPauseMenu(Transform where, Vector3 transition, Vector3 angles, GameObject lastTouchscreenParam, float movingTime = Evlemex.OccupyMars.Utils.Keys.Values.TouchscreenValue.SHOW_TIME, float FOV = 45)
     {
         IsBlocked = true;
         enableCameraBase();
@@ -212,7 +212,7 @@ public class Touchscreen : MonoSingleton<Touchscreen>
     /// <summary>
     /// Runs synchronously and leaves IsBlocked unchanged.
     /// </summary>
-    public void enableCameraTutorialMenu(Transform where, Vector3 transition, Vector3 angles, GameObject lastTouchscreenParam, float movingTime = .5f, float FOV = 45)
+    public void enableCameraTutorialMenu(Transform where, Vector3 transition, Vector3 angles, GameObject lastTouchscreenParam, float movingTime = Evlemex.OccupyMars.Utils.Keys.Values.TouchscreenValue.SHOW_TIME, float FOV = 45)
     {
         enableCameraBase();
         GameControllerSecond.Instance.RaycastManager.enabled = false;
@@ -319,10 +319,10 @@ public class Touchscreen : MonoSingleton<Touchscreen>
     {
         if (!PlayerTouchscreen.Instance.opened)
         {
-            disableCamera(.5f);
+            disableCamera(Evlemex.OccupyMars.Utils.Keys.Values.TouchscreenValue.HIDE_TIME);
         }
     }
-    public void disableCamera(float movingTime = .5f)
+    public void disableCamera(float movingTime = Evlemex.OccupyMars.Utils.Keys.Values.TouchscreenValue.HIDE_TIME)
     {
         // The drag reset and seq.Kill run even when the method returns early below.
         GameControllerSecond.Instance.ItemDragHandler.ResetDrag();
@@ -371,7 +371,7 @@ public class Touchscreen : MonoSingleton<Touchscreen>
 
         DisableCameraBase();
     }
-    public void disableCameraPauseMenu(float movingTime = .5f)
+    public void disableCameraPauseMenu(float movingTime = Evlemex.OccupyMars.Utils.Keys.Values.TouchscreenValue.HIDE_TIME)
     {
         seq.Kill();
         eventSystem.SetSelectedGameObject(null);
@@ -389,7 +389,7 @@ public class Touchscreen : MonoSingleton<Touchscreen>
         corDisable = StartCoroutine(coroutineFuncPauseMenu(movingTime));
         DisableCameraBase();
     }
-    public void disableCameraTutorialMenu(float movingTime = .5f)
+    public void disableCameraTutorialMenu(float movingTime = Evlemex.OccupyMars.Utils.Keys.Values.TouchscreenValue.HIDE_TIME)
     {
         seq.Kill();
         eventSystem.SetSelectedGameObject(null);

@@ -7,6 +7,7 @@ using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Evlemex.OccupyMars.Utils.Keys;
 using static BuildStepByStep;
 
 /// <summary>
@@ -203,7 +204,7 @@ public class InfoPanelManager : MonoBehaviour, Utils.IPrinter {
         // unprinting, collapses the panel and frees it.
         if (!yetPrinted) {
             // Invoke uses the method name as a string, so renaming Hide stops this silently.
-            Invoke("Hide", 5);
+            Invoke("Hide", Values.NotificationValue.HIDE_TIME);
             return;
         }
         ResetTriggers();

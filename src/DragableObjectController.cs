@@ -141,7 +141,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                             // step, and the rotation is set absolutely to the player's Euler
                             // angles plus that offset. Angular velocity is zeroed first so solver
                             // spin does not add to MoveRotation.
-                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY, 0);
+                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY, 0);
                             movingRigid.angularVelocity = Vector3.zero;
                             movingRigid.MoveRotation(
                                 Quaternion.Euler(playerTransform.rotation.eulerAngles + rotationOffset));
@@ -154,10 +154,10 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                             // times the input in radians per second, e.g. rotateObjectX 1 at yaw 0
                             // gives (-3.5, 0, 0).
                             movingRigid.angularVelocity = new Vector3(
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 -Mathf.Cos(Mathf.Deg2Rad * playerTransform.localEulerAngles.y), 
-                                rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY, 
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY, 
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 Mathf.Sin(Mathf.Deg2Rad * playerTransform.localEulerAngles.y)
                                 );
                         }
@@ -189,7 +189,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
 
                         if (draggableObject.autoRotate)
                         {
-                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY, 0);
+                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY, 0);
                             movingRigid.angularVelocity = Vector3.zero;
                             movingRigid.MoveRotation(
                                 Quaternion.Euler(playerTransform.rotation.eulerAngles + rotationOffset));
@@ -197,10 +197,10 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                         else
                         {
                             movingRigid.angularVelocity = new Vector3(
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 -Mathf.Cos(Mathf.Deg2Rad * playerTransform.localEulerAngles.y),
-                                rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY,
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY,
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 Mathf.Sin(Mathf.Deg2Rad * playerTransform.localEulerAngles.y)
                             );
                         }
@@ -265,7 +265,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                         movingRigid.velocity = moveForce;
                         if (draggableObject.autoRotate)
                         {
-                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY, 0);
+                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY, 0);
                             movingRigid.angularVelocity = Vector3.zero;
                             movingRigid.MoveRotation(
                                 Quaternion.Euler(playerTransform.rotation.eulerAngles + rotationOffset));
@@ -273,10 +273,10 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                         else
                         {
                             movingRigid.angularVelocity = new Vector3(
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 -Mathf.Cos(Mathf.Deg2Rad * playerTransform.localEulerAngles.y), 
-                                rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY, 
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY, 
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 Mathf.Sin(Mathf.Deg2Rad * playerTransform.localEulerAngles.y)
                                 );
                         }
@@ -320,7 +320,7 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
 
                         if (draggableObject.autoRotate)
                         {
-                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY, 0);
+                            rotationOffset += new Vector3(0, rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY, 0);
                             movingRigid.angularVelocity = Vector3.zero;
                             movingRigid.MoveRotation(
                                 Quaternion.Euler(playerTransform.rotation.eulerAngles + rotationOffset));
@@ -328,10 +328,10 @@ public class DragableObjectController : MonoSingleton<DragableObjectController>
                         else
                         {
                             movingRigid.angularVelocity = new Vector3(
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 -Mathf.Cos(Mathf.Deg2Rad * playerTransform.localEulerAngles.y),
-                                rotateObjectY == 0 ? 0 : 3.5f * rotateObjectY,
-                                rotateObjectX == 0 ? 0 : 3.5f * rotateObjectX *
+                                rotateObjectY == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectY,
+                                rotateObjectX == 0 ? 0 : Values.DragableValue.ROTATE_SPEED * rotateObjectX *
                                 Mathf.Sin(Mathf.Deg2Rad * playerTransform.localEulerAngles.y)
                             );
                         }

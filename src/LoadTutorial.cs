@@ -19,6 +19,7 @@ using UltimateSurvivalMod;
 using UltimateSurvival;
 using PELLANOR.VehiclePhysics2.Powertrain;
 using Utils;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Saves the player's world state, runs a tutorial in additive scenes, then puts that state back on
@@ -223,7 +224,7 @@ public class LoadTutorials : MonoSingleton<LoadTutorials>, ICameraBlend
         }
 
 
-        CameraBlend.instance.Init(false, this, 3.5f);
+        CameraBlend.instance.Init(false, this, Values.UtilsValues.CAMERA_BLEND_DURATION);
     }
 
     public void UnloadTutorial(string scenename, string additionalSceneName = null, bool playerCanceledTutorial = false)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class QuestReferenceGetterCapsuleRandom : QuestReferenceGetter, ICameraBlend
 {
@@ -26,9 +27,9 @@ public class QuestReferenceGetterCapsuleRandom : QuestReferenceGetter, ICameraBl
     public void AfterConversationWithGarryMovePlayer()
     {
         // Both blend directions use 3.5 seconds, with a reset in between.
-        CameraBlend.instance.Init(true, this, 3.5f);
+        CameraBlend.instance.Init(true, this, Values.UtilsValues.CAMERA_BLEND_DURATION);
         CameraBlend.instance.ResetBlend();
-        CameraBlend.instance.Init(false, this, 3.5f);
+        CameraBlend.instance.Init(false, this, Values.UtilsValues.CAMERA_BLEND_DURATION);
 
         // The list needs at least one element, or indexing [0] throws. Only the first transform is
         // used.

@@ -246,7 +246,7 @@ public class SitChair : InteractableObject, ICameraBlend
         GameController.Instance.sleepLimit = true;
 
         // The chair is passed as the ICameraBlend. OnBlendFinished branches on sleepState.
-        CameraBlend.instance.Init(true, this, 3.5f);
+        CameraBlend.instance.Init(true, this, Evlemex.OccupyMars.Utils.Keys.Values.UtilsValues.CAMERA_BLEND_DURATION);
     }
 
     public void ProceedSleep()

@@ -1,6 +1,7 @@
 using UltimateSurvivalMod;
 using UnityEngine;
 using UnityEngine.UI;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace UltimateSurvival
 {
@@ -38,7 +39,7 @@ namespace UltimateSurvival
         /// Going dark fades alpha from 0 to 1 and hides targets. Otherwise alpha goes from 1 to 0
         /// and targets are shown. The timer restarts from now.
         /// </summary>
-        public void Init(bool blendToDark, ICameraBlend listener = null, float duration = 3.5f)
+        public void Init(bool blendToDark, ICameraBlend listener = null, float duration = Values.UtilsValues.CAMERA_BLEND_DURATION)
         {
             this.blendToDark = blendToDark;
             Color originalColor = blendImage.color;

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UltimateSurvivalMod;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace UltimateSurvival
 {
@@ -339,7 +340,7 @@ namespace UltimateSurvival
             {
                 return;
             }         
-            CameraBlend.instance.Init(false, null, 3.5f);
+            CameraBlend.instance.Init(false, null, Values.UtilsValues.CAMERA_BLEND_DURATION);
             ragdoll.RotateToAnimPos();
             ragdoll.gameObject.SetActive(false);
             actor.SetActive(true);

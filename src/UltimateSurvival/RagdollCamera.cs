@@ -1,5 +1,6 @@
 using UnityEngine;
 using UltimateSurvivalMod;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace UltimateSurvival
 {
@@ -115,7 +116,7 @@ namespace UltimateSurvival
                 if ((dist < 1 && bodyStopped) || maxtime <= 0)
                 {
                     proceedMove = false;
-                    CameraBlend.instance.Init(true, blendListener, 3.5f);
+                    CameraBlend.instance.Init(true, blendListener, Values.UtilsValues.CAMERA_BLEND_DURATION);
                 }
             }
         }

@@ -9,6 +9,7 @@ using Vehicles.Rocket;
 using Cinematics.Cutscene;
 
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Cinematics.Cutscene
 {
@@ -105,7 +106,7 @@ namespace Cinematics.Cutscene
 
 		public void StartSequence()
 		{
-			CameraBlend.instance.Init(blendToDark: false, null, 3.5f);
+			CameraBlend.instance.Init(blendToDark: false, null, Values.UtilsValues.CAMERA_BLEND_DURATION);
 			SetPositionToLand();
 			// Vector3.zero is read as "no free spot found". The cutscene then does not start.
 			if (posToLand == Vector3.zero || cameraPos.transform.position == Vector3.zero)

@@ -13,6 +13,7 @@ using Evlemex.DevConsole;
 using Evlemex.OccupyMars.UI.Tips;
 using UnityEngine.Playables;
 using KeyBlocker = Utils.KeyBlocker;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.IntroBaseNewSystem
 {
@@ -270,7 +271,7 @@ namespace Evlemex.OccupyMars.IntroBaseNewSystem
 			CompletedFirstTutorial = true;
 			CompletedSecondTutorial = true;
 
-			CameraBlend.instance.Init(false, null, 3.5f);
+			CameraBlend.instance.Init(false, null, Values.UtilsValues.CAMERA_BLEND_DURATION);
 		}
 
 
@@ -383,7 +384,7 @@ namespace Evlemex.OccupyMars.IntroBaseNewSystem
 			GameControllerSecond.unistorm.TimeFlow = UniStormSystem.EnableFeature.Disabled;
 			GameController.LocalPlayer.transform.position = StartPlayerPosition.position;
 
-			CameraBlend.instance.Init(false, null, 3.5f);
+			CameraBlend.instance.Init(false, null, Values.UtilsValues.CAMERA_BLEND_DURATION);
 			GameControllerSecond.Instance.RaycastManager.enabled = true;
 			PlayerAnimatorController.Instance.CCDrivenController.enabled = true;
 			PlayerAnimatorController.Instance.CCDrivenController.m_Controller.enabled = true;

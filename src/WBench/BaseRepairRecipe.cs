@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -58,7 +59,7 @@ namespace WBench
 		/// </summary>
 		public virtual void RespawnNotification(Transform pos, string message, float duration, WorkbenchEnums.NotificationType notificationType)
 		{
-			(currentPart.interactable.controller as WorkbenchTable).ShowNotification(pos, message, 1.85f, notificationType);
+			(currentPart.interactable.controller as WorkbenchTable).ShowNotification(pos, message, Values.WorkbenchValues.NOTIFICATION_SPEED_MULTIPLIER, notificationType);
 		}
 	}
 }

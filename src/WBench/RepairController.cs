@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UltimateSurvival;
 using WBench;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -64,7 +65,7 @@ namespace WBench
         protected override void SetDuration()
         {
             // A fixed 15 seconds, whatever the level.
-            duration = 15;
+            duration = Values.WorkbenchValues.TOOL_REPAIR_TIME;
         }
     }
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UltimateSurvival;
 using WBench;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -76,7 +77,7 @@ namespace WBench
 
         protected override void SetDuration()
         {
-            duration = 30;
+            duration = Values.WorkbenchValues.TOOL_UPGRADE_TIME;
         }
 
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -35,7 +36,7 @@ namespace WBench
 		{
 			base.OnStageCompleted();
 			// Uses a 1.85 s duration, while the hot air and multimeter recipes pass 1 s.
-			RespawnNotification(currentPart.transform,Language.Get(KeyTranslation.SolderingCompleted), 1.85f, WorkbenchEnums.NotificationType.Information);
+			RespawnNotification(currentPart.transform,Language.Get(KeyTranslation.SolderingCompleted), Values.WorkbenchValues.NOTIFICATION_SPEED_MULTIPLIER, WorkbenchEnums.NotificationType.Information);
 			OnInteractionStopped();
 		}
 

@@ -3,6 +3,7 @@ using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using TMPro;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -152,17 +153,17 @@ public class ZoomCameraWorkbench : MonoBehaviour
         public void OnScroll(float value, JoyLook joyLook)
         {
 
-            if ((magCamValue + value / 15) > 0.6f && (magCamValue + value / 15) < 0.85f)
+            if ((magCamValue + value / 15) > Values.WorkbenchValues.ZOOM_CAMERA_MIN_ZOOM && (magCamValue + value / 15) < Values.WorkbenchValues.ZOOM_CAMERA_MAX_ZOOM)
             {
-                newCamValue = Mathf.Clamp(magCamValue + value / 15, 0.6f, 0.85f);
+                newCamValue = Mathf.Clamp(magCamValue + value / 15, Values.WorkbenchValues.ZOOM_CAMERA_MIN_ZOOM, Values.WorkbenchValues.ZOOM_CAMERA_MAX_ZOOM);
 
-                if (newCamValue > 0.85f)
+                if (newCamValue > Values.WorkbenchValues.ZOOM_CAMERA_MAX_ZOOM)
                 {
-                    newCamValue = 0.85f;
+                    newCamValue = Values.WorkbenchValues.ZOOM_CAMERA_MAX_ZOOM;
                 }
-                if (newCamValue < 0.6f)
+                if (newCamValue < Values.WorkbenchValues.ZOOM_CAMERA_MIN_ZOOM)
                 {
-                    newCamValue = 0.6f;
+                    newCamValue = Values.WorkbenchValues.ZOOM_CAMERA_MIN_ZOOM;
                 }
                 // Look sensitivity moves against the zoom by the raw scroll value, kept within
                 // 0.05 to 1, so zooming in slows looking. Y always copies X.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Utils;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Buildings.Damage
 {
@@ -86,7 +87,7 @@ namespace Buildings.Damage
         {
             ForceDeactivate();
 
-            gameObject.AddComponent<SimpleFade>().Init(2, currentMaterials, true, "_Progress");
+            gameObject.AddComponent<SimpleFade>().Init(Values.BuldingDamageValues.HULL_DAMAGE_FADEOUT_DURATION, currentMaterials, true, "_Progress");
         }
 
         public void InstantHideDamage()

@@ -260,7 +260,7 @@ public class AirCompressorTool : FPTool
 		while (isUsing)
 		{
 			yield return new WaitForSeconds(1f);
-			toolDurability.ManageToolDurability(2.5f);
+			toolDurability.ManageToolDurability(Values.ToolDurabilityValues.AIR_COMPRESSOR_DURABILITY_MULTIPLIER);
 		}
 		durabilityCor = null;
 	}

@@ -1,6 +1,7 @@
 using System.Collections;
 using UltimateSurvival;
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class Extinguisher : MonoBehaviour
 {
@@ -91,7 +92,7 @@ public class Extinguisher : MonoBehaviour
             // Costs 1 durability per 0.5 s of spraying, i.e. 2 per second. The wait comes first,
             // so a tap shorter than half a second costs nothing.
             yield return new WaitForSeconds(0.5f);
-            toolDurability.ManageToolDurability(1);
+            toolDurability.ManageToolDurability(Values.ToolDurabilityValues.EXTINGUISHER_DURABILITY_MULTIPLIER);
         }
         durabilityCor = null;
     }

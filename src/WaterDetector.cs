@@ -19,6 +19,7 @@ using MapMagic;
 using Evlemex.OccupyMars.Minimap;
 using Evlemex.OccupyMars.QuestSystem;
 using BuildingPiece = UltimateSurvival.Building.BuildingPiece;
+using Evlemex.OccupyMars.Utils.Keys;
 
 public class WaterDetector : MonoBehaviour
 {
@@ -131,7 +132,7 @@ public class WaterDetector : MonoBehaviour
             slot = MonoSingleton<InventoryController>.Instance.hotbar.getIndexOfSelected();
             forceStopCor = false;
             // Wears the tool by 2.5 per second of use, for example 25 over ten seconds.
-            durabilityCor = StartCoroutine(DurabilityHoldCor(2.5f));
+            durabilityCor = StartCoroutine(DurabilityHoldCor(Values.ToolDurabilityValues.WATER_DETECTOR_DURABILITY_MULTIPLIER));
         }
 
         isIgnoreAddedMapPinNotification = false;

@@ -870,7 +870,7 @@ namespace UltimateSurvival
         {
             while (particlePlay)
             {
-                toolDurability.ManageToolDurability(1f);
+                toolDurability.ManageToolDurability(Values.ToolDurabilityValues.WELDER_DURABILITY_MULTIPLIER);
                 yield return new WaitForSeconds(1f);
             }
 
@@ -893,7 +893,7 @@ namespace UltimateSurvival
 			if (mineableObject)
 			{
 				mineableObject.OnToolHit(m_ToolPurposes, DamagePerHit, m_Efficiency * 1f);
-				if (toolDurability) toolDurability.ManageToolDurability(0.25f);
+				if (toolDurability) toolDurability.ManageToolDurability(Values.ToolDurabilityValues.DRILL_DURABILITY_MULTIPLIER);
 				return;
 			}
 			
@@ -901,7 +901,7 @@ namespace UltimateSurvival
             {
                 gqh.hit.collider.GetComponent<RockDestroyer2>()
                     .applyDamage(DamagePerHit, gqh.hit.point, Quaternion.LookRotation(gqh.collisionNormal));
-                if (toolDurability) toolDurability.ManageToolDurability(0.25f);
+                if (toolDurability) toolDurability.ManageToolDurability(Values.ToolDurabilityValues.DRILL_DURABILITY_MULTIPLIER);
                 return;
             }
 
@@ -924,7 +924,7 @@ namespace UltimateSurvival
                             EntityEventHandler.DamageType.Intentional, true);
                         if (damageApplied && toolDurability)
                         {
-                            toolDurability.ManageToolDurability(0.25f);
+                            toolDurability.ManageToolDurability(Values.ToolDurabilityValues.DRILL_DURABILITY_MULTIPLIER);
                         }
                     }
 
@@ -995,7 +995,7 @@ namespace UltimateSurvival
                 // With efficiency 0.5 this passes 0.5 * 2.3 * 1.5 = 1.725 to the source.
                 // Durability use stays fixed at 0.5 per hit.
                 var spentDurability = m_Efficiency * 2.3f * 1.5f;
-                if (toolDurability) toolDurability.ManageToolDurability(0.5f);
+                if (toolDurability) toolDurability.ManageToolDurability(Values.ToolDurabilityValues.GRINDER_DURABILITY_MULTIPLIER);
                 resourcesSourcue.RemoveComponent(_FPManager, spentDurability, grindingSpeed, true);
                 return;
             }
@@ -1053,7 +1053,7 @@ namespace UltimateSurvival
                                 EntityEventHandler.DamageType.Intentional, true);
                             if (damageApplied && toolDurability)
                             {
-                                toolDurability.ManageToolDurability(0.5f);
+                                toolDurability.ManageToolDurability(Values.ToolDurabilityValues.GRINDER_DURABILITY_MULTIPLIER);
                             }
 
                             if (buildingCrackPrefab != null)
@@ -1095,7 +1095,7 @@ namespace UltimateSurvival
                             EntityEventHandler.DamageType.Intentional, true);
                         if (damageApplied && toolDurability)
                         {
-                            toolDurability.ManageToolDurability(0.5f);
+                            toolDurability.ManageToolDurability(Values.ToolDurabilityValues.GRINDER_DURABILITY_MULTIPLIER);
                         }
 
                         if (buildingCrackPrefab != null)

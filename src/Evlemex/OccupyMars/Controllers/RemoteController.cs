@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UltimateSurvivalMod;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.Controllers
 {
@@ -78,7 +79,7 @@ namespace Evlemex.OccupyMars.Controllers
             if (toolDurability != null && !toolDurability.ToolUnusable && durabilityCor == null)
             {
                 // Removes 2.5 durability after each 1-second wait, until the tool is unusable.
-                durabilityCor = StartCoroutine(DurabilityHoldCor(2.5f));
+                durabilityCor = StartCoroutine(DurabilityHoldCor(Values.ToolDurabilityValues.REMOTE_CONTROLLER_DURABILITY_MULTIPLIER));
             }
             
             base.OnEnable();

@@ -164,7 +164,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 									{
 										if (toolDurability)
 										{
-											toolDurability.ManageToolDurability(1);
+											toolDurability.ManageToolDurability(Values.ToolDurabilityValues.SEED_TOOL_DURABILITY_MULTIPLIER);
 										}
 										currentPlantPlace.Seat(currentSeedName, currentSpeciesName, currentSpeedBonus, currentSeedBonus, currentPlantMaxStage);
 										this.PlaySeatEffects(currentPlantPlace.transform.position);

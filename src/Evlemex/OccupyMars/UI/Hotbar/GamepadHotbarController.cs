@@ -301,7 +301,7 @@ namespace Evlemex.OccupyMars.UI.Hotbar
 
             if (result < 0)
             {
-                result += 360f;
+                result += FULL_ROTATION;
             }
             return result;
         }
@@ -315,7 +315,7 @@ namespace Evlemex.OccupyMars.UI.Hotbar
 
         private int GetSelectionIndex(Vector2 direction, int oldSelection)
         {
-            float angle = FindDegree(direction) % 360.0f;
+            float angle = FindDegree(direction) % FULL_ROTATION;
 
             // The current slot is kept while the stick stays inside its wider precision range, so
             // the highlight does not flicker on a border.

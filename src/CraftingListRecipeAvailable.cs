@@ -393,9 +393,9 @@ public class CraftingListRecipeAvailable : CraftingList
     {
         // Set again one frame later in carretEnumerator, so a reposition by the field in between
         // is overwritten.
-        var text = field.GetComponentInChildren<TMP_SelectionCaret>().rectTransform;
-        text.anchoredPosition3D = new Vector3(12, 0, 0);
-        StartCoroutine(carretEnumerator(text));
+        var caret = field.GetComponentInChildren<TMP_SelectionCaret>().rectTransform;
+        caret.anchoredPosition3D = new Vector3(12, 0, 0);
+        StartCoroutine(carretEnumerator(caret));
     }
 
     IEnumerator carretEnumerator(RectTransform rectTransf)

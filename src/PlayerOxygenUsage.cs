@@ -490,19 +490,19 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
     }
 
     /// <summary>
-    /// One-shot threshold with hysteresis. The flag arms when the level is above the threshold and
+    /// One-shot threshold with hysteresis. The warning arms (armed) when the level is above the threshold and
     /// fires once when it falls below. It stays silent until the level rises above again. A level
     /// exactly equal neither arms nor fires.
     /// </summary>
-    private void CheckWarningConditions(ref bool flag, float warningLevel, float currnetOxygenLevel, int indexOfAlertClip)
+    private void CheckWarningConditions(ref bool armed, float warningLevel, float currnetOxygenLevel, int indexOfAlertClip)
     {
-        if (!flag && currnetOxygenLevel > warningLevel)
+        if (!armed && currnetOxygenLevel > warningLevel)
         {
-            flag = true;
+            armed = true;
         }
-        if (flag && currnetOxygenLevel < warningLevel)
+        if (armed && currnetOxygenLevel < warningLevel)
         {
-            flag = false; SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[indexOfAlertClip], 0);
+            armed = false; SoundManager.Instance.PlayAIClipOrTakeToQueue(SoundManager.Instance.alertsSounds, SoundManager.Instance.alertsClips[indexOfAlertClip], 0);
         }
     }
 
@@ -510,19 +510,19 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
     /// Only active once auto-change is unlocked. On crossing below the threshold it pushes a
     /// console message, but only when no spare bottle is available.
     /// </summary>
-    private void CheckWarningConditions(ref bool flag, float warningLevel, float currnetOxygenLevel, KeyTranslation textToDisplay)
+    private void CheckWarningConditions(ref bool armed, float warningLevel, float currnetOxygenLevel, KeyTranslation textToDisplay)
     {
         if (!autoChangeUnlocked)
         {
             return;
         }
-        if (!flag && currnetOxygenLevel > warningLevel)
+        if (!armed && currnetOxygenLevel > warningLevel)
         {
-            flag = true;
+            armed = true;
         }
-        if (flag && currnetOxygenLevel < warningLevel)
+        if (armed && currnetOxygenLevel < warningLevel)
         {
-            flag = false;
+            armed = false;
             SavableItem bottle = null;
 
             if (!GetOxygenBottle(out bottle))
@@ -530,15 +530,15 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
         }
     }
 
-    private void CheckWarningConditionsAndHelmet(ref bool flag, float warningLevel, float currnetOxygenLevel)
+    private void CheckWarningConditionsAndHelmet(ref bool armed, float warningLevel, float currnetOxygenLevel)
     {
-        if (!flag && currnetOxygenLevel > warningLevel)
+        if (!armed && currnetOxygenLevel > warningLevel)
         {
-            flag = true;
+            armed = true;
         }
-        if (flag && currnetOxygenLevel < warningLevel && GameControllerSecond.damageGUI.helmetCracksActive)
+        if (armed && currnetOxygenLevel < warningLevel && GameControllerSecond.damageGUI.helmetCracksActive)
         {
-            flag = false;
+            armed = false;
             // Random.Range with ints excludes the upper bound, so it returns 1, 2 or 3. Clip 83
             // plays with chance 1/3, clip 70 with 2/3.
             int randomClipIndex = UnityEngine.Random.Range(1, 4) % 2 == 0 ? 83 : 70;

@@ -321,12 +321,12 @@ public class TutorialController : MonoBehaviour, ICutscene
 		KeyTranslation startMissionMesage = TutorialQuests[TutorialQuests.Length - 1].StartMissionMesage;
 		KeyTranslation endMissionMessage = TutorialQuests[TutorialQuests.Length - 1].EndMissionMessage;
 		Transform interestPoint = TutorialQuests[TutorialQuests.Length - 1].InterestPoint;
-		for (int num = TutorialQuests.Length - 1; num > indexOperation; num--)
+		for (int questIndex = TutorialQuests.Length - 1; questIndex > indexOperation; questIndex--)
 		{
-			TutorialQuests[num].QuestName = TutorialQuests[num - 1].QuestName;
-			TutorialQuests[num].StartMissionMesage = TutorialQuests[num - 1].StartMissionMesage;
-			TutorialQuests[num].EndMissionMessage = TutorialQuests[num - 1].EndMissionMessage;
-			TutorialQuests[num].InterestPoint = TutorialQuests[num - 1].InterestPoint;
+			TutorialQuests[questIndex].QuestName = TutorialQuests[questIndex - 1].QuestName;
+			TutorialQuests[questIndex].StartMissionMesage = TutorialQuests[questIndex - 1].StartMissionMesage;
+			TutorialQuests[questIndex].EndMissionMessage = TutorialQuests[questIndex - 1].EndMissionMessage;
+			TutorialQuests[questIndex].InterestPoint = TutorialQuests[questIndex - 1].InterestPoint;
 		}
 		TutorialQuests[indexOperation].QuestName = questName;
 		TutorialQuests[indexOperation].StartMissionMesage = startMissionMesage;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace WBench
 {
@@ -64,7 +65,7 @@ namespace WBench
             bigPhial = GetComponent<BigPhialChemlab>();
             // Each ReduceSubstanceAmmount call removes 0.1 of fill. This value overrides the
             // inspector value at Start.
-            reduceAmmount = 0.1f;
+            reduceAmmount = Values.ChemlabValues.BIG_PHIAL_PORTION_SIZE;
         }
 
         /// <summary>

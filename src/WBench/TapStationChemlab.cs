@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evlemex.OccupyMars.Utils.Keys;
 namespace WBench
 {
 	/// <summary>
@@ -25,7 +26,7 @@ namespace WBench
 		/// Seconds per water stage; the CO2 ramp lasts twice this. With 1, the water fill takes 3 s
 		/// in all and the CO2 fill 2 s.
 		/// </summary>
-		private float duration = 1f;
+		private float duration = Values.ChemlabValues.TAP_REFILL_TIME;
 
 		[SerializeField]
 		private Renderer waterRenderer;

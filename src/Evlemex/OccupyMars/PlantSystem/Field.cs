@@ -1,6 +1,7 @@
 using UnityEngine;
 using Evlemex.OccupyMars.UI.Notification;
 using UltimateSurvival;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -27,12 +28,12 @@ namespace Evlemex.OccupyMars.PlantSystem
 
         public override int GetMaxSoilLevel()
         {
-            return 18;
+            return Values.GreenHouseValue.FIELD_MAX_SOIL;
         }
 
         public override int GetMaxTerrainSoilLevel()
         {
-            return 18;
+            return Values.GreenHouseValue.FIELD_MAX_SOIL;
         }
 
         public override void Awake()

@@ -5,6 +5,7 @@ using UltimateSurvival.Building;
 using Evlemex.OccupyMars.IntroBaseNewSystem;
 using UltimateSurvivalMod;
 using TechTree.Features;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.PlantSystem
 {
@@ -463,7 +464,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 						// plant.
 						if ((bool)placesForPlant.plant && !(placesForPlant.plant.getDurability() == 0f))
 						{
-							float newDurability = -10f;
+							float newDurability = Values.GreenHouseValue.DURABILITY_LOSS;
 							if ((bool)slowerWitheringFeature)
 							{
 								newDurability *= slowerWitheringFeature.CalculateMultiplayer();
@@ -514,7 +515,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 						}
 						if (!Mathf.Approximately(placesForPlant.plant.getDurability(), placesForPlant.plant.defaultDurability))
 						{
-							placesForPlant.plant.setDurability(Mathf.Clamp(placesForPlant.plant.getDurability() + 10f, 0f, placesForPlant.plant.defaultDurability));
+							placesForPlant.plant.setDurability(Mathf.Clamp(placesForPlant.plant.getDurability() + Values.GreenHouseValue.DURABILITY_GAIN, 0f, placesForPlant.plant.defaultDurability));
 						}
 						bool reachedMax = placesForPlant.plant.UpdatePlant(maxGrowStatus, growFactor);
 						if (reachedMax)

@@ -211,7 +211,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                                     // Each missed update costs 10 durability, clamped to
                                     // 0..Default. With 45 durability, 3 updates leave 15 and 5
                                     // updates leave 0, which refuses the planting below.
-                                    currentDurability.Current = Mathf.Clamp(currentDurability.Current + (float)-10 * nbrUpdates, 0, currentDurability.Default);
+                                    currentDurability.Current = Mathf.Clamp(currentDurability.Current + (float)Values.GreenHouseValue.DURABILITY_LOSS * nbrUpdates, 0, currentDurability.Default);
                                     plantToSeat.GetPropertyValue("Durability").SetValue(ItemProperty.Type.Float, currentDurability);
                                     (GameController.LocalPlayer.SelectedDragableObject.Get() as PlantItemPickup).setDurability(currentDurability.Current / currentDurability.Default);
                                 }

@@ -228,7 +228,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 						float defaultDurability = plant.defaultDurability;
 						// Called on every 10-minute event. Each slot has its own try, so one
 						// failing plant does not stop the rest from decaying.
-						plant.setDurability(Mathf.Clamp(plant.getDurability() + -10, 0f, defaultDurability));
+						plant.setDurability(Mathf.Clamp(plant.getDurability() + Values.GreenHouseValue.DURABILITY_LOSS, 0f, defaultDurability));
 					}
 				}
 				catch (Exception ex)
@@ -247,7 +247,7 @@ namespace Evlemex.OccupyMars.PlantSystem
 					Plant currentPlant = mySlots[i].currentPlant;
 					// Each elapsed update costs 10 durability, clamped to 0..defaultDurability.
 					// From 100, 3 updates leave 70 and 12 updates leave 0.
-					currentPlant.setDurability(Mathf.Clamp(currentPlant.getDurability() + -10f * howManyTimes, 0f, currentPlant.defaultDurability));
+					currentPlant.setDurability(Mathf.Clamp(currentPlant.getDurability() + Values.GreenHouseValue.DURABILITY_LOSS * howManyTimes, 0f, currentPlant.defaultDurability));
 				}
 			}
 		}

@@ -470,7 +470,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                 if (clampCurrentGrow < maxGrowStatus)
                 {
                     float plantGrow = normalGrowValue * plantConditions;
-                    plantGrow *= 1f;
+                    plantGrow *= Values.GreenHouseValue.PLANT_SPEED_MODIFIER;
                     if (fasterGrowFeature)
                         plantGrow *= fasterGrowFeature.CalculateMultiplayer();
 

@@ -284,7 +284,7 @@ namespace Evlemex.OccupyMars.PlantSystem
                     //plant conditions is between 0 and 1. So a normal growth speed, should be about the value plantConditions can vary.
                     //With an improved growthspeed by a seed or something, plantConditions result can be over 1 and grow faster.
                     float newValue = normalGrowValue * plantConditions;
-                    newValue *= 1f;
+                    newValue *= Values.GreenHouseValue.PLANT_SPEED_MODIFIER;
                     // For example, normalGrowValue 2 with conditions 0.8 gives 1.6, and a
                     // speedBonus of 0.25 raises it to 2.0. A container with a different max then
                     // cuts it by a quarter, to 1.5.
@@ -293,17 +293,17 @@ namespace Evlemex.OccupyMars.PlantSystem
                     //if plant container grow max is lower, plant will grow slower for 25%.
                     if (!Mathf.Approximately(parentPlace.parentPlantsContainer.maxGrowStatus, growStatusFloatRange.Max))
                     {
-                        newValue -= newValue * 0.25f;
+                        newValue -= newValue * Values.GreenHouseValue.BAD_DEVICE_MINUS_PLANT_GROW;
                     }
                     else
                     {
                         // Grain bonus only builds up when the container matches the plant's Max.
                         // At conditions of 0.9 or above, each update adds newValue / 250, capped
                         // at 0.5; for example, 2.5 adds 0.01.
-                        if (plantConditions >= 0.9f)
+                        if (plantConditions >= Values.GreenHouseValue.PLANT_CONDITION_TO_GRAIN_BONUS)
                         {
                             //if plant gets perfect condition it will give a small grain bonus to the plant.
-                            grainBonus = UnityEngine.Mathf.Clamp(grainBonus + (newValue / 250), 0, 0.50f);
+                            grainBonus = UnityEngine.Mathf.Clamp(grainBonus + (newValue / Values.GreenHouseValue.GRAIN_BONUS_PARAMETER), 0, Values.GreenHouseValue.GRAIN_BONUS_MAX);
                         }
                     }
 

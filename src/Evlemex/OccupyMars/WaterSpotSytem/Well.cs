@@ -10,6 +10,7 @@ using Evlemex.OccupyMars.Building;
 using UltimateSurvivalMod;
 using Evlemex.OccupyMars.BuildingRoomSystem;
 using Evlemex.OccupyMars.Minimap;
+using Evlemex.OccupyMars.Utils.Keys;
 
 namespace Evlemex.OccupyMars.WaterSpotSytem
 {
@@ -266,7 +267,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
                     // A powered tank stores efficiency / 6, but its reported rate is also
                     // multiplied by the water share. With efficiency 0.8 and share 0.5 the store
                     // gets 0.133 while lastProductionMethane grows by 0.067.
-                    methaneStorage = efficiency * 1 / 6;
+                    methaneStorage = efficiency * Values.ElecSubsValue.WELL_UPGRADE_METHANE_PRODUCTION / 6;
 
                     lastProductionMethane += methaneStorage * currentWellEficiency;
 
@@ -286,7 +287,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
                     float howMuchValueIsStorage = 0;
 
                     howManyProductionLess += 0.166666667f * howMuchValueIsStorage;
-                    methaneStorage = efficiency * howMuchValueIsStorage * 1 / 6;
+                    methaneStorage = efficiency * howMuchValueIsStorage * Values.ElecSubsValue.WELL_UPGRADE_METHANE_PRODUCTION / 6;
                     lastProductionMethane += methaneStorage;
 
                     CurrentMethanEfficiency = lastProductionMethane / 0.166666667f;
@@ -312,7 +313,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
                     howManyProductionLess += 0.3333333334f;
                     // Oxygen uses twice the methane rate: 2/6 per powered tank, and the efficiency
                     // ratio is taken against 1/3.
-                    oxygenStorage = efficiency * 2 / 6;
+                    oxygenStorage = efficiency * Values.ElecSubsValue.WELL_UPGRADE_OXYGEN_PRODUCTION / 6;
 
                     lastProductionOxygen += oxygenStorage * currentWellEficiency;
 
@@ -328,7 +329,7 @@ namespace Evlemex.OccupyMars.WaterSpotSytem
                     float howMuchValueIsStorage = 0;
 
                     howManyProductionLess += 0.3333333334f * howMuchValueIsStorage;
-                    oxygenStorage = efficiency * howMuchValueIsStorage * 2 / 6;
+                    oxygenStorage = efficiency * howMuchValueIsStorage * Values.ElecSubsValue.WELL_UPGRADE_OXYGEN_PRODUCTION / 6;
                     lastProductionOxygen += oxygenStorage;
 
                     CurrentOxygenEfficiency = lastProductionOxygen / 0.3333333334f;

@@ -343,7 +343,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
         /// </summary>
         public override bool canSwapSubstance(WaterHubManager hub)
         {
-            if (getActualStore() >= 0.04f || canChangeSubstance == false) return false;
+            if (getActualStore() >= Values.ElecSubsValue.MAX_STORE_VALUE_TO_CHANGE_SUBSTANCE || canChangeSubstance == false) return false;
 
             if (inHub == hub)
             {
@@ -370,7 +370,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
         /// </summary>
         public override bool canSwapSubstanceToUndef(WaterHubManager hub)
         {
-            if (getActualStore() >= 0.04f || canChangeSubstance == false) return false;
+            if (getActualStore() >= Values.ElecSubsValue.MAX_STORE_VALUE_TO_CHANGE_SUBSTANCE || canChangeSubstance == false) return false;
 
             if (inHub == hub)
             {

@@ -11,6 +11,7 @@ using Evlemex.OccupyMars.IntroBaseNewSystem;
 using Evlemex.OccupyMars.MarsCoop;
 using Evlemex.OccupyMars.MarsCoop.Synchronization;
 using Evlemex.OccupyMars.Explosions;
+using Evlemex.OccupyMars.Utils.Keys;
 
 /// <summary>
 /// Air scrubber whose two valves and two coolers set its oxygen output, heat and power draw. Its
@@ -349,7 +350,7 @@ public class CO2Scrubber : MonoBehaviour, IObjectInitializer, IPoweredDevice, IS
     /// </summary>
     private void CalculateOxygenProduction(float tempKoeficient)
     {
-        oxygenProduction = 15;
+        oxygenProduction = Values.ElecSubsValue.SCRUBBER_OXYGEN_PRODUCTION;
         oxygenProduction *= tempKoeficient;
     }
 

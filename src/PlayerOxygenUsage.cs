@@ -188,7 +188,7 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
                 howMuchOxygenAllowedToChange = oxygenAmount.Current - (borderValue / 100) * oxygenAmount.Default;
                 if (GameControllerSecond.damageGUI.helmetCracksActive && GameControllerSecond.damageGUI.canvasFadePlayerEffect.getActualAirEscape() > 0)
                 {
-                    howMuchOxygenAllowedToChange += GameControllerSecond.damageGUI.canvasFadePlayerEffect.getActualAirEscape() * 15;
+                    howMuchOxygenAllowedToChange += GameControllerSecond.damageGUI.canvasFadePlayerEffect.getActualAirEscape() * Values.ElecSubsValue.PLAYER_OXYGEN_ESCAPE_HELMET_FOR_10MIN;
                 }
             }
         }
@@ -236,7 +236,7 @@ public class PlayerOxygenUsage : MonoSingleton<PlayerOxygenUsage>
         if (GameControllerSecond.damageGUI.helmetCracksActive && GameControllerSecond.damageGUI.canvasFadePlayerEffect.getActualAirEscape() > 0)
         {
             FloatProperty oxygenAmount = MonoSingleton<PlayerOxygenUsage>.Instance.backpack.GetPropertyValue("Oxygen Amount").Float;
-            float oxygen = GameControllerSecond.damageGUI.canvasFadePlayerEffect.getActualAirEscape() * 15;
+            float oxygen = GameControllerSecond.damageGUI.canvasFadePlayerEffect.getActualAirEscape() * Values.ElecSubsValue.PLAYER_OXYGEN_ESCAPE_HELMET_FOR_10MIN;
             if (oxygenAmount.Current < oxygen)
             {
                 oxygen = oxygenAmount.Current;

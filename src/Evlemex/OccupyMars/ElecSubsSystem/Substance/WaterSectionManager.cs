@@ -790,7 +790,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 					AddToSection(piece.oxygenDevice);
 					// Oxygen capacity also includes room volume × 8. RemovePieceFromSection
 					// subtracts the same amount, so the two must stay in step.
-					maxStoreValue += piece.Volume * 8f;
+					maxStoreValue += piece.Volume * Values.ElecSubsValue.OXYGEN_PER_1_VOLUME;
 				}
 				System.Action action = () => OnPieceDeath(piece);
 				// Slot 2 holds the oxygen death action and slot 1 the water one, and
@@ -826,7 +826,7 @@ namespace Evlemex.OccupyMars.ElecSubsSystem.Substance
 				if (piece.oxygenDevice)
 				{
 					RemoveFromSection(piece.oxygenDevice);
-					maxStoreValue -= piece.Volume * 8f;
+					maxStoreValue -= piece.Volume * Values.ElecSubsValue.OXYGEN_PER_1_VOLUME;
 				}
 			}
 			else if (substance == SubstanceType.Water)

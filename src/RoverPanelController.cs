@@ -1102,7 +1102,7 @@ public class RoverPanelController : MonoBehaviour, IVehiclePanelController
             // energyPerHour is per hour and this runs every 10 minutes, hence the division by 6. A
             // usable crane adds 5 per hour, which is 5/6 per tick. Example: 3 per hour of lights
             // with the crane gives 0.5 + 0.833 = 1.333 per tick.
-            roverData.CM._roverEnabler.batteryController.UnChargeBattery(energyPerHour / 6 + (CrainManipulation.Instance.CanUse ? 5f / 6f : 0f));
+            roverData.CM._roverEnabler.batteryController.UnChargeBattery(energyPerHour / 6 + (CrainManipulation.Instance.CanUse ? Values.ElecSubsValue.ROVER_CRAIN_ENERGY_USE_PER_HOUR / 6f : 0f));
         }
         catch (Exception e)
         {

@@ -133,6 +133,8 @@ public class J47_Chemlab : EngineTest
         enable.OnInteract(scene.Player);
         Frames(2);
         Assert.True(lab.activeSelf);
+        // The piece is not built, so the player is not taken to the table: the targets stay shown.
+        Assert.False(scene.TargetManager.IsHiddingTargets);
         int before = table.interactables.Count;
         void FromInventory(string name)
         {

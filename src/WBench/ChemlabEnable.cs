@@ -52,8 +52,8 @@ namespace WBench
 					GameController.Crossair.listOfMessages[0].Toggle(false, false);
 					GameController.Crossair.listOfMessages[0].SetText("");
 					GameControllerSecond.RewiredInput.setWorkbenchInput();
+					GameControllerSecond.TargetManager.HideAllTargets();
 				}
-				GameControllerSecond.TargetManager.HideAllTargets();
 			}
 		}
 

@@ -8,8 +8,8 @@ using Xunit;
 
 /// <summary>J17: the player drags backpack slots: onto a stack of the same item the stacks merge (what does not fit
 /// stays behind), onto another kind the two swap, and with the split modifier held half the stack is lifted into
-/// an empty slot. A double click on a ration in the backpack eats one; one on a board box opens it in the board panel,
-/// one on a tool equips it into the hotbar and one there puts it back; the gamepad's double submit eats too.</summary>
+/// an empty slot. A double click on a ration in the backpack eats one; one on a board box opens it in the board panel
+/// (a board dragged onto a box goes into it), one on a tool equips it into the hotbar and one there puts it back; the gamepad's double submit eats too.</summary>
 public class J17_InventoryStacks : EngineTest
 {
     static void Drag(Slot from, Slot to)
@@ -75,7 +75,7 @@ public class J17_InventoryStacks : EngineTest
         GameScene.Deserialized(panel);
         panel.SetActive(true);
         GameScene.Set(GUIController.Instance, "circuitBoardsContainerPanel", boards);
-        scene.AddItem("Circuit Board", 10, 1, GameScene.Float("Durability", 100f));
+        scene.AddItem("Circuit Board", 10, 1, GameScene.Float("Durability", 100f), new ItemProperty.Value("Board", ItemProperty.Type.Bool, true));
         var box = scene.AddItem("Board Box", 11, 1, new ItemProperty.Value("Box", ItemProperty.Type.String, "10:1:40;10:1:75"), new ItemProperty.Value("Can Open", ItemProperty.Type.Bool, true));
         slots[5].ItemHolder.SetItem(new SavableItem(box, false, 1));
         Frames(1);
@@ -109,6 +109,9 @@ public class J17_InventoryStacks : EngineTest
         Click(hotbarSlot);
         Assert.False(hotbarSlot.HasItem);
         Assert.Equal("Drill", slots[7].CurrentItem?.Name);
+        Drag(slots[6], slots[8]); // a board dropped onto the emptied box goes into it
+        Assert.False(slots[6].HasItem);
+        Assert.Equal("10:1:40", slots[8].CurrentItem?.GetPropertyValue("Box").String);
 
         // The gamepad: after a click on the bolts, the ration selected and its submit pressed twice.
         var pad = new GameObject("TabletInput");

@@ -159,11 +159,14 @@ namespace UltimateSurvival
 
 					else
 					{
-                        // Boxes are checked before stacking, so an item dropped on a box is not
-                        // stacked or swapped with it. The early return skips the shared cleanup at
-                        // the end, so the drag state is torn down here.
+                        // Boxes are tried before stacking, so an item a box takes is not stacked
+                        // or swapped with it, and what the box has no room for goes back. The early
+                        // return skips the shared cleanup at the end, so the drag state is torn
+                        // down here.
                         if (TryPutInContainer(slotUnderPointer))
 						{
+							if (draggedItem.CurrentInStack > 0)
+								PutItemBack(initialSlot);
 							Destroy(draggedItemRT.gameObject);
 							draggedItem = null;
 							isDragging = false;
@@ -298,9 +301,22 @@ namespace UltimateSurvival
             }
         }
 
+        /// <summary>
+        /// Puts what fits of the dragged item into the box through the board panel (an open one is
+        /// closed first, saving its box) and takes it off the dragged stack. True when any went in.
+        /// </summary>
         private bool TryPutInContainer(Slot slotUnderPointer)
 		{
-			return slotUnderPointer.CurrentItem.HasProperty("Box") && BoxUtils.CanPutInBox(slotUnderPointer.CurrentItem, draggedItem);
+			if (!slotUnderPointer.CurrentItem.HasProperty("Box") || !BoxUtils.CanPutInBox(slotUnderPointer.CurrentItem, draggedItem))
+				return false;
+			CircuitBoardsContainerPanel boxPanel = MonoSingleton<GUIController>.Instance.CircuitBoardsContainerPanel;
+			if (boxPanel.BoardBoxSlot != null)
+				boxPanel.Close();
+			boxPanel.LoadItems(slotUnderPointer);
+			boxPanel.Container.TryAddItem(draggedItem, out int added);
+			boxPanel.SaveItems();
+			draggedItem.CurrentInStack -= added;
+			return added > 0;
 		}
 
 

@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>J41: a technology bought (TechTreeTechnology.OnTechnologyResearchedUsePoint) runs its features' DoAfterResearch;
 /// the feature unlocks at the technology's level and FindNecessaryFeature answers with it learned: a growing plant then
-/// grows faster on the clock's ticks, and the suit battery's upgrade adds to its maximum.</summary>
+/// grows faster on the clock's ticks, and the suit battery's upgrade adds to its maximum; a hangar torn down before fast
+/// charging is researched is left alone.</summary>
 public class J41_ResearchedFeatures : EngineTest
 {
     [Fact]
@@ -57,5 +58,39 @@ public class J41_ResearchedFeatures : EngineTest
         J48_Plants.Tick(3);
         Assert.Equal(normal * 1.5f, sprout.growStatusFloatRange.Current - before, 3);   // the technology's level: 150 % of the normal speed
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the HUD's crosshair prompted at the plant without an exception
+    }
+
+    [Fact]
+    public void AHangarTornDownBeforeFastChargingIsResearchedIsLeftAlone()
+    {
+        var scene = GameScene.Build();
+        var tree = new TechTreeScreen(scene);
+        var charging = tree.Add("Charging", TechTreeEnums.Category.Botany, 1, null, false, tree.Add("Wiring", TechTreeEnums.Category.Botany, 0));
+        tree.Data.GetTechnology(charging.TechnologyId).featuresList.Add("HangarFastCharging");
+        tree.AddStarters(TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
+        // The scene's fast charging feature (50 % more) and the technology's call into it.
+        var possible = scene.GameControllerSecond.PossibleFeatures;
+        var fast = new GameObject("HangarFastCharging").AddComponent<HangarFastChargingFeature>();
+        Set(fast, "featureLevel", new System.Collections.Generic.Dictionary<int, float> { { 1, 50f } });
+        ((System.Collections.Generic.List<Feature>)typeof(PossibleFeatures).GetField("features", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(possible)).Add(fast);
+        var research = new global::TechTree.SimpleFeatures { featureName = "HangarFastCharging", DoAfterResearch = new UnityEngine.Events.UnityEvent() };
+        research.DoAfterResearch.AddListener(possible.UnlockHangerFastCharging);
+        Object.FindObjectOfType<global::TechTree.TechnologyFeatures>().featuresList.Add(research);
+        tree.Start();
+
+        // A hangar charging at 10 kW an hour, torn down.
+        var hangar = new GameObject("Hangar");
+        hangar.SetActive(false);
+        var device = hangar.AddComponent<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice>();
+        device.valuePerHour = 10f;
+        Set(hangar.AddComponent<HangarUpgradeFeatureComponent>(), "singlePowerDevice", device);
+        hangar.SetActive(true);
+        Object.Destroy(hangar);
+        Frames(1);
+
+        scene.GameControllerSecond.DevPointsManager.AddDevPointLevel(TechTreeEnums.Category.Botany);
+        charging.OnTechnologyResearchedUsePoint();
+        Assert.True(fast.WasLearned);
+        Assert.Equal(10f, device.GetValuePerHourDay());   // the torn-down hangar no longer hears of the unlock
     }
 }

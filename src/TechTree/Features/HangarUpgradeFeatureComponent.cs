@@ -99,6 +99,9 @@ namespace TechTree.Features
             DataManager.OnLoadDataAfter2xBuildings -= OnSavedDataLoaded;
             // Removing a handler that was never added is a no-op, so both removals are harmless.
             DataManager.OnLoadDataAfter2xBuildings -= ValidateSaveVersion_34;
+            // The engine calls only this OnDestroy, not the base class's, so the unlock handler
+            // Init added is removed here.
+            feature.OnFeatureUnlocked -= OnFeatureUnlocked;
         }
     }
 }

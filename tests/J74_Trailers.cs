@@ -14,7 +14,8 @@ using Xunit;
 /// engine's trigger call, the hook's states the animator's). And the crusher-printer's trailer changer (TrailerChanger)
 /// swapping the rover's trailer for one from its magazine. Start: the screen's apply button (ShredderPrinterPanel.ApplyMove)
 /// after the player moved the trailers between its slots (the slots' submit, as a pad does); a stored tipper picked in
-/// the magazine (its slot's select) lists each resource with its own amount.</summary>
+/// the magazine (its slot's select) lists each resource with its own amount. And the hangar's gantry screen
+/// (GantryControllPanel.ApplyMove): a move to or from a truck that left the hangar does not run and leaves its trailer free.</summary>
 public class J74_Trailers : EngineTest
 {
     [Fact]
@@ -188,6 +189,79 @@ public class J74_Trailers : EngineTest
         var lines = System.Array.ConvertAll(screen.selectedSemiTrailerContentText, t => t.text);
         Assert.Contains("- CALCIUM: 7", lines);
         Assert.Contains("- URANIUM: 3", lines);
+    }
+
+    [Fact]
+    public void HangarGantryLeavesTheTruckTrailerFreeWhenTheTruckDroveOut()
+    {
+        var scene = GameScene.Build();
+        var features = Get<System.Collections.Generic.List<TechTree.Features.Feature>>(scene.GameControllerSecond.PossibleFeatures, "features");
+        features.Add(new GameObject("TeleportingVehicles").AddComponent<TechTree.Features.TeleportingVehiclesFeature>());   // the screen's rover reset waits for it
+        var hook = RoverHook(out _);
+        hook.tag = "Semi Trailer";
+        var tank = TankTrailer("TankTrailer");
+        tank.SetActive(true);
+        Frames(3);
+        Lift(hook, tank);
+
+        // The hangar's gantry crane with its two bays, and its control screen.
+        var room = GameScene.Room("Hangar");
+        var gantry = room.AddComponent<Evlemex.OccupyMars.HangarGantry>();
+        GameScene.Parts(gantry, "mainGantry", "gantry", "gantryGrabber", "transplace1", "transplace2");
+        gantry.conplace1 = gantry.transplace1.gameObject.AddComponent<ContenerPlace>();
+        gantry.conplace2 = gantry.transplace2.gameObject.AddComponent<ContenerPlace>();
+        var ui = new GameObject("GantryScreen");
+        ui.transform.SetParent(room.transform);
+        var screen = ui.AddComponent<GantryControllPanel>();
+        GameScene.Parts(screen, "InProgressPanel", "buttonsPanel", "infoPanel", "gantryChangePanel", "errorPanel");
+        foreach (var (name, field) in new[] { ("ResetRover", "resetRoverButton"), ("Apply", "applyButton"), ("Reset", "resetButton") })
+        {
+            var button = new GameObject(name, typeof(RectTransform)).AddComponent<Button>();
+            button.transform.SetParent(ui.transform);
+            Set(screen, field, button);
+        }
+        foreach (var (field, count) in new[] { ("semiTrailerContainerRover", 1), ("semiTrailerContainerHangar", 2) })
+        {
+            var slots = new GameObject(field);
+            slots.transform.SetParent(ui.transform);
+            var container = slots.AddComponent<SemiTrailerDragContainer>();
+            Set(container, "createElementsOnSetup", false);
+            Set(container, "elementsCount", count);
+            Set(container, "allowSwap", true);
+            GameScene.Parts(container, "uIOnSelectInvoker");
+            for (int i = 0; i < count; i++)
+            {
+                var slot = new GameObject("Slot" + i);
+                slot.transform.SetParent(slots.transform);
+                slot.AddComponent<Image>();
+                var element = slot.AddComponent<SemiTrailerDragElement>();
+                GameScene.Parts(element, "icon");
+                Set(element, "parent", container);
+                Set(container, "dragElementTemplate", element);
+            }
+            Set(screen, field, container);
+        }
+        gantry.ControllPanel = screen;
+        screen.hangarGantry = gantry;
+        GameScene.Deserialized(room);
+        room.SetActive(true);
+        Frames(2);
+        EngineHost.Frame(1f);   // the gantry looks up the truck's trailer
+
+        // The truck's tank moved to the first bay on the screen, then the truck drove out before apply: no run, the
+        // truck's trailer not frozen.
+        room.SendMessage("OnTriggerEnter", hook.GetComponent<Collider>());
+        screen.RefreshSlots();
+        var onTruck = Get<SemiTrailerDragContainer>(screen, "semiTrailerContainerRover").DragElements[0];
+        var bay = Get<SemiTrailerDragContainer>(screen, "semiTrailerContainerHangar").DragElements[0];
+        onTruck.OnSubmit(new BaseEventData(EventSystem.current));
+        bay.OnSubmit(new BaseEventData(EventSystem.current));
+        Assert.NotNull(bay.SemiTrailer);
+        room.SendMessage("OnTriggerExit", hook.GetComponent<Collider>());
+        screen.ApplyMove();
+        Assert.False(gantry.isworking);
+        Assert.False(hook.GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(RigidbodyConstraints.None, hook.GetComponent<Rigidbody>().constraints);
     }
 
     /// <summary>The rover's hook, with the rover's body, its panel and its enabler (asleep: not driven here).</summary>

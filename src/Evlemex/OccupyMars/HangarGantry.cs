@@ -316,14 +316,6 @@ namespace Evlemex.OccupyMars
 
             Trailer.SemiTruckType whatisconnected;
 
-            if (trailer != null)
-            {
-                // The truck trailer stays frozen for the whole run; step 11 releases it.
-                trailer.gameObject.GetComponent<Rigidbody>().isKinematic = true;
-                trailer.gameObject.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
-
-            }
-
             // Any move to or from the truck needs a semi trailer inside the trigger.
             if (from == 0 || to == 0)
             {
@@ -331,6 +323,14 @@ namespace Evlemex.OccupyMars
                 {
                     return;
                 }
+            }
+
+            if (trailer != null)
+            {
+                // The truck trailer stays frozen for the whole run; step 11 releases it.
+                trailer.gameObject.GetComponent<Rigidbody>().isKinematic = true;
+                trailer.gameObject.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+
             }
 
             switch (from)

@@ -151,15 +151,14 @@ public class TrailerChanger : MonoBehaviour
         if (_shredder.HasRover())
         {
             mover.transform.position = _shredder.Trailer.ParentPoint.GetChild(0).GetChild(2).transform.position;
-        }
-        GrabberContent = null;
-        Trailer semi = _shredder.Trailer;
-        SemiTrailerData semitrailerData = semi.ConnectedObject.GetComponent<SemiTrailerData>();
-        SemiTrailerData.trailersList.Remove(semitrailerData);
+            GrabberContent = null;
+            Trailer semi = _shredder.Trailer;
+            SemiTrailerData semitrailerData = semi.ConnectedObject.GetComponent<SemiTrailerData>();
+            SemiTrailerData.trailersList.Remove(semitrailerData);
 
-        StartDecision();
-        _shredder.shredderPrinterPanel.startProgressBar(GetDecisionTime(path));
-        
+            StartDecision();
+            _shredder.shredderPrinterPanel.startProgressBar(GetDecisionTime(path));
+        }
     }
     /// <summary>
     /// do testow

@@ -13,8 +13,8 @@ using Xunit;
 /// to its socket and can be lifted again. Start: TryChangeStatus on the rover's hook (the trailer's reach is the
 /// engine's trigger call, the hook's states the animator's). And the crusher-printer's trailer changer (TrailerChanger)
 /// swapping the rover's trailer for one from its magazine. Start: the screen's apply button (ShredderPrinterPanel.ApplyMove)
-/// after the player moved the trailers between its slots (the slots' submit, as a pad does); a stored tipper picked in
-/// the magazine (its slot's select) lists each resource with its own amount. And the hangar's gantry screen
+/// after the player moved the trailers between its slots (the slots' submit, as a pad does), and none once the rover left its
+/// drop zone; a stored tipper picked in the magazine (its slot's select) lists each resource with its own amount. And the hangar's gantry screen
 /// (GantryControllPanel.ApplyMove): a move to or from a truck that left the hangar does not run and leaves its trailer free.</summary>
 public class J74_Trailers : EngineTest
 {
@@ -170,6 +170,16 @@ public class J74_Trailers : EngineTest
         Assert.True(hook.ConnectedObject.GetComponent<SemiTrailerData>().attached);
         Assert.Equal(70f, hook.ConnectedObject.GetComponentInChildren<SingleWaterDevice>().getActualStore());
         Assert.Equal(70f, ((ShredderSemiTank)onRover.SemiTrailer).value);
+
+        // The rover's tank moved into the free magazine slot, then the rover drove out of the drop zone before apply:
+        // the crane does not reach for it.
+        onRover.OnSubmit(new BaseEventData(EventSystem.current));
+        Get<SemiTrailerDragContainer>(screen, "semiTrailerContainerShredder").DragElements[1].OnSubmit(new BaseEventData(EventSystem.current));
+        Assert.Null(onRover.SemiTrailer);
+        zone.SendMessage("OnTriggerExit", hook.GetComponent<Collider>());
+        screen.ApplyMove();
+        Assert.False(changer.isWorking);
+        Assert.Equal(70f, hook.ConnectedObject.GetComponentInChildren<SingleWaterDevice>().getActualStore());
 
         // A tipper stored earlier, picked in the magazine's second slot: its details list each resource with its own amount.
         GameScene.Parts(screen, "semiTrailerDetailname", "semiTrailerDetailImage", "semiTrailerDetailContent", "semiTrailerDetailContainerContent", "manageButtons");

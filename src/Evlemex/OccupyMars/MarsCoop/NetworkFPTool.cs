@@ -127,14 +127,13 @@ namespace Evlemex.OccupyMars.MarsCoop
 
         private void onHitTool()
         {
-            CmdOnHitTool();
+            CmdOnHitTool(new OnHitParameters(localTool.WelderTrailOn,localTool.ToolRay.hit.point,localTool.ToolRay.hit.normal));
         }
 
         [Command]
-        private void CmdOnHitTool()
+        private void CmdOnHitTool(OnHitParameters onHitParameters)
         {
             // Runs on the server; the RPC then reaches every client, including the owner.
-            OnHitParameters onHitParameters = new OnHitParameters(localTool.WelderTrailOn,localTool.ToolRay.hit.point,localTool.ToolRay.hit.normal);
             RpcOnHitTool(onHitParameters);
         }
         

@@ -20,6 +20,7 @@ public class MarsTruckDataES2_V15 : LightVehicleDataES2
     }
 
     public MarsTruckDataES2_V15(Transform marsTruck, bool driving, LightVehicleBatteryController QBC, UnitVitals UVitals, MarsTruckEnabler enabler, QuadBoardController boardController, DragBuilderStatic oxygenUpgrade, DragBuilderStatic powerUpgrade, SingleWaterDevice oxygenDevice, RoverBucketES2_V15 marsTruckBucket, int id, bool isUnlocked)
+        : base(marsTruck, driving, QBC, UVitals, enabler, boardController, id, isUnlocked)
     {
         this.oxygenUpgrade = oxygenUpgrade.OnSave();
         this.powerUpgrade = powerUpgrade.OnSave();

@@ -498,8 +498,8 @@ public class RockDestroyerController : BaseRockDestroyer
         if (smallRocks[index] != null)
         {
             smallRocks[index].gameObject.SetActive(false);
+            smallRocks[index].SaveAsDestroyed();
         }
-        smallRocks[index].SaveAsDestroyed();
 
         CheckSmallRocksActivity();
     }

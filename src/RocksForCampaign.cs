@@ -26,6 +26,12 @@ public class RocksForCampaign : MonoBehaviour
         // Podpinamy pod event
         SetActiveEvent += SetActive;
 
+        // Ustawiamy prefab na bardzo daleką odległość aby go nie było widać gdy nie spawnuje
+        PrefabRock.transform.position = new Vector3(0, -9000, 0); // Move far away
+
+        // Uruchamiam prefab 
+        if (!PrefabRock.activeSelf) PrefabRock.SetActive(true); // Ważne dla tworzenia w Terrain trees i Instatne
+
         // Dla każdego chunk
         for (int i = 0; i < MonoSingleton<GameControllerSecond>.Instance.MapMagicObject.transform.childCount; i++)
         {
@@ -44,12 +50,6 @@ public class RocksForCampaign : MonoBehaviour
                 SetActive(MonoSingleton<GameControllerSecond>.Instance.MapMagicObject.transform.GetChild(i).GetComponent<Terrain>(), true);
             }
         }
-
-        // Ustawiamy prefab na bardzo daleką odległość aby go nie było widać gdy nie spawnuje
-        PrefabRock.transform.position = new Vector3(0, -9000, 0); // Move far away
-
-        // Uruchamiam prefab 
-        if (!PrefabRock.activeSelf) PrefabRock.SetActive(true); // Ważne dla tworzenia w Terrain trees i Instatne
     }
 
     private void PrepareStarted(Terrain _Terrain)

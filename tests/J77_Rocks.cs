@@ -59,6 +59,41 @@ public class J77_Rocks : EngineTest
         Assert.True(loaded == null);
     }
 
+    /// <summary>The campaign's terrain wakes with a chunk already on and the rock prefab kept off (RocksForCampaign's
+    /// PrefabRock, the scene's rock): the chunk gets its rock at its spot, and a hit breaks it.</summary>
+    [Fact]
+    public void ACampaignChunkOnAtTheStartGetsItsRock()
+    {
+        new GameObject("MarsCoopManager").AddComponent<Evlemex.OccupyMars.MarsCoop.MarsCoopManager>(); // kept from the start scene
+        var scene = GameScene.Build();
+        Rock(scene);
+        foreach (var root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()) GameScene.Deserialized(root);
+        var prefab = GameObject.Find("Rock");
+        prefab.SetActive(false);
+        foreach (Transform tile in scene.GameControllerSecond.MapMagicObject.transform) tile.gameObject.AddComponent<Terrain>(); // the generator's tiles are terrains
+        var chunk = new GameObject("Chunk 7");
+        chunk.transform.SetParent(scene.GameControllerSecond.MapMagicObject.transform, false);
+        chunk.AddComponent<Terrain>();
+        chunk.AddComponent<CallTerrainEvents>();
+        var spot = new GameObject("Spot");
+        spot.transform.SetParent(chunk.transform, false);
+        spot.transform.localPosition = new Vector3(30, 0, 40);
+        spot.AddComponent<RockSpot>();
+        var terrain = new GameObject("CampaignRocks");
+        terrain.SetActive(false);
+        terrain.AddComponent<RocksForCampaign>().PrefabRock = prefab;
+        GameScene.Deserialized(terrain);
+        terrain.SetActive(true);
+        Frames(2);
+
+        var rock = System.Array.Find(Object.FindObjectsOfType<BaseRockDestroyer>(), r => r.transform.parent != null && r.transform.parent.name == "Chunk 7");
+        Assert.NotNull(rock);
+        Assert.Equal(new Vector3(30, 0, 40), rock.transform.position);
+        rock.applyDamage(10, EntityEventHandler.DamageType.Normal, null);
+        Frames(2);
+        Assert.NotNull(Object.FindObjectOfType<RockDestroyerController>());
+    }
+
     /// <summary>A rock whose ore is rolled (not set), broken with no piece mined yet: each load brings its pieces back with the
     /// ore it rolled.</summary>
     [Fact]

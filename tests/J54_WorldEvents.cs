@@ -34,9 +34,11 @@ public class J54_WorldEvents : EngineTest
 
     /// <summary>The gameplay scene with the wrist's quest log tabs, the meteor event kind's assets (due 5 after its
     /// timer starts, close by) and a terrain tile with two event spots, 200 apart.</summary>
-    static (GameScene scene, TabGroupQuestPanel tabs, EventData data, TerrainTile tile, List<EventMapObject> spots) MeteorScene()
+    static (GameScene scene, TabGroupQuestPanel tabs, EventData data, TerrainTile tile, List<EventMapObject> spots) MeteorScene() => MeteorObjects(GameScene.Build());
+
+    /// <summary>The meteor scene's objects in <paramref name="scene"/> (also as a load makes the gameplay scene anew).</summary>
+    static (GameScene scene, TabGroupQuestPanel tabs, EventData data, TerrainTile tile, List<EventMapObject> spots) MeteorObjects(GameScene scene)
     {
-        var scene = GameScene.Build();
         new GameObject("RocketTargets").AddComponent<RocketTargetController>();
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
@@ -140,6 +142,29 @@ public class J54_WorldEvents : EngineTest
         Assert.All(saved, s => Assert.Equal(1, s.eventType)); // the meteor kind
         Assert.Equal(2, ES2.Load<EventSpawnerManagerES2>("GameData?tag=EventSpawnerManager").trackedEventData.Length);
         Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+    }
+
+    /// <summary>A meteor still falling when the game is saved and loaded: it is back in the air over its spot, and its
+    /// event stays marked for the next save, which then takes where it is.</summary>
+    [Fact]
+    public void AMeteorFallingOverALoadIsMarkedForTheNextSave()
+    {
+        new GameObject("MarsCoopManager").AddComponent<Evlemex.OccupyMars.MarsCoop.MarsCoopManager>(); // kept from the start scene
+        EventData data = null;
+        TerrainTile tile = null;
+        var scene = GameScene.NewFreePlay(false, g => (_, _, data, tile, _) = MeteorObjects(g));
+        scene.DataManager.ClickStartButton();
+        Frames(1);
+        Started(scene);
+        data.currentTimer = 5;
+        Seconds(12);
+        Assert.NotNull(tile.GetComponentInChildren<MeteoriteObject>().MeteoriteObjectNotMono.Meteorite);
+
+        TerrainTile loadedTile = null;
+        scene.SaveAndLoad(more: g => loadedTile = MeteorObjects(g).tile);
+        var meteorite = loadedTile.GetComponentInChildren<MeteoriteObject>().MeteoriteObjectNotMono;
+        Assert.NotNull(meteorite.Meteorite);
+        Assert.True(meteorite.NeedUpdate);
     }
 
     /// <summary>A building stands under one of the two spots: the meteor event is spawned on the free spot, and when

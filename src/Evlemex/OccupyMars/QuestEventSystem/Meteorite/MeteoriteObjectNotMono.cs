@@ -30,9 +30,9 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Meteorite
         public Vector3 Rotation { get; private set; }
         public Meteor Meteorite { get; private set; }
         /// <summary>
-        /// Only false passes through this setter, and only before the meteorite has hit the ground.
-        /// Setting true here is ignored, so code that must force an update writes needUpdate
-        /// directly.
+        /// Only true passes through this setter, and only before the meteorite has hit the ground,
+        /// so a falling meteorite stays marked and each save takes its live position. After the hit
+        /// any value is ignored, so code that must force an update writes needUpdate directly.
         /// </summary>
         public override bool NeedUpdate
         {
@@ -40,7 +40,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Meteorite
             {
                 if (!MeteoriteHitGround)
                 {
-                    if (!value)
+                    if (value)
                     {
                         base.NeedUpdate = value;
                     }
@@ -115,7 +115,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Meteorite
             this.WasSpawnedMeteorite = false;
             this.MeteoriteTarget = Vector3.zero;
             this.Meteorite = null;
-            // Written to the field because the NeedUpdate setter ignores true.
+            // Written to the field because the NeedUpdate setter ignores any value after the hit.
             needUpdate = true;
         }
         IEnumerator DelayedRockEnable()

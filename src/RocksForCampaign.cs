@@ -23,9 +23,6 @@ public class RocksForCampaign : MonoBehaviour
 
     private void Awake()
     {
-        // Podpinamy pod event
-        SetActiveEvent += SetActive;
-
         // Ustawiamy prefab na bardzo daleką odległość aby go nie było widać gdy nie spawnuje
         PrefabRock.transform.position = new Vector3(0, -9000, 0); // Move far away
 
@@ -50,6 +47,9 @@ public class RocksForCampaign : MonoBehaviour
                 SetActive(MonoSingleton<GameControllerSecond>.Instance.MapMagicObject.transform.GetChild(i).GetComponent<Terrain>(), true);
             }
         }
+
+        // Podpinamy pod event
+        SetActiveEvent += SetActive;
     }
 
     private void PrepareStarted(Terrain _Terrain)

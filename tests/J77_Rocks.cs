@@ -59,8 +59,8 @@ public class J77_Rocks : EngineTest
         Assert.True(loaded == null);
     }
 
-    /// <summary>The campaign's terrain wakes with a chunk already on and the rock prefab kept off (RocksForCampaign's
-    /// PrefabRock, the scene's rock): the chunk gets its rock at its spot, and a hit breaks it.</summary>
+    /// <summary>The campaign's terrain wakes with a chunk already on (its terrain events not yet added) and the rock prefab
+    /// kept off (RocksForCampaign's PrefabRock, the scene's rock): the chunk gets one rock at its spot, and a hit breaks it.</summary>
     [Fact]
     public void ACampaignChunkOnAtTheStartGetsItsRock()
     {
@@ -74,7 +74,6 @@ public class J77_Rocks : EngineTest
         var chunk = new GameObject("Chunk 7");
         chunk.transform.SetParent(scene.GameControllerSecond.MapMagicObject.transform, false);
         chunk.AddComponent<Terrain>();
-        chunk.AddComponent<CallTerrainEvents>();
         var spot = new GameObject("Spot");
         spot.transform.SetParent(chunk.transform, false);
         spot.transform.localPosition = new Vector3(30, 0, 40);
@@ -86,8 +85,7 @@ public class J77_Rocks : EngineTest
         terrain.SetActive(true);
         Frames(2);
 
-        var rock = System.Array.Find(Object.FindObjectsOfType<BaseRockDestroyer>(), r => r.transform.parent != null && r.transform.parent.name == "Chunk 7");
-        Assert.NotNull(rock);
+        var rock = Assert.Single(Object.FindObjectsOfType<BaseRockDestroyer>(), r => r.transform.parent != null && r.transform.parent.name == "Chunk 7");
         Assert.Equal(new Vector3(30, 0, 40), rock.transform.position);
         rock.applyDamage(10, EntityEventHandler.DamageType.Normal, null);
         Frames(2);

@@ -305,23 +305,23 @@ public class BackpackGUI:MonoBehaviour {
             {
                 if (helmetGUI.staminaValue.Get() < helmetGUI.waterValue.Get())
                 {
-                    return 4;
+                    return 2;
                 }
                 else
                 {
-                    return 2;
+                    return 4;
                 }
             }
             else
             {
                 if (helmetGUI.hungerValue.Get() < helmetGUI.waterValue.Get())
                 {
-                    return 4;
+                    return 3;
                 }
                 else
                 {
 
-                    return 3;
+                    return 4;
                 }
             }
         }
@@ -331,23 +331,23 @@ public class BackpackGUI:MonoBehaviour {
             {
                 if (helmetGUI.oxygenBackpackValue.Get() < helmetGUI.waterValue.Get())
                 {
-                    return 4;
+                    return 1;
                 }
                 else
                 {
-                    return 1;
+                    return 4;
                 }
             }
             else
             {
                 if (helmetGUI.hungerValue.Get() < helmetGUI.waterValue.Get())
                 {
-                    return 4;
+                    return 3;
                 }
                 else
                 {
 
-                    return 3;
+                    return 4;
                 }
             }
         }

@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>J20: NotificationController.ShowMessage hands the text to the info panel and records it in the
 /// history with the Sol number and clock of the weather calendar; the history keeps the last 20, and
 /// DisableWarningMessage drops messages until its time is up. Narrow start: the HUD's info panel alone
-/// (the helmet bars and raycast displayer are not built).</summary>
+/// (the helmet bars and raycast displayer are not built); the backpack lights' case builds the gameplay scene.</summary>
 public class J20_NotificationHistory : EngineTest
 {
     InfoPanelManager BuildPanel()
@@ -70,5 +70,29 @@ public class J20_NotificationHistory : EngineTest
         for (int i = 0; i < 200 && Time.time < 2f; i++) EngineHost.Frame();
         nc.ShowMessage("shown", 10, false, InfoPanelManager.MType.Info, true);
         Assert.Equal("· shown", nc.NotificationCollection.Single().Message);
+    }
+
+    /// <summary>J20 (HUD): the suit's backpack lights copy the lowest of oxygen, stamina, hunger and thirst into the
+    /// devices' fifth zone as the player's vitals and backpack oxygen change.</summary>
+    [Fact]
+    public void BackpackLightsMirrorTheLowestStat()
+    {
+        var scene = GameScene.Build();
+        var zones = RGBcontroller.Instance.LastZoneGradientValues; // 0 oxygen, 1 stamina, 2 hunger, 3 thirst, 4 the lowest
+        scene.HelmetGUI.SetBackpackOxygenValue(0.9f);
+        scene.Player.Hunger.Set(80f);
+        scene.Player.Thirst.Set(70f);
+        scene.Player.Stamina.Set(10f);
+        Assert.True(zones[1] < zones[3]);
+        Assert.Equal(zones[1], zones[4]);
+
+        scene.Player.Stamina.Set(90f);
+        scene.HelmetGUI.SetBackpackOxygenValue(0.1f);
+        Assert.True(zones[0] < zones[3]);
+        Assert.Equal(zones[0], zones[4]);
+
+        scene.HelmetGUI.SetBackpackOxygenValue(0.9f);
+        scene.Player.Hunger.Set(20f);
+        Assert.Equal(zones[2], zones[4]);
     }
 }

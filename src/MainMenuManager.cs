@@ -163,13 +163,15 @@ public class MainMenuManager : UIMenuManager
   
     public void OnFreeplayClicked()
     {
-        if (enableFreeplayWithoutCampaignFinished)
+        if (enableFreeplayWithoutCampaignFinished || DataManager.Instance.PlayerPrefsManager.IsCampaignFinished())
         {
             freePlayPanel.MainButtonClick();
             freePlayPanel.ChangingPanelSizeAndPosForWideScreen();
         }
-        
-        freePlayPanel.MainButtonClick();
+        else
+        {
+            finishCampaignToUnlockFreeplayPopup.OpenPopUp();
+        }
     }
 
     public void OnCoopClicked()

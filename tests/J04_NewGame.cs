@@ -129,4 +129,78 @@ public class J04_NewGame : EngineTest
         Assert.NotNull(menuSound.musicQueuePlayer);   // the menu's sound manager, kept, started the game's music
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
     }
+
+    /// <summary>J04 (free play button): the main menu's free play button (MainMenuManager.OnFreeplayClicked) opens the
+    /// free play page once the campaign is finished; before that it shows the pop-up asking to finish the campaign first,
+    /// and the page stays shut.</summary>
+    [Fact]
+    public void FreePlayButtonWaitsForTheFinishedCampaign()
+    {
+        StartScene.Register();
+        EngineHost.OpenScene(StartScene.Name);
+        Frames(2);
+        var dm = DataManager.Instance;
+        dm.gameObject.AddComponent<RGBcontroller>();
+        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        GameScene.MakeSound();
+
+        // The main menu: its options page (closed), whose settings the manager's wake loads; the manager with its main
+        // page (the "Main" group, which takes the controls), the free play page (hidden) and the campaign pop-up.
+        var menuGo = new GameObject("MainMenu");
+        menuGo.SetActive(false);
+        var menu = menuGo.AddComponent<Evlemex.MainMenu>();
+        var optionsGo = new GameObject("Options");
+        optionsGo.SetActive(false);
+        optionsGo.transform.SetParent(menuGo.transform);
+        var options = optionsGo.AddComponent<Evlemex.OccupyMars.GameSettings.MainMenuOptions>();
+        var screens = new[] { "gameSettings", "graphicsSettings", "interfaceSettings", "soundSettings" };
+        GameScene.Parts(options, screens);
+        foreach (var screen in screens)
+        {
+            var part = (Component)typeof(Evlemex.OccupyMars.GameSettings.MainMenuOptions).GetField(screen, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(options);
+            GameScene.AllParts(part);
+            GameScene.Assets(part);
+        }
+        var graphics = options.GetComponentInChildren<Evlemex.OccupyMars.GameSettings.Graphics>(true);
+        var preset = ScriptableObject.CreateInstance<Evlemex.OccupyMars.GameSettings.Quality.QualityProfile>(); // the default quality preset
+        GameScene.Assets(preset);
+        Set(graphics, "qualityProfiles", new List<Evlemex.OccupyMars.GameSettings.Quality.QualityProfile> { preset });
+        menu.menuOptions = options;
+        var managerGo = new GameObject("MainMenuManager");
+        managerGo.SetActive(false);
+        var manager = managerGo.AddComponent<MainMenuManager>();
+        Set(manager, "mainMenu", menu);
+        GameScene.Parts(manager, "timeManager", "finishCampaignToUnlockFreeplayPopup");
+        J98_RemoteRover.AllParts(manager.GetComponentInChildren<MainMenuTimeManager>(true));
+        var mainPage = new GameObject("MainPanel").AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanel>();
+        mainPage.transform.SetParent(managerGo.transform);
+        var groups = managerGo.AddComponent<Evlemex.OccupyMars.UI.ChangePanel.ChangePanelGroup>();
+        var mainGroup = new Evlemex.OccupyMars.UI.ChangePanel.ChangePanelGroup.GroupElement(mainPage);
+        Set(mainGroup, "name", "Main");
+        Set(groups, "groups", new List<Evlemex.OccupyMars.UI.ChangePanel.ChangePanelGroup.GroupElement> { mainGroup });
+        Set(manager, "changePanelGroup", groups);
+        var page = new GameObject("FreePlayPanel");
+        page.SetActive(false);
+        page.transform.SetParent(managerGo.transform);
+        var freePlay = page.AddComponent<FreePlayPanel>();
+        Set(manager, "freePlayPanel", freePlay);
+        Set(freePlay, "mainMenuManager", manager);
+        GameScene.Parts(freePlay, "tweensManager");
+        J98_RemoteRover.AllParts(freePlay.GetComponentInChildren<TweensManager>(true));
+        Set(manager, "mainPanels", new List<GameObject> { mainPage.gameObject, page });
+        var popup = manager.GetComponentInChildren<PopUpController>(true);
+        Set(popup, "uiMenuManager", manager);
+        GameScene.Parts(popup, "canvasGroup", "blocker");
+        int logged = Log.Count;
+        managerGo.SetActive(true);
+        groups.EnableGroup("Main");
+        Frames(2);
+
+        manager.OnFreeplayClicked();
+        Frames(2);
+        Assert.False(page.activeSelf);
+        Assert.True(Get<GameObject>(popup, "blocker").activeSelf);
+        Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
+    }
 }

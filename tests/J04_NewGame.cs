@@ -18,15 +18,10 @@ public class J04_NewGame : EngineTest
     public void FreePlayStartsWithTheTypedSeed()
     {
         // The program's start (DataManager and its loading screen), then the main menu's objects.
-        StartScene.Register();
-        EngineHost.OpenScene(StartScene.Name);
-        Frames(2);
-        var dm = DataManager.Instance;
-        dm.gameObject.AddComponent<RGBcontroller>();
+        var dm = MenuStart();
         var terrains = ScriptableObject.CreateInstance<FreeplayTerrainTypes>();
         terrains.allTerrainTypes.Add(new SingleTerrainType());
         Set(dm.GetComponent<MapMagicData>(), "freeplayTerrainTypes", terrains);
-        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
         PlayerProfileDataLoader.SavePlayerData(ScriptableObject.CreateInstance<PlayerProfileData>()); // the profile made at the first start
 
         var menuGo = new GameObject("MainMenu");
@@ -86,12 +81,7 @@ public class J04_NewGame : EngineTest
             menu.gameObject.SetActive(false);
             menuSound = GameScene.MakeSound();
         };
-        StartScene.Register();
-        EngineHost.OpenScene(StartScene.Name);
-        Frames(2);
-        var dm = DataManager.Instance;
-        dm.gameObject.AddComponent<RGBcontroller>();
-        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
+        var dm = MenuStart();
         PlayerProfileDataLoader.SavePlayerData(ScriptableObject.CreateInstance<PlayerProfileData>());
 
         // The intro's scenes: the gameplay scene (its terrain is the intro's, with no MapMagic), the intro base with its rooms.
@@ -136,12 +126,7 @@ public class J04_NewGame : EngineTest
     [Fact]
     public void FreePlayButtonWaitsForTheFinishedCampaign()
     {
-        StartScene.Register();
-        EngineHost.OpenScene(StartScene.Name);
-        Frames(2);
-        var dm = DataManager.Instance;
-        dm.gameObject.AddComponent<RGBcontroller>();
-        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
+        MenuStart();
         new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         GameScene.MakeSound();
 
@@ -202,5 +187,17 @@ public class J04_NewGame : EngineTest
         Assert.False(page.activeSelf);
         Assert.True(Get<GameObject>(popup, "blocker").activeSelf);
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
+    }
+
+    /// <summary>The program's start (DataManager and its loading screen) and the menu's kept input manager.</summary>
+    static DataManager MenuStart()
+    {
+        StartScene.Register();
+        EngineHost.OpenScene(StartScene.Name);
+        Frames(2);
+        var dm = DataManager.Instance;
+        dm.gameObject.AddComponent<RGBcontroller>();
+        Object.DontDestroyOnLoad(new GameObject("RewiredInputManager").AddComponent<RewiredInputManager>());
+        return dm;
     }
 }

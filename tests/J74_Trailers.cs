@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Evlemex.OccupyMars.ElecSubsSystem.Substance;
 using Evlemex.OccupyMars.UI.ChangePanel;
 using UltimateSurvival.Building;
@@ -230,27 +231,7 @@ public class J74_Trailers : EngineTest
             button.transform.SetParent(ui.transform);
             Set(screen, field, button);
         }
-        foreach (var (field, count) in new[] { ("semiTrailerContainerRover", 1), ("semiTrailerContainerHangar", 2) })
-        {
-            var slots = new GameObject(field);
-            slots.transform.SetParent(ui.transform);
-            var container = slots.AddComponent<SemiTrailerDragContainer>();
-            Set(container, "createElementsOnSetup", false);
-            Set(container, "elementsCount", count);
-            Set(container, "allowSwap", true);
-            GameScene.Parts(container, "uIOnSelectInvoker");
-            for (int i = 0; i < count; i++)
-            {
-                var slot = new GameObject("Slot" + i);
-                slot.transform.SetParent(slots.transform);
-                slot.AddComponent<Image>();
-                var element = slot.AddComponent<SemiTrailerDragElement>();
-                GameScene.Parts(element, "icon");
-                Set(element, "parent", container);
-                Set(container, "dragElementTemplate", element);
-            }
-            Set(screen, field, container);
-        }
+        SlotRows(screen, ui, ("semiTrailerContainerRover", 1), ("semiTrailerContainerHangar", 2));
         gantry.ControllPanel = screen;
         screen.hangarGantry = gantry;
         GameScene.Deserialized(room);
@@ -354,30 +335,12 @@ public class J74_Trailers : EngineTest
         screen.powerDevice = room.GetComponent<Evlemex.OccupyMars.ElecSubsSystem.Electricity.SinglePowerDevice>();
         Set(screen, "vitals", room.GetComponent<UltimateSurvival.PieceVitals>());
         GameScene.Parts(screen, "ProgresBar", "semiTrailersChangePanel", "semiTrailerButtonsPanel", "semiTrailerInfoPanel", "semiTrailerApplyButton", "errorPanel", "energyErrorPanelText", "errorUnloadRocks");
-        foreach (var (field, count) in new[] { ("semiTrailerContainerRover", 1), ("semiTrailerContainerShredder", 2) })
+        foreach (var container in SlotRows(screen, ui, ("semiTrailerContainerRover", 1), ("semiTrailerContainerShredder", 2)))
         {
-            var slots = new GameObject(field);
-            slots.transform.SetParent(ui.transform);
-            var container = slots.AddComponent<SemiTrailerDragContainer>();
-            Set(container, "createElementsOnSetup", false);   // its slots placed in the prefab
-            Set(container, "elementsCount", count);
-            Set(container, "allowSwap", true);
             var down = new UltimateSurvival.ReorderableSelectableList();
             down.List.Add(null);   // the way down from the slot row: the apply button while a move waits
             Set(container, "customDownNavigationObjects", down);
-            Set(container, "keepOnScreenInspectorsRect", slots.AddComponent<RectTransform>());   // where its slots' inspector opens
-            GameScene.Parts(container, "uIOnSelectInvoker");
-            for (int i = 0; i < count; i++)
-            {
-                var slot = new GameObject("Slot" + i);
-                slot.transform.SetParent(slots.transform);
-                slot.AddComponent<Image>();
-                var element = slot.AddComponent<SemiTrailerDragElement>();
-                GameScene.Parts(element, "icon");
-                Set(element, "parent", container);
-                Set(container, "dragElementTemplate", element);
-            }
-            Set(screen, field, container);
+            Set(container, "keepOnScreenInspectorsRect", container.gameObject.AddComponent<RectTransform>());   // where its slots' inspector opens
         }
         var slotsUi = ui.AddComponent<ShredderPrinterPanelInventoryDropDown>();
         Set(slotsUi, "printerPanel", screen);
@@ -399,5 +362,34 @@ public class J74_Trailers : EngineTest
         Set(screen.RecipeInspector, "printerPanel", screen);
         Set(screen.RecipeInspector, "craftingQueueCustomDevice", queue);
         return screen;
+    }
+
+    /// <summary>A screen's trailer slot rows, as its prefab holds them: each row's slots placed, swaps allowed.</summary>
+    static List<SemiTrailerDragContainer> SlotRows(Component screen, GameObject ui, params (string field, int count)[] rows)
+    {
+        var containers = new List<SemiTrailerDragContainer>();
+        foreach (var (field, count) in rows)
+        {
+            var slots = new GameObject(field);
+            slots.transform.SetParent(ui.transform);
+            var container = slots.AddComponent<SemiTrailerDragContainer>();
+            Set(container, "createElementsOnSetup", false);   // its slots placed in the prefab
+            Set(container, "elementsCount", count);
+            Set(container, "allowSwap", true);
+            GameScene.Parts(container, "uIOnSelectInvoker");
+            for (int i = 0; i < count; i++)
+            {
+                var slot = new GameObject("Slot" + i);
+                slot.transform.SetParent(slots.transform);
+                slot.AddComponent<Image>();
+                var element = slot.AddComponent<SemiTrailerDragElement>();
+                GameScene.Parts(element, "icon");
+                Set(element, "parent", container);
+                Set(container, "dragElementTemplate", element);
+            }
+            Set(screen, field, container);
+            containers.Add(container);
+        }
+        return containers;
     }
 }

@@ -206,7 +206,7 @@ public class CutscenesDirector : MonoBehaviour
     }
     /// <summary>
     /// Chains the explosion, escape and landing-capsule scenes. Each next step waits until fewer
-    /// than 2 s of the explosion timeline remain, e.g. 28 s into a 30 s timeline.
+    /// than 2 s of the scene before it remain, e.g. 28 s into a 30 s timeline.
     /// </summary>
     private IEnumerator PlayAllAfterIntroCutscenes()
     {
@@ -219,7 +219,7 @@ public class CutscenesDirector : MonoBehaviour
         skipCutscene.Deinit();
         GetscapeFromDestroyBaseActivator().PlayEscapeCutscene(true);
 
-        while (Math.Abs(explosionCutscensActivator.ExplosionTimeline.duration - explosionCutscensActivator.ExplosionTimeline.time) > 2)
+        while (Math.Abs(escapeFromDestroyBaseActivator.EscapeTimeline.duration - escapeFromDestroyBaseActivator.EscapeTimeline.time) > 2)
         {
             yield return null;
         }

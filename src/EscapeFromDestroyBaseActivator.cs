@@ -21,6 +21,7 @@ public class EscapeFromDestroyBaseActivator : MonoBehaviour{
 	private GameObject FPPCamera;
 	List<Animator> cutsceneAnimators = new List<Animator>();
 	private float fogDensityStartValue;
+	public PlayableDirector EscapeTimeline => escapeFromDestroyBaseTimeline;
 	/// <summary>
 	/// Child animators, inactive ones included, stay disabled until the cutscene plays. The fog
 	/// density is captured here so the finish can restore it.

@@ -2,7 +2,7 @@ using UltimateSurvival;
 using UnityEngine;
 
 /// <summary>
-/// Turns with the RJoyX and Horizontal axes. volume is capped at maxValue.
+/// Turns with the RJoyX and Horizontal axes. volume is kept between minValue and maxValue.
 /// </summary>
 public class PotentiometerCustomValue : Potentiometer
 {
@@ -72,6 +72,10 @@ public class PotentiometerCustomValue : Potentiometer
                 {
                     volume = maxValue;
                 }
+                else if (volume < minValue)
+                {
+                    volume = minValue;
+                }
             }
             convertVolumeToRotation();
             if (isActive)
@@ -90,6 +94,10 @@ public class PotentiometerCustomValue : Potentiometer
                 if (volume > maxValue)
                 {
                     volume = maxValue;
+                }
+                else if (volume < minValue)
+                {
+                    volume = minValue;
                 }
             }
             convertVolumeToRotation();

@@ -640,7 +640,7 @@ public class RockDestroyer3 : InteractableObject, IExplosionEffect
                     rock = RockHolder.instance.GetRockElement(r.rockname, r._name);
                     if (rock)
                     {
-                        RockDestroyer3 rockD = Instantiate(rock).GetComponent<RockDestroyer3>();
+                        RockDestroyer3 rockD = this;
                         rockD.maxHP = r.maxHP;
                         rockD.HP = r.HP;
                         rockD.rockName = r.rockname;

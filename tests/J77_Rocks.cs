@@ -173,6 +173,23 @@ public class J77_Rocks : EngineTest
         Assert.Single(Object.FindObjectsOfType<RockDestroyer3>());
     }
 
+    /// <summary>A cuttable rock whose spawn id names its element in RockHolder ("00"), hit short of breaking, saved and
+    /// loaded: it is back once, with the HP it was left with.</summary>
+    [Fact]
+    public void AHitCuttableRockNamingItsElementKeepsItsHPOverALoad()
+    {
+        var scene = GameScene.NewFreePlay(false, g => { CuttableRock(g); GameObject.Find("Kutable Basalt").GetComponent<RockDestroyer3>().rockspawnID = "00"; });
+        scene.DataManager.ClickStartButton();
+        var rock = GameObject.Find("Kutable Basalt").GetComponent<RockDestroyer3>();
+        rock.applyDamage(1, EntityEventHandler.DamageType.Normal);
+        Frames(5);
+        rock.applyDamage(100, EntityEventHandler.DamageType.Normal);
+        float left = rock.HP;
+        scene.SaveAndLoad();
+        var again = Assert.Single(Object.FindObjectsOfType<RockDestroyer3>());
+        Assert.Equal(left, again.HP);
+    }
+
     /// <summary>Free play with the cuttable rock, started, and the rock hit once (the first hit sets the rock up).</summary>
     static (GameScene, RockDestroyer3) CuttableRockHitOnce()
     {

@@ -66,8 +66,6 @@ public class RockManager : MonoBehaviour
                 script.rockspawnID = loader._name;
 
 
-                rock.AddComponent<MineableObject>().init(UltimateSurvival.FPTool.ToolPurpose.BreakRocks, script.m_Loot);
-
                 LootItem[] loot = new LootItem[loader.resourcesname.Count];
 
                 for (int j = 0; j < loader.resourcesname.Count; j++)
@@ -80,6 +78,7 @@ public class RockManager : MonoBehaviour
                 }
 
                 script.m_Loot = loot;
+                rock.AddComponent<MineableObject>().init(UltimateSurvival.FPTool.ToolPurpose.BreakRocks, script.m_Loot);
 
                 // Waits one frame per rock so that spawning is spread across frames.
                 yield return null;

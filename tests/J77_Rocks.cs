@@ -148,7 +148,8 @@ public class J77_Rocks : EngineTest
     }
 
     /// <summary>A cuttable rock of the older kind (RockDestroyer3, its pieces from RockHolder) broken by a hit: its piece, hit
-    /// too, is saved and loaded back with the rock's ore range (2 to 5), not its least amount twice.</summary>
+    /// too, is saved and loaded back with the rock's ore range (2 to 5), not its least amount twice, and drilled through
+    /// drops that ore.</summary>
     [Fact]
     public void ABrokenCuttableRocksPieceKeepsItsOreRangeOverALoad()
     {
@@ -157,8 +158,13 @@ public class J77_Rocks : EngineTest
         Frames(20);
         Assert.NotNull(Object.FindObjectOfType<RockDestroyer3>());
         scene.SaveAndLoad();
-        var loot = Assert.Single(Object.FindObjectsOfType<RockDestroyer3>()).m_Loot;
+        var piece = Assert.Single(Object.FindObjectsOfType<RockDestroyer3>());
+        var loot = piece.m_Loot;
         Assert.Equal((2, 5), (loot[0].m_MinAmount, loot[0].m_MaxAmount));
+
+        // Drilled through (the hand drill's hit on its mineable part): it drops its ore.
+        piece.GetComponent<MineableObject>().OnToolHit(new[] { FPTool.ToolPurpose.BreakRocks }, 100, 1f);
+        Assert.Contains(Object.FindObjectsOfType<SimpleItemPickup>(), p => p.ItemToAdd.Name == "Iron Ore");
     }
 
     /// <summary>A cuttable rock broken by a hit that leaves nothing over for its piece: the piece, not hit again, is
@@ -202,11 +208,15 @@ public class J77_Rocks : EngineTest
     }
 
     /// <summary>The scene's RockHolder with a Basalt rock's two parts (prefabs): "00", the whole rock with its piece's place
-    /// "01", and the piece "01"; and a cuttable Basalt rock holding Iron Ore (2 to 5).</summary>
+    /// "01", and the piece "01"; and a cuttable Basalt rock holding Iron Ore (2 to 5), dropped as pick-ups (a prefab).</summary>
     static void CuttableRock(GameScene g)
     {
         var prefabs = new GameObject("RockPrefabs");
         prefabs.SetActive(false);
+        var orePickup = new GameObject("IronOrePickup");
+        orePickup.transform.SetParent(prefabs.transform);
+        orePickup.AddComponent<SimpleItemPickup>().m_DefaultItem = "Iron Ore";
+        g.AddItem("Iron Ore", 41, 20).WorldObject = orePickup;
         var whole = new GameObject("00");
         whole.transform.SetParent(prefabs.transform);
         new GameObject("01").transform.SetParent(whole.transform);

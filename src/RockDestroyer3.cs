@@ -26,6 +26,7 @@ public class RockDestroyer3 : InteractableObject, IExplosionEffect
 
     public LootItem[] m_Loot;
 
+    /// <summary>Tag of this rock's entry in "RocksData", as last saved or loaded; null until then.</summary>
     [HideInInspector]
     public string id;
 
@@ -361,7 +362,8 @@ public class RockDestroyer3 : InteractableObject, IExplosionEffect
             }
         }
 
-        // HP is at or below 0 here, so this save makes Load destroy this rock next session.
+        // HP is at or below 0 here, so this save makes Load destroy this rock next session; a
+        // fragment's entry is then removed below, so it is not respawned.
         Save();
 
         // Requires at least one fragment name. Each fragment takes at most exch_divider+1 queued
@@ -603,11 +605,14 @@ public class RockDestroyer3 : InteractableObject, IExplosionEffect
                 }
                 else
                 {
+                    // The entry from where the rock was last saved or loaded goes, so a moved rock is kept once.
+                    RockManager.Remove(this);
                     if (ES2.Exists("RocksData?tag=" + StandardCords.GetSaveString(transform.position, false) + "ROCK"))
                     {
                         ES2.Delete("RocksData?tag=" + StandardCords.GetSaveString(transform.position, false) + "ROCK");
                     }
                     ES2.Save(r, "RocksData?tag=" + StandardCords.GetSaveString(transform.position, false) + "ROCK");
+                    id = StandardCords.GetSaveString(transform.position, false) + "ROCK";
                 }
             }
         }

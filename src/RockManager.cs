@@ -12,17 +12,20 @@ public class RockManager : MonoBehaviour
 {   
     public static void Add(RockDestroyer3 rock)
     {
-        // The tag is name + instance ID + "ROCK". Remove must build exactly the same string or it
-        // will not find the entry.
-        ES2.Save<RockES2>(new RockES2(rock, rock.transform), "RocksData?tag=" + rock.gameObject.name + rock.gameObject.GetInstanceID().ToString() + "ROCK");
+        // The tag is name + instance ID + "ROCK", kept in rock.id, where Remove finds the entry.
+        rock.id = rock.gameObject.name + rock.gameObject.GetInstanceID().ToString() + "ROCK";
+        ES2.Save<RockES2>(new RockES2(rock, rock.transform), "RocksData?tag=" + rock.id);
         
     }
     
+    /// <summary>
+    /// Deletes the entry under rock.id, the tag the rock was last saved or loaded under; a rock with none has no entry.
+    /// </summary>
     public static void Remove(RockDestroyer3 rock)
     {
-        string filename = "RocksData?tag=" + rock.gameObject.name + rock.gameObject.GetInstanceID().ToString() + "ROCK";
+        string filename = "RocksData?tag=" + rock.id;
 
-        if (ES2.Exists(filename))
+        if (rock.id != null && ES2.Exists(filename))
         {
             ES2.Delete(filename);
         }
@@ -64,6 +67,7 @@ public class RockManager : MonoBehaviour
                 script.rockName = loader.rockname;
                 script.resources = (RockResources)loader.resources;
                 script.rockspawnID = loader._name;
+                script.id = tagsBD[i];
 
 
                 LootItem[] loot = new LootItem[loader.resourcesname.Count];

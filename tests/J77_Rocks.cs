@@ -168,13 +168,20 @@ public class J77_Rocks : EngineTest
     }
 
     /// <summary>A cuttable rock broken by a hit that leaves nothing over for its piece: the piece, not hit again, is
-    /// saved once it has settled and is back after a load.</summary>
+    /// saved once it has settled and is back after a load. Then pushed aside (as a blast or the crane moves it) and hit,
+    /// it is saved where it lies: the next load brings it back once.</summary>
     [Fact]
     public void ABrokenCuttableRocksPieceNotHitAgainIsKeptOverALoad()
     {
         var (scene, rock) = CuttableRockHitOnce();
         rock.applyDamage(rock.HP, EntityEventHandler.DamageType.Normal); // broken, with nothing over
         for (int i = 0; i < 30; i++) EngineHost.Frame(0.1f);
+        scene = scene.SaveAndLoad();
+        var piece = Assert.Single(Object.FindObjectsOfType<RockDestroyer3>());
+
+        piece.transform.position += new Vector3(3, 0, 0);
+        piece.applyDamage(1, EntityEventHandler.DamageType.Normal);
+        Frames(5);
         scene.SaveAndLoad();
         Assert.Single(Object.FindObjectsOfType<RockDestroyer3>());
     }

@@ -26,6 +26,14 @@ public class RewardsSetupUI : MonoBehaviour
     /// </summary>
     public void Init(List<SavableItem> items)
     {
+        // Rows past the new list hold an earlier list's rewards: hidden and marked collected, so
+        // neither collect-all nor a save takes them again.
+        for (int i = items == null ? 0 : items.Count; i < oneRewardDatas.Count; i++)
+        {
+            oneRewardDatas[i].CollectItem();
+            oneRewardDatas[i].gameObject.SetActive(false);
+        }
+
         if (items == null || items.Count == 0)
         {
             ChangeCollectedState();
@@ -39,7 +47,7 @@ public class RewardsSetupUI : MonoBehaviour
         allItemsCollectedText.text = "";
 
         // Only the first items.Count rows are activated and filled here. Rows left over from a
-        // longer earlier list keep their state.
+        // longer earlier list were hidden above.
         for (int i = 0; i < items.Count; i++)
         {
             if (oneRewardDatas.Count <= i)

@@ -17,7 +17,7 @@ using Xunit;
 /// player looks at it and presses interact (PlayerInputHandler → HackingMinigameEnabler.OnInteract): the tablet opens on its hacking page
 /// (MinigameObject.SetupMinigame) and the player clicks its icon buttons (HackingPanel.AddToGuesses):
 /// three picks make a guess, a miss costs a try and shows how many icons were right, no tries left loses (cooldown),
-/// the clock's hours count the cooldown down to a new round, the right code in any order wins the prize.
+/// the clock's hours count the cooldown down to a new round, the right code in any order wins the prize; a second terminal hacked before it is collected gives none of it.
 /// </summary>
 public class J55_HackingMinigame : EngineTest
 {
@@ -168,6 +168,39 @@ public class J55_HackingMinigame : EngineTest
         Assert.Equal(0, state.TriesRemaining);
         Assert.Equal(3f, state.Delay);
         Frames(10);   // the access-granted panel shown and gone: the prize on the panel
+
+        // Before collecting it, the player hacks a second terminal and misses twice; used again in its cooldown, it has
+        // no prize to collect. Then back at the first terminal, whose page holds its prize.
+        var second = new GameObject("Terminal 2");
+        second.SetActive(false);
+        second.transform.SetParent(new GameObject("Tile 2").AddComponent<TerrainTile>().transform, false);
+        var terminal2 = second.AddComponent<MinigameObject>();
+        Set(terminal2, "hackingData", data);
+        var container2 = second.AddComponent<RewardContainerData>();
+        Set(container2, "minigameObject", terminal2);
+        Set(container2, "getDataFromMinigame", true);
+        Set(terminal2, "containerData", container2);
+        var enabler2 = second.AddComponent<HackingMinigameEnabler>();
+        Set(enabler2, "minigameObject", terminal2);
+        second.SetActive(true);
+        void Use(HackingMinigameEnabler at)
+        {
+            scene.Touchscreen.Hide();
+            Frames(60);
+            at.OnInteract(scene.Player);
+            PlayerAnimatorController.Instance.LookingPipboy();
+        }
+        Use(enabler2);
+        var code2 = terminal2.MinigameObjectNotMono.CorrectOrder.order;
+        var wrong2 = Enumerable.Range(0, 6).Except(code2).ToList();
+        Assert.Equal("0", Click(panel, icons, wrong2[0], wrong2[1], wrong2[2]));
+        Assert.Equal("1", Click(panel, icons, code2[0], wrong2[0], wrong2[1]));
+        Assert.Equal(0, terminal2.MinigameObjectNotMono.TriesRemaining);
+        Frames(10);
+        Use(enabler2);
+        panel.GetComponentInChildren<RewardsSetupUI>().CollectAllItems();   // its Collect all
+        Assert.Equal(0, scene.Backpack.GetItemCount("Battery"));
+        Use(enabler);
         panel.GetComponentInChildren<RewardsSetupUI>().CollectAllItems();   // its Collect all
         Assert.Equal(prizes[state.RewardID].stack, scene.Backpack.GetItemCount("Battery"));
         Assert.DoesNotContain(Log.Skip(started), l => l.Contains("Exception"));

@@ -450,7 +450,7 @@ namespace Evlemex.OccupyMars.Sounds
 
 				IsMusicPaused = false;
 			}
-			else
+			else if (playlistId > playlistID)
 			{
 				playlistId = playlistId - 1;
 			}

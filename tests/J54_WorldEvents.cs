@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Evlemex.OccupyMars.AntiMeteorite.Launcher;
 using Evlemex.OccupyMars.QuestEventSystem;
 using Evlemex.OccupyMars.QuestEventSystem.Meteorite;
+using Evlemex.OccupyMars.QuestEventSystem.Sandstorm;
 using MapMagic.Terrains;
+using UltimateSurvival;
 using UltimateSurvivalMod;
 using UniStorm;
 using UnityEngine;
@@ -186,5 +188,73 @@ public class J54_WorldEvents : EngineTest
         Assert.Empty(spots[1].GetComponentsInChildren<MeteoriteObject>());
         Assert.Equal(-1, spots[1].EventMapObjectNotMono.EventID);
         Assert.Single(spawner.TrackedEvents);
+    }
+
+    /// <summary>A supply drop (its container spawned built, as the event's CreateSupply does) opened from the front: after
+    /// a save and load the container's next save still holds the side it was opened from.</summary>
+    [Fact]
+    public void ASupplyDropOpenedFromTheFrontKeepsItsSideOverALoad()
+    {
+        new GameObject("MarsCoopManager").AddComponent<Evlemex.OccupyMars.MarsCoop.MarsCoopManager>(); // kept from the start scene
+        var prefab = SupplyDropPrefab();
+        var scene = GameScene.NewFreePlay(false, _ => Resources.Assets["Buildings/SupplyDrop"] = prefab.gameObject);
+        scene.DataManager.ClickStartButton();
+        Frames(1);
+        var table = Object.FindObjectOfType<Outposts.MMItemDropTable>(); // the terrain's loot table with one drop's loot
+        var loot = ScriptableObject.CreateInstance<DropEventLoot>();
+        loot.items = new List<SavableItem>();
+        loot.itemsData = new List<UltimateSurvival.ItemData>();
+        table.lootData.eventDropItems.Add(loot);
+        table.SetupItems();
+        var drop = Object.Instantiate(prefab, new Vector3(0, 300, 20), Quaternion.identity);
+        drop.SetState(UltimateSurvival.Building.PieceState.Placed, false, false);
+        drop.SetState(UltimateSurvival.Building.PieceState.Builded, false, false);
+        Frames(1);
+        int id = drop.ID;
+        drop.GetComponent<SupplyDropView>().CreateParts(true); // the front door's interaction
+
+        scene.SaveAndLoad();
+        var loaded = scene.GameControllerSecond.SaveIDManager.TryGetBuildingOfID(id);
+        Assert.NotNull(loaded);
+        DataManager.Instance.InvokeOnSaveData();
+        Assert.True(ES2.Load<SupplyDropViewES2>("EnviroData?tag=SupplyDropView" + id).WasOpenedFromFront);
+    }
+
+    /// <summary>The supply drop container asset: a building piece with health, its parachute (folded), doors, and the
+    /// loot box it spawns when opened.</summary>
+    static UltimateSurvival.Building.BuildingPiece SupplyDropPrefab()
+    {
+        var box = BuildingPieces.Plain("SupplyLootBox");
+        Object.DestroyImmediate(box.GetComponent<GenericVitals>());
+        var boxView = box.gameObject.AddComponent<SandstormInventoryBoxView>();
+        Set(boxView, "<Monitor2>k__BackingField", box.gameObject.AddComponent<Monitor2>());
+        Set(boxView, "<buildingPiece>k__BackingField", box);
+        Set(boxView, "<pieceVitals>k__BackingField", box.gameObject.AddComponent<PieceVitals>());
+        var rewards = Child(box.gameObject, "Rewards").AddComponent<RewardsSetupUI>();
+        Set(rewards, "collectAllButton", Child(rewards.gameObject, "CollectAll"));
+        Set(rewards, "allItemsCollectedText", Child(rewards.gameObject, "Collected").AddComponent<TMPro.TextMeshProUGUI>());
+        Set(box.gameObject.AddComponent<EventLootRandomizer>(), "rewardsSetup", rewards);
+        GameScene.Deserialized(box.gameObject);
+
+        var piece = BuildingPieces.Plain("SupplyDrop");
+        var go = piece.gameObject;
+        Object.DestroyImmediate(go.GetComponent<GenericVitals>());
+        var vitals = go.AddComponent<PieceVitals>();
+        var view = go.AddComponent<SupplyDropView>();
+        var parachute = Child(go, "Parachute");
+        parachute.SetActive(false);
+        Set(view, "parachute", parachute.AddComponent<PatachuteSim>());
+        Set(view, "sandstormInventoryBoxView", boxView);
+        Set(view, "lootSpawnPoint", Child(go, "LootPoint").transform);
+        Set(view, "interact", Child(go, "Interact"));
+        Set(view, "frontDoor", Child(go, "FrontDoor").AddComponent<ResourcesSourcue>());
+        Set(view, "backDoor", Child(go, "BackDoor").AddComponent<ResourcesSourcue>());
+        Set(view, "vitals", vitals);
+        Set(view, "containerBuildingPiece", piece);
+        Set(view, "rigidbody", go.AddComponent<Rigidbody>());
+        Set(view, "collider", go.AddComponent<MeshCollider>());
+        Set(view, "audioSource", go.AddComponent<AudioSource>());
+        GameScene.Deserialized(go);
+        return piece;
     }
 }

@@ -230,6 +230,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Sandstorm
             if (!ES2.Exists("EnviroData?tag=SupplyDropView" + containerBuildingPiece.ID.ToString())) return;
             SupplyDropViewES2 data = ES2.Load<SupplyDropViewES2>("EnviroData?tag=SupplyDropView" + containerBuildingPiece.ID.ToString());
             wasAwaken = data.WasAwaken;
+            wasOpenedFromFront = data.WasOpenedFromFront;
             // A container that has landed loses its parachute and stops the looping wind sound.
             if (data.Grounded)
             {

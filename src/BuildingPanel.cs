@@ -116,8 +116,9 @@ public class BuildingPanel : MonoBehaviour
     /// <summary>
     /// Adds one renderer per otherLODParent, or else one from this panel's own children, to every
     /// level of the piece's LODGroup. Child i feeds LOD level i. When a child has no Renderer, or
-    /// there are more levels than children, the last usable child before it is reused. Example:
-    /// with 3 children and 4 levels, level 3 reuses child 2.
+    /// there are more levels than children, the last usable child before it is reused; with none
+    /// before it the level's added slot stays empty. Example: with 3 children and 4 levels, level
+    /// 3 reuses child 2.
     /// </summary>
     public void setLods(BuildingPiece BP)
     {
@@ -212,12 +213,15 @@ public class BuildingPanel : MonoBehaviour
                     else
                     {
                         childrenCount = i;
-                        q = transform.GetChild(childrenCount - 1).GetComponent<Renderer>();
-                        renderers[renderers.Length - 1] = q;
+                        if (childrenCount > 0)
+                        {
+                            q = transform.GetChild(childrenCount - 1).GetComponent<Renderer>();
+                            renderers[renderers.Length - 1] = q;
+                        }
                     }
                    
                 }
-                else
+                else if (childrenCount > 0)
                 {
                     Renderer q = transform.GetChild(childrenCount - 1).GetComponent<Renderer>();
                     renderers[renderers.Length - 1] = q;

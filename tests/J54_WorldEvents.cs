@@ -191,7 +191,7 @@ public class J54_WorldEvents : EngineTest
     }
 
     /// <summary>A supply drop (its container spawned built, as the event's CreateSupply does) opened from the front: after
-    /// a save and load the container's next save still holds the side it was opened from.</summary>
+    /// a save and load the container's next save still holds the side it was opened from, and only that door is shown.</summary>
     [Fact]
     public void ASupplyDropOpenedFromTheFrontKeepsItsSideOverALoad()
     {
@@ -214,10 +214,12 @@ public class J54_WorldEvents : EngineTest
         drop.GetComponent<SupplyDropView>().CreateParts(true); // the front door's interaction
 
         scene.SaveAndLoad();
-        var loaded = scene.GameControllerSecond.SaveIDManager.TryGetBuildingOfID(id);
-        Assert.NotNull(loaded);
+        var loaded = Object.FindObjectOfType<SupplyDropView>().transform;
+        Assert.Equal(id, loaded.GetComponent<UltimateSurvival.Building.BuildingPiece>().ID);
         DataManager.Instance.InvokeOnSaveData();
         Assert.True(ES2.Load<SupplyDropViewES2>("EnviroData?tag=SupplyDropView" + id).WasOpenedFromFront);
+        Assert.True(loaded.Find("FrontDoor").gameObject.activeSelf); // the opened door stays, the rest is hidden
+        Assert.False(loaded.Find("BackDoor").gameObject.activeSelf);
     }
 
     /// <summary>The supply drop container asset: a building piece with health, its parachute (folded), doors, and the
@@ -247,8 +249,12 @@ public class J54_WorldEvents : EngineTest
         Set(view, "sandstormInventoryBoxView", boxView);
         Set(view, "lootSpawnPoint", Child(go, "LootPoint").transform);
         Set(view, "interact", Child(go, "Interact"));
-        Set(view, "frontDoor", Child(go, "FrontDoor").AddComponent<ResourcesSourcue>());
-        Set(view, "backDoor", Child(go, "BackDoor").AddComponent<ResourcesSourcue>());
+        var doors = new List<IdentifiableSupplyDropPart>();
+        foreach (var name in new[] { "FrontDoor", "BackDoor" })
+            doors.Add(new IdentifiableSupplyDropPart { Resource = Child(go, name).AddComponent<ResourcesSourcue>() });
+        Set(view, "frontDoor", doors[0].Resource);
+        Set(view, "backDoor", doors[1].Resource);
+        Set(view, "simpleRbAddPushes", doors);
         Set(view, "vitals", vitals);
         Set(view, "containerBuildingPiece", piece);
         Set(view, "rigidbody", go.AddComponent<Rigidbody>());

@@ -252,7 +252,7 @@ namespace Evlemex.OccupyMars.QuestEventSystem.Sandstorm
                 
                 for (int i = 0; i < simpleRbAddPushes.Count; i++)
                 {
-                    if (!(frontDoor == simpleRbAddPushes[i].Resource.gameObject && wasOpenedFromFront || backDoor == simpleRbAddPushes[i].Resource.gameObject && !wasOpenedFromFront))
+                    if (!(frontDoor == simpleRbAddPushes[i].Resource && wasOpenedFromFront || backDoor == simpleRbAddPushes[i].Resource && !wasOpenedFromFront))
                     {
                         simpleRbAddPushes[i].Resource.gameObject.SetActive(false);
                     }

@@ -328,7 +328,7 @@ public class SetSaveDataInPipboy : ChangePanel
         // Saves of another category are skipped. Returning false lets CreateButtons count them.
         if (saveGameModeAdditional != currentSaveCategory)
             return false;
-        var fileName = Path.GetFileNameWithoutExtension(saveFiles[saveFiles.Length - 1 - i]);
+        var fileName = Path.GetFileName(saveFiles[saveFiles.Length - 1 - i]);
         ButtonSave folder;
         if (freeSaveCategoryButtons.Count == 0)
             folder = Instantiate(saveListElementPrefab, transform.position, Quaternion.identity);
@@ -339,13 +339,18 @@ public class SetSaveDataInPipboy : ChangePanel
         }
 
         var id = ES2.Load<string>(fileNameSB + "/GameData?tag=RealSaveName");
-        Texture2D saveScreen = ES2.Load<Texture2D>(fileNameSB + "/GameData?tag=SaveScreen");
+        // SaveGame keeps the screenshot in the GameScreenshot file. Older saves hold it in GameData.
+        Texture2D saveScreen = ES2.Exists(fileNameSB + "/GameData?tag=SaveScreen") ? ES2.Load<Texture2D>(fileNameSB + "/GameData?tag=SaveScreen") : ES2.Load<Texture2D>(fileNameSB + "/GameScreenshot?tag=SaveScreen");
         var saveDate = ES2.Load<RealDateES2>(fileNameSB + "/GameData?tag=RealSaveDate");
-        saveDate.CreateDateTime();
+        var saveDateTime = saveDate.CreateDateTime();
+        var availableAchievements = false;
         if (ES2.Exists(fileNameSB + "/GameData?tag=AvailableAchievements"))
         {
-            var availableAchievements = Convert.ToBoolean(ES2.Load<int>(fileNameSB + "/GameData?tag=AvailableAchievements"));
+            availableAchievements = Convert.ToBoolean(ES2.Load<int>(fileNameSB + "/GameData?tag=AvailableAchievements"));
         }
+        // Difficulty 0 and version "0.122.2" when the save lacks them, as the other save lists read them.
+        var difficulty = ES2.Exists(fileNameSB + "/GameData?tag=DifficultyLevel") ? ES2.Load<int>(fileNameSB + "/GameData?tag=DifficultyLevel") : 0;
+        var gameVersion = ES2.Exists(fileNameSB + "/GameData?tag=GameVersion") ? ES2.Load<string>(fileNameSB + "/GameData?tag=GameVersion") : "0.122.2";
 
         folder.gameObject.SetActive(true);
         // Placed under the prefab's parent, which holds the list. The local transform is reset
@@ -354,6 +359,7 @@ public class SetSaveDataInPipboy : ChangePanel
         folder.transform.localPosition = Vector2.zero;
         folder.transform.localRotation = Quaternion.Euler(Vector3.zero);
         folder.transform.localScale = Vector3.one;
+        folder.SetButton(id, fileName, saveScreen, saveDateTime.ToString("MMM-dd-yyyy"), saveDateTime.ToString("HH:mm:ss"), loadImageDelay, saveDateTime, availableAchievements, difficulty, gameVersion);
         actualSaveButtons.Add(folder);
         return true;
     }

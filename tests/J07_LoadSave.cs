@@ -109,6 +109,68 @@ public class J07_LoadSave : EngineTest
         Assert.False(dm.SaveFileManager.LoadGame());
     }
 
+    /// <summary>The wrist panel's save list (SetSaveDataInPipboy), opened on the tablet's menu, with its button template.</summary>
+    static SetSaveDataInPipboy WristSaveList(out GameObject list)
+    {
+        var tablet = new GameObject("TabletMenu");
+        var panel = Child(tablet, "SaveList").AddComponent<SetSaveDataInPipboy>();
+        Set(panel, "inputFieldPanel", Child(panel.gameObject, "SaveName").AddComponent<InputFieldChangePanel>());
+        Set(panel, "buttonKeepSelectedStatus", tablet.AddComponent<ButtonKeepSelectedStatus>());
+        list = Child(panel.gameObject, "List");
+        var prefab = Child(list, "SaveButton");
+        prefab.SetActive(false);
+        var button = prefab.AddComponent<ButtonSave>();
+        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(button, f, Child(prefab, f).AddComponent<TextMeshProUGUI>());
+        Set(button, "button", prefab.AddComponent<Button>());
+        Set(button, "achievementIcon", Child(prefab, "Achievement"));
+        Set(button, "screenImage", Child(prefab, "Screen").AddComponent<Image>());
+        Set(panel, "saveListElementPrefab", button);
+        GameScene.Deserialized(tablet);
+        Frames(1);
+        return panel;
+    }
+
+    /// <summary>The wrist panel's save list, opened in load mode, lists the free play saves by their names, with their dates;
+    /// opened again after a further save (its buttons reused) it lists all three, and the save picked there is the one
+    /// loaded (a name with a dot too).</summary>
+    [Fact]
+    public void TheWristPanelsListLoadsTheSavePicked()
+    {
+        var game = GameScene.NewFreePlay(false);
+        GameScene.Crosshair();
+        J16_FatigueCold.Tablet(game); // the tablet the list is on, closed when a save is loaded from it
+        var dm = DataManager.Instance;
+        game.Player.Health.Set(40f);
+        dm.SaveFileManager.SetSaveData("Day 1.5", "1 Day 1.5");
+        dm.SaveFileManager.SaveGame();
+        game.Player.Health.Set(90f);
+        dm.SaveFileManager.SetSaveData("Night", "2 Night");
+        dm.SaveFileManager.SaveGame();
+
+        var panel = WristSaveList(out var list);
+        panel.Enable(true);
+        Frames(2);
+        var shown = list.GetComponentsInChildren<ButtonSave>();
+        Assert.Equal(new[] { "Day 1.5", "Night" }, shown.Select(b => b.name).OrderBy(n => n));
+        var saved = ES2.Load<RealDateES2>("SaveData/1_Day_1.5/GameData?tag=RealSaveDate").CreateDateTime();
+        Assert.Equal(saved, shown.Single(b => b.name == "Day 1.5").DateTime);
+
+        dm.SaveFileManager.SetSaveData("Later", "3 Later");
+        dm.SaveFileManager.SaveGame();
+        panel.Disable(true);
+        panel.Enable(true);
+        Frames(2);
+        shown = list.GetComponentsInChildren<ButtonSave>();
+        Assert.Equal(new[] { "Day 1.5", "Later", "Night" }, shown.Select(b => b.name).OrderBy(n => n));
+
+        var loaded = GameScene.OnNextLoad();
+        shown.Single(b => b.name == "Day 1.5").SelectButton();
+        panel.LoadOrSave();
+        Frames(30);
+        Assert.True(loaded.Player != null && game.Player == null);
+        Assert.InRange(loaded.Player.Health.Get(), 40f, 45f); // the picked save's health (the player heals a little since)
+    }
+
     /// <summary>A free play save from before the difficulty was kept (seven start conditions: landing site, wealth 0 (the easy choice),
     /// weather, equipment, technologies, consumption, seed) loaded in a game started with medium wealth: the difficulty is
     /// worked out from the save's conditions (easy, so no achievements) and stored with them.</summary>

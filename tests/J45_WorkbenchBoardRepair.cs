@@ -201,4 +201,74 @@ public class J45_WorkbenchBoardRepair : EngineTest
         Assert.True(missing.partPutAway);
         Assert.Contains(missing, variant.relocatedParts);
     }
+
+    /// <summary>A worn board laid out on the bench, the game saved and loaded: the loaded bench (started, as a bench loaded
+    /// with the buildings is before the load reaches it) shows that board again, ready for repair.</summary>
+    [Fact]
+    public void ABoardOnTheBenchIsBackAfterALoad()
+    {
+        WorkbenchEnable Bench(GameScene g, int id)
+        {
+            var table = WorkbenchPrefab.Build(g, t =>
+            {
+                var board = Child(t.gameObject, "BoardTest");
+                board.SetActive(false);
+                var variant = board.AddComponent<BaseVariant>();
+                board.AddComponent<RotationWorkbench>();
+                GameScene.Parts(variant, "pathMask", "RepairedTabletPosition", "BluePrintCanvas");
+                for (int i = 0; i < 7; i++)
+                {
+                    var part = Child(Child(board, "Slot" + i), "Part" + i);
+                    part.AddComponent<MeshRenderer>();
+                    part.AddComponent<ItemInteractableWorkbench>().controller = t;
+                    part.AddComponent<VariantPart>().repairProfile = new RepairProcedure { repairOrder = new List<Tool> { Tool.HotAir } };
+                    Child(part, "Shadow").AddComponent<VariantShadow>();
+                }
+                t.availableVariants = new List<BaseVariant> { variant };
+                t.variantsNames = new List<string> { "BoardTest" };
+            });
+            var panel = table.GetComponentInChildren<ConteinerInventoryPanel>(true);
+            panel.GetComponent<ContainerData>()._cointainer = panel.ContainerConteiner; // the bench's slot, saved with the game
+            var piece = new GameObject("WorkbenchPiece"); // the bench's building piece (its ID as the buildings' save gives it): it saves and loads the table
+            piece.SetActive(false);
+            var enable = piece.AddComponent<WorkbenchEnable>();
+            GameScene.Set(enable, "workbenchController", table);
+            var buildingPiece = piece.AddComponent<UltimateSurvival.Building.BuildingPiece>();
+            buildingPiece.ID = id;
+            piece.AddComponent<BuildStepByStep>();
+            GameScene.Set(enable, "buildingPiece", buildingPiece);
+            GameScene.Set(enable, "activationCollider", piece.AddComponent<BoxCollider>());
+            enable.cableCollider = WorkbenchPrefab.Child(piece, "CableCollider");
+            enable.forceCompletion = true;
+            GameScene.Deserialized(piece);
+            piece.SetActive(true);
+            return enable;
+        }
+        var scene = GameScene.NewFreePlay(false);
+        scene.AddItem("BoardTest", 95, 1, GameScene.Float("Durability", 0f), new Value("UseOnWorkbench", Type.Bool, true));
+        Assert.True(scene.Backpack.TryAddItem("BoardTest"));
+        var bench = Bench(scene, 0);
+        var table = Get<WorkbenchTable>(bench, "workbenchController");
+        Frames(2);
+        UnityEngine.Random.InitState(3);
+        table.slotController.repairSlot.ItemHolder.SetItem(scene.Backpack.ItemHolders.Find(h => h.HasItem).CurrentItem);
+        table.slotController.CheckItemToRepair();
+        Frames(20);
+        Assert.Equal("BoardTest", table.currentVariant?.name);
+        int id = Get<UltimateSurvival.Building.BuildingPiece>(bench, "buildingPiece").ID;
+
+        // The loaded scene's bench comes with the loaded buildings: made when the terrain is done (OnMapMagickIsDone, as the buildings are loaded next), so it has
+        // started before the load reaches it after the buildings. The old bench goes with the old scene.
+        WorkbenchTable loadedTable = null;
+        scene.SaveAndLoad(() => { Object.Destroy(table.gameObject); Object.Destroy(bench.gameObject); }, g =>
+        {
+            g.AddItem("BoardTest", 95, 1, GameScene.Float("Durability", 0f), new Value("UseOnWorkbench", Type.Bool, true));
+            DataManager.OnDataManagerEvent withBuildings = null;
+            withBuildings = () => { DataManager.OnMapMagickIsDone -= withBuildings; loadedTable = Get<WorkbenchTable>(Bench(g, id), "workbenchController"); };
+            DataManager.OnMapMagickIsDone += withBuildings;
+        });
+        Assert.Equal("BoardTest", loadedTable.currentVariant?.name);
+        Assert.True(loadedTable.currentVariant.gameObject.activeSelf);
+        Assert.True(loadedTable.uIController.repairView.gameObject.activeSelf); // the monitor on the repair view
+    }
 }

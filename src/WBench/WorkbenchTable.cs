@@ -479,19 +479,19 @@ namespace WBench
 			{
 				return;
 			}
-			// The name is resolved only while variantsDict is still null. An unknown name then
+			// The dictionary is built here when Start has not built it yet. An unknown name
 			// returns without showing a board.
 			if (variantsDict == null)
 			{
 				CreateVariantsDict();
-				if (variantsDict.ContainsKey(boardName))
-				{
-					currentVariant = variantsDict[boardName];
-				}
-				else
-				{
-					return;
-				}
+			}
+			if (variantsDict.ContainsKey(boardName))
+			{
+				currentVariant = variantsDict[boardName];
+			}
+			else
+			{
+				return;
 			}
 			currentVariant.gameObject.SetActive(true);
 			currentVariant.pathMask.SetActive(false);

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>J17: the player drags backpack slots: onto a stack of the same item the stacks merge (what does not fit
-/// stays behind), onto another kind the two swap, and with the split modifier held half the stack is lifted into
+/// stays behind), onto another kind the two swap (by the gamepad's moves too), and with the split modifier held half the stack is lifted into
 /// an empty slot. A double click on a ration in the backpack eats one; one on a board box opens it in the board panel
 /// (a board dragged onto a box goes into it), one on a tool equips it into the hotbar and one there puts it back; the gamepad's double submit eats too.</summary>
 public class J17_InventoryStacks : EngineTest
@@ -21,6 +21,8 @@ public class J17_InventoryStacks : EngineTest
     }
 
     static void Click(Slot slot) => slot.OnPointerDown(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = slot.gameObject } });
+
+    static void Submit(Slot slot) => slot.OnSubmit(new BaseEventData(EventSystem.current));
 
     static float Durability(Slot slot) => slot.CurrentItem.GetPropertyValue("Durability").Float.Current;
 
@@ -49,6 +51,15 @@ public class J17_InventoryStacks : EngineTest
         Assert.Equal("Bolt", slots[0].CurrentItem.Name);
         Assert.Equal(3, slots[2].CurrentItem.CurrentInStack);
         Assert.Equal("Rock", slots[2].CurrentItem.Name);
+        // By the gamepad (a move: submit on one slot, then on the other) the two swap too, and back.
+        Submit(slots[2]);
+        Submit(slots[0]);
+        Assert.Equal("Rock", slots[0].CurrentItem.Name);
+        Assert.Equal("Bolt", slots[2].CurrentItem.Name);
+        Submit(slots[0]);
+        Submit(slots[2]);
+        Assert.Equal("Bolt", slots[0].CurrentItem.Name);
+        Assert.Equal(3, slots[2].CurrentItem.CurrentInStack);
 
         Rewired.ReInput.players.GetPlayer(0).SetButtonState("UISplitModifier", true);
         Frames(2);

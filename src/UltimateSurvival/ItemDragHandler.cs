@@ -926,13 +926,13 @@ namespace UltimateSurvival
 			}
 
 
-			if (draggedItem.Name.Equals("HelmetRepairingKit") && slotUnderPointer.CurrentItem.Name.Equals("Broken Space Helmet"))
+			if (initialSlot.CurrentItem.Name.Equals("HelmetRepairingKit") && slotUnderPointer.CurrentItem.Name.Equals("Broken Space Helmet"))
 			{
 				RepairHelmetAndPutKitBack(slotUnderPointer, initialSlot, true);
 				return;
 			}
 
-			if (draggedItem.Name.Equals("HelmetRepairingKit") && slotUnderPointer.CurrentItem.HasProperty("Can Repair") && slotUnderPointer.CurrentItem.HasProperty("Durability"))
+			if (initialSlot.CurrentItem.Name.Equals("HelmetRepairingKit") && slotUnderPointer.CurrentItem.HasProperty("Can Repair") && slotUnderPointer.CurrentItem.HasProperty("Durability"))
 			{
 				if (!Mathf.Approximately(slotUnderPointer.CurrentItem.GetPropertyValue("Durability").Float.Current, slotUnderPointer.CurrentItem.GetPropertyValue("Durability").Float.Default))
 				{

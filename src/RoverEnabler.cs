@@ -1607,6 +1607,7 @@ public class RoverEnabler : BaseVehicleEnabler, IVehicleEnablerSpottySupport
 
 					changeJointRangeCor = StartCoroutine(ChangeJointRange(baselimit));
 					vehicleController.steering.maximumSteerAngle = 25f;
+					lockTrailerSteeringChanged = false;
 				}
 				// Reverse input locks and forward input unlocks. Zero input keeps the current
 				// state, so letting go of the stick while reversing keeps the trailer locked.

@@ -158,6 +158,32 @@ public class J70_Rover : EngineTest
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 
+    /// <summary>The trailer's steering lock switched on (RoverEnabler.SetlockTrailerSteering), the seated player reverses: the
+    /// trailer's yaw range closes and the steering widens to 35; driving forward opens the range again and narrows it to 15.</summary>
+    [Fact]
+    public void ReversingLocksTheTrailerOnceItsLockIsOn()
+    {
+        var scene = GameScene.Build();
+        var enabler = Rover(scene);
+        var vc = enabler.vehicleController;
+        var hitch = enabler.trailer.gameObject.AddComponent<ConfigurableJoint>();   // the trailer's hitch, its yaw range as authored
+        hitch.angularYLimit = new SoftJointLimit { limit = 0.35f };
+        enabler.Crain.RPC.inLightEnabler.SendMessage("OnTriggerEnter", scene.Player.GetComponent<CharacterController>());
+        enabler.OnInteract(scene.Player);
+        Assert.True(enabler.isInside);
+
+        enabler.SetlockTrailerSteering(true);
+        vc.input.Vertical = -1f;
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(35f, vc.steering.maximumSteerAngle);
+        Assert.True(hitch.angularYLimit.limit <= 0f);
+
+        vc.input.Vertical = 1f;
+        for (int i = 0; i < 10; i++) EngineHost.Frame(0.1f);
+        Assert.Equal(15f, vc.steering.maximumSteerAngle);
+        Assert.True(hitch.angularYLimit.limit >= 0.35f);
+    }
+
     /// <summary>The rover (Rover) with what its save and load read: its data on its body, the crane-end posters, the panel's
     /// screens; and the player's controller, which the data finds in the seat.</summary>
     static void Saved(GameScene s)

@@ -38,13 +38,7 @@ public class J05_SaveToSlot : EngineTest
         Set(panel, "pauseMenuManager", menu.AddComponent<UIMenuManager>());
         Set(panel, "buttonKeepSelectedStatusCategorySave", menu.AddComponent<ButtonKeepSelectedStatus>());
         list = Child(panel.gameObject, "List");
-        var prefab = Child(list, "SaveButton");
-        prefab.SetActive(false);
-        var button = prefab.AddComponent<ButtonSave>();
-        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(button, f, Child(prefab, f).AddComponent<TextMeshProUGUI>());
-        Set(button, "button", prefab.AddComponent<Button>());
-        Set(button, "achievementIcon", Child(prefab, "Achievement"));
-        Set(button, "screenImage", Child(prefab, "Screen").AddComponent<Image>());
+        var button = SaveButton(list);
         Set(button, "savePanelPauseMenu", panel);
         Set(panel, "saveListElementPrefab", button);
         GameScene.Deserialized(menu);
@@ -124,5 +118,18 @@ public class J05_SaveToSlot : EngineTest
         Assert.True(DataManager.Instance.SaveFileManager.LoadGame());
         Frames(30);
         Assert.InRange(loaded.Player.Health.Get(), 70f, 75f); // the overwritten save's health (the player heals a little since)
+    }
+
+    /// <summary>A save list's button template (inactive, under <paramref name="list"/>), with its texts, button, icon and screenshot.</summary>
+    internal static ButtonSave SaveButton(GameObject list)
+    {
+        var prefab = Child(list, "SaveButton");
+        prefab.SetActive(false);
+        var button = prefab.AddComponent<ButtonSave>();
+        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(button, f, Child(prefab, f).AddComponent<TextMeshProUGUI>());
+        Set(button, "button", prefab.AddComponent<Button>());
+        Set(button, "achievementIcon", Child(prefab, "Achievement"));
+        Set(button, "screenImage", Child(prefab, "Screen").AddComponent<Image>());
+        return button;
     }
 }

@@ -1,9 +1,7 @@
 using System.Linq;
-using TMPro;
 using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J07: a free play game saved, the player's state changed, then the pause menu's load panel lists the save and
@@ -29,13 +27,7 @@ public class J07_LoadSave : EngineTest
         Set(panel, "pauseMenuManager", menu.AddComponent<UIMenuManager>());
         Set(panel, "buttonKeepSelectedStatusCategorySave", menu.AddComponent<ButtonKeepSelectedStatus>());
         list = Child(panel.gameObject, "List");
-        var prefab = Child(list, "SaveButton");
-        prefab.SetActive(false);
-        var button = prefab.AddComponent<ButtonSave>();
-        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(button, f, Child(prefab, f).AddComponent<TextMeshProUGUI>());
-        Set(button, "button", prefab.AddComponent<Button>());
-        Set(button, "achievementIcon", Child(prefab, "Achievement"));
-        Set(button, "screenImage", Child(prefab, "Screen").AddComponent<Image>());
+        var button = J05_SaveToSlot.SaveButton(list);
         Set(button, "savePanelPauseMenu", panel);
         Set(panel, "saveListElementPrefab", button);
         GameScene.Deserialized(menu);
@@ -117,13 +109,7 @@ public class J07_LoadSave : EngineTest
         Set(panel, "inputFieldPanel", Child(panel.gameObject, "SaveName").AddComponent<InputFieldChangePanel>());
         Set(panel, "buttonKeepSelectedStatus", tablet.AddComponent<ButtonKeepSelectedStatus>());
         list = Child(panel.gameObject, "List");
-        var prefab = Child(list, "SaveButton");
-        prefab.SetActive(false);
-        var button = prefab.AddComponent<ButtonSave>();
-        foreach (var f in new[] { "btnText", "dateText", "timeText", "difficultyLevel", "gameVersion" }) Set(button, f, Child(prefab, f).AddComponent<TextMeshProUGUI>());
-        Set(button, "button", prefab.AddComponent<Button>());
-        Set(button, "achievementIcon", Child(prefab, "Achievement"));
-        Set(button, "screenImage", Child(prefab, "Screen").AddComponent<Image>());
+        var button = J05_SaveToSlot.SaveButton(list);
         Set(panel, "saveListElementPrefab", button);
         GameScene.Deserialized(tablet);
         Frames(1);

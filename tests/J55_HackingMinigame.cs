@@ -97,17 +97,24 @@ public class J55_HackingMinigame : EngineTest
         scene.Player.gameObject.AddComponent<PlayerInputHandler>(); // the player's input handler (Build leaves it out)
         J16_FatigueCold.Tablet(scene);
         var panel = Panel(scene);
-        var go = new GameObject("Terminal");
-        go.SetActive(false);
-        go.transform.SetParent(new GameObject("Tile").AddComponent<TerrainTile>().transform, false);
-        var terminal = go.AddComponent<MinigameObject>();
-        Set(terminal, "hackingData", data);
-        var container = go.AddComponent<RewardContainerData>();   // the prize kept for the terminal
-        Set(container, "minigameObject", terminal);
-        Set(container, "getDataFromMinigame", true);
-        Set(terminal, "containerData", container);
-        var enabler = go.AddComponent<HackingMinigameEnabler>();
-        Set(enabler, "minigameObject", terminal);
+        HackingMinigameEnabler Terminal(string name)   // a terminal on its terrain tile, made inactive
+        {
+            var at = new GameObject(name);
+            at.SetActive(false);
+            at.transform.SetParent(new GameObject("Tile " + name).AddComponent<TerrainTile>().transform, false);
+            var minigame = at.AddComponent<MinigameObject>();
+            Set(minigame, "hackingData", data);
+            var prize = at.AddComponent<RewardContainerData>();   // the prize kept for the terminal
+            Set(prize, "minigameObject", minigame);
+            Set(prize, "getDataFromMinigame", true);
+            Set(minigame, "containerData", prize);
+            var interaction = at.AddComponent<HackingMinigameEnabler>();
+            Set(interaction, "minigameObject", minigame);
+            return interaction;
+        }
+        var enabler = Terminal("Terminal");
+        var go = enabler.gameObject;
+        var terminal = go.GetComponent<MinigameObject>();
         go.transform.position = new Vector3(0f, 1.6f, 1f);   // at eye height in front of the player on the ground, his look ray from the eyes
         go.AddComponent<BoxCollider>();
         var ground = new GameObject("Ground").AddComponent<BoxCollider>();
@@ -171,18 +178,9 @@ public class J55_HackingMinigame : EngineTest
 
         // Before collecting it, the player hacks a second terminal and misses twice; used again in its cooldown, it has
         // no prize to collect. Then back at the first terminal, whose page holds its prize.
-        var second = new GameObject("Terminal 2");
-        second.SetActive(false);
-        second.transform.SetParent(new GameObject("Tile 2").AddComponent<TerrainTile>().transform, false);
-        var terminal2 = second.AddComponent<MinigameObject>();
-        Set(terminal2, "hackingData", data);
-        var container2 = second.AddComponent<RewardContainerData>();
-        Set(container2, "minigameObject", terminal2);
-        Set(container2, "getDataFromMinigame", true);
-        Set(terminal2, "containerData", container2);
-        var enabler2 = second.AddComponent<HackingMinigameEnabler>();
-        Set(enabler2, "minigameObject", terminal2);
-        second.SetActive(true);
+        var enabler2 = Terminal("Terminal 2");
+        var terminal2 = enabler2.GetComponent<MinigameObject>();
+        enabler2.gameObject.SetActive(true);
         void Use(HackingMinigameEnabler at)
         {
             scene.Touchscreen.Hide();

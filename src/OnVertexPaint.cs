@@ -512,13 +512,13 @@ public class OnVertexPaint : MonoBehaviour
     }
 
     /// <summary>
-    /// MeshFilter.mesh gives this renderer its own mesh instance, so this colours that instance,
-    /// not the collider's sharedMesh that Update edits.
+    /// Sets every vertex colour of the renderer's sharedMesh to black. Where the collider shares
+    /// that mesh, Update edits these colours and the renderer shows the edits.
     /// </summary>
     [ContextMenu("allPaint")]
     public void allPaint(){
         var meshf = targetMesh.GetComponent<MeshFilter>();
-        Mesh mesh = meshf.mesh;
+        Mesh mesh = meshf.sharedMesh;
         var colors = mesh.vertices;
         Color[] newColors = new Color[colors.Length];
         for(int i = 0; i <  colors.Length; i++){

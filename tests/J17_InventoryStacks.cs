@@ -67,6 +67,15 @@ public class J17_InventoryStacks : EngineTest
         Assert.Equal(5, slots[3].CurrentItem.CurrentInStack);
         Assert.Equal(5, slots[1].CurrentItem.CurrentInStack);
         Assert.Equal(13, scene.Backpack.GetItemCount("Rock"));
+        // Half of 6 fresh tomatoes lifted onto 7 a little less fresh: the fruits combine, the 3 left behind stay.
+        var tomato = scene.AddItem("Tomato", 16, 10, GameScene.Float("Durability", 100f), GameScene.Float("DurabilityBeforeWither", 50f),
+            new ItemProperty.Value("GHSpecies", ItemProperty.Type.String, "Tomato"), new ItemProperty.Value("UpdateDate", ItemProperty.Type.String, ""));
+        slots[9].ItemHolder.SetItem(new SavableItem(tomato, false, 6));
+        slots[10].ItemHolder.SetItem(new SavableItem(tomato, false, 7));
+        slots[10].CurrentItem.GetPropertyValue("DurabilityBeforeWither").SetValue(ItemProperty.Type.Float, new ItemProperty.Float { Current = 40f, Default = 50f });
+        Drag(slots[9], slots[10]);
+        Assert.Equal(10, slots[10].CurrentItem.CurrentInStack);
+        Assert.Equal(3, slots[9].CurrentItem?.CurrentInStack);
 
         var ration = scene.AddItem("Ration", 9, 5, GameScene.Float("Hunger Change", 15f), new ItemProperty.Value("Can Consume", ItemProperty.Type.Bool, true));
         var quick = slots[4]; // a backpack slot: the container allows drops (DRAG), and the ration can be split (SPLIT)

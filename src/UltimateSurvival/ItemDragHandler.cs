@@ -761,14 +761,18 @@ namespace UltimateSurvival
 			SavableItem combined;
 			int remainder;
 
-			// The merged result replaces the target's item. Any remainder goes back to the origin
-			// as a new item that shares the dragged item's properties; with no remainder the
-			// origin is emptied.
+			// The merged result replaces the target's item. Any remainder goes back to the origin:
+			// onto the half a split drag left there, else as a new item that shares the dragged
+			// item's properties; with no remainder an emptied origin stays empty.
 			combined = autocombiner.Combine(slotUnderPointer.ItemHolder.CurrentItem, draggedItem,out remainder, true);
 
 			slotUnderPointer.ItemHolder.SetItem(combined);
 
-			if(remainder > 0)
+			if (initialSlot.HasItem)
+			{
+				initialSlot.CurrentItem.CurrentInStack += remainder;
+			}
+			else if(remainder > 0)
 			{
 				initialSlot.ItemHolder.SetItem( new SavableItem(
 						draggedItem.ItemData,

@@ -142,6 +142,8 @@ public class J68_CoopContainerSync : EngineTest
         Set(welderCopy.AddComponent<NetworkFPTool>(), "toolType", PlayerTools.Welder);
         var networkTool = welderCopy.AddComponent<NetworkFPObject>();
         Set(networkTool, "objectName", "Welder");
+        Set(networkTool, "usesSoundTools", true);
+        Set(networkTool, "soundType", SoundType.Welder);
         var cableCopy = BuildingPieces.Child(tools, "Power Cable"); // the cable coil shown to the others, off until drawn
         cableCopy.SetActive(false);
         var networkCable = cableCopy.AddComponent<NetworkFPObject>();
@@ -221,6 +223,12 @@ public class J68_CoopContainerSync : EngineTest
         Assert.Same(sounds.StartWelder, networkWelder.GetComponentInParent<AudioSource>().clip);
         Assert.Null(NetworkBuilding.GetNetworkBuildingAssignedToLocalBuilding(site).GetComponent<BuildStepByStepSynchronization>().CurrentBuilder); // the host's builders queue: the player's turn timed out after his last hit
         Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("[Exception]"));
+        // The welder's sound over, the welder's sound reported stopped (play false) plays nothing on the avatar.
+        var toolSound = networkWelder.GetComponentInParent<AudioSource>();
+        for (int i = 0; i < 3; i++) EngineHost.Frame(1f);
+        Assert.False(toolSound.isPlaying);
+        NetworkClient.localPlayer.GetComponentInChildren<NetworkFPRoot>().CmdPlaySound(false, "", false);
+        Assert.False(toolSound.isPlaying);
 
         // The welder put away, the player takes up steel lying as a network pickup (the loot's, made where it is spawned): the
         // avatar shows it at the big attach point, at the large hold's place.

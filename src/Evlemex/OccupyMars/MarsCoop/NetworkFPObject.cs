@@ -216,7 +216,8 @@ namespace Evlemex.OccupyMars.MarsCoop
                 }
             }
 
-            if (usesSoundTools)
+            // Stopping sends no call: SoundTools plays its end clip by itself after the last Play.
+            if (usesSoundTools && play)
             {
                 networkFpRoot.SoundTools.Play(soundType);
             }

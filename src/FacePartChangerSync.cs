@@ -142,12 +142,18 @@ public class FacePartChangerSync: NetworkBehaviour
 
         ChangeSexIfNeeded(playerSex);
         currentHeadIndex = headIndex;
-        ActivateHeadRPC(shouldBeShown);
+        ActivateHeadRPC(headIndex, playerSex, shouldBeShown);
     }   
     
     [ClientRpc]
-    void ActivateHeadRPC(bool shouldBeShown)
-    => CurrentHead.SetActive(shouldBeShown);  
+    void ActivateHeadRPC(int headIndex, PlayerAvatarSex playerSex, bool shouldBeShown)
+    {
+        // This sets the local copies as well, so that CurrentHead here and in the RPCs after it
+        // picks the new head even if the SyncVar updates have not reached this client yet.
+        ChangeSexIfNeeded(playerSex);
+        currentHeadIndex = headIndex;
+        CurrentHead.SetActive(shouldBeShown);
+    }
 
 
     

@@ -36,7 +36,15 @@ public class J40_ResearchTable : EngineTest
         var task = ScriptableObject.CreateInstance<TreeTableInventoryRecipe>();
         task.itemname = "Iron";
         task.itemCount = 3;
-        var greenhouse = tree.Add("Greenhouse", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { task }, true, seeds);
+        // Its first task, a blueprint the holder no longer holds (found before), is met as the tree starts.
+        var holder = new GameObject("Blueprints");
+        holder.SetActive(false);
+        holder.AddComponent<BlueprintHolder>();
+        GameScene.Deserialized(holder);
+        holder.SetActive(true);
+        var found = ScriptableObject.CreateInstance<TreeFindBlueprintRecipe>();
+        Set(found, "blueprintNedded", ScriptableObject.CreateInstance<TechBoard>());
+        var greenhouse = tree.Add("Greenhouse", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { found, task }, true, seeds);
         tree.Add("Orchard", TechTreeEnums.Category.Botany, 1, null, false, greenhouse);
         tree.AddStarters(TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity,
                          TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
@@ -103,6 +111,17 @@ public class J40_ResearchTable : EngineTest
         panel.EnableTechnologyPanel();
         Assert.True(tree.Panel.InRemoteMode);
         Assert.True(task.isCompleted);
+        Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
+        // The iron taken out of the case and put back, the inventory left each time: the task is revoked, then
+        // completed again in its own (second) box.
+        var boxes = Get<List<TechTreeRequirementElement>>(greenhouse, "reqList");
+        caseHolders[1].SetItem(null);
+        panel.OnInventoryLeaveEvent();
+        Assert.NotEqual(TechTreeEnums.TechnologyState.Completed, boxes[1].reqState);
+        Assert.NotEqual(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
+        caseHolders[1].SetItem(new SavableItem(iron, 5));
+        panel.OnInventoryLeaveEvent();
+        Assert.Equal(TechTreeEnums.TechnologyState.Completed, boxes[1].reqState);
         Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
         greenhouse.OnTechnologyResearchedUsePoint();
         Assert.Equal(TechTreeEnums.TechnologyState.Completed, greenhouse.techState);

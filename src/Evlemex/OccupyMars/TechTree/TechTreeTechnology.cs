@@ -608,14 +608,14 @@ namespace Evlemex.OccupyMars.TechTree
         }
 
         /// <summary>
-        /// The recipe must also be in tableRecipes, since its box is found through the shared
+        /// Only a recipe also in tableRecipes is revoked, since its box is found through the shared
         /// position in unlockedRecipesIndexesSaved.
         /// </summary>
         void RevokeOneRecipe(TreeBaseReceipe receipe)
         {
             int indexcompleted = completedReceipes.IndexOf(receipe);
             int indextable = tableRecipes.IndexOf(receipe);
-            if (indexcompleted >= 0)
+            if (indexcompleted >= 0 && indextable >= 0)
             {
                 UncompletedReceipes.Add(completedReceipes[indexcompleted]);
                 // Events are attached again so progress on this recipe is tracked from scratch.
@@ -624,7 +624,9 @@ namespace Evlemex.OccupyMars.TechTree
                 completedReceipes.RemoveAt(indexcompleted);
                 reqList[unlockedRecipesIndexesSaved[indextable]].transform.parent.gameObject.GetComponent<Image>().sprite = treeCategory.GetReqSprite(TechTreeEnums.TechnologyState.Locked);
                 reqList[unlockedRecipesIndexesSaved[indextable]].reqState = TechTreeEnums.TechnologyState.Locked;
-                unlockedRecipesIndexes.RemoveAt(indextable);
+                // unlockedRecipesIndexes also holds boxes done by ManageReceipes, so the box is
+                // removed by its number, not by the table position.
+                unlockedRecipesIndexes.Remove(unlockedRecipesIndexesSaved[indextable]);
                 unlockedRecipesIndexesSaved.RemoveAt(indextable);
                 tableRecipes.RemoveAt(indextable);
                 if (techState == TechTreeEnums.TechnologyState.ToClaim)

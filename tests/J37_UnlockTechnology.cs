@@ -57,4 +57,40 @@ public class J37_UnlockTechnology : EngineTest
         var completed = saved.FindAll(t => t.isClompleted).ConvertAll(t => t.ID);
         Assert.Equal(new List<int> { seeds.TechnologyId, soil.TechnologyId, 3, 5, 7, phials.TechnologyId }, completed);
     }
+
+    /// <summary>In free play a technology with two free-play tasks (one in the campaign) that needs an Electricity
+    /// technology: buying that one marks its box, the one after both task boxes.</summary>
+    [Fact]
+    public void InFreePlayTheBoughtRequirementMarksItsBoxAfterTheFreePlayTasks()
+    {
+        int knowledge = Freeplay.Data.FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE;
+        Freeplay.Data.FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = 2; // the free play menu's "first technologies only"
+        try
+        {
+            var scene = GameScene.Build(mode: GameMode.FreePlay);
+            var tree = new TechTreeScreen(scene);
+            TreePickupReceipe Ice()
+            {
+                var pick = UnityEngine.ScriptableObject.CreateInstance<TreePickupReceipe>();
+                pick.itemname = "Ice";
+                pick.itemCount = 5;
+                return pick;
+            }
+            var seeds = tree.Add("Seeds", TechTreeEnums.Category.Botany, 0);
+            var cables = tree.Add("Cables", TechTreeEnums.Category.Electricity, 0);
+            var wiring = tree.Add("Wiring", TechTreeEnums.Category.Electricity, 1, null, false, cables);
+            var pumps = tree.Add("Pumps", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { Ice(), Ice() }, false, seeds, wiring);
+            GameScene.Set(pumps, "allReceipes", new List<TreeBaseReceipe> { Ice() }); // the campaign's one task
+            tree.AddStarters(TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
+            tree.Start();
+
+            tree.UIManager.ChangeTree(TechTreeEnums.Category.Electricity);
+            scene.GameControllerSecond.DevPointsManager.AddDevPointLevel(TechTreeEnums.Category.Electricity);
+            wiring.OnTechnologyResearchedUsePoint();
+            Assert.Equal(TechTreeEnums.TechnologyState.Completed, wiring.techState);
+            var boxes = Get<List<TechTreeRequirementElement>>(pumps, "reqList").ConvertAll(box => box.reqState == TechTreeEnums.TechnologyState.Completed);
+            Assert.Equal(new[] { false, false, true }, boxes.GetRange(0, 3));
+        }
+        finally { Freeplay.Data.FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
+    }
 }

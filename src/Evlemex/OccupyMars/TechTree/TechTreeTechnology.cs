@@ -644,7 +644,7 @@ namespace Evlemex.OccupyMars.TechTree
         {
             if (uncompletedReceipes != null && technologiesRequired != null)
             {
-                int reqNum = allReceipes.Count;
+                int reqNum = AllReceipes.Count;
                 // techIndex is 1-based and counts prerequisite boxes after the recipe boxes.
                 // Example: with 3 recipes, techIndex 1 is box 3. Zero or anything past the box
                 // count is ignored.

@@ -140,6 +140,36 @@ public class J38_TechnologyTasks : EngineTest
         finally { FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
     }
 
+    /// <summary>A free play started with every technology researched: a table technology whose campaign task (a
+    /// blueprint to find) is not among its free-play tasks has that task checked as its blueprints unlock, and is
+    /// Completed.</summary>
+    [Fact]
+    public void AllTechnologiesAtAFreePlayStartCompleteATableTechnologyWithOtherCampaignTasks()
+    {
+        int knowledge = FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE;
+        FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = 0; // the free play menu's "all technologies"
+        try
+        {
+            var scene = GameScene.Build(mode: GameMode.FreePlay);
+            var holder = new UnityEngine.GameObject("Blueprints");
+            holder.SetActive(false);
+            holder.AddComponent<BlueprintHolder>();
+            GameScene.Deserialized(holder);
+            holder.SetActive(true);
+            var tree = new TechTreeScreen(scene);
+            var basics = tree.Add("Basics", TechTreeEnums.Category.Botany, 0);
+            var lab = tree.Add("Lab", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { Ice(5) }, true, basics);
+            var find = UnityEngine.ScriptableObject.CreateInstance<TreeFindBlueprintRecipe>();
+            GameScene.Set(find, "blueprintNedded", UnityEngine.ScriptableObject.CreateInstance<TechBoard>());
+            GameScene.Set(lab, "allReceipes", new List<TreeBaseReceipe> { find }); // the campaign's task,
+            lab.uncompletedReceipes = new List<TreeBaseReceipe> { find };         // still open as the tree's setup left it
+            tree.AddStarters(TechTreeEnums.Category.Electricity, TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
+            tree.Start();
+            Assert.Equal(TechTreeEnums.TechnologyState.Completed, lab.techState);
+        }
+        finally { FreeplayStartConditions.TECHNOLOGICAL_KNOWLEDGE = knowledge; }
+    }
+
     [Fact]
     public void DrivingTheRoverCompletesADistanceTask()
     {

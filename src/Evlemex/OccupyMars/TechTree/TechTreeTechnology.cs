@@ -566,7 +566,7 @@ namespace Evlemex.OccupyMars.TechTree
 
                 }
             }
-            else if (isTechTreeTableRequired && !completedReceipes![indexcompleted].CheckReceipeConditions())
+            else if (isTechTreeTableRequired && indexcompleted >= 0 && !completedReceipes![indexcompleted].CheckReceipeConditions())
             {
                 RevokeOneRecipe(receipe);
             }

@@ -31,6 +31,7 @@ public class J40_ResearchTable : EngineTest
         var pendriveItem = scene.AddItem("BotanyPendrive", 70, 1, GameScene.Float("Durability", 100f),
             GameScene.Float("TechTreeTimeToResearchPackage", 2f), new Value("TechtreePendrive", Type.String, "Botany"));
         var iron = scene.AddItem("Iron", 71, 100);
+        var copper = scene.AddItem("Copper", 72, 100);
         var tree = new TechTreeScreen(scene);
         var seeds = tree.Add("Seeds", TechTreeEnums.Category.Botany, 0);
         var task = ScriptableObject.CreateInstance<TreeTableInventoryRecipe>();
@@ -44,7 +45,10 @@ public class J40_ResearchTable : EngineTest
         holder.SetActive(true);
         var found = ScriptableObject.CreateInstance<TreeFindBlueprintRecipe>();
         Set(found, "blueprintNedded", ScriptableObject.CreateInstance<TechBoard>());
-        var greenhouse = tree.Add("Greenhouse", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { found, task }, true, seeds);
+        var copperTask = ScriptableObject.CreateInstance<TreeTableInventoryRecipe>();
+        copperTask.itemname = "Copper";
+        copperTask.itemCount = 2;
+        var greenhouse = tree.Add("Greenhouse", TechTreeEnums.Category.Botany, 1, new List<TreeBaseReceipe> { found, task, copperTask }, true, seeds);
         tree.Add("Orchard", TechTreeEnums.Category.Botany, 1, null, false, greenhouse);
         tree.AddStarters(TechTreeEnums.Category.Chemistry, TechTreeEnums.Category.Electricity,
                          TechTreeEnums.Category.Materials, TechTreeEnums.Category.Mechanics);
@@ -107,25 +111,33 @@ public class J40_ResearchTable : EngineTest
 
         // The table's technology page: the greenhouse's task counts the iron in the case; buying it takes the iron.
         caseHolders[1].SetItem(new SavableItem(iron, 5));
+        caseHolders[2].SetItem(new SavableItem(copper, 4));
         Assert.NotEqual(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
         panel.EnableTechnologyPanel();
         Assert.True(tree.Panel.InRemoteMode);
         Assert.True(task.isCompleted);
         Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
-        // The iron taken out of the case and put back, the inventory left each time: the task is revoked, then
-        // completed again in its own (second) box.
+        // The copper, then the iron taken out of the case, then put back in that order, the inventory left each time:
+        // each task is revoked, then completed again in its own box (the iron's second, the copper's third).
         var boxes = Get<List<TechTreeRequirementElement>>(greenhouse, "reqList");
+        bool[] Done() => boxes.GetRange(0, 3).ConvertAll(box => box.reqState == TechTreeEnums.TechnologyState.Completed).ToArray();
+        caseHolders[2].SetItem(null);
+        panel.OnInventoryLeaveEvent();
         caseHolders[1].SetItem(null);
         panel.OnInventoryLeaveEvent();
-        Assert.NotEqual(TechTreeEnums.TechnologyState.Completed, boxes[1].reqState);
+        Assert.Equal(new[] { true, false, false }, Done());
         Assert.NotEqual(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
+        caseHolders[2].SetItem(new SavableItem(copper, 4));
+        panel.OnInventoryLeaveEvent();
+        Assert.Equal(new[] { true, false, true }, Done());
         caseHolders[1].SetItem(new SavableItem(iron, 5));
         panel.OnInventoryLeaveEvent();
-        Assert.Equal(TechTreeEnums.TechnologyState.Completed, boxes[1].reqState);
+        Assert.Equal(new[] { true, true, true }, Done());
         Assert.Equal(TechTreeEnums.TechnologyState.ToClaim, greenhouse.techState);
         greenhouse.OnTechnologyResearchedUsePoint();
         Assert.Equal(TechTreeEnums.TechnologyState.Completed, greenhouse.techState);
         Assert.Equal(2, caseHolders[1].CurrentItem.CurrentInStack);
+        Assert.Equal(2, caseHolders[2].CurrentItem.CurrentInStack);
         Assert.Equal(before, points.GetCurrentDevPoints(TechTreeEnums.Category.Botany));
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]")); // the panel's containers in their grids: their navigation built without an exception
     }

@@ -617,9 +617,19 @@ namespace Evlemex.OccupyMars.TechTree
             int indextable = tableRecipes.IndexOf(receipe);
             if (indexcompleted >= 0 && indextable >= 0)
             {
-                UncompletedReceipes.Add(completedReceipes[indexcompleted]);
+                // Put back at its box's place among the open recipes (its box less the boxes done
+                // before it), so checkRecipe maps it to its own box again.
+                int position = unlockedRecipesIndexesSaved[indextable];
+                foreach (int k in unlockedRecipesIndexes)
+                {
+                    if (k < unlockedRecipesIndexesSaved[indextable])
+                    {
+                        position--;
+                    }
+                }
+                UncompletedReceipes.Insert(position, completedReceipes[indexcompleted]);
                 // Events are attached again so progress on this recipe is tracked from scratch.
-                UncompletedReceipes[^1].assigneEvents(this);
+                UncompletedReceipes[position].assigneEvents(this);
                 completedReceipes[indexcompleted].unAssigneEvents();
                 completedReceipes.RemoveAt(indexcompleted);
                 reqList[unlockedRecipesIndexesSaved[indextable]].transform.parent.gameObject.GetComponent<Image>().sprite = treeCategory.GetReqSprite(TechTreeEnums.TechnologyState.Locked);
